@@ -1,0 +1,9 @@
+using System.Collections.Generic;
+
+namespace ZalviRo.Data.Catalog.Generic
+{
+	public interface ITablesList : IList<IOneTableDefinition>
+	{
+		IDictionary<object, object> Extra { get; set; }
+	}
+}

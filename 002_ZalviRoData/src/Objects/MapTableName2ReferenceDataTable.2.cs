@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+using System.Data;
+
+namespace ZalviRo.Data.Objects {
+	/// <summary>
+	/// Maps a table name to its reference DataTable when the root object is a DataSet.
+	/// </summary>
+	public class MapTableName2ReferenceDataTable : Dictionary<string, DataTable> {
+	}
+}

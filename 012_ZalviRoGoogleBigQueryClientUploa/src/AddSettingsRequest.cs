@@ -1,0 +1,14 @@
+using System.Runtime.Serialization;
+
+namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
+{
+	/// <summary>
+	/// Carries upload settings supplied by the client to the service.
+	/// </summary>
+	[DataContract]
+	public class AddSettingsRequest : ClientRequest
+	{
+		[DataMember]
+		public IUploadSettings UploadSettings { get; set; }
+	}
+}

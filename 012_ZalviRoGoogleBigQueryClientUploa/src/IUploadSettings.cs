@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using System.Data;
+using Tools = ZalviRo.ggotools;
+
+namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
+{
+    public interface IUploadSettings
+    {
+        string FilePath { get; }
+
+        string DatasetId { get; }
+
+        string TableId { get; }
+
+        string ProjectId { get; }
+
+        IList<SqlDbType> FieldTypes { get; set; }
+
+        FieldCompatibilityCheckMode FieldCompatibilityCheckMode { get; set; }
+    }
+}

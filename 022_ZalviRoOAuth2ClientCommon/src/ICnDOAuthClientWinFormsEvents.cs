@@ -1,0 +1,3 @@
+namespace ZalviRo.OAuth2.Client.Common
+{
+}

@@ -1,0 +1,11 @@
+namespace ZalviRo.Google.BigQuery.IO
+{
+    public enum StreamProviderNotifications
+    {
+        Zero = 0,
+        /// <summary>
+        /// Sent when a new numbered part of a stream begins.
+        /// </summary>
+        StreamPartNumber
+    }
+}

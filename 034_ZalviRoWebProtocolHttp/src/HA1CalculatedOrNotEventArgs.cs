@@ -1,0 +1,12 @@
+using System;
+
+namespace ZalviRo.Web.Protocol.Http
+{
+    public class HA1CalculatedOrNotEventArgs : EventArgs
+    {
+        public string HA1 { get; set; }
+
+        public System.Exception ex { get; set;}
+
+    }
+}

@@ -1,0 +1,9 @@
+namespace BelmeZa.ODataRequestHandler.Actions.InfraStructure
+{
+    public interface IFilePathProvider
+    {
+        string FilePath { get; }
+
+        string ContentType { get; }
+    }
+}

@@ -1,0 +1,9 @@
+using ZalviRo.MS.OData.Data;
+
+namespace BelmeZa.ODataRequestHandler.Actions.InfraStructure
+{
+    public interface IRowsProviderProvider
+    {
+        IRowsProvider GetRowsProvider();
+    }
+}

@@ -1,0 +1,7 @@
+namespace BelmeZa
+{
+  public partial class whoami
+  {
+    protected global::System.Web.UI.HtmlControls.HtmlForm form1;
+  }
+}

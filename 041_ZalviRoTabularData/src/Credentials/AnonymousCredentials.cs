@@ -1,0 +1,7 @@
+namespace ZalviRo.TabularData.Credentials
+{
+    public class AnonymousCredentials : ICredentials
+    {
+        public string ExternallyIdentifiedUserString { get; set; }
+    }
+}

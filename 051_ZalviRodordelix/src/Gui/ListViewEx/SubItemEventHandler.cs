@@ -1,0 +1,7 @@
+namespace ZalviRo.dordelix.Gui.ListViewEx
+{
+	/// <summary>
+	/// Raised for a single list view subitem.
+	/// </summary>
+	public delegate void SubItemEventHandler(object sender, SubItemEventArgs e);
+}

@@ -1,0 +1,10 @@
+namespace ZalviRo.dordelix.test
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    class Class1
+    {
+
+    }
+}

@@ -1,0 +1,23 @@
+using System;
+using ZalviRo.Google.BigQuery.Jobs;
+
+namespace ZalviRo.Google.BigQuery.Client.Jobs.Events {
+
+  /// <summary>
+  /// EventTime is taken when the args object is created. A failed query gives State Unknown.
+  /// </summary>
+  public class JobStateCheckedEventArgs : EventArgs {
+
+    public JobStateCheckedEventArgs() {
+      this.EventTime = DateTime.Now;
+    }
+
+    public DateTime EventTime { get; set; }
+    public IBQJob Job { get; set; }
+    public JobState State { get; set; }
+    public Exception Exception { get; set; }
+    public object Extra { get; set; }
+
+  }
+
+}

@@ -1,0 +1,14 @@
+namespace ZalviRo.Google.BigQuery.Client.Upload {
+
+  /// <summary>
+  /// Result of comparing a table's fields with a CSV file's fields.
+  /// </summary>
+  public enum FieldsCompatibility {
+    Compatible,
+    FieldsCountMismatch,
+    FieldTypeMismatch,
+    NotCompatible,
+    NoSourceData
+  }
+
+}

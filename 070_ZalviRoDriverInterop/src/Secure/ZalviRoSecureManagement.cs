@@ -1,0 +1,573 @@
+using System;
+using System.Security;
+using System.Runtime.InteropServices;
+using System.Reflection;
+using System.ServiceModel;
+using System.ServiceModel.Description;
+using ZalviRo.Core.Exceptions;
+using ZalviRo.Driver.WCF;
+using ZalviRo.Driver.WCF.Secure;
+using ZalviRo.Driver.Service;
+using ZalviRo.Configuration;
+
+namespace ZalviRo.Driver.Interop.Secure
+{
+    /// <summary>
+    /// COM-visible client for the Secure endpoint of the local driver service. Each operation
+    /// connects on first use if no channel exists yet. Any failure is rethrown as an Exception
+    /// whose message is prefixed with the method and class name.
+    /// </summary>
+    [ComVisible(true)]
+    [Guid("DD3A0C84-CFEF-485E-8204-8974832B6765")]
+    public class ZalviroSecureManagement : ZalviRoDriverInteropDisposableBase, ISecureManagement
+    {
+        #region [=== Members ===]
+        /// <summary>
+        /// Owns the channel. Closing it in Dispose also closes every channel it created, including
+        /// m_pipeProxy.
+        /// </summary>
+        private ChannelFactory<ISecure> m_pipeFactory = null;
+        /// <summary>
+        /// Created from m_pipeFactory. The connect methods and Dispose set and clear both
+        /// references together.
+        /// </summary>
+        private ISecure m_pipeProxy = null;
+
+        /// <summary>
+        /// Set only after a channel was created. Every operation checks it and connects through
+        /// CheckConnection() when it is false. Dispose does not reset it.
+        /// </summary>
+        protected bool m_bConnected = false;
+        #endregion
+
+        #region [=== Public methods ===]
+
+        #region [--- Connection ---]
+        /// <summary>
+        /// Builds the channel without the authentication behavior. InitConnection is the variant
+        /// that sends user and connection IDs.
+        /// </summary>
+        public void CheckConnection(string dvUser)
+        {
+            // Cleared first so that a failed attempt leaves the object not connected, and the next
+            // operation tries again.
+            m_bConnected = false;
+            // Tears down any previous factory so that reconnecting never leaves an old channel
+            // open.
+            if (m_pipeProxy != null) Dispose();
+
+            try
+            {
+                NetTcpBinding pipeBinding = new NetTcpBinding();
+                // The WCF default of 65536 bytes would reject large replies, such as a whole table
+                // returned by GetCSVTableContent.
+                pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
+                // Bounds how long each call waits before it fails with a TimeoutException.
+                pipeBinding.SendTimeout = Common.ReadNetworkTimeout();
+
+                // If this returns null, reading .Value below throws InvalidOperationException,
+                // which the catch wraps.
+                int? logPort = UserManagementService.ReadZalviRoLogPort(true);
+
+                // Add IP address for localhost and port for communication with service
+                EndpointAddress endpointAddressPipe = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
+                m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
+
+                // Create the channel
+                m_pipeProxy = m_pipeFactory.CreateChannel();
+            }
+            catch (Exception exSrvc)
+            {
+                // Releases whatever was built before the failure. m_bConnected stays false, so the
+                // next call retries.
+                Dispose();
+                // Callers receive a ZalviRoDriverException with the WCF error as its inner
+                // exception.
+                throw new ZalviRoDriverException("An exception occured when connecting to the Globex DAL Service", exSrvc);
+            }
+            // Reached only when the channel was created without an exception.
+            m_bConnected = true;
+
+        }
+
+        /// <summary>
+        /// Used by the operations to connect on first use. It takes the same steps as the public
+        /// overload and, like it, attaches no user or connection IDs.
+        /// </summary>
+        protected void CheckConnection()
+        {
+            m_bConnected = false;
+            if (m_pipeProxy != null) Dispose();
+
+            try
+            {
+                NetTcpBinding pipeBinding = new NetTcpBinding();
+                pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
+                pipeBinding.SendTimeout = Common.ReadNetworkTimeout();
+
+                int? logPort = UserManagementService.ReadZalviRoLogPort(true);
+
+                // Add IP address for localhost and port for communication with service
+                EndpointAddress endpointAddressPipe = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
+                m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
+
+                // Create the channel
+                m_pipeProxy = m_pipeFactory.CreateChannel();
+            }
+            catch (Exception exSrvc)
+            {
+                Dispose();
+                throw new ZalviRoDriverException("An exception occured when connecting to the Globex DAL Service", exSrvc);
+            }
+            m_bConnected = true;
+
+        }
+
+        /// <summary>
+        /// Connects like CheckConnection, but also attaches dvUser and cnxId to the endpoint
+        /// through ZalviRoAuthentBehavior.
+        /// </summary>
+        public void InitConnection(string dvUser, string cnxId)
+        {
+            m_bConnected = false;
+            if (m_pipeProxy != null) Dispose();
+
+            try
+            {
+                NetTcpBinding pipeBinding = new NetTcpBinding();
+                pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
+                pipeBinding.SendTimeout = Common.ReadNetworkTimeout();
+
+                int? logPort = UserManagementService.ReadZalviRoLogPort(true);
+
+                // Add IP address for localhost and port for communication with service
+                EndpointAddress endpointAddressPipe = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
+                m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
+
+                // Add User and Conn IDs for pipe service
+                ZalviRoAuthentBehavior endPointBehavior = new ZalviRoAuthentBehavior(dvUser, cnxId);
+                // The behavior must be on the endpoint before CreateChannel, which opens the
+                // factory and applies the endpoint behaviors at that point.
+                m_pipeFactory.Endpoint.Behaviors.Add(endPointBehavior);
+
+                // Create the channel
+                m_pipeProxy = m_pipeFactory.CreateChannel();
+            }
+            catch (Exception exSrvc)
+            {
+                Dispose();
+                throw new ZalviRoDriverException("An exception occured when connecting to the Globex DAL Service", exSrvc);
+            }
+            m_bConnected = true;
+
+        }
+        #endregion
+
+        #region [--- Stored procedures calls ---]
+        public void ApplySecurity()
+        {
+            try
+            {
+                // When tracing is off, the using variable is null. C# skips Dispose for a null
+                // resource, so no trace scope is created.
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    // This connects through the protected overload, so a connection made here
+                    // carries no user or connection IDs.
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.ApplySecurity();
+                }
+            }
+            catch (Exception e)
+            {
+                string sTrace = e.Message;
+                // The prefix names the method and class so a COM caller can tell which call
+                // failed. The original exception is kept as the inner exception.
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e));
+            }
+        }
+
+        public void UpdateSecureDatFiles(UpdateFlags flags)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.UpdateSecureDatFiles(flags);
+                }
+            }
+            catch (Exception e)
+            {
+                string sTrace = e.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e));
+            }
+        }
+
+        public void CleanCnDBAIDatabase(string company)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.CleanCnDBAIDatabase(company);
+                }
+            }
+            catch (Exception e)
+            {
+                string sTrace = e.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e));
+            }
+        }
+
+        public string GetCSVTableDesc(DBSecureTable tableType)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.GetCSVTableDesc(tableType);
+                }
+            }
+            catch (Exception e)
+            {
+                string sTrace = e.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage()));
+            }
+        }
+
+        public string GetCSVTableContent(DBSecureTable tableType)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.GetCSVTableContent(tableType);
+                }
+            }
+            catch (Exception e)
+            {
+                string sTrace = e.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage()));
+            }
+        }
+
+        /// <summary>
+        /// The whole secure database is a single lock keyed by application "secure" and target "*".
+        /// Lock, unlock, remove, owner and is-locked calls must all pass the same pair to refer to
+        /// it.
+        /// </summary>
+        public bool LockSecureDB(string user)
+        {
+            try
+            {
+                if (!m_bConnected) CheckConnection();
+                // Returns the service's answer unchanged.
+                return m_pipeProxy.LockApp(user, "secure", "*");
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public bool UnlockSecureDB(string user)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.UnlockApp(user, "secure", "*");
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public bool RemoveLockSecureDB(string user)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.RemoveLockApp(user, "secure", "*");
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        /// <summary>
+        /// Reports the user holding the "secure"/"*" lock, as the service returns it.
+        /// </summary>
+        public string GetSecureDBCurrentUser()
+        {
+            try
+            {
+                if (!m_bConnected) CheckConnection();
+                return m_pipeProxy.GetAppCurrentUserLocking("secure", "*");
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public bool IsSecureLockedByUser(string user)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.IsAppLockedByUser(user, "secure", "*");
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        /// <summary>
+        /// Web menu locks are keyed by application "buildmnu" and the menu file path. Each web menu
+        /// call expands the path in the same way.
+        /// </summary>
+        public bool LockWebMenu(string user, string wmuFilepath)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    // The path is expanded first, so "%ProgramData%\menu.wmu" and
+                    // "C:\ProgramData\menu.wmu" reach the service as the same string. Unknown
+                    // variables are left as written. A null path throws ArgumentNullException,
+                    // which the catch wraps.
+                    return m_pipeProxy.LockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public bool UnlockWebMenu(string user, string wmuFilepath)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.UnlockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public bool RemoveLockWebMenu(string user, string wmuFilepath)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.RemoveLockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public string GetWebMenuCurrentUser(string wmuFilepath)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.GetAppCurrentUserLocking("buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public bool IsWebMenuLockedByUser(string user, string wmuFilepath)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    return m_pipeProxy.IsAppLockedByUser(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public void RemoveAllLocksForUser(string user)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.RemoveAllLocksForUser(user);
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public void EnableLogging(Boolean bEnable)
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.EnableLogging(bEnable);
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public void SendLeoEventApplySecurity()
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.SendLeoEventApplySecurity();
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public void SendLeoEventRestoreBackup()
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.SendLeoEventRestoreBackup();
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+
+        public void SendLeoEventSaveBackup()
+        {
+            try
+            {
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                {
+                    if (!m_bConnected) CheckConnection();
+                    m_pipeProxy.SendLeoEventSaveBackup();
+                }
+            }
+            catch (Exception exception)
+            {
+                string strMessage = exception.Message;
+                throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Closes the factory when a channel exists and clears both references. base.Dispose runs
+        /// in the normal path either way.
+        /// </summary>
+        public override void Dispose()
+        {
+            using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+            {
+                if (m_pipeProxy != null)
+                {
+                    if (m_pipeFactory != null)
+                    {
+                        // CnMsgId=13314: This workaround prevents the exception
+                        // "The format of the XML data is not valid."
+
+                        // First try to close the WCF channel cleanly
+                        try
+                        {
+                            // Close shuts down gracefully and can throw. A faulted factory throws
+                            // CommunicationObjectFaultedException, which is a
+                            // CommunicationException, so it falls through to Abort.
+                            m_pipeFactory.Close();
+                        }
+                        catch (CommunicationException)
+                        {
+                            // The channel could not be closed cleanly, so abort it
+                            m_pipeFactory.Abort();
+                        }
+                        catch (TimeoutException)
+                        {
+                            // See comment in the preceeding catch block
+                            m_pipeFactory.Abort();
+                        }
+
+                        // Cleared after Close or Abort so that a later Dispose or reconnect does
+                        // not touch the closed factory.
+                        m_pipeFactory = null;
+                    }
+                    // A non-null proxy is what the connect methods test to decide whether to
+                    // dispose first.
+                    m_pipeProxy = null;
+                }
+                base.Dispose();
+            }
+        }
+        #endregion
+
+    }
+}

@@ -1,0 +1,209 @@
+using System;
+using System.Linq;
+using System.Text.RegularExpressions;
+using System.Web;
+using System.IO;
+using System.Xml;
+using System.Xml.Xsl;
+using DVBLL;
+
+namespace DVWEB
+{
+    internal class XmlAndXslTransformer
+    {
+        static Regex _docTypeRegex = new Regex(@"<!DOCTYPE[\s\S]*?>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        static Regex _titleRegex = new Regex(@"<title\s+([^>]*)\s*/>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        static Regex _scriptRegex = new Regex(@"<script\s+type=""text/javascript""([^>]*)\s*/>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+
+        internal static string ApplyXsl(XmlDocument xmlDoc, string xslFilePath)
+        {
+            // Création d'un objet XmlReader pour le fichier XSL
+            // Création d'un objet XmlWriter, puis transformation du fichier XML
+            var xslt = new XslCompiledTransform();
+            using (var f = new StreamReader(xslFilePath))
+            {
+                using (var xtFile = XmlReader.Create(f))
+                {
+                    xslt.Load(xtFile);
+                }
+            }
+
+            using (var wr = new ZalviRo.Core.IO.Utf8StringWriter())
+                using (XmlNodeReader nr = new XmlNodeReader(xmlDoc))
+                {
+                    xslt.Transform(nr, null, wr);
+
+                    // Récupération du code HTML résultant
+                    return wr.ToString();
+                }
+        }
+
+        internal static string ApplyXsl(string xmlFilePath, string xslFilePath)
+        {
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.XmlResolver = null;
+
+            xmlDoc.Load(xmlFilePath);
+
+            return ApplyXsl(xmlDoc, xslFilePath);
+        }
+
+        internal static string ReplaceCssLinkByInlineCss(string html, string cssFilePath)
+        {
+            html = _docTypeRegex.Replace(html, string.Empty);
+
+            var doc = new XmlDocument();
+            doc.LoadXml(html);
+
+            var manager = new XmlNamespaceManager(doc.NameTable);
+            manager.AddNamespace("x", "http://www.w3.org/1999/xhtml");
+
+            foreach (XmlNode link in doc.SelectNodes("//x:link[@rel='stylesheet' and @type='text/css']", manager))
+            {
+                string href = link.Attributes["href"]?.Value;
+                if (href != null && !Path.IsPathRooted(href))
+                {
+                    string CSSContent = File.ReadAllText(Path.Combine(cssFilePath, href));
+                    XmlNode p = link.ParentNode;
+                    p.RemoveChild(link);
+
+                    var pipo = doc.CreateElement("style", "http://www.w3.org/1999/xhtml");
+                    pipo.InnerText = "\n" + CSSContent + "\n";
+                    p.AppendChild(pipo);
+                }
+            }
+
+            html = doc.OuterXml;
+
+            html = "<!DOCTYPE html>\n" + html;
+
+            return html;
+        }
+
+        internal static string FixSomeHtmlTags(string html)
+        {
+            html = _titleRegex.Replace(html, @"<title $1></title>");
+            html = _scriptRegex.Replace(html, @"<script type=""text/javascript""$1></script>");
+
+            return html;
+        }
+    }
+
+    public class DWDataHTML : DWDataGeneric
+    {
+        static string XSL = "~/dvtools/xsl/d7vision.xsl";
+        static void AddOrReplaceStyleSheet(XmlDocument xmlDoc, string urlstyle)
+        {
+            XmlProcessingInstruction xpi =
+                (XmlProcessingInstruction)xmlDoc.SelectSingleNode("/processing-instruction('xml-stylesheet')");
+
+            string data = string.Format("type=\"text/xsl\" href=\"{0}\"", urlstyle);
+
+            if (xpi == null)
+            {
+                xpi = xmlDoc.CreateProcessingInstruction("xml-stylesheet", data);
+                xmlDoc.InsertAfter(xpi, xmlDoc.DocumentElement.FirstChild);
+            }
+            else
+            {
+                xpi.Data = data;
+            }
+        }
+
+        static void AddOrReplaceBaseRef(XmlDocument xmlDoc, string basref)
+        {
+            XmlNode n = xmlDoc.SelectSingleNode("/report");
+            if (n == null)
+                n = xmlDoc.SelectSingleNode("/pivot");
+
+            XmlElement xbase = (XmlElement)n.SelectSingleNode("baseref");
+            if (xbase == null)
+            {
+                xbase = xmlDoc.CreateElement("baseref");
+                n.AppendChild(xbase);
+            }
+
+            xbase.InnerText = basref;
+        }
+
+        static void AddOrReplaceBaseRefHTML(XmlDocument xmlDoc, string basref)
+        {
+            XmlNamespaceManager nsmgr = new XmlNamespaceManager(xmlDoc.NameTable);
+            nsmgr.AddNamespace("hh", "http://www.w3.org/1999/xhtml");
+
+            XmlNode n = xmlDoc.SelectSingleNode("/hh:html/hh:head", nsmgr);
+
+            XmlElement xbase = (XmlElement)xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base", nsmgr);
+            XmlNode xbasehref = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@hh:href", nsmgr);
+            if (xbase == null)
+            {
+                xbase = xmlDoc.CreateElement("hh", "base", "");
+                n.InsertBefore(xbase, n.FirstChild);
+                xbase.SetAttribute("href", "");
+                xbase.SetAttribute("target", "_self");
+                xbasehref = xbase.SelectSingleNode("@href", nsmgr);
+            }
+
+            xbasehref.InnerText = basref;
+        }
+
+        static void AddOrReplaceWebPortalMode(XmlDocument xmlDoc)
+        {
+            XmlNode n = xmlDoc.SelectSingleNode("/report");
+            if (n == null)
+                n = xmlDoc.SelectSingleNode("/pivot");
+
+            XmlNode xgeneral = n.SelectSingleNode("general");
+            XmlElement xwebportal = (XmlElement)xgeneral.SelectSingleNode("webportal");
+            if (xwebportal == null)
+            {
+                xwebportal = xmlDoc.CreateElement("webportal");
+                xgeneral.AppendChild(xwebportal);
+            }
+        }
+
+        public override void SuccessDisplay(HttpContext context, string outputPath)
+        {
+            int pageNum = DVQS.GetPageNumber(context.Request.QueryString);
+            string outputPage = pageNum != 0 ? DWDisplay.ReplaceNumFile(outputPath, pageNum.ToString()) : outputPath;
+
+            var mime = ZalviRo.Web.MimeMapping.GetMimeType(Path.GetExtension(outputPage));
+
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.XmlResolver = null;
+            xmlDoc.Load(outputPage);
+
+            //apply transform
+            string outputUri = ZalviRo.ZalviroUri.GetSchemeUserPaswordHostPortAndPath(DWDisplay.GetHttpUrl(context, outputPage));
+
+            Uri uri = new Uri(outputUri);
+            var last = uri.Segments.Last();
+
+            AddOrReplaceBaseRef(xmlDoc, outputUri.Replace(last, ""));
+            AddOrReplaceStyleSheet(xmlDoc, VirtualPathUtility.ToAbsolute(XSL));
+            AddOrReplaceWebPortalMode(xmlDoc);
+
+            string xslPath = context.Server.MapPath(XSL);
+            
+            string result = XmlAndXslTransformer.ApplyXsl(xmlDoc, xslPath);
+
+            result = XmlAndXslTransformer.ReplaceCssLinkByInlineCss(result, Path.GetDirectoryName(outputPath));
+
+            result = XmlAndXslTransformer.FixSomeHtmlTags(result);
+            
+            context.Response.ContentType = "text/html";
+            context.Response.ContentEncoding = System.Text.Encoding.UTF8;
+            context.Response.Write(result);
+        }
+
+        public override void SuccessSend(HttpContext context, string outputPath)
+        {
+            SuccessDisplay(context, outputPath);
+        }
+
+        public override void SuccessDownload(HttpContext context, string outputPath)
+        {
+            throw new NotImplementedException(Resources.Resources.CannotExport);
+        }
+    }
+}

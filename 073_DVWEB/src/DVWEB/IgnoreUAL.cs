@@ -1,0 +1,10 @@
+namespace DVWEB
+{
+    public class IgnoreUAL : ICheckUALAndAdvise
+    {
+        public bool CheckUAL()
+        {
+            return false;
+        }
+    }
+}

@@ -1,0 +1,13 @@
+namespace DVWEB.Menus
+{
+  public partial class WFVFolder
+  {
+    protected global::System.Web.UI.ScriptManagerProxy ScriptManagerProxy1;
+    protected global::NavBarControl ctrlNavBar;
+    protected global::System.Web.UI.UpdatePanel upanMenu;
+    protected global::System.Web.UI.WebControls.ObjectDataSource dsMenuItems;
+    protected global::System.Web.UI.WebControls.Button btnGridViewPageSize;
+    protected global::System.Web.UI.WebControls.HiddenField hidGridViewPageSize;
+    protected global::System.Web.UI.WebControls.GridView gridMenuItems;
+  }
+}

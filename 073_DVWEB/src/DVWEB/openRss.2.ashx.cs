@@ -1,0 +1,42 @@
+namespace DVWEB
+{
+    using DVBLL;
+    using System;
+    using System.Collections.Specialized;
+    using System.Web;
+    using System.Web.Security;
+    using System.Web.UI;
+    using System.Web.UI.HtmlControls;
+    using System.Web.UI.WebControls;
+    using System.Web.UI.WebControls.WebParts;
+
+using ControlDV=Zalviro.Web.UI.Controls.ImpStyleSheet;
+
+    public class openRss : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
+    {
+        public void ProcessRequest(HttpContext context)
+        {
+            context.Response.ContentType = "text/plain";
+            NameValueCollection reqParams = HttpUtility.ParseQueryString(context.Request.QueryString.ToString());
+
+            String url = reqParams.Get("url");
+            String rssId = reqParams.Get("rssId");
+
+            if (url != null && rssId != null)
+            {
+                DWRSSItems.BrowseRSSFeed(Convert.ToInt32(rssId), DWState.DVUser.User);
+                context.Response.Redirect(url);
+            }
+
+        }
+
+        public bool IsReusable
+        {
+            get
+            {
+                return false;
+            }
+        }
+    }
+
+}

@@ -1,0 +1,9 @@
+public partial class DVWEB_Favorites
+{
+    protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder PageStyleHolder;
+    protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.Style Style2;
+    protected global::System.Web.UI.ScriptManagerProxy ScriptManagerProxy1;
+    protected global::NavBarControl ctrlNavBar;
+    protected global::System.Web.UI.WebControls.Panel panFavoriteList;
+    protected global::System.Web.UI.WebControls.Repeater rptFavorites;
+}

@@ -1,0 +1,4 @@
+public partial class SecurePropEditor
+{
+  protected global::System.Web.UI.ScriptManagerProxy ScriptManagerProxy1;
+}

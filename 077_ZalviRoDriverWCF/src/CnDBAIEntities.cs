@@ -1,0 +1,155 @@
+namespace ZalviRo.Driver.WCF
+{
+    using System;
+    using System.Data.Entity;
+    using System.Data.Entity.Infrastructure;
+    using System.Data.Entity.Core.Objects;
+    
+    public partial class CnDBAIEntities : DbContext
+    {
+        /// <summary>
+        /// The model comes from the connection string named CnDBAIEntities in the configuration
+        /// file; if that entry is missing, the context fails when first used.
+        /// </summary>
+        public CnDBAIEntities()
+            : base("name=CnDBAIEntities")
+        {
+        }
+    
+        /// <summary>
+        /// Throwing here stops Entity Framework from building a model from these classes. The
+        /// mapping must come from the metadata in the connection string, so reaching this line
+        /// means that metadata was not found.
+        /// </summary>
+        protected override void OnModelCreating(DbModelBuilder modelBuilder)
+        {
+            throw new UnintentionalCodeFirstException();
+        }
+    
+        public virtual DbSet<Companies> Companies { get; set; }
+        public virtual DbSet<Data_Domain_Paths> Data_Domain_Paths { get; set; }
+        public virtual DbSet<Menu_Links> Menu_Links { get; set; }
+        public virtual DbSet<Menus> Menus { get; set; }
+        public virtual DbSet<ModParam> ModParam { get; set; }
+        public virtual DbSet<ModParamUserValue> ModParamUserValue { get; set; }
+        public virtual DbSet<ModParamValue> ModParamValue { get; set; }
+        public virtual DbSet<Rssfeed> Rssfeed { get; set; }
+        public virtual DbSet<RssFeedStatus> RssFeedStatus { get; set; }
+        public virtual DbSet<RssNewStatus> RssNewStatus { get; set; }
+        public virtual DbSet<User_Domain_Links> User_Domain_Links { get; set; }
+        public virtual DbSet<User_Domains> User_Domains { get; set; }
+        public virtual DbSet<Users> Users { get; set; }
+        public virtual DbSet<Version> Version { get; set; }
+        public virtual DbSet<Rights> Rights { get; set; }
+        public virtual DbSet<UserDomainRights> UserDomainRights { get; set; }
+        public virtual DbSet<UserRights> UserRights { get; set; }
+        public virtual DbSet<zalviroSecureLock> zalviroSecureLock { get; set; }
+        public virtual DbSet<LastDocuments> LastDocuments { get; set; }
+        public virtual DbSet<LastExports> LastExports { get; set; }
+        public virtual DbSet<HomePages> HomePages { get; set; }
+        public virtual DbSet<Passwords> Passwords { get; set; }
+        public virtual DbSet<DDI> DDI { get; set; }
+    
+        /// <summary>
+        /// Runs the Purge_Alert stored procedure and returns what ExecuteFunction reports, normally
+        /// the rows affected.
+        /// </summary>
+        public virtual int Purge_Alert(string table_name, string column_name, Nullable<int> nb_days_to_purge)
+        {
+            // A null argument is still sent as a typed null, so the procedure always gets its full
+            // parameter list.
+            var table_nameParameter = table_name != null ?
+                new ObjectParameter("table_name", table_name) :
+                new ObjectParameter("table_name", typeof(string));
+    
+            var column_nameParameter = column_name != null ?
+                new ObjectParameter("column_name", column_name) :
+                new ObjectParameter("column_name", typeof(string));
+    
+            // When there is no value, ObjectParameter needs a type, so int is given here.
+            var nb_days_to_purgeParameter = nb_days_to_purge.HasValue ?
+                new ObjectParameter("nb_days_to_purge", nb_days_to_purge) :
+                new ObjectParameter("nb_days_to_purge", typeof(int));
+    
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction("Purge_Alert", table_nameParameter, column_nameParameter, nb_days_to_purgeParameter);
+        }
+    
+        /// <summary>
+        /// The name "Before" must match the procedure parameter exactly. Null sends a typed
+        /// DateTime null.
+        /// </summary>
+        public virtual int PurgeRssfeed(Nullable<System.DateTime> before)
+        {
+            var beforeParameter = before.HasValue ?
+                new ObjectParameter("Before", before) :
+                new ObjectParameter("Before", typeof(System.DateTime));
+    
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction("PurgeRssfeed", beforeParameter);
+        }
+    
+        /// <summary>
+        /// All IDs go in one string; the shown code neither checks nor splits it.
+        /// </summary>
+        public virtual int PurgeRssNewStatus(string rssIDs)
+        {
+            var rssIDsParameter = rssIDs != null ?
+                new ObjectParameter("RssIDs", rssIDs) :
+                new ObjectParameter("RssIDs", typeof(string));
+    
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction("PurgeRssNewStatus", rssIDsParameter);
+        }
+    
+        /// <summary>
+        /// The table and column names and both key values are all passed as text.
+        /// </summary>
+        public virtual int UpdatePrimaryKeyValue(string table_name, string column_name, string old_value, string new_value)
+        {
+            var table_nameParameter = table_name != null ?
+                new ObjectParameter("table_name", table_name) :
+                new ObjectParameter("table_name", typeof(string));
+    
+            var column_nameParameter = column_name != null ?
+                new ObjectParameter("column_name", column_name) :
+                new ObjectParameter("column_name", typeof(string));
+    
+            var old_valueParameter = old_value != null ?
+                new ObjectParameter("old_value", old_value) :
+                new ObjectParameter("old_value", typeof(string));
+    
+            var new_valueParameter = new_value != null ?
+                new ObjectParameter("new_value", new_value) :
+                new ObjectParameter("new_value", typeof(string));
+    
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction("UpdatePrimaryKeyValue", table_nameParameter, column_nameParameter, old_valueParameter, new_valueParameter);
+        }
+    
+        /// <summary>
+        /// The ObjectResult can be enumerated only once and reads from the open context, so
+        /// materialise it before the context is disposed.
+        /// </summary>
+        public virtual ObjectResult<SelectAllRssfeed_Result> SelectAllRssfeed()
+        {
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction<SelectAllRssfeed_Result>("SelectAllRssfeed");
+        }
+    
+        /// <summary>
+        /// A null tOPN is sent as a typed int null rather than being dropped.
+        /// </summary>
+        public virtual ObjectResult<SelectRssfeed_Result> SelectRssfeed(string groups, string user, Nullable<int> tOPN)
+        {
+            var groupsParameter = groups != null ?
+                new ObjectParameter("Groups", groups) :
+                new ObjectParameter("Groups", typeof(string));
+    
+            var userParameter = user != null ?
+                new ObjectParameter("User", user) :
+                new ObjectParameter("User", typeof(string));
+    
+            var tOPNParameter = tOPN.HasValue ?
+                new ObjectParameter("TOPN", tOPN) :
+                new ObjectParameter("TOPN", typeof(int));
+    
+            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction<SelectRssfeed_Result>("SelectRssfeed", groupsParameter, userParameter, tOPNParameter);
+        }
+    }
+}

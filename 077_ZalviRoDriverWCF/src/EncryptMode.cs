@@ -1,0 +1,8 @@
+namespace ZalviRo.Driver.WCF
+{
+    public enum EncryptMode : short
+    {
+        EN0 = 0,
+        DE1 = 1
+    }
+}

@@ -1,0 +1,3 @@
+namespace ZalviRo.DVWeb.Google.Visualization.DataSource.Query
+{
+}

@@ -1,0 +1,25 @@
+using System.Runtime.InteropServices;
+
+namespace DDIXLib
+{
+    /// <summary>
+    /// The values must match the type library enum, since it is embedded by type identifier.
+    /// </summary>
+    [TypeIdentifier("FA287801-569F-11D1-A9A8-10005A66EF5A", "DDIXLib.DDI_DataTypes")]
+    public enum DDI_DataTypes
+    {
+        TYP_UNKNOWN = 0,
+        TYP_CHAR = 1,
+        TYP_VARCHAR = 2,
+        TYP_SMALLINT = 3,
+        TYP_INTEGER = 4,
+        TYP_FLOAT = 5,
+        TYP_PACK = 6,
+        TYP_DATE = 7,
+        TYP_TIME = 8,
+        TYP_TIMESTAMP = 9,
+        TYP_LONG = 10,
+        TYP_NUMERIC = 11,
+        TYP_BLOB = 12
+    }
+}

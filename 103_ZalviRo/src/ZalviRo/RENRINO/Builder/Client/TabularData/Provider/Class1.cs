@@ -1,0 +1,9 @@
+namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider
+{
+    /// <summary>
+    /// Empty class with no members.
+    /// </summary>
+    public class Class1
+    {
+    }
+}

@@ -1,0 +1,17 @@
+using System.Collections;
+using System.Collections.Generic;
+using GGO.Tools;
+using GGO.Tools.ExtensionMethods;
+using GGO.Tools.Serialization;
+
+namespace ZalviRo.D7Sql.Arguments.Parameters
+{
+   /// <summary>
+   /// Keys are levels in the SQL; each value holds the tables, fields and criteria used at that
+   /// level.
+   /// </summary>
+   public interface IMapLevelInSqlToTablesFieldsAndCriterias : IDictionary<string, ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias>
+   {
+      TablesFieldsAndCriterias GetTablesFieldsAndCriterias(string levelInSQl);
+   }
+}

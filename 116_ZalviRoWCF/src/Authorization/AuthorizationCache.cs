@@ -1,0 +1,11 @@
+using ZalviRo.Core.Collections.Generic;
+
+namespace ZalviRo.WCF.Authorization
+{
+    /// <summary />
+    internal class AuthorizationCache : SynchronizedCache<string, AuthorizationCacheValue>
+    {
+        /// <summary />
+        public AuthorizationCache():base() { }
+    }
+}

@@ -1,0 +1,9 @@
+namespace ZalviRo.M3.MI.Client
+{
+    /// <summary>
+    /// Empty class with no members; nothing here reads or relies on it.
+    /// </summary>
+    public class Class1
+    {
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Reflection.Emit;
+
+/// <summary>
+/// Opaque 28-byte block with 4-byte alignment from its Int32 field.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 28), NativeCppClass]
+internal struct NativeIntBlock28
+{
+    private Int32 data;
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Reflection.Emit;
+
+/// <summary>
+/// Opaque 16-byte native value; the Int32 field only sets alignment.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 16), UnsafeValueType, NativeCppClass]
+internal struct _GUID
+{
+    private Int32 data;
+}

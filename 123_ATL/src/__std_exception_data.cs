@@ -1,0 +1,13 @@
+using System;
+using System.Runtime.InteropServices;
+using System.Runtime.CompilerServices;
+using System.Reflection.Emit;
+
+/// <summary>
+/// Opaque 16-byte native exception data; its contents are not modelled in managed code.
+/// </summary>
+[StructLayout(LayoutKind.Sequential, Size = 16), NativeCppClass]
+internal struct __std_exception_data
+{
+    private Int64 data;
+}

@@ -1,0 +1,13 @@
+namespace ZalviRo.Sap.Client.Data.Cubes.Extract
+{
+  /// <summary>
+  /// Concrete class for IDataEnv with nothing added.
+  /// </summary>
+  public class IDataEnvImpl : IDataEnv
+  {
+    public IDataEnvImpl()
+      : base() 
+    { 
+    }
+  }
+}

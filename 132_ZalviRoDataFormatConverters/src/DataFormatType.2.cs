@@ -1,0 +1,12 @@
+namespace ZalviRo.DataFormat.Converters
+{
+  public enum DataFormatType
+  {
+    /// <summary>
+    /// Values are the source formats passed to IDataFormatConverter.
+    /// </summary>
+    Xml,
+    Json,
+    Resx
+  }
+}

@@ -1,0 +1,7 @@
+namespace ZalviRo.DataFormat.Converters {
+    public enum DataFormatType {
+        Xml,
+        Json,
+        Resx
+    }
+}

@@ -1,0 +1,11 @@
+using ZalviRo.Core.Threading;
+
+namespace ZalviRo.TabularData.OrmCache
+{
+    /// <summary>
+    /// Declares no members.
+    /// </summary>
+    public class Class1
+    {
+    }
+}

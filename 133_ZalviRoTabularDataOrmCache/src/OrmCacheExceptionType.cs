@@ -1,0 +1,8 @@
+namespace ZalviRo.TabularData.OrmCache
+{
+    public enum OrmCacheExceptionType
+    {
+        Generic,
+        InvalidDataCacheTableName,
+    }
+}
