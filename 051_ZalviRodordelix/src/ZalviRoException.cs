@@ -41,7 +41,7 @@ namespace ZalviRo.dordelix
             // over a chain two deep yields two lines.
             do
             {
-                innerExceptionMessage += innerException.Message + Environment.NewLine;
+                innerExceptionMessage += innerException.Message + System.Environment.NewLine;
                 innerException = innerException.InnerException;
                 maxLevelsToGet--;
             } while (innerException != null && maxLevelsToGet > 0);

@@ -26,7 +26,7 @@ namespace ZalviRo.dordelix
             string msg;
             if (includeExceptionName)
             {
-                msg = ex.GetType().ToString() + Environment.NewLine;
+                msg = ex.GetType().ToString() + System.Environment.NewLine;
             }
             else
             {
@@ -44,7 +44,7 @@ namespace ZalviRo.dordelix
                 // the outermost message.
                 do
                 {
-                    msg += ex.Message + Environment.NewLine;
+                    msg += ex.Message + System.Environment.NewLine;
                     ex = ex.InnerException;
                     maxLevelsToGet--;
                 } while (ex != null && maxLevelsToGet > 0);

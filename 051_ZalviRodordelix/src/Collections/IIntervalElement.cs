@@ -2,6 +2,8 @@ using System;
 
 namespace ZalviRo.dordelix.Collections
 {
+    public interface IIntervalElement { }
+
     public interface IIntervalElementBase<T> 
     {
         bool IsNext(T previous);

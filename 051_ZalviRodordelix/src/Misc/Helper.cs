@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 using System.Linq;
 using System.Reflection;
 using System.Collections;
-using Microsoft.ExceptionMessageBox;
+using Microsoft.SqlServer.MessageBox;
 
 namespace ZalviRo.dordelix.Misc
 {

@@ -7,7 +7,7 @@ using System.Collections.Generic;
 using ZalviRo.Core.Win32;
 using ZalviRo.dordelix.Environment;
 using Microsoft.Win32;
-using Microsoft.ExceptionMessageBox;
+using Microsoft.SqlServer.MessageBox;
 using System.Windows.Forms;
 
 namespace ZalviRo.dordelix.Misc

@@ -69,7 +69,7 @@ namespace ZalviRo.Core.Exceptions
             string msg = ExceptionBase.GetMessage(includeAllCallStacks, includeExceptionName, ex, maxLevelsToGet, true);
 
 			if (includeCallStack && ex.StackTrace != null)
-				msg += Environment.NewLine + ex.StackTrace;
+				msg += System.Environment.NewLine + ex.StackTrace;
             return msg;
 		}
 	}

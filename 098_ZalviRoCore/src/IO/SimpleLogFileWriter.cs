@@ -4,7 +4,7 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Text;
 using System.Threading;
-using ZalviRo.Core.Cryptography;
+using ZalviRo.dordelix.Cryptography;
 
 namespace ZalviRo.Core.IO
 {
@@ -87,13 +87,13 @@ namespace ZalviRo.Core.IO
 		// --------------------------------------------------
 		public virtual void WriteLine(string data)
 		{
-			Write(data + Environment.NewLine);
+			Write(data + System.Environment.NewLine);
 		}
 
 		// --------------------------------------------------
 		public virtual void WriteLine()
 		{
-			Write(Environment.NewLine);
+			Write(System.Environment.NewLine);
 		}
 
 		// --------------------------------------------------

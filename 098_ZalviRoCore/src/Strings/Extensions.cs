@@ -7,7 +7,6 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Windows.Forms;
-using ZalviRo.Core.Application;
 using ZalviRo.Core.Bytes;
 
 namespace ZalviRo.Core.Strings

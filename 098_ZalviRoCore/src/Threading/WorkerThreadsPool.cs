@@ -52,7 +52,7 @@ namespace ZalviRo.Core.Threading
 	/// <summary>
 	/// Returns the thread to the pool on first Dispose only; meant to be held in a using block.
 	/// </summary>
-	public class WorkerThreadAccess<T> : IDisposable where T : WorkerThread
+	public class WorkerThreadAccess<T> : IDisposable where T : WorkerThread, new()
 	{
 		public T WorkerThread { get; private set; }
 

@@ -211,7 +211,7 @@ namespace ZalviRo.Core.Win32 {
                 // Only text shaped like "hh-..." with two leading hex digits counts as protected;
                 // anything else is returned as plain text, so unencrypted entries still read back.
                 if( s.Length >= 3 && s[ 2] == '-' && Uri.IsHexDigit( s[ 0]) && Uri.IsHexDigit( s[ 1]))
-                    return ZalviRo.Core.Cryptography.Helper.Unprotect( s, System.Security.Cryptography.DataProtectionScope.LocalMachine, additionalEntropy);
+                    return ZalviRo.dordelix.Cryptography.Helper.Unprotect( s, System.Security.Cryptography.DataProtectionScope.LocalMachine, additionalEntropy);
                 else
                     return s;
             } catch( Exception e) {
@@ -227,7 +227,7 @@ namespace ZalviRo.Core.Win32 {
 
             if( additionalEntropy == null) additionalEntropy = _defaultAdditionalEntropyEntropy;
 
-            return ZalviRo.Core.Cryptography.Helper.Protect( s, scope, additionalEntropy);
+            return ZalviRo.dordelix.Cryptography.Helper.Protect( s, scope, additionalEntropy);
         }
 
         // if already rooted, leave alone

@@ -1,4 +1,5 @@
 using ZalviRo.dordelix.Gui.Misc;
+using ZalviRo.Core.Forms;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -7,7 +7,7 @@ namespace ZalviRo.dordelix.Gui.AutoComplete
     /// </summary>
     public interface IAutoCompleteMembers
     {
-        AutoCompleteStringCollection AutoCompleteCustomSource { get; set; }
+        System.Windows.Forms.AutoCompleteStringCollection AutoCompleteCustomSource { get; set; }
         AutoCompleteMode AutoCompleteMode { get; set; }
         AutoCompleteSource AutoCompleteSource { get; set; }
     }

@@ -110,8 +110,8 @@ namespace ZalviRo.Core.Collections.Generic
 
         protected override int GetNumberOfElementsToKeep()
         {
-            // Count minus the maximum: with 4 entries and a maximum of 3 this gives 1.
-            return Count - MaxElementsInCache;
+            // The maximum: with 4 entries and a maximum of 3, CacheWithLimits removes 1.
+            return MaxElementsInCache;
         }
 
     }

@@ -156,12 +156,12 @@ namespace ZalviRo.Core.Collections.Generic
         }
         
         /// <summary>
-        /// Returns the excess count. For example, with Count 53 and MaxElementsInCache 50 it
-        /// returns 3.
+        /// Returns the maximum. For example, with Count 53 and MaxElementsInCache 50 the base
+        /// removes 3.
         /// </summary>
         protected override int GetNumberOfElementsToKeep()
         {
-            return Count - MaxElementsInCache;
+            return MaxElementsInCache;
         }
     }
 }

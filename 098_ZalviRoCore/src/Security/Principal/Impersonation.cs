@@ -63,7 +63,7 @@ namespace ZalviRo.Core.Security.Principal
             token = IntPtr.Zero;
 
             if (string.IsNullOrWhiteSpace(sDomain))
-                sDomain = Environment.MachineName;
+                sDomain = System.Environment.MachineName;
 
             try
             {
@@ -555,7 +555,7 @@ namespace ZalviRo.Core.Security.Principal
                     }
                     else
                     {
-                        domain = Environment.MachineName;
+                        domain = System.Environment.MachineName;
                     }
                 }
 

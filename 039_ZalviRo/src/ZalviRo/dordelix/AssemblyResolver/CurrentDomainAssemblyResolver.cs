@@ -54,7 +54,7 @@ namespace ZalviRo.dordelix.AssemblyResolver
 
             if (TraceSearchedAssemblies)
             {
-                NativeMethods.OutputDebugString("Missing assembly: " + args.Name + Environment.NewLine);
+                NativeMethods.OutputDebugString("Missing assembly: " + args.Name + System.Environment.NewLine);
             }
 
             // Filtering first keeps unrelated resolve requests from scanning the folders.
