@@ -19,7 +19,7 @@ namespace ZalviRo.M3.MI.Client
         private int _threadId;
 
         private IMvxSock _mvxSock;
-        private MvxSock.SERVER_ID _sid;
+        private Infrastructure.Lawson.M3.MvxSock.SERVER_ID _sid;
 
         private string _currentMI;
         private IReadOnlyConnectionParameters _connectionParameters;
@@ -177,7 +177,7 @@ namespace ZalviRo.M3.MI.Client
                     Key = key
                 };
 
-                _sid = new MvxSock.SERVER_ID();
+                _sid = new Infrastructure.Lawson.M3.MvxSock.SERVER_ID();
 
                 uint rc = _mvxSock.Connect(ref _sid, host, port, user, pwd, mi, key);
                 CheckRC(rc);
@@ -350,7 +350,7 @@ namespace ZalviRo.M3.MI.Client
             _mvxSock.SetField(ref _sid, fieldName, value);
         }
 
-        public void Access(string SIMU, string transactionName = null, IDictionary<string, string> mapParamValue = null)
+        public void Access(string SIMU, string transactionName, IDictionary<string, string> mapParamValue = null)
         {
             Access(SIMU == "S", transactionName, mapParamValue);
         }

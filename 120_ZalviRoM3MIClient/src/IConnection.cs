@@ -53,7 +53,7 @@ namespace ZalviRo.M3.MI.Client
     void SetField(string fieldName, string value);
 
     void Access(string SIMU,
-        string transactionName = null,
+        string transactionName,
         IDictionary<string, string> mapParamValue = null);
 
     //To Access/execute a transaction
