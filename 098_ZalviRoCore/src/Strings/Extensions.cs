@@ -892,9 +892,10 @@ namespace ZalviRo.Core.Strings
             char[] noLongerSecureChs = null;
             try
             {
-                // The array is sized from the BSTR's own length prefix. The loop below stops early
-                // at the first NUL character.
-                noLongerSecureChs = new char[NativeMethods.SysStringLen(ptr)];
+                // The array is sized from the BSTR's own length prefix (bytes, read in place of
+                // oleaut32's SysStringLen, which Mono lacks). The loop below stops early at the
+                // first NUL character.
+                noLongerSecureChs = new char[Marshal.ReadInt32(ptr, -4) / 2];
 
                 Int64 i = 0;
                 long j = 0;
