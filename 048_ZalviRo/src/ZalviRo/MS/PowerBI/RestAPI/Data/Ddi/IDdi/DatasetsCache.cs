@@ -26,7 +26,7 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
         {
         }
 
-        public DatasetsCacheValue Lookup(IPowerBIRestClient client, string groupId)
+        public DatasetsCacheValue Lookup(IPowerBIRestClient client, string groupId = null)
         {
             // Null and empty group ids share one cache entry under the empty key.
             var entry = base.Lookup(groupId ?? string.Empty);
@@ -58,7 +58,7 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
             return entry.Datasets.GetDataset(datasetName, false);
         }
 
-        public string GetDatasetId(IPowerBIRestClient client, string datasetName, string groupId)
+        public string GetDatasetId(IPowerBIRestClient client, string datasetName, string groupId = null)
         {
             var dataset = GetDataset(client, datasetName, groupId);
             if (dataset == null)

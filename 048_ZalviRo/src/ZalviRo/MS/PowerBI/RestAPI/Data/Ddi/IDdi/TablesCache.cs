@@ -14,7 +14,7 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 
         public TablesCache(int expirationDelayInMinutes) : base(expirationDelayInMinutes) { }
 
-        public TablesCacheValue Lookup(IPowerBIRestClient client, string datasetId, string groupId)
+        public TablesCacheValue Lookup(IPowerBIRestClient client, string datasetId, string groupId = null)
         {
 
             // A null group id maps to an empty prefix, so "/abc" means the dataset outside any
