@@ -4,7 +4,7 @@ using System.Web.Services;
 using System.Web.Services.Protocols;
 using System.Xml;
 using System.Security.Cryptography;
-using ZalviRo.ggotools.Xml;
+using ZalviRo.dordelix.Xml;
 
 namespace ZalviRo.Web.Services.Protocols.Amazon
 {

@@ -34,7 +34,7 @@ namespace ZalviRo.Core.Forms.Web
             const string feature_profile = @"Software\Microsoft\Internet Explorer\Main\FeatureControl\FEATURE_BROWSER_EMULATION";
             // CreateSubKey also opens the key if it already exists; the value is overwritten on
             // each call.
-            Microsoft.Win32.Registry.CurrentUser.CreateSubKey(feature_profile)
+            global::Microsoft.Win32.Registry.CurrentUser.CreateSubKey(feature_profile)
                 .SetValue(processFileName, value, 
                 RegistryValueKind.DWord);
         }

@@ -1,0 +1,198 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Security.Cryptography;
+using System.Text;
+using System.Threading;
+using System.Web;
+using System.Web.Services.Protocols;
+using System.Xml.Linq;
+using Xunit;
+using ZalviRo.Argon2;
+using ZalviRo.DataFormat.Converters;
+using ZalviRo.Linq.Dynamic;
+using ZalviRo.TabularData.Common;
+using ZalviRo.Web.Services.Protocols;
+using ZalviRo.Web.Services.Protocols.Amazon;
+using Zalviro.IO.Compression;
+
+namespace Backend.Tests
+{
+    public class BaseLibrariesTests
+    {
+        [Fact]
+        public void Argon2HashVerifiesItsPasswordAndRefusesAnother()
+        {
+            var salt = Encoding.ASCII.GetBytes("0123456789abcdef");
+            string encoded = Wrapper.HashPassword("s3cret", salt, 2, 1024, 1);
+
+            Assert.StartsWith("$argon2id$v=19$m=1024,t=2,p=1$", encoded);
+            Assert.True(Wrapper.Verify(encoded, "s3cret"));
+            Assert.False(Wrapper.Verify(encoded, "wrong", false));
+            var ex = Assert.Throws<Argon2Exception>(() => Wrapper.Verify(encoded, "wrong"));
+            Assert.Equal(Argon2ExceptionType.VerifyMismatch, ex.Type);
+            var p = Argon2Parameters.Parse(encoded);
+            Assert.Equal(32, p.Hash.Length);
+            Assert.Equal(salt, p.Salt);
+        }
+
+        [Fact]
+        public void GZipFileIsReadBackUnchanged()
+        {
+            string file = Path.GetTempFileName();
+            byte[] data = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("gzip me ", 500)));
+            var gz = new GZipStreamX();
+            gz.OpenFile(file, true);
+            gz.WriteInFile(data);
+            gz.CloseFile();
+            Assert.True(new FileInfo(file).Length < data.Length);
+
+            gz.OpenFile(file, false);
+            var read = new MemoryStream();
+            var buffer = new byte[1000];
+            int n;
+            while ((n = gz.ReadInFile(ref buffer, buffer.Length)) > 0)
+                read.Write(buffer, 0, n);
+            gz.CloseFile();
+            File.Delete(file);
+            Assert.Equal(data, read.ToArray());
+        }
+
+        [Fact]
+        public void ZippedFolderExtractsToTheSameFiles()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string src = Path.Combine(root, "src");
+            Directory.CreateDirectory(Path.Combine(src, "sub"));
+            File.WriteAllText(Path.Combine(src, "a.txt"), "first");
+            File.WriteAllText(Path.Combine(src, "sub", "b.txt"), "second");
+            string zip = Path.Combine(root, "out.zip");
+
+            var archive = new ZipArchiveX();
+            archive.CreateFromDirectory(zip, src);
+            Assert.True(archive.IsZipArchive(zip));
+            string[] files = archive.UnzipArchive(zip, Path.Combine(root, "dest"));
+
+            Assert.Equal(2, files.Length);
+            Assert.Equal("first", File.ReadAllText(Path.Combine(root, "dest", "a.txt")));
+            Assert.Equal("second", File.ReadAllText(Path.Combine(root, "dest", "sub", "b.txt")));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
+        public void JsonToXmlAndBackGivesTheSameJson()
+        {
+            string json = "{\"name\":\"x\",\"count\":2,\"ok\":true,\"1st\":null,\"items\":[1.5,\"b\"],\"inner\":{\"k\":\"v\"}}";
+            string xml = new XmlConverter().Convert(json, DataFormatType.Json);
+            Assert.Equal("Object", XDocument.Parse(xml).Root.Attribute("type").Value, ignoreCase: true);
+
+            Assert.Equal(json, new JsonConverter().Convert(xml, DataFormatType.Xml));
+        }
+
+        [Fact]
+        public void GeneratedRowTypeSetsAndGetsItsTwoFields()
+        {
+            var fields = new List<IFieldDefinition>
+            {
+                new FieldDefinition { FieldName = "first name", FieldType = typeof(string) },
+                new FieldDefinition { FieldName = "age", FieldType = typeof(int) },
+            };
+            ITypeInformation info = TypeGenerator.GenerateType("Rows", "Person", fields);
+
+            var row = (IGetSetData)Activator.CreateInstance(info.Type);
+            row.SetData(new object[] { "Ann", 41 });
+            Assert.Equal(new object[] { "Ann", 41 }, row.GetData());
+            Assert.Equal(41, info.Type.GetProperty("age").GetValue(row));
+
+            var rows = info.AsEnumerable(new[] { new object[] { "Bob", null } }).Cast<IGetSetData>().ToList();
+            Assert.Equal(new object[] { "Bob", 0 }, rows.Single().GetData());
+        }
+
+        [Fact]
+        public void CancelFlagSetFromAnotherThreadIsSeenOnTheOwningThread()
+        {
+            Guid mine = TabularDataThreadLocalData.GetCurrentThreadGuid();
+            Assert.False(TabularDataThreadLocalData.GetCancelFlag());
+
+            Guid other = Guid.Empty;
+            var t = new Thread(() =>
+            {
+                other = TabularDataThreadLocalData.GetCurrentThreadGuid();
+                TabularDataThreadLocalData.SetCancelFlag(true, mine);
+            });
+            t.Start();
+            t.Join();
+
+            Assert.NotEqual(mine, other);
+            Assert.Equal(mine, TabularDataThreadLocalData.GetCurrentThreadGuid());
+            Assert.True(TabularDataThreadLocalData.GetCancelFlag());
+            Assert.False(TabularDataThreadLocalData.GetCancelFlag(other));
+            TabularDataThreadLocalData.SetCancelFlag(false);
+        }
+
+        [Fact]
+        public void AwsHeadersCarryTheSignatureOfOperationAndTimestamp()
+        {
+            IUpdateUnknownSoapHeaders manager = new AWSHmacCustomHeadersManager("AKID", "secret-key", "ItemSearch");
+            SoapUnknownHeader[] headers = manager.Update();
+
+            Assert.Equal(new[] { "AWSAccessKeyId", "Timestamp", "Signature" }, headers.Select(h => h.Element.LocalName));
+            Assert.All(headers, h => Assert.Equal("http://security.amazonaws.com/doc/2007-01-01/", h.Element.NamespaceURI));
+            Assert.Equal("AKID", headers[0].Element.InnerText);
+            string timestamp = headers[1].Element.InnerText;
+            Assert.Matches(@"^\d{4}-\d\d-\d\dT\d\d:\d\d:\d\dZ$", timestamp);
+            using (var hmac = new HMACSHA256(Encoding.UTF8.GetBytes("secret-key")))
+            {
+                string expected = Convert.ToBase64String(hmac.ComputeHash(Encoding.UTF8.GetBytes("ItemSearch" + timestamp)));
+                Assert.Equal(expected, headers[2].Element.InnerText);
+            }
+        }
+
+        class FailingPage : System.Web.UI.Page
+        {
+            public void Fail(Exception ex)
+            {
+                HttpContext.Current.AddError(ex);
+                OnError(EventArgs.Empty);
+            }
+        }
+
+        [Fact]
+        public void ErrorModuleWritesThePageErrorToAnXmlFile()
+        {
+            // The site's virtual path, as the ASP.NET host gives it, so that "~/" resolves.
+            AppDomain.CurrentDomain.SetData(".appVPath", "/site");
+            var response = new HttpResponse(new StringWriter());
+            var context = new HttpContext(new HttpRequest("Report.aspx", "http://localhost/site/Report.aspx", ""), response);
+            HttpContext.Current = context;
+            // Page's constructor reads the site's configuration, which only a hosted site has.
+            var page = (FailingPage)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(FailingPage));
+            context.Handler = page;
+            try
+            {
+                var module = new DVERROR.ErrorModule();
+                typeof(DVERROR.ErrorModule).GetMethod("app_PostMapRequestHandler", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(module, new object[] { null, EventArgs.Empty });
+                Exception thrown;
+                try { throw new InvalidOperationException("report failed"); } catch (Exception e) { thrown = e; }
+                try { page.Fail(thrown); } catch (ThreadAbortException) { Thread.ResetAbort(); }
+
+                string location = response.RedirectLocation;
+                Assert.StartsWith("/site/Error.aspx?info=", location);
+                string file = Path.Combine(Path.GetTempPath(), location.Substring(location.IndexOf("info=") + 5));
+                var info = XDocument.Load(file).Root;
+                File.Delete(file);
+                Assert.Equal("info", info.Name.LocalName);
+                Assert.Equal("http://localhost/site/Report.aspx", info.Element("Url").Value);
+                Assert.Equal("report failed", info.Element("Message").Value);
+                Assert.Contains("ErrorModuleWritesThePageErrorToAnXmlFile", info.Element("StackTrace").Value);
+            }
+            finally
+            {
+                HttpContext.Current = null;
+            }
+        }
+    }
+}
