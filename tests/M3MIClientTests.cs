@@ -65,7 +65,7 @@ namespace Backend.Tests
             parameters.Password = ZalviRo.Core.Strings.Extensions.ToSecureString("pwd", false);
             using (var reader = new MetadataReader(parameters))
             {
-                Assert.Equal(new[] { "CRS610MI", "MMS200MI" }, reader.LstPrograms().Select(p => p.MINM));
+                Assert.Equal(new[] { "MRS001MI", "CRS610MI", "MMS200MI" }, reader.LstPrograms().Select(p => p.MINM));
                 var get = reader.LstTransactions("CRS610MI").Single(t => t.TRNM == "GetBasicData");
                 Assert.Equal("S", get.SIMU);
                 var input = reader.LstFields("CRS610MI", "GetBasicData", true).Single();

@@ -98,7 +98,7 @@ namespace ZalviRo.M3.MI.Client.Data {
 					// Limit the returning data must to the maximum length indicated.
 					// This is necessary since the MI could return longer strings that those
 					// indicated himself, and most database engines won't support them.
-					if(value!=null&&_fields[i].Type==FieldType.String&&_fields[i].LENG>0) {
+					if(value!=null&&_fields[i].Type==FieldType.Char&&_fields[i].LENG>0) {
 						returnValue=value.ToString().SmartSubString(0,_fields[i].LENG);
 					} else {
 						returnValue=value;
@@ -145,7 +145,7 @@ namespace ZalviRo.M3.MI.Client.Data {
 			var columns=_schemaTable.SchemaTableColumns;
 			SqlDbType sqlType;
 			switch(m3Field.Type) {
-				case FieldType.String:
+				case FieldType.Char:
 					sqlType=SqlDbType.NVarChar;
 					break;
 				case FieldType.Numeric:

@@ -6,8 +6,8 @@
 //      </transaction><rows><row FIELD="value" .../></rows></program></mi>
 // A read transaction returns the program's rows whose values equal every non-blank input field it
 // was given (single: the first, or error 8 when none); action="add" appends its input fields as a
-// row and saves the file. MRS001MI (LstPrograms, LstTransactions, LstFields) lists the file's own
-// metadata.
+// row and saves the file. The transactions of MRS001MI (LstPrograms, LstTransactions, LstFields) list
+// the file's own metadata; the file declares their fields like any other program's.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -144,7 +144,7 @@ namespace M3MIServer
         {
             lock (_lock)
             {
-                if (!string.Equals(mi, MetadataProgram, StringComparison.OrdinalIgnoreCase) && FindProgram(mi) == null)
+                if (FindProgram(mi) == null)
                     throw new MIError(7, "Program " + mi + " does not exist");
             }
             session.Program = mi;

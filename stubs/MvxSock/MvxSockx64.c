@@ -1,7 +1,8 @@
 /*
  * Stand-in for the ERP vendor's native MI socket library (MvxSock.dll / MvxSockx64.dll), which is a
- * Windows DLL and can't be had here. Built by gcc into libMvxSockx64.so / libMvxSock.so beside
- * ZalviRo.dll, so 120's DllImports load it under Mono unchanged. It holds the entry points that
+ * Windows DLL and can't be had here. Built by gcc (ZalviRo.csproj) into libMvxSockx64.so beside
+ * ZalviRo.dll, where Mono finds it for 120's DllImport("MvxSockx64.dll") (64-bit processes) unchanged.
+ * It holds the entry points that
  * ZalviRo.M3.MI.Client.Connection calls and talks over TCP to the stand-in MI server
  * (stubs/M3MIServer), one line a request:
  *   CONNECT user pwd mi key | ACCESS trn name=value... | TRANS command | CLOSE
