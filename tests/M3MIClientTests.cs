@@ -59,6 +59,23 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ConnectionProviderReusesAFreedCachedConnectionAndOpensAnotherWhileInUse()
+        {
+            using (var provider = new ConnectionProvider<CacheableConnection>("127.0.0.1", _server.Server.Port, "user", "pwd", wipePassword: false))
+            {
+                var first = provider.GetConnection("MMS200MI");
+                var second = provider.GetConnection("MMS200MI");
+                Assert.NotEqual(first.ConnectionNumber, second.ConnectionNumber);
+                first.Dispose();
+                var again = provider.GetConnection("MMS200MI");
+                Assert.Same(first, again);
+                Assert.True(again.Connected);
+                again.Dispose();
+                second.Dispose();
+            }
+        }
+
+        [Fact]
         public void MetadataReaderListsProgramsTransactionsAndFields()
         {
             var parameters = new ConnectionParameters { Host = "127.0.0.1", Port = _server.Server.Port, User = "user" };

@@ -29,6 +29,8 @@ namespace ZalviRo.M3.MI.Client.Caching
 
     public override void Set(IConnectionParameters key, ConnectionCacheValue<TConnection> value)
     {
+      // The connection is stored as it is handed out, so it is in use until its Dispose.
+      value.Connection.InUse = true;
       base.Set(key, value);
     }
 
