@@ -1,0 +1,19 @@
+namespace ZalviRo.MfcInterop {
+/// <summary>
+/// The writer behind the handle is the log-file writer of ZalviRo.Core.Cpp.Loggers.
+/// </summary>
+internal partial class SimpleLogWriterHandle {
+	private ZalviRo.Core.Cpp.Loggers.SimpleLogFileWriter m_writer;
+
+	public SimpleLogWriterHandle(string filePath) {
+		m_writer = new ZalviRo.Core.Cpp.Loggers.SimpleLogFileWriter(filePath);
+	}
+
+	private void Clear() {
+		if (m_writer != null) {
+			m_writer.Dispose();
+			m_writer = null;
+		}
+	}
+}
+}
