@@ -42,7 +42,8 @@ namespace ZalviRo.RENRINO.Project
         {
             if (_metadataInst != null)
             {
-                Marshal.ReleaseComObject(_metadataInst);
+                if (Marshal.IsComObject(_metadataInst))
+                    Marshal.ReleaseComObject(_metadataInst);
                 _metadataInst = null;
             }
         }

@@ -22,14 +22,16 @@ namespace ZalviRo.RENRINO.Project
             ICnDvnrt inst = null;
             try
             {
-                // Creates the engine by CLSID, takes a project from it, and then releases the
-                // factory. The project reference stays alive on its own.
-                inst = (CnDvnrtEXO)Activator.CreateInstance(Marshal.GetTypeFromCLSID(new Guid("B839B03F-EADB-4911-B9F9-588C1BB5E387")));
+                // Creates the engine coclass (CLSID B839B03F-EADB-4911-B9F9-588C1BB5E387), takes a
+                // project from it, and then releases the factory. The project reference stays alive
+                // on its own. (Mono has no GetTypeFromCLSID; `new` reaches the same coclass.)
+                inst = new CnDvnrtEXO();
                 _projectInst = inst.GetProject();
             }
             finally
             {
-                if (inst != null)
+                // Only a COM object has a reference to release; the engine stand-in is managed.
+                if (inst != null && Marshal.IsComObject(inst))
                     Marshal.ReleaseComObject(inst);
             }
         }
@@ -69,7 +71,8 @@ namespace ZalviRo.RENRINO.Project
                 // Closes inside the engine before the runtime wrapper is released, because the
                 // object cannot be called after release.
                 _projectInst.Close();
-                Marshal.ReleaseComObject(_projectInst);
+                if (Marshal.IsComObject(_projectInst))
+                    Marshal.ReleaseComObject(_projectInst);
                 _projectInst = null;
             }
         }
