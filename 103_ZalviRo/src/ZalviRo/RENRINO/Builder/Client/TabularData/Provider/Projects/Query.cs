@@ -101,10 +101,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
 
         public bool Visible => _query.Visible;
 
-        public d7vnrtEXLib.ZalviRoParametersXO get_Parameters(int WndParent)
-        {
-            return _query[WndParent];
-        }
+        public d7vnrtEXLib.ZalviRoParametersXO this[int WndParent] => _query[WndParent];
 
         // ReSharper disable once InconsistentNaming
         public int ODataCacheDelay => _query.ODataCacheDelay;

@@ -39,7 +39,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
         {
             // Only the data object is kept; the source wrapper is released in the finally block
             // once columns are read.
-            var _source = query.GetData2(loadData: true);
+            var _source = query.GetData2(ensureQuietMode: true);
             _data = _source.Data;
             _columns = _data.Columns;
 
