@@ -1,5 +1,5 @@
 using System;
-using ZalviRo.ggotools;
+using ZalviRo.dordelix;
 
 namespace ZalviRo.Sap.Client {
     /// <summary>

@@ -16,7 +16,7 @@ namespace DradaVia
     /// Application exception with a category; CantGetSapServerIP marks host name resolution
     /// failures.
     /// </summary>
-    public class DradaViaException : ZalviRo.ggotools.ZalviRoException<DradaViaExceptionEnum>
+    public class DradaViaException : ZalviRo.dordelix.ZalviRoException<DradaViaExceptionEnum>
     {
         public DradaViaException(string msg, DradaViaExceptionEnum type)
             : base(msg, null, type)

@@ -1,5 +1,6 @@
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Gui.Misc;
+using ZalviRo.dordelix;
+using ZalviRo.Core.Exceptions;
+using ZalviRo.Core.Forms;
 using System;
 using System.Windows.Forms;
 

@@ -1,6 +1,6 @@
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Network;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Network;
 using ERPConnect;
 using ERPConnect.Idocs;
 using System;

@@ -1,15 +1,13 @@
 using System.Collections.Generic;
 using System.Linq;
 using ERPConnect;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix;
 using System.Threading;
-using ZalviRo.ggotools.Net;
 using System.Net;
-using ZalviRo.ggotools.Network;
-using ZalviRo.ggotools.Diagnostics;
+using ZalviRo.dordelix.Network;
+using ZalviRo.dordelix.Diagnostics;
 using NRFILTERENGINELib;
-using ZalviRo.ggotools.IO.FileSystem;
 
 namespace DradaVia
 {
@@ -58,7 +56,7 @@ namespace DradaVia
             this.config = config;
 
             // get the IPV4 of the DNS name
-            this.ServerIP = Helpers.GetFirstIPV4Address(System.Net.Dns.GetHostName());
+            this.ServerIP = ZalviRo.dordelix.Network.Helpers.GetFirstIPV4Address(System.Net.Dns.GetHostName());
         }
 
         /// <summary>

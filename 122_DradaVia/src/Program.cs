@@ -2,9 +2,10 @@ using ERPConnect;
 using System;
 using System.Windows.Forms;
 using ZalviRo.Sap.ERPconnect;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Xml;
+using ZalviRo.dordelix;
+using ZalviRo.Core.Exceptions;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Xml;
 
 namespace DradaVia
 {

@@ -1,6 +1,6 @@
-using ZalviRo.ggotools;
+using ZalviRo.dordelix;
 using System.Xml.Serialization;
-using ZalviRo.ggotools.Collections;
+using ZalviRo.Core.Collections.Generic;
 
 namespace DradaVia
 {

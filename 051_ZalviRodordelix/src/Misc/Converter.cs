@@ -18,6 +18,19 @@ namespace ZalviRo.dordelix.Misc {
     /// </summary>
     public class Converter {
         /// <summary>
+        /// SqlFileStream is looked up by name: Mono's System.Data has no such type, and naming it
+        /// directly fails the whole class there.
+        /// </summary>
+        private static readonly Type sqlFileStreamType = Type.GetType("System.Data.SqlTypes.SqlFileStream, " + typeof(SqlBinary).Assembly.FullName);
+
+        static Converter() {
+            if (sqlFileStreamType != null) {
+                mapSqlType2SystemType1[sqlFileStreamType] = null;
+                mapSqlType2SystemType2[sqlFileStreamType] = typeof(Stream);
+            }
+        }
+
+        /// <summary>
         /// Creates a new object and initializes it with some variables.
         /// </summary>
         /// <param name="newType">The type of the created object.</param>
@@ -238,7 +251,6 @@ namespace ZalviRo.dordelix.Misc {
             {typeof(SqlDateTime), typeof(DateTime)},
             {typeof(SqlDecimal), typeof(decimal)},
             {typeof(SqlDouble), typeof(double)},
-            {typeof(SqlFileStream), null},
             {typeof(SqlGuid), typeof(string)},
             {typeof(SqlInt16), typeof(short)},
             {typeof(SqlInt32), typeof(int)},
@@ -262,7 +274,6 @@ namespace ZalviRo.dordelix.Misc {
             {typeof(SqlDateTime), typeof(DateTime)},
             {typeof(SqlDecimal), typeof(decimal)},
             {typeof(SqlDouble), typeof(double)},
-            {typeof(SqlFileStream), typeof(Stream)},
             {typeof(SqlGuid), typeof(Guid)},
             {typeof(SqlInt16), typeof(short)},
             {typeof(SqlInt32), typeof(int)},
@@ -580,7 +591,7 @@ namespace ZalviRo.dordelix.Misc {
             } else if (targetType == typeof(SqlDouble)) {
                 ret = new SqlDouble((double)Convert.ChangeType(o, typeof(double)));
                 return ret;
-            } else if (targetType == typeof(SqlFileStream)) {
+            } else if (targetType == sqlFileStreamType) {
                 // This throws, unlike the unhandled targets, which return null. The three-argument
                 // ChangeObjectType turns the exception into its default value.
                 throw new NotSupportedException("SqlFileStream is not supported.");

@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using System;
 using System.Reflection;
 using System.Runtime.CompilerServices;
@@ -14,7 +14,7 @@ namespace ZalviRo.smartassembly
             {
                 // A nonzero setting in the ini file skips the check; an error reading it is
                 // ignored and the check runs.
-                if (0 != ((Ini)new ggotools.Misc.Ini()).GetProfileInt("General", "disableCheckCurrentAssemblyIsSmartAssemblied", defaultVal: 0, iniFilename: "selnenor.ini"))
+                if (0 != ((Ini)new dordelix.Misc.Ini()).GetProfileInt("General", "disableCheckCurrentAssemblyIsSmartAssemblied", 0, "selnenor.ini"))
                     return;
             }
             catch

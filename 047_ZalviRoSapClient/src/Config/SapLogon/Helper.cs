@@ -1,6 +1,6 @@
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Collections;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Collections;
+using ZalviRo.dordelix.Misc;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,7 +1,7 @@
 using ZalviRo.Core.Win32;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Collections;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Collections;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Sap.Client;
 
 

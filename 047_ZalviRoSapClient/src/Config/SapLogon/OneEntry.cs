@@ -1,6 +1,6 @@
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Collections;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Collections;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Sap.Client;
 using System;
 using System.Linq;

@@ -1,5 +1,5 @@
 using System;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using ERPConnect.Utils;
 using System.Runtime.CompilerServices;
 

@@ -3,7 +3,7 @@ using System.Linq;
 using System.IO;
 using Microsoft.Win32;
 using ERPConnect;
-using ZalviRo.ggotools.IO;
+using ZalviRo.dordelix.IO;
 using System.Runtime.CompilerServices;
 
 namespace ZalviRo.Sap.ERPconnect
@@ -31,7 +31,7 @@ namespace ZalviRo.Sap.ERPconnect
         static private string getFunctionPathInRegistry(string extra)
         {
             string r;
-            if (ZalviRo.ggotools.Strings.Helper.IsNullOrEmpty(extra))
+            if (ZalviRo.dordelix.Strings.Helper.IsNullOrEmpty(extra))
                 r = KeyZalviRoSapRFCDefinitions;
             else
                 r = Path.Combine(RFCPersist.KeyZalviRoSapRFCDefinitions, makeRegCompatibleNameFromRfcName(extra, false));
@@ -59,7 +59,7 @@ namespace ZalviRo.Sap.ERPconnect
                 RegistryKey key = Registry.CurrentUser.CreateSubKey(keyFunction);
                 string valString = (string)key.GetValue(keyName);
                 f = new RFCFunction(rfcName);
-                using (StreamReader sr = new StreamReader(ZalviRo.ggotools.IO.Streams.CreateStreamFromString(valString)))
+                using (StreamReader sr = new StreamReader(ZalviRo.dordelix.IO.Streams.CreateStreamFromString(valString)))
                     f.LoadFromXML(sr);
             }
             catch (Exception)

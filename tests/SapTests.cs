@@ -1,0 +1,106 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using System.Xml.Linq;
+using ERPConnect;
+using SapStandIn;
+using Xunit;
+using ZalviRo.Sap.ERPconnect;
+
+namespace Backend.Tests
+{
+    public class SapTests
+    {
+        // A small SAP system: one user, one table, one function module reading it, and what it sends
+        // to the registered program CNDNSINOTIFY.
+        static SapSystem startSystem(int sysnr)
+        {
+            string file = Path.GetTempFileName();
+            new XElement("sap", new XAttribute("sysnr", sysnr.ToString("00")),
+                new XElement("user", new XAttribute("name", "DEMO"), new XAttribute("password", "demo")),
+                XElement.Parse(@"<table name='T001'><field n='BUKRS' type='C' l='4'/><field n='LAND1' type='C' l='3'/>
+                    <row><v>1000</v><v>DE</v></row><row><v>2000</v><v>GB</v></row></table>"),
+                XElement.Parse(@"<function name='Z_COMPANY_LIST'><import n='LAND1' t='C' l='3'/><table n='COMPANIES' source='T001'/></function>"),
+                XElement.Parse(@"<outbound program='CNDNSINOTIFY'>
+                    <call function='ZZ_ZALVIRO_QUAVEVIO_NOTIFY'><import n='I_EVENTID'>42</import><import n='I_DATA'>order released</import></call>
+                    <idoc type='ORDERS05' message='ORDERS'><segment name='E1EDK01'><field name='BELNR'>4711</field></segment></idoc></outbound>"))
+                .Save(file);
+            var system = new SapSystem(file);
+            system.Start();
+            return system;
+        }
+
+        [Fact]
+        public void RfcFunctionFromPersistedDefinitionReturnsTheSystemsRows()
+        {
+            using (startSystem(46))
+            using (var cnx = new R3Connection { Host = "127.0.0.1", SystemNumber = 46, Client = "800", UserName = "DEMO", Password = "demo", Language = "E" })
+            {
+                cnx.Open();
+                try { RFCPersist.ForgetAllFunctions("tests"); } catch (ArgumentException) { }
+                for (int i = 0; i < 2; i++) // the second definition comes from the registry cache
+                {
+                    RFCFunction f = RFCPersist.GetRFCFunction(cnx, "Z_COMPANY_LIST", true, "tests");
+                    f.Imports["LAND1"].ParamValue = "GB";
+                    f.Execute();
+                    RFCTable companies = f.Tables["COMPANIES"];
+                    Assert.Equal(1, companies.RowCount);
+                    Assert.Equal("2000", companies[0]["BUKRS"]);
+                }
+            }
+        }
+
+        [Fact]
+        public void LogonWithWrongPasswordIsRefused()
+        {
+            using (startSystem(45))
+            using (var cnx = new R3Connection { Host = "127.0.0.1", SystemNumber = 45, UserName = "DEMO", Password = "x" })
+                Assert.Throws<ERPException>(() => cnx.Open());
+        }
+
+        [Fact]
+        public void LanguagesMapAndListHoldTheSameCodes()
+        {
+            Assert.Equal("German", ZalviRo.Sap.Client.Languages.Languages.Map["DE"]);
+            Assert.Equal(ZalviRo.Sap.Client.Languages.Languages.List.Count, ZalviRo.Sap.Client.Languages.Languages.Map.Count);
+        }
+
+        [Fact(Skip = "waits for the kernel32 stand-in: Ini reads through GetPrivateProfile*")]
+        public void SapLogonIniEntryIsRead()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            File.WriteAllText(Path.Combine(dir, "saplogon.ini"),
+                "[EntryKey]\r\nItem1=QAS\r\n[Description]\r\nItem1=QAS system\r\n[Server]\r\nItem1=127.0.0.1\r\n[Database]\r\nItem1=05\r\n");
+            var entry = ZalviRo.Sap.Client.Config.SapLogon.Helper.LoadConfig(dir)["QAS system"];
+            Assert.Equal("127.0.0.1", entry.Host);
+            Assert.Equal(5, entry.SystemNumber);
+        }
+
+        [Fact]
+        public void DradaViaForwardsCallAndIdocToTheQueue()
+        {
+            string queue = NRFILTERENGINELib.NRNQueueClientX.FilePath;
+            File.Delete(queue);
+            using (SapSystem system = startSystem(44))
+            {
+                var config = new DradaVia.Config();
+                config.SapHostsConfig["default"] = new DradaVia.OneSapHostConfig { Host = "127.0.0.1", SystemNumber = 44, ServerName = "CNDNSINOTIFY", IDocServer = true };
+                var server = new DradaVia.Server(config);
+                server.Start();
+                for (int i = 0; i < 100 && system.Delivered.Count < 2; i++)
+                    Thread.Sleep(50);
+                server.Stop();
+                Assert.Equal(new[] { "call ZZ_ZALVIRO_QUAVEVIO_NOTIFY: ok", "idoc ORDERS05: ok" }, system.Delivered);
+            }
+            string[] lines = File.ReadAllLines(queue);
+            Assert.Equal(2, lines.Length);
+            XElement call = XElement.Parse(lines[0]);
+            Assert.Equal("42", call.Elements("a").Single(a => (string)a.Attribute("n") == "id").Attribute("v1").Value);
+            Assert.Equal("order released", call.Elements("a").Single(a => (string)a.Attribute("n") == "data").Attribute("v1").Value);
+            string idoc = XElement.Parse(lines[1]).Elements("a").Single(a => (string)a.Attribute("n") == "data").Attribute("v1").Value;
+            Assert.Equal("4711", XElement.Parse(idoc).Descendants("BELNR").Single().Value);
+        }
+    }
+}
