@@ -1,8 +1,7 @@
 using System;
 using System.Data;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.TypesInfo;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Globalization;
 using ZalviRo.Data.DataColumnExtendedProperties;
 
 namespace ZalviRo.Data {

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix.Globalization;
 
 namespace ZalviRo.Data {
         /// <summary>

@@ -1,7 +1,7 @@
 using System;
 using System.Data.SqlClient;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Globalization;
 
 namespace ZalviRo.Data {
     public class ExportDataTableToSqlServer : ExportToSqlServer, IExportDataTableToSql {

@@ -1,5 +1,5 @@
 using System.Data;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Data;
 using ZalviRo.Data.DataColumnExtendedProperties;
 using ZalviRo.Data.Reader;

@@ -2,8 +2,8 @@ using System;
 using System.Linq;
 using System.Text;
 using System.Data;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Globalization;
 
 
 namespace ZalviRo.Data {

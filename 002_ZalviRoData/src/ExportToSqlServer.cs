@@ -1,8 +1,8 @@
 using System;
 using System.Data;
 using System.Data.SqlClient;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Globalization;
 using ZalviRo.Data.SqlServer;
 using ZalviRo.Data.Reader;
 
@@ -52,7 +52,7 @@ namespace ZalviRo.Data {
 				try {
 					// startExport takes the same transaction, so table setup is rolled back with
 					// the data.
-					if (!startExport(exportToSqlHelper, sqlTableName, options, tr)) {
+					if (!startExport(exportToSqlHelper, sqlTableName, (ExportToSqlOptions)options, tr)) {
 						return;
 					}
 

@@ -174,7 +174,7 @@ namespace ZalviRo.Data
                 TreatStringAsEnum treatStringAs = TreatStringAsEnum.Default;
                 if (iDataColumnExtraInfo != null)
                 {
-                    treatStringAs = iDataColumnExtraInfo.TreatStringAs;
+                    treatStringAs = (TreatStringAsEnum)iDataColumnExtraInfo.TreatStringAs;
                 }
                 switch (treatStringAs)
                 {

@@ -7,12 +7,8 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Data.Common;
 using System.Data.SqlClient;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.AsObject;
-using ZalviRo.ggotools.Csv;
-using ZalviRo.ggotools.AsObject.SqlServerToClass;
-using ZalviRo.ggotools.DB;
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Collections;
 using System.Text.RegularExpressions;
 
 namespace ZalviRo.Data
@@ -1081,9 +1077,9 @@ namespace ZalviRo.Data
             // A readable type becomes a single "value" column; an array becomes a "count" column;
             // object becomes a string "value" column; any other type gets one column per readable
             // property.
-            if ( ZalviRo.ggotools.Misc.Helper.IsTypeReadable(objType))
+            if ( ZalviRo.dordelix.Misc.Helper.IsTypeReadable(objType))
             {
-                Type propType2 = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(objType);
+                Type propType2 = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(objType);
                 DataColumn propCol = new DataColumn(ReadableTypeColumnName_In_UpdateColumnsFromObject, propType2);
                 dt.Columns.Add(propCol);
 
@@ -1106,14 +1102,14 @@ namespace ZalviRo.Data
             {
                 foreach (PropertyInfo propInfo in objType.GetProperties())
                 {
-                    Type propType = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(propInfo.PropertyType);
+                    Type propType = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(propInfo.PropertyType);
 
-                    if (propInfo.CanRead && ZalviRo.ggotools.Misc.Helper.IsTypeReadable(propType))
+                    if (propInfo.CanRead && ZalviRo.dordelix.Misc.Helper.IsTypeReadable(propType))
                     {
                         DataColumn propCol = new DataColumn(propInfo.Name, propType);
 
 
-                        int maxSize = ZalviRo.ggotools.Misc.Helper.GetTypeSize(propType);
+                        int maxSize = ZalviRo.dordelix.Misc.Helper.GetTypeSize(propType);
 
                         if (iUpdateDataColumn != null)
                         {
@@ -1193,7 +1189,7 @@ namespace ZalviRo.Data
                 }
             }
  
-            else if (ZalviRo.ggotools.Misc.Helper.IsTypeReadable(objType))
+            else if (ZalviRo.dordelix.Misc.Helper.IsTypeReadable(objType))
             {
                 dr[colNum++] = DBNullIfNull(obj);
             }
@@ -1203,9 +1199,9 @@ namespace ZalviRo.Data
                 // UpdateColumnsFromObject, or values shift into the wrong columns.
                 foreach (PropertyInfo propInfo in objType.GetProperties())
                 {
-                    Type propType = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(propInfo.PropertyType);
+                    Type propType = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(propInfo.PropertyType);
 
-                    if (propInfo.CanRead && ZalviRo.ggotools.Misc.Helper.IsTypeReadable(propType))
+                    if (propInfo.CanRead && ZalviRo.dordelix.Misc.Helper.IsTypeReadable(propType))
                     {
                         object propValue = propInfo.GetValue(obj, null);
                      
@@ -1351,9 +1347,9 @@ namespace ZalviRo.Data
                         }
                         else
                         {
-                            int objSize = ZalviRo.ggotools.Misc.Helper.GetTypeSize(knownObjElementType);
+                            int objSize = ZalviRo.dordelix.Misc.Helper.GetTypeSize(knownObjElementType);
 
-                            OneValueInfo[] ovv = new OneValueInfo[] { new OneValueInfo((object) null, header, ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(knownObjElementType), objSize) };
+                            OneValueInfo[] ovv = new OneValueInfo[] { new OneValueInfo((object) null, header, ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(knownObjElementType), objSize) };
                             pe.ColumnsValueManager.FindOrAddHeader(ovv[0]);
                             objValues.Add(ovv);
                         }
@@ -1365,11 +1361,11 @@ namespace ZalviRo.Data
                 }
 
 
-                Type ObjType = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(obj.GetType());
+                Type ObjType = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(obj.GetType());
 
-                if (ZalviRo.ggotools.Misc.Helper.IsTypeWritable(ObjType))
+                if (ZalviRo.dordelix.Misc.Helper.IsTypeWritable(ObjType))
                 {
-                    int objSize = ZalviRo.ggotools.Misc.Helper.GetTypeSize(ObjType);
+                    int objSize = ZalviRo.dordelix.Misc.Helper.GetTypeSize(ObjType);
 
                     OneValueInfo[] ovv = new OneValueInfo[] { new OneValueInfo(obj, header, ObjType, objSize) };
                     pe.ColumnsValueManager.FindOrAddHeader(ovv[0]);
@@ -1378,7 +1374,7 @@ namespace ZalviRo.Data
                 else if (ObjType.IsArray)
                 {
                     // special case array, to store the size in a column
-                    Type elType = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(ObjType.GetElementType());
+                    Type elType = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(ObjType.GetElementType());
 
                     string t2;
                     // At top level an array header is only the element type name; below that, the
@@ -1401,7 +1397,7 @@ namespace ZalviRo.Data
                     string header2 = header;
                     if (!topLevel)
                     {
-                        header2 = Helper.BuildColumnHeader(header, ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(obj.GetType()).Name);
+                        header2 = Helper.BuildColumnHeader(header, ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(obj.GetType()).Name);
                     }
 
                     List<OneValueInfo[]> oov = parseObjectProperties(pe, obj, header2, false);
@@ -1489,7 +1485,7 @@ namespace ZalviRo.Data
                     return objValues;
                 }
 
-                foreach (PropertyInfo prop in ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(obj.GetType()).GetProperties())
+                foreach (PropertyInfo prop in ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(obj.GetType()).GetProperties())
                 {
                     // bypass object type properties:
                     // Objects are supposed to contains Values, not other objects
@@ -1513,7 +1509,7 @@ namespace ZalviRo.Data
                         }
                     }
 
-                    if (!ZalviRo.ggotools.Misc.Helper.IsTypeWritable(prop.PropertyType))
+                    if (!ZalviRo.dordelix.Misc.Helper.IsTypeWritable(prop.PropertyType))
                     {
                         
                         if (prop.PropertyType.IsArray)

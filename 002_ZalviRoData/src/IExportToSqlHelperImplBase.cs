@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Data;
 using ZalviRo.Data.DataColumnExtendedProperties;
 using ZalviRo.Data.Reader;
@@ -32,7 +32,7 @@ namespace ZalviRo.Data
                 return obj;
             }
 
-            if (iDataColumnExtraInfo.TreatStringAs == TreatStringAsEnum.None)
+            if ((TreatStringAsEnum)iDataColumnExtraInfo.TreatStringAs == TreatStringAsEnum.Default)
             {
                 return obj;
             }

@@ -1,6 +1,6 @@
 using System;
 using System.Data;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Data;
 using ZalviRo.Data.DataColumnExtendedProperties;
 using ZalviRo.Data.Reader;

@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Data;
 using ZalviRo.Data.DataColumnExtendedProperties;
 using ZalviRo.Data.Reader;

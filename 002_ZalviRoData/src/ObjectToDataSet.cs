@@ -5,9 +5,9 @@ using System.Linq;
 using System.Reflection;
 using System.Collections;
 
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Data.Objects;
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Collections;
 using ZalviRo.Data.DataColumnExtendedProperties;
 
 
@@ -230,15 +230,15 @@ namespace ZalviRo.Data
 				PropertyInfo[] properties = objType.GetProperties ();
 				List<PropertyInfo> propertiesToSerialize = new List<PropertyInfo> ();
 				foreach (PropertyInfo prop in properties) {
-					if (!Helper.IsTypeReadable (prop.PropertyType)) {
+					if (!dordelix.Misc.Helper.IsTypeReadable (prop.PropertyType)) {
 						propertiesToSerialize.Add (prop);
 					}
 				}
                 TypeAndSubTypes typeAndSubTypesInfo = typesInfosHolder.AddOrFind(objType);
 				foreach (PropertyInfo propInfo in propertiesToSerialize) {
                     typeAndSubTypesInfo.SubTypes.Add(propInfo.Name, propInfo.PropertyType);
-					Type propInfoType = Helper.GetUnderlyingType (propInfo.PropertyType);
-					if (!Helper.IsTypeReadable (propInfoType) && propInfo.CanRead == true) {
+					Type propInfoType = dordelix.Misc.Helper.GetUnderlyingType (propInfo.PropertyType);
+					if (!dordelix.Misc.Helper.IsTypeReadable (propInfoType) && propInfo.CanRead == true) {
 						object propValue = null;
 						if (obj != null) {
 							try {
@@ -276,14 +276,14 @@ namespace ZalviRo.Data
 					return;
 				}
 				Type arrayElementType = objType.GetElementType();
-				if (!Helper.IsTypeReadable(arrayElementType)) {
+				if (!dordelix.Misc.Helper.IsTypeReadable(arrayElementType)) {
 					List<PropertyInfo> propertiesToSerialize = new List<PropertyInfo>();
 					PropertyInfo[] properties = arrayElementType.GetProperties();
 					TypeAndSubTypes typeAndSubTypesInfo = typesInfosHolder.AddOrFind(arrayElementType);
 					foreach (PropertyInfo prop in properties) {
 						typeAndSubTypesInfo.SubTypes.Add(prop.Name, prop.PropertyType);
 						// indexed properties are not parsed
-						if (!Helper.IsTypeReadable(prop.PropertyType) && prop.GetIndexParameters().Length < 1) {
+						if (!dordelix.Misc.Helper.IsTypeReadable(prop.PropertyType) && prop.GetIndexParameters().Length < 1) {
 							propertiesToSerialize.Add(prop);
 						}
 					}
@@ -444,12 +444,12 @@ namespace ZalviRo.Data
 		}
 		private void ManageArrayOfArray(DataSet ds, Array array, Type elementType, string idParentName, int lastIDBeforeMakeDataTableWithReadableProperties,  IdManager idManager, DataTable parentDT)
 		{
-			if (!Helper.IsTypeReadable(elementType))
+			if (!dordelix.Misc.Helper.IsTypeReadable(elementType))
 			{
 				bool isArray = false;
 				bool isList = false;
 				bool isCollection = false;
-				if (Helper.UpdateIsArrayIsListIsCollection(elementType, ref isArray, ref isList, ref isCollection))
+				if (dordelix.Misc.Helper.UpdateIsArrayIsListIsCollection(elementType, ref isArray, ref isList, ref isCollection))
 				{
 					string newParentIdName = "value";
                     string newParentName = BuildName(idParentName, newParentIdName);
@@ -501,7 +501,7 @@ namespace ZalviRo.Data
 							}
 						}
 					} else {
-						if (!Helper.IsTypeReadable (elementType)) {
+						if (!dordelix.Misc.Helper.IsTypeReadable (elementType)) {
 							using (AddRemoveTypeInReferenceCounterIfObjIsNull typeCounter = new AddRemoveTypeInReferenceCounterIfObjIsNull (this.alreadyParsedTypesForNullValues, elementType, null)) {
 								if (!typeCounter.Had ()) {
 									elementId = IdManager.NextId(elementId);
@@ -562,7 +562,7 @@ namespace ZalviRo.Data
 				bool   isList=false;
 				bool   isCollection=false;
 
-				Helper.UpdateIsArrayIsListIsCollection (objType, ref isArray, ref isList, ref isCollection);
+				dordelix.Misc.Helper.UpdateIsArrayIsListIsCollection (objType, ref isArray, ref isList, ref isCollection);
 				if (objType.IsArray || isCollection || isList) {
 					if (!alreadyParsedObjects.Has (obj) || null == obj) {
 						using (AddRemoveTypeInReferenceCounterIfObjIsNull typeCounter = new AddRemoveTypeInReferenceCounterIfObjIsNull (this.alreadyParsedTypesForNullValues, objType, obj)) {
@@ -604,7 +604,7 @@ namespace ZalviRo.Data
 									alreadyParsedObjects.Add (obj);
 								}
 
-								if ((parseBehavior & ParseBehavior.DontParseNonReadableProperties) != ParseBehavior.DontParseNonReadableProperties && !Helper.IsArrayOrListOrCollection (elementType)) {
+								if ((parseBehavior & ParseBehavior.DontParseNonReadableProperties) != ParseBehavior.DontParseNonReadableProperties && !dordelix.Misc.Helper.IsArrayOrListOrCollection (elementType)) {
 									int localIdParentArray;
 									if ((parseBehavior & ParseBehavior.UseParentIdParameterToParseNonReadableProperties) == ParseBehavior.UseParentIdParameterToParseNonReadableProperties) {
 										dt = parentDT;
@@ -671,14 +671,14 @@ namespace ZalviRo.Data
 			bool isArray=false;
 			bool isList = false;
 			bool isCollection = false;
-			Helper.UpdateIsArrayIsListIsCollection (objType, ref isArray, ref isList, ref isCollection);
+			dordelix.Misc.Helper.UpdateIsArrayIsListIsCollection (objType, ref isArray, ref isList, ref isCollection);
 			if ( !objType.IsArray ) {
 				if (isList) {
-					objTypeToUse=Helper.MakeArrayTypeFromListType(objType);
-					objAsArray= Helper.ListToArray (obj);
+					objTypeToUse=dordelix.Misc.Helper.MakeArrayTypeFromListType(objType);
+					objAsArray= dordelix.Misc.Helper.ListToArray (obj);
 					elementType= objTypeToUse.GetElementType ();
 				} else {
-					elementType = Helper.TryGetIEnumerableElementType(objType);
+					elementType = dordelix.Misc.Helper.TryGetIEnumerableElementType(objType);
 
 					objAsArray = null;
 					// With a null collection there is nothing to scan, so the declared IEnumerable

@@ -16,7 +16,7 @@ namespace ZalviRo.Data
         /// </summary>
         public void Add(string name, Type type)
         {
-            if (ggotools.Misc.Helper.IsTypeReadable(type))
+            if (dordelix.Misc.Helper.IsTypeReadable(type))
             {
                 return;
             }

@@ -1,12 +1,12 @@
 using System;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 namespace ZalviRo.Data {
 	/// <summary>
 	/// Data-layer exception that carries a ZalviRoDataExceptionEnum kind; constructors without a
 	/// kind use Generic.
 	/// </summary>
-	public class ZalviRoDataException : ZalviRo.ggotools.ZalviRoException<
+	public class ZalviRoDataException : ZalviRo.dordelix.ZalviRoException<
 		ZalviRoDataExceptionEnum> {
 
 		public ZalviRoDataException(string msg, 

@@ -22,11 +22,11 @@ namespace ZalviRo.Data.Objects
         // structure of an expanded DataSet.
         public static string BuildForeignKeyNameFromChildName(string path)
         {
-            string[] splitNames = ZalviRo.Data.Objects.ObjectToDataSet.SplitPath(path);
+            string[] splitNames = ZalviRo.Data.ObjectToDataSet.SplitPath(path);
             string foreignName = "";
             for (int i = 0; i < splitNames.Count() - 1; ++i)
             {
-                foreignName = ZalviRo.Data.Objects.ObjectToDataSet.BuildName(foreignName, splitNames[i]);
+                foreignName = ZalviRo.Data.ObjectToDataSet.BuildName(foreignName, splitNames[i]);
             }
             if ("" != foreignName)
             {

@@ -1,6 +1,6 @@
 using System;
 
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 namespace ZalviRo.Data.Objects {
 	/// <summary>
@@ -16,7 +16,7 @@ namespace ZalviRo.Data.Objects {
 		}
 
 		public System.Type GetElementType() {
-			return ZalviRo.ggotools.Misc.Helper.GetElementType(Type);
+			return ZalviRo.dordelix.Misc.Helper.GetElementType(Type);
 		}
 	}
 }

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 namespace ZalviRo.Data.Objects {
 	/// <summary>

@@ -236,7 +236,7 @@ namespace ZalviRo.Data.SqlServer
 			if (2 > tableArray.Length || tableArray.Length > 3)
 				throw new ArgumentException("Invalid object path: " + objectPath, "tablePath");
 			string[] tableArray2 = Data.Helper.RemoveDelimiter(tableArray);
-			tableArray2 = Data.Helper.RemoveDelimiter(tableArray2, '[', ']');
+			tableArray2 = Data.Helper.RemoveDelimiter(tableArray2, new[] { '[', ']' });
 			if (3 == tableArray.Length)
 				cmd.Connection.ChangeDatabase(tableArray2[0]);
 			string commandText =
@@ -330,7 +330,7 @@ namespace ZalviRo.Data.SqlServer
 			if (1 > tableArray.Length || tableArray.Length > 3)
 				throw new ArgumentException("Invalid path: " + objectPath, "tablePath");
 			string[] tableArray2 = Data.Helper.RemoveDelimiter(tableArray);
-			tableArray2 = Data.Helper.RemoveDelimiter(tableArray2, '[', ']');
+			tableArray2 = Data.Helper.RemoveDelimiter(tableArray2, new[] { '[', ']' });
 			string schemaName;
 			string objectName;
 			if (3 == tableArray.Length)
@@ -377,7 +377,7 @@ namespace ZalviRo.Data.SqlServer
 			if (2 > tableArray.Length || tableArray.Length > 3)
 				throw new ArgumentException("Invalid path: " + objectPath, "tablePath");
 			string[] tableArray2 = Data.Helper.RemoveDelimiter(tableArray);
-			tableArray2 = Data.Helper.RemoveDelimiter(tableArray2, '[', ']');
+			tableArray2 = Data.Helper.RemoveDelimiter(tableArray2, new[] { '[', ']' });
 			string schemaName;
 			string objectName;
 			if (3 == tableArray.Length)
@@ -448,7 +448,7 @@ namespace ZalviRo.Data.SqlServer
 			if (1 > tableArray.Length || tableArray.Length > 3)
 				throw new ArgumentException("Invalid synonym path: " + synonymPath, "tablePath");
 			string[] array2 = Data.Helper.RemoveDelimiter(tableArray);
-			array2 = Data.Helper.RemoveDelimiter(array2, '[', ']');
+			array2 = Data.Helper.RemoveDelimiter(array2, new[] { '[', ']' });
 
 			string schemaName;
 			string objectName;
@@ -458,19 +458,19 @@ namespace ZalviRo.Data.SqlServer
 				cmd.Connection.ChangeDatabase(array2[0]);
 				schemaName = array2[1];
 				objectName = array2[2];
-				bracketedFullName = Data.Helper.BuildPath(true, schemaName, objectName);
+				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else if (2 == tableArray.Length)
 			{
 				schemaName = array2[0];
 				objectName = array2[1];
-				bracketedFullName = Data.Helper.BuildPath(true, schemaName, objectName);
+				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else
 			{
 				schemaName = null;
 				objectName = array2[0];
-				bracketedFullName = Data.Helper.BuildPath(true, objectName);
+				bracketedFullName = Data.Helper.BuildPath(true, new[] { objectName });
 			}
 
 			string commandText;
@@ -503,7 +503,7 @@ namespace ZalviRo.Data.SqlServer
 			if (1 > tableArray.Length || tableArray.Length > 3)
 				throw new ArgumentException("Invalid synonym path: " + synonymPath, "tablePath");
 			string[] array2 = Data.Helper.RemoveDelimiter(tableArray);
-			array2 = Data.Helper.RemoveDelimiter(array2, '[', ']');
+			array2 = Data.Helper.RemoveDelimiter(array2, new[] { '[', ']' });
 
 			string schemaName;
 			string objectName;
@@ -513,19 +513,19 @@ namespace ZalviRo.Data.SqlServer
 				cmd.Connection.ChangeDatabase(array2[0]);
 				schemaName = array2[1];
 				objectName = array2[2];
-				bracketedFullName = Data.Helper.BuildPath(true, schemaName, objectName);
+				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else if (2 == tableArray.Length)
 			{
 				schemaName = array2[0];
 				objectName = array2[1];
-				bracketedFullName = Data.Helper.BuildPath(true, schemaName, objectName);
+				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else
 			{
 				schemaName = null;
 				objectName = array2[0];
-				bracketedFullName = Data.Helper.BuildPath(true, objectName);
+				bracketedFullName = Data.Helper.BuildPath(true, new[] { objectName });
 			}
 
 			string commandText =

@@ -6,7 +6,6 @@ using System.Data;
 using System.Data.SqlClient;
 
 using ZalviRo.dordelix.Arrays;
-using ZalviRo.dordelix.Dates;
 using ZalviRo.dordelix.Misc;
 using ZalviRo.dordelix.Strings;
 

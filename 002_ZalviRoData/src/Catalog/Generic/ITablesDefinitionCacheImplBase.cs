@@ -6,12 +6,6 @@ namespace ZalviRo.Data.Catalog.Generic
     using System.IO;
 
     using ZalviRo.dordelix.Arrays;
-    using ZalviRo.dordelix.Databases;
-    using ZalviRo.dordelix.Debug;
-    using ZalviRo.dordelix.Exceptions;
-    using ZalviRo.dordelix.Dates;
-    using ZalviRo.dordelix.Logs;
-    using ZalviRo.dordelix.Messages;
     using ZalviRo.dordelix.Misc;
     using ZalviRo.dordelix.Strings;
 

@@ -3,12 +3,6 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
     using System.Data.SqlClient;
 
     using ZalviRo.dordelix.Arrays;
-    using ZalviRo.dordelix.Databases;
-    using ZalviRo.dordelix.Debug;
-    using ZalviRo.dordelix.Exceptions;
-    using ZalviRo.dordelix.Dates;
-    using ZalviRo.dordelix.Logs;
-    using ZalviRo.dordelix.Messages;
     using ZalviRo.dordelix.Misc;
     using ZalviRo.dordelix.Strings;
 
@@ -18,7 +12,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
     public class ColumnsBrowser<TIOneColumnDefinition> : ColumnsBrowserBase<ILevelDefinition, TIOneColumnDefinition>
         where TIOneColumnDefinition : IOneColumnDefinitionImplBase, new()
     {
-        public ColumnsBrowser(ILevelsDefinitions levelsDefinition) : base(levelsDefinition)
+        public ColumnsBrowser(ILevelsDefinitions levelsDefinition) : base((ILevelsDefinitions<ILevelDefinition>)levelsDefinition)
         {
         }
     }

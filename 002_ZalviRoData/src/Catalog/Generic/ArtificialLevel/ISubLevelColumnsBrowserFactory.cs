@@ -7,4 +7,9 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 	{
         IColumnsBrowser GetColumnsBrowser();
     }
+
+    public interface ISubLevelColumnsBrowserFactory
+    {
+        IColumnsBrowser GetColumnsBrowser();
+    }
 }

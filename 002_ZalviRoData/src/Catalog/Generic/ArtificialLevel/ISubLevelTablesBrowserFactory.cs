@@ -7,4 +7,9 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 	{
         ITablesBrowser GetTablesBrowser();
     }
+
+    public interface ISubLevelTablesBrowserFactory
+    {
+        ITablesBrowser GetTablesBrowser();
+    }
 }

@@ -71,7 +71,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 				{
 					ILevelDefinition levelDefinition = (ILevelDefinition)levelsDefinition[i];
 
-					if (ZalviRo.ggotools.Strings.Helper.Like(levelDefinition.Name, leveName))
+					if (ZalviRo.dordelix.Strings.Helper.Like(levelDefinition.Name, leveName))
 					{
 						string levelNameWithDelimiter = ZalviRo.Data.Helper.AddDelimiter(levelDefinition.Name, '"');
 						string levelNameWithDelimiterAndComment = levelDefinition.Description;
