@@ -1,4 +1,3 @@
-using ZalviRo.Core.Serialization;
 using ZalviRo.Core.Strings;
 using System;
 using System.Collections.Generic;
@@ -183,8 +182,8 @@ namespace ZalviRo.Configuration.Repositories
                         case AuthenticationMode.Login:
                             AddUID(parameters);
                             break;
-                        case AuthenticationMode.Self:
-                        case AuthenticationMode.Windows:
+                        case AuthenticationMode.SSPI_Negotiate:
+                        case AuthenticationMode.SSPI_Kerberos:
                             builder.Add("trusted_connection", "yes");
                             break;
                     }

@@ -1,4 +1,3 @@
-using ZalviRo.Core.Serialization;
 using ZalviRo.Core.Strings;
 using System;
 using System.Data.Common;
@@ -104,8 +103,8 @@ namespace ZalviRo.Configuration.Repositories
                     case AuthenticationMode.Login:
                         AddUID(parameters);
                         break;
-                    case AuthenticationMode.Self:
-                    case AuthenticationMode.Windows:
+                    case AuthenticationMode.SSPI_Negotiate:
+                    case AuthenticationMode.SSPI_Kerberos:
                         // Self and Windows both use the current Windows identity; any other mode
                         // adds neither UID nor integrated security.
                         builder.Add("Integrated Security", "SSPI");

@@ -1,4 +1,3 @@
-using ZalviRo.Core.Serialization;
 using ZalviRo.Core.Strings;
 using System;
 using System.Data.Common;
@@ -99,8 +98,8 @@ namespace ZalviRo.Configuration.Repositories
                     case AuthenticationMode.Login:
                         AddUID(parameters);
                         break;
-                    case AuthenticationMode.Self:
-                    case AuthenticationMode.Windows:
+                    case AuthenticationMode.SSPI_Negotiate:
+                    case AuthenticationMode.SSPI_Kerberos:
                         // SqlClient takes "true" here, where the OLE DB builder uses "SSPI".
                         builder.Add("Integrated Security", "true");
                         break;

@@ -66,9 +66,7 @@ namespace ZalviRo.LEO
             // bridging helper instead.
             if (Environment.Is64BitProcess)
             {
-                var g = new Guid("97D2BD11-356B-40E7-8039-CEA3C89D1455");
-                var typ = Type.GetTypeFromCLSID(g);
-                IQLETransmitter qle = (QLETransmitter)Activator.CreateInstance(typ);
+                IQLETransmitter qle = new QLETransmitter();
                 qle.ReportEventXML(appName, (short) severity, evt);
             }
             else

@@ -4,7 +4,6 @@ using System.Runtime.InteropServices;
 using ZalviRo.Core;
 using ZalviRo.Core.Security.Principal;
 using ZalviRo.Core.Strings;
-using ZalviRo.Core.ResourceHelpers;
 
 using iiu = ZalviRo.Core.Security.Principal.ImpersonateUser;
 

@@ -1,0 +1,75 @@
+using System.Collections.Generic;
+using System.Data;
+using System.Data.SQLite;
+using System.Linq;
+using Xunit;
+using ZalviRo.Data;
+using ZalviRo.Data.Sql;
+
+namespace Backend.Tests
+{
+    public class DataTests
+    {
+        public class Line
+        {
+            public string Product { get; set; }
+            public int Quantity { get; set; }
+        }
+
+        public class Order
+        {
+            public string Customer { get; set; }
+            public List<Line> Lines { get; set; }
+        }
+
+        [Fact]
+        public void ObjectGraphBecomesRelatedTables()
+        {
+            var order = new Order
+            {
+                Customer = "Ada",
+                Lines = new List<Line> { new Line { Product = "pen", Quantity = 2 }, new Line { Product = "ink", Quantity = 5 } }
+            };
+            DataSet ds = new ObjectToDataSet(typeof(Order)).GenerateDataSet(order);
+
+            var orders = ds.Tables.Cast<DataTable>().Single(t => t.Columns.Contains("Customer"));
+            var lines = ds.Tables.Cast<DataTable>().Single(t => t.Columns.Contains("Quantity"));
+            Assert.Equal("Ada", orders.Rows[0]["Customer"]);
+            Assert.Equal(new[] { "pen", "ink" }, lines.Rows.Cast<DataRow>().Select(r => (string)r["Product"]));
+            DataRelation relation = ds.Relations.Cast<DataRelation>().Single(r => r.ChildTable == lines);
+            Assert.All(lines.Rows.Cast<DataRow>(), r => Assert.Same(orders.Rows[0], r.GetParentRow(relation)));
+        }
+
+        [Fact]
+        public void DataTableIsExportedIntoSQLiteAndReadBack()
+        {
+            var dt = new DataTable("src");
+            dt.Columns.Add("Name", typeof(string));
+            dt.Columns.Add("Amount", typeof(int));
+            dt.Rows.Add("a", 1);
+            dt.Rows.Add("b", 22);
+
+            using (var cnx = new SQLiteConnection("Data Source=:memory:"))
+            {
+                cnx.Open();
+                new ExportToSql(cnx).Export(new IExportToSqlHelperImplWithDataTable(dt), "exported", ExportToSqlOptions.DropExistingTable);
+
+                using (var cmd = new SQLiteCommand("select Name, Amount from exported order by Name", cnx))
+                using (var reader = cmd.ExecuteReader())
+                {
+                    var back = new DataTable();
+                    back.Load(reader);
+                    Assert.Equal(new object[] { "a", 1L, "b", 22L }, back.Rows.Cast<DataRow>().SelectMany(r => new[] { r[0], System.Convert.ToInt64(r[1]) }));
+                }
+            }
+        }
+
+        [Fact]
+        public void UpdateIsNotReadOnly()
+        {
+            ICheckStmtIsReadOnly check = new CheckStmtIsReadOnly();
+            Assert.False(check.IsProbablyReadOnly("UPDATE orders SET qty = 0 WHERE id = 1"));
+            Assert.True(check.IsProbablyReadOnly("SELECT qty FROM orders WHERE id = 1"));
+        }
+    }
+}
