@@ -9,7 +9,7 @@ using ERPConnect;
 using ERPConnect.Utils;
 using Ini = System.Collections.Specialized.StringDictionary;
 using System.Runtime.CompilerServices;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using System.Threading;
 using System.ComponentModel.Design;
 using ZalviRo.Data;
@@ -272,7 +272,7 @@ namespace ZalviRo.Sap.ERPconnect.Tables
             if (this.stopAsap)
                 throw new OperationCanceledException();
             this.COUNT = PackageResult.Rows.Count;
-            ZalviRo.ggotools.Misc.Helper.OutputDebugString("package (" + this.COUNT.ToString() + " rows)\n");
+            ZalviRo.dordelix.Misc.Helper.OutputDebugString("package (" + this.COUNT.ToString() + " rows)\n");
             // Blocks until the consumer has taken the previous package and a buffer is free.
             rt.dataReader.AddDataTable(PackageResult);
         }

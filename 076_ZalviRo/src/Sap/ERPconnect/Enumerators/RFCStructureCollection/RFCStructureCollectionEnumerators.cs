@@ -4,9 +4,9 @@ using System.Runtime.CompilerServices;
 namespace ZalviRo.Sap.ERPconnect.Enumerators.RFCStructureCollection
 {
     public class IEnumerableImpl : ZalviRo.Data.Enumerators.IEnumerableImpl
-    <RFCStructure, RFCStructureCollection, IEnumeratorImpl>
+    <RFCStructure, ERPConnect.RFCStructureCollection, IEnumeratorImpl>
     {
-        public IEnumerableImpl(RFCStructureCollection coll)
+        public IEnumerableImpl(ERPConnect.RFCStructureCollection coll)
             :
             base(coll)
         {
@@ -18,7 +18,7 @@ namespace ZalviRo.Sap.ERPconnect.Enumerators.RFCStructureCollection
     /// Index-based enumeration over an RFCStructureCollection from 0 to Count - 1.
     /// </summary>
     public class IEnumeratorImpl : ZalviRo.Data.Enumerators.IEnumeratorImplBase
-        <RFCStructure, RFCStructureCollection>
+        <RFCStructure, ERPConnect.RFCStructureCollection>
     {
         protected override int getCount()
         {
