@@ -24,10 +24,10 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 	using ZalviRo.Core.Strings;
 	using ZalviRo.Core.Configuration;
 	using ZalviRo.Core.Win32;
-	using ZalviRo.ggotools.Globalization;
+	using ZalviRo.dordelix.Globalization;
     using ZalviRo.ggotools.ObjectComposition;
     using ZalviRo.ggotools.Reflection;
-	using ZalviRo.ggotools.AssemblyResolver;
+	using ZalviRo.dordelix.AssemblyResolver;
 	using ZalviRo.Data;
 	using ZalviRo.Data.Ddi.Common;
 	using ZalviRo.Data.Ddi.SqlServer;
@@ -44,7 +44,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 	using ZalviRo.TabularData.Provider;
 	using ZalviRo.TabularData.Sql;
 
-	using static ZalviRo.ggotools.Misc.Converter;
+	using static ZalviRo.dordelix.Misc.Converter;
 	using static ZalviRo.Data.Ddi.NTAuth;
 
 	/// <summary>
@@ -745,7 +745,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 					{
 						protocol protocol = default(protocol);
 						string externallyIdentifiedUser = null;
-						if (ZalviRo.Data.Ddi.NTAuth.CrackParameter(externallyAuthenticatedUserString, ref protocol, ref externallyIdentifiedUser))
+						if (ZalviRo.Data.Ddi.NTAuth.CrackParameter(externallyAuthenticatedUserString, out protocol, out externallyIdentifiedUser))
 						{
 							// A protocol value of 0 is the same value used above to mean "no
 							// external authentication", so it cannot be accepted as a parsed

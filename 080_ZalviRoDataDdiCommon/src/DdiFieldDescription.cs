@@ -46,7 +46,7 @@ namespace ZalviRo.Data.Ddi.Common
         /// </summary>
         /// <param name="ddi"></param>
         /// <returns></returns>
-        public static IList<DdiFieldDescription> FromIDdiExecutedQuery(IDdi ddi)
+        public static IList<DdiFieldDescription> FromIDdiExecutedQuery(DDIXLib.IDdi ddi)
         {
             IList<DdiFieldDescription> result = new List<DdiFieldDescription>();
             int fieldCount = ddi.GetFieldCount();
@@ -74,7 +74,7 @@ namespace ZalviRo.Data.Ddi.Common
         /// </summary>
         /// <param name="ddi"></param>
         /// <returns></returns>
-        public static IList<DdiFieldDescription> FromIDdiSuccessfulFirstColumn(IDdi ddi)
+        public static IList<DdiFieldDescription> FromIDdiSuccessfulFirstColumn(DDIXLib.IDdi ddi)
         {
             IList<DdiFieldDescription> result = new List<DdiFieldDescription>();
             bool data = true;

@@ -188,14 +188,14 @@ public class SetInfoParameter<type> : IAskShowInfoParameter
     {
         value = null;
         reserved = 0;
-        ZalviRo.ggotools.Gui.Misc.InputBox i = new ZalviRo.ggotools.Gui.Misc.InputBox();
+        ZalviRo.dordelix.Gui.Misc.InputBox i = new ZalviRo.dordelix.Gui.Misc.InputBox();
         // A null dialog result means the user cancelled; reserved stays 0 in that case.
         value = i.ShowDlg("value");
         if (null == value)
             return false;
         // The stored value is converted to the generic type argument, replacing the raw dialog
         // result.
-        value = ggotools.Misc.Converter.ChangeObjectType(typeof(type), i.valeur);
+        value = ZalviRo.dordelix.Misc.Converter.ChangeObjectType(typeof(type), i.valeur);
         reserved = 0;
         return true;
     }

@@ -1,4 +1,4 @@
-using ZalviRo.ggotools;
+using ZalviRo.dordelix;
 
 namespace ZalviRo.Data.Ddi.Common
 {

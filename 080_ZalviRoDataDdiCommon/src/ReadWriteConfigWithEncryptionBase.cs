@@ -1,6 +1,6 @@
 using System;
 using System.Security.Cryptography;
-using ZalviRo.ggotools.Cryptography;
+using ZalviRo.dordelix.Cryptography;
 
 namespace ZalviRo.Data.Ddi.Common
 {

@@ -8,8 +8,8 @@ using System.Reflection;
 using System.Security;
 using System.Windows.Forms;
 
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Strings;
 using ZalviRo.Data.Ddi.Common;
 using ZalviRo.Data;
 using ZalviRo.Data.Ddi.Unsafe;
@@ -286,7 +286,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                         }
                         else
                         {
-                            dataType = (Type)ZalviRo.ggotools.Misc.Converter.ChangeObjectType(typeof(Type), dbDataType);
+                            dataType = (Type)ZalviRo.dordelix.Misc.Converter.ChangeObjectType(typeof(Type), dbDataType);
                         }
                         // The conversion goes from the .NET type to a Sql type and then to
                         // SqlDbType. The result replaces providerType, so the normal mapping below
@@ -330,7 +330,7 @@ namespace ZalviRo.Data.Ddi.IDdi
             }
             else
             {
-                int decValue = (int)ZalviRo.ggotools.Misc.Converter.ChangeObjectType(typeof(int), numericScale);
+                int decValue = (int)ZalviRo.dordelix.Misc.Converter.ChangeObjectType(typeof(int), numericScale);
                 // The scale is narrowed to short without a check. A value above 32767 wraps.
                 Dec = (short)decValue;
             }
@@ -618,7 +618,7 @@ namespace ZalviRo.Data.Ddi.IDdi
         /// https://dev.mysql.com/doc/dev/connector-net/8.0/html/T_MySql_Data_MySqlClient_MySqlDbType.htm
         protected virtual SqlDbType getProviderTypeAsSqlDbType(object providerType)
         {
-            return (SqlDbType)ZalviRo.ggotools.Misc.Converter.ChangeObjectType(typeof(SqlDbType), providerType);
+            return (SqlDbType)ZalviRo.dordelix.Misc.Converter.ChangeObjectType(typeof(SqlDbType), providerType);
         }
 
         /// <summary>
@@ -704,7 +704,7 @@ namespace ZalviRo.Data.Ddi.IDdi
 
             // The reader is disposed even if ReadToEnd throws. A missing file makes
             // OpenStreamReaderWithEncoding fail, and that exception reaches GetInfo.
-            using (System.IO.StreamReader sr = ZalviRo.ggotools.IO.Streams.OpenStreamReaderWithEncoding(FullPathPlusEncoding))
+            using (System.IO.StreamReader sr = ZalviRo.dordelix.IO.Streams.OpenStreamReaderWithEncoding(FullPathPlusEncoding))
             {
                 sf = sr.ReadToEnd();
             }
@@ -721,7 +721,7 @@ namespace ZalviRo.Data.Ddi.IDdi
         /// <param name="extra"></param>
         protected virtual object editConfiguration(string configurationName, IntPtr hwnd, object extra)
         {
-            MessageBox.Show(new ZalviRo.ggotools.Gui.Misc.HWNDWrapper(hwnd), "in DdiXImplHelper/editConfiguration() for [" + configurationName + "]", Assembly.GetExecutingAssembly().GetName().Name, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
+            MessageBox.Show(new ZalviRo.Core.Forms.Win32Window(hwnd), "in DdiXImplHelper/editConfiguration() for [" + configurationName + "]", Assembly.GetExecutingAssembly().GetName().Name, MessageBoxButtons.OK, MessageBoxIcon.Asterisk);
             return null;
         }
 
@@ -942,7 +942,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                         // Every field is described once up front so internalGetData can format
                         // dates by a dictionary lookup on each call.
                         this.describe(i + 1, out Type, out Len, out Dec, out Null);
-                        if ((Type == (int)DDI_DataTypes.DATETIME_TIMESTAMP) ||  (Type == (int)DDI_DataTypes.DATETIME_TIME) ||  (Type == (int)DDI_DataTypes.DATETIME_DATE))
+                        if ((Type == (int)DDI_DataTypes.TYP_TIMESTAMP) ||  (Type == (int)DDI_DataTypes.TYP_TIME) ||  (Type == (int)DDI_DataTypes.TYP_DATE))
                         {
                             // Keys are 1-based, matching the index the host passes to GetData.
                             mapDateTimeFieldsToFormat[(short)(i + 1)] = (DDI_DataTypes)Type;
@@ -980,7 +980,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                 datetimetype = mapDateTimeFieldsToFormat[index];
                 switch (datetimetype)
                 {
-                    case DDI_DataTypes.DATETIME_DATE:
+                    case DDI_DataTypes.TYP_DATE:
                         format_already_done = true;
                         Nullable<DateTime> x = this.getDataAsDateTime(index);
                         if (!x.HasValue)
@@ -999,7 +999,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                             getDataResult = "{" + x.Value.ToString("\"\\d\" \\'yyyy-MM-dd\\'\\}");
                         }
                         break;
-                    case DDI_DataTypes.DATETIME_TIME:
+                    case DDI_DataTypes.TYP_TIME:
                         format_already_done = true;
                         Nullable<DateTime> x2 = this.getDataAsDateTime(index);
                         if (!x2.HasValue)
@@ -1015,7 +1015,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                             getDataResult = "{" + x2.Value.ToString("\\t \\'HH:mm:ss\\'\\}");
                         }
                         break;
-                    case DDI_DataTypes.DATETIME_TIMESTAMP:
+                    case DDI_DataTypes.TYP_TIMESTAMP:
                         format_already_done = true;
                         Nullable<DateTime> x3 = this.getDataAsDateTime(index);
                         if (!x3.HasValue)

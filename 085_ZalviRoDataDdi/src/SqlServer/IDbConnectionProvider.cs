@@ -14,7 +14,7 @@ namespace ZalviRo.Data.Ddi.SqlServer
         IDbConnection GetConnection(string whyItWillBeUsed = null);
         string GetUserDefaultSchema(string database = "", string whyItWillBeUsed = null);
         string GetOrCreateUserSchema(string user, string database = "", string whyItWillBeUsed = null);
-        IDdi GetDdiConnection();
+        DDIXLib.IDdi GetDdiConnection();
         void EnsureConnected(bool pingDdiToo = false, string whyItWillBeUsed = null);
         /// <summary>
         /// Hands the connection over to the caller, who must then dispose it.

@@ -5,8 +5,8 @@ using System.Globalization;
 using System.Threading;
 using System.Runtime.InteropServices;
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Globalization;
 
 namespace ZalviRo.Data.Ddi.IDdi.DataProvider
 {
@@ -37,7 +37,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
         /// <summary>
         /// Evaluated once per process. It decides which family of cache server GetCache creates.
         /// </summary>
-        private static Boolean x64 = ZalviRo.ggotools.Environment.Helper.IsRunningIn64BitMode();
+        private static Boolean x64 = ZalviRo.dordelix.Environment.Helper.IsRunningIn64BitMode();
         internal Boolean UseConnectionCacheService { get; set; }
         internal Boolean UseInProcessCache { get; set; }
         internal Boolean UseServiceNotd7dccSXD { get; set; }
@@ -185,7 +185,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
          synchObj = new Object();
 staticctor();
 }
-        private ZalviRo.ggotools.InteropServices.AutoReleaseComObjects ar = new ZalviRo.ggotools.InteropServices.AutoReleaseComObjects();
+        private ZalviRo.dordelix.InteropServices.AutoReleaseComObjects ar = new ZalviRo.dordelix.InteropServices.AutoReleaseComObjects();
 		public DdiDb()
 		{
             // Balanced by Dispose. An instance that is never disposed keeps the count above zero,

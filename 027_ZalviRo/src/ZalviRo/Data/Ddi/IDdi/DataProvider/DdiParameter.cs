@@ -2,8 +2,8 @@ using System;
 using System.Data;
 using System.Data.Common;
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Globalization;
 using System.Data.SqlClient;
 
 namespace ZalviRo.Data.Ddi.IDdi.DataProvider
