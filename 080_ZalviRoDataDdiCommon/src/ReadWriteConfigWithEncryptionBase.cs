@@ -93,7 +93,7 @@ namespace ZalviRo.Data.Ddi.Common
                     // Unprotects with LocalMachine regardless of the scope argument. A value
                     // written with CurrentUser scope may therefore fail here and return the error
                     // text instead.
-                    return Helper.Unprotect(s, DataProtectionScope.LocalMachine, additionalEntropy);
+                    return ZalviRo.dordelix.Cryptography.Helper.Unprotect(s, DataProtectionScope.LocalMachine, additionalEntropy);
                 }
                 else
                 {
@@ -120,7 +120,7 @@ namespace ZalviRo.Data.Ddi.Common
             {
                 additionalEntropy = _defaultAdditionalEntropyEntropy;
             }
-            return Helper.Protect(s, scope, additionalEntropy);
+            return ZalviRo.dordelix.Cryptography.Helper.Protect(s, scope, additionalEntropy);
         }
     }
 }

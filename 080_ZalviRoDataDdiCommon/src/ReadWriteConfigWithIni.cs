@@ -1,5 +1,4 @@
 using System;
-using ZalviRo.Core.Common;
 using Environment = System.Environment;
 
 namespace ZalviRo.Data.Ddi.Common
