@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Environment;
+using ZalviRo.dordelix.Environment;
 using ZalviRo.Google.BigQuery.Client.Data.Ddi;
 using System.Configuration;
 using System.Reflection;

@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using ZalviRo.Google.BigQuery.Client.Data.Ddi;
 using ZalviRo.Google.BigQuery.Client.Upload;
 using System;

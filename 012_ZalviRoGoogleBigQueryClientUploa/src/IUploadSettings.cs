@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using System.Data;
-using Tools = ZalviRo.ggotools;
+using Tools = ZalviRo.dordelix;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 {

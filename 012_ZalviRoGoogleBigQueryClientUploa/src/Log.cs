@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Diagnostics;
+using ZalviRo.dordelix.Diagnostics;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 {

@@ -1,6 +1,5 @@
 using System;
 using ZalviRo.Google.BigQuery.Client.Data.Ddi;
-using ZalviRo.Data.Ddi.IDdi;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 {

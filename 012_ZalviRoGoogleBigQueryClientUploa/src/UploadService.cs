@@ -1,5 +1,5 @@
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Security.Principal;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Security.Principal;
 using ZalviRo.Google.BigQuery;
 using ZalviRo.Google.BigQuery.Client.Jobs;
 using ZalviRo.Google.BigQuery.Client.Jobs.Events;
@@ -7,7 +7,6 @@ using ZalviRo.Google.BigQuery.Client.Upload;
 using ZalviRo.Google.BigQuery.Events;
 using ZalviRo.Google.BigQuery.InfraStructure;
 using ZalviRo.Google.BigQuery.Schema;
-using ZalviRo.Google.BigQuery.Upload.WCF.Common.Service;
 using System;
 using System.Collections.Concurrent;
 using System.Collections.Generic;
@@ -319,7 +318,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
                     resp = new PingResponse();
                 }
                 resp.ClientUserName = ServiceSecurityContext.Current.WindowsIdentity.Name;
-                resp.ServiceThreadUserName = ZalviRo.ggotools.Security.Principal.Helper.GetCurrentUserName();
+                resp.ServiceThreadUserName = ZalviRo.dordelix.Security.Principal.Helper.GetCurrentUserName();
                 return resp;
             }
             catch (Exception ex)
@@ -570,7 +569,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
                         if (!String.IsNullOrEmpty(config.Certificate) && !String.IsNullOrEmpty(config.ServiceAccountEmail) && config.Password != null)
                         {
                             // Certificate:
-                            ZalviRo.ggotools.Misc.Helper.OutputDebugString(processName + ", UploadService: Using Certificate based Authorization.\n");
+                            ZalviRo.dordelix.Misc.Helper.OutputDebugString(processName + ", UploadService: Using Certificate based Authorization.\n");
                             bq = BQServiceProvider.GetBQService(config.ProjectId, config.Certificate, config.ServiceAccountEmail, config.Password);
                         }
                         else
@@ -598,7 +597,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
                             };
                             authorizationHelper = new AuthorizationHelperWithRefreshTokenManagement(authorizationHelper, config.DdiConfigurationName, null /* no Process Name qualifier */);
 
-                            ZalviRo.ggotools.Misc.Helper.OutputDebugString(processName + ", UploadService: Using Refresh Token ONLY based Authorization (no GUI displayed).\n");
+                            ZalviRo.dordelix.Misc.Helper.OutputDebugString(processName + ", UploadService: Using Refresh Token ONLY based Authorization (no GUI displayed).\n");
                             bq = BQServiceProvider.GetBQService(config.ProjectId,
                                                                 config.ClientId,
                                                                 config.ClientSecret,
@@ -614,8 +613,8 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
             }
             catch (Exception ex)
             {
-                ZalviRo.ggotools.Misc.Helper.OutputDebugString("ZalviRo.Google.BigQuery.Client.Upload.WCF.UploadService.getBigQuery() failed\n");
-                ZalviRo.ggotools.Misc.Helper.OutputDebugString(processName + ": " + ex.Message + "\n");
+                ZalviRo.dordelix.Misc.Helper.OutputDebugString("ZalviRo.Google.BigQuery.Client.Upload.WCF.UploadService.getBigQuery() failed\n");
+                ZalviRo.dordelix.Misc.Helper.OutputDebugString(processName + ": " + ex.Message + "\n");
                 throw;
             }
         }

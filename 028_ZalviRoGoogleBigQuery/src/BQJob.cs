@@ -48,7 +48,7 @@ namespace ZalviRo.Google.BigQuery
             var job = this.getJob();
             var schm = new JobsDataTable();
             schm.TableName = this.JobId;
-            var row = Misc.CreateJobsCatalogDataRow(schm, job);
+            var row = Schema.Misc.CreateJobsCatalogDataRow(schm, job);
             schm.Rows.Add(row);
             return schm;
         }

@@ -7,7 +7,7 @@ using System.IO.Compression;
 using Google.Apis.Bigquery.v2;
 using Google.Apis.Bigquery.v2.Data;
 using Google.Apis.Upload;
-using ZalviRo.ggotools.IO.Streams;
+using static ZalviRo.dordelix.IO.Streams;
 using ZalviRo.Google.BigQuery.Events;
 using ZalviRo.Google.BigQuery.InfraStructure;
 using ZalviRo.Google.BigQuery.Schema;
@@ -93,7 +93,7 @@ namespace ZalviRo.Google.BigQuery
             var tr = this.getTableReference(datasetOrCompleteTableId, table, projectId);
             var t = svc.Tables.Get(tr.ProjectId, tr.DatasetId, tr.TableId).Execute();
             
-            return Misc.BuildSchema(t, this.IdsHelpers, false);
+            return Schema.Misc.BuildSchema(t, this.IdsHelpers, false);
         }
 
         //

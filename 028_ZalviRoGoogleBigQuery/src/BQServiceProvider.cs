@@ -1,5 +1,5 @@
 using ZalviRo.Google.BigQuery.InfraStructure;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using System;
 using System.IO;
 using System.Reflection;

@@ -61,14 +61,14 @@ namespace ZalviRo.Google.BigQuery
                 this.provider = new AssertionFlowClient(GoogleAuthenticationServer.Description, cert)
                 {
                     ServiceAccountId = this.serviceAccountEmail,
-                    Scope = BigqueryService.Scopes.Bigquery.GetStringValue()
+                    Scope = BigqueryService.Scope.Bigquery
                 };
                 this.auth = new OAuth2Authenticator<AssertionFlowClient>(provider, AssertionFlowClient.GetState);
 
                 // Create the service.
                 this.bq = new BigqueryService(new BaseClientService.Initializer()
                 {
-                    Authenticator = auth,
+                    HttpClientInitializer = auth,
                     ApplicationName = ApplicationName,
                 });
                 // Long timeout so large uploads and slow calls are not cut off by the default HTTP

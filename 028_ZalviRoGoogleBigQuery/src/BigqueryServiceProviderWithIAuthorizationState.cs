@@ -3,7 +3,7 @@ using System.Security;
 using ZalviRo.Google.BigQuery.InfraStructure;
 using ZalviRo.Core;
 using ZalviRo.Core.Win32;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using ZalviRo.Core.Diagnostics;
 using System.Security.Principal;
 using Google.Apis.Util;
@@ -46,21 +46,21 @@ namespace ZalviRo.Google.BigQuery
 		{
 			if (ex == null && !forceLog)  { return; }
 
-			Kernel.OutputDebugString("ZalviRo Bigquery: " + msg + Environment.NewLine);
+			Kernel.OutputDebugString("ZalviRo Bigquery: " + msg + System.Environment.NewLine);
 
 			if (ex != null) {
 				Kernel.OutputDebugString(ex.GetType().FullName);
-				Kernel.OutputDebugString(ExceptionBase.GetMessage(true, ex, 10, true) + Environment.NewLine);
+				Kernel.OutputDebugString(ExceptionBase.GetMessage(true, ex, 10, true) + System.Environment.NewLine);
 
 				string STrace = ex.StackTrace;
 
 				if (String.IsNullOrEmpty (STrace)) {
-					Kernel.OutputDebugString ("no stack trace..." + Environment.NewLine);
+					Kernel.OutputDebugString ("no stack trace..." + System.Environment.NewLine);
 				} else {
-					Kernel.OutputDebugString (STrace + Environment.NewLine);
+					Kernel.OutputDebugString (STrace + System.Environment.NewLine);
 				}
 
-				Kernel.OutputDebugString(Environment.NewLine);
+				Kernel.OutputDebugString(System.Environment.NewLine);
 			}
 		}
 
@@ -103,7 +103,7 @@ namespace ZalviRo.Google.BigQuery
 
 				global::Google.Apis.Services.BaseClientService.Initializer initializer = new global::Google.Apis.Services.BaseClientService.Initializer();
 				bq = new global::Google.Apis.Bigquery.v2.BigqueryService(new global::Google.Apis.Services.BaseClientService.Initializer() {
-					Authenticator = auth,
+					HttpClientInitializer = auth,
 					ApplicationName = ApplicationName
 				});
 
@@ -148,7 +148,7 @@ namespace ZalviRo.Google.BigQuery
 		{
 			LogUser();
 
-			var state = new DotNetOpenAuth.OAuth2.AuthorizationState(new[] { global::Google.Apis.Util.Utilities.GetStringValue(global::Google.Apis.Bigquery.v2.BigqueryService.Scopes.Bigquery) });
+			var state = new DotNetOpenAuth.OAuth2.AuthorizationState(new[] { global::Google.Apis.Bigquery.v2.BigqueryService.Scope.Bigquery });
 			state.Callback = new Uri("urn:ietf:wg:oauth:2.0:oob");   // oob value is needed for installed application
 			var url = arg.RequestUserAuthorization(state);
 

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
 using System.IO;
-using ZalviRo.dordelix.IO.Streams;
+using static ZalviRo.dordelix.IO.Streams;
 using ZalviRo.Google.BigQuery.Events;
 using ZalviRo.Google.BigQuery.InfraStructure;
 using ZalviRo.Google.BigQuery.Schema;

@@ -1,7 +1,5 @@
 using System.Data.Common;
 using System.Runtime.CompilerServices;
-using ZalviRo.dordelix.Extensions;
-using ZalviRo.Google.BigQuery.GoogleHelpers;
 using ZalviRo.Google.BigQuery.Schema;
 using Google.Apis.Bigquery.v2;
 using Google.Apis.Bigquery.v2.Data;

@@ -2,7 +2,6 @@ using System;
 using System.Security;
 using System.Security.Cryptography.X509Certificates;
 using ZalviRo.Google.BigQuery.InfraStructure;
-using ZalviRo.Google.BigQuery.String256;
 using Google.Apis.Authentication.OAuth2;
 using Google.Apis.Bigquery.v2;
 using Google.Apis.Services;

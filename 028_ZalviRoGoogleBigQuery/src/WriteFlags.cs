@@ -18,7 +18,11 @@ namespace ZalviRo.Google.BigQuery
         // DROP_TABLE : drops a table(using this enum avoids the existence of a table that must be checked for)
         // Note that this enum is special in the sense that it does not correspond at all to a BigQuery write flag.
         // Instead, an actual DROP TABLE execution is performed.
-        Drop
-
+        Drop,
+        // The names the upload engine (054) and the upload service (012) give to Append: WRITE_APPEND,
+        // which does not ask the target to be empty.
+        NoIfEmpty = Append,
+        WriteDisposition_WRITE_APPEND = Append,
+        WRITE_APPEND = Append
     }
 }

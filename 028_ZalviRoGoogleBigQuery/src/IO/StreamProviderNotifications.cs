@@ -6,6 +6,10 @@ namespace ZalviRo.Google.BigQuery.IO
         /// <summary>
         /// Sent when a new numbered part of a stream begins.
         /// </summary>
-        StreamPartNumber
+        StreamPartNumber,
+        /// <summary>
+        /// Sent with the size of a part's first chunk, once it is read.
+        /// </summary>
+        FirstChunkNonEmpty
     }
 }

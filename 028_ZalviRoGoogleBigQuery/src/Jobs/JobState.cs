@@ -4,6 +4,7 @@ namespace ZalviRo.Google.BigQuery.Jobs
     {
         // A job that is done has two possible completion reasons: either the result rows were read successfully in their entirety, or an error ocurred 
         Null = 0,
+        Zero = Null,
         // other server states
         Unknown = 1,
         Pending = 2,
@@ -13,6 +14,8 @@ namespace ZalviRo.Google.BigQuery.Jobs
         /// </summary>
         Done = 4,
         // our derived state
-        Completed = 5
+        Completed = 5,
+        // a job that ended with an error
+        Failed = 6
     }
 }

@@ -6,7 +6,7 @@ using System.Data;
 using System.Data.Common;
 
 using G2data = Google.Apis.Bigquery.v2.Data;
-using L2misc = ZalviRo.ggotools.Misc;
+using L2misc = ZalviRo.dordelix.Misc;
 using ZalviRo.Google.BigQuery.InfraStructure.PageTokens;
 
 namespace ZalviRo.Google.BigQuery.Schema

@@ -12,6 +12,10 @@ namespace ZalviRo.dordelix.Strings
         IgnoreInterned = 0,
         ThrowIfInterned = 1,
         AllowInterned = 2,
+        /// <summary>
+        /// The characters may be overwritten with any character (Wipe writes NUL).
+        /// </summary>
+        SetAnyCharacter = 4,
     }
 
 }

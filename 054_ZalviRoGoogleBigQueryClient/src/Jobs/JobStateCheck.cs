@@ -1,5 +1,4 @@
 using System;
-using ZalviRo.dordelix.Exceptions;
 using ZalviRo.Google.BigQuery.Client.Jobs.Events;
 using ZalviRo.Google.BigQuery.Jobs;
 using ZalviRo.Google.BigQuery.Schema;
@@ -43,10 +42,10 @@ namespace ZalviRo.Google.BigQuery.Client.Jobs {
       string strError = null;
       // IsJobCompleted overrides the parsed state. A non-null error string turns the row's errors
       // into Exception.
-      if (BigQuery.Jobs.Misc.IsJobCompleted(jobsRow, ref strError)) {
+      if (BigQuery.Jobs.Misc.IsJobCompleted(jobsRow, out strError)) {
         lastState = JobState.Completed;
 
-        if (strError != null && !Data.Helper.IsNullOrDBNull(strError)) {
+        if (strError != null && !ZalviRo.Data.Helper.IsNullOrDBNull(strError)) {
 #pragma warning disable 252
           var jobErrors = jobsRow[BigQuery.Schema.Misc.JobErrorsColumnName] as JobErrors;
 #pragma warning restore 252

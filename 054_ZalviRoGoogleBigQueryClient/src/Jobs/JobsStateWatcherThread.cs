@@ -4,7 +4,6 @@ using System.Security.Authentication.ExtendedProtection;
 using System.Threading;
 using ZalviRo.Core.Collections.Generic;
 using ZalviRo.Core.Win32;
-using ZalviRo.dordelix.Exceptions;
 using ZalviRo.Google.BigQuery.Client.Jobs.Events;
 using ZalviRo.Google.BigQuery.Jobs;
 

@@ -5,6 +5,8 @@ namespace ZalviRo.Google.BigQuery.Client.Upload {
   /// </summary>
   public enum FieldsCompatibility {
     Compatible,
+    // no incompatibility
+    None = Compatible,
     FieldsCountMismatch,
     FieldTypeMismatch,
     NotCompatible,

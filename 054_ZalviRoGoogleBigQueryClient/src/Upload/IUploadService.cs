@@ -4,7 +4,7 @@ using ZalviRo.Google.BigQuery.Client.Jobs;
 using ZalviRo.Google.BigQuery.Client.Upload.Events;
 using ZalviRo.Google.BigQuery.Client.Upload.Files;
 using ZalviRo.Google.BigQuery.Client.Upload.Schedule;
-using ZalviRo.dordelix.IO.Streams;
+using static ZalviRo.dordelix.IO.Streams;
 using Google.Apis.Bigquery.v2.Data;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload {

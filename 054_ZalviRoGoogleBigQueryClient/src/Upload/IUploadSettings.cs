@@ -1,4 +1,4 @@
-using ZalviRo.dordelix.IO.Streams;
+using static ZalviRo.dordelix.IO.Streams;
 using System;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload {

@@ -1,4 +1,3 @@
-using ZalviRo.Google.BigQuery.Client.Upload.Settings;
 using System.Collections.Generic;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload

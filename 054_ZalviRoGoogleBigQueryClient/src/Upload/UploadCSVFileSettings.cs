@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.IO.Streams;
+using static ZalviRo.dordelix.IO.Streams;
 using ZalviRo.Google.BigQuery.Client.Upload.Events;
 using ZalviRo.Google.BigQuery.IO;
 using ZalviRo.Google.BigQuery.Schema;
@@ -38,7 +38,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
             this.FileManager = new ManageFile(afterUploadManagementMode);
             // The project id is checked against the service's own project, and the resolved ids
             // feed the generated file name below.
-            var tableRef = InfraStructure.Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, UploadService.BQService.ProjectId, checkProjectId: true);
+            var tableRef = BigQuery.InfraStructure.Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, UploadService.BQService.ProjectId, checkProjectId: true);
             this.ProjectId = tableRef.ProjectId;
             this.DataSetId = tableRef.DatasetId;
             this.Table = tableRef.TableId;
@@ -237,7 +237,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
             {
                 // Generated names look like project.dataset.table.2024_01_31_13_05_09_<guid>.csv
                 // under the service base path; the GUID keeps names unique within the same second.
-                var fn = InfraStructure.Ids.BigqueryIdToFileSystemId(this.ProjectId) + "." + InfraStructure.Ids.BigqueryIdToFileSystemId(DataSetId) + "." + InfraStructure.Ids.BigqueryIdToFileSystemId(Table) + ".";
+                var fn = BigQuery.InfraStructure.Ids.BigqueryIdToFileSystemId(this.ProjectId) + "." + BigQuery.InfraStructure.Ids.BigqueryIdToFileSystemId(DataSetId) + "." + BigQuery.InfraStructure.Ids.BigqueryIdToFileSystemId(Table) + ".";
                 var dt = DateTime.Now;
                 fn += dt.Year.ToString("0000") + "_" + dt.Month.ToString("00") + "_" + dt.Day.ToString("00") + "_" +
                     dt.Hour.ToString("00") + "_" + dt.Minute.ToString("00") + "_" + dt.Second.ToString("00") + "_" + Guid.NewGuid().ToString() + ".csv";

@@ -6,12 +6,12 @@ using ZalviRo.Google.BigQuery;
 using Google.Apis.Bigquery.v2;
 using Google.Apis.Bigquery.v2.Data;
 using ZalviRo.Google.BigQuery.InfraStructure;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using ZalviRo.Google.BigQuery.Schema;
 using System.Data;
 using System.Data.Common;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.IO.Streams;
+using ZalviRo.dordelix.Misc;
+using static ZalviRo.dordelix.IO.Streams;
 using ZalviRo.Core.Win32;
 using ZalviRo.Google.BigQuery.Client.Upload.Files;
 using ZalviRo.Google.BigQuery.Client.Upload.QUAVEVIO;
@@ -372,7 +372,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
          {
             // Se obtiene el tableId restringido.
             var tref = datasetOrCompleteTableId == null ? new TableReference() : 
-               Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, BQService.ProjectId);
+               BigQuery.InfraStructure.Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, BQService.ProjectId);
 
             var tableReferenceWithSettingsLists = GetPendingUploads();
             var lstListOfUploadSettingsToProcess = new List<IList<IUploadSettings>>();
@@ -568,7 +568,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
          }
          else
          {
-            tref = Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, BQService.ProjectId);
+            tref = BigQuery.InfraStructure.Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, BQService.ProjectId);
          }
          var lst = new List<ITableReferenceWithSettingsList>();
          lock (this)

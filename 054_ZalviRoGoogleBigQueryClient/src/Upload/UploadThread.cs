@@ -1,5 +1,5 @@
-using ZalviRo.ggotools.IO.Streams;
-using ZalviRo.ggotools.Misc;
+using static ZalviRo.dordelix.IO.Streams;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Google.BigQuery.Schema;
 using System;
 using System.Collections.Generic;
@@ -15,7 +15,7 @@ using ZalviRo.Google.BigQuery.Client.Upload.QUAVEVIO;
 using ZalviRo.Google.BigQuery.Client.Upload.Events;
 using ZalviRo.Google.BigQuery.Client.Upload.Schedule;
 using System.Collections.Concurrent;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload
 {

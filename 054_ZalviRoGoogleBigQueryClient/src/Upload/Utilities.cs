@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using System;
 using System.Collections.Generic;
 using System.Data;

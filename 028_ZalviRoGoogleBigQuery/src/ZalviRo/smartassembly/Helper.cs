@@ -1,5 +1,5 @@
 using System;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using System.Reflection;
 
 namespace ZalviRo.smartassembly

@@ -72,15 +72,15 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.Files
 
         private string getFileName(string datasetOrCompleteTableId, string table, string projectId)
         {
-            var tableReference = Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, null, true);
+            var tableReference = BigQuery.InfraStructure.Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, null, true);
             // The project id is required because it forms the first part of the file name.
             if (tableReference.ProjectId == null)
             {
                 throw new ArgumentNullException("ProjectId is not specified.");
             }
-            string fileName = Ids.BigqueryIdToFileSystemId(tableReference.ProjectId) + "." 
-                + Ids.BigqueryIdToFileSystemId(tableReference.DatasetId) + "." + 
-                Ids.BigqueryIdToFileSystemId(tableReference.TableId) + CSVFileDescription.DescriptionFileExtensionMarker;
+            string fileName = BigQuery.InfraStructure.Ids.BigqueryIdToFileSystemId(tableReference.ProjectId) + "." 
+                + BigQuery.InfraStructure.Ids.BigqueryIdToFileSystemId(tableReference.DatasetId) + "." + 
+                BigQuery.InfraStructure.Ids.BigqueryIdToFileSystemId(tableReference.TableId) + CSVFileDescription.DescriptionFileExtensionMarker;
             return Path.Combine(filesPath, fileName);
         }
     }

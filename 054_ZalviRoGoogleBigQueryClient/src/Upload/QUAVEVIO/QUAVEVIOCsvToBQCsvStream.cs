@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.IO.Streams;
+using static ZalviRo.dordelix.IO.Streams;
 using Microsoft.VisualBasic.FileIO;
 using System;
 using System.Collections.Generic;

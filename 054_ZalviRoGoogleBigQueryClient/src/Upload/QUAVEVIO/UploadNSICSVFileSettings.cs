@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.IO.Streams;
+using static ZalviRo.dordelix.IO.Streams;
 using ZalviRo.Google.BigQuery.IO;
 using System;
 using System.IO;

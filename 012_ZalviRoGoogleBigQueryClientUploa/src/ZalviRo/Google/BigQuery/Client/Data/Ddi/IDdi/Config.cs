@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -10,7 +10,7 @@ using System.Security;
 using System.Security.Cryptography;
 using System.Security.Principal;
 using System.Text;
-using Tools = ZalviRo.ggotools;
+using Tools = ZalviRo.dordelix;
 
 namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi
 {

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ggo = ZalviRo.ggotools;
+using ggo = ZalviRo.dordelix;
 
 namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi
 {
