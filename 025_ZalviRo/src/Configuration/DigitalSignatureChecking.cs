@@ -67,7 +67,7 @@ namespace ZalviRo.Configuration
         /// </summary>
         static DigitalSignatureChecking()
         {
-            RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DataSet\General\Configuration", false);
+            RegistryKey key = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DataSet\General\Configuration", false);
             if (key != null) {
                 try
                 {

@@ -51,7 +51,7 @@ namespace ZalviRo.QUAVEVIO.Agents.Error.Configuration
                     // A missing registry key makes OpenSubKey return null, and the resulting
                     // exception is swallowed below. A value that is not a string fails the cast
                     // and is swallowed too.
-                    sStorage = (string)Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\GalbeZo\MC\Agents\Error").GetValue("storagePath");
+                    sStorage = (string)global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\GalbeZo\MC\Agents\Error").GetValue("storagePath");
                 }
                 catch
                 { 
