@@ -19,7 +19,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 		private string clientId;
 		private SecureString clientSecret;
 		private bool disableRefreshToken;
-		private IDdi.Config ddiConfig;
+		private Data.Ddi.IDdi.Config ddiConfig;
 
 		/// <summary>
 		/// Builds the parameters from the config section, clamping intervals and letting a
@@ -64,7 +64,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 			// client id, secret and refresh flag.
 			if (!string.IsNullOrEmpty(section.DdiConfig))
 			{
-				IDdi.Config ddiConfig = new IDdi.Config(section.DdiConfig);
+				Data.Ddi.IDdi.Config ddiConfig = new Data.Ddi.IDdi.Config(section.DdiConfig);
 				projectId = ddiConfig.ProjectId;
 				serviceAccountEmail = ddiConfig.DefaultEmail;
 				certificate = ddiConfig.CertificateFilePath;
@@ -103,7 +103,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
         {
             get
             {
-				IDdi.Config cfg = this.getDdiConfig();
+				Data.Ddi.IDdi.Config cfg = this.getDdiConfig();
 				if (cfg != null)
 					return cfg.ProjectId;
                 return this.projectId;
@@ -115,7 +115,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
         {
             get
             {
-				IDdi.Config cfg = this.getDdiConfig();
+				Data.Ddi.IDdi.Config cfg = this.getDdiConfig();
 				if (cfg != null)
 					return cfg.DefaultEmail;
 				return this.serviceAccountEmail;
@@ -127,7 +127,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
         {
             get
             {
-				IDdi.Config cfg = this.getDdiConfig();
+				Data.Ddi.IDdi.Config cfg = this.getDdiConfig();
 				if (cfg != null)
 					return cfg.CertificateFilePath;
 				return this.certificate;
@@ -139,7 +139,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 		{
 			get
 			{
-				IDdi.Config cfg = this.getDdiConfig();
+				Data.Ddi.IDdi.Config cfg = this.getDdiConfig();
 				if (cfg != null)
 					return cfg.DefaultPass;
 				return this.password;
@@ -157,7 +157,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 		{
 			get
 			{
-				IDdi.Config cfg = this.getDdiConfig();
+				Data.Ddi.IDdi.Config cfg = this.getDdiConfig();
 				if (cfg != null)
 					return cfg.ClientId;
 				return this.clientId;
@@ -169,7 +169,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 		{
 			get
 			{
-				IDdi.Config cfg = this.getDdiConfig();
+				Data.Ddi.IDdi.Config cfg = this.getDdiConfig();
 				if (cfg != null)
 					return cfg.ClientSecret;
 				return this.clientSecret;
@@ -198,14 +198,14 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 		/// Returns the cached config if one is held; otherwise a new config is built on every call
 		/// while a name is set, and null when none is.
 		/// </summary>
-		private IDdi.Config getDdiConfig()
+		private Data.Ddi.IDdi.Config getDdiConfig()
 		{
 			if (this.ddiConfig != null)
 				return this.ddiConfig;
 
 			if (string.IsNullOrEmpty(this.DdiConfigurationName))
 				return null;
-			return new IDdi.Config(this.DdiConfigurationName);
+			return new Data.Ddi.IDdi.Config(this.DdiConfigurationName);
 		}
     }
 }

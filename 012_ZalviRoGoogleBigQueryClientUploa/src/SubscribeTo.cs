@@ -7,6 +7,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
     public enum SubscribeTo
     {
         Zero = 0,
+        // the names the clients (030, 004) and UploadService give to Zero and All
+        None = Zero,
+        Nothing = Zero,
 
         FileUploadStateChanged = 0x1,
 
@@ -24,6 +27,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 
         InternalUploadStarting = 0x400,
 
-        All = int.MaxValue
+        All = int.MaxValue,
+        Everything = All
     }
 }

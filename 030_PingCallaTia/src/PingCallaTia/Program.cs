@@ -1,5 +1,5 @@
 using System;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using ZalviRo.Google.BigQuery.Client.Upload.WCF;
 using ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop;
 

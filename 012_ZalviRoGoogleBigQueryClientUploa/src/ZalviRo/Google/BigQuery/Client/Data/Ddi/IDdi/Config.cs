@@ -17,7 +17,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi
     /// <summary>
     /// Reads and writes the BigQuery driver settings of a configuration in ddibigquery.ini.
     /// </summary>
-    public class Config : ZalviRo.Data.Ddi.IDdi.Config<ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni>, DVWeb.Google.BigQuery.Interfaces.IDdiBQConfigHelper
+    public class Config : ZalviRo.Data.Ddi.IDdi.Config<ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni>, global::ZalviRo.DVWeb.Google.BigQuery.Interfaces.IDdiBQConfigHelper
     {
         private const string defaultGuiEnabledProcesses = "simplqry.exe,d7vision.exe,secure.exe,config.exe";
 
@@ -135,17 +135,17 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi
 
             var ini = new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni(INI);
 
-            this.DisplayCertificateTabInConfig = ini.GetProfileInt(configurationName, "DisplayCertificateTabInConfig", defaultValue: 0) != 0;
+            this.DisplayCertificateTabInConfig = ini.GetProfileInt(configurationName, "DisplayCertificateTabInConfig", 0) != 0;
             this.ProjectId = ini.GetProfileString(configurationName, "ProjectId", string.Empty).Trim();
-            this.AlwaysGetTableDetails = ini.GetProfileInt(configurationName, "AlwaysGetTableDetails", defaultValue: 0) != 0;
-            UseUserAndPasswordAsProjectIdAndRefreshToken = ini.GetProfileInt(configurationName, "UseUserAndPasswordAsProjectIdAndRefreshToken", defaultValue: 1) != 0;
-            this.UseDefaultWebBrowserForGuiAuthorization = ini.GetProfileInt(configurationName, "GuiUseIE", defaultValue: 0) == 0;
+            this.AlwaysGetTableDetails = ini.GetProfileInt(configurationName, "AlwaysGetTableDetails", 0) != 0;
+            UseUserAndPasswordAsProjectIdAndRefreshToken = ini.GetProfileInt(configurationName, "UseUserAndPasswordAsProjectIdAndRefreshToken", 1) != 0;
+            this.UseDefaultWebBrowserForGuiAuthorization = ini.GetProfileInt(configurationName, "GuiUseIE", 0) == 0;
             this.CertificateFilePath = ini.GetProfileString(configurationName, "CertificateFilePath", string.Empty).Trim();
             this.DefaultEmail = ini.GetProfileString(configurationName, "DefaultEmail", string.Empty).Trim();
             this.DefaultPass = this.readCryptedString(ini, configurationName, "DefaultPass", defaultClearTextValue: "");
             this.ClientId = ini.GetProfileString(configurationName, "ClientId", "YOUR_CLIENT_ID.apps.googleusercontent.com").Trim();
             this.ClientSecret = this.readCryptedString(ini, configurationName, "ClientSecret", defaultClearTextValue: "YOUR_CLIENT_SECRET");
-            this.DisableRefreshToken = ini.GetProfileInt(configurationName, "DisableRefreshToken", defaultValue: 0) != 0;
+            this.DisableRefreshToken = ini.GetProfileInt(configurationName, "DisableRefreshToken", 0) != 0;
             this.GuiEnabledProcesses = this.getList(ini, configurationName, "EnableGUIForProcesses", makeLower: true, defaultValue: defaultGuiEnabledProcesses);
 
             var executableFileName = GetExecutableFileName().ToLower();

@@ -59,6 +59,17 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop {
                     pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
                     var pipeEndpointAddress = new EndpointAddress("net.pipe://localhost/CallaTia" + (String.IsNullOrEmpty(pipeString) ? String.Empty : "_" + pipeString)); 
                     var context = new InstanceContext(this);
+                    // appSettings NetTcpAddress (e.g. net.tcp://127.0.0.1:23456) picks net.tcp, which
+                    // the service offers where named pipes can't be hosted (Mono).
+                    string tcpAddress = System.Configuration.ConfigurationManager.AppSettings["NetTcpAddress"];
+                    if (!String.IsNullOrEmpty(tcpAddress)) {
+                        var tcpBinding = new NetTcpBinding(SecurityMode.None);
+                        tcpBinding.ReceiveTimeout = pipeBinding.ReceiveTimeout;
+                        tcpBinding.SendTimeout = pipeBinding.SendTimeout;
+                        tcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
+                        pipeFactory = new DuplexChannelFactory<IUploadService>(context, tcpBinding, new EndpointAddress(tcpAddress));
+                    }
+                    else
                     pipeFactory = new DuplexChannelFactory<IUploadService>(context, pipeBinding, pipeEndpointAddress);
                     Proxy = pipeFactory.CreateChannel();
                 }
