@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Collections;
 
 namespace ZalviRo.D7Sql
 {

@@ -61,7 +61,7 @@ namespace ZalviRo.D7Sql
                 // bare column returns null or throws.
                 if (1 < cell.GetSubCells()[0].GetSubCells().Count)
                 {
-                    string thecolumnprefix = Helper.RemoveDelimitersFromPath(cell.clSQLColumnPath_GetPrefix(), '.', '"');
+                    string thecolumnprefix = ZalviRo.Data.Helper.RemoveDelimitersFromPath(cell.clSQLColumnPath_GetPrefix(), '.', '"');
                     // aliased ?
                     string wheretolook_level = this.CurrentLevelAsString;
                     while (MapLevel2FromTables.ContainsKey(wheretolook_level))
@@ -70,7 +70,7 @@ namespace ZalviRo.D7Sql
                         {
                             // Matches on alias text only, with delimiters removed on both sides;
                             // the first match in FROM order wins.
-                            if(Helper.RemoveDelimitersFromPath(alias.Alias, '.', '"') == thecolumnprefix)
+                            if(ZalviRo.Data.Helper.RemoveDelimitersFromPath(alias.Alias, '.', '"') == thecolumnprefix)
                             {
                                 // found it
                                 return alias;

@@ -1,4 +1,4 @@
-using ZalviRo.ggotools;
+using ZalviRo.dordelix;
 using System;
 
 namespace ZalviRo.D7Sql.Arguments

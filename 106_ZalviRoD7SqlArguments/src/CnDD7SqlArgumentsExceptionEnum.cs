@@ -1,6 +1,3 @@
-using GGO.Tools;
-using GGO.Tools.Debugging;
-using GGO.Tools.ExtensionMethods;
 
 namespace ZalviRo.D7Sql.Arguments
 {

@@ -1,8 +1,6 @@
 using ZalviRo.D7Sql.Arguments.Paths;
 using ZalviRo.SqlCells;
-using ZalviRo.SqlCells.Instruction;
 using ZalviRo.SqlCells.Wrapper;
-using SqlCellsAccess.D7SQL;
 using System;
 using System.Text.RegularExpressions;
 

@@ -90,13 +90,14 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Export
                         tablesFieldsAndCriterias);
             MapLevelTree2PathMaps m = (MapLevelTree2PathMaps) extra;
             // Timestamp to the millisecond plus thread id keeps staged table names distinct
-            // between levels and concurrent runs, e.g. "id_2024_01_31_13_05_09_123_42_T" followed
-            // by "1".
-            String postFix = DateTime.Now.ToString("\\i\\d_yyyy_MM_dd_HH_mm_ss_fff_") + System.AppDomain.GetCurrentThreadId().ToString() + "_T";
+            // between concurrent runs, the level between levels exported in the same millisecond,
+            // e.g. "id_2024_01_31_13_05_09_123_42_1_2_T" followed by "1".
+            String postFix = DateTime.Now.ToString("\\i\\d_yyyy_MM_dd_HH_mm_ss_fff_") + System.AppDomain.GetCurrentThreadId().ToString() + "_" + levelInSql.Replace(',', '_') + "_T";
 
             DbConnection cnx = executorHelper.GetConnection();
             
-            RenameTablesAndExportToDatabase r2s = new RenameTablesAndExportToDatabase(cnx,executorHelper.GetPathPrefixForExportedTable(),false);
+            // Bulk copy is SQL Server's; any other staging database gets plain inserts.
+            RenameTablesAndExportToDatabase r2s = new RenameTablesAndExportToDatabase(cnx,executorHelper.GetPathPrefixForExportedTable(),!(cnx is System.Data.SqlClient.SqlConnection));
 
             r2s.TablesTableName = postFix+"<tables>";
             r2s.Prefix = postFix;
@@ -230,7 +231,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Export
             TablesTableName= "<TABLES>";
             NeededTables = null;
             Prefix = "T";
-            OptionForTablesTable = ExportToSqlTemplateBase<IDbConnection, IDbCommand>.Options.TABLE_CREATE_THEN_INSERT;
+            OptionForTablesTable = ExportToSqlTemplateBase<IDbConnection, IDbCommand>.Options.Default;
             StartIndex = 1;
 
         }
@@ -371,7 +372,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Export
 
             }
 
-            exportToDatabase(ds2, ExportToSqlTemplateBase<IDbConnection, IDbCommand>.Options.TABLE_CREATE_THEN_INSERT);
+            exportToDatabase(ds2, ExportToSqlTemplateBase<IDbConnection, IDbCommand>.Options.Default);
             // Rows come from mapDatabaseName2RealName, which also holds the mappings of
             // already-existing tables, not just exported ones.
             if ((ds2.Readers.Count > 0 || SendTablesTableEvenIfNothingWasExported) && !tableNameOfTableNameTableIsDummy)
@@ -382,7 +383,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Export
                 DataReaderSet ds3 = new DataReaderSet();
                 foreach (KeyValuePair<string, string> p in mapDatabaseName2RealName)
                     tableNameTable.Rows.Add(new object[] { p.Key, p.Value });
-                DataReader drTableNameTable = new DataTableDataReader(tableNameTable);
+                IReusableDataReader drTableNameTable = new ZalviRo.Data.Reader.Reusable.DataTableDataReader(tableNameTable);
                 ds3.Readers.Add(drTableNameTable);
                 tempTablesHolderAndCleaner.Add( tableNameTable.TableName);
 

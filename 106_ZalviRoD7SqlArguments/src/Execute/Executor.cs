@@ -88,7 +88,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute
 			if (reader is DataReaderBase)
 				{
 				DataReaderBase dataReaderBase = (DataReaderBase)reader;
-				ZalviRo.ggotools.Collections.MergeDictionaries.Merge<String, String>(mapSelectedFieldToActualFieldName, dataReaderBase.MapSelectedFieldToActualFieldName);
+				ZalviRo.dordelix.Collections.MergeDictionaries.Merge<String, String>(mapSelectedFieldToActualFieldName, dataReaderBase.MapSelectedFieldToActualFieldName);
 				return;
 				}
 			// Positional mapping: the i-th selected field maps to the i-th reader column. For

@@ -1,7 +1,5 @@
 using ZalviRo.Data.Reader.Reusable;
 using ZalviRo.D7Sql.Arguments.Parameters;
-using ZalviRo.D7Sql.Interfaces.Common;
-using ZalviRo.D7Sql.Interfaces.Execute;
 
 namespace ZalviRo.D7Sql.Arguments.Execute
 {
@@ -38,7 +36,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute
    /// <summary>
    /// Keyed by level in the SQL; the overload takes an existing entry to merge or default from.
    /// </summary>
-   public interface IMapLevelInSqlToTablesFieldsAndCriterias : System.Collections.Generic.IDictionary<string, ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias>
+   public interface IMapLevelInSqlToTablesFieldsAndCriterias : System.Collections.Generic.IDictionary<string, TablesFieldsAndCriterias>
    {
       TablesFieldsAndCriterias GetTablesFieldsAndCriterias(string levelInSQl, ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias tablesFieldsAndCriterias);
    }

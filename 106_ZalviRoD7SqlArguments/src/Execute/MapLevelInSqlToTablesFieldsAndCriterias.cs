@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using ZalviRo.D7Sql.Arguments.Parameters.Helper.ManageResult;
 
 namespace ZalviRo.D7Sql.Arguments.Execute
 	{

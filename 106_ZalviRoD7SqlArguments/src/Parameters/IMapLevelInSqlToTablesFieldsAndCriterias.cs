@@ -1,8 +1,5 @@
 using System.Collections;
 using System.Collections.Generic;
-using GGO.Tools;
-using GGO.Tools.ExtensionMethods;
-using GGO.Tools.Serialization;
 
 namespace ZalviRo.D7Sql.Arguments.Parameters
 {

@@ -1,9 +1,7 @@
 using ZalviRo.D7Sql.Arguments.Values;
 using ZalviRo.Data;
 using ZalviRo.SqlCells;
-using ZalviRo.SqlCells.Instruction;
 using ZalviRo.SqlCells.Wrapper;
-using SqlCellsAccess.D7SQL;
 
 namespace ZalviRo.D7Sql.Arguments.Parameters
 {

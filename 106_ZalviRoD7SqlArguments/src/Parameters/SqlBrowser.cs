@@ -1,6 +1,5 @@
 using System;
 using ZalviRo.D7Sql;
-using ZalviRo.D7Sql.Utils;
 using ZalviRo.SqlCells;
 using ZalviRo.SqlCells.Wrapper;
 

@@ -1,5 +1,4 @@
 using ZalviRo.D7Sql;
-using ZalviRo.D7Sql.Utils;
 using ZalviRo.SqlCells;
 using ZalviRo.SqlCells.Wrapper;
 

@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using ZalviRo.D7Sql;
-using ZalviRo.D7Sql.Utils;
 using ZalviRo.SqlCells;
 using ZalviRo.SqlCells.Wrapper;
 

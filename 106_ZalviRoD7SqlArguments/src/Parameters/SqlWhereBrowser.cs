@@ -1,7 +1,7 @@
 using ZalviRo.D7Sql.Arguments.Values;
-using ZalviRo.ggotools.Collections;
-using ZalviRo.ggotools.Globalization;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Collections;
+using ZalviRo.dordelix.Globalization;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.SqlCells;
 using ZalviRo.SqlCells.Wrapper;
 using System;
@@ -26,7 +26,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
         StoreArrayValuesForParameters storeArrayValuesForParameters;
         StoreRangesForParameters storeRangesForParameters;
 
-        public SqlWhereBrowser()
+        public SqlWhereBrowser(IArgumentsHelper argumentHlp) : base(argumentHlp)
         {
         }
 
@@ -694,7 +694,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
                         // left as written.
                         if (valueLow is IComparable && ((IComparable)valueLow).CompareTo(valueHigh) > 0)
                         {
-                            Helper.Swap<object>(ref valueLow, ref valueHigh);
+                            ZalviRo.dordelix.Misc.Helper.Swap<object>(ref valueLow, ref valueHigh);
                         }
                     }
 
@@ -719,11 +719,11 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
             return cell;
         }
 
-        public static SqlBrowser CreateNewBrowser(LevelTreeNode levelTreeNode, SqlBrowserEnv env) { return new SqlWhereBrowser(); }
+        public static SqlWhereBrowser CreateNewBrowser(LevelTreeNode levelTreeNode, SqlBrowserEnv env) { return new SqlWhereBrowser(env.ArgumentHlp); }
 
         internal SqlBrowser internalCreateNewBrowser(LevelTreeNode levelTreeNode, SqlBrowserEnv env)
         {
-            SqlWhereBrowser ret = new SqlWhereBrowser();
+            SqlWhereBrowser ret = new SqlWhereBrowser(argumentHlp);
             // Children share the parent's stores so that values gathered in nested AND/OR branches
             // go into one collection per top-level Browse call.
             ret.storeArrayValuesForParameters = this.storeArrayValuesForParameters;
@@ -745,8 +745,8 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
             ret.CurrentFieldsAndCriterias = theTable;
             return ret;
         }
-        protected override SqlBrowser createNewBrowser(LevelTreeNode levelTreeNode, SqlBrowserEnv env) { return SqlWhereBrowser.CreateNewBrowser(levelTreeNode, env); }
-        protected override SqlBrowserEnv createNewEnv(LevelTreeNode levelTreeNode, SqlBrowserEnv env) { return CreateNewEnv(levelTreeNode, env); }
+        protected override ZalviRo.D7Sql.SqlBrowser createNewBrowser(LevelTreeNode levelTreeNode, ZalviRo.D7Sql.SqlBrowserEnv env) { return SqlWhereBrowser.CreateNewBrowser(levelTreeNode, (SqlBrowserEnv)env); }
+        protected override ZalviRo.D7Sql.SqlBrowserEnv createNewEnv(LevelTreeNode levelTreeNode, ZalviRo.D7Sql.SqlBrowserEnv env) { return CreateNewEnv(levelTreeNode, (SqlBrowserEnv)env); }
 
         /// <summary>
         /// This hides the base Browse instead of overriding it, so only calls made through a

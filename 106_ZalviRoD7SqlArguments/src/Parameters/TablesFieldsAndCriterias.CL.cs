@@ -15,7 +15,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
     /// equalities. ReworkData groups them by table. Lists that share a prefix must stay
     /// index-aligned.
     /// </summary>
-    public class TablesFieldsAndCriterias : IDisposable
+    public partial class TablesFieldsAndCriterias : IDisposable
     {
 
         public TablesFieldsAndCriterias()
@@ -184,7 +184,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
                 OneTableData tableData = getOneTableDataForAlias(argumentHlp, alias, bThrow);
                 if (tableData != null)
                 {
-                    string fieldname = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(SelectedFields[i]);
+                    string fieldname = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(SelectedFields[i], '"');
                     // The key uses the name with delimiters removed, so a delimited and a plain
                     // spelling of one column count once. For example, alias "t" and field "x" give
                     // "t_x".
@@ -245,7 +245,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
 
             for (int i = 0; i < tableData.LeftFieldEqualPredicat.Count; i++)
             {
-                string key = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(tableData.LeftFieldEqualPredicat[i]);
+                string key = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(tableData.LeftFieldEqualPredicat[i], '"');
                 IValue value = tableData.RightFieldEqualPredicat[i];
                 if (map.ContainsKey(key))
                 {

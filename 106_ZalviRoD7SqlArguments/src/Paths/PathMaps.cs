@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZalviRo.ggotools;
+using ZalviRo.dordelix;
 
 namespace ZalviRo.D7Sql.Arguments.Paths
 {
@@ -20,10 +20,10 @@ namespace ZalviRo.D7Sql.Arguments.Paths
         /// </summary>
         public void Merge(PathMaps PM)
         {
-            Collections.MergeDictionaries.Merge(mapDatabaseName2RealName, PM.mapDatabaseName2RealName);
-            Collections.MergeDictionaries.Merge(mapRealName2DatabaseName, PM.mapRealName2DatabaseName);
-            Collections.MergeDictionaries.Merge(mapColRealName2ColDatabaseName, PM.mapColRealName2ColDatabaseName);
-            Collections.MergeDictionaries.Merge(mapRealName2DatabasePath, PM.mapRealName2DatabasePath);
+            ZalviRo.dordelix.Collections.MergeDictionaries.Merge(mapDatabaseName2RealName, PM.mapDatabaseName2RealName);
+            ZalviRo.dordelix.Collections.MergeDictionaries.Merge(mapRealName2DatabaseName, PM.mapRealName2DatabaseName);
+            ZalviRo.dordelix.Collections.MergeDictionaries.Merge(mapColRealName2ColDatabaseName, PM.mapColRealName2ColDatabaseName);
+            ZalviRo.dordelix.Collections.MergeDictionaries.Merge(mapRealName2DatabasePath, PM.mapRealName2DatabasePath);
         }
 
         /// <summary>

@@ -1,9 +1,7 @@
 using ZalviRo.D7Sql.Arguments.Paths;
 using ZalviRo.Data;
 using ZalviRo.SqlCells;
-using ZalviRo.SqlCells.Instruction;
 using ZalviRo.SqlCells.Wrapper;
-using SqlCellsAccess.D7SQL;
 using System;
 
 namespace ZalviRo.D7Sql.Arguments.Paths

@@ -1,6 +1,5 @@
 using System;
 using System.Runtime.InteropServices;
-using GGO.Tools;
 
 namespace ZalviRo.D7Sql.Arguments.Values
 {

@@ -1,7 +1,6 @@
 using ZalviRo.D7Sql;
 using ZalviRo.SqlCells;
 using ZalviRo.SqlCells.Wrapper;
-using Html.Module;
 using System;
 using System.Collections.Generic;
 

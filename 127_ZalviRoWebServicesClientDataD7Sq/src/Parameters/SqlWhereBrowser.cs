@@ -1,5 +1,5 @@
 using ZalviRo.D7Sql;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix.Globalization;
 using ZalviRo.SqlCells;
 using ZalviRo.SqlCells.Wrapper;
 using System;
@@ -574,7 +574,7 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
             return env;
         }
 
-        protected override SqlBrowser createNewBrowser(LevelTreeNode levelTreeNode, ZalviRo.D7Sql.SqlBrowserEnv env)
+        protected override ZalviRo.D7Sql.SqlBrowser createNewBrowser(LevelTreeNode levelTreeNode, ZalviRo.D7Sql.SqlBrowserEnv env)
         {
             return CreateNewBrowser(levelTreeNode, env);
         }

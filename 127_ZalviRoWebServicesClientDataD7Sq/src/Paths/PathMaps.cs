@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Collections;
 using System.Collections.Generic;
 
 namespace ZalviRo.Web.Services.Client.Data.D7Sql.Paths

@@ -2,8 +2,6 @@ using ZalviRo.SqlCells;
 
 using ZalviRo.SqlCells.Wrapper;
 
-using ZalviRo.SqlCells.Creator;
-using ZalviRo.SqlCells.Extractor;
 
 
 namespace ZalviRo.D7Sql.Arguments.Execute.Columns

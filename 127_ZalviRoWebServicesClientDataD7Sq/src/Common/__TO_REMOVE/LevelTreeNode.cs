@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Collections;
 
 namespace ZalviRo.Web.Services.Client.Data.D7Sql.Common.__TO_REMOVE
 {

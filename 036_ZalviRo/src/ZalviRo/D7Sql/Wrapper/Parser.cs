@@ -211,9 +211,10 @@ namespace ZalviRo.D7Sql.Wrapper
 						inPredicate.NotDefined ? Leaf("clSQLNot", " NOT IN ") : Leaf("clSQLNotNull", " IN "),
 						Node("clSQLCellInParenthesis", values));
 				case BooleanTernaryExpression ternary:
+					// field, NOT/NULL marker, low, high: the layout the argument extractors read
 					return Node("clSQLPredicatBetween", Expression(ternary.FirstExpression),
-						Op(ternary.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? " NOT BETWEEN " : " BETWEEN "),
-						Expression(ternary.SecondExpression), Op(" AND "), Expression(ternary.ThirdExpression));
+						ternary.TernaryExpressionType == BooleanTernaryExpressionType.NotBetween ? Leaf("clSQLNot", " NOT BETWEEN ") : Leaf("clSQLNotNull", " BETWEEN "),
+						Expression(ternary.SecondExpression), Expression(ternary.ThirdExpression));
 				case LikePredicate like:
 					return Node("clSQLPredicatLike", Expression(like.FirstExpression), Op(like.NotDefined ? " NOT LIKE " : " LIKE "), Expression(like.SecondExpression));
 				case BooleanIsNullExpression isNull:

@@ -127,6 +127,10 @@ namespace ZalviRo.SqlCells.Wrapper
 			{
 				return parts[0] + parts[2];
 			}
+			if (ClassName == "clSQLPredicatBetween" && parts.Count == 4)
+			{
+				return parts[0] + parts[1] + parts[2] + " AND " + parts[3];
+			}
 			string inner = string.Join(Separator, parts.Where(p => p.Length != 0));
 			if (inner.Length == 0 && ClassName != "clSQLFunction")
 			{

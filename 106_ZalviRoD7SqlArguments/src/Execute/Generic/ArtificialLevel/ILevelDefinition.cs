@@ -1,4 +1,3 @@
-using ZalviRo.D7Sql.Interfaces.Common;
 
 namespace ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel
 {

@@ -6,7 +6,6 @@ using ZalviRo.Data.Catalog.Generic.ArtificialLevel;
 using ZalviRo.D7Sql.Arguments.Parameters;
 
 using static ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias;
-using ZalviRo.Data.Reader.Reusable.Helper;
 
 namespace ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.Execute.Extract
 	{
