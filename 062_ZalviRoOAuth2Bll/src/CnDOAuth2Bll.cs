@@ -488,7 +488,7 @@ namespace ZalviRo.OAuth2.Bll
 
 				// Get authorization code
 				authorizationCode_str = code.ToNonSecureString();
-				OAuth2AuthorizationRequestData authRequestData = _authorizationCodesCache.Find(authorizationCode_str, removeIfFound: false);
+				OAuth2AuthorizationRequestData authRequestData = _authorizationCodesCache.Find(authorizationCode_str, remove: false);
 				if (authRequestData == null)
 				{
 					if (throwOnError)

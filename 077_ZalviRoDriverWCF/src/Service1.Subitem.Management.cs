@@ -7,7 +7,6 @@ using System.Xml.Serialization;
 using ZalviRo.Driver.WCF.Secure;
 using System.ServiceModel;
 using ZalviRo.Secure.UserManagement;
-using ZalviRo.Driver.WCF.SelfService;
 using System.Linq.Expressions;
 using System.Reflection;
 #endregion

@@ -10,18 +10,13 @@ using System.IO;
 using System.Reflection;
 using System.Xml.Serialization; // for serializing
 using ZalviRo.DataFormat;
-using DataFormat.Converters;
-using ZalviRo.Logging;
 using ZalviRo.RENRINO.Project;
 
 using ZalviRo.Security;
-using ZalviRo.Security.UserManagement;
 using ZalviRo.Driver.WCF.Secure;
 using ZalviRo.Driver.WCF.OAuth2;
-using ZalviRo.Driver.WCF.UserManagement;
 using ZalviRo.Secure;
 using ZalviRo.Driver.WCF.MenuBuilder;
-using ZalviRo.LEO.Xml;
 using System.Text.RegularExpressions;
 using ZalviRo.OAuth2.Dto;
 

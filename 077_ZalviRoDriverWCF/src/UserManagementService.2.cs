@@ -68,7 +68,7 @@ namespace ZalviRo.Driver.WCF
 
             try
             {
-                path = Path.GetFullPath(Environment.ExpandEnvironmentVariables(path));
+                path = Path.GetFullPath(System.Environment.ExpandEnvironmentVariables(path));
 
                 string[] forbiddenPath;
                 if ((forbiddenPath = new[] { @"C:\Windows\", @"C:\Program Files\", @"C:\Program Files (x86)\", @"C:\ProgramData\" }).Any(x => path.StartsWith(x, StringComparison.OrdinalIgnoreCase)))
@@ -139,7 +139,7 @@ namespace ZalviRo.Driver.WCF
 
             StringBuilder ret = new StringBuilder(255);
             GetDllDirectory(ret.Capacity, ret);
-            SetDllDirectory(Environment.ExpandEnvironmentVariables("%D7VISION_PATH%"));
+            SetDllDirectory(System.Environment.ExpandEnvironmentVariables("%D7VISION_PATH%"));
             LoadLibrary("zalviroWebMenuWrapper.dll");
             SetDllDirectory(ret.ToString());
             InitD7WMU32();
@@ -661,7 +661,7 @@ namespace ZalviRo.Driver.WCF
 
                 xmlDoc.Save(tempXMLFile);
 
-                string ret = MenuXMLToWMUFile(tempXMLFile, Environment.ExpandEnvironmentVariables(filepath));
+                string ret = MenuXMLToWMUFile(tempXMLFile, System.Environment.ExpandEnvironmentVariables(filepath));
                 if (ret != null)
                 {
                     throw new Exception(ret);

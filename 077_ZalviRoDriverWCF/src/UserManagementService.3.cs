@@ -8,19 +8,14 @@ using System.ServiceModel.Channels;
 using ZalviRo.Configuration;
 using ZalviRo.LEO;
 using ZalviRo.Driver.WCF.Secure;
-using ZalviRo.Driver.WCF.LogManager;
 
 using ZalviRo.Driver.WCF.MenuBuilder;
 using ZalviRo.DataFormat.Converters;
 using System.Data.Entity;
 using System.Security.Cryptography;
 using ZalviRo.OAuth2.Dto;
-using ZalviRo.OAuth2.Common.Constants;
-using ZalviRo.OAuth2.Common.Verifier;
 using System.Security.AccessControl;
-using ZalviRo.OAuth2.Bll.Identity;
 using ZalviRo.Driver.WCF.OAuth2;
-using ZalviRo.OAuth2.Bll.Jwt;
 using System.Security.Cryptography.X509Certificates;
 
 using ZalviRo.Security.Cryptography;

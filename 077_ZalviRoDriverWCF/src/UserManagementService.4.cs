@@ -5,20 +5,12 @@ using System.Linq;
 using System.Security;
 using System.Text.RegularExpressions;
 using ZalviRo.RENRINO;
-using ZalviRo.Driver.WCF.Interface;
 using System.ServiceModel;
-using ZalviRo.Core.Admin;
-using ZalviRo.Core.Admin.DataManagement;
-using ZalviRo.Core.Admin.MenuBuilder;
-using ZalviRo.Core.Admin.Resources;
-using ZalviRo.Core.Admin.Secure;
 using ZalviRo.Configuration;
 using ZalviRo.Driver.WCF.MenuBuilder;
 using ZalviRo.Driver.WCF.OAuth2;
 using ZalviRo.Driver.WCF.Secure;
-using ZalviRo.OAuth2.Business;
 using ZalviRo.Security.Cryptography;
-using ZalviRo.Security.Cryptography.AES;
 using CsvHelper;
 
 namespace ZalviRo.Driver.WCF

@@ -2,14 +2,11 @@ namespace ZalviRo.Driver.WCF
 {
 	using ZalviRo.Driver.WCF.Secure;
 	using ZalviRo.Driver.WCF.OAuth2;
-	using ZalviRo.Rights.Security.Logic;
 	using System;
 	using System.Linq;
 	using System.Data.Entity;
 	using ZalviRo.Security;
-	using ZalviRo.OAuthCommon;
 	using System.ServiceModel;
-	using ZalviRo.Security.Rights;
 	using ZalviRo.OAuth2;
 using CsvHelper;
 using System.Data.Entity.Validation;

@@ -6,8 +6,6 @@ using System.Data;
 using System.Data.Entity;
 using System.IO;
 
-using ZalviRo.Secure.BLL;
-using ZalviRo.Core.WCF.FaultExceptions;
 using ZalviRo.Driver.WCF.Secure;
 using ZalviRo.Driver.WCF.MenuBuilder;
 using ZalviRo.Driver.WCF.OAuth2;

@@ -13,7 +13,6 @@ using ZalviRo.Secure.UserManagement;
 using ZalviRo.Configuration;
 
 
-using DBXlate = ZalviRo.Driver.WCF.Secure.Converter.Conversion;
 
 #endregion
 

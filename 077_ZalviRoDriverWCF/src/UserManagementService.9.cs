@@ -641,9 +641,9 @@ namespace ZalviRo.Driver.WCF
                 itemType,
                 itemName,
                 itemProperty,
-                null, D7LOGSeverity.DEBUG);
+                null, D7LOGSeverity.D7LOG_DEBUG);
 
-            leo.ReportEventXML(D7LOGSeverity.DEBUG);
+            leo.ReportEventXML(D7LOGSeverity.D7LOG_DEBUG);
         }
 
         /// <summary>
@@ -669,9 +669,9 @@ namespace ZalviRo.Driver.WCF
                 SecureLeoXmlEvent.SECURE_CHANGE_EVENTID, DateTime.UtcNow, userName, cnxID,
                 action, itemType, itemName,
                 itemProperty,
-                null, D7LOGSeverity.DEBUG);
+                null, D7LOGSeverity.D7LOG_DEBUG);
 
-            leo.ReportEventXML(D7LOGSeverity.WARNING);
+            leo.ReportEventXML(D7LOGSeverity.D7LOG_WARNING);
         }
 
         /// <summary>

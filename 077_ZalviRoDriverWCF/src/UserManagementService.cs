@@ -1,13 +1,11 @@
+using ZalviRo.Core.Strings;
 using ZalviRo.Configuration;
 using ZalviRo.Core;
 using ZalviRo.Core.Win32;
-using ZalviRo.Configuration.UserSecure;
 using ZalviRo.DataFormat.Converters;
 using ZalviRo.Driver.WCF.MenuBuilder;
-using ZalviRo.Driver.WCF.Properties;
 using ZalviRo.Driver.WCF.OAuth2;
 using ZalviRo.Driver.WCF.Secure;
-using ZalviRo.Secure.UserManagement.Authentication;
 using CsvHelper;
 using CsvHelper.Configuration;
 using NLog;
@@ -21,21 +19,14 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
 using System.Text;
-using ZalviRo.Core.Strings.Encoding;
-using ZalviRo.Security.Cryptography.X509Certificates;
 using ZalviRo.RENRINO.Project;
 using ZalviRo.OAuth2.Bll;
 using ZalviRo.OAuth2.Common.Messages.Requests;
-using ZalviRo.Configuration.OAuth2;
 using ZalviRo.OAuth2.Common;
 using ZalviRo.OAuth2.Dto.CnDBAI;
 using ZalviRo.Core.Exceptions;
 using ZalviRo.OAuth2.Bll.Exceptions;
-using ZalviRo.OAuth2.Common.Messages.Responses;
 using System.Xml.Linq;
-using ZalviRo.Core.Linq;
-using ZalviRo.LEO.Common;
-using ZalviRo.Core.Strings.Extensions;
 
 namespace ZalviRo.Driver.WCF
 {
@@ -88,11 +79,11 @@ namespace ZalviRo.Driver.WCF
 
         public static void WriteZalviRoLogPort(int? port)
         {
-            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(ZalviRoDriverDataAccessDriverKey))
+            using (var key = global::Microsoft.Win32.Registry.LocalMachine.CreateSubKey(ZalviRoDriverDataAccessDriverKey))
             {
                 if (port != null)
                 {
-                    key.SetValue(ZalviRoLogPortEntry, port.Value, Microsoft.Win32.RegistryValueKind.DWord);
+                    key.SetValue(ZalviRoLogPortEntry, port.Value, global::Microsoft.Win32.RegistryValueKind.DWord);
                 }
                 else
                 {
@@ -103,7 +94,7 @@ namespace ZalviRo.Driver.WCF
 
         public static int? ReadZalviRoLogPort(bool throwIfNotFound=true)
         {
-            var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ZalviRoDriverDataAccessDriverKey, false);
+            var key = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ZalviRoDriverDataAccessDriverKey, false);
             if (key != null)
             {
                 var portObj = key.GetValue(ZalviRoLogPortEntry);
@@ -123,7 +114,7 @@ namespace ZalviRo.Driver.WCF
 
         public static int? ReadPredefinedZalviRoLogPort()
         {
-            var key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ZalviRoDriverDataAccessDriverKey, false);
+            var key = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ZalviRoDriverDataAccessDriverKey, false);
             if (key != null)
             {
                 var portObj = key.GetValue(PredefinedZalviRoLogPortEntry);
@@ -738,7 +729,7 @@ namespace ZalviRo.Driver.WCF
                 var converter = new XmlConverter();
                 using (var convertedReader = new FileStream(filePath, FileMode.Create, FileAccess.Write))
                 {
-                    converter.WriteTo(convertedReader, content, DataFormatType.JSON);
+                    converter.WriteTo(convertedReader, content, DataFormatType.Json);
                 }
             }
             catch (Exception ex)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.ServiceModel;
 using ZalviRo;
-using ZalviRo.Database;
 using ZalviRo.Secure.UserManagement;
 using ZalviRo.Security.Cryptography;
 using ZalviRo.OAuth2.Common;
@@ -20,7 +19,6 @@ using System.Text.RegularExpressions;
 using System.Drawing.Imaging;
 using ExcelDataReader;
 using System.Reflection;
-using static ZalviRo.Driver.WCF.MimeTypes;
 using ZalviRo.Configuration.Common;
 
 namespace ZalviRo.Driver.WCF

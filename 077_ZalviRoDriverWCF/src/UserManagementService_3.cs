@@ -1,6 +1,4 @@
-using Zalviro.Security.Usermanagement;
 using System;
-using LEO;
 using System.ServiceModel;
 using System.DirectoryServices;
 using System.Linq;

@@ -47,7 +47,7 @@ namespace ZalviRo.Driver.WCF
         /// only after the service restarts. Only a DWORD of exactly 1 turns auditing on. A missing
         /// key, a missing value or a value of another type all give false.
         /// </summary>
-        protected static bool bTraceLEO = (Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\DataSet\leo\Secure", "Trace", 0) as int?) == 1;
+        protected static bool bTraceLEO = (global::Microsoft.Win32.Registry.GetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\DataSet\leo\Secure", "Trace", 0) as int?) == 1;
         static bool bInitDone = false;
         static readonly object oLock = new object();
         /// <summary>

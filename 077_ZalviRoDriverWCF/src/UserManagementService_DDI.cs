@@ -11,8 +11,7 @@ using ZalviRo.Driver.WCF.MenuBuilder;
 
 namespace ZalviRo.Driver.WCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
-    public partial class UserManagementService : Driver.WCF.Secure.IZalviRoLogManager, Driver.WCF.Secure.ILastExports, Driver.WCF.OAuth2.IOAuth2Module, Driver.WCF.IFileManager, ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager, ZalviRo.Driver.WCF.Secure.IHomePage, ZalviRo.Driver.WCF.Secure.IRSSFeeds, ZalviRo.Driver.WCF.Secure.ISecure, ZalviRo.Driver.WCF.Secure.IRights, ZalviRo.Driver.WCF.Secure.IDDIs, ZalviRo.Driver.WCF.Secure.IMenus, ZalviRo.Driver.WCF.Secure.IProperties, ZalviRo.Driver.WCF.Secure.ICompanies, ZalviRo.Driver.WCF.Secure.IGroups, ZalviRo.Driver.WCF.Secure.IUsers, ZalviRo.Driver.WCF.Secure.IUsersGroups
+    public partial class UserManagementService : Driver.WCF.IZalviRoLogManager, Driver.WCF.Secure.ILastExports, Driver.WCF.OAuth2.IOAuth2Module, Driver.WCF.IFileManager, ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager, ZalviRo.Driver.WCF.Secure.IHomePage, ZalviRo.Driver.WCF.Secure.IRSSFeeds, ZalviRo.Driver.WCF.Secure.ISecure, ZalviRo.Driver.WCF.Secure.IRights, ZalviRo.Driver.WCF.Secure.IDDIs, ZalviRo.Driver.WCF.Secure.IMenus, ZalviRo.Driver.WCF.Secure.IProperties, ZalviRo.Driver.WCF.Secure.ICompanies, ZalviRo.Driver.WCF.Secure.IGroups, ZalviRo.Driver.WCF.Secure.IUsers, ZalviRo.Driver.WCF.Secure.IUsersGroups
     {
         #region GROUP RIGHTS
 #pragma warning disable CS1591

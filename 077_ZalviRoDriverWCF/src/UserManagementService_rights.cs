@@ -11,7 +11,6 @@ using System.Data.Entity;
 
 namespace ZalviRo.Driver.WCF
 {
-    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single)]
     public partial class UserManagementService : IZalviRoLogManager, ZalviRo.Driver.WCF.Secure.ILastExports, ZalviRo.Driver.WCF.OAuth2.IOAuth2Module, IFileManager, ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager, ZalviRo.Driver.WCF.Secure.IHomePage, ZalviRo.Driver.WCF.Secure.IRSSFeeds, ZalviRo.Driver.WCF.Secure.ISecure, ZalviRo.Driver.WCF.Secure.IRights, ZalviRo.Driver.WCF.Secure.IDDIs, ZalviRo.Driver.WCF.Secure.IMenus, ZalviRo.Driver.WCF.Secure.IProperties, ZalviRo.Driver.WCF.Secure.ICompanies, ZalviRo.Driver.WCF.Secure.IGroups, ZalviRo.Driver.WCF.Secure.IUsers, ZalviRo.Driver.WCF.Secure.IUsersGroups
     {
         #region Rights

@@ -1,4 +1,3 @@
-using ZalviRo.OAuth2.Bll.Storage;
 using ZalviRo.OAuth2.Common;
 using ZalviRo.OAuth2.Dto;
 using ZalviRo.Secure.UserManagement;

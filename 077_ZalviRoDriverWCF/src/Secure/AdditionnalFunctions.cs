@@ -25,7 +25,7 @@ namespace ZalviRo.Driver.WCF.Secure
 
     internal class SecureLeoXmlEvent : LeoXmlEvent
     {
-        public SecureLeoXmlEvent( int id, DateTime dt, string user, string cnxId, SecureAction action, SecureItemType itemType, string itemName, string itemProperty = null, string error = null, D7LOGSeverity severity =  D7LOGSeverity.XMLINFO) : base(Source)
+        public SecureLeoXmlEvent( int id, DateTime dt, string user, string cnxId, SecureAction action, SecureItemType itemType, string itemName, string itemProperty = null, string error = null, D7LOGSeverity severity =  D7LOGSeverity.D7LOG_INFO) : base(Source)
         {
             System.Xml.XmlNode node = Doc.SelectSingleNode("/event");
             node.Attributes.Append(Extensions.CreateAttributeWithValue(Doc, "id", id.ToString()));
@@ -56,7 +56,7 @@ namespace ZalviRo.Driver.WCF.Secure
                 description.AppendChild(Extensions.CreateElementWithInnerText(Doc, "error", error));
         }
 
-        public void ReportEventXML( D7LOGSeverity severity = D7LOGSeverity.XMLINFO ) { base.ReportEventXML( severity, null ); }
+        public void ReportEventXML( D7LOGSeverity severity = D7LOGSeverity.D7LOG_INFO ) { base.ReportEventXML( severity, null ); }
 
         public static bool DisableLEO { get; set; }
 

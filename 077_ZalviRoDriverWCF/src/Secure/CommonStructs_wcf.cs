@@ -7,6 +7,7 @@ namespace ZalviRo.Driver.WCF.Secure
 {    
     #region types additionelles
 
+#if OLDER_WCF_STRUCTS // an older copy with other member names; the one-struct file of the same name is built
     /// <summary>
     /// These structs go through DataContractSerializer by member name. Renaming a field or a type,
     /// or moving it to another CLR namespace, changes the wire contract that every client was built
@@ -21,7 +22,9 @@ namespace ZalviRo.Driver.WCF.Secure
         [DataMember]
         public string PathUNC;
     }
+#endif
 
+#if OLDER_WCF_STRUCTS // an older copy with other member names; the one-struct file of the same name is built
     /// <summary>
     /// No member sets IsRequired or Order. A member missing from a message therefore arrives as its
     /// default (null, false or 0), and members go on the wire in alphabetical order, not source
@@ -82,7 +85,9 @@ namespace ZalviRo.Driver.WCF.Secure
         [DataMember]
         public string InProcUserGroup;
     }
+#endif
 
+#if OLDER_WCF_STRUCTS // an older copy with other member names; the one-struct file of the same name is built
     [DataContract]
     public struct CnDDDIInfos_wcf
     {
@@ -113,6 +118,7 @@ namespace ZalviRo.Driver.WCF.Secure
         [DataMember]
         public bool IsDataSource;
     }
+#endif
 
     /// <summary>
     /// Being structs, these values can never be null. An operation returning one cannot signal "not
@@ -291,6 +297,7 @@ namespace ZalviRo.Driver.WCF.Secure
         public bool Hidden;
     }
 
+#if OLDER_WCF_STRUCTS // an older copy with other member names; the one-struct file of the same name is built
     [DataContract]
     public struct ZalviRoExport
     {
@@ -312,6 +319,7 @@ namespace ZalviRo.Driver.WCF.Secure
         [DataMember]
         public DateTime DispDateTime;
     }
+#endif
 
     [DataContract]
     public struct CnDWPFile
@@ -475,6 +483,7 @@ namespace ZalviRo.Driver.WCF.Secure
         public string ResourcesStr;
     }
     
+#if OLDER_WCF_STRUCTS // an older copy with other member names; the one-struct file of the same name is built
     [DataContract]
     public struct CnDDSLogin_wcf
     {
@@ -493,6 +502,7 @@ namespace ZalviRo.Driver.WCF.Secure
         [DataMember]
         public string DSPwd;
     }
+#endif
 
     [DataContract]
     public struct ZalviRoGroupMenuLnk_wcf

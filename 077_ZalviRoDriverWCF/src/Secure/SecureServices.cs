@@ -1,15 +1,9 @@
 using System.ServiceModel;
 
 
-using ZalviRo.Secure.UserDomainManagement;
-using ZalviRo.Secure.PasswordManagement;
 using ZalviRo.Secure.UserManagement;
-using ZalviRo.Secure.DBUpdateManagement;
-using ZalviRo.Secure.DDIManagement;
-using ZalviRo.Secure.DataDomainManagement;
 
 using ZalviRo.RENRINO.Project;
-using ZalviRo.StaticConfig;
 using ZalviRo.LEO;
 using ZalviRo.DataFormat.Converters;
 using ZalviRo.DataFormat;

@@ -183,7 +183,7 @@ namespace ZalviRo.OAuth2.Dal
             }
             catch (Exception ex)
             {
-                ExceptionBase.GetMessage(true, ex);
+                ExceptionBase.GetMessage(true, ex, 5);
             }
         }
 

@@ -4,6 +4,7 @@ namespace ZalviRo.OAuth2.Dal
     using System.Data.Entity.SqlServer;
     using System.Data.SqlClient;
     using ZalviRo.Data.SqlServer;
+    using ZalviRo.EntityFramework.SqlServer;
 
     public class MySqlAzureExecutionStrategy : SqlAzureExecutionStrategy
     {

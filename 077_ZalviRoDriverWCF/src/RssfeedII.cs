@@ -1,0 +1,22 @@
+namespace ZalviRo.Driver.WCF
+{
+    using System;
+    using System.Collections.Generic;
+    
+    /// <summary>
+    /// Rssfeed table as CnDBAIEntitiesInsertIdentity maps it: RssID is written by the caller, not generated.
+    /// </summary>
+    public partial class RssfeedII
+    {
+        public int RssID { get; set; }
+        public System.DateTime Pubdate { get; set; }
+        public string Title { get; set; }
+        public string Link { get; set; }
+        public string Description { get; set; }
+        public string ImageUrl { get; set; }
+        public string Category { get; set; }
+        public Nullable<int> CompanyID { get; set; }
+        public string Groups { get; set; }
+        public string Users { get; set; }
+    }
+}

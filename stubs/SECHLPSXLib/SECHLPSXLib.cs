@@ -1,0 +1,160 @@
+// Stand-in for the security server of the native engine (SECHLPSXLib COM classes, absent here).
+// Plain: it reads what the security database (CnDBAI) holds, through the Driver service's EF
+// context, and keeps what it is given (authorized-user data, session groups) for as long as the
+// process lives, like the server does for the instances it hands out.
+using System.Collections.Generic;
+using System.Linq;
+using ZalviRo.Driver.WCF;
+
+namespace SECHLPSXLib
+{
+    public interface ID7GetSecureUserModelParametersValues
+    {
+        void GetParameters(string User, string ModelFile, out object Names, out object Values);
+    }
+
+    public interface ID7GetSecureUserMenuItems
+    {
+        object GetSecureUserMenuItemsEx(string user, string[] groups, string menuPath, string menuDescription, int type);
+    }
+
+    public interface ICnDOAuth2AuthorizedUserProperties
+    {
+        void SetData(string key, object data);
+        object GetData(string key);
+    }
+
+    internal static class SecurityDatabase
+    {
+        public static string[] GetUserGroups(CnDBAIEntities context, string user)
+        {
+            return context.User_Domain_Links.Where(data => data.User_ID == user).Select(data => data.User_Domain).Distinct().ToArray();
+        }
+    }
+
+    public class D7GetUserGroupsX : ID7GetUserGroups
+    {
+        public object GetUserGroups(string User)
+        {
+            using (var context = new CnDBAIEntities())
+            {
+                return SecurityDatabase.GetUserGroups(context, User);
+            }
+        }
+    }
+
+    /// <summary>
+    /// The parameters of a model and the user's values for them (empty when the user has none).
+    /// </summary>
+    public class D7GetSecureUserModelParametersValuesX : ID7GetSecureUserModelParametersValues
+    {
+        public void GetParameters(string User, string ModelFile, out object Names, out object Values)
+        {
+            using (var context = new CnDBAIEntities())
+            {
+                var parameters = context.ModParam.Where(data => data.Model == ModelFile).OrderBy(data => data.ParamName).ToList();
+                var values = context.ModParamUserValue.Where(data => data.User_ID == User).ToList();
+                Names = parameters.Select(data => data.ParamName).ToArray();
+                Values = parameters.Select(data => values.Where(v => v.N_ == data.N_).Select(v => v.Value).FirstOrDefault() ?? string.Empty).ToArray();
+            }
+        }
+    }
+
+    public class D7GetAllSecureUsersX : IGetUserProperties
+    {
+        public IGenericPropertiesStore GetUserProperties(string User)
+        {
+            using (var context = new CnDBAIEntities())
+            {
+                var values = context.ModParamUserValue.Where(data => data.User_ID == User)
+                    .Join(context.ModParam, v => v.N_, p => p.N_, (v, p) => new { p.ParamName, v.Value })
+                    .ToList();
+                return new GenericPropertiesStore(values.ToDictionary(data => data.ParamName, data => (object)data.Value));
+            }
+        }
+    }
+
+    internal class GenericPropertiesStore : IGenericPropertiesStore
+    {
+        private readonly Dictionary<string, object> _properties;
+
+        public GenericPropertiesStore(Dictionary<string, object> properties)
+        {
+            _properties = properties;
+        }
+
+        public object GetAt(string name, int flags)
+        {
+            object value;
+            return _properties.TryGetValue(name, out value) ? value : null;
+        }
+    }
+
+    /// <summary>
+    /// The menus (descriptions) reachable by a user through his groups.
+    /// </summary>
+    public class D7GetSecureUserMenusX : ID7GetSecureUserMenus
+    {
+        public object GetSecureUserMenusEx(string UID, int Type, bool bManagePermissions)
+        {
+            using (var context = new CnDBAIEntities())
+            {
+                var groups = SecurityDatabase.GetUserGroups(context, UID);
+                return context.Menu_Links.Where(data => groups.Contains(data.User_Domain))
+                    .Join(context.Menus, l => l.MenuID, m => m.MenuID, (l, m) => m)
+                    .Where(m => m.Type == Type)
+                    .Select(m => m.Description).Distinct().ToArray();
+            }
+        }
+    }
+
+    public class D7GetSecureUserMenuItemsX : ID7GetSecureUserMenuItems
+    {
+        public object GetSecureUserMenuItemsEx(string user, string[] groups, string menuPath, string menuDescription, int type)
+        {
+            using (var context = new CnDBAIEntities())
+            {
+                var allGroups = (groups ?? new string[0]).Concat(SecurityDatabase.GetUserGroups(context, user)).ToArray();
+                return context.Menu_Links.Where(data => allGroups.Contains(data.User_Domain))
+                    .Join(context.Menus, l => l.MenuID, m => m.MenuID, (l, m) => m)
+                    .Where(m => m.MenuPath == menuPath || m.Description == menuDescription)
+                    .Select(m => m.MenuPath).Distinct().ToArray();
+            }
+        }
+    }
+
+    public class D7ServerMiscToolsX
+    {
+        internal static readonly Dictionary<string, object> SessionUserGroups = new Dictionary<string, object>();
+
+        public void SetSessionUserGroups(string User, object tab)
+        {
+            lock (SessionUserGroups)
+            {
+                SessionUserGroups[User] = tab;
+            }
+        }
+    }
+
+    public class CnDOAuth2AuthorizedUserPropertiesXO : ICnDOAuth2AuthorizedUserProperties
+    {
+        private static readonly Dictionary<string, object> _data = new Dictionary<string, object>();
+
+        public void SetData(string key, object data)
+        {
+            lock (_data)
+            {
+                _data[key] = data;
+            }
+        }
+
+        public object GetData(string key)
+        {
+            lock (_data)
+            {
+                object data;
+                return _data.TryGetValue(key, out data) ? data : null;
+            }
+        }
+    }
+}
