@@ -5,6 +5,7 @@ using ZalviRo.Core.Exceptions;
 
 namespace ZalviRo.Driver.Interop
 {
+#if OLDER_COPY // another version of TraceCallMode; the one in Interfaces.cs (None, LogFile) is what the callers use
     /// <summary>
     /// Tracing level for tracing method calls.
     /// </summary>
@@ -23,6 +24,7 @@ namespace ZalviRo.Driver.Interop
         /// </summary>
         All = 0x3,
     }
+#endif
     
 
     /// <summary>

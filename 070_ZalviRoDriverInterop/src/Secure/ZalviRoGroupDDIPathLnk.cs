@@ -9,7 +9,7 @@ namespace ZalviRo.Driver.Interop.Secure
     /// </summary>
     [ComVisible(true)]
     [Guid("D262CCC4-8F83-4DDA-B688-63900C5BE8C9")]
-    public class ZalviRoGroupDDIPathLnk : interfaces.Secure.IZalviRoGroupDDIPathLnk
+    public class ZalviRoGroupDDIPathLnk : IZalviRoGroupDDIPathLnk
     {
         private string _Company;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using ZalviRo.Driver.WCF.Secure;
 using ZalviRo.Driver.Service;
 using System.ServiceModel;
-using ZalviRo.Common;
 using System.Runtime.InteropServices;
 
 namespace ZalviRo.Driver.Interop.Secure

@@ -16,7 +16,6 @@ using System.Dynamic;
 using System.Security.Cryptography.X509Certificates;
 using ZalviRo;
 using ZalviRo.Core.Exceptions;
-using ZalviRo.Core.Exceptions.IO;
 using ZalviRo.Driver.Service;
 using Common = ZalviRo.Driver.Interop.Common;
 using WCF = ZalviRo.Driver.WCF;
@@ -32,7 +31,7 @@ namespace ZalviRo.Driver.Interop.Secure
 	/// </summary>
 	[ComVisible(true)]
     [Guid("34F943F9-3116-4CF5-A1D9-69E1F663BF83")]
-    public class ZalviroGroupsManagement : ZalviRoDriverInteropDisposableBase, interfaces.Secure.IGroupsManagement, interfaces.Secure.IGroupsManagement2
+    public class ZalviroGroupsManagement : ZalviRoDriverInteropDisposableBase, IGroupsManagement, IGroupsManagement2
 	{
 		#region Private fields
 
@@ -183,7 +182,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			m_bConnected = true;
 		}
 
-		public interfaces.Secure.IZalviRoGroup[] GetGroups(string company)
+		public IZalviRoGroup[] GetGroups(string company)
         {
 
             try
@@ -244,7 +243,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		}
 
 
-		public interfaces.Secure.IZalviRoGroup GetGroup(string company, string groupName)
+		public IZalviRoGroup GetGroup(string company, string groupName)
         {
             try
             {
@@ -321,7 +320,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		/// company and groupname select the group to update. zalviroGroup supplies every value
 		/// sent in its place.
 		/// </summary>
-		public void UpdateGroup(string company, string groupname, interfaces.Secure.IZalviRoGroup zalviroGroup)
+		public void UpdateGroup(string company, string groupname, IZalviRoGroup zalviroGroup)
         {
             try
             {
@@ -405,7 +404,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
 		//CnDDDIPath
 
-		public interfaces.Secure.ICnDDDIPath[] GetGroupDDIPaths(string company, string groupName)
+		public ICnDDDIPath[] GetGroupDDIPaths(string company, string groupName)
         {
             try
             {
@@ -431,7 +430,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
 		}
 
-		public interfaces.Secure.IZalviRoGroupDDIPathLnk[] GetAllGroupDDIPathLinks(string company, bool bIncludeInternalDDIs)
+		public IZalviRoGroupDDIPathLnk[] GetAllGroupDDIPathLinks(string company, bool bIncludeInternalDDIs)
         {
             try
             {
@@ -505,7 +504,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		/// Sends the whole list for the group in one call. A null ddiPaths throws in the loop and
 		/// is reported through the catch. An empty array is sent as an empty list.
 		/// </summary>
-		public void SetGroupDDIPaths(string company, string groupName, interfaces.Secure.ICnDDDIPath[] ddiPaths)
+		public void SetGroupDDIPaths(string company, string groupName, ICnDDDIPath[] ddiPaths)
         {
             try
             {
@@ -518,7 +517,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     List<WCF.Secure.CnDDDIPath_wcf> wcfPaths = new List<WCF.Secure.CnDDDIPath_wcf>();
                     
-                    foreach (interfaces.Secure.ICnDDDIPath ddiPath in ddiPaths)
+                    foreach (ICnDDDIPath ddiPath in ddiPaths)
                     {
                         // Only company, alias and path are copied per entry. The group is sent
                         // once, as groupName.
@@ -586,7 +585,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
 		}
 
-        public interfaces.Secure.IZalviRoGroupMenuLnk[] GetAllGroupMenuLinks(string company)
+        public IZalviRoGroupMenuLnk[] GetAllGroupMenuLinks(string company)
         {
             try
             {

@@ -394,6 +394,7 @@ namespace ZalviRo.Driver.Interop.Secure
     // ZalviroRSSFeed
     //------------------------
     //------------------------
+#if OLDER_COPY // a repeat of ZalviroRSSFeed.cs, which is built
     /// <summary>
     /// RSS feed entry
     /// </summary>
@@ -510,5 +511,6 @@ namespace ZalviRo.Driver.Interop.Secure
         {
         }
     }
+#endif
     #endregion //ZalviroRSSFeed
 }

@@ -7,7 +7,6 @@ using System.ServiceModel;
 using Microsoft.Win32;
 
 using ZalviRo.Core.Exceptions;
-using ZalviRo.Core.Services;
 using ZalviRo.Driver.Service;
 using c = ZalviRo.Configuration;
 using w = ZalviRo.Driver.WCF;
