@@ -77,7 +77,7 @@ namespace ZalviRo.Web.Services.Client
     /// </summary>
     /// <returns></returns>
     INodePathAndPropertyNodeContainer[] GetPropertiesAndParametersAsFlatArray();
-    Data.Objects.ObjectToDatasetGeneratedInfos CreateReturnValueInfos();
+    ZalviRo.Data.Objects.ObjectToDatasetGeneratedInfos CreateReturnValueInfos();
     /// <summary>
     /// To lazy load
     /// </summary>

@@ -298,7 +298,7 @@ namespace ZalviRo.Web.Services.Client
             {
                 return (DataSet)((Array)v).GetValue(0);
             }
-            return new ObjectToFlatDataSet(v.GetType(), ObjectToFlatDataSet.GenerateBehavior.ARRAYS_ARE_BROKEN_UP).GenerateDataSet(v);
+            return new ObjectToFlatDataSet(v.GetType(), ObjectToFlatDataSet.GenerateBehavior.Default).GenerateDataSet(v);
         }
         /// <summary>This function creates and return a string representation of the DataSet.
         /// </summary>
@@ -422,7 +422,7 @@ namespace ZalviRo.Web.Services.Client
             SortedList<MapIndexAndPath2NodeKey, PropertyNodeXO> sl = new SortedList<MapIndexAndPath2NodeKey, PropertyNodeXO>(map, new MyComparer());
             foreach (KeyValuePair<MapIndexAndPath2NodeKey, PropertyNodeXO> kvp in sl)
             {
-                System.Diagnostics.Debug.WriteLine(">> >> >> {0}:{1}:{2}<- {3}", kvp.Value.Name, kvp.Value.Index, kvp.Value.Type, kvp.Key.ToString());
+                System.Diagnostics.Debug.WriteLine(">> >> >> {0}:{1}:{2}<- {3}", kvp.Value.Name, kvp.Key.Index, kvp.Value.ValueType, kvp.Key.ToString());
             }
             // ---------------------------------------------
 

@@ -4,6 +4,7 @@ using System.Xml.Serialization;
 using System.Xml.Schema;
 using ZalviRo.dordelix;
 using ZalviRo.dordelix.Collections;
+using ZalviRo.Core.Collections.Generic;
 using System.Runtime.InteropServices;
 
 namespace ZalviRo.Web.Services.Client

@@ -18,10 +18,10 @@ namespace ZalviRo.Web.Services.Client
 	using Data;
 	using ZalviRo.Web.Services.Client.Invoke;
 	
-	using ZalviRo.ggotools.IO;
+	using ZalviRo.dordelix.IO;
 	using System.Runtime.InteropServices;
-	using ZalviRo.ggotools.Collections;
-	using ZalviRo.ggotools.Misc;
+	using ZalviRo.dordelix.Collections;
+	using ZalviRo.dordelix.Misc;
 	using System.Net;
 
 
@@ -457,7 +457,7 @@ namespace ZalviRo.Web.Services.Client
 
 					// Only non-writable (composite) types are expanded into child nodes. A
 					// writable return type is shown as a single value node.
-					if (!ZalviRo.ggotools.Misc.Helper.IsTypeWritable(objType))
+					if (!ZalviRo.dordelix.Misc.Helper.IsTypeWritable(objType))
 					{
 						parseWebParamType(pe, returnValueNode, obj);
 					}
@@ -489,7 +489,7 @@ namespace ZalviRo.Web.Services.Client
 						// structure can be derived from their type.
 						if (pi.PropertyType != typeof(Object))
 						{
-							if (ZalviRo.ggotools.Misc.Helper.IsTypeWritable(pi.PropertyType))
+							if (ZalviRo.dordelix.Misc.Helper.IsTypeWritable(pi.PropertyType))
 							{
 								PropertyNodeXO pn = new PropertyNodeXO(parentNode, NodeType.ServWritableProp, pi.Name, pi, parentNode.OMI, parentNode.Container);
 								parentNode.Children.Add(pn);
@@ -595,7 +595,7 @@ namespace ZalviRo.Web.Services.Client
 								arrayElementNode.Value = arrayElementNodeValue;
 								a.SetValue(arrayElementNodeValue, i);
 
-								if (!ZalviRo.ggotools.Misc.Helper.IsTypeWritable(arrayElementType))
+								if (!ZalviRo.dordelix.Misc.Helper.IsTypeWritable(arrayElementType))
 								{
 									// HasOrAdd both tests and records the type, so a recursive
 									// element type is expanded only at its first occurrence.
@@ -683,7 +683,7 @@ namespace ZalviRo.Web.Services.Client
 						}
 
                         NodeType nodeType = NodeType.Element;
-						if (false == ZalviRo.ggotools.Misc.Helper.IsTypeWritable(pi.PropertyType))
+						if (false == ZalviRo.dordelix.Misc.Helper.IsTypeWritable(pi.PropertyType))
 						{
 							if (pi.PropertyType.IsArray)
 							{
@@ -855,7 +855,7 @@ namespace ZalviRo.Web.Services.Client
 		{
 			if (null != paramContainer)
 			{
-				if (false == ZalviRo.ggotools.Misc.Helper.IsTypeWritable(paramContainer.ValueType))
+				if (false == ZalviRo.dordelix.Misc.Helper.IsTypeWritable(paramContainer.ValueType))
 				{
 					if (null != paramContainer.GetValue())
 					{
@@ -904,8 +904,8 @@ namespace ZalviRo.Web.Services.Client
 			PropertyInfo[] pis = serviceObject.GetType().GetProperties();
 			// The instance must expose a writable IUpdateSoapHeaders property and a parameterless
 			// UpdateSoapHeaders method, or these reflection calls throw.
-			PropertyInfo pi = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pis, "IUpdateSoapHeaders");
-			pi = serviceObject.GetType().GetProperty("IUpdateSoapHeaders");
+			int pos = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "IUpdateSoapHeaders");
+			PropertyInfo pi = serviceObject.GetType().GetProperty("IUpdateSoapHeaders");
 			pi.SetValue(serviceObject, iUpdateUnknownSoapHeaders, null);
 			
 			/* tell the service the custom soap headers */
@@ -1045,7 +1045,7 @@ namespace ZalviRo.Web.Services.Client
 
 		public ObjectToDatasetGeneratedInfos CreateReturnValueInfos()
 		{
-			Type type = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(this.ReturnType);
+			Type type = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(this.ReturnType);
 			ObjectToDataSet objectToDataSetOTDS = new ObjectToDataSet(
 				this.sd.GetIUpdateDataColumn(this),
 				this.Name, 
@@ -1063,7 +1063,7 @@ namespace ZalviRo.Web.Services.Client
 				// The name built on the previous line is replaced here. Each entry is keyed and
 				// named by the parameter name alone.
 				nname = paramContainer.ParamName;
-				Type type = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(paramContainer.ParameterRootNode.ValueType);
+				Type type = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(paramContainer.ParameterRootNode.ValueType);
 				ObjectToDataSet objectToDataSetOTDS = new ObjectToDataSet(
 					this.sd.GetIUpdateDataColumn(this),
 					nname, 
@@ -1151,7 +1151,7 @@ namespace ZalviRo.Web.Services.Client
 					TextWriter tw = new StreamWriter(mstream);
 					xmlSerializerOneMethodInfoXO.Serialize(tw, this);
 					mstream.Seek(0, SeekOrigin.Begin);
-					retXml = ZalviRo.ggotools.IO.Streams.GetStringFromStream(mstream);
+					retXml = ZalviRo.dordelix.IO.Streams.GetStringFromStream(mstream);
 					tw.Close();
 				}
 				return retXml;

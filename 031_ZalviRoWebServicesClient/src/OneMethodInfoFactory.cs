@@ -2,7 +2,7 @@
 
 using System.Text;
 using System.IO;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Web.Services.Client.Browsers;
 using System.Runtime.InteropServices;
 

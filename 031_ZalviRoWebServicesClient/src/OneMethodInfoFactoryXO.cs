@@ -1,6 +1,6 @@
 #region Using directives
 
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using System.Runtime.InteropServices;
 
 #endregion

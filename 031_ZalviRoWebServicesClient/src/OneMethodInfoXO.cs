@@ -2,7 +2,7 @@
 
 using System;
 using System.Reflection;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using System.Runtime.InteropServices;
 
 #endregion

@@ -3,7 +3,7 @@
 using System;
 using System.Reflection;
 
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 #endregion
 namespace ZalviRo.Web.Services.Client
@@ -86,7 +86,7 @@ namespace ZalviRo.Web.Services.Client
 
 			// This fallback only applies while the direction is still Undefined, so a direction
 			// set earlier by the flags is kept.
-			if (this.parameterDirection == ParameterDirectionEnum.Undefined)
+			if (this.parameterDirection == ParameterDirectionEnum.UNDEFINED)
 			{
 				if (parameterInfo.ParameterType.IsByRef)
 				{
@@ -154,7 +154,7 @@ namespace ZalviRo.Web.Services.Client
 			// so the copy never shares that object.
 			if (_Value != null)
 			{
-				if (ggotools.Misc.Helper.IsTypeReadable(_Value.GetType()))
+				if (dordelix.Misc.Helper.IsTypeReadable(_Value.GetType()))
 				{
 					target._Value = _Value;
 				}

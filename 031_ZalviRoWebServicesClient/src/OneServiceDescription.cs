@@ -5,7 +5,7 @@ using System.Collections.Generic;
 using System.Web.Services.Description;
 using System.Reflection;
 using System.Web.Services.Protocols;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Web.Services.Client.Schema;
 using ZalviRo.Web.Services.Client.Data.DataColumnExtendedProperties;
 using System.Xml.Schema;
@@ -332,7 +332,7 @@ namespace ZalviRo.Web.Services.Client
 				int		pos;
 
 				propertyInfos = serviceType.GetProperties();
-				pos = ggotools.Misc.Helper.FindPropertyByName(propertyInfos, "Url");
+				pos = dordelix.Misc.Helper.FindPropertyByName(propertyInfos, "Url");
 				return propertyInfos[pos].GetValue(this.serviceObj, null).ToString();
 			}
 
@@ -342,7 +342,7 @@ namespace ZalviRo.Web.Services.Client
 				int		pos;
 
 				propertyInfos = serviceType.GetProperties();
-				pos = ggotools.Misc.Helper.FindPropertyByName(propertyInfos, "Url");
+				pos = dordelix.Misc.Helper.FindPropertyByName(propertyInfos, "Url");
                 propertyInfos[pos].SetValue(serviceObj, value, null);
 			}
 		}

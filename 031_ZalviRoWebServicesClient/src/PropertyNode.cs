@@ -7,10 +7,8 @@ using System.Xml.Serialization;
 using System.Collections.Generic;
 using System.Linq;
 using System.Runtime.InteropServices;
-using ZalviRo.ggotools.Env.Misc;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Collections;
-using ZalviRo.ggotools.Env.Collections;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Collections;
 using ZalviRo.Web.Services.Client.Browsers;
 using ZalviRo.Data;
 using ZalviRo.Data.DataColumnExtendedProperties;
@@ -254,7 +252,7 @@ namespace ZalviRo.Web.Services.Client
 					// For an array element, the container must be the array itself. The value is
 					// converted to the array's element type before it is stored at indexInArray.
 					Array array=(Array)container;
-					object o=ZalviRo.ggotools.Misc.Converter.ChangeObjectType(array.GetType().GetElementType(),Value);
+					object o=ZalviRo.dordelix.Misc.Converter.ChangeObjectType(array.GetType().GetElementType(),Value);
 					array.SetValue(o,indexInArray);
 					return true;
 				}
@@ -269,7 +267,7 @@ namespace ZalviRo.Web.Services.Client
 								// effect. Any exception it throws is handled by the same catch as
 								// the SetValue failure.
 								if (parentNode.value != null) {
-									ZalviRo.ggotools.Misc.Helper.IsTypeWritable(parentNode.value.GetType());
+									ZalviRo.dordelix.Misc.Helper.IsTypeWritable(parentNode.value.GetType());
 								}
 								propertyInfo.SetValue(container, this.Value, null);
 							} catch (System.Exception) {
@@ -381,7 +379,7 @@ namespace ZalviRo.Web.Services.Client
 		/// </summary>
 		private void getParameterTypeExtraInformation()
 		{
-			if (ZalviRo.ggotools.Misc.Helper.IsTypeReadable(valueType) &&
+			if (ZalviRo.dordelix.Misc.Helper.IsTypeReadable(valueType) &&
 				IsOrIsChildOfThisKindOfNodeType(NodeType.Parameter))
 			{
 				IUpdateDataColumn iUpdateDataColumn = omi.Sd.GetIUpdateDataColumn(omi);
@@ -389,12 +387,12 @@ namespace ZalviRo.Web.Services.Client
 					DataColumn dataColumn = null;
 					if (null != parentNode) {
 						DataTable dataTable = new DataTable(parentNode.name);
-						Type underlyingType = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(valueType);
+						Type underlyingType = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(valueType);
 						dataColumn = new DataColumn(name, underlyingType);
 						iUpdateDataColumn.UpdateDataColumn(dataTable, dataColumn, valueType, this);
 					} else {
 						DataTable dataTable = new DataTable(name);
-						Type underlyingType = ZalviRo.ggotools.Misc.Helper.GetUnderlyingType(valueType);
+						Type underlyingType = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(valueType);
 						dataColumn =
 							new DataColumn(ZalviRo.Data.Helper.ReadableTypeColumnName_In_UpdateColumnsFromObject,
 								underlyingType);
@@ -473,7 +471,7 @@ namespace ZalviRo.Web.Services.Client
 			{
 				if (
 					null != value && typeof(string) == value.GetType() // it should't be anything else
-					&& (ZalviRo.ggotools.Misc.Helper.IsTypeWritable(valueType)==false)
+					&& (ZalviRo.dordelix.Misc.Helper.IsTypeWritable(valueType)==false)
 					)
 				{
 					object newvalue=Helper.GetValueFromJson((string)value, valueType);
@@ -547,7 +545,7 @@ namespace ZalviRo.Web.Services.Client
 						else
 						{
 							try {
-								this.value = ZalviRo.ggotools.Misc.Converter.ChangeObjectType(valueType, value);
+								this.value = ZalviRo.dordelix.Misc.Converter.ChangeObjectType(valueType, value);
 							}
 							catch (System.Exception) {
 								// A conversion failure during parsing leaves the previous value in
@@ -588,7 +586,7 @@ namespace ZalviRo.Web.Services.Client
 						if (null != container && container.GetType().IsArray)
 						{
 							Array array = (Array)container;
-							object o = ZalviRo.ggotools.Misc.Converter.ChangeObjectType(array.GetType().GetElementType(), value);
+							object o = ZalviRo.dordelix.Misc.Converter.ChangeObjectType(array.GetType().GetElementType(), value);
 							array.SetValue(o, indexInArray);
 							updateChildren();
 						}
@@ -605,7 +603,7 @@ namespace ZalviRo.Web.Services.Client
 							}
 							else
 							{
-								this.value = ZalviRo.ggotools.Misc.Converter.ChangeObjectType(valueType, value);
+								this.value = ZalviRo.dordelix.Misc.Converter.ChangeObjectType(valueType, value);
 							}
 						}
 						defined=true;
@@ -752,7 +750,7 @@ namespace ZalviRo.Web.Services.Client
 							);
 						rpn.IndexInArray=i;
 						children.Add(rpn);
-						if (!ZalviRo.ggotools.Misc.Helper.IsTypeWritable(elementType))
+						if (!ZalviRo.dordelix.Misc.Helper.IsTypeWritable(elementType))
 						{
 							object o=newArray.GetValue(i);
 							rpn.Value = o;
@@ -1135,7 +1133,7 @@ namespace ZalviRo.Web.Services.Client
 					{
 						return null;
 					}
-					else if (false == ZalviRo.ggotools.Misc.Helper.IsTypeWritable(valueType))
+					else if (false == ZalviRo.dordelix.Misc.Helper.IsTypeWritable(valueType))
 					{
 						return null;
 					}
@@ -1339,7 +1337,7 @@ namespace ZalviRo.Web.Services.Client
 			object containerForChildren=null;
 			if (null != this.value)
 			{
-				if (ZalviRo.ggotools.Misc.Helper.IsTypeReadable(value.GetType()))
+				if (ZalviRo.dordelix.Misc.Helper.IsTypeReadable(value.GetType()))
 				{
 					target.value = this.value;
 				}
@@ -1411,7 +1409,7 @@ namespace ZalviRo.Web.Services.Client
 		}
 	}
 
-	public class PropertyNodeUserData<T> : ZalviRo.ggotools.Collections.SerializableDictionary<string, T>
+	public class PropertyNodeUserData<T> : ZalviRo.Core.Collections.Generic.SerializableDictionary<string, T>
 	{
 
 		public T GetValue(string key, T defaultValue)

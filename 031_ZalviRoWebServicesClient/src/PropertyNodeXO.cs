@@ -3,7 +3,7 @@ using System.Linq;
 using ZalviRo.Web.Services;
 using System.Xml;
 using System.IO;
-using ZalviRo.ggotools.IO;
+using ZalviRo.dordelix.IO;
 using System.Runtime.InteropServices;
 
 namespace ZalviRo.Web.Services.Client {

@@ -12,9 +12,9 @@ using System.Globalization;
 using System.Xml.Serialization;
 using System.Reflection;
 using System.IO;
-using ZalviRo.ggotools.IO;
+using ZalviRo.dordelix.IO;
 using System.Xml;
-using ZalviRo.ggotools.Xml;
+using ZalviRo.dordelix.Xml;
 using System.Xml.Schema;
 using System.Runtime.InteropServices;
 using ZalviRo.Web.Services.Client.Misc;
@@ -326,19 +326,20 @@ namespace ZalviRo.Web.Services.Client {
 				s = s.Replace("System.Web.Services.Protocols.SoapHttpClientProtocol", soapHttpClientProtocolTypeName);
 			}
 
-			string strCwsAssemblyLocation = Path.GetDirectoryName(System.Reflection.Assembly.
+			// The protocol types and this client are referenced from the assembly files that hold them.
+			string strCwsAssemblyLocation = System.Reflection.Assembly.
 						GetAssembly(typeof(ZalviRo.Web.Services.Protocols.IUpdateUnknownSoapHeaders)).
-						Location);
-			string strCwsClientAssemblyLocation = Path.GetDirectoryName(System.Reflection.Assembly.
+						Location;
+			string strCwsClientAssemblyLocation = System.Reflection.Assembly.
 						GetAssembly(typeof(ServicesDescription)).
-						Location);
+						Location;
 
 			CompilerParameters cparms = new CompilerParameters
 				(new string[] {
 					"System.dll", "System.Net.dll", "System.Web.Services.dll", "System.Xml.dll", "System.Data.dll",
-					System.IO.Path.Combine(strCwsAssemblyLocation, "ZalviRo.Web.Services.dll"),
-					System.IO.Path.Combine(strCwsClientAssemblyLocation, "ZalviRo.Web.Services.Client.dll")
-				}
+					strCwsAssemblyLocation,
+					strCwsClientAssemblyLocation
+				}.Distinct().ToArray()
 			);
 			cparms.GenerateExecutable = false;
 			cparms.GenerateInMemory = false;

@@ -1,7 +1,7 @@
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.InteropServices;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.InteropServices;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Strings;
 
 using ZalviRo.Data;
 using ZalviRo.Data.Catalog.Generic;
@@ -91,7 +91,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
             // description reads xml for query ["F"."Q"].
             col = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(
                 table,
-                ColumnTypeEnum.Regular,
+                ColumnTypeEnum.Field,
                 SqlDbType.VarChar,
                 XmlColumnSize,
                 0,

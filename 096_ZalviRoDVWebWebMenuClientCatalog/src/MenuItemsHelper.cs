@@ -1,8 +1,8 @@
 using ZalviRo.RENRINO.Builder.Client;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.InteropServices;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.InteropServices;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Strings;
 
 using ZalviRo.Data;
 using ZalviRo.Data.Catalog.Generic;
@@ -71,8 +71,8 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
         /// </summary>
         public void Dispose()
         {
-            ZalviRo.ggotools.Misc.Helper.TryDispose(ref cnxProvider);
-            ZalviRo.ggotools.Misc.Helper.TryDispose(ref iBuilderProjectProvider);
+            ZalviRo.dordelix.Misc.Helper.TryDispose(ref cnxProvider);
+            ZalviRo.dordelix.Misc.Helper.TryDispose(ref iBuilderProjectProvider);
         }
     }
 }

@@ -1,8 +1,8 @@
 using ZalviRo.Data;
 using ZalviRo.Data.Catalog.Generic;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Strings;
 using System;
 using System.Linq;
 using System.Xml;
@@ -77,7 +77,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
             {
                 string key = node.SelectSingleNode("text").InnerText;
 
-                if (ZalviRo.ggotools.Strings.Helper.Like(key, localMask))
+                if (ZalviRo.dordelix.Strings.Helper.Like(key, localMask))
                 {
                     // The mask is matched against the raw text. The quote character is added only
                     // for the path.
@@ -196,7 +196,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
                 {
                     parentDefinition = DefinitionsCache.GetTableDefinition(str, this);
                 }
-                catch (ZalviRoDataException ex) when (ex.Type == ZalviRoDataExceptionEnum.CannotFindTable)
+                catch (ZalviRoDataException ex) when (ex.Type == ZalviRoDataExceptionEnum.CatalogGenericLevelNotFound)
                 {
                     break;
                 }
@@ -218,7 +218,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
                 var compsWithoutDelim = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(components);
                 var xpath = this.buildXPath(parentDefinition, compsWithoutDelim, xmlCOneMenuFolderItemData);
                 var folderItems = xdoc.SelectNodes(xpath);
-                this.addTables(ref retval, components, effectiveCount, folderItems, localMask, ZalviRo.Data.Catalog.Generic.TableTypeEnum.SchemaTable, parentType);
+                this.addTables(ref retval, components, effectiveCount, folderItems, localMask, ZalviRo.Data.Catalog.Generic.TableTypeEnum.Level, parentType);
 
                 xpath = this.buildXPath(parentDefinition, compsWithoutDelim, xmlCOneMenuQueryItemData);
                 var queryItems = xdoc.SelectNodes(xpath);

@@ -7,18 +7,14 @@ using System.Linq;
 using System.Reflection;
 using ZalviRo.Data.DataColumnExtendedProperties;
 using ZalviRo.Data.Objects;
-using ZalviRo.Data.Objects.Readers;
-using ZalviRo.Data.Objects.Readers.Xml;
-using ZalviRo.Data.Objects.Writers;
 using OneTableAndOneComment = ZalviRo.Data.Objects.ObjectToDatasetGeneratedInfos.OneTableAndOneComment;
 using System.Runtime.Serialization.Formatters;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using Remoting = ZalviRo.Web.Services.Protocols;
 using ZalviRo.Web.Services.Client.Data.DataColumnExtendedProperties;
 using System.Web.Services.Protocols;
 using System.Data.SqlTypes;
 using ZalviRo.Web.Services.Client.Invoke;
-using ZalviRo.Web.Services.Client.Description;
 using Data = System.Data;
 
 namespace ZalviRo.Web.Services.Client.Data
@@ -338,12 +334,12 @@ namespace ZalviRo.Web.Services.Client.Data
                     PropertyInfo[]   pis = o.GetType().GetProperties();
                     int         tmp;
 
-                    tmp = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pis, "Class");
+                    tmp = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "Class");
                     if(tmp >= 0) {
                         int   optClass = (int)pis[tmp].GetValue(o, null);
                     }
 
-                    tmp = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pis, "Message");
+                    tmp = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "Message");
                     if(tmp >= 0) {
                         throw new Exception((string)pis[tmp].GetValue(o, null));
                     }

@@ -180,7 +180,7 @@ namespace ZalviRo.Web.Services.Client.Invoke
 
                         if (arrayIndex + 1 > previousNode.GetArraySize())
                         {
-                            previousNode.ResizeArray(null, arrayIndex + 1, false, new Dictionary<int, object> { { arrayIndex, null } });
+                            previousNode.ResizeArray(arrayIndex + 1, false, new Dictionary<int, object> { { arrayIndex, null } });
                         }
                         updateMapPath2NodeWithChildren(mapNewPath2Node, previousNode, "parameters");
                         newNode = previousNode.Children[arrayIndex];
@@ -234,8 +234,8 @@ namespace ZalviRo.Web.Services.Client.Invoke
                         if (!treatedAsJSON)
                         {
                             if (crit.Value != null)
-                                if (node.TreatStringAs == ZalviRo.Data.DataColumnExtendedProperties.TreatStringAsEnum.SpecialDDIString
-                                    || node.TreatStringAs == ZalviRo.Data.DataColumnExtendedProperties.TreatStringAsEnum.DateTimeViaJSON)
+                                if (node.TreatStringAs == ZalviRo.Data.DataColumnExtendedProperties.TreatStringAsEnum.Date
+                                    || node.TreatStringAs == ZalviRo.Data.DataColumnExtendedProperties.TreatStringAsEnum.Time)
                                 {
                                     if (crit.Value.GetType() == typeof(string))
                                     {

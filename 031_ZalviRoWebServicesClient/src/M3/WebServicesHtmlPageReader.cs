@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Net;
 using System.Xml;
-using ZalviRo.ggotools.IO;
+using ZalviRo.dordelix.IO;
 using System.IO;
 
 namespace ZalviRo.Web.Services.Client.M3
@@ -67,7 +67,7 @@ namespace ZalviRo.Web.Services.Client.M3
 
 		private List<WebService> Get(string s)
 		{
-			return Get(ZalviRo.ggotools.IO.Streams.CreateStreamFromString(s));
+			return Get(ZalviRo.dordelix.IO.Streams.CreateStreamFromString(s));
 		}
 	}
 }

@@ -2,9 +2,8 @@ using System;
 using System.IO;
 using System.Web.Services.Protocols;
 using System.Xml;
-using ZalviRo.ggotools.IO;
-using ZalviRo.ggotools.Reflection;
-using ZalviRo.ggotools.Xml;
+using ZalviRo.dordelix.IO;
+using ZalviRo.dordelix.Xml;
 
 namespace ZalviRo.Web.Services.Client.Sap
 {

@@ -46,7 +46,7 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Paths
                     // then "T". That path is split again below into one identifier per part.
                     if (sqlBrowserEnv.TablesPrefix != null) newBase = ZalviRo.Data.Helper.BuildPath(sqlBrowserEnv.TablesPrefix, newBase, '.', true);
 
-                    List<string> identifiers = ZalviRo.Data.Helper.SplitPath(newBase, '.', '\"', true);
+                    string[] identifiers = ZalviRo.Data.Helper.SplitPath(newBase, '.', '\"', true);
                     CellHolder pathlist = CellHolder.CreateCell("clSQLPathElementList");
                     foreach (string path in identifiers)
                     {
@@ -91,7 +91,7 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Paths
                                 string newTable = pathMaps.MapRealName2DatabaseName[tableName];
                                 newTable = ZalviRo.Data.Helper.AddDelimiter(newTable, '\"');
                                 if (sqlBrowserEnv.TablesPrefix != null) newTable = ZalviRo.Data.Helper.BuildPath(sqlBrowserEnv.TablesPrefix, newTable, '.', true);
-                                List<string> newIdentifiers = ZalviRo.Data.Helper.SplitPath(newTable, '.', '\"', true);
+                                string[] newIdentifiers = ZalviRo.Data.Helper.SplitPath(newTable, '.', '\"', true);
                                 foreach (string path in newIdentifiers)
                                 {
                                     string newPath = path;

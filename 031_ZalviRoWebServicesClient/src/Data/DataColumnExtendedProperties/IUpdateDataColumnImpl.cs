@@ -178,9 +178,9 @@ namespace ZalviRo.Web.Services.Client.Data.DataColumnExtendedProperties
         // to any facet info already stored.
         IDataColumnExtraInfoDefaultImpl di = (IDataColumnExtraInfoDefaultImpl)IUpdateDataColumnDefaultImpl.GetExtraInfo(dc, true, true);
         if("date" == simpleType.Name)
-          di.TreatStringAs = TreatStringAsEnum.DateTime;
+          di.TreatStringAs = TreatStringAsEnum.Date;
         else
-          di.TreatStringAs = TreatStringAsEnum.TimeSpan;
+          di.TreatStringAs = TreatStringAsEnum.Time;
       }
     }
 
@@ -193,7 +193,7 @@ namespace ZalviRo.Web.Services.Client.Data.DataColumnExtendedProperties
       XmlSchemaSimpleType         simpleType     = null;
       XmlSchemaSimpleTypeRestriction restriction = null;
       XmlQualifiedName            schemaTypeName = null;
-      restriction = Helper.GetRestriction(pathAndSimpleTypeInfo);
+      restriction = Schema.Helper.GetRestriction(pathAndSimpleTypeInfo);
       if (null != pathAndSimpleTypeInfo)
       {
         simpleType = pathAndSimpleTypeInfo.SimpleType;
