@@ -13,7 +13,6 @@ using ZalviRo.dordelix.AssemblyResolver;
 using ZalviRo.dordelix.Misc;
 using ZalviRo.dordelix.Strings;
 using ZalviRo.dordelix.Environment;
-using ZalviRo.dordelix.Reflection;
 using ZalviRo.dordelix.Globalization;
 
 namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi

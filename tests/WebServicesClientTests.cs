@@ -1,0 +1,62 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using Xunit;
+using ZalviRo.Web.Services.Client;
+
+namespace Backend.Tests
+{
+    /// <summary>Starts stubs/SoapService (Sales.asmx) on 127.0.0.1 for the web-service tests.</summary>
+    public sealed class SoapServiceFixture : IDisposable
+    {
+        public const int Port = 18745;
+        public readonly string Url = "http://127.0.0.1:" + Port + "/Sales.asmx";
+        private readonly Process process;
+
+        public SoapServiceFixture()
+        {
+            string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
+                "../../../../stubs/SoapService/bin/Debug/net48/SoapService.exe"));
+            process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
+            for (int i = 0; i < 100; i++)
+            {
+                try { using (new TcpClient("127.0.0.1", Port)) return; }
+                catch (SocketException) { Thread.Sleep(200); }
+            }
+        }
+
+        public void Dispose()
+        {
+            try { process.Kill(); } catch (InvalidOperationException) { }
+        }
+    }
+
+    public class WebServicesClientTests : IClassFixture<SoapServiceFixture>
+    {
+        private readonly SoapServiceFixture service;
+
+        public WebServicesClientTests(SoapServiceFixture service)
+        {
+            this.service = service;
+        }
+
+        [Fact]
+        public void MethodOfAServiceReadFromItsWsdlReturnsItsResultAsRows()
+        {
+            var sd = ServicesDescription.LoadServiceDescription(service.Url, true);
+            var omi = (OneMethodInfo)sd[0].Methods.Single(m => m.Name == "GetCustomers");
+
+            omi.LoadMethodInfo();
+            var parameters = omi.CreateNewParameters();
+            parameters[omi.FindParameterRootNodeIndexByName("country")].ParameterRootNode.Value = "FR";
+            object result = omi.InvokeMethod(null, parameters, null);
+
+            var ds = new ZalviRo.Web.Services.Client.Data.ObjectToDataSet(sd[0].GetIUpdateDataColumn(omi), omi.Name, omi.ReturnType).GenerateDataSet(result);
+            var customers = ds.Tables.Cast<System.Data.DataTable>().Single(t => t.Columns.Contains("Name"));
+            Assert.Equal(new[] { "Durand", "Martin" }, customers.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Name"]));
+        }
+    }
+}
