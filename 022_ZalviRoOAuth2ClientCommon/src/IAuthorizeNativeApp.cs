@@ -76,9 +76,9 @@ namespace ZalviRo.OAuth2.Client.Common
         /// <summary>
         /// Window handle values are kept out of the saved JSON.
         /// </summary>
-        [Newtonsoft.Json.JsonIgnore]
+        [global::Newtonsoft.Json.JsonIgnore]
         long Hwnd { get; set; }
-        [Newtonsoft.Json.JsonIgnore]
+        [global::Newtonsoft.Json.JsonIgnore]
         object HwndStr { get; set; }
         string ToJson(bool indented = false);
         void SaveConfig(string filePath, bool useProtectedData = true, bool localMachine = true, string password = null);

@@ -43,9 +43,9 @@ namespace ZalviRo.OAuth2.Client.Common
         string ToJson(bool indented = false);
         void SaveTokenData(string filePath, byte[] additionalEntropy, bool encryptForLocalMachine = false, int maxTries = 5,
             bool throwOnError = true);
-        [Newtonsoft.Json.JsonIgnore]
+        [global::Newtonsoft.Json.JsonIgnore]
         ITokenManager TokenManager { get; set; }
-        [Newtonsoft.Json.JsonIgnore]
+        [global::Newtonsoft.Json.JsonIgnore]
         bool ForceRefresh { get; set; }
         ITokenDataCOM Refresh(ITokenDataCOM tokenData);
 

@@ -1,10 +1,8 @@
 using System;
 using Newtonsoft.Json;
-using ZalviRo.Core.Objects;
 using System.Threading;
 using System.Security.Cryptography;
 using ZalviRo.Newtonsoft.Json;
-using ZalviRo.Security.Cryptography;
 using Jose;
 using System.Linq;
 using System.Collections.Generic;
@@ -280,7 +278,7 @@ namespace ZalviRo.OAuth2.Client.Common
             if (encryptedLines != null)
             {
                 IEncryptDecryptPassword2 encryptDecryptPassword = new EncryptDecryptPassword();
-                var jsonToken = encryptDecryptPassword.DecryptFromBase64(encryptedLines, additionalEntropy, encryptForLocalMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser).ToNonSecureString();
+                var jsonToken = encryptDecryptPassword.DecryptFromBase64(encryptedLines, additionalEntropy, encryptForLocalMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser);
 
                 // TokenManager is not serialized, so it is null here and must be set before
                 // Refresh is called.

@@ -27,7 +27,7 @@ namespace ZalviRo.OAuth2.Client.Common.TokenDataLoadHelpers
             if (!string.IsNullOrWhiteSpace(tokenPassword))
             {
                 var saltFileLines = File.ReadAllLines(saltFilePath);
-                dynamic json = Newtonsoft.Json.JsonConvert.DeserializeObject(string.Join($"{Environment.NewLine}", saltFileLines));
+                dynamic json = global::Newtonsoft.Json.JsonConvert.DeserializeObject(string.Join($"{Environment.NewLine}", saltFileLines));
                 byte[] salt = Convert.FromBase64String(json["salt"].Value);
                 // The salt and these hash settings must match those used at save time, or
                 // decryption fails.
