@@ -11,7 +11,8 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client
 		DontSendAccessToken = 1 << 0,
 		PutAccessTokenInPostData = 1 << 1,
 		PutAccessTokenInQueryString = 1 << 2,
-		NoAutoRedirect = 1 << 3
+		NoAutoRedirect = 1 << 3,
+		PerformGET = 1 << 4
 	}
 
 	public delegate void TokenObtainedHandler(object sender, TokenObtainedArgs e);

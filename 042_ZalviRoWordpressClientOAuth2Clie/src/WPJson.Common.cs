@@ -1,7 +1,6 @@
 using ZalviRo.Core;
-using ZalviRo.Core.Web;
-using ZalviRo.Security.Cryptography.Strings;
 using ZalviRo.Wordpress.Client.OAuth2Client.Apis.wp_json.wp.v2;
+using ZalviRo.Wordpress.Client.OAuth2Client.Messages;
 using Newtonsoft.Json;
 
 namespace ZalviRo.Wordpress.Client.OAuth2Client

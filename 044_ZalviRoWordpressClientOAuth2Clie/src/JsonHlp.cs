@@ -67,7 +67,7 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.SSD
             {
                 return new JsonHlp(json);
             }
-            catch (Newtonsoft.Json.JsonReaderException)
+            catch (global::Newtonsoft.Json.JsonReaderException)
             {
                 if (flags.HasFlag(FromStringFlags.ThrowOnInvalidJson))
                     throw;

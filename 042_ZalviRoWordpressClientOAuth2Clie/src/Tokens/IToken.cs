@@ -1,5 +1,4 @@
 using System;
-using ZalviRo.Security.Cryptography;
 
 namespace ZalviRo.Wordpress.Client.OAuth2Client.Tokens
 {

@@ -1,4 +1,3 @@
-using ZalviRo.Security.Cryptography.Strings;
 using Newtonsoft.Json;
 using ZalviRo.Wordpress.Client.OAuth2Client.Messages;
 using System.Collections.Generic;

@@ -1,4 +1,3 @@
-using ZalviRo.Core.Web;
 using ZalviRo.Wordpress.Client.OAuth2Client.Apis.wp_json.wp.v2.Users.Messages;
 using System.Collections.Specialized;
 

@@ -1,9 +1,7 @@
 using ZalviRo.Wordpress.Client.OAuth2Client;
 using ZalviRo.Wordpress.Client.OAuth2Client.Messages;
-using ZalviRo.Core.Web;
 using ZalviRo.Core;
 using Newtonsoft.Json;
-using ZalviRo.Security.Cryptography.Strings;
 
 namespace ZalviRo.Wordpress.Client.OAuth2Client.Apis.wp_json.wp.v2.Users.Messages
 {
