@@ -2,6 +2,7 @@ using System;
 using System.Runtime.InteropServices;
 using ZalviRo.Core.Forms;
 using ZalviRo.Newtonsoft.Json;
+using ZalviRo.Core.Security.Principal;
 using ZalviRo.OAuth2.Client.Common;
 using ZalviRo.Security.Cryptography;
 using Newtonsoft.Json;

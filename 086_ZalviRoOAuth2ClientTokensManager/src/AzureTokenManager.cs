@@ -11,11 +11,12 @@ namespace ZalviRo.OAuth2.Client.TokensManager
         #region Public Properties
 
         /// <summary>
-        /// {0} is the tenant; the Build methods substitute "common" when no tenant is given.
+        /// {0} is the tenant; the Build methods substitute "common" when no tenant is given. The
+        /// appSettings of the same names (or these fields) point them elsewhere, e.g. at a stand-in.
         /// </summary>
-        static readonly public string AzureAuthorizeEndpoint = "https://login.microsoftonline.com/{0}/oauth2/v2.0/authorize";
-        static readonly public string AzureDeviceAuthorizeEndpoint = "https://login.microsoftonline.com/{0}/oauth2/v2.0/devicecode";
-        static readonly public string AzureTokenEndpoint = "https://login.microsoftonline.com/{0}/oauth2/v2.0/token";
+        static public string AzureAuthorizeEndpoint = global::System.Configuration.ConfigurationManager.AppSettings["AzureAuthorizeEndpoint"] ?? "https://login.microsoftonline.com/{0}/oauth2/v2.0/authorize";
+        static public string AzureDeviceAuthorizeEndpoint = global::System.Configuration.ConfigurationManager.AppSettings["AzureDeviceAuthorizeEndpoint"] ?? "https://login.microsoftonline.com/{0}/oauth2/v2.0/devicecode";
+        static public string AzureTokenEndpoint = global::System.Configuration.ConfigurationManager.AppSettings["AzureTokenEndpoint"] ?? "https://login.microsoftonline.com/{0}/oauth2/v2.0/token";
         // Scopes For Azure AD
         public static readonly string PowerBIScopes = "https://analysis.windows.net/powerbi/api/.default offline_access";
         public static readonly string MailScopes = "https://outlook.office365.com/SMTP.Send offline_access";
@@ -30,6 +31,19 @@ namespace ZalviRo.OAuth2.Client.TokensManager
         {
             var data = JsonConvert.DeserializeObject<Dictionary<string, dynamic>>(responseContent);
             return data;
+        }
+
+        /// <summary>
+        /// The error_codes array of an error response, or null when it has none.
+        /// </summary>
+        private static dynamic[] GetErrorCodes(IDictionary<string, dynamic> response)
+        {
+            var errorCodes = response.Lookup("error_codes", false);
+
+            if (errorCodes == null)
+                return null;
+
+            return ((IEnumerable<dynamic>)errorCodes).ToArray();
         }
 
         private static string GetErrorDescription(IDictionary<string, dynamic> response)

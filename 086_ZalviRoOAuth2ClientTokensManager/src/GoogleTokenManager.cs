@@ -10,8 +10,8 @@ namespace ZalviRo.OAuth2.Client.TokensManager
         #region Public Properties
 
         // https://developers.google.com/identity/protocols/oauth2/native-app
-        static readonly public string GoogleAuthorizeEndpoint = "https://accounts.google.com/o/oauth2/auth";
-        static readonly public string GoogleTokenEndpoint = "https://oauth2.googleapis.com/token";
+        static public string GoogleAuthorizeEndpoint = global::System.Configuration.ConfigurationManager.AppSettings["GoogleAuthorizeEndpoint"] ?? "https://accounts.google.com/o/oauth2/auth";
+        static public string GoogleTokenEndpoint = global::System.Configuration.ConfigurationManager.AppSettings["GoogleTokenEndpoint"] ?? "https://oauth2.googleapis.com/token";
          // Scopes For Google
         public static readonly string MailScopes = "openid https://www.googleapis.com/auth/userinfo.email https://mail.google.com/";
         public static readonly string MailServer = "smtp.gmail.com";

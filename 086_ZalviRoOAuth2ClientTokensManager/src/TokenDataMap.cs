@@ -2,7 +2,6 @@ using System.Collections.Concurrent;
 using System.IO;
 using System.Security.Cryptography;
 using System.Threading;
-using ZalviRo.Core.Objects;
 using ZalviRo.Core.Security.Principal;
 using ZalviRo.Newtonsoft.Json;
 using ZalviRo.OAuth2.Client.Common;
@@ -194,7 +193,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                         tokenDataMapBase64,
                         additionalEntropy,
                         encryptForLocalMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser
-                    ).ToNonSecureString();
+                    );
                 // Replaces the whole dictionary with the decrypted contents.
                 tokenDataMap.MapKeyToTokenData = tokenDataMapStr.FromJson<ConcurrentDictionary<string, TokenData>>();
             }

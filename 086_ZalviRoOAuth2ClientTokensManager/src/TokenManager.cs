@@ -4,7 +4,6 @@ using ZalviRo.Core.Collections;
 using ZalviRo.Core.Collections.Generic;
 using ZalviRo.Core.Exceptions;
 using ZalviRo.Core.Forms;
-using ZalviRo.Core.Objects;
 using ZalviRo.Core.Strings;
 using ZalviRo.Core.Threading.Tasks;
 using ZalviRo.Core.Win32;
@@ -479,9 +478,9 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                 // is absent from a successful response; the optional fields use Lookup.
                 var accessToken = tokenResponse["access_token"];
                 var expiresIn = tokenResponse["expires_in"];
-                var refreshToken = tokenResponse.Lookup("refresh_token", caseInsensitive: false);
-                var idToken = tokenResponse.Lookup("id_token", caseInsensitive: false);
-                var scopes = tokenResponse.Lookup("scope", caseInsensitive: false);
+                var refreshToken = tokenResponse.Lookup("refresh_token", throwIfNotFound: false);
+                var idToken = tokenResponse.Lookup("id_token", throwIfNotFound: false);
+                var scopes = tokenResponse.Lookup("scope", throwIfNotFound: false);
 
                 string _AccessToken = accessToken?.ToString();
                 // Expiry is shortened by 30 seconds so a token is renewed before the server
@@ -529,7 +528,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
         private static bool IsWebView2Disabled()
         {
             string ZALVIRO_DEFAULT_USE_INI_ALIASES = ((ISettingProperty)new Settings()).GetProperty("zalviro.data.ddi.aliases.ini");
-            return new Ini().GetProfileBoolean("General", "OAUTH2_DisableWebView2", false, ZALVIRO_DEFAULT_USE_INI_ALIASES);
+            return new ZalviRo.Configuration.Common.Ini().GetProfileBoolean("General", "OAUTH2_DisableWebView2", false, ZALVIRO_DEFAULT_USE_INI_ALIASES);
         }
 
         /// <summary>
@@ -615,7 +614,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                 CnDOAuthClientWinFormsEvents zalviroOAuthClientWinFormsEvents = new CnDOAuthClientWinFormsEvents();
                 bool zalviroOAuthClientWinFormsShown = false;
                 string ZALVIRO_DEFAULT_USE_INI_ALIASES = ((ISettingProperty)new Settings()).GetProperty("zalviro.data.ddi.aliases.ini");
-                bool OAUTH2_DisableWebView2 = new Ini().GetProfileBoolean("General", "OAUTH2_DisableWebView2", false, ZALVIRO_DEFAULT_USE_INI_ALIASES);
+                bool OAUTH2_DisableWebView2 = new ZalviRo.Configuration.Common.Ini().GetProfileBoolean("General", "OAUTH2_DisableWebView2", false, ZALVIRO_DEFAULT_USE_INI_ALIASES);
                 // The ini setting is read again here, so the check applies even if the earlier
                 // override is bypassed.
                 if (UserInteractive && !OAUTH2_DisableWebView2 && tryUseWebView2IfPossible)
@@ -936,8 +935,8 @@ namespace ZalviRo.OAuth2.Client.TokensManager
 
                 string accessToken = response["access_token"].ToString();
                 var expiresIn = response["expires_in"];
-                var refreshToken = response.Lookup("refresh_token", caseInsensitive: false);
-                var scopes = response.Lookup("scope", caseInsensitive: false);
+                var refreshToken = response.Lookup("refresh_token", throwIfNotFound: false);
+                var scopes = response.Lookup("scope", throwIfNotFound: false);
 
                 // The same 30-second margin as the code exchange; for example, expires_in 900
                 // gives UtcNow + 870 s.
@@ -1069,8 +1068,8 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                         TokenData newTokenData = (TokenData)tokenData.Clone();
                         var accessToken = obj["access_token"];
                         var expiresIn = obj["expires_in"];
-                        var refreshToken = obj.Lookup("refresh_token", caseInsensitive: false);
-                        var idToken = obj.Lookup("id_token", caseInsensitive: false);
+                        var refreshToken = obj.Lookup("refresh_token", throwIfNotFound: false);
+                        var idToken = obj.Lookup("id_token", throwIfNotFound: false);
 
                         newTokenData.AccessToken = accessToken == null ? null : accessToken.ToString();
                         if (expiresIn == null)
@@ -1125,7 +1124,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
         {
             // Loads with throwOnException false, so a failed load produces whatever
             // LoadTokenDataMap returns on error; maxTries and createNewOnError decide that.
-            var newGlobalTokenDataMap = TokenDataMap.LoadTokenDataMap(filePath, additionalEntropy, encryptForLocalMachine, maxTries, throwOnException: false);
+            var newGlobalTokenDataMap = TokenDataMap.LoadTokenDataMap(filePath, additionalEntropy, encryptForLocalMachine, maxTries, throwOnError: false);
             // Locks the old map's dictionary. Readers that already hold that map finish with it,
             // while new readers see the replacement.
             lock (GlobalTokenDataMap.MapKeyToTokenData)

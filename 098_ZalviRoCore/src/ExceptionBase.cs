@@ -28,7 +28,7 @@ namespace ZalviRo.Core {
             return walkExceptions.GetMessage( includeExceptionName, ex, maxLevelsToGet, manageAggregateException);
         }
 
-        public static string GetMessage( Exception ex, int maxLevelsToGet) { 
+        public static string GetMessage( Exception ex, int maxLevelsToGet = 5) { 
             return GetMessage(true, ex, maxLevelsToGet);
         }
     }
