@@ -4,7 +4,8 @@ using ZalviRo.Core.Strings;
 using ZalviRo.Core.Threading;
 using ZalviRo.Dropbox.Infrastructure;
 using ZalviRo.Dropbox.UI;
-using ZalviRo.ggotools.IO;
+using ZalviRo.Core.IO;
+using ZalviRo.MS.OneDrive;
 using ZalviRo.Security.Cryptography;
 using ZalviRo.Security.Cryptography.Strings;
 using Dropbox.Api;
@@ -752,7 +753,7 @@ namespace ZalviRo.Dropbox.Infrastructure
             ISettingProperty settings = new ZalviRo.Configuration.Common.Settings();
             // Tokens are grouped per client id, so different app keys never see each other's
             // users. The folder is created if it is absent.
-            _cachesPath = System.IO.Path.Combine(settings.GetProperty(nameSpace), ValidFileNameHelper.Encode(clientId));
+            _cachesPath = System.IO.Path.Combine(settings.GetProperty(nameSpace), ValidNTFSFileNameHelper.Encode(clientId));
             System.IO.Directory.CreateDirectory(_cachesPath);
 
             // The file path is fixed here from the UserId the helper has at construction time;

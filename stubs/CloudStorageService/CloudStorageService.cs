@@ -153,7 +153,22 @@ namespace Stubs.CloudStorageService
 
         // ---- the store: an item's id is its path below Folder, "/"-separated, "" for the root ----
 
-        private string Full(string id) => Path.Combine(Folder, (id ?? string.Empty).TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
+        /// <summary>
+        /// The file or folder of an id; like the services, names match whatever their case (the
+        /// case first written is kept).
+        /// </summary>
+        private string Full(string id)
+        {
+            var full = Folder;
+            foreach (var name in (id ?? string.Empty).Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                var existing = Directory.Exists(full)
+                    ? Directory.GetFileSystemEntries(full).FirstOrDefault(x => string.Equals(Path.GetFileName(x), name, StringComparison.OrdinalIgnoreCase))
+                    : null;
+                full = existing ?? Path.Combine(full, name);
+            }
+            return full;
+        }
 
         private static string Combine(string parent, string name) => string.IsNullOrEmpty(parent) ? name : parent.TrimEnd('/') + "/" + name;
 

@@ -13,14 +13,22 @@ namespace ZalviRo.Security.Cryptography.Strings
         /// </summary>
         public static string ToSHA1String(this string s)
         {
-            using (var sha1 = SHA1.Create())
             {
-                var hash = sha1.ComputeHash(Encoding.UTF8.GetBytes(s));
+                var hash = s.ToSHA1Bytes();
                 var sb = new StringBuilder(hash.Length * 2);
                 foreach (var b in hash)
                     sb.Append(b.ToString("x2"));
                 return sb.ToString();
             }
+        }
+
+        /// <summary>
+        /// SHA-1 of the UTF-8 bytes (20 bytes).
+        /// </summary>
+        public static byte[] ToSHA1Bytes(this string s)
+        {
+            using (var sha1 = SHA1.Create())
+                return sha1.ComputeHash(Encoding.UTF8.GetBytes(s));
         }
     }
 }

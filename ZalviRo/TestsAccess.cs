@@ -1,0 +1,4 @@
+// The tests and the README example reach the library's internal token stores (e.g. the Dropbox
+// access-token file written after the interactive sign-in), standing in for that sign-in.
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Backend.Tests")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CloudExample")]
