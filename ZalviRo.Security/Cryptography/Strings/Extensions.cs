@@ -32,5 +32,25 @@ namespace ZalviRo.Security.Cryptography.Strings
 				Array.Clear(bytes, 0, bytes.Length);
 			}
 		}
+
+		/// <summary>
+		/// SHA-1 of the UTF-8 bytes, as 40 lower-case hex digits (short fixed-length keys, e.g. the
+		/// token stores' mutex names).
+		/// </summary>
+		public static string ToSHA1String(this string s)
+		{
+			return string.Concat(s.ToSHA1Bytes().Select(b => b.ToString("x2")));
+		}
+
+		/// <summary>
+		/// SHA-1 of the UTF-8 bytes (20 bytes).
+		/// </summary>
+		public static byte[] ToSHA1Bytes(this string s)
+		{
+			using (var sha1 = SHA1.Create())
+			{
+				return sha1.ComputeHash(Encoding.UTF8.GetBytes(s));
+			}
+		}
 	}
 }
