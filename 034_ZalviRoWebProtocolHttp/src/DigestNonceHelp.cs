@@ -5,7 +5,7 @@ namespace ZalviRo.Web.Protocol.Http
     using System.Globalization;
     using System.Linq;
     using System.Text;
-    using ZalviRo.Core.Collections.Generic;
+    using ZalviRo.dordelix.Collections;
 
     /// <summary>
     /// <p>Used to track liveness nonce, nonce counter plus ease scheduled nonce removal.

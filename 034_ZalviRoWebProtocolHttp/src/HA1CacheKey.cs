@@ -13,7 +13,7 @@ using ZalviRo.Core.Collections.Generic;
 namespace ZalviRo.Web.Protocol.Http
 {
 	/// <summary>
-	/// Equality uses username, realm, charset and only the ComputerName property of the context
+	/// Equality uses username, realm, charset and only the Browser property (the HA1 depends on it) of the context
 	/// props.
 	/// </summary>
 	public class HA1CacheKey
@@ -46,7 +46,7 @@ namespace ZalviRo.Web.Protocol.Http
 				return x.username == y.username
 					&& x.realm == y.realm
 					&& x.charset == y.charset
-					&& x.iContextProps.GetProp((int)(CusomContextPropsEnum.ComputerName)).ToString() == y.iContextProps.GetProp((int)(CusomContextPropsEnum.ComputerName)).ToString()
+					&& x.iContextProps.GetProp((int)(ContextPropsKeysEnum.Browser)).ToString() == y.iContextProps.GetProp((int)(ContextPropsKeysEnum.Browser)).ToString()
 					;
 			}
 
@@ -59,7 +59,7 @@ namespace ZalviRo.Web.Protocol.Http
 				return obj.username.GetHashCode()
 					^ obj.realm.GetHashCode()
 					^ obj.charset.GetHashCode()
-					^ obj.iContextProps.GetProp((int)(CusomContextPropsEnum.ComputerName)).ToString().GetHashCode()
+					^ obj.iContextProps.GetProp((int)(ContextPropsKeysEnum.Browser)).ToString().GetHashCode()
 					;
 			}
 

@@ -9,7 +9,7 @@ using System.IO; // for testing existing directories
 using System.Web;
 using System.Security.Principal;
 
-using ZalviRo.Core.Collections.Generic;
+using ZalviRo.dordelix.Collections;
 
 using ZalviRo.Core.Win32;
 

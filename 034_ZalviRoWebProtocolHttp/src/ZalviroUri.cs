@@ -1,0 +1,34 @@
+using System;
+using System.Web;
+using DVBLL.DVBLL_Global;
+
+namespace ZalviRo
+{
+    /// <summary>
+    /// The client's address and the URI it asked for, through the site's reverse-proxy helper
+    /// (DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper).
+    /// </summary>
+    public static class ZalviroUri
+    {
+        public static string GetUserHostAddress(HttpRequest request)
+        {
+            return DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper.GetUserHostAddress(request);
+        }
+
+        public static Uri RebuildOriginalUri(HttpRequest request, Uri uri)
+        {
+            return DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper.RebuildOriginalUri(request, uri);
+        }
+
+        public static Uri GetUriToUseToBuildSchemeUserPasswordHostAndPort(HttpRequest request)
+        {
+            return DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper.GetUriToUseToBuildSchemeUserPasswordHostAndPort(request);
+        }
+
+        /// <summary>"scheme://[user[:password]@]host[:port]" of the URI the client used.</summary>
+        public static string GetSchemeUserPasswordHostAndPort(HttpRequest request)
+        {
+            return GetUriToUseToBuildSchemeUserPasswordHostAndPort(request).GetLeftPart(UriPartial.Authority);
+        }
+    }
+}

@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Specialized;
+using System.Text;
+using System.Web;
+using Xunit;
+using DVBLL;
+using ZalviRo.Web.Protocol.Http;
+
+namespace Backend.Tests
+{
+    public class PortalTests
+    {
+        [Fact]
+        public void DVQSReadsTheLinkItBuilds()
+        {
+            var qs = new NameValueCollection();
+            DVQS.SetMenuAlias(qs, "Sales & Co");
+            DVQS.SetRelativePath(qs, "Folder/Sample.wfv");
+            string built = DVQS.BuildQS(qs);
+            Assert.Equal("?__ma=Sales+%26+Co&__rp=Folder%2fSample.wfv", built);
+
+            var parsed = HttpUtility.ParseQueryString(built.Substring(1));
+            Assert.Equal("Sales & Co", DVQS.GetMenuAlias(parsed));
+            Assert.Equal("Folder/Sample.wfv", DVQS.GetRelativePath(parsed));
+            Assert.Null(DVQS.GetReturnUrl(parsed));
+            Assert.Equal(string.Empty, DVQS.BuildQS(new NameValueCollection()));
+        }
+
+        [Fact]
+        public void DigestAuthenticationAcceptsTheRightResponseAndRefusesAWrongPassword()
+        {
+            IContextProps props = CalculateDigestResponse.GenerateDefaultContextProps();
+            var provider = new ProvidePasswordEqualUser(); // the user's password is his name
+            string good = CalculateDigestResponse.GenerateResponseHeader(props, "alice", "alice", "portal", "abc123", "/Home.aspx");
+            string bad = CalculateDigestResponse.GenerateResponseHeader(props, "alice", "guess", "portal", "abc123", "/Home.aspx");
+
+            var digest = new DigestAuthenticate();
+            Assert.True(digest.Authenticate(props, good, provider));
+            Assert.Equal("alice", digest.UserName);
+            Assert.False(new DigestAuthenticate().Authenticate(props, bad, provider));
+        }
+
+        [Fact]
+        public void BasicAuthenticationAcceptsTheRightPasswordAndRefusesAWrongOne()
+        {
+            IContextProps props = CalculateDigestResponse.GenerateDefaultContextProps();
+            var provider = new ProvidePasswordEqualUser();
+            Func<string, string> header = s => "Basic " + Convert.ToBase64String(Encoding.GetEncoding("iso-8859-1").GetBytes(s));
+
+            Assert.True(new BasicAuthenticate().Authenticate(props, header("bob:bob"), provider));
+            Assert.False(new BasicAuthenticate().Authenticate(props, header("bob:nope"), provider));
+            Assert.Throws<HttpException>(() => new BasicAuthenticate().Authenticate(props, "Basic !!", provider));
+        }
+    }
+}
