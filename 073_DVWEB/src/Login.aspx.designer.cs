@@ -1,7 +1,7 @@
 public partial class Login
 {
     protected global::System.Web.UI.HtmlControls.HtmlHead Head1;
-    protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
+    protected global::ZalviRo.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
     protected global::System.Web.UI.HtmlControls.HtmlForm form1;
     protected global::System.Web.UI.ScriptManager ScriptManager1;
     protected global::System.Web.UI.WebControls.ImageButton imaLogo;

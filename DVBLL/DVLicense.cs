@@ -1,0 +1,74 @@
+using System;
+
+namespace DVBLL
+{
+    /// <summary>
+    /// The product's licence as the security server grants it: user access licences (UAL) of the
+    /// web portal and the licence edition. Every answer comes from the server; nothing here grants.
+    /// </summary>
+    public static class DVLicense
+    {
+        // the server's own codes (SetSecureUserAccessLicense)
+        public enum ual_retcode
+        {
+            ual_ok,
+            ual_error_unknown,
+            ual_error_bad_required_lic_type,
+            ual_error_user_has_no_cal,
+            ual_error_cannot_change_ip,
+            ual_error_max_cal_reached,
+            ual_error_max_sim_reached
+        }
+
+        public enum ual_prod
+        {
+            ual_connect = 1,
+            ual_webportal
+        }
+
+        public enum ual_lictype
+        {
+            ual_licCAL = 1,
+            // the portal's simultaneous-users licence
+            EBIS
+        }
+
+        /// <summary>
+        /// Takes (or renews for timeoutInMinutes) a web-portal access licence for the user's session.
+        /// Empty when granted, else the server's refusal.
+        /// </summary>
+        public static string SetSecureUserAccessLicenseWP(int timeoutInMinutes, ual_lictype licType, string user, string userHostAddress, string sessionID, string leoCnxID)
+        {
+            int ret;
+            try
+            {
+                ret = new SECHLPSXLib.D7ServerMiscToolsX().SetSecureUserAccessLicense(timeoutInMinutes, (int)ual_prod.ual_webportal, (int)licType, user, userHostAddress, sessionID, leoCnxID);
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+            return ret == (int)ual_retcode.ual_ok ? string.Empty : ((ual_retcode)ret).ToString();
+        }
+
+        public static void RemoveSecureUserAccessLicense(string user, string sessionID)
+        {
+            new SECHLPSXLib.D7ServerMiscToolsX().RemoveSecureUserAccessLicense((int)ual_prod.ual_webportal, user, sessionID);
+        }
+
+        public static cert_dataset_edition GetLicenseType()
+        {
+            return (cert_dataset_edition)new SECHLPSXLib.D7ServerMiscToolsX().GetLicenseEdition();
+        }
+    }
+
+    public enum cert_dataset_edition
+    {
+        none = 0,
+        enterprise,
+        offline_enterprise,
+        nomad,
+        SSD,
+        SSD_LITE
+    }
+}
