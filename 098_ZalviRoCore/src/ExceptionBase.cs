@@ -28,6 +28,10 @@ namespace ZalviRo.Core {
             return walkExceptions.GetMessage( includeExceptionName, ex, maxLevelsToGet, manageAggregateException);
         }
 
+        public static string GetMessage( bool includeExceptionName, Exception ex) {
+            return GetMessage( includeExceptionName, ex, 5);
+        }
+
         public static string GetMessage( Exception ex, int maxLevelsToGet) { 
             return GetMessage(true, ex, maxLevelsToGet);
         }

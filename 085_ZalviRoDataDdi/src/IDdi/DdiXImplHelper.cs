@@ -291,7 +291,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                         // The conversion goes from the .NET type to a Sql type and then to
                         // SqlDbType. The result replaces providerType, so the normal mapping below
                         // handles it like any other provider value.
-                        providerType = dataType.SystemTypeToSqlType().SqlTypeToSqlDbType(true);
+                        providerType = Converter.SqlTypeToSqlDbType(Converter.SystemTypeToSqlType(dataType), true);
                     }
                 }
                 catch (Exception)
@@ -384,7 +384,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                 currentColumnsOrTablesDT = getColumns(Name);
                 // The schema is rebuilt from the in-memory table, so getFieldCount and describe
                 // now report on the description rows instead of the query that produced them.
-                currentSelectSchema = currentColumnsOrTablesDT.SchemaTableFromDataTable();
+                currentSelectSchema = ZalviRo.Data.Helper.SchemaTableFromDataTable(currentColumnsOrTablesDT);
                 indexCurrentColumnsOrTables = 0;
                 return currentColumnsOrTablesDT.Rows.Count;
             }
@@ -417,7 +417,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                 internalAbortIntegration();
                 abortIntegration();
                 currentColumnsOrTablesDT = getTables(Mask);
-                currentSelectSchema = currentColumnsOrTablesDT.SchemaTableFromDataTable();
+                currentSelectSchema = ZalviRo.Data.Helper.SchemaTableFromDataTable(currentColumnsOrTablesDT);
                 indexCurrentColumnsOrTables = 0;
                 return currentColumnsOrTablesDT.Rows.Count;
             }
@@ -628,7 +628,7 @@ namespace ZalviRo.Data.Ddi.IDdi
         /// <returns></returns>
         protected virtual DDI_DataTypes getDDITypeFromSqlDbType(SqlDbType sqldbtype)
         {
-            return sqldbtype.SqlDbType2DDIDataType(false);
+            return Ddi.Common.Helper.SqlDbType2DDIDataType(sqldbtype, false);
         }
 
         /// <summary>
@@ -694,7 +694,7 @@ namespace ZalviRo.Data.Ddi.IDdi
         protected virtual string getSourceFunctions()
         {
             string EncodingName = this.getSourceFunctionsBaseFileName();
-            Ini ini = new Ini();
+            ZalviRo.dordelix.Misc.Ini ini = new ZalviRo.dordelix.Misc.Ini();
             string FullPath = System.IO.Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOInstallFolder(), EncodingName);
             string sExt = ".FN";
             // The path has no extension at this point. The helper appends ".FN" and picks a
@@ -1076,7 +1076,7 @@ namespace ZalviRo.Data.Ddi.IDdi
             {
                 // Logged before the rethrow, because unmanaged callers receive only the message,
                 // not the stack.
-                Kernel.OutputDebugString(ExceptionBase.GetMessage(true, e) + Environment.NewLine + e.StackTrace);
+                Kernel.OutputDebugString(ExceptionBase.GetMessage(true, e) + System.Environment.NewLine + e.StackTrace);
                 if (GetCalledByNonDotNetAssembly())
                 {
                     throw new Exception(ExceptionBase.GetMessage(true, e));
@@ -1120,7 +1120,7 @@ namespace ZalviRo.Data.Ddi.IDdi
 
             var firstCallingMethod = stackFrames.Select(data => data.GetMethod()).ToList().Last();
 
-            var stackTrace = Environment.StackTrace;
+            var stackTrace = System.Environment.StackTrace;
 
             var executingAssembly = Assembly.GetExecutingAssembly();
 

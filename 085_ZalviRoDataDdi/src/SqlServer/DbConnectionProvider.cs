@@ -32,13 +32,13 @@ namespace ZalviRo.Data.Ddi.SqlServer
 
         public virtual string GetSqlServerServerName()
         {
-            return Helper.GetSqlServerServerFromDdiConfig(GetSqlServerDdiConfigurationName());
+            return Ddi.Common.Helper.GetSqlServerServerFromDdiConfig(GetSqlServerDdiConfigurationName());
         }
 
         protected virtual string GetConnectionString()
         {
             var password = GetSqlServerPassword();
-            var builder = new SqlConnectionStringBuilder(Helper.GetSqlConnectionStringFromDdiServerName(GetSqlServerServerName(), GetStagingDatabase(), GetSqlServerUser(), password == null ? null : password.ToNonSecureString()));
+            var builder = new SqlConnectionStringBuilder(Ddi.Common.Helper.GetSqlConnectionStringFromDdiServerName(GetSqlServerServerName(), GetStagingDatabase(), GetSqlServerUser(), password == null ? null : password.ToNonSecureString()));
             if (!string.IsNullOrEmpty(ApplicationName))
                 builder.ApplicationName = ApplicationName;
             return builder.ConnectionString;

@@ -82,6 +82,24 @@ namespace DDIXLib
         /// The TYP_BLOB enum value.
         /// </summary>
         TYP_BLOB = 12,
+
+        // F-Code names of the same types (080 Helper), numbered in the order Helper lists them;
+        // they fall on the TYP_ value of the same kind (avBool: long text, avPacked: numeric).
+        avStrA = 1,
+        avStrL = 2,
+        avShort = 3,
+        avLong = 4,
+        avFloat = 5,
+        avDecimal = 6,
+        avDate = 7,
+        avTime = 8,
+        avDtg = 9,
+        avBool = 10,
+        avPacked = 11,
+        avBlob = 12,
+
+        // Flag bit set on string types that hold Unicode data (the first bit above the type numbers).
+        avtype_UnicodeExA = 0x10,
     }
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 
 namespace ZalviRo.Data.Ddi.Unsafe
 {
-    public class Helpers
+    public partial class Helpers
     {
         /// <summary>
         /// Runs once before any member of Helpers is used, so m_st_key is set before
