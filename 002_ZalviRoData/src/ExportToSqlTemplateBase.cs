@@ -37,6 +37,8 @@ namespace ZalviRo.Data
         public enum Options
         {
             Default = 0,
+            // the default already fails on an existing target (its CREATE TABLE does)
+            ThrowIfTargetAlreadyExist = Default,
             DropExistingTable = 1,
             LockTable = 2,
 

@@ -61,7 +61,7 @@ namespace ZalviRo.Data
         //
         //
 
-        public static string AddDelimiter(string identifier)
+        public static string AddDelimiter(this string identifier)
         {
             return AddDelimiter(identifier, new char[] { '"' });
         }
@@ -284,7 +284,7 @@ namespace ZalviRo.Data
 
         }
 
-        public static string RemoveDelimiterIfNeeded(string identifier, char delimiter)
+        public static string RemoveDelimiterIfNeeded(this string identifier, char delimiter)
         {
             return RemoveDelimiterIfNeeded(identifier, new char[] { delimiter });
         }
@@ -371,7 +371,7 @@ namespace ZalviRo.Data
             return SplitPath(path, new char[] { separator }, delimiters);
         }
 
-        public static string[] SplitPath(string path, char separator, char delimiter)
+        public static string[] SplitPath(this string path, char separator, char delimiter)
         {
             return SplitPath(path, new char[] { separator }, new char[] { delimiter });
         }

@@ -64,7 +64,7 @@ namespace ZalviRo.TabularData.OrmCache
         /// Initializes a new instance of the <see cref="Cache"/> class.
         /// </summary>
         /// <param name="config">The configuration.</param>
-        public Cache(OrmCacheConfig config)
+        public Cache(OrmCacheConfig config = null)
         {
             if (config != null)
                 SetConfig(config);
@@ -485,7 +485,7 @@ namespace ZalviRo.TabularData.OrmCache
         private string StoreEntityData(string targetTableWithoutPrefix, IDbConnectionProvider dbConnectionProvider, IOrmCacheHelper cacheHelper, Scope scope, IIndexesDefinition indexes,string synonym)
         {
             ILog log = OrmCacheLog;
-            int fut = Environment.TickCount;
+            int fut = System.Environment.TickCount;
 
             try
             {
@@ -506,7 +506,7 @@ namespace ZalviRo.TabularData.OrmCache
                     if (edroExt != null)
                         sourceObjectComment = edroExt.SourceObjectComment;
 
-                    ExportIDataReaderSetToSqlServer export = new ExportIDataReaderSetToSqlServer(connection, indexes, OrmCacheLog);
+                    Infrastructure.Export.ExportIDataReaderSetToSqlServer export = new Infrastructure.Export.ExportIDataReaderSetToSqlServer(connection, indexes, OrmCacheLog);
                     DataReaderSet set = new DataReaderSet();
                     // The export fails if the target already exists, so a table is never
                     // overwritten.
@@ -543,7 +543,7 @@ namespace ZalviRo.TabularData.OrmCache
             }
             finally
             {
-                double elapsedTime = (Environment.TickCount - fut) / 1000.0;
+                double elapsedTime = (System.Environment.TickCount - fut) / 1000.0;
                 if (log != null)
                     log.InfoFormat("Export finished in {0} seconds (from [" + cacheHelper.SourcePath + "] to [" + targetTableWithoutPrefix + "]).", elapsedTime);
             }
@@ -567,7 +567,7 @@ namespace ZalviRo.TabularData.OrmCache
                     // pattern in CheckNameIsACacheDataTableName, or drops will be refused.
                     string tableName = TableResourceStartId + BitConverter.ToString(cc.Key).Replace("-", string.Empty) + "_" + DateTime.UtcNow.ToString("yyyy_MM_dd_HH_mm_ss_fff") + "_" + AppDomain.GetCurrentThreadId().ToString();
 
-                    int ebt = Environment.TickCount;
+                    int ebt = System.Environment.TickCount;
                     try
                     {
                         // With StoreDataTablePathImmediately the path is saved before the export,
@@ -591,7 +591,7 @@ namespace ZalviRo.TabularData.OrmCache
                                 // Index creation on a large table may take long, so the command
                                 // has no timeout.
                                 command.CommandTimeout = 0;
-                                int nxh = Environment.TickCount;
+                                int nxh = System.Environment.TickCount;
                                 try
                                 {
                                     foreach (IIndexDefinition index in indexes.Indexes)
@@ -607,7 +607,7 @@ namespace ZalviRo.TabularData.OrmCache
                                 }
                                 finally
                                 {
-                                    double elapsedTime = (Environment.TickCount - nxh) / 1000.0;
+                                    double elapsedTime = (System.Environment.TickCount - nxh) / 1000.0;
                                     if (log != null)
                                         log.InfoFormat("Indexes creation finished in {0} seconds", elapsedTime);
                                 }
@@ -616,7 +616,7 @@ namespace ZalviRo.TabularData.OrmCache
                     }
                     finally
                     {
-                        double elapsedTime = (Environment.TickCount - ebt) / 1000.0;
+                        double elapsedTime = (System.Environment.TickCount - ebt) / 1000.0;
                         if (log != null)
                             log.InfoFormat("Export + Indexes creation finished in {0} seconds", elapsedTime);
                     }
@@ -678,7 +678,7 @@ namespace ZalviRo.TabularData.OrmCache
         {
             // The user name comes from the process identity, not from the helper, so every caller
             // in a process shares one user key.
-            return Environment.UserName;
+            return System.Environment.UserName;
         }
 
         private static byte[] CalcKeys(IOrmCacheHelper cacheHelper, out byte[] globalKey, out byte[] keyForNR_LOCK)
@@ -827,8 +827,8 @@ namespace ZalviRo.TabularData.OrmCache
             // Splits the path on dots outside quotes and takes off any [] or "" delimiters, so
             // that only the bare last name gets checked.
             string[] splitted = path.SplitPath('.', '"');
-            string[] identifiers = splitted.RemoveDelimiter();
-            identifiers = identifiers.RemoveDelimiter('[',']');
+            string[] identifiers = ZalviRo.Data.Helper.RemoveDelimiter(splitted);
+            identifiers = ZalviRo.Data.Helper.RemoveDelimiter(identifiers, new[] { '[', ']' });
 
             string name = identifiers[identifiers.Length - 1];
             return CheckNameIsACacheDataTableName(name, throwWhenCheckFails);
@@ -958,7 +958,7 @@ namespace ZalviRo.TabularData.OrmCache
                 Kernel.OutputDebugString("Config.Connection.EFConnectionString=" + Regex.Replace(this.Config.Connection.EFConnectionString ?? string.Empty, @"(?i)(password|pwd)\s*=\s*[^;""]*", "$1=***"));
                 var context = new ZalviRoWebServicesEntities(this.Config.Connection.EFConnectionString, param);
                 if (OrmCacheLog != null)
-                    context.Database.Log = msg => OrmCacheLog.Debug(Environment.NewLine + msg);
+                    context.Database.Log = msg => OrmCacheLog.Debug(System.Environment.NewLine + msg);
                 if (checkTimesAreSynchronized)
                     CheckTimesAreSynchronized(context);
                 DetectAzureConnection(context);
@@ -975,7 +975,7 @@ namespace ZalviRo.TabularData.OrmCache
 
         public IDbConnectionProvider CreateDbConnectionProvider()
         {
-            return new DbConnectionProvider(
+            return new Infrastructure.DbConnectionProvider(
                 this.Config.Connection.ServerName,
                 this.Config.Connection.Catalog,
                 this.Config.Connection.UserID,

@@ -4,7 +4,6 @@ using ZalviRo.Core.Strings;
 using ZalviRo.Core.Threading;
 using ZalviRo.Data;
 using ZalviRo.Data.Ddi.SqlServer;
-using ZalviRo.Data.Definition;
 using ZalviRo.Data.Reader;
 using ZalviRo.D7Sql.Arguments.Execute.Export;
 using ZalviRo.TabularData.OrmCache.Config;
@@ -174,7 +173,7 @@ namespace ZalviRo.TabularData.OrmCache
                             catch (Exception ex)
                             {
                                 if (Log != null)
-                                    Log.Error("An error occured in the ORM Cache Cleanup thread: " + ex.GetMessage(3));
+                                    Log.Error("An error occured in the ORM Cache Cleanup thread: " + ExceptionBase.GetMessage(ex, 3));
                             }
                         }
                         finally
@@ -187,7 +186,7 @@ namespace ZalviRo.TabularData.OrmCache
                 catch (Exception ex)
                 {
                     if (Log != null)
-                        Log.Error("An error occured in the ORM Cache Cleanup thread: " + ex.GetMessage(3));
+                        Log.Error("An error occured in the ORM Cache Cleanup thread: " + ExceptionBase.GetMessage(ex, 3));
                 }
             }
         }

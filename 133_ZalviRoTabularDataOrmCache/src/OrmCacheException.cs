@@ -3,14 +3,6 @@ using System;
 
 namespace ZalviRo.TabularData.OrmCache
 {
-    public enum OrmCacheExceptionType
-    {
-        /// <summary>
-        /// Shares the numeric value of ExceptionType.Generic.
-        /// </summary>
-        Generic = ExceptionType.Generic,
-    }
-
     public class OrmCacheException : ZalviRo.Core.Exception<OrmCacheExceptionType>
     {
         public OrmCacheException(string msg, OrmCacheExceptionType type) : base(msg, null, type) { }

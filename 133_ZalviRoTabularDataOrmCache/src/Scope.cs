@@ -10,5 +10,17 @@ namespace ZalviRo.TabularData.OrmCache
         Group = 2,
         Memory = 3,
         UserOrGlobal = 4,
+        /// <summary>
+        /// Read straight from the source (the data cache answers null).
+        /// </summary>
+        NoCaching = 5,
+        /// <summary>
+        /// In memory, for the current process (session) only.
+        /// </summary>
+        Process = Memory,
+        /// <summary>
+        /// What an empty &lt;scope&gt; means: by user or for all users, chosen by the cache rules.
+        /// </summary>
+        Default = UserOrGlobal,
     }
 }

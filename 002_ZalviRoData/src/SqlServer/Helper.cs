@@ -54,7 +54,7 @@ namespace ZalviRo.Data.SqlServer
 				return GetVersionInfo(cmd);
 		}
 
-		public static bool IsSqlAzure(IDbCommand cmd)
+		public static bool IsSqlAzure(this IDbCommand cmd)
 		{
 			// Column 2 is EngineEdition from GetVersionInfo; the order of the SELECT columns must
 			// stay as is.
@@ -301,7 +301,7 @@ namespace ZalviRo.Data.SqlServer
 			SetObjectOrColumnExtendedProperty(cmd, objectType, objectPath, null, comment, name);
 		}
 
-		public static void SetObjectExtendedProperty(IDbConnection cnx, string objectType, string objectPath, string comment, string name = "MS_Description")
+		public static void SetObjectExtendedProperty(this IDbConnection cnx, string objectType, string objectPath, string comment, string name = "MS_Description")
 		{
 			using (var cmd = cnx.CreateCommand())
 				SetObjectExtendedProperty( cmd, objectType, objectPath, comment, name );
@@ -491,7 +491,7 @@ namespace ZalviRo.Data.SqlServer
 			cmd.ExecuteNonQuery();
 		}
 
-		public static void DropSynonym(IDbConnection cnx, string synonymPath, bool checkIfExistsBeforeDrop = true)
+		public static void DropSynonym(this IDbConnection cnx, string synonymPath, bool checkIfExistsBeforeDrop = true)
 		{
 			using (var cmd = cnx.CreateCommand())
 				DropSynonym( cmd, synonymPath, checkIfExistsBeforeDrop );
@@ -534,7 +534,7 @@ namespace ZalviRo.Data.SqlServer
 			cmd.ExecuteNonQuery();
 		}
 
-		public static void CreateSynonym(IDbConnection cnx, string synonymPath, string objectPath)
+		public static void CreateSynonym(this IDbConnection cnx, string synonymPath, string objectPath)
 		{
 			using (var cmd = cnx.CreateCommand())
 				CreateSynonym(cmd, synonymPath, objectPath );

@@ -17,6 +17,11 @@ namespace ZalviRo.Core.Configuration
         public static string SectionName => typeof(T).Name;
 
         /// <summary>
+        /// The file the section was read from.
+        /// </summary>
+        public string ConfigFilePath => CurrentConfiguration == null ? null : CurrentConfiguration.FilePath;
+
+        /// <summary>
         /// Tells whether Open must write the section back (for instance once a clear-text password
         /// has been encrypted).
         /// </summary>

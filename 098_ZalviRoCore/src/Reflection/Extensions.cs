@@ -38,5 +38,20 @@ namespace ZalviRo.Core.Reflection
             }
             throw new MissingFieldException(type.FullName, fieldName);
         }
+
+        /// <summary>
+        /// True when the object's class (or, with inheritedToo, a base class below object) declares
+        /// its own ToString(); strings, enums and primitive values count as overriding it.
+        /// </summary>
+        public static bool IsToStringOverriden(this object o, bool inheritedToo)
+        {
+            Type type = o.GetType();
+            if (type.IsPrimitive || type.IsEnum || o is string || o is decimal)
+                return true;
+            Type declaring = type.GetMethod("ToString", Type.EmptyTypes).DeclaringType;
+            if (declaring == typeof(object) || declaring == typeof(ValueType))
+                return false;
+            return inheritedToo || declaring == type;
+        }
     }
 }

@@ -15,6 +15,10 @@ namespace ZalviRo.Core.Strings
         /// <summary>
         /// ThrowIfInterned and AllowInterned combine as separate bits; both together make 3.
         /// </summary>
-        AllowInterned = 2
+        AllowInterned = 2,
+        /// <summary>
+        /// Wipes the characters in place (what Wipe does); interned strings are skipped as with Zero.
+        /// </summary>
+        Deep = 4
     }
 }

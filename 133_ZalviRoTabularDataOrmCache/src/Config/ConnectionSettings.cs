@@ -78,7 +78,7 @@ namespace ZalviRo.TabularData.OrmCache.Config
                     {
                         // The SecureString is created before the copy is wiped, and made read-only
                         // so Encrypt gets a fixed value.
-                        SecureString secureConnectionUserPassword = clearPassword.ToSecureString(systemOwned: false);
+                        SecureString secureConnectionUserPassword = clearPassword.ToSecureString(false);
 
                         secureConnectionUserPassword.MakeReadOnly();
 
@@ -199,7 +199,7 @@ namespace ZalviRo.TabularData.OrmCache.Config
 
                     try
                     {
-                        SecureString secureConnectionUserPassword = clearPassword.ToSecureString(systemOwned: false);
+                        SecureString secureConnectionUserPassword = clearPassword.ToSecureString(false);
 
                         secureConnectionUserPassword.MakeReadOnly();
 

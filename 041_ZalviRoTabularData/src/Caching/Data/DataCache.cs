@@ -6,7 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Linq;
-using Cache = ZalviRo.Core.Collections.Generic.Cache<string, DataCacheValue>;
+using Cache = ZalviRo.Core.Collections.Generic.Cache<string, ZalviRo.TabularData.Caching.Data.DataCacheValue>;
 
 namespace ZalviRo.TabularData.Caching.Data
 {

@@ -5,7 +5,7 @@ using ZalviRo.TabularData.OrmCache;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cache = ZalviRo.Core.Collections.Generic.Cache<string, FieldInfoCacheValue>;
+using Cache = ZalviRo.Core.Collections.Generic.Cache<string, ZalviRo.TabularData.Caching.Metadata.FieldInfoCacheValue>;
 
 namespace ZalviRo.TabularData.Caching.Metadata
 {

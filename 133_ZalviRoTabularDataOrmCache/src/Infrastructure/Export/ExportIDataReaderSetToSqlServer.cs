@@ -11,7 +11,7 @@ namespace ZalviRo.TabularData.OrmCache.Infrastructure.Export
     /// Wraps the reusable reader-set exporter so its SQL exporter creates the cache indexes and so
     /// each export is timed and logged.
     /// </summary>
-    internal class ExportIDataReaderSetToSqlServer : Data.Reader.Reusable.ExportIDataReaderSetToSqlServer
+    internal class ExportIDataReaderSetToSqlServer : global::ZalviRo.Data.Reader.Reusable.ExportIDataReaderSetToSqlServer
     {
         IIndexesDefinition _indexes;
         ILog _log;
@@ -48,7 +48,7 @@ namespace ZalviRo.TabularData.OrmCache.Infrastructure.Export
             }
         }
 
-        protected override Data.IExportToSql createSqlExporter()
+        protected override global::ZalviRo.Data.IExportToSql createSqlExporter()
         {
             // The cast assumes the connection given to the constructor is a SqlConnection; any
             // other IDbConnection throws InvalidCastException here.

@@ -8,7 +8,7 @@ namespace ZalviRo.TabularData.OrmCache.Infrastructure.Export
     /// Adds index creation to table creation, for indexes marked to exist before any rows are
     /// inserted.
     /// </summary>
-    internal class ExportToSqlServer : Data.ExportToSqlServer
+    internal class ExportToSqlServer : global::ZalviRo.Data.ExportToSqlServer
     {
         SqlConnection _cnx;
         IIndexesDefinition _indexes;
