@@ -1,4 +1,3 @@
-using ZalviRo.Data.DbProvider;
 
 namespace ZalviRo.TabularData.Ddi.IDdi
 {
@@ -6,7 +5,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
     /// Adapts the SQL Server connection provider to take the staging database, server profile name
     /// and login from the supplied connection info.
     /// </summary>
-    internal class DbConnectionProvider : Data.Ddi.SqlServer.DbConnectionProvider
+    internal class DbConnectionProvider : global::ZalviRo.Data.Ddi.SqlServer.DbConnectionProvider
     {
         protected ISqlServerConnectionProviderConnectionInfo _ddiX;
 

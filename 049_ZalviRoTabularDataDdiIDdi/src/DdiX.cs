@@ -25,8 +25,6 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 	using ZalviRo.Core.Configuration;
 	using ZalviRo.Core.Win32;
 	using ZalviRo.dordelix.Globalization;
-    using ZalviRo.ggotools.ObjectComposition;
-    using ZalviRo.ggotools.Reflection;
 	using ZalviRo.dordelix.AssemblyResolver;
 	using ZalviRo.Data;
 	using ZalviRo.Data.Ddi.Common;

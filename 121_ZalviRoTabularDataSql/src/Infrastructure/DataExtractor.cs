@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.Data.Common;
+using System.Linq;
 using ZalviRo.TabularData.Data;
 using ZalviRo.Data.Ddi.SqlServer;
 using ZalviRo.TabularData.Provider;
@@ -40,6 +41,43 @@ namespace ZalviRo.TabularData.Sql.Infrastructure
 				}
 				
 			}
+
+		/// <summary>
+		/// Rows of one table of the query: the entity at TablePath, read with the equality criteria
+		/// as its parameter values (each converted to its field's type), exposing the selected
+		/// fields in their order. A reader already exported in the staging server is handed on as
+		/// such, so the exporter references its table in place.
+		/// </summary>
+		public ZalviRo.Data.Reader.Reusable.IReusableDataReader Execute(ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias.OneTableData oneTableData)
+		{
+			ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias.OneTableData.CheckContraints(oneTableData);
+			IEntity entity = _tabularDataProvider.EntitiesProvider.FromPath(oneTableData.TablePath);
+
+			var values = new Dictionary<string, object>();
+			for (int i = 0; i < oneTableData.LeftFieldEqualPredicat.Count; i++)
+			{
+				string name = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(oneTableData.LeftFieldEqualPredicat[i], '"');
+				IFieldInfo fieldInfo = (entity.Parameters ?? entity).FindField(name) ?? entity.FindField(name);
+				object data = oneTableData.RightFieldEqualPredicat[i].Data;
+				values[name] = fieldInfo == null ? data : ConvertSingleIValue(data, fieldInfo.Type);
+			}
+
+			IRowsProvider rowsProvider = _tabularDataProvider.RowsProviderProvider.GetRowsProvider(entity, new ParametersEntityValues(values));
+			lock (this)
+			{
+				_currentRowsProvider = rowsProvider;
+			}
+			DbDataReader reader = rowsProvider.AsDbDataReader(true);
+			_readersToDispose.Add(reader);
+
+			IOrmRowsProvider ormRowsProvider;
+			IAlreadyExportedInSqlServer alreadyExported = FindOutIfADbDataReaderIsOrUsesAnIAlreadyExportedInSqlServer(reader, out ormRowsProvider);
+			var selected = new xDataReader(reader, entity, oneTableData.SelectedFields.Select(f => ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(f, '"')).ToList());
+			var map = new ZalviRo.D7Sql.Arguments.Execute.MapSelectedFieldToActualFieldName();
+			if (alreadyExported != null)
+				return new AlreadyExportedInSqlServerDataReader(alreadyExported, map, oneTableData.Alias, selected);
+			return new ZalviRo.D7Sql.Arguments.Execute.DataReader(map, oneTableData.Alias, selected);
+		}
 
 		static object ConvertSingleIValue(object data, Type targetType)
 		{

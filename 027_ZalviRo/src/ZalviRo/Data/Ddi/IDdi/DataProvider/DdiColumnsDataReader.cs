@@ -42,7 +42,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                 return s[0];    
             }
             // retrieved data will be empty if NULL
-            else if (Helper.IsDdiNullString(s))
+            else if (Ddi.Common.Helper.IsDdiNullString(s))
                 return null;
 
             return s;

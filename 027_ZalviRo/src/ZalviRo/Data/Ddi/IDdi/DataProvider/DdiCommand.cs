@@ -402,7 +402,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                                 // A match followed by a letter or digit is only a prefix, so @id
                                 // inside @idx is skipped. Underscore is neither, so @id inside
                                 // @id_x is still replaced.
-                                string followingChar = Helper.SmartSubString(sqlComponent, assignIndex + param.ParameterName.Length, 1);
+                                string followingChar = ZalviRo.dordelix.Strings.Helper.SmartSubString(sqlComponent, assignIndex + param.ParameterName.Length, 1);
                                 if (followingChar == string.Empty || !Char.IsLetterOrDigit(followingChar[0]))
                                     break;
 
@@ -448,7 +448,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                             string value = nextParam.param.GetSQLValue();
                             // Example: "a = @p and" with @p at 4 and value "42" becomes "a = 42
                             // and".
-                            sqlComponent = Helper.SmartSubString(sqlComponent, 0, nextParam.pos) + value + Helper.SmartSubString(sqlComponent, nextParam.pos + nextParam.param.ParameterName.Length);
+                            sqlComponent = ZalviRo.dordelix.Strings.Helper.SmartSubString(sqlComponent, 0, nextParam.pos) + value + ZalviRo.dordelix.Strings.Helper.SmartSubString(sqlComponent, nextParam.pos + nextParam.param.ParameterName.Length);
                             // start looking for next param
                             startIndex = nextParam.pos + value.Length;
                         }

@@ -36,7 +36,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
         /// An empty name prefix matches every requested assembly; ignoreVersion matches by simple
         /// name only.
         /// </summary>
-        private static SimpleCurrentDomainAssemblyResolver _assemblyResolver = new SimpleCurrentDomainAssemblyResolver(System.IO.Path.Combine(ZalviRo.dordelix.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH"), "ZalviRo"), "*.dll", "", ignoreVersion: true);
+        private static SimpleCurrentDomainAssemblyResolver _assemblyResolver = new SimpleCurrentDomainAssemblyResolver(System.IO.Path.Combine(ZalviRo.dordelix.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH"), "ZalviRo"), "*.dll", "");
 
         private ConnectionState m_state;
         private string m_sConnString;
