@@ -426,7 +426,7 @@ namespace ZalviRo.Configuration.SvcProfileWizard
 
             if (!context.CancelToken.IsCancellationRequested)
             {
-                if (!profile.CanLogonAsService() || !profile.CanLogonAsService())
+                if (!profile.CanLogonAsService() || !profile.CanLogonAsBatch())
                 {
                     if (!hasStep)
                     {
@@ -545,7 +545,7 @@ namespace ZalviRo.Configuration.SvcProfileWizard
             context.Log(ActionLogLevel.Highlight, "Configuring SQL Server Databases:\n");
             var result = new ActionResult();
 
-            IRepositories repositories = new Repositories();
+            IRepositories repositories = new ZalviRo.Configuration.Repositories.Repositories();
             IRepositoryParameters connectParams = repositories.GetConnectParameters(RepositorySelector.MasterDatabase);
             IBuildConnectionString connectString = new BuildSqlClientConnectionString();
 

@@ -33,6 +33,7 @@ namespace ZalviRo.Configuration.Repositories
         CnDNSI,             // QUAVEVIO repository for system metadata and reference data
         CnDBAIOperationalDB, // repository for operational data stored in the metadata database
         CnDOData,           // repository for the OData Server configuration data
+        MasterDatabase,     // the SQL Server holding the product's databases (server-level work: logins)
     }
 
     [ComVisible(true)]

@@ -51,6 +51,11 @@ namespace ZalviRo.Configuration.Repositories
                         repositoryName = "CnDOData";
                         break;
                     }
+                case RepositorySelector.MasterDatabase:
+                    {
+                        repositoryName = "MasterDatabase";
+                        break;
+                    }
                 default:
                     {
                         throw new ArgumentException("Unknown value for repository", "repository");
