@@ -4,7 +4,7 @@ namespace ZalviRo.Secure.UserManagement
 {
   public class UserAndAuthenticationMode
   {
-    public enum AuthMode { None=0, NT, ZALVIRO, DDI, RADIUS};
+    public enum AuthMode { None=0, NT, ZALVIRO, DDI, RADIUS, External};
     public string User { get; set; }
     public AuthMode AuthenticationMode { get; set; }
 

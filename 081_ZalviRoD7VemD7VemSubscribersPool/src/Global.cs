@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using ZalviRo.Configuration.Common;
 using ZalviRo.Core.Cpp.Loggers;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 namespace ZalviRo.D7Vem.D7VemSubscribersPool
 {

@@ -1,9 +1,9 @@
 using System;
 using D7VEMLib;
 using D7VEMSERVICELib;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.InteropServices;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.InteropServices;
 
 namespace ZalviRo.D7Vem.D7VemSubscribersPool
 {

@@ -1,6 +1,6 @@
 namespace ZalviRo.D7Vem.D7VemSubscribersPool {
     using System;
-    using ZalviRo.ggotools;
+    using ZalviRo.dordelix;
 
     internal class d7vemSPException : ZalviRoException<IVEMOfficeImplExceptionEnum> {
         public d7vemSPException(string msg, IVEMOfficeImplExceptionEnum type) : base(msg, null, type) { }

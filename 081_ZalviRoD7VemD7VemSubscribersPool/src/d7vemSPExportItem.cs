@@ -1,7 +1,7 @@
 namespace ZalviRo.D7Vem.D7VemSubscribersPool {
     using System;
     using D7VEMLib;
-    using ZalviRo.ggotools.InteropServices;
+    using ZalviRo.dordelix.InteropServices;
     using ZalviRo.Configuration.Common;
     using System.IO;
     using ZalviRo.D7Vem.D7VemSubscribersPool.Pool;
@@ -19,7 +19,7 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool {
         static d7vemSPExportItem() {
             // Read once per AppDomain, when the type is first used, so changes to the settings
             // file only take effect here after a restart.
-            ZalviRo.ggotools.Misc.Ini misc = new ZalviRo.ggotools.Misc.Ini();
+            ZalviRo.dordelix.Misc.Ini misc = new ZalviRo.dordelix.Misc.Ini();
             ZalviRo.Configuration.Common.Settings settings = new ZalviRo.Configuration.Common.Settings();
             string filepath = settings.GetProperty("zalviro.data.ddi.aliases.filepath");
             // The third argument serves as the default, so a missing key means

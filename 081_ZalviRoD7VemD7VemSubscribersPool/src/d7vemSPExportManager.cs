@@ -2,7 +2,7 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool {
     using System;
     using System.Runtime.CompilerServices;
     using D7VEMLib;
-    using ZalviRo.ggotools.InteropServices;
+    using ZalviRo.dordelix.InteropServices;
     using ZalviRo.Data;
     using ZalviRo.D7Vem.D7VemSubscribersPool.Pool;
     using ZalviRo.D7Vem.D7VemSubscribersPool.Export;
@@ -190,7 +190,7 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool {
                     exportManager = theOffice.Enter(spAccess.RealSubscriberId);
                     autoReleaseComObjects.Insert(0, exportManager);
 
-                    ZalviRo.ggotools.Misc.Ini misc = new ZalviRo.ggotools.Misc.Ini();
+                    ZalviRo.dordelix.Misc.Ini misc = new ZalviRo.dordelix.Misc.Ini();
                     ZalviRo.Configuration.Common.Settings settings = new ZalviRo.Configuration.Common.Settings();
                     string filepath = settings.GetProperty("zalviro.data.ddi.aliases.filepath");
                     // Any nonzero setting makes every call fail here, after a subscriber is

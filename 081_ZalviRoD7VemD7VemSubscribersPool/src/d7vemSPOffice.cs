@@ -1,7 +1,7 @@
 using System;
 using System.Collections;
 using System.Runtime.InteropServices;
-using ZalviRo.ggotools.InteropServices;
+using ZalviRo.dordelix.InteropServices;
 using ZalviRo.Core;
 using D7VEMLib;
 using D7VEMSERVICELib;

@@ -1,7 +1,7 @@
 namespace ZalviRo.D7Vem.D7VemSubscribersPool {
-    using ZalviRo.ggotools;
+    using ZalviRo.dordelix;
     using D7VEMLib;
-    using ZalviRo.ggotools.InteropServices;
+    using ZalviRo.dordelix.InteropServices;
     using ZalviRo.D7Vem.D7VemSubscribersPool.Export;
 
     internal class d7vemSPSubscriberController : IVEMSubscriberController {

@@ -9,7 +9,7 @@ namespace ZalviRo.Core {
 
         public ExceptionBase( string msg, Exception innerException) : base( msg, innerException) {;}
 
-        public static string GetMessage( bool includeExceptionName, Exception ex, int maxLevelsToGet) {
+        public static string GetMessage( bool includeExceptionName, Exception ex, int maxLevelsToGet = 5) {
             return GetMessage( includeExceptionName, ex, maxLevelsToGet, true);
         }
 

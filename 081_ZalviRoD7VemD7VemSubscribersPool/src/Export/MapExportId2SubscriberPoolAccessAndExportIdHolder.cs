@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using ZalviRo.ggotools.InteropServices;
+using ZalviRo.dordelix.InteropServices;
 using ZalviRo.D7Vem.D7VemSubscribersPool.Pool;
 
 

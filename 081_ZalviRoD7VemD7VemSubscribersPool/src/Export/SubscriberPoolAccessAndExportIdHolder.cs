@@ -1,6 +1,6 @@
 using System;
 using D7VEMLib;
-using ZalviRo.ggotools.InteropServices;
+using ZalviRo.dordelix.InteropServices;
 using ZalviRo.D7Vem.D7VemSubscribersPool.Pool;
 
 namespace ZalviRo.D7Vem.D7VemSubscribersPool.Export

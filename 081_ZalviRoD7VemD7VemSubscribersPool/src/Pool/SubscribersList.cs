@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using D7VEMLib;
-using ZalviRo.ggotools.InteropServices;
+using ZalviRo.dordelix.InteropServices;
 
 namespace ZalviRo.D7Vem.D7VemSubscribersPool.Pool
 {

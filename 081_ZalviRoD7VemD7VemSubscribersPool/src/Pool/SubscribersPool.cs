@@ -3,7 +3,8 @@ using System.Security.AccessControl;
 using System.Security.Principal;
 using System.Threading;
 using ZalviRo.Configuration.Common;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
+using Ini = ZalviRo.dordelix.Misc.Ini;
 
 namespace ZalviRo.D7Vem.D7VemSubscribersPool.Pool
 {

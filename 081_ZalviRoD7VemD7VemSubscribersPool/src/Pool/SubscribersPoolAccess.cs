@@ -1,6 +1,6 @@
 using System;
 using D7VEMLib;
-using ZalviRo.ggotools.InteropServices;
+using ZalviRo.dordelix.InteropServices;
 
 namespace ZalviRo.D7Vem.D7VemSubscribersPool.Pool
 {

@@ -9,7 +9,6 @@ namespace D7COOKIXLib
 	/// settings store.
 	/// </summary>
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("67BCFB40-DA90-11D1-BF8E-400000000113")]
 	public interface ID7Cookie
 	{

@@ -6,11 +6,10 @@ using System.Runtime.InteropServices;
 namespace D7VEMLib
 {
 	/// <summary>
-	/// ComImport with TypeIdentifier makes this an equivalence type. The Guid and the member order
-	/// must match the server's vtable, so never reorder or insert members.
+	/// The Guid and the member order must match the server's vtable, so never reorder or insert
+	/// members.
 	/// </summary>
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("F64E6A97-A4BD-4117-8FEA-97E6F2C07305")]
 	public interface IVEMOfficeProvider
 	{
@@ -21,7 +20,6 @@ namespace D7VEMLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("1B2F569D-5732-419F-96CD-B55FC07025BD")]
 	public interface IVEMOffice
 	{
@@ -63,7 +61,6 @@ namespace D7VEMLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("7AA8A528-2396-49A7-842E-A9727916EA60")]
 	public interface IVEMExportManager
 	{
@@ -99,7 +96,6 @@ namespace D7VEMLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("F4BC9888-8598-4A0D-B312-A5F986132AAF")]
 	public interface IVEMExportItem
 	{
@@ -200,7 +196,6 @@ namespace D7VEMLib
 	}
 
 	[ComImport]
-	[TypeIdentifier]
 	[Guid("947C05F6-88A8-4741-BFA1-732A8FF582B1")]
 	public interface IVEMGetDatabaseConnectionImpersonationInfos
 	{
@@ -253,10 +248,8 @@ namespace D7VEMLib
 namespace PROJECTLib
 {
 	/// <summary>
-	/// Values must match the type library's enum, since equivalence binds by this scope and name
-	/// rather than by the CLR namespace.
+	/// Values must match the type library's enum.
 	/// </summary>
-	[TypeIdentifier("DEFCAE05-933A-11D2-A960-0080C8537B4C", "PROJECTLib.d7projectItemType")]
 	public enum d7projectItemType
 	{
 		/// <summary>

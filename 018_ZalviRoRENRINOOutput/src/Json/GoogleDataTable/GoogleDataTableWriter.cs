@@ -46,7 +46,7 @@ namespace ZalviRo.RENRINO.Output.Json.GoogleDataTable
             // Create Writer
             this._textWriter = new StreamWriter(filePath, false, this._encoding);
             this._writer = new JsonTextWriter(this._textWriter);
-            if (indent) this._writer.Formatting = Newtonsoft.Json.Formatting.Indented;
+            if (indent) this._writer.Formatting = global::Newtonsoft.Json.Formatting.Indented;
             
             // Output the cols header
             _writer.WriteStartObject();

@@ -272,7 +272,7 @@ namespace ZalviRo.RENRINO.Vem.Client
             string extUser = userAndMode.ToString();
             cookie.SetStringAt("USER", user);
             cookie.SetStringAt("EXTUSER", extUser);
-            if (userAndMode.AuthenticationMode == UserAndAuthenticationMode.AuthMode.Windows)
+            if (userAndMode.AuthenticationMode == UserAndAuthenticationMode.AuthMode.NT)
             {
                 cookie.SetStringAt("NtAuthenticated", "1");
             }

@@ -128,7 +128,8 @@ namespace ZalviRo.RENRINO.Vem.Client
             {
                 if (_exportItem != null)
                 {
-                    Marshal.FinalReleaseComObject(_exportItem);
+                    if (Marshal.IsComObject(_exportItem))
+                        Marshal.FinalReleaseComObject(_exportItem);
                     _exportItem = null;
                 }
                 _disposed = true;

@@ -75,7 +75,8 @@ namespace ZalviRo.RENRINO.Vem.Client
             {
                 if (_exportManager != null)
                 {
-                    Marshal.FinalReleaseComObject(_exportManager);
+                    if (Marshal.IsComObject(_exportManager))
+                        Marshal.FinalReleaseComObject(_exportManager);
                     _exportManager = null;
                 }
                 _disposed = true;

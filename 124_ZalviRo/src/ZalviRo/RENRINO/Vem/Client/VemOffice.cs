@@ -82,7 +82,8 @@ namespace ZalviRo.RENRINO.Vem.Client
             {
                 if (_office != null)
                 {
-                    Marshal.FinalReleaseComObject(_office);
+                    if (Marshal.IsComObject(_office))
+                        Marshal.FinalReleaseComObject(_office);
                     _office = null;
                 }
                 _disposed = true;
@@ -92,9 +93,9 @@ namespace ZalviRo.RENRINO.Vem.Client
 
         private static IVEMOffice GetVEMOffice()
         {
-            // Activated by class id rather than by ProgID, then used through the provider
-            // interface.
-            D7VEMLib.IVEMOfficeProvider provider = (D7VEMSERVICELib.VEMOfficeServiceProvider)Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("C0A0CD88-6ED6-402C-B895-9284FA324BB4"))) as D7VEMLib.IVEMOfficeProvider;
+            // Activated by class id (the coclass of VEMOfficeServiceProvider is CLSID
+            // C0A0CD88-6ED6-402C-B895-9284FA324BB4), then used through the provider interface.
+            D7VEMLib.IVEMOfficeProvider provider = new D7VEMSERVICELib.VEMOfficeServiceProvider() as D7VEMLib.IVEMOfficeProvider;
             return provider.GetVEMOffice(1, null);
         }
     }
