@@ -28,13 +28,15 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool {
         /// PoolIsNowDisposed, so the pool is never recreated.
         /// </summary>
         internal static SubscribersPool Pool {
-            get { // doesn't need locking as inner SubscribersPool object takes care of this
+            get { // locked while the pool is created: callers arriving at once must share one pool
                 if (_poolDisposed) {
                     d7vemSPException.ThrowPoolDisposed();
                 }
 
-                if (_pool == null) {
-                    _pool = new SubscribersPool();
+                lock (_poolSync) {
+                    if (_pool == null) {
+                        _pool = new SubscribersPool();
+                    }
                 }
 
                 return _pool;
@@ -48,6 +50,7 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool {
         // ~~~~~~~~~~~~~~~~~~~~
         //
         private static SubscribersPool _pool = null;
+        private static readonly object _poolSync = new object();
         /// <summary>
         /// Created with the type and not touched by DisposePool.
         /// </summary>
