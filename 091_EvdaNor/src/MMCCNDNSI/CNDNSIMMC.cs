@@ -60,7 +60,8 @@ namespace MMCCNDNSI
             {
                 EvdaNor.ConcentratorInfo aConcentrator = new EvdaNor.ConcentratorInfo();
                 aConcentrator.XMLHierarchy = XMLHierarchy;
-                aConcentrator.Subscribers = Subscribers;
+                // Callers pass null for a server whose agents are not loaded yet; it keeps the empty set.
+                aConcentrator.Subscribers = Subscribers ?? aConcentrator.Subscribers;
                 aConcentrator.IP = IP;
                 aConcentrator.Port = Port;
                 aConcentrator.SS = SS;
@@ -184,6 +185,65 @@ namespace MMCCNDNSI
         {
             get { return _currentview; }
             set { _currentview = value; }
+        }
+
+        /// <summary>
+        /// Gets the snap-in ready before the console initializes it: the icons of the node types
+        /// (keyed by the names GetIconFromSZType gives), the installation path (the snap-in's own
+        /// folder when the product is not in the registry), the console settings and HTML
+        /// providers of the registry (NRURLBASE defaults to the html folder of the installation),
+        /// the XSL that turns a server's hierarchy into its first nodes, and the HTML link and
+        /// transfer objects through which the pages of the views reach the snap-in.
+        /// </summary>
+        public CNDNSIMMC()
+        {
+            IconUri2ImageIndex = new Dictionary<string, int>();
+            foreach (System.Collections.DictionaryEntry icon in EvdaNor.Properties.Resources.ResourceManager.GetResourceSet(System.Globalization.CultureInfo.InvariantCulture, true, true))
+            {
+                if (icon.Value is Image)
+                    IconUri2ImageIndex[(string)icon.Key] = SmallImages.AddStrip((Image)icon.Value);
+            }
+            Microsoft.Win32.RegistryKey RegRoot = Microsoft.Win32.Registry.LocalMachine;
+            if (EvdaNor.RegistryHelper.regDoes_Key_Exist(RegRoot, SZ_REG_GALBEZO_GENERAL_PATH))
+            {
+                _InstallPath = (string)EvdaNor.RegistryHelper.regQuery_A_Key(RegRoot, SZ_REG_GALBEZO_GENERAL_PATH, SZ_REG_GALBEZO_PATH_VALUE_NAME);
+                m_Version = (string)EvdaNor.RegistryHelper.regQuery_A_Key(RegRoot, SZ_REG_GALBEZO_GENERAL_PATH, SZ_REG_GALBEZO_VERSION_VALUE_NAME);
+            }
+            if (string.IsNullOrEmpty(_InstallPath))
+                _InstallPath = Path.GetDirectoryName(typeof(CNDNSIMMC).Assembly.Location);
+            DoRegReadConsoleEnvironment();
+            DoRegReadForHTMLProvider();
+            EvdaNor.HTMLProvider nrUrlBase;
+            if (m_HTMLProviders.TryGetValue("NRURLBASE", out nrUrlBase) && nrUrlBase.Value == null)
+                nrUrlBase.Value = new Uri(Path.Combine(_InstallPath, "html") + Path.DirectorySeparatorChar).ToString();
+            m_NRURLBase = m_HTMLProviders["NRURLBASE"].Value;
+            m_TheXSLHierarchy = new XmlDocument();
+            m_TheXSLHierarchy.Load(Path.Combine(_InstallPath, "nrhierarchy.xsl"));
+
+            _transferObj = new Interop.MmcTalkWithUrlView.ShareClass();
+            _MMCSnapInHTMLLinkXO = new Interop.MMCSnapInHTMLLink.MMCSnapInHTMLLinkXO();
+            _MMCSnapInHTMLLinkXO.GetCurrentXPath += MMCSnapInHTMLLinkXO_GetCurrentXPath;
+            _MMCSnapInHTMLLinkXO.GetLocalCopyOfXMLCE += MMCSnapInHTMLLinkXO_GetLocalCopyOfXMLCE;
+            _MMCSnapInHTMLLinkXO.ControlOnXMLCE += MMCSnapInHTMLLinkXO_ControlOnXMLCE;
+            _MMCSnapInHTMLLinkXO.ExecuteOnXMLCE += MMCSnapInHTMLLinkXO_ExecuteOnXMLCE;
+            _MMCSnapInHTMLLinkXO.GetChildrenOfOneMMCPath += MMCSnapInHTMLLinkXO_GetChildrenOfOneMMCPath;
+            _MMCSnapInHTMLLinkXO.GetCurrentInfos += MMCSnapInHTMLLinkXO_GetCurrentInfos;
+            _MMCSnapInHTMLLinkXO.GetCurrentMMCPath += MMCSnapInHTMLLinkXO_GetCurrentMMCPath;
+            _MMCSnapInHTMLLinkXO.GetRegisteredXMLCE += MMCSnapInHTMLLinkXO_GetRegisteredXMLCE;
+            _MMCSnapInHTMLLinkXO.GetRegisteredXMLCS += MMCSnapInHTMLLinkXO_GetRegisteredXMLCS;
+            _MMCSnapInHTMLLinkXO.GetStatusTextOfXMLCE += MMCSnapInHTMLLinkXO_GetStatusTextOfXMLCE;
+            _MMCSnapInHTMLLinkXO.GetXSLHierarchyOfXMLCE += MMCSnapInHTMLLinkXO_GetXSLHierarchyOfXMLCE;
+            _MMCSnapInHTMLLinkXO.Navigate += MMCSnapInHTMLLinkXO_Navigate;
+            _MMCSnapInHTMLLinkXO.UpdateLocalCopyOfXMLCE += MMCSnapInHTMLLinkXO_UpdateLocalCopyOfXMLCE;
+            _MMCSnapInHTMLLinkXO.UpdateXMLCE += MMCSnapInHTMLLinkXO_UpdateXMLCE;
+            _MMCSnapInHTMLLinkXO.SetModifiedFlag += MMCSnapInHTMLLinkXO_SetModifiedFlag;
+            _MMCSnapInHTMLLinkXO.UpdateXMLCSInfos += MMCSnapInHTMLLinkXO_UpdateXMLCSInfos;
+            _MMCSnapInHTMLLinkXO.RestoreBackup += MMCSnapInHTMLLinkXO_RestoreBackup;
+            _MMCSnapInHTMLLinkXO.CheckMonitoringCenterLicense += MMCSnapInHTMLLinkXO_CheckMonitoringCenterLicense;
+            _MMCSnapInHTMLLinkXO.ShowWaitDialog += MMCSnapInHTMLLinkXO_ShowWaitDialog;
+            _MMCSnapInHTMLLinkXO.CloseWaitDialog += MMCSnapInHTMLLinkXO_CloseWaitDialog;
+            _MMCSnapInHTMLLinkXO.BackupCanBeRestored += MMCSnapInHTMLLinkXO_BackupCanBeRestored;
+            _MMCSnapInHTMLLinkXO.RegisterInROT();
         }
 
         /// <summary>
@@ -1829,8 +1889,7 @@ namespace MMCCNDNSI
             {
                 if (_WaitDlg == null)
                 {
-                    Type T = Marshal.GetTypeFromCLSID(new Guid("623E96DA-C18A-4850-A9F9-813070704E84"));
-                    _WaitDlg = (Interop.NRMDlg.NRDlgX)Activator.CreateInstance(T);
+                    _WaitDlg = new Interop.NRMDlg.NRDlgXClass();
                 }
                 _WaitDlg.ShowDialog(page);
             }
@@ -2463,8 +2522,7 @@ namespace MMCCNDNSI
         {
             try
             {
-                Type aType = Marshal.GetTypeFromCLSID(new Guid("9B7A0197-D94C-4A35-8563-5694B99C3366"));
-                Interop.CryptHelperX.CryptHelperXO CryptHelper = (Interop.CryptHelperX.CryptHelperXO)Activator.CreateInstance(aType);
+                Interop.CryptHelperX.CryptHelperXO CryptHelper = new Interop.CryptHelperX.CryptHelperXOClass();
 
                 Microsoft.Win32.RegistryKey RegRoot = Microsoft.Win32.Registry.LocalMachine;
                 if (!EvdaNor.RegistryHelper.regDoes_Key_Exist(RegRoot, SZ_REG_GALBEZO_BASE_PATH))
@@ -2517,8 +2575,7 @@ namespace MMCCNDNSI
         {
             try
             {
-                Type aType = Marshal.GetTypeFromCLSID(new Guid("9B7A0197-D94C-4A35-8563-5694B99C3366"));
-                Interop.CryptHelperX.CryptHelperXO CryptHelper = (Interop.CryptHelperX.CryptHelperXO)Activator.CreateInstance(aType);
+                Interop.CryptHelperX.CryptHelperXO CryptHelper = new Interop.CryptHelperX.CryptHelperXOClass();
 
                 Microsoft.Win32.RegistryKey RegRoot = Microsoft.Win32.Registry.LocalMachine;
                 // If MainNode does not exist then we have to create it
@@ -3261,8 +3318,7 @@ namespace MMCCNDNSI
                         EvdaNor.RegistryHelper.regCreate_A_Key(RegRoot, locpath);
                     }
                     EvdaNor.RegistryHelper.regCreate_Key_Value(RegRoot, locpath, SZ_REG_IP_ADDRESS_VALUE_NAME, aConcentrator.IP, true);
-                    Type aType = Marshal.GetTypeFromCLSID(new Guid("9B7A0197-D94C-4A35-8563-5694B99C3366"));
-                    Interop.CryptHelperX.CryptHelperXO CryptHelper = (Interop.CryptHelperX.CryptHelperXO)Activator.CreateInstance(aType);
+                    Interop.CryptHelperX.CryptHelperXO CryptHelper = new Interop.CryptHelperX.CryptHelperXOClass();
                     string crypted_ss = CryptHelper.TripleDESEncrypt(aConcentrator.SS, m_CryptKey);
                     // The secret is written only when it is missing or does not decrypt to the
                     // current one with m_CryptKey. This also re-encrypts it after the key changes.

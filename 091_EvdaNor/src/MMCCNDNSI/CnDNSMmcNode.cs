@@ -439,18 +439,18 @@ namespace MMCCNDNSI
                         {
                             Microsoft.ManagementConsole.Action oExportFilter = new Microsoft.ManagementConsole.Action("Export Filter and Parsers...", "Export Filter and Parser, then they can be restored on 'Filters Node'");
                             oExportFilter.Triggered += ExportFilterAction_Triggered;
-                            ActionGroup oActionPane = new ActionGroup("Export", "Export");
-                            oActionPane.Items.Add(oExportFilter);
-                            ActionsPaneItems.Add(oActionPane);
+                            ActionGroup oActionPane3 = new ActionGroup("Export", "Export");
+                            oActionPane3.Items.Add(oExportFilter);
+                            ActionsPaneItems.Add(oActionPane3);
 
                         }
                         else if (oZalviRoNode.aPath.Length > 11 && oZalviRoNode.aPath.Substring(oZalviRoNode.aPath.Length - 11) == "ULA/Filters" && oZalviRoNode.aAgentKey != sAgentKeyXpath)
                         {
                             Microsoft.ManagementConsole.Action oImportFilter = new Microsoft.ManagementConsole.Action("Import Filter and/or Parsers...", "Import Filter and/or Parsers, then they can be Exported on 'Filter Node's'");
                             oImportFilter.Triggered += ImportFilterAction_Triggered;
-                            ActionGroup oActionPane = new ActionGroup("Import Filter", "Import Filter");
-                            oActionPane.Items.Add(oImportFilter);
-                            ActionsPaneItems.Add(oActionPane);
+                            ActionGroup oActionPane3 = new ActionGroup("Import Filter", "Import Filter");
+                            oActionPane3.Items.Add(oImportFilter);
+                            ActionsPaneItems.Add(oActionPane3);
                         }
                         break;
                 }
