@@ -1,5 +1,4 @@
 using ZalviRo.MS.OData.Data.Serialization;
-using ZalviRo.MS.OData.Data.Warehouse;
 using ZalviRo.MS.OData.Data.Caching;
 using ZalviRo.MS.OData.Data.Storage.InfraStructure;
 

@@ -15,6 +15,7 @@ namespace ZalviRo.MS.OData.OrmCache
 /// the connection string, so that string must be an Entity Framework connection string that carries
 /// metadata.
 /// </summary>
+[DbConfigurationType(typeof(CnDODataDbConfiguration))]
 public class CnDODataEntities : DbContext
 {
     static CnDODataEntities()

@@ -80,7 +80,7 @@ namespace ZalviRo.MS.OData.OrmCache
             {
                 ddiDsn = "Local SQL Server";        // Default DDI name for SQL Server databases on this machine.
             }
-            serverName = Helper.GetSqlServerServerFromDdiConfig(ddiDsn);
+            serverName = ConnectionSettings.GetSqlServerServerFromDdiConfig(ddiDsn);
 
             catalog = connectionSettings.Catalog;
             if (string.IsNullOrWhiteSpace(catalog))
@@ -299,12 +299,12 @@ namespace ZalviRo.MS.OData.OrmCache
             // followed by each value's ToString, separated by commas.
             string valueString = string.Join(", ", values);
             result.Append(valueString);
-            throw new MetadataException(result.ToString(), metadataExceptionType);
+            throw new ZalviRo.MS.OData.Metadata.MetadataException(result.ToString(), metadataExceptionType);
         }
 
         internal static void ThrowEntityNotFound(string nsName, string entityName, MetadataExceptionEnum metadataExceptionType = MetadataExceptionEnum.CachedEntityNotAvailable)
         {
-            throw new MetadataException("Entity [" + entityName + "] in namespace [" + nsName + "] is not available.", metadataExceptionType);
+            throw new ZalviRo.MS.OData.Metadata.MetadataException("Entity [" + entityName + "] in namespace [" + nsName + "] is not available.", metadataExceptionType);
         }
 
         internal static void ThrowUserEntityNotFound(string user, string nsName, string entityName)

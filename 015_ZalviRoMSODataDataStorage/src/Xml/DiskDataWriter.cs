@@ -8,7 +8,6 @@ using System.Xml;
 using System.Collections.Concurrent;
 
 
-using ZalviRo.MS.OData.Data.Warehouse;
 using ZalviRo.MS.OData.Data.Caching;
 
 using ZalviRo.MS.OData.Data.Serialization;
@@ -51,9 +50,15 @@ namespace ZalviRo.MS.OData.Data.Storage.Xml
             }
         }
 
+        /// <summary>
+        /// Base folder of the stored data: appSettings "ODataStoragePath" when set, else the
+        /// Windows folder the store was written for.
+        /// </summary>
+        public static string BasePath { get; set; } = System.Configuration.ConfigurationManager.AppSettings["ODataStoragePath"] ?? @"c:\temp\publication\OData";
+
         private string GetBasePath()
         {
-            return @"c:\temp\publication\OData";
+            return BasePath;
         }
 
         public DiskDataWriter(string user)

@@ -3,7 +3,6 @@ using System.IO;
 using System.IO.Compression;
 using System.Xml;
 
-using ZalviRo.MS.OData.Data.Warehouse;
 using ZalviRo.MS.OData.Data.Caching;
 
 using ZalviRo.MS.OData.Data.Serialization;

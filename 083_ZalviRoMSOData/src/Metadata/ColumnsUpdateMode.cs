@@ -11,6 +11,12 @@ namespace ZalviRo.MS.OData.Metadata
         Zero = 0x0,
         AlwaysUpdateColumns = 0x1, // at the moment needed by both nullable (trust p.q.) and isKey options
         UpdateColumnsIfModified = 0x2,
-        UpdateColumnsIfModifiedOptionIgnoreNullableAndKeys = 0x4
+        UpdateColumnsIfModifiedOptionIgnoreNullableAndKeys = 0x4,
+        // the names 060 and 095 use
+        Undefined = Zero,
+        ForeceUpdate = AlwaysUpdateColumns,
+        UpdateType = UpdateColumnsIfModified,
+        UpdateExistingWithReset = UpdateColumnsIfModified,
+        IgnoreNullabilityAndKeyIndex = UpdateColumnsIfModifiedOptionIgnoreNullableAndKeys
     }
 }

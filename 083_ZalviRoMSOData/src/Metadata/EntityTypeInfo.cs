@@ -58,7 +58,7 @@ namespace ZalviRo.MS.OData.Metadata
             // Fails with the entity name in the message rather than returning null.
             if (iGetEdmEntityType == null)
                 throw new Exception("Can't get an EdmEntityType for [" + entityName + "] because an IGetEdmEntityType has not been provided.");
-            return iGetEdmEntityType.GetEdmEntityType(entityName, callerIsMetaModelGenerator: true);
+            return iGetEdmEntityType.GetEdmEntityType(entityName, autoCreate: true);
         }
         /// <summary>
         /// Convert to EdmEntityType. Later property Key is set externally because depends on number of IEntitiesTypesInfo in IModel.

@@ -15,6 +15,7 @@ namespace ZalviRo.MS.OData.Metadata
     {
         string Name { get; set; }
         DateTime? CreationTimeUTC { get; set; }
+        DateTime? QueryModificationTime { get; set; }
         IList<IFieldInfo> Fields { get; set; }
         IDictionary<string, Association> Associations { get; set; }
         /// <summary>

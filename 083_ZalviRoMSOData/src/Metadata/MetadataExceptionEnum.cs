@@ -6,6 +6,12 @@ namespace ZalviRo.MS.OData.Metadata
     public enum MetadataExceptionEnum {
         Zero = 0,
         Generic,
-        NameSpaceNotFound
+        NameSpaceNotFound,
+        DatabaseNameSpaceNotFound,
+        EntityNotFound,
+        CachedEntityNotAvailable,
+        AutoCreationNotEnabled,
+        DuplicateAssociation,
+        DuplicateAssociationField
     };
 }

@@ -12,7 +12,10 @@ namespace ZalviRo.MS.OData.Metadata
     {
         Zero = 0,
         Default = Zero,
-        ExcludeEntityFields=1
+        All = Zero,
+        ExcludeEntityFields=1,
+        OnlyUsingCachingRules = 2,
+        OnlyDbEnabled = 4
     }
 
     public interface ISchemas

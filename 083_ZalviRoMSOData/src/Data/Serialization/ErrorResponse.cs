@@ -8,12 +8,12 @@ namespace ZalviRo.MS.OData.Data.Serialization
 
         public string ToJson()
         {
-            string json = Newtonsoft.Json.JsonConvert.SerializeObject(this, Newtonsoft.Json.Formatting.Indented);
+            string json = global::Newtonsoft.Json.JsonConvert.SerializeObject(this, global::Newtonsoft.Json.Formatting.Indented);
             return json;
         }
-        public string ToJson(Newtonsoft.Json.Formatting formatting)
+        public string ToJson(global::Newtonsoft.Json.Formatting formatting)
         {
-            string json = Newtonsoft.Json.JsonConvert.SerializeObject(this, formatting);
+            string json = global::Newtonsoft.Json.JsonConvert.SerializeObject(this, formatting);
             return json;
         }
 

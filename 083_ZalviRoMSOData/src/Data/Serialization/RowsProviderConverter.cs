@@ -150,7 +150,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
         {
             try
             {
-                writer.Formatting = Newtonsoft.Json.Formatting.Indented;
+                writer.Formatting = global::Newtonsoft.Json.Formatting.Indented;
 
                 writer.WriteStartObject();
 
@@ -440,7 +440,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
         {
             try
             {
-                writer.Formatting = Newtonsoft.Json.Formatting.Indented;
+                writer.Formatting = global::Newtonsoft.Json.Formatting.Indented;
 
                 writer.WriteStartObject();
 

@@ -78,7 +78,7 @@ namespace ZalviRo.MS.OData.Filter.Browse
             return val;
         }
 
-        public virtual string BrowseFilter(Microsoft.Data.OData.Query.SemanticAst.FilterClause filterNode)
+        public virtual string BrowseFilter(FilterClause filterNode)
         {
             var expression = BrowseExpression(filterNode.Expression);
 

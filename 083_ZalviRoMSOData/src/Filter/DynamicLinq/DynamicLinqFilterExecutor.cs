@@ -29,7 +29,7 @@ namespace ZalviRo.MS.OData.Filter.DynamicLinq
 
             this.GetCreateQueryMethod();
         }
-        public DynamicLinqFilterExecutor(IRowsProvider rowsProvider, string queryStr, ITypeInformation typeInformation)
+        public DynamicLinqFilterExecutor(ZalviRo.MS.OData.Data.IRowsProvider rowsProvider, string queryStr, ITypeInformation typeInformation)
         {
             _rowsProvider2 = new RowsProvider2WithIRowsProvider(rowsProvider);
             _queryStr = queryStr;
@@ -60,7 +60,7 @@ namespace ZalviRo.MS.OData.Filter.DynamicLinq
             var dataContext = new Dictionary<string, object>();
             dataContext.Add(name, iqueryable);
 
-            var expression = DynamicExpression.Parse(_typeInformation.QueryableType, _queryStr, dataContext);
+            var expression = System.Linq.Dynamic.DynamicExpression.Parse(_typeInformation.QueryableType, _queryStr, dataContext);
             Query = CreateQuery(iqueryable.Provider, expression);
         }
 

@@ -63,7 +63,7 @@ namespace ZalviRo.MS.OData.Metadata.InfraStructure
                     foreach (var assoc in entity.Associations)
                     {
                         var a = assoc.Value;
-                        AddNavigation(a.SourceEntity, a.TargetEntity, a.Multiplicity, assoc.Key);
+                        AddNavigation(a.SourceEntity, a.TargetEntity, (EdmMultiplicity)a.Multiplicity, assoc.Key);
                     }
                 }
             }

@@ -343,7 +343,7 @@ namespace ZalviRo.OData.Server.Configuration
 		/// Reads SERVERNAME from the section named by the DSN in the INI file whose path comes from
 		/// the shared settings.
 		/// </summary>
-		static string GetSqlServerServerFromDdiConfig(string sqlServerConfigName)
+		internal static string GetSqlServerServerFromDdiConfig(string sqlServerConfigName)
 		{
 			var path = new ZalviRo.Configuration.Common.Settings().GetProperty("zalviro.data.ddi.sqlserver.filepath");
 			var ini=new Ini();

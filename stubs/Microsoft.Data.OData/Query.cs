@@ -1,0 +1,67 @@
+// Stand-in for the query part of the OData v3 library Microsoft.Data.OData 5.x (not served): the semantic
+// tree of $filter/$orderby is the served Microsoft.OData.Core 7.x tree under its v3 names, and
+// ODataUriParser keeps the v3 static/instance calls, handing the parsing on to 7.x.
+global using QueryNode = Microsoft.OData.UriParser.QueryNode;
+global using QueryNodeKind = Microsoft.OData.UriParser.QueryNodeKind;
+global using SingleValueNode = Microsoft.OData.UriParser.SingleValueNode;
+global using ConstantNode = Microsoft.OData.UriParser.ConstantNode;
+global using ConvertNode = Microsoft.OData.UriParser.ConvertNode;
+global using BinaryOperatorNode = Microsoft.OData.UriParser.BinaryOperatorNode;
+global using BinaryOperatorKind = Microsoft.OData.UriParser.BinaryOperatorKind;
+global using SingleValuePropertyAccessNode = Microsoft.OData.UriParser.SingleValuePropertyAccessNode;
+global using EntityRangeVariableReferenceNode = Microsoft.OData.UriParser.ResourceRangeVariableReferenceNode;
+global using FilterClause = Microsoft.OData.UriParser.FilterClause;
+global using OrderByClause = Microsoft.OData.UriParser.OrderByClause;
+global using OrderByDirection = Microsoft.OData.UriParser.OrderByDirection;
+global using ODataPath = Microsoft.OData.UriParser.ODataPath;
+global using ODataPathSegment = Microsoft.OData.UriParser.ODataPathSegment;
+global using EntitySetSegment = Microsoft.OData.UriParser.EntitySetSegment;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Microsoft.OData.Edm;
+
+namespace Microsoft.Data.OData.Query.SemanticAst { internal static class NamespaceHolder { } }
+namespace Microsoft.Data.OData.Metadata { internal static class NamespaceHolder { } }
+
+namespace Microsoft.Data.OData.Query
+{
+    public class ODataUriParser
+    {
+        readonly IEdmModel _model;
+        readonly Uri _serviceRoot;
+
+        public ODataUriParser(IEdmModel model, Uri serviceRoot)
+        {
+            _model = model;
+            _serviceRoot = serviceRoot;
+        }
+
+        /// <summary>Parses the resource path of fullUri (absolute, or relative to the service root).</summary>
+        public ODataPath ParsePath(Uri fullUri)
+        {
+            var parser = fullUri.IsAbsoluteUri
+                ? new global::Microsoft.OData.UriParser.ODataUriParser(_model, _serviceRoot, fullUri)
+                : new global::Microsoft.OData.UriParser.ODataUriParser(_model, fullUri);
+            return parser.ParsePath();
+        }
+
+        public static FilterClause ParseFilter(string filter, IEdmModel model, IEdmType elementType)
+        {
+            return OptionParser(model, elementType, "$filter", filter).ParseFilter();
+        }
+
+        public static OrderByClause ParseOrderBy(string orderBy, IEdmModel model, IEdmType elementType)
+        {
+            return OptionParser(model, elementType, "$orderby", orderBy).ParseOrderBy();
+        }
+
+        static global::Microsoft.OData.UriParser.ODataQueryOptionParser OptionParser(IEdmModel model, IEdmType elementType, string option, string text)
+        {
+            // The entity set of the type, when the model has one, is the navigation source.
+            var entitySet = model.EntityContainer?.EntitySets().FirstOrDefault(s => s.EntityType() == elementType);
+            return new global::Microsoft.OData.UriParser.ODataQueryOptionParser(model, elementType, entitySet,
+                new Dictionary<string, string> { { option, text } });
+        }
+    }
+}
