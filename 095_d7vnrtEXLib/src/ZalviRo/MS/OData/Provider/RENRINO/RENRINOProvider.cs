@@ -53,7 +53,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO
             return entityModelDummy;
         }
 
-        protected override Microsoft.Data.Edm.IEdmModel GetEdmModel(Uri uri)
+        protected override IEdmModel GetEdmModel(Uri uri)
         {
             var entityModel = this.GetModel(uri);
             var edmModel = entityModel.EdmModel;
