@@ -48,7 +48,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
             this.StagingDatabase = ini.GetProfileString(configurationName, nameof(this.StagingDatabase), "ZalviRoWebServices");
             // Missing key defaults to MetadataAndDataDB; the mask lists the flags ToEnum accepts
             // from the stored text.
-            this.CachingFeatures = ini.GetProfileString(configurationName, nameof(this.CachingFeatures), Caching.Provider.CachingFeatures.MetadataAndDataDB.ToString()).ToEnum(Caching.Provider.CachingFeatures.None | Caching.Provider.CachingFeatures.Metadata | Caching.Provider.CachingFeatures.MetadataAndDataDB | Caching.Provider.CachingFeatures.MetadataAndDataMem, true, true);
+            this.CachingFeatures = ini.GetProfileString(configurationName, nameof(this.CachingFeatures), Caching.Provider.CachingFeatures.MetadataAndDataDB.ToString()).ToEnum(Caching.Provider.CachingFeatures.Zero | Caching.Provider.CachingFeatures.Metadata | Caching.Provider.CachingFeatures.MetadataAndDataDB | Caching.Provider.CachingFeatures.MetadataAndData, true, true);
             // Missing key defaults to "0", so no exceptions are logged unless the INI names flags.
             this.ExceptionsToLog = ini.GetProfileString(configurationName, nameof(this.ExceptionsToLog), "0").ToEnum(ExceptionToLog.FirstData | ExceptionToLog.NextData | ExceptionToLog.GetData, true, true);
         }

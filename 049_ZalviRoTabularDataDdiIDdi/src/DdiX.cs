@@ -65,7 +65,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 		protected TConfig _config;
 		protected IProvider _tabularDataProvider;
 		private bool _quietMode;
-		private IDbConnectionProvider _dbConnectionProvider;
+		private DbConnectionProvider _dbConnectionProvider;
 		protected Dictionary<int, string[]> _mapLevelToFilterForGetTables = new Dictionary<int, string[]>();
 
 		private bool GetCancelFlag()
@@ -279,7 +279,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 				ret = ormProvider.Cache.Cleanup(nbDayOldMin);
 			}
 			else
-				throw new ArgumentException("The following statement is supported: 'cleanup'." + Environment.NewLine + "Unrecognized command:" + SQL, "SQL");
+				throw new ArgumentException("The following statement is supported: 'cleanup'." + System.Environment.NewLine + "Unrecognized command:" + SQL, "SQL");
 
 			return ret;
 		}
@@ -445,7 +445,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 			DdiSmallParserRules.OneForm prevForm;
 
 			DdiSmallParserRules.OneForm firstForm = new DdiSmallParserRules.OneForm();
-			firstForm.Add(DdiSmallParserRules.SParserConst.A_Name);
+			firstForm.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);
 			prevForm = firstForm;
 			// Each form is built from the previous one by dropping its trailing name and appending
 			// path parts. With MaxLevel 2: level 1 is Path,Name and level 2 is
@@ -460,12 +460,12 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 				if (i != 0) // except the first
 				{
 					// we add the path separator
-					newForm.Add(DdiSmallParserRules.SParserConst.OTHER);
+					newForm.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_POINT);
 				}
 
 				// we add any string between separator or start and separator or end
-				newForm.Add(DdiSmallParserRules.SParserConst.B_Path);
-				newForm.Add(DdiSmallParserRules.SParserConst.A_Name);
+				newForm.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_ID);
+				newForm.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);
 
 				ret.ParserRules.Forms.Add(newForm);
 
@@ -584,20 +584,20 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 			{
 				// Field kinds that depend on a caching feature are hidden when the provider does
 				// not enable that feature. Providers without caching show all fields.
-				if (fieldInfo is ICachingFieldInfo && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.CachedData))
+				if (fieldInfo is ICachingFieldInfo && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.Data))
 					continue;
-				if (fieldInfo is IScopeFieldInfo   && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.Scope))
+				if (fieldInfo is IScopeFieldInfo   && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.EnableDatabaseStorage))
 					continue;
-				if (fieldInfo is IIndexFieldInfo   && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.Index))
+				if (fieldInfo is IIndexFieldInfo   && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.Indexes))
 					continue;
-				if (fieldInfo is ISynonymFieldInfo && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.Synonym))
+				if (fieldInfo is ISynonymFieldInfo && cachingProvider != null && !cachingProvider.CachingFeatures.HasFlag(CachingFeatures.Synonyms))
 					continue;
 
 				DDIXLib.DDI_DataTypes applicationType;
 				if (fieldInfo.IsDate)
-					applicationType = DDIXLib.DDI_DataTypes.DDI_DT_DATE;
+					applicationType = DDIXLib.DDI_DataTypes.TYP_DATE;
 				else if (fieldInfo.IsTime)
-					applicationType = DDIXLib.DDI_DataTypes.DDI_DT_TIME;
+					applicationType = DDIXLib.DDI_DataTypes.TYP_TIME;
 				else
 				{
 					Type sqlType = SystemTypeToSqlType(fieldInfo.Type);
@@ -845,7 +845,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 				// Any previous collector is disposed before a new one may be created, so a
 				// reconnect leaves only one active.
 				DisposeORMGarbageCollector();
-				if (_config.CachingFeatures.HasFlag(CachingFeatures.Scope)) //init Garbage for the cache
+				if (_config.CachingFeatures.HasFlag(CachingFeatures.EnableDatabaseStorage)) //init Garbage for the cache
 				{
 					IOrmProvider ormCachingProvider = _tabularDataProvider as IOrmProvider;
 					if (ormCachingProvider != null)
@@ -957,7 +957,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 					logger.Write("<null>");
 				else
 					logger.Write("[" + ExternallyIdentifiedUser + "]");
-				logger.WriteLine(", Windows User: [" +  (Environment.UserDomainName ?? "<null>") + @"\" + (Environment.UserName ?? "<null>") + "])");
+				logger.WriteLine(", Windows User: [" +  (System.Environment.UserDomainName ?? "<null>") + @"\" + (System.Environment.UserName ?? "<null>") + "])");
 				logger.WriteLine(ZalviRo.Core.Diagnostics.Process.GetCurrentProcessExecutableFilePath());
 
 				logger.WriteLine(DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff"));

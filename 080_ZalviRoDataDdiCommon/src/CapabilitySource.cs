@@ -372,6 +372,13 @@ namespace ZalviRo.Data.Ddi.Common
             /// style bit may be added outside this range.
             /// </summary>
             SET_OUTER_JOIN_STYLE_MASK = 0x007ff000,
+            /// <summary>
+            /// Driver flags below the join-style range: the host filters table/column listings with
+            /// wildcards itself unless the driver sets the first two; rTrim asks it to trim trailing blanks.
+            /// </summary>
+            wildcard_filter_get_catalog = 0x00000004,
+            wildcard_filter_get_column = 0x00000002,
+            rTrim = 0x00000001,
         }
 
         [Flags]

@@ -22,6 +22,10 @@ namespace ZalviRo.TabularData.Sql
 		/// Cancels the current execution
 		/// </summary>
 		void Cancel();
+		/// <summary>
+		/// Exports the tables the SQL reads into the staging database; the result gives the SQL to run there
+		/// </summary>
+		IExecutedSql Execute(IProvider tabularDataProvider, IDbConnectionProvider dbConnectionProvider);
 		string ToString();
 		string ToStringDebug();
 	}

@@ -59,6 +59,14 @@ namespace ZalviRo.Core.Configuration
         }
 
         /// <summary>
+        /// Writes the section back to the file it was read from.
+        /// </summary>
+        public void Save()
+        {
+            CurrentConfiguration.Save(ConfigurationSaveMode.Modified);
+        }
+
+        /// <summary>
         /// Reads the section from configPath; when it is absent, a new section with its defaults is
         /// added (and the file written) if createIfNotPresent, else null is returned.
         /// </summary>

@@ -9,6 +9,14 @@ internal partial class SimpleLogWriterHandle {
 		m_writer = new ZalviRo.Core.Cpp.Loggers.SimpleLogFileWriter(filePath);
 	}
 
+	public void Write(string data) {
+		m_writer.Write(data);
+	}
+
+	public void WriteLine(string data) {
+		m_writer.WriteLine(data);
+	}
+
 	private void Clear() {
 		if (m_writer != null) {
 			m_writer.Dispose();
