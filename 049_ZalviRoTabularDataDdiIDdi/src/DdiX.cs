@@ -495,6 +495,14 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 				return date as DateTime?;
 		}
 
+		/// <summary>
+		/// Tables come from the provider (getTables below), not from a query.
+		/// </summary>
+		protected override string getTablesQuery(string path)
+		{
+			return null;
+		}
+
 		protected override DataTable getTables(string path)
 		{
 			int level;

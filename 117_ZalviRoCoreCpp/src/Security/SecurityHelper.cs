@@ -20,6 +20,14 @@ namespace ZalviRo.Core.Cpp.Security
             return ((level = Module1.impl_IsCurrentThreadImpersonated(Module1.GetCurrentThread())) == _SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation) ? true : (level == _SECURITY_IMPERSONATION_LEVEL.SecurityDelegation);
         }
 
+        /// <summary>
+        /// Grants <paramref name="sid"/> access on the given process and thread (Windows only).
+        /// </summary>
+        public static void GrantAccessOnProcessAndThreadToSID(string sid, int processId, int threadId)
+        {
+            Module1.impl_GrantAccessOnProcessAndThreadToSID(sid, processId, threadId);
+        }
+
         [HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool A_0)
         {

@@ -85,7 +85,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider
                 {
                     // FinalReleaseComObject drops every reference this runtime holds, so no other
                     // code may still use this object.
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_d7vnrt);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_d7vnrt)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_d7vnrt);
                     _d7vnrt = null;
                 }
             }
@@ -107,7 +107,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider
         {
             // All four caching features are on by default, so GetProvider returns the ORM caching
             // wrapper unless a caller clears flags.
-            CachingFeatures = CachingFeatures.EntityFamilyNamesCachingEnabled | CachingFeatures.EntityNamesCachingEnabled | CachingFeatures.FieldsCachingEnabled | CachingFeatures.QueryRowsCachingEnabled;
+            CachingFeatures = CachingFeatures.Entities | CachingFeatures.Entities | CachingFeatures.Fields | CachingFeatures.Data;
         }
 
         /// <inheritdoc />
@@ -130,13 +130,13 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider
 
             // Row caching alone does not wrap; at least one metadata cache flag is needed for any
             // caching layer.
-            if (CachingFeatures.HasFlag(CachingFeatures.FieldsCachingEnabled) ||
-                CachingFeatures.HasFlag(CachingFeatures.EntityNamesCachingEnabled) ||
-                CachingFeatures.HasFlag(CachingFeatures.EntityFamilyNamesCachingEnabled))
+            if (CachingFeatures.HasFlag(CachingFeatures.Fields) ||
+                CachingFeatures.HasFlag(CachingFeatures.Entities) ||
+                CachingFeatures.HasFlag(CachingFeatures.Entities))
             {
                 IProvider cachingProvider;
                 
-                if (CachingFeatures.HasFlag(CachingFeatures.QueryRowsCachingEnabled))
+                if (CachingFeatures.HasFlag(CachingFeatures.Data))
                 {
                     OrmProvider                               ormProvider = new OrmProvider(provider, CachingFeatures);
                     cachingProvider = ormProvider;

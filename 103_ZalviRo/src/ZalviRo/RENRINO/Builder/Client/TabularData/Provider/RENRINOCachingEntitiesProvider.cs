@@ -50,7 +50,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider
             // Only single-segment paths, that is project aliases, trigger the change check; deeper
             // paths go straight to the inner provider.
             string     [] pathSegments       = Split(path);
-            string     [] pathSegmentsNoDelim= pathSegments.RemoveDelimiter();
+            string     [] pathSegmentsNoDelim= ZalviRo.Data.Helper.RemoveDelimiter(pathSegments);
 
             if (pathSegmentsNoDelim.Length == 1 && !String.IsNullOrWhiteSpace(pathSegmentsNoDelim[0]))
             {
@@ -63,7 +63,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider
                 string   fqProjectPath = _renrinoProvider.MapAliasToProjectPath[pathSegmentsNoDelim[0]];
                 // File.GetLastWriteTimeUtc does not throw for a missing file, so a missing project
                 // gives a fixed early time and never counts as newer.
-                DateTime currentLastModificationTimeUTC = Project.GetProjectModificationTimeUTC(fqProjectPath);
+                DateTime currentLastModificationTimeUTC = Projects.Project.GetProjectModificationTimeUTC(fqProjectPath);
                 DateTime lastKnownModificationTimeUTC;
 
                 // On the first visit the current time is recorded as known, so nothing is evicted

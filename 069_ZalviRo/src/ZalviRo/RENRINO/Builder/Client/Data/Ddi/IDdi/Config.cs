@@ -150,7 +150,7 @@ namespace ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi
 				// An external identity is only passed on when a user string is present and a
 				// protocol is set. In every other case the user string is cleared.
 				if (string.IsNullOrWhiteSpace(ExternallyIdentifiedUser) ||
-						AuthenticationProtocol == NTAuth.protocol.PROTOCOL_NONE)
+						AuthenticationProtocol == NTAuth.protocol.unknown)
 					userPasswordCredentials.ExternallyIdentifiedUserString = string.Empty;
 				else
 					userPasswordCredentials.ExternallyIdentifiedUserString =

@@ -123,7 +123,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
 
                                     // The query COM object is released right after its entity is
                                     // built; the entity keeps only copied strings and times.
-                                    Marshal.FinalReleaseComObject(query);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(query)) Marshal.FinalReleaseComObject(query);
                                     query = null;
 
                                     yield return entity2;
@@ -131,7 +131,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
                             }
                             finally
                             {
-                                Marshal.FinalReleaseComObject(queries);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(queries)) Marshal.FinalReleaseComObject(queries);
                                 queries = null;
                             }
                         }

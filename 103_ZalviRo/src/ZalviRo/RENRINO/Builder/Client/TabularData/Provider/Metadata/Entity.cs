@@ -113,7 +113,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
                     // path.
                     result = new ProjectEntity(provider,
                                                            projectPath,
-                                                           Project.GetProjectModificationTimeUTC(componentsWithoutDelimiters[0]))
+                                                           Projects.Project.GetProjectModificationTimeUTC(componentsWithoutDelimiters[0]))
                     {
                         Path = path,
                         Name = componentsWithoutDelimiters[componentsWithoutDelimiters.Length - 1]
@@ -138,7 +138,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
             {
                 return new ProjectEntity(provider,
                                                      projectPath,
-                                                     Project.GetProjectModificationTimeUTC(projectPath))
+                                                     Projects.Project.GetProjectModificationTimeUTC(projectPath))
                 {
                     Path = Helper.AddDelimiter(kvp.Key),
                     Name = Helper.AddDelimiter(kvp.Key),
@@ -164,7 +164,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
 
             return new ProjectEntity(provider,
                                      projectPath,
-                                     Project.GetProjectModificationTimeUTC(projectPath))
+                                     Projects.Project.GetProjectModificationTimeUTC(projectPath))
             {
                 Path = Helper.AddDelimiter(displayName),
                 Name = Helper.AddDelimiter(displayName),

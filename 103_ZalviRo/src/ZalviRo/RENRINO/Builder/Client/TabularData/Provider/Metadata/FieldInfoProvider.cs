@@ -54,7 +54,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
 
                         // Loading the data is needed just to read the column list, so describing a
                         // query runs it.
-                        var source = query.GetData2(loadData: true);
+                        var source = query.GetData2(ensureQuietMode: true);
                         var data = source.Data;
                         var columns = data.Columns;
 
@@ -73,7 +73,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
                                                                      existingFieldNames: ref existingFieldNames);
                                 fields.Add(field);
 
-                                Marshal.FinalReleaseComObject(column);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(column)) Marshal.FinalReleaseComObject(column);
                                 column = null;
                             }
 
@@ -81,19 +81,19 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
                         }
                         finally
                         {
-                            Marshal.FinalReleaseComObject(columns);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(columns)) Marshal.FinalReleaseComObject(columns);
                             columns = null;
-                            Marshal.FinalReleaseComObject(data);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(data)) Marshal.FinalReleaseComObject(data);
                             data = null;
-                            Marshal.FinalReleaseComObject(source);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(source)) Marshal.FinalReleaseComObject(source);
                             source = null;
-                            Marshal.FinalReleaseComObject(query);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(query)) Marshal.FinalReleaseComObject(query);
                             query = null;
                         }
                     }
                     finally
                     {
-                        Marshal.FinalReleaseComObject(queries);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(queries)) Marshal.FinalReleaseComObject(queries);
                         queries = null;
                     }
                 }
@@ -123,7 +123,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
                                                                         parameter: parameter);
                                 fields.Add(field);
 
-                                Marshal.FinalReleaseComObject(parameter);
+                                if (System.Runtime.InteropServices.Marshal.IsComObject(parameter)) Marshal.FinalReleaseComObject(parameter);
                                 parameter = null;
                             }
 
@@ -131,15 +131,15 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
                         }
                         finally
                         {
-                            Marshal.FinalReleaseComObject(parameters);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(parameters)) Marshal.FinalReleaseComObject(parameters);
                             parameters = null;
-                            Marshal.FinalReleaseComObject(query);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(query)) Marshal.FinalReleaseComObject(query);
                             query = null;
                         }
                     }
                     finally
                     {
-                        Marshal.FinalReleaseComObject(queries);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(queries)) Marshal.FinalReleaseComObject(queries);
                         queries = null;
                     }
                 }

@@ -39,7 +39,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
         /// </summary>
         public override bool IsDirty()
         {
-            return Project.ProjectHasChanged(ProjectPath, _lastKnownModificationTimeUTC)
+            return Projects.Project.ProjectHasChanged(ProjectPath, _lastKnownModificationTimeUTC)
                 | base.IsDirty();
         }
 

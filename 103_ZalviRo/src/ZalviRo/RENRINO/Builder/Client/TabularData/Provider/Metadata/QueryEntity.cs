@@ -39,7 +39,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
 
         public override bool IsDirty()
         {
-            return Project.ProjectHasChanged(ProjectPath, LastKnownModificationTimeUTC)
+            return Projects.Project.ProjectHasChanged(ProjectPath, LastKnownModificationTimeUTC)
                 | base.IsDirty();
         }
 

@@ -37,7 +37,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
             {
                 // Runs when enumeration ends or the enumerator is disposed; an enumeration that is
                 // never started never releases the columns.
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(columns);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(columns)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(columns);
             }
         }
     }

@@ -33,7 +33,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
 
                 // when no process and thread ids were provided and automatic impersonation is not disabled,
                 // the current process and thread are used for a real user.
-                if (!disableAutomaticImpersonationAccordingToCurrentUser &&  clientProcessID == 0 && clientThreadID == 0 && Helper.IsRealUser())
+                if (!disableAutomaticImpersonationAccordingToCurrentUser &&  clientProcessID == 0 && clientThreadID == 0 && Helper.IsRealUser(null))
                 {
                     // Zero IDs mean none were given; for a real user the current process and
                     // thread stand in for the client.
@@ -73,7 +73,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
                 Kernel.OutputDebugString(ZalviRo.Core.ExceptionBase.GetMessage(true, e, 5, true));
                 if (_project != null)
                 {
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_project);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_project)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_project);
                     _project = null;
                 }
 
@@ -81,7 +81,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
             }
             finally
             {
-                System.Runtime.InteropServices.Marshal.FinalReleaseComObject(vnrt);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(vnrt)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(vnrt);
             }
         }
 
@@ -210,7 +210,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
 
                 if (_project != null)
                 {
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_project);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_project)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_project);
                     _project = null;
                     // Forces a full blocking collection and waits for finalizers so remaining
                     // wrappers release the engine's objects on dispose; this is costly per

@@ -51,18 +51,18 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
                                 {
                                     // Released here before rethrowing, because the release after
                                     // the if is skipped when the assignment throws.
-                                    Marshal.FinalReleaseComObject(parameter);
+                                    if (System.Runtime.InteropServices.Marshal.IsComObject(parameter)) Marshal.FinalReleaseComObject(parameter);
                                     throw;
                                 }
                             }
 
-                            Marshal.FinalReleaseComObject(parameter);
+                            if (System.Runtime.InteropServices.Marshal.IsComObject(parameter)) Marshal.FinalReleaseComObject(parameter);
                             parameter = null;
                         }
                     }
                     finally
                     {
-                        Marshal.FinalReleaseComObject(parameters);
+                        if (System.Runtime.InteropServices.Marshal.IsComObject(parameters)) Marshal.FinalReleaseComObject(parameters);
                         parameters = null;
                     }
                 }
@@ -126,7 +126,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
 
                 if (_query != null)
                 {
-                    System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_query);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(_query)) System.Runtime.InteropServices.Marshal.FinalReleaseComObject(_query);
                     _query = null;
                 }
             }

@@ -11,7 +11,7 @@ using System.Runtime.InteropServices;
 using ZalviRo.TabularData.Common;
 using ZalviRo.TabularData.Provider;
 using ZalviRo.Data.Reader;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
 {
@@ -62,7 +62,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
 
                     // Each column object is released as soon as its field info exists, so no COM
                     // reference outlives this loop.
-                    Marshal.FinalReleaseComObject(column);
+                    if (System.Runtime.InteropServices.Marshal.IsComObject(column)) Marshal.FinalReleaseComObject(column);
                     column = null;
                 }
 
@@ -72,7 +72,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
             }
             finally
             {
-                Marshal.FinalReleaseComObject(_source);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_source)) Marshal.FinalReleaseComObject(_source);
                 _source = null;
             }
         }
@@ -175,7 +175,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
 
             if (_columns != null)
             {
-                Marshal.FinalReleaseComObject(_columns);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_columns)) Marshal.FinalReleaseComObject(_columns);
                 _columns = null;
             }
 
@@ -188,7 +188,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
                     _data.AbortRow();
                 }
 
-                Marshal.FinalReleaseComObject(_data);
+                if (System.Runtime.InteropServices.Marshal.IsComObject(_data)) Marshal.FinalReleaseComObject(_data);
                 _data = null;
             }
         }

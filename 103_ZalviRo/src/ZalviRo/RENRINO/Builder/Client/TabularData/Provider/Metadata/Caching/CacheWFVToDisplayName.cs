@@ -65,8 +65,8 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata.Caching
         public override bool HasExpired()
         {
             return base.HasExpired()
-                     | Project.ProjectHasChanged(path: _projectPath,
-                                                 utcTime: _lastKnownModificationTimeUTC);
+                     | Projects.Project.ProjectHasChanged(projectPath: _projectPath,
+                                                 lastKnownModificationTimeUTC: _lastKnownModificationTimeUTC);
         }
     }
 }
