@@ -34,9 +34,12 @@ namespace ZalviRo.Data.Ddi.IDdi
         /// </summary>
         protected abstract string getIniFileName();
 
+        /// <summary>
+        /// Points the configuration at the named section and reads it (the drivers call this on connect).
+        /// </summary>
         public void SetConfigurationName(string configurationName)
         {
-            this.configurationName = configurationName;
+            ReadConfig(configurationName);
         }
 
         /// <summary>
@@ -51,12 +54,12 @@ namespace ZalviRo.Data.Ddi.IDdi
 
         public virtual void ReadConfig(string configurationName)
         {
-            SetConfigurationName(configurationName);
+            this.configurationName = configurationName;
         }
 
         public virtual void WriteConfig(string configurationName)
         {
-            SetConfigurationName(configurationName);
+            this.configurationName = configurationName;
         }
 
         /// <summary>

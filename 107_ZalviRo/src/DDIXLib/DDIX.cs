@@ -107,7 +107,6 @@ namespace DDIXLib
     /// </summary>
     [ComImport]
     [Guid("35568BC1-56C7-11D1-A9A8-10005A66EF5A")]
-    [TypeIdentifier]
     public interface IDdi
     {
         [DispId(1)]

@@ -56,7 +56,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
                     var kvp in projects
                 )
                 {
-                    var projectPath = kvp.Key;
+                    var projectPath = kvp.Value;
                     // A configured key naming a directory expands to every .wfv file in it, each
                     // becoming its own project.
                     if

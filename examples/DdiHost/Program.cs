@@ -1,0 +1,88 @@
+// Example host of the data drivers (issue 6): does what the report engine does with a driver and no
+// more. It creates the driver class by name (full type name or ProgId), connects it with a
+// configuration, lists the tables and the columns of each, runs a query and prints the rows.
+//   mono DdiHost.exe <driver class> <configuration> [user] [password] ["SQL"]
+using System;
+
+namespace DdiHost
+{
+    internal static class Program
+    {
+        private static int Main(string[] args)
+        {
+            if (args.Length < 2)
+            {
+                Console.Error.WriteLine("usage: DdiHost <driver class or ProgId> <configuration> [user] [password] [\"SQL\"]");
+                return 2;
+            }
+            DDIXLib.IDdi ddi = D7DCCXLib.D7ConnectionFromCacheServerXClass.CreateDriver(args[0]);
+            ddi.SetQuietMode(true);
+            ddi.Connect(args[1], args.Length > 2 ? args[2] : string.Empty, args.Length > 3 ? args[3] : string.Empty);
+            try
+            {
+                var roots = new System.Collections.Generic.List<string>();
+                var tables = new System.Collections.Generic.List<string>();
+                Console.WriteLine("Tables:");
+                ListRows(ddi, ddi.FirstTable(string.Empty), roots);
+                // the tables under each root entry (e.g. the queries of a project), for a driver with levels
+                foreach (string root in roots)
+                    ListRows(ddi, ddi.FirstTable(root), tables);
+                if (tables.Count == 0)
+                    tables = roots;
+                foreach (string table in tables)
+                {
+                    Console.WriteLine("Columns of " + table + ":");
+                    ListRows(ddi, ddi.FirstColumn(table), null);
+                }
+                if (args.Length > 4)
+                {
+                    Console.WriteLine("Query: " + args[4]);
+                    bool more = ddi.FirstData(args[4]);
+                    short count = ddi.GetFieldCount();
+                    var names = new string[count];
+                    for (short i = 1; i <= count; i++)
+                    {
+                        int type, len, nul; short dec;
+                        names[i - 1] = ddi.Describe(i, out type, out len, out dec, out nul);
+                    }
+                    Console.WriteLine(string.Join("\t", names));
+                    for (; more; more = ddi.NextData())
+                        Console.WriteLine(RowText(ddi, count));
+                }
+            }
+            finally
+            {
+                ((DDIXLib.IDdiEx)ddi).Disconnect();
+            }
+            return 0;
+        }
+
+        /// <summary>
+        /// Prints the rows of a table or column listing (the driver's current row is the first one);
+        /// keeps the first field of each row in <paramref name="firstFields"/> when given.
+        /// </summary>
+        private static void ListRows(DDIXLib.IDdi ddi, int rows, System.Collections.Generic.List<string> firstFields)
+        {
+            short count = ddi.GetFieldCount();
+            for (int row = 0; row < rows; row++)
+            {
+                if (row > 0 && !ddi.NextData())
+                    break;
+                Console.WriteLine("  " + RowText(ddi, count));
+                if (firstFields != null)
+                    firstFields.Add(ddi.GetData(1));
+            }
+        }
+
+        private static string RowText(DDIXLib.IDdi ddi, short count)
+        {
+            var values = new string[count];
+            for (short i = 1; i <= count; i++)
+            {
+                string value = ddi.GetData(i);
+                values[i - 1] = value == "\x0001" ? "NULL" : value;
+            }
+            return string.Join("\t", values);
+        }
+    }
+}
