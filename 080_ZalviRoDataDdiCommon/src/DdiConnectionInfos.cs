@@ -61,6 +61,10 @@ namespace ZalviRo.Data.Ddi.Common
         public char[] Separators { get; set; }
         public DdiSmallParserRules ParserRules { get; set; }
         public CapabilitySource Capabilities { get; set; }
+        /// <summary>
+        /// Dates are written like numbers (unquoted) in the SQL the driver receives (GetInfo DATE_LIKE_NUM).
+        /// </summary>
+        public bool DateLikeNum { get; set; }
 
         public DdiConnectionInfos()
         {

@@ -52,11 +52,33 @@ namespace ZalviRo.Data.Ddi.IDdi
         public virtual void ReadConfig(string configurationName)
         {
             SetConfigurationName(configurationName);
+            timeStamp = getLastTimeConfigChanged(configurationName);
         }
 
+        /// <summary>
+        /// Stamps the section with the time of this save, so loaded copies see they no longer match.
+        /// </summary>
         public virtual void WriteConfig(string configurationName)
         {
             SetConfigurationName(configurationName);
+            timeStamp = DateTime.Now.ToBinary();
+            GetReadWriteConfig().WriteProfileString(configurationName, "TimeStamp", timeStamp.ToString());
+        }
+
+        private long timeStamp;
+
+        /// <summary>
+        /// False once the named section was saved (by any process) after this configuration was read.
+        /// </summary>
+        public bool MatchesSavedConfig(string configurationName)
+        {
+            return timeStamp == getLastTimeConfigChanged(configurationName);
+        }
+
+        private long getLastTimeConfigChanged(string configurationName)
+        {
+            long ts;
+            return long.TryParse(GetReadWriteConfig().GetProfileString(configurationName, "TimeStamp", "0"), out ts) ? ts : 0;
         }
 
         /// <summary>
@@ -65,6 +87,7 @@ namespace ZalviRo.Data.Ddi.IDdi
         protected void CopyProperties(Config<TReadWriteConfig> target)
         {
             target.configurationName = this.configurationName;
+            target.timeStamp = this.timeStamp;
         }
 
         protected virtual byte[] getAdditionEntropy1()

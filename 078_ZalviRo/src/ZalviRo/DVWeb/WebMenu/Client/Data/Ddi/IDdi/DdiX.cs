@@ -148,7 +148,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi
             }
             catch(ZalviRo.Data.ZalviRoDataException cnde)
             {
-                if(cnde.Type == ZalviRo.Data.ZalviRoDataExceptionEnum.TableNotFound)
+                if(cnde.Type == ZalviRo.Data.ZalviRoDataExceptionEnum.CatalogGenericLevelNotFound)
                 {
                     return result;
                 }
@@ -271,10 +271,10 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi
         {
             if (m.firstDataRunning)
             {
-                Type = (Int32)DdiDataType.CHAR;
+                Type = (Int32)DDI_DataTypes.TYP_CHAR;
                 Len = 4000;
                 Dec = 0;
-                Null = (Int32)DdiDataNull.UNNULLABLE;
+                Null = 0; // not nullable
                 return "xml";
             }
             return base.describe(nField, out Type, out Len, out Dec, out Null);
@@ -299,7 +299,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi
             result.ParserRules.Delimiters = new char[] { '"' };
             result.ParserRules.Forms = new System.Collections.Generic.List<ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm>();
             result.ParserRules.FormsLevel = new System.Collections.Generic.List<int>();
-            ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm oldForm = new ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm() { ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.Done };
+            ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm oldForm = new ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm() { ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE };
             // Each level's form adds one more period-separated string to the previous one. Level 1
             // is String, Done. Level 2 is String, Period, String, Done. This continues up to level
             // 100.
@@ -308,14 +308,14 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi
                 result.ParserRules.FormsLevel.Add(i + 1);
                 ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm newForm = new ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm(oldForm);
                 newForm.RemoveAt(newForm.Count - 1);
-                if (i != 0) newForm.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.Period);
-                newForm.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.String);
-                newForm.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.Done);
+                if (i != 0) newForm.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_POINT);
+                newForm.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_ID);
+                newForm.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);
                 result.ParserRules.Forms.Add(newForm);
                 oldForm = newForm;
             }
-            result.Capabilities.summary |= ZalviRo.Data.Ddi.Common.CapabilitySource.Summary.UseDbString;
-            result.Capabilities.specific |= ZalviRo.Data.Ddi.Common.CapabilitySource.Specific.SupportPeriodInNames;
+            result.Capabilities.summary |= ZalviRo.Data.Ddi.Common.CapabilitySource.Summary.CAPABLE_SPECIFIC;
+            result.Capabilities.specific |= ZalviRo.Data.Ddi.Common.CapabilitySource.Specific.SPEC_FIRSTDATA_ONLY_ACCEPTS_OBJECT_NAME;
             result.DateLikeNum = true;
             return result;
         }
