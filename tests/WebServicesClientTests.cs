@@ -34,7 +34,12 @@ namespace Backend.Tests
         }
     }
 
-    public class WebServicesClientTests : IClassFixture<SoapServiceFixture>
+    /// <summary>One SoapService for every test class that calls it (one port).</summary>
+    [CollectionDefinition("SoapService")]
+    public class SoapServiceCollection : ICollectionFixture<SoapServiceFixture> { }
+
+    [Collection("SoapService")]
+    public class WebServicesClientTests
     {
         private readonly SoapServiceFixture service;
 

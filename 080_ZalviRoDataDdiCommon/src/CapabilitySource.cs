@@ -344,6 +344,12 @@ namespace ZalviRo.Data.Ddi.Common
         public enum Set_ops : UInt32
         {
             Zero = 0,
+            /// <summary>
+            /// Driver flags below the join-style range (as the wildcard and rTrim flags): the host stops
+            /// a run at the first failing statement; dates compared with SQL Server 7 go as varchar.
+            /// </summary>
+            stop_on_error = 0x00000010,
+            mssql7_auto_convert_date_to_varchar = 0x00000008,
             SET_INTERSECT = 0x80000000,
             SET_UNION = 0x40000000,
             SET_EXCEPT = 0x20000000,

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Caching;
 using ZalviRo.Data.Ddi.Common;
 
@@ -193,7 +193,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi
                 ServiceURL = "http://sap.example:8000/sap/bc/soap/wsdl11?sap-client=800&services=RFC_GROUP_SEARCH,RFC_FUNCTION_SEARCH";
 
             // The enum name is read as text. A missing key gives FullBasicAuthentication.
-            CredentialsType = (ZalviRo.Web.Services.Client.CredentialsTypeEnum)ggotools.Misc.Converter.ChangeObjectType(typeof(ZalviRo.Web.Services.Client.CredentialsTypeEnum), iniRW.GetProfileString(configurationName, "CredentialsType", ZalviRo.Web.Services.Client.CredentialsTypeEnum.FullBasicAuthentication.ToString()));
+            CredentialsType = (ZalviRo.Web.Services.Client.CredentialsTypeEnum)ZalviRo.dordelix.Misc.Converter.ChangeObjectType(typeof(ZalviRo.Web.Services.Client.CredentialsTypeEnum), iniRW.GetProfileString(configurationName, "CredentialsType", ZalviRo.Web.Services.Client.CredentialsTypeEnum.Login.ToString()));
             ForceBasicAuthentication = iniRW.GetProfileInt(configurationName, "ForceBasicAuthentication", 0) != 0;
             WindowsUser = uncrypt(iniRW.GetProfileString(configurationName, "WindowsUser", ""), me);
             WindowsPass = uncrypt(iniRW.GetProfileString(configurationName, "WindowsPass", ""), me2);
@@ -325,7 +325,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi
                 if (s.Length < 3) return s;
                 // The byte array must be the same one crypt used for this field, or unprotecting
                 // fails and the caller gets "".
-                if (s[2] == '-') return ZalviRo.ggotools.Cryptography.Helper.Unprotect(s, System.Security.Cryptography.DataProtectionScope.LocalMachine, me);
+                if (s[2] == '-') return ZalviRo.dordelix.Cryptography.Helper.Unprotect(s, System.Security.Cryptography.DataProtectionScope.LocalMachine, me);
                 return s;
             }
             catch (Exception)
@@ -343,7 +343,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi
         {
             if (s == null) return s;
             if (string.Empty == s) return s;
-            return ZalviRo.ggotools.Cryptography.Helper.Protect(s, System.Security.Cryptography.DataProtectionScope.LocalMachine, me);
+            return ZalviRo.dordelix.Cryptography.Helper.Protect(s, System.Security.Cryptography.DataProtectionScope.LocalMachine, me);
         }
 
         /// <summary>

@@ -32,10 +32,10 @@ using ZalviRo.Web.Services.Client.Invoke;
 using ZalviRo.Web.Services.Protocols;
 using ZalviRo.Web.Services.Protocols.Amazon;
 using ZalviRo.Web.Services.Protocols.wsse.UsernameToken.PasswordText;
-using ZalviRo.ggotools.AssemblyResolver;
-using ZalviRo.ggotools.Environment;
-using ZalviRo.ggotools.Globalization;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.AssemblyResolver;
+using ZalviRo.dordelix.Environment;
+using ZalviRo.dordelix.Globalization;
+using ZalviRo.dordelix.Misc;
 
 using DDI = DDIXLib.DDI_DataTypes;
 
@@ -147,7 +147,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				m.iColumnsCommentProvider = new IColumnsCommentProviderImpl();
 			}
 			foreach(OneServiceDescription sd in m.serviceDescriptions) {
-				if(m.config.CredentialsType==CredentialsTypeEnum.PythiaUsernameToken) {
+				if(m.config.CredentialsType==CredentialsTypeEnum.wsse_UsernameTokenPasswordText) {
 					// the WebServiceProxy we are dealing with
 					object proxy = sd.GetServiceObj(null);
 					System.Web.Services.Protocols.SoapHttpClientProtocol p = proxy as System.Web.Services.Protocols.SoapHttpClientProtocol;
@@ -202,12 +202,12 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				throw new Exception(s);
 			}
 			reconnectIfNeeded();
-			using(new ZalviRo.ggotools.Globalization.SetResetCultureInfo()) {
+			using(new ZalviRo.dordelix.Globalization.SetResetCultureInfo()) {
 				var valueToSelect0 = null as object;
 				// Temp tables go in a schema named from the prefix plus the login's default
 				// schema, for example ZalviRoWebServices."dbo".
 				string exportSchemaName = g_EXPORTPREFIX + getDelimitedUserDefaultSchema();
-				m.tempTablesHolder = new TempTablesHolderAndCleaner(getCnxForExportAndCleanup(), exportSchemaName);
+				m.tempTablesHolder = new ExportToDb.TempTablesHolderAndCleaner(getCnxForExportAndCleanup(), exportSchemaName);
 				m.tempTablesHolder.CleanupDisabled = m.config.KeepTempTables;
 				if(m.config.ShowSQL)
 					System.Windows.Forms.MessageBox.Show("initial:\r\n"+SQL);
@@ -237,12 +237,12 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 						eqCrits.InsertRange(0, moreEqualCrits);
 						eqCrits.InsertRange(0, morePasswordEqualCrits);
 						PrepareHelper prepareHelper = new PrepareHelper(pto, mpnp, eqCrits, getJSON2ObjectConverters(pto));
-						PrepareHelper.Options options = PrepareHelper.Options.BuildFromStringsIfPossible;
+						PrepareHelper.Options options = PrepareHelper.Options.Default;
 						if(m.config.AutomaticEmptyArrays) {
-							options |= PrepareHelper.Options.AutomaticEmptyArrays;
+							options |= PrepareHelper.Options.CreateEmptyArrayForRootParameters;
 						}
 						if(m.config.IgnoreErrorWhenCreatingEmptyArrays) {
-							options |= PrepareHelper.Options.IgnoreErrorWhenCreatingEmptyArrays;
+							options |= PrepareHelper.Options.IgnoreErrorsWhenCreatingEmptyArrayForRootParameters;
 						}
 						lastParametersUsed = prepareHelper.Go(options);
 						if(lastParametersUsed!=null) {
@@ -339,12 +339,12 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 										if(item.GetType().Name.Contains("SqlMessage")) {
 											Type type = item.GetType();
 											PropertyInfo[] pis = type.GetProperties();
-											int index = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pis, "Class");
+											int index = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "Class");
 											if(index>=0) {
 												PropertyInfo pic = pis[index];
 												int errClass = (int)pic.GetValue(item, null);
 											}
-											index = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pis, "Message");
+											index = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "Message");
 											if(index>=0) {
 												PropertyInfo pim = pis[index];
 												string message = (string)pim.GetValue(item, null);
@@ -456,7 +456,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			res.ParserRules.Forms = new List<DdiSmallParserRules.OneForm>();
 			res.ParserRules.FormsLevel = new List<int>();
 			DdiSmallParserRules.OneForm referenceParserInfos = new DdiSmallParserRules.OneForm() { 
-				DdiSmallParserRules.SParserConst.NULL
+				DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE
 			};
 
 			// Each level's form extends the previous one. Level 1 is ID, and level n is the level
@@ -466,10 +466,10 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				DdiSmallParserRules.OneForm level = new DdiSmallParserRules.OneForm(referenceParserInfos);
 				level.RemoveAt(level.Count-1);
 				if(0!=i) {
-					level.Insert(level.Count, DdiSmallParserRules.SParserConst.DOT);
+					level.Insert(level.Count, DdiSmallParserRules.SParserConst.SPARSER_TYPE_POINT);
 				}
-				level.Insert(level.Count, DdiSmallParserRules.SParserConst.ID);
-				level.Insert(level.Count, DdiSmallParserRules.SParserConst.NULL);
+				level.Insert(level.Count, DdiSmallParserRules.SParserConst.SPARSER_TYPE_ID);
+				level.Insert(level.Count, DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);
 				res.ParserRules.Forms.Add(level);
 				referenceParserInfos = level;
 			}
@@ -527,7 +527,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				return base.getSourceFunctions();
 			}
 			catch(Exception) {
-				return ZalviRo.Core.FCT.SqlClient;
+				return FCT.SqlClient;
 			}
 		}
 
@@ -555,6 +555,19 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			return ZalviRo.Data.Helper.SplitPath(path, '.', '\"');
 		}
 
+		// Web methods are only read: nothing else runs, getTables and describe are this driver's own.
+		protected override int execDirect(string SQL) {
+			throw new System.NotSupportedException("Web Services: only SELECT statements are run");
+		}
+
+		protected override string getTablesQuery(string path) {
+			throw new System.NotSupportedException();
+		}
+
+		protected override DataTable buildCurrentSelectSchema() {
+			throw new System.NotSupportedException();
+		}
+
 		#region Meta Data
 
 		protected override DataTable getColumns(string path) {
@@ -577,14 +590,16 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 					break;
 				}
 			}
+			// As in the other drivers, a mask's wildcard level counts from 0: "*" (or "") lists the
+			// methods, "Method.*" the tables of a method.
 			switch(nameLevel) {
-			case 1: {
+			case 0: {
 				foreach(KeyValuePair<string, IOneMethodInfo> pair in m.mapMethods) {
 					res.Rows.Add(pair.Key, pair.Value.Documentation);
 				}
 				break;
 			}
-			case 2: {
+			case 1: {
 				string noDelimiterPath = ZalviRo.Data.Helper.RemoveDelimitersFromPath(path, '.', '\"');
 				List<ObjectToDatasetGeneratedInfos.OneTableAndOneComment> list = m.viewOneServiceDescriptionAsTables.GetTables(noDelimiterPath);
 				foreach(ObjectToDatasetGeneratedInfos.OneTableAndOneComment item in list) {
@@ -684,7 +699,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				domain = m.config.WindowsDomain;
 				break;
 			}
-			case CredentialsTypeEnum.BasicAuthentication: {
+			case CredentialsTypeEnum.Login: {
 				// A user written as "DOMAIN\\name" is split into the domain and the name. Without
 				// a backslash, the whole string is the user name.
 				string[] users = m.user.Split('\\');
@@ -700,13 +715,13 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			}
 			}
 
-			SoapExtensionsConfigEnum se = ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.None;
+			SoapExtensionsConfigEnum se = ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.Default;
 			SoapExtensionsConfig sec = null;
 			if(m.config.SapMode)
 				if(m.config.SapR3Mode)
-					se |= ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.SapR3Mode;
+					se |= ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.ReworkSAPR3EnterpriseMessages;
 			if(m.config.SoapTraceFile!=string.Empty) {
-				se |= ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.SoapTrace;
+				se |= ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.Trace;
 				sec = new SoapExtensionsConfig(se) {
 					Directory = System.IO.Path.GetDirectoryName(m.config.SoapTraceFile),
 					FileName = System.IO.Path.GetFileName(m.config.SoapTraceFile)
@@ -868,7 +883,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				bool isSpecial = false;
 				if(null!=extraInfo) {
 					TreatStringAsEnum tsae = (TreatStringAsEnum)extraInfo.TreatStringAs;
-					if(TreatStringAsEnum.Null!=tsae) {
+					if(TreatStringAsEnum.Default!=tsae) {
 						isSpecial = true;
 						switch(tsae) {
 						case TreatStringAsEnum.Date: {
@@ -1106,18 +1121,18 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 		private ICredentials getCredentials() {
 			ICredentials credentials = null;
 			switch(m.config.CredentialsType) {
-			case CredentialsTypeEnum.Default: {
+			case CredentialsTypeEnum.Windows: {
 				credentials = CredentialCache.DefaultCredentials;
 				break;
 			}
-			case CredentialsTypeEnum.Windows: {
+			case CredentialsTypeEnum.WindowsLogin: {
 				if(m.config.WindowsDomain!="")
 					credentials = new NetworkCredential(m.config.WindowsUser, m.config.WindowsPass, m.config.WindowsDomain);
 				else
 					credentials = new NetworkCredential(m.config.WindowsUser, m.config.WindowsPass);
 				break;
 			}
-			case CredentialsTypeEnum.BasicAuthentication: {
+			case CredentialsTypeEnum.Login: {
 				bool useBasic = m.config.ForceBasicAuthentication;
 				string[] users = m.user.Split('\\');
 				if(users.Count()>1) {
@@ -1141,12 +1156,12 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 		private IUpdateUnknownSoapHeaders getIUpdateUnknownSoapHeaders(OneMethodInfo omi) {
 			IUpdateUnknownSoapHeaders iHeaders = null;
 			switch(m.config.CredentialsType) {
-			case CredentialsTypeEnum.AmazonHmac: {
+			case CredentialsTypeEnum.Amazon: {
 				AWSHmacCustomHeadersManager aWSHmacCustomHeadersManager = new AWSHmacCustomHeadersManager(m.user, m.pass, omi.Name);
 				iHeaders = aWSHmacCustomHeadersManager;
 				break;
 			}
-			case CredentialsTypeEnum.PythiaUsernameToken: {
+			case CredentialsTypeEnum.wsse_UsernameTokenPasswordText: {
 				UpdateUnknownSoapHeaders pythiaHeaders = new UpdateUnknownSoapHeaders(m.user, m.pass, "SecurityId");
 				iHeaders = pythiaHeaders;
 				break;
@@ -1230,7 +1245,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				// Only a false answer causes a new driver to be made.
 				bool connected = true;
 				try {
-					connected = iddi.GetInfo((int)DdiConnectionInfos.Misc.connected, 0);
+					connected = (bool)iddi.GetInfo((short)DdiConnectionInfos.Misc.connected, 0);
 				}
 				catch(Exception) {
 				}
@@ -1287,7 +1302,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			}
 			PropertyInfo[] pinfos = ty.GetProperties();
 			bool throw_ = false;
-			int piPos0 = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pinfos, "TYPE");
+			int piPos0 = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pinfos, "TYPE");
 			if(piPos0<0)
 				return;
 			string msg = "";
@@ -1299,7 +1314,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				throw_ = true;
 				switch(isBapiRet) {
 				case 0: {
-					piPos0 = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pinfos, "CODE");
+					piPos0 = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pinfos, "CODE");
 					if(piPos0>=0) {
 						code = (string)pinfos[piPos0].GetValue(obj, null);
 						if("V4213"==code) // won't throw
@@ -1314,7 +1329,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				}
 				}
 			}
-			piPos0 = ZalviRo.ggotools.Misc.Helper.FindPropertyByName(pinfos, "MESSAGE");
+			piPos0 = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pinfos, "MESSAGE");
 			if(piPos0>=0) {
 				msg = (string)pinfos[piPos0].GetValue(obj, null);
 			}
@@ -1351,7 +1366,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 		private static SimpleCurrentDomainAssemblyResolver assemblyResolver;
 
 		static DdiX() {
-			addVisionPathIfNotPresent = new AddPathIfNotPresent(ZalviRo.ggotools.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH"));
+			addVisionPathIfNotPresent = new AddPathIfNotPresent(ZalviRo.dordelix.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH"));
 			addVisionPathIfNotPresent2 = new AddPathIfNotPresent(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location), true);
 			assemblyResolver = new SimpleCurrentDomainAssemblyResolver(
 				System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location),
@@ -1379,7 +1394,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			public MapMethodName2CacheManager resultsCache = new MapMethodName2CacheManager();
 			public Dictionary<string, IOneMethodInfo> mapMethods;
 			public DbConnection cnxForExportAndCleanup;
-			public TempTablesHolderAndCleaner tempTablesHolder;
+			public ExportToDb.TempTablesHolderAndCleaner tempTablesHolder;
 			public DDIXLib.IDdi iDdiForFinalSelectExecution;
 			public bool firstDataRunning = false;
 			public string[] twoTablesForGetRelations;

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Collections;
 using ZalviRo.Data.Ddi.Common;
 
 namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi

@@ -1,6 +1,5 @@
 using ZalviRo.Web.Services.Client;
 using ZalviRo.Web.Services.Client.Invoke;
-using ZalviRo.Web.Services.Internals;
 using ZalviRo.Web.Services.Protocols;
 
 using System.Net;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 using ZalviRo.Web.Services.Client;
 using ZalviRo.Web.Services.Client.Invoke;

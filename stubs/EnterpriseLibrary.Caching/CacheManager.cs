@@ -36,6 +36,9 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
         bool Contains(string key);
         object GetData(string key);
         void Remove(string key);
+
+        /// <summary>The item's value, as GetData.</summary>
+        object this[string key] { get; }
     }
 
     public class CacheManager : ICacheManager, IDisposable
@@ -100,6 +103,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
             lock (items)
                 return Find(key) != null;
         }
+
+        object ICacheManager.this[string key] => GetData(key);
 
         public object GetData(string key)
         {

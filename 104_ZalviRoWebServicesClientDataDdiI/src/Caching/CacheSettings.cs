@@ -1,9 +1,8 @@
 using ZalviRo.dordelix.Globalization;
 using ZalviRo.dordelix.Misc;
-using ZalviRo.dordelix.ReflectionHelpers;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
 using Microsoft.Practices.EnterpriseLibrary.Caching.Expirations;
-using Microsoft.Practices.EnterpriseLibrary.Caching.Helpers;
+using ZalviRo.Microsoft.Practices.EnterpriseLibrary.Caching.Helpers;
 using System;
 using System.CodeDom.Compiler;
 

@@ -1,7 +1,6 @@
-using ZalviRo.Web.Services.Client.Tiger.dordelix;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
 using Microsoft.Practices.EnterpriseLibrary.Caching.Expirations;
-using Microsoft.Practices.EnterpriseLibrary.Caching.Helpers;
+using ZalviRo.Microsoft.Practices.EnterpriseLibrary.Caching.Helpers;
 using System.CodeDom.Compiler;
 using System.Collections.Generic;
 

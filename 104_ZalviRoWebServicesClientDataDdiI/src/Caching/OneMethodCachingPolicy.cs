@@ -1,4 +1,3 @@
-using ZalviRo.Web.Services.Client.Tiger.dordelix;
 using ZalviRo.dordelix.Misc;
 using System;
 using System.CodeDom.Compiler;

@@ -1,7 +1,6 @@
 using ZalviRo.Data;
 using ZalviRo.dordelix.Globalization;
 using ZalviRo.dordelix.Misc;
-using ZalviRo.dordelix.Tiger.Configuration;
 using System;
 using System.CodeDom.Compiler;
 using System.Data;
@@ -162,7 +161,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.ExportToDb
         {
             helperExport.NeededTables = neededTables;
             // The list of returned tables is exported without an id column.
-            helperExport.OptionForTablesTable = Options.NoId;
+            helperExport.OptionForTablesTable = Options.Default;
             helperExport.StartIndex = 1;
             helperExport.Prefix = buildValueTablePrefix();
             helperExport.Go(returnValueDs);

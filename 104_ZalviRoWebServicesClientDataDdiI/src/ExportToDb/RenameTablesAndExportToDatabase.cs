@@ -1,5 +1,4 @@
 using ZalviRo.Data;
-using ZalviRo.Web.Services.Client.Tiger.dordelix;
 using ZalviRo.dordelix.Misc;
 
 
@@ -98,7 +97,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.ExportToDb
             TablesTableName = "<TABLES>";
             NeededTables = null;
             Prefix = "T";
-            OptionForTablesTable = Options.AutoIncrementedId;
+            OptionForTablesTable = Options.Default;
             StartIndex = 1;
         }
 
@@ -178,7 +177,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.ExportToDb
             }
 
             // export it
-            exportToDatabase(this.cnx, this.pathPrefix, exportDs, Options.AutoIncrementedId, this.dontUseBulkCopy, this.MaxExportedRows);
+            exportToDatabase(this.cnx, this.pathPrefix, exportDs, Options.Default, this.dontUseBulkCopy, this.MaxExportedRows);
 
             // export datatable listing new datatable names
             if (!dontExport)

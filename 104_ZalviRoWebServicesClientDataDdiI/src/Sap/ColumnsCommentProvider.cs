@@ -1,7 +1,7 @@
 using System;
 
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Data;
 
 namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap

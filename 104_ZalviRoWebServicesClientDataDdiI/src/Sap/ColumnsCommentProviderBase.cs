@@ -5,7 +5,7 @@ using System.Linq;
 
 using ZalviRo.Data.Ddi.Common;
 
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Data;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
 using Microsoft.Practices.EnterpriseLibrary.Caching.Expirations;

@@ -1,7 +1,5 @@
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.ggotools.COM;
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Win32;
+using ZalviRo.dordelix.Misc;
 
 namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
 {
@@ -14,13 +12,13 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
 		private static string TABLES_ININAME = "saptables.ini";
 		private static string COLUMNS_ININAME = "sapcolumns.ini";
 
-		private ZalviRo.Data.Ddi.Ini iniCache = new ZalviRo.Data.Ddi.Ini();
+		private ZalviRo.Configuration.Common.Ini iniCache = new ZalviRo.Configuration.Common.Ini();
 
 		#region ICommentsProvidersStorageHelper Membres
 
 		public void ClearTablesCommentsStorage()
 		{
-			ZalviRo.Data.Ddi.Ini ini = new ZalviRo.Data.Ddi.Ini();
+			ZalviRo.Configuration.Common.Ini ini = new ZalviRo.Configuration.Common.Ini();
 			string[] sections = ini.ReadSections(TABLES_ININAME);
 			foreach (string s in sections)
 				ini.RemoveSection(s, TABLES_ININAME);
@@ -59,7 +57,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
 
 		public void ClearColumnsCommentsStorage()
 		{
-			ZalviRo.Data.Ddi.Ini ini = new ZalviRo.Data.Ddi.Ini();
+			ZalviRo.Configuration.Common.Ini ini = new ZalviRo.Configuration.Common.Ini();
 			string[] sections = ini.ReadSections(COLUMNS_ININAME);
 			foreach(string s in sections)
 				ini.RemoveSection(s, COLUMNS_ININAME);

@@ -1,5 +1,4 @@
 using ZalviRo.Data.Ddi;
-using ZalviRo.Web.Services.Client.Data.Ddi.Base;
 using System;
 using System.CodeDom.Compiler;
 using System.ComponentModel;

@@ -105,7 +105,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap {
                     try
                     {
                         string name;
-                        string tableNameWithoutDelimiters = Helper.RemoveDelimitersFromPath(tableName);
+                        string tableNameWithoutDelimiters = ZalviRo.Data.Helper.RemoveDelimitersFromPath(tableName);
                         // A null result, not an empty string, means no comment is stored on the
                         // server side and sap metadata must be read.
                         comment = iCommentsProvidersHelper.GetTableComment(tableNameWithoutDelimiters, "E");
@@ -153,7 +153,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap {
                                             var interfaces = (IRfc_FunInt[])fiCache[sapName];
                                             if (interfaces == null)
                                             {
-                                                interfaces = iCommentsProvidersHelper.GetInterfaces(sapName, "E");
+                                                interfaces = iCommentsProvidersHelper.GetInterfaces(sapName, "E", null);
                                                 // Stored only after a successful call, so a failure
                                                 // is retried next time rather than cached.
                                                 fiCache.Add(sapName, interfaces);
@@ -211,7 +211,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap {
                 }
 
                 // place the found comment, maybe an empty string, into the datatable
-                row[1] = Helper.DBNullIfNull(comment);
+                row[1] = ZalviRo.Data.Helper.DBNullIfNull(comment);
             }
         }
 
