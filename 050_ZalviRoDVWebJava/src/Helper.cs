@@ -157,7 +157,7 @@ namespace ZalviRo.DVWeb.Java
         /// </summary>
         internal static IHelper internalGetTqHelper()
         {
-            var assembly = Assembly.Load("ZalviRo.DVWeb.Google.Visualization.DataSource.Query");
+            var assembly = typeof(IHelper).Assembly; // 087 is built into this library
             var type = assembly.GetType("ZalviRo.DVWeb.Google.Visualization.DataSource.Query.Helper");
             var instance = (IHelper)Activator.CreateInstance(type);
             return instance;

@@ -5,13 +5,13 @@ using System.Runtime.InteropServices;
 
 using System.Collections.Generic;
 
-using ZalviRo.ggotools.Misc;
-using ZalviRo.ggotools.Globalization;
-using ZalviRo.ggotools.Environment;
+using ZalviRo.dordelix.Misc;
+using ZalviRo.dordelix.Globalization;
+using ZalviRo.dordelix.Environment;
 
 using Ini = ZalviRo.Core.Win32.Ini;
-using Misc = ZalviRo.ggotools.Misc;
-using EnvVars = ZalviRo.ggotools.Environment.Helper;
+using Misc = ZalviRo.dordelix.Misc;
+using EnvVars = ZalviRo.dordelix.Environment.Helper;
 
 using Env = System.Environment;
 

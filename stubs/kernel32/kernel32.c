@@ -3,7 +3,8 @@
  * and that Mono on Linux lacks: the private-profile (INI file) functions
  * GetPrivateProfileStringW, GetPrivateProfileIntW, GetPrivateProfileSectionW,
  * GetPrivateProfileSectionNamesW, WritePrivateProfileStringW, WritePrivateProfileSectionW,
- * GetPrivateProfileStringA (077, 102 declare it without a CharSet), and OutputDebugStringW.
+ * GetPrivateProfileStringA (077, 102 declare it without a CharSet), OutputDebugStringW and
+ * GetCurrentThreadId (006's JNI handles record their thread; here the Linux thread id).
  *
  * ZalviRo/ZalviRo.csproj builds it with gcc into libkernel32.so beside the library, and every
  * project referencing ZalviRo gets a copy in its output folder, where Mono looks for "kernel32".
@@ -28,6 +29,7 @@
 #include <strings.h>
 #include <sys/file.h>
 #include <sys/stat.h>
+#include <sys/syscall.h>
 #include <syslog.h>
 #include <unistd.h>
 
@@ -577,4 +579,9 @@ void OutputDebugStringW(const WCHAR *s)
     w_to_utf8(s, wlen(s), &u);
     syslog(LOG_USER | LOG_DEBUG, "%s", u);
     free(u);
+}
+
+DWORD GetCurrentThreadId(void)
+{
+    return (DWORD)syscall(SYS_gettid);
 }
