@@ -57,7 +57,7 @@ namespace ZalviRo.Core.Threading.Impersonation
         static void StaticCtor()
         {
             ISettingsFolders settingsFolders = new SettingsFolders();
-            _zalviroCoreCpp = Assembly.LoadFrom(Path.Combine(settingsFolders.GetRENRINOInstallFolder(), "ZalviRo", "ZalviRo.Core.Cpp.dll"));
+            _zalviroCoreCpp = typeof(ZalviRo.Core.Cpp.Security.SecurityHelper).Assembly; // 117 is built into this library
 
             var SecurityHelper = _zalviroCoreCpp.GetType(@"ZalviRo.Core.Cpp.Security.SecurityHelper");
             _grantAccessOnCurrentProcessAndThreadToSID = SecurityHelper.GetMethod(@"GrantAccessOnCurrentProcessAndThreadToSID", BindingFlags.Public | BindingFlags.Static);
