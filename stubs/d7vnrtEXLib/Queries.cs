@@ -81,6 +81,8 @@ namespace d7vnrtEXLib
 
         public IZalviRoSqlBase Data => GetData2(false);
 
+        /// <summary>Named Parameters as the engine's dispatch interface names it (late-bound callers, 129).</summary>
+        [System.Runtime.CompilerServices.IndexerName("Parameters")]
         public ZalviRoParametersXO this[int WndParent] => new ZalviRoParametersX(ParameterElements);
 
         public void SaveXML(string FileName)
@@ -330,5 +332,8 @@ namespace d7vnrtEXLib
             get { return _parameter.Value; }
             set { _parameter.Value = Convert.ToString(value, CultureInfo.InvariantCulture) ?? string.Empty; }
         }
+
+        /// <summary>The value as it was given (the stand-in keeps no keyword apart from it); read late-bound by 129.</summary>
+        public string ValueKeyword => _parameter.Value;
     }
 }
