@@ -22,7 +22,7 @@ using static ZalviRo.Configuration.Common.Settings;
 using static ZalviRo.Configuration.Common.Ini;
 using static ZalviRo.Core.Win32.Ini;
 using static ZalviRo.dordelix.Gui.Misc.KeyStateInfo;
-using static ZalviRo.dordelix.Gui.Misc.WaitCursor;
+using WaitCursor = ZalviRo.Core.Forms.WaitCursor;
 using static ZalviRo.MS.OData.Provider.RENRINO.Extensions;
 using static ZalviRo.MS.OData.OrmCache.Common;
 using static ZalviRo.Core.Strings.Extensions;
@@ -608,8 +608,9 @@ namespace TordeNex
         {
             IZalviRoProject result = null;
             // ExpandEnvironmentVariables leaves an undefined variable as literal text, so Start
-            // then fails to find the executable.
-            var exe = ExpandEnvironmentVariables("\"%D7VISION_PATH%\\ZalviRo\\ZalviRo.Builder.WFVManager.exe\"");
+            // then fails to find the executable. Unquoted: Start takes the path as one file name
+            // (Mono finds no file whose name holds the quotes).
+            var exe = ExpandEnvironmentVariables("%D7VISION_PATH%\\ZalviRo\\ZalviRo.Builder.WFVManager.exe");
             var arguments = $"OPEN \"{tempWfv}\"";
             // Reads the current project's portal URL and path before Cleanup below clears
             // _project; swapping these steps would lose them. Embedded double quotes are
