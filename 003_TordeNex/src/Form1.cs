@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.ComponentModel;
 using System.Data;
-using System.Data.SqlClient;
+using System.Data.SQLite;
 using System.Diagnostics;
 using System.Diagnostics.CodeAnalysis;
 using System.IO;
@@ -23,6 +23,8 @@ using static ZalviRo.Configuration.Common.Ini;
 using static ZalviRo.Core.Win32.Ini;
 using static ZalviRo.dordelix.Gui.Misc.KeyStateInfo;
 using WaitCursor = ZalviRo.Core.Forms.WaitCursor;
+using KeyStateInfo = ZalviRo.Core.Win32.KeyStateInfo;
+using ZalviRo.Core.Exceptions;
 using static ZalviRo.MS.OData.Provider.RENRINO.Extensions;
 using static ZalviRo.MS.OData.OrmCache.Common;
 using static ZalviRo.Core.Strings.Extensions;
@@ -363,7 +365,7 @@ namespace TordeNex
                         }
                         if ((bool?)val == true)
                         {
-                            values.Add(EntityFlags.GlobalCache);
+                            values.Add(EntityFlags.GloballyCachedData);
                             continue;
                         }
                         values.Add(0);
@@ -657,15 +659,15 @@ namespace TordeNex
             using (var ctx = GetContext())
             {
                 // ExecuteReader requires an open connection. The cast requires the context to use
-                // a SqlClient connection.
+                // a SQLite connection (the cache database is SQLite here).
                 ctx.Database.Connection.Open();
-                using (var command = ((SqlConnection)ctx.Database.Connection).CreateCommand())
+                using (var command = ((SQLiteConnection)ctx.Database.Connection).CreateCommand())
                 {
                     command.CommandText = @"select NameSpace, EntityName, EntityFlags, Caching, CachingAssembly, CachingType, CachingParameters, Caching_ID from dbo.EntitiesView
  where MachineName = @machineName
  and NameSpace like @nameSpace
  ";
-                    command.Parameters.AddWithValue("@machineName", Environment.MachineName);
+                    command.Parameters.AddWithValue("@machineName", System.Environment.MachineName);
                     // LIKE with a trailing % is a prefix match, so namespaces that merely start
                     // with the same text also match. Any % or _ inside the start namespace acts as
                     // a wildcard. Rows are also limited to this machine's name.
@@ -684,13 +686,13 @@ namespace TordeNex
             using (var ctx = GetContext())
             {
                 ctx.Database.Connection.Open();
-                using (var command = ((SqlConnection)ctx.Database.Connection).CreateCommand())
+                using (var command = ((SQLiteConnection)ctx.Database.Connection).CreateCommand())
                 {
                     command.CommandText = @"select * from dbo.ColumnsView
  where MachineName = @machineName
  and NameSpace like @nameSpace
  order by NameSpace, EntityName, ColNo";
-                    command.Parameters.AddWithValue("@machineName", Environment.MachineName);
+                    command.Parameters.AddWithValue("@machineName", System.Environment.MachineName);
                     command.Parameters.AddWithValue("@nameSpace", oDataStartNameSpace + "%");
                     var reader = command.ExecuteReader();
                     var result = new DataTable("ExistingSchemasForODataNameSpace");
@@ -705,13 +707,13 @@ namespace TordeNex
             using (var ctx = GetContext())
             {
                 ctx.Database.Connection.Open();
-                using (var command = ((SqlConnection)ctx.Database.Connection).CreateCommand())
+                using (var command = ((SQLiteConnection)ctx.Database.Connection).CreateCommand())
                 {
                     command.CommandText = @"select * from [dbo].[RelationsView]
  where MachineName = @machineName
  and NameSpace like @nameSpace
  order by NameSpace, SourceEntityName, Name, ID";
-                    command.Parameters.AddWithValue("@machineName", Environment.MachineName);
+                    command.Parameters.AddWithValue("@machineName", System.Environment.MachineName);
                     command.Parameters.AddWithValue("@nameSpace", oDataStartNameSpace + "%");
                     var reader = command.ExecuteReader();
                     var result = new DataTable("ExistingSchemasForODataNameSpace");
@@ -784,7 +786,7 @@ namespace TordeNex
                 }
                 // The unboxing cast succeeds only when the boxed value has the enum's underlying
                 // type; the null case boxes an int for the same reason.
-                if(((EntityFlags) entityFlags & EntityFlags.GlobalCache) != 0 )
+                if(((EntityFlags) entityFlags & EntityFlags.GloballyCachedData) != 0 )
                 {
                     schemaItem.ProjectItem["ODataGlobalCache"] = true;
                 }
