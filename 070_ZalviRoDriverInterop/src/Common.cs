@@ -39,7 +39,7 @@ namespace ZalviRo.Driver.Interop
             {
                 // A missing key gives null and the access throws, as does a value that is not a
                 // DWORD. Both fall back to Zero.
-                using (Microsoft.Win32.RegistryKey key = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DataSet\ZalviRo Data Access Driver", false))
+                using (global::Microsoft.Win32.RegistryKey key = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DataSet\ZalviRo Data Access Driver", false))
                 {
                     TraceCallMode = (TraceCallMode)(int)key.GetValue("TraceCalls", TraceCallMode.Zero);
                 }
@@ -68,7 +68,7 @@ namespace ZalviRo.Driver.Interop
             TimeSpan timeSpan;
             try
             {
-                var registryKey = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DataSet\ZalviRo Data Access Driver", false);
+                var registryKey = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\DataSet\ZalviRo Data Access Driver", false);
                 if (registryKey != null)
                 {
                     var value = registryKey.GetValue("NetworkTimeoutInSeconds", DefaultNetworkTimeoutInSeconds).ToString();

@@ -6,7 +6,7 @@ namespace ZalviRo.Driver.Interop
     /// <summary>
     /// Base class for others zalviro driver classes.
     /// </summary>
-    public abstract class ZalviRoDriverInteropDisposableBase:IZalviRoDriverInteropDisposable
+    public abstract class ZalviRoDriverInteropDisposableBase:IZalviRoDriverInteropDisposable, IDisposable
     {
         /// <summary>
         /// Set by Dispose; the finalizer reads it to decide whether to log an undisposed instance.

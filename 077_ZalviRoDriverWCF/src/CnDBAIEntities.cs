@@ -17,13 +17,11 @@ namespace ZalviRo.Driver.WCF
         }
     
         /// <summary>
-        /// Throwing here stops Entity Framework from building a model from these classes. The
-        /// mapping must come from the metadata in the connection string, so reaching this line
-        /// means that metadata was not found.
+        /// The model is built from these classes and the mapping in CnDBAIEntities.Model.cs.
         /// </summary>
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            MapTables(modelBuilder);
         }
     
         public virtual DbSet<Companies> Companies { get; set; }

@@ -16,11 +16,11 @@ namespace ZalviRo.Driver.WCF
         }
     
         /// <summary>
-        /// Same as CnDBAIEntities: the model must come from the connection string metadata.
+        /// Same tables as CnDBAIEntities, keys given by the caller (CnDBAIEntities.Model.cs).
         /// </summary>
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            CnDBAIEntities.MapInsertIdentityTables(modelBuilder);
         }
     
         public virtual DbSet<MenuII> MenuIIs { get; set; }

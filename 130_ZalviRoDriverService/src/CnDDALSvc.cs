@@ -207,6 +207,15 @@ namespace ZalviRo.Driver.Service
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(WCF.IZalviRoLogManager), this.GetNewNetTcpBinding(), "ZalviRoLog");
                 this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
+                // Mono's net.tcp opens one socket per listen address: the endpoints share the base
+                // address and one binding, and each call still reaches its contract by its own address.
+                var sharedBinding = this.zalviroDALTcpServiceHost.Description.Endpoints[0].Binding;
+                foreach (var endpoint in this.zalviroDALTcpServiceHost.Description.Endpoints)
+                {
+                    endpoint.Binding = sharedBinding;
+                    endpoint.ListenUri = this.zalviroDALTcpServiceHost.BaseAddresses[0];
+                }
+
                 this.zalviroDALTcpServiceHost.Open();
 
                 UserManagementService.WriteZalviRoLogPort(theZalviRoLogPort);
@@ -315,7 +324,7 @@ namespace ZalviRo.Driver.Service
                 }
                 else
                 {
-                    protocol = Driver.WCF.MyAuthHelper.protocol.NTLM;
+                    protocol = Driver.WCF.MyAuthHelper.protocol.NT;
                     user = ServiceSecurityContext.Current.WindowsIdentity.Name;
                     string[] array2 = user.Split(new char[] { '\\' });
                     if (array2.GetLength(0) > 1)

@@ -256,7 +256,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 // C# accepts a null resource in using, so when tracing is off no trace object is
                 // created and nothing is disposed.
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     // The first use connects without authentication unless InitConnection or
                     // CheckConnection(string) has already succeeded.
@@ -298,7 +298,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -335,7 +335,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -362,7 +362,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -392,7 +392,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -424,7 +424,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -452,7 +452,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -480,7 +480,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -507,7 +507,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -534,7 +534,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -563,7 +563,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -586,7 +586,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// <remarks></remarks>
         public override void Dispose()
         {
-            using (Common.TraceCallMode != TraceCalls.No ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
+            using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
             {
                 if (m_pipeProxy != null)
                 {

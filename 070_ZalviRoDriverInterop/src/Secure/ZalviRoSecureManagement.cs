@@ -170,7 +170,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 // When tracing is off, the using variable is null. C# skips Dispose for a null
                 // resource, so no trace scope is created.
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     // This connects through the protected overload, so a connection made here
                     // carries no user or connection IDs.
@@ -191,7 +191,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.UpdateSecureDatFiles(flags);
@@ -208,7 +208,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.CleanCnDBAIDatabase(company);
@@ -225,10 +225,10 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.GetCSVTableDesc(tableType);
+                    return m_pipeProxy.GetCSVTableDesc((ZalviRo.Driver.WCF.Secure._DBSecureTable)tableType);
                 }
             }
             catch (Exception e)
@@ -242,10 +242,10 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.GetCSVTableContent(tableType);
+                    return m_pipeProxy.GetCSVTableContent((ZalviRo.Driver.WCF.Secure._DBSecureTable)tableType);
                 }
             }
             catch (Exception e)
@@ -279,7 +279,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.UnlockApp(user, "secure", "*");
@@ -296,7 +296,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.RemoveLockApp(user, "secure", "*");
@@ -330,7 +330,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.IsAppLockedByUser(user, "secure", "*");
@@ -351,7 +351,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     // The path is expanded first, so "%ProgramData%\menu.wmu" and
@@ -372,7 +372,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.UnlockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
@@ -389,7 +389,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.RemoveLockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
@@ -406,7 +406,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.GetAppCurrentUserLocking("buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
@@ -423,7 +423,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.IsAppLockedByUser(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
@@ -440,7 +440,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.RemoveAllLocksForUser(user);
@@ -457,7 +457,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.EnableLogging(bEnable);
@@ -474,7 +474,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.SendLeoEventApplySecurity();
@@ -491,7 +491,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.SendLeoEventRestoreBackup();
@@ -508,7 +508,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.SendLeoEventSaveBackup();
@@ -528,7 +528,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// </summary>
         public override void Dispose()
         {
-            using (TraceCurrentMethod tcm = Common.TraceCallMode == eTraceCallMode.NONE ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+            using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
             {
                 if (m_pipeProxy != null)
                 {

@@ -154,7 +154,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 // A null resource in a using statement is allowed, so the trace scope exists only
                 // when tracing is enabled.
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     // Without an earlier InitConnection, this connects with no authentication
                     // behaviour.
@@ -177,7 +177,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {                
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -196,7 +196,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -231,7 +231,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -260,7 +260,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -279,7 +279,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -299,7 +299,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -319,7 +319,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -345,7 +345,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// </summary>
         public override void Dispose()
         {
-            using (Common.TraceCallMode == Common.ECallMode.no_trace ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+            using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
             {
                 if (m_pipeProxy != null)
                 {

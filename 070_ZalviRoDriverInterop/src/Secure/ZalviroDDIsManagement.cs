@@ -133,7 +133,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{                
 				// When tracing is off the using variable is null, which using allows, and nothing
 				// is disposed.
-				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     // Connects only when not yet connected; a channel that has faulted after
                     // connecting is not detected here.
@@ -156,7 +156,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     // A null array from the service makes the foreach throw
@@ -186,7 +186,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		{
 			try
 			{
-				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.GetSecuredDDIAliases(company, bIncludeInternalDDIs);
@@ -203,7 +203,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     List<CnDDDIInfos> lIsm = new List<CnDDDIInfos>();
@@ -225,7 +225,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		{
 			try
 			{
-				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.AddNewDDI(company, ddiAlias, allowDA, locked, nbMaxUser, userID, pwd, useUniqueIDPwd, preventUsrChgID, alwaysUseDDP, ddiid, isSecured, runInServerProcess, useWindowsProcess);
@@ -243,7 +243,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		{
 			try
 			{
-				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     // ddiAlias identifies the existing entry on the service; newDDIAlias below
                     // becomes its alias after the update.
@@ -280,7 +280,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		{
 			try
 			{
-				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.RemoveDDI(company, AliasDDI);
@@ -298,7 +298,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+                using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
                     // A null reply from the service makes the field reads below throw
@@ -319,7 +319,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		{
 			try
 			{
-				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected) CheckConnection();
                     return m_pipeProxy.DDIExists(company, AliasDDI);
@@ -337,7 +337,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		{
 			try
 			{
-				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected) CheckConnection();
                     List<CnDDDIPath> DVDDIPathList = new List<CnDDDIPath>();
@@ -367,7 +367,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// </summary>
         public override void Dispose()
         {
-            using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallModeEnum.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
+            using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
             {
                 // The factory is closed only when a proxy was created.
                 if (m_pipeProxy != null)

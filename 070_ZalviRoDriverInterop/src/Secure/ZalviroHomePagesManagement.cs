@@ -163,7 +163,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // A using statement accepts null, so with TraceCallMode.None no tracer is created
                 // and nothing is disposed. Otherwise the tracer brackets the whole call, including
                 // a lazy connect.
-                using (Common.TraceCallMode == Core.Log.TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     // A lazy connect goes through the parameterless CheckConnection, so it never
                     // attaches the authentication behaviour. InitConnection must have succeeded
@@ -212,7 +212,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Core.Log.TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -234,7 +234,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Core.Log.TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -274,7 +274,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Core.Log.TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -296,7 +296,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Core.Log.TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -315,7 +315,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == Core.Log.TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                         CheckConnection();
@@ -356,7 +356,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// </summary>
         public override void Dispose()
         {
-            using (Common.TraceCallMode == Core.Log.TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
+            using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
             {
                 // Close can fail with a CommunicationException or a TimeoutException on a faulted
                 // or slow channel. Abort then drops it without waiting. Any other exception type

@@ -19,9 +19,24 @@ namespace ZalviRo.OAuth2.Dal
         {
         }
 
+        static CnDBAIOAuth2Entities()
+        {
+            Database.SetInitializer(new ZalviRo.Driver.WCF.SchemaInitializer<CnDBAIOAuth2Entities>("CnDBAI.sql"));
+        }
+
+        /// <summary>
+        /// The OAuth2_* tables of CnDBAI.sql; the links are found by their column names.
+        /// </summary>
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            modelBuilder.Conventions.Remove<System.Data.Entity.ModelConfiguration.Conventions.PluralizingTableNameConvention>();
+            modelBuilder.Entity<OAuth2_Clients>().HasKey(data => data.Client_ID);
+            modelBuilder.Entity<OAuth2_GrantTypes>().HasKey(data => data.OAuth2GrantType_ID);
+            modelBuilder.Entity<OAuth2_ResponseTypes>().HasKey(data => data.OAuth2ResponseType_ID);
+            modelBuilder.Entity<OAuth2_ClientsGrantTypes>().HasKey(data => data.ClientGrantType_ID);
+            modelBuilder.Entity<OAuth2_ClientsResponseTypes>().HasKey(data => data.ClientResponseType_ID);
+            modelBuilder.Entity<OAuth2_RedirectUris>().HasKey(data => data.RedirectUri_ID);
+            modelBuilder.Entity<OAuth2_JSOrigins>().HasKey(data => data.JSOrigin_ID);
         }
 
         public virtual DbSet<OAuth2_Clients> OAuth2_Clients { get; set; }

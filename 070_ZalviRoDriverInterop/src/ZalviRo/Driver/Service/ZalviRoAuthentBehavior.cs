@@ -59,7 +59,7 @@ namespace ZalviRo.Driver.Service
 				else
 				{
 					
-					protocol = WCF.MyAuthHelper.protocol.Windows;
+					protocol = WCF.MyAuthHelper.protocol.NT;
 					user = ServiceSecurityContext.Current.WindowsIdentity.Name;
 					string[] tab = user.Split( '\\' );
 					if( tab.GetLength( 0 ) > 1 )

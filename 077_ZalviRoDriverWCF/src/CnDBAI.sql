@@ -1,0 +1,32 @@
+-- Schema of the CnDBAI security database (SQLite), created by the Driver service when the
+-- database file holds no table. One table per entity of CnDBAIEntities and CnDBAIOAuth2Entities.
+CREATE TABLE Companies (CompanyID INTEGER PRIMARY KEY, CompanyName nvarchar(255) NOT NULL, Description nvarchar(255), Actived bit NOT NULL, IsDefault bit NOT NULL, dwReserved int);
+CREATE TABLE Users (CompanyID int NOT NULL, User_ID nvarchar(255) NOT NULL, Last_Name nvarchar(255), Password nvarchar(255), Departement nvarchar(255), Address_1 nvarchar(255), Address_2 nvarchar(255), Phone nvarchar(50), Zip_Code nvarchar(50), City nvarchar(255), Country nvarchar(255), Actived bit, dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255), PRIMARY KEY (CompanyID, User_ID));
+CREATE TABLE User_Domains (CompanyID int NOT NULL, User_Domain nvarchar(255) NOT NULL, Description nvarchar(255), Supervisor bit, Actived bit, dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255), PRIMARY KEY (CompanyID, User_Domain));
+CREATE TABLE User_Domain_Links (CompanyID int NOT NULL, User_Domain nvarchar(255) NOT NULL, User_ID nvarchar(255) NOT NULL, dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255), PRIMARY KEY (CompanyID, User_Domain, User_ID));
+CREATE TABLE Rights (RightID INTEGER PRIMARY KEY, RightName nvarchar(255) NOT NULL, Description nvarchar(255), ResourcesType nvarchar(255));
+CREATE TABLE UserRights (RightID int NOT NULL, CompanyID int NOT NULL, UserID nvarchar(255) NOT NULL, Action nvarchar(255), Resources nvarchar(4000), PRIMARY KEY (RightID, CompanyID, UserID));
+CREATE TABLE UserDomainRights (RightID int NOT NULL, CompanyID int NOT NULL, UserDomain nvarchar(255) NOT NULL, Action nvarchar(255), Resources nvarchar(4000), PRIMARY KEY (RightID, CompanyID, UserDomain));
+CREATE TABLE DDI (CompanyID int NOT NULL, Alias_DDI nvarchar(255) NOT NULL, AllowDA bit, Locked bit, NbMaxSilmultaneousUser int, UseUniqueIDPwd bit, UserID nvarchar(255), Pwd nvarchar(1024), AlwaysUseDDP bit, dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255), ddiid int, SecuredConfiguration bit, RunInServerProcess bit, UseWindowsProcess bit, LongPassword ntext, PRIMARY KEY (CompanyID, Alias_DDI));
+CREATE TABLE Data_Domain_Paths (CompanyID int NOT NULL, User_Domain nvarchar(255) NOT NULL, Alias_DDI nvarchar(255) NOT NULL, Path_DDI nvarchar(4000), Remarks nvarchar(255), dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255), PRIMARY KEY (CompanyID, User_Domain, Alias_DDI));
+CREATE TABLE Passwords (CompanyID int NOT NULL, User_ID nvarchar(255) NOT NULL, Alias_DDI nvarchar(255) NOT NULL, Login nvarchar(255), Password nvarchar(1024), dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255), LongPassword ntext, PRIMARY KEY (CompanyID, User_ID, Alias_DDI));
+CREATE TABLE Menus (MenuID INTEGER PRIMARY KEY, CompanyID int NOT NULL, MenuPath nvarchar(4000), Description nvarchar(255), Type int, dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255));
+CREATE TABLE Menu_Links (CompanyID int NOT NULL, User_Domain nvarchar(255) NOT NULL, MenuID int NOT NULL, dwReserved1 int, dwReserved2 int, szReserved1 nvarchar(255), szReserved2 nvarchar(255), PRIMARY KEY (CompanyID, User_Domain, MenuID));
+CREATE TABLE ModParam (N_ INTEGER PRIMARY KEY, CompanyID int NOT NULL, Model nvarchar(4000), ParamName nvarchar(255), Description nvarchar(255));
+CREATE TABLE ModParamValue (N_ int NOT NULL, CompanyID int NOT NULL, User_Domain nvarchar(255) NOT NULL, Value nvarchar(4000), PRIMARY KEY (N_, CompanyID, User_Domain));
+CREATE TABLE ModParamUserValue (N_ int NOT NULL, CompanyID int NOT NULL, User_ID nvarchar(255) NOT NULL, Value nvarchar(4000), PRIMARY KEY (N_, CompanyID, User_ID));
+CREATE TABLE HomePages (CompanyID int NOT NULL, User nvarchar(255) NOT NULL, Title nvarchar(255) NOT NULL, URL nvarchar(4000), Position int NOT NULL, Target nvarchar(255), Display bit NOT NULL, Thumbnail blob, PageType nvarchar(255), PRIMARY KEY (CompanyID, User, Title));
+CREATE TABLE Rssfeed (RssID INTEGER PRIMARY KEY, Pubdate datetime NOT NULL, Title nvarchar(255), Link nvarchar(4000), Description ntext, ImageUrl nvarchar(4000), Category nvarchar(255), CompanyID int, Groups ntext, Users ntext);
+CREATE TABLE RssFeedStatus (RssID int NOT NULL, User nvarchar(255) NOT NULL, Browsed bit NOT NULL, Hidden bit NOT NULL, PRIMARY KEY (RssID, User));
+CREATE TABLE RssNewStatus (RssID int NOT NULL, User nvarchar(255) NOT NULL, Browsed bit NOT NULL, Hidden bit NOT NULL, PRIMARY KEY (RssID, User));
+CREATE TABLE LastDocuments (companyID int NOT NULL, user nvarchar(255) NOT NULL, queryString nvarchar(4000) NOT NULL, title nvarchar(255), dtDisplay datetime NOT NULL, fileType nvarchar(50), PRIMARY KEY (companyID, user, queryString));
+CREATE TABLE LastExports (companyID int NOT NULL, user nvarchar(255) NOT NULL, baseQueryString nvarchar(4000) NOT NULL, lastQueryString nvarchar(4000), title nvarchar(255), dtExport datetime NOT NULL, typeItem nvarchar(50), PRIMARY KEY (companyID, user, baseQueryString));
+CREATE TABLE Version (Major int NOT NULL, Minor int NOT NULL, Release int NOT NULL, PRIMARY KEY (Major, Minor, Release));
+CREATE TABLE zalviroSecureLock (lockID INTEGER PRIMARY KEY, lockApp nvarchar(255), lockModule nvarchar(255), lockTime datetime NOT NULL, user nvarchar(255), status int NOT NULL);
+CREATE TABLE OAuth2_Clients (Client_ID INTEGER PRIMARY KEY, Client nvarchar(255) NOT NULL, Secret nvarchar(255), Name nvarchar(255), CreationDate datetime NOT NULL);
+CREATE TABLE OAuth2_GrantTypes (OAuth2GrantType_ID INTEGER PRIMARY KEY, OAuth2GrantType nvarchar(255) NOT NULL);
+CREATE TABLE OAuth2_ResponseTypes (OAuth2ResponseType_ID INTEGER PRIMARY KEY, OAuth2ResponseType nvarchar(255) NOT NULL);
+CREATE TABLE OAuth2_ClientsGrantTypes (ClientGrantType_ID INTEGER PRIMARY KEY, Client_ID int NOT NULL, OAuth2GrantType_ID int NOT NULL);
+CREATE TABLE OAuth2_ClientsResponseTypes (ClientResponseType_ID INTEGER PRIMARY KEY, Client_ID int NOT NULL, OAuth2ResponseType_ID int NOT NULL);
+CREATE TABLE OAuth2_RedirectUris (RedirectUri_ID INTEGER PRIMARY KEY, Client_ID int NOT NULL, RedirectUri nvarchar(4000) NOT NULL);
+CREATE TABLE OAuth2_JSOrigins (JSOrigin_ID INTEGER PRIMARY KEY, Client_ID int NOT NULL, JSOrigin nvarchar(4000) NOT NULL);
