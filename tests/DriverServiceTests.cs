@@ -1,0 +1,117 @@
+using System;
+using System.IO;
+using System.Linq;
+using Xunit;
+using ZalviRo.Configuration.Repositories;
+using ZalviRo.Driver.Interop.Secure;
+using System.Diagnostics;
+using System.Threading;
+using ZalviRo.Driver.WCF;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// Starts the Driver service (130) under mono-service, on a fresh SQLite database, with its own
+    /// configuration file, for the calls below; stops it at the end.
+    /// </summary>
+    public class DriverServiceFixture : IDisposable
+    {
+        private readonly string _lockFile = Path.Combine(Path.GetTempPath(), "ZalviRoDriverService.tests.lock");
+
+        public DriverServiceFixture()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            File.Delete(Path.Combine(folder, "CnDBAI.db"));
+            File.Delete(_lockFile);
+            new Repositories().SetCnDBAIConnectParameters(new RepositoryParameters { Server = "127.0.0.1", Database = "CnDBAI" });
+            UserManagementService.WriteZalviRoLogPort(null);
+            var start = new ProcessStartInfo("mono-service", "-l:" + _lockFile + " ZalviRoDriverService.exe") { WorkingDirectory = folder, UseShellExecute = false };
+            start.EnvironmentVariables["MONO_IOMAP"] = "all";
+            Process.Start(start).WaitForExit();
+            for (int i = 0; i < 100 && UserManagementService.ReadZalviRoLogPort(false) == null; i++)
+            {
+                Thread.Sleep(200);
+            }
+        }
+
+        public void Dispose()
+        {
+            Process.GetProcessById(int.Parse(File.ReadAllText(_lockFile).Trim())).Kill();
+        }
+    }
+
+    /// <summary>
+    /// 070's client -> WCF (net.tcp) -> 077's UserManagementService -> the CnDBAI database.
+    /// </summary>
+    public class DriverServiceTests : IClassFixture<DriverServiceFixture>
+    {
+        private const string User = "admin";
+
+        [Fact]
+        public void CompanyUserGroupAndRightAreKeptAndReadBack()
+        {
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var users = new ZalviroUsersManagement())
+            using (var groups = new ZalviroGroupsManagement())
+            using (var links = new ZalviroUsersGroupsManagement())
+            using (var rights = new ZalviroRightsManagement())
+            {
+                companies.InitConnection(User, "t1");
+                users.InitConnection(User, "t1");
+                groups.InitConnection(User, "t1");
+                links.InitConnection(User, "t1");
+                rights.InitConnection(User, "t1");
+
+                companies.AddNewCompany("Acme", true);
+                users.AddNewUser("Acme", "jdoe", "Doe", "secret", true, false, false);
+                groups.AddNewGroup("Acme", "Sales", true, false, "sales people");
+                links.AddUserToGroup("Acme", "Sales", "jdoe");
+                rights.AddNewRight("Acme", "Export", "Allow", "*");
+                rights.SetUserRight("Acme", "jdoe", "Export", "Allow", "*");
+
+                Assert.Contains("Acme", companies.GetCompanies().Select(data => data.CompanyName));
+                Assert.Equal(new[] { "jdoe" }, users.GetUsers("Acme").Select(data => data.UserID));
+                Assert.Equal(new[] { "Sales" }, groups.GetGroups("Acme").Select(data => data.GroupID));
+                Assert.Equal(new[] { "Sales" }, links.GetUserGroups("Acme", "jdoe"));
+                Assert.Equal("Allow", rights.GetUserRight("Acme", "jdoe", "Export").Action);
+            }
+        }
+
+        [Fact]
+        public void HomePagesAndMenusAreKeptPerCompany()
+        {
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var homePages = new ZalviroHomePagesManagement())
+            using (var menus = new ZalviroMenusManagement())
+            {
+                companies.InitConnection(User, "t2");
+                homePages.InitConnection(User, "t2");
+                menus.InitConnection(User, "t2");
+                companies.AddNewCompany("Pages", true);
+
+                homePages.AddHomePage("Pages", "jdoe", "Sales", "http://127.0.0.1/sales", null, "_blank", true, null);
+                homePages.AddHomePage("Pages", "jdoe", "Stock", "http://127.0.0.1/stock", null, "_blank", true, null);
+                int menuID = menus.AddNewMenu("Pages", "Reports", "/menus/reports.wmu", 1);
+
+                Assert.Equal(new[] { "Sales", "Stock" }, homePages.GetUserHomePages("Pages", "jdoe").Select(data => data.Title));
+                Assert.Equal("Reports", menus.GetMenu("Pages", menuID).MenuAlias);
+            }
+        }
+
+        [Fact]
+        public void CallWithoutUserHeaderIsRefused()
+        {
+            using (var companies = new ZalviroCompaniesManagement())
+            {
+                companies.CheckConnection(User);
+
+                Assert.ThrowsAny<Exception>(() => companies.AddNewCompany("Refused", true));
+            }
+            using (var companies = new ZalviroCompaniesManagement())
+            {
+                companies.InitConnection(User, "t3");
+                Assert.DoesNotContain("Refused", companies.GetCompanies().Select(data => data.CompanyName));
+            }
+        }
+    }
+}
