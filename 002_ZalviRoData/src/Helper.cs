@@ -105,7 +105,7 @@ namespace ZalviRo.Data
             return identifier2;
         }
 
-        public static string AddDelimiter(string identifier, char delimiter)
+        public static string AddDelimiter(this string identifier, char delimiter)
         {
             return AddDelimiter(identifier, new char[] { delimiter });
         }
@@ -237,7 +237,7 @@ namespace ZalviRo.Data
 
             return components2;
         }
-        public static string[] RemoveDelimiterIfNeeded(string[] components)
+        public static string[] RemoveDelimiterIfNeeded(this string[] components)
         {
             return RemoveDelimiterIfNeeded(components, '"');
         }
@@ -352,7 +352,7 @@ namespace ZalviRo.Data
 
 
         // what is not delimited or separated by the separator is a path component, this returns the path as components
-        public static string[] SplitPath(string path)
+        public static string[] SplitPath(this string path)
         {
             return SplitPath(path, '.', '"');
         }
@@ -465,7 +465,7 @@ namespace ZalviRo.Data
 
         }
 
-        public static string[] AddDelimitersOnPath(string[] components)
+        public static string[] AddDelimitersOnPath(this string[] components)
         {
             return AddDelimitersOnPath(components, '"');
         }
@@ -674,7 +674,7 @@ namespace ZalviRo.Data
         {
             return BuildPath(addDelimiters, identifiers, 0, identifiers.Length, '.');
         }
-        public static string BuildPath(string[] identifiers, int startIndex, int endIndex, char separator)
+        public static string BuildPath(this string[] identifiers, int startIndex, int endIndex, char separator)
         {
             return BuildPath(false, identifiers, startIndex, endIndex, separator);
         }

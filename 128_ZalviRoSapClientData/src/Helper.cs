@@ -1,3 +1,4 @@
+using System;
 using ZalviRo.Data;
 using ZalviRo.Sap.ERPconnect.Unsafe;
 using ERPConnect;
@@ -318,8 +319,8 @@ public static class Helper
         // Only DateTime columns are converted; null or DBNull becomes DBNull.Value, other types
         // pass through with null turned into DBNull.
         if (type == typeof(DateTime))
-            return data.IsNullOrDBNull() ? DBNull.Value : SAPDateTime2NetDate(data.ToString());
+            return ZalviRo.Data.Helper.IsNullOrDBNull(data) ? DBNull.Value : SAPDateTime2NetDate(data.ToString());
         else
-            return data.DBNullIfNull();
+            return ZalviRo.Data.Helper.DBNullIfNull(data);
     }
 }

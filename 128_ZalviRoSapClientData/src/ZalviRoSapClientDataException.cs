@@ -1,3 +1,4 @@
+using System;
 namespace ZalviRo.Sap.Client.Data;
 
 public class ZalviRoSapClientDataException : dordelix.ZalviRoException<ZalviRoSapClientDataExceptionEnum>
@@ -38,7 +39,7 @@ public class ZalviRoSapClientDataException : dordelix.ZalviRoException<ZalviRoSa
         throw new ZalviRoSapClientDataException("Unexpected path [" + path + "]");
     }
 
-    public static void ThrowUnsupportedArgumentType(D7Sql.Arguments.Values.ArgumentTypeEnum type)
+    public static void ThrowUnsupportedArgumentType(ZalviRo.D7Sql.Arguments.Values.ArgumentTypeEnum type)
     {
         throw new ZalviRoSapClientDataException("Unsupported argument type [" + type + "]",
             ZalviRoSapClientDataExceptionEnum.UnsupportedValueType);

@@ -21,9 +21,9 @@ namespace ERPConnect.Environment
 
 namespace ERPConnect.BW
 {
-    public enum DimensionType { Normal, Time, Measure, Unit }
-    public enum BWVariableType { CharacteristicValue, NumericVariable, HierarchyNode, Text }
-    public enum BWVariableSelectionType { SingleValue, MultipleValues, Interval, ComplexVariable }
+    public enum DimensionType { Normal, Time, KeyFigure, Unit }
+    public enum BWVariableType { CharacteristicValue, NumericVariable, Hierarchy, Text }
+    public enum BWVariableSelectionType { SingleValue, MultipleValues, Interval, ComplexVariable, AnySingleValue }
 
     /// <summary>Members of a dimension or hierarchy: UniqueName, MemberName, MemberCaption, ParentUniqueName.</summary>
     public class MembersDataTable : DataTable
@@ -62,12 +62,14 @@ namespace ERPConnect.BW
             this.definition = definition;
         }
         public string Name => (string)definition.Attribute("n");
+        public string Caption => (string)definition.Attribute("x") ?? Name;
         public MembersDataTable GetMembers() => new MembersDataTable(definition.Elements("member"));
     }
 
     public class HierarchyCollection : IEnumerable
     {
         private readonly List<Hierarchy> list = new List<Hierarchy>();
+        public int Count => list.Count;
         public Hierarchy this[string name] => list.FirstOrDefault(h => h.Name == name) ?? throw new ERPException("Hierarchy " + name + " not found");
         public void Add(Hierarchy h) => list.Add(h);
         public IEnumerator GetEnumerator() => list.GetEnumerator();
@@ -87,6 +89,11 @@ namespace ERPConnect.BW
         }
         public string Name => (string)definition.Attribute("n");
         public string Description => (string)definition.Attribute("x");
+        /// <summary>[name] for a dimension, [Measures].[name] for a key figure.</summary>
+        public string UniqueName => (Type == DimensionType.KeyFigure ? "[Measures]." : "") + "[" + Name + "]";
+        /// <summary>ABAP data type of a key figure (DEC, FLTP, QUAN, CURR, INT4...): attribute dt of the data file.</summary>
+        public string DataType => (string)definition.Attribute("dt");
+        public int Decimals => (int?)definition.Attribute("d") ?? 0;
         public DimensionType Type { get; }
         public bool SelectForFlatMDX { get; set; }
         public PropertyCollection Properties { get; } = new PropertyCollection();
@@ -115,8 +122,12 @@ namespace ERPConnect.BW
             ReferenceDimensionName = (string)definition.Attribute("refdim");
             Type = (BWVariableType)Enum.Parse(typeof(BWVariableType), (string)definition.Attribute("type") ?? "CharacteristicValue");
             SelectionType = (BWVariableSelectionType)Enum.Parse(typeof(BWVariableSelectionType), (string)definition.Attribute("seltype") ?? "SingleValue");
+            Caption = (string)definition.Attribute("x") ?? Name;
+            Required = (bool?)definition.Attribute("required") ?? false;
         }
         public string Name { get; }
+        public string Caption { get; }
+        public bool Required { get; }
         public BWVariableType Type { get; }
         public BWVariableSelectionType SelectionType { get; }
         public string ReferenceDimensionName { get; }
@@ -170,7 +181,7 @@ namespace ERPConnect.BW
             foreach (XElement d in definition.Elements("dimension"))
                 Dimensions.Add(new Dimension(d, (string)d.Attribute("type") == "Time" ? DimensionType.Time : DimensionType.Normal));
             foreach (XElement m in definition.Elements("measure"))
-                Measures.Add(new Dimension(m, DimensionType.Measure));
+                Measures.Add(new Dimension(m, DimensionType.KeyFigure));
             foreach (XElement v in definition.Elements("variable"))
                 Variables.Add(new BWVariable(this, v));
         }

@@ -39,6 +39,14 @@ namespace ERPConnect
         {
             return date.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
         }
+
+        /// <summary>yyyyMMdd to a date; the empty date (blank or 00000000) gives DateTime.MinValue.</summary>
+        public static DateTime SAPDate2NetDate(string date)
+        {
+            if (string.IsNullOrWhiteSpace(date) || date.Trim('0', ' ').Length == 0)
+                return DateTime.MinValue;
+            return DateTime.ParseExact(date.Trim(), "yyyyMMdd", CultureInfo.InvariantCulture);
+        }
     }
 
     public class RFCTableColumn
@@ -119,6 +127,7 @@ namespace ERPConnect
         public RFCStructureCollection Rows { get; } = new RFCStructureCollection();
         public int RowCount => Rows.Count;
         public RFCStructure this[int index] => Rows[index];
+        public void Clear() => Rows.Clear();
         public RFCStructure AddRow()
         {
             var s = new RFCStructure(Columns);
@@ -168,6 +177,9 @@ namespace ERPConnect
         public bool Optional { get; set; }
         /// <summary>A value, or an RFCStructure (TYPE_STRUCTURE), or an RFCTable (TYPE_ITAB).</summary>
         public object ParamValue { get; set; }
+        /// <summary>True for a structured parameter: a structure or a table.</summary>
+        public bool IsStructure() => Type == RFCTYPE.TYPE_STRUCTURE || Type == RFCTYPE.TYPE_ITAB;
+        public bool IsTable() => Type == RFCTYPE.TYPE_ITAB;
     }
 
     public class RFCParameterCollection : IEnumerable
@@ -241,6 +253,8 @@ namespace ERPConnect
         public bool IsUnicode { get; private set; }
 
         public SapLink Link => link ?? throw new ERPException("Connection is not open");
+        /// <summary>The RFC library handle of the open connection (registered with stubs/SapRfc), IntPtr.Zero when closed.</summary>
+        public IntPtr RFCHandle { get; private set; }
 
         public void Open()
         {
@@ -266,6 +280,7 @@ namespace ERPConnect
                 throw;
             }
             link = l;
+            RFCHandle = SapRfc.RfcLibrary.Open(host + " " + SystemNumber.ToString("00"), UserName);
         }
 
         public void Close()
@@ -274,6 +289,8 @@ namespace ERPConnect
             {
                 link.Dispose();
                 link = null;
+                SapRfc.RfcLibrary.Close(RFCHandle);
+                RFCHandle = IntPtr.Zero;
             }
         }
 

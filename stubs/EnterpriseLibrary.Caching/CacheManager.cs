@@ -36,6 +36,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
         bool Contains(string key);
         object GetData(string key);
         void Remove(string key);
+        /// <summary>The cached value of key, null when absent (as GetData).</summary>
+        object this[string key] { get; }
     }
 
     public class CacheManager : ICacheManager, IDisposable
@@ -100,6 +102,8 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
             lock (items)
                 return Find(key) != null;
         }
+
+        object ICacheManager.this[string key] => GetData(key);
 
         public object GetData(string key)
         {

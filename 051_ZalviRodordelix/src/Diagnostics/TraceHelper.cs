@@ -116,7 +116,7 @@ namespace ZalviRo.dordelix.Diagnostics
             }
         }
 
-        public void WriteLine(object mainLevel, object subLevel, ITraceHelperMsgProvider msgProvider, Enum id, object[] data)
+        public void WriteLine(object mainLevel, object subLevel, ITraceHelperMsgProvider msgProvider, Enum id, params object[] data)
         {
             if (!isTraceEnabled(mainLevel, subLevel))
                 return;

@@ -42,6 +42,8 @@ namespace ZalviRo.Sap.Client.Data.Catalog
       ,CacheRFCAll                                 =     (UInt64) OptionsCachingEnum.RFCAll
       ,CacheAll                                    =     (UInt64) OptionsCachingEnum.All
       ,PersistentCacheQueryGroupsList              = 0x00000000000100000
+      ,CacheCubeFilterDimensionColumnsList         = 0x00000000000200000
+      ,CacheCubeFilterMdxDimensionColumnsList      = 0x00000000000400000
     }
 
     /// <summary>
@@ -73,6 +75,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog
         , ParameterVirtualTableDimensionOfQuery
         , ParameterVirtualTableDimensionHierarchyOfCube
         , ParameterVirtualTableDimensionHierarchyOfQuery
+        , Join
     }
     #endregion Public Enum
 }

@@ -4,7 +4,6 @@ using ZalviRo.Sap.Client.Data.Cubes;
 using ZalviRo.Sap.Client.Data.Queries;
 using ZalviRo.D7Sql.Arguments.Execute.Generic;
 using ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel;
-using ZalviRo.Infrastructure.Interface;
 using ZalviRo.Data.Catalog;
 using ZalviRo.Sap.Client.Data.Rfc;
 using ZalviRo.Data.Catalog.Generic;

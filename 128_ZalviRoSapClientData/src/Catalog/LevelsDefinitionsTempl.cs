@@ -5,7 +5,6 @@ using ZalviRo.Sap.Client.Data.Cubes;
 using ZalviRo.Sap.Client.Data.Queries;
 using ZalviRo.D7Sql.Arguments.Execute.Generic;
 using ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel;
-using ZalviRo.Infrastructure.Interface;
 using ZalviRo.Data.Catalog;
 using ZalviRo.Sap.Client.Data.Rfc;
 using ZalviRo.Data.Catalog.Generic;
@@ -34,7 +33,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog
             // interface they expect.
             var parent_CAST_TO_ILevelsDecription = (ZalviRo.Data.Catalog.Generic.ArtificialLevel.ILevelsDefinitions)this;
 
-            IList<ILevelDefinition> lst = new List<ILevelDefinition>();
+            IList<ZalviRo.Data.Catalog.Generic.ArtificialLevel.ILevelDefinition> lst = new List<ZalviRo.Data.Catalog.Generic.ArtificialLevel.ILevelDefinition>();
 
             if (showCubes)
             {

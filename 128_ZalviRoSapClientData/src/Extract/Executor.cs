@@ -20,7 +20,6 @@ using ReworkedData = ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias
 using DataTable = System.Data.DataTable;
 using DataRow = System.Data.DataRow;
 
-using ZalviRo.Sap.Client.Data.ConfigurationHelpers;
 using ZalviRo.D7Sql.Arguments.Execute;
 
 using ZalviRo.Sap.Client.Data.Rfc.Extract;
@@ -156,7 +155,7 @@ namespace ZalviRo.Sap.Client.Data.Extract
 
                     // Looks for a remote-function level on the path; resultPath receives the part
                     // of the path that remains under that level.
-                    levelDef = ((ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelsDefinitions)levelsDefinitions_).FindLevelDefinitionForPath(tablePath, ZalviRo.Sap.Client.Data.Catalog.TableTypeEnum.Rfc, ref tableDef, ref resultPath, 0, false);
+                    levelDef = ((ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelsDefinitions)levelsDefinitions_).FindLevelDefinitionForPath(tablePath, ZalviRo.Sap.Client.Data.Catalog.TableTypeEnum.Rfc, out tableDef, out resultPath, 0, false);
 
                     if (levelDef != null)
                     {

@@ -5,7 +5,7 @@ namespace ZalviRo.Sap.Client.Data.InfoAreas
   using System.Data;
   using System.Linq;
 
-  using ggotools.Misc;
+  using dordelix.Misc;
 
   using ZalviRo.Sap.Client.Data.Tables;
 

@@ -6,7 +6,7 @@ namespace ZalviRo.Sap.Client.Data.InfoAreas
   using ERPConnect;
   using ERPConnect.Utils;
 
-  using ggotools.Misc;
+  using dordelix.Misc;
 
   /// <summary>
   /// A map from "$" plus the cube name to its long text in one language; when language is null the

@@ -6,7 +6,7 @@ namespace ZalviRo.Sap.Client.Data.InfoAreas
   using ERPConnect;
   using ERPConnect.Utils;
 
-  using ggotools.Misc;
+  using dordelix.Misc;
 
   /// <summary>
   /// A map from the info area name, without a "$" prefix, to its long text; when language is null

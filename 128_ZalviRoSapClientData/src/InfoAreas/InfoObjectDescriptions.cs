@@ -7,7 +7,7 @@ namespace ZalviRo.Sap.Client.Data.InfoAreas
   using ERPConnect;
   using ERPConnect.Utils;
 
-  using ggotools.Misc;
+  using dordelix.Misc;
 
   /// <summary>
   /// A map from "$" plus the info object name to its long text; when language is null the logon

@@ -58,7 +58,7 @@ namespace ZalviRo.Sap.Client.Data.InfoAreas
 
             odsDescriptionsEnglish = new ODSDescriptions(cnxProvider, "E", true);
 
-            preferredLanguage = ZalviRo.ggotools.Misc.Converter.EmptyStringIfNull(preferredLanguage).Trim();
+            preferredLanguage = ZalviRo.dordelix.Misc.Converter.EmptyStringIfNull(preferredLanguage).Trim();
             if (preferredLanguage == null)
             {
                 odsDescriptions = new ODSDescriptions(cnxProvider, null, true);
@@ -215,7 +215,7 @@ namespace ZalviRo.Sap.Client.Data.InfoAreas
         /// </summary>
         string txtshOrtxtlg(string sh, string lg)
         {
-            lg = ZalviRo.ggotools.Misc.Converter.DefaultIfNull(lg, String.Empty).ToString();
+            lg = ZalviRo.dordelix.Misc.Converter.DefaultIfNull(lg, String.Empty).ToString();
             return lg;
         }
 

@@ -1,3 +1,4 @@
+using System.Linq;
 using ZalviRo.Data;
 using ZalviRo.Sap.Client.Data.Rfc;
 using ZalviRo.Sap.Client.Data.Rfc.Catalog;

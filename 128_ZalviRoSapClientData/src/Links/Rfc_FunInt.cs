@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap;
 
 namespace ZalviRo.Sap.Client.Data.Links {

@@ -6,7 +6,7 @@ using System.Data;
 using ERPConnect;
 using ERPConnect.Queries;
 
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Collections;
 
 namespace ZalviRo.Sap.Client.Data.Queries
 	{

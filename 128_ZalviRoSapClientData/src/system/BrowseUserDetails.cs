@@ -1,3 +1,4 @@
+using System.Linq;
 using ZalviRo.dordelix.Gui.Misc;
 using ERPConnect;
 using System.Data;

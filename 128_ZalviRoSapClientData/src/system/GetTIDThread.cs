@@ -1,3 +1,6 @@
+using System.Linq;
+using System;
+using System.Collections.Generic;
 using ERPConnect;
 using System.Data;
 using ZalviRo.Sap.ERPconnect.Unsafe;

@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
 using Microsoft.Practices.EnterpriseLibrary.Caching.Expirations;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Microsoft.Practices.EnterpriseLibrary.Caching.Helpers;
 
 namespace ZalviRo.Sap.Client.Data.Catalog.Caching
@@ -54,7 +54,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog.Caching
         /// </summary>
         public String BuildKeyString(String key)
         {
-            return (String)ZalviRo.ggotools.Misc.Converter.DefaultIfNullOrEmpty(key, "<blank>");
+            return (String)ZalviRo.dordelix.Misc.Converter.DefaultIfNullOrEmpty(key, "<blank>");
         }
 
         /// <summary>

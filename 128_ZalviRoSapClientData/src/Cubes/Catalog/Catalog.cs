@@ -12,7 +12,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
     /// Hands out cube table browsers for the cubes artificial level; each call builds a fresh
     /// browser from the connection provider and options captured at construction.
     /// </summary>
-    public class TablesBrowserFactory<TIOneTableDefinition> : ZalviRo.Data.Catalog.Generic.ArtificialLevel.ISubLevelTablesBrowserFactory<ZalviRo.Data.Catalog.Generic.ArtificialLevel.LevelDefinition>
+    public class TablesBrowserFactory<TIOneTableDefinition> : ZalviRo.Data.Catalog.Generic.ArtificialLevel.ISubLevelTablesBrowserFactory, ZalviRo.Data.Catalog.Generic.ArtificialLevel.ISubLevelTablesBrowserFactory<ZalviRo.Data.Catalog.Generic.ArtificialLevel.LevelDefinition>
         where TIOneTableDefinition : ZalviRo.Data.Catalog.Generic.IOneTableDefinitionImplBase, new()
     {
         #region Constructor

@@ -6,15 +6,17 @@ using ERPConnect;
 using ERPConnect.BW;
 using ZalviRo.Data.Catalog.Generic;
 using ZalviRo.Data;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 using ZalviRo.Sap.Client.Data;
 using ZalviRo.Sap.Client.Data.Catalog;
 using ZalviRo.Sap.Client.Data.Catalog.Caching;
+using OptionsEnum = ZalviRo.Sap.Client.Data.Catalog.OptionsEnum;
 using ZalviRo.Data.Catalog.Generic.ArtificialLevel;
 using System.Data;
 using ZalviRo.D7Sql.Arguments;
 using ZalviRo.Sap.Client.Data.D7Sql;
+using IArgumentsHelperImpl = ZalviRo.Sap.Client.Data.D7Sql.IArgumentsHelperImpl;
 using DataHelper = ZalviRo.Data.Helper;
 using GenericHelper = ZalviRo.Data.Catalog.Generic.Helper;
 
@@ -67,7 +69,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
             IOneColumnDefinition column;
             // The cube node itself has a single column that takes a generated MDX query; its
             // length of 32700 is fixed.
-            column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.CubeFilter, SqlDbType.VarChar, 32700, 0, DataHelper.AddDelimiter("Mdx"), "Generated MDX query for [" + table.Path + "]");
+            column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.Dimension, SqlDbType.VarChar, 32700, 0, DataHelper.AddDelimiter("Mdx"), "Generated MDX query for [" + table.Path + "]");
             ret.Add(column);          
             break;
           }
@@ -92,7 +94,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
             {
               var column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(
                 table, 
-                ColumnTypeEnum.CubeFilter,
+                ColumnTypeEnum.Dimension,
                 SqlDbType.VarChar,
                 255,
                 0,
@@ -136,7 +138,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
 
               var column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(
                 table,
-                ColumnTypeEnum.CubeMeasure,
+                ColumnTypeEnum.Measure,
                 sqlType,
                 length,
                 scale,
@@ -184,7 +186,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
               var isNumeric = variable.Type == BWVariableType.Hierarchy;
               var column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(
                 table,
-                ColumnTypeEnum.QueryVariable,
+                ColumnTypeEnum.Parameter,
                 isNumeric ? SqlDbType.Float : SqlDbType.VarChar,
                 isNumeric ? 15 : 255,
                 isNumeric ? 0 : 0,
@@ -202,7 +204,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
             {
               var column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(
                 table,
-                ColumnTypeEnum.CubeFilter,
+                ColumnTypeEnum.Dimension,
                 SqlDbType.VarChar,
                 255,
                 0,
@@ -227,7 +229,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
 
             var path = Helper.GetCubeERPConnectPath(table);
             // The last part of the path names the variable whose lookup table is being listed.
-            var varName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 1]);
+            var varName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 1], '"');
             var variable = this.cnx.SapCubeDefinitionCache.GetCube(path).Variables[varName];
             var isNumeric = variable.Type == BWVariableType.Hierarchy;
             this.addVariableOrDimensionVirtualTableColumns(ret, table, isNumeric);
@@ -245,7 +247,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
             }
 
             var path = Helper.GetCubeERPConnectPath(table);
-            var dimName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 1]);
+            var dimName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 1], '"');
             var dimension = this.cnx.SapCubeDefinitionCache.GetCube(path).Dimensions[dimName];
             var isNumeric = false;
             this.addVariableOrDimensionVirtualTableColumns(ret, table, isNumeric);
@@ -264,8 +266,8 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
             var path = Helper.GetCubeERPConnectPath(table);
             // The path ends with the dimension and then the hierarchy, so the dimension is the
             // second-to-last part.
-            var dimName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 2]);
-            var hierName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 1]);
+            var dimName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 2], '"');
+            var hierName = DataHelper.RemoveDelimiterIfNeeded(components[components.Length - 1], '"');
             var hier = this.cnx.SapCubeDefinitionCache.GetCube(path).Dimensions[dimName].Hierarchies[hierName];
             var isNumeric = false;
             this.addVariableOrDimensionVirtualTableColumns(ret, table, isNumeric, true);
@@ -295,15 +297,15 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog
     {
       IOneColumnDefinition column;
 
-      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.QueryElement, isNumeric ? SqlDbType.Float : SqlDbType.VarChar, isNumeric ? 15 : 255, isNumeric ? 0 : 0, DataHelper.AddDelimiter("MemberName"), "");
+      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.Field, isNumeric ? SqlDbType.Float : SqlDbType.VarChar, isNumeric ? 15 : 255, isNumeric ? 0 : 0, DataHelper.AddDelimiter("MemberName"), "");
       ret.Add(column);
-      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.QueryElement, SqlDbType.VarChar, 255, 0, DataHelper.AddDelimiter("UniqueName"), "");
+      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.Field, SqlDbType.VarChar, 255, 0, DataHelper.AddDelimiter("UniqueName"), "");
       ret.Add(column);
-      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.QueryElement, SqlDbType.VarChar, 255, 0, DataHelper.AddDelimiter("ParentUniqueName"), "");
+      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.Field, SqlDbType.VarChar, 255, 0, DataHelper.AddDelimiter("ParentUniqueName"), "");
       ret.Add(column);
-      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.QueryElement, SqlDbType.VarChar, 255, 0, DataHelper.AddDelimiter("MemberCaption"), "");
+      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.Field, SqlDbType.VarChar, 255, 0, DataHelper.AddDelimiter("MemberCaption"), "");
       ret.Add(column);
-      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.QueryElement, SqlDbType.Int, 4, 0, DataHelper.AddDelimiter("ZalviRoMemberLevel"), "");
+      column = GenericHelper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ColumnTypeEnum.Field, SqlDbType.Int, 4, 0, DataHelper.AddDelimiter("ZalviRoMemberLevel"), "");
       ret.Add(column);
 
       if (makeUniqueNameAndMemberCaptionTheFirstColumns)

@@ -110,7 +110,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
 
         break;
 
-      case (int)TableTypeEnum.QueryOfCube:
+      case (int)TableTypeEnum.CubeQuery:
 
         // Example: IA.CUBE.QUERY gives CUBE/QUERY.
         retPath = Data.Helper.BuildPath(components, components.Length - 2, components.Length - 1, '/');
@@ -119,7 +119,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
 
       //mdx or variables virtual tables
 
-      case (int)TableTypeEnum.ParametersOfCube:
+      case (int)TableTypeEnum.Parameters:
       case (int)ZalviRo.Sap.Client.Data.Catalog.TableTypeEnum.Mdx:
 
         // The parameters and mdx tables are one level below their parent, so where the cube or
@@ -137,7 +137,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
 
             break;
 
-          case (int)TableTypeEnum.QueryOfCube:
+          case (int)TableTypeEnum.CubeQuery:
 
             retPath = Data.Helper.BuildPath(components, components.Length - 3, components.Length - 2, '/');
 
@@ -147,7 +147,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
         }
         break;
 
-      case (int)TableTypeEnum.QueryParametersVariables:
+      case (int)TableTypeEnum.ParameterVirtualTable:
 
         // A variable table sits under query.parameters, so the query pair ends three components
         // from the end.

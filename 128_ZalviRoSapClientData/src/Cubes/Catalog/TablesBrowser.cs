@@ -3,7 +3,7 @@ using System.Linq;
 using System.Data;
 using ERPConnect;
 using ERPConnect.BW;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Strings;
 using ZalviRo.Data;
 using ZalviRo.Data.Catalog.Generic;
 using ZalviRo.Sap.Client.Data.Catalog;
@@ -95,7 +95,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
           } else {
             path = name;
           }
-          string comment = dr["COMMENT"].EmptyIfNull();
+          string comment = ZalviRo.dordelix.Strings.Helper.EmptyIfNull(dr["COMMENT"]);
           ret.Add(createNewOneTableDefinition(type, path, comment, parentType));
         }
       }
@@ -162,7 +162,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
           // empty list is returned and cached.
           definition = DefinitionsCache.GetTableDefinition(path, this);
         } catch (ZalviRoDataException e) {
-          if (e.Type != ZalviRoDataExceptionEnum.PathNotFound) {
+          if (e.Type != ZalviRoDataExceptionEnum.CatalogGenericLevelNotFound) {
             throw e;
           }
         }
@@ -187,14 +187,14 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
             break;
           }
 
-        case ((int)TableTypeEnum.QueryOfCube): {
+        case ((int)TableTypeEnum.CubeQuery): {
 
             mode = modeEnum.ListQueryParameters;
             strMatch = components[level - 1].RemoveDelimiterIfNeeded('"');
             break;
           }
 
-        case ((int)TableTypeEnum.ParametersOfCube): {
+        case ((int)TableTypeEnum.Parameters): {
 
             mode = modeEnum.ListQueryOrCubeParametersVirtualTables;
             strMatch = components[level - 1].RemoveDelimiterIfNeeded('"');
@@ -275,7 +275,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
             dr[dsc] = comment;
           }
 
-          addTables(ref ret, components, level, tableCubes, localMask, TableTypeEnum.QueryOfCube, parentType);
+          addTables(ref ret, components, level, tableCubes, localMask, TableTypeEnum.CubeQuery, parentType);
 
           // The parameters entry is built from components up to level, not from basePath, which
           // only feeds the description text.
@@ -423,7 +423,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
             cube_name = cube_name.Substring(1);
             if (cube_name.Like(localMask)) {
               cube_name = cube_name.AddDelimiter('"');
-              string comment = line["DSCRPTN"].EmptyIfNull();
+              string comment = ZalviRo.dordelix.Strings.Helper.EmptyIfNull(line["DSCRPTN"]);
               ret.Add(Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.Cube, cube_name, comment));
             }
           }
@@ -458,8 +458,8 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
               // This assumes every returned name has the form cube/query. A name without '/' would
               // throw here.
               cube_name = Data.Helper.BuildPath(entity[0].AddDelimiter('"'), entity[1].AddDelimiter('"'), '.');
-              var comment = line["DSCRPTN"].EmptyIfNull();
-              ret.Add(Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.QueryOfCube, cube_name, comment));
+              var comment = ZalviRo.dordelix.Strings.Helper.EmptyIfNull(line["DSCRPTN"]);
+              ret.Add(Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.CubeQuery, cube_name, comment));
             }
           }
 
@@ -482,7 +482,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
           addParameters(ret, basePath);
 
           if (showMdxVirtualTable) {
-            addMdx(ret, basePath, TableTypeEnum.QueryOfCube);
+            addMdx(ret, basePath, TableTypeEnum.CubeQuery);
           }
           break;
         }
@@ -519,7 +519,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
     private void addParameters(ITablesListImpl lst, string basePath) {
       string path = Data.Helper.BuildPath(basePath, "parameters".AddDelimiter('"'), '.');
 
-      lst.Add(createNewOneTableDefinition(TableTypeEnum.ParametersOfCube, path, "Parameters for cube query " + basePath, TableTypeEnum.QueryOfCube));
+      lst.Add(createNewOneTableDefinition(TableTypeEnum.Parameters, path, "Parameters for cube query " + basePath, TableTypeEnum.CubeQuery));
     }
 
     private void addMdx(ITablesListImpl lst, string basePath, Enum parentType) {
@@ -531,7 +531,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
       string path = Data.Helper.BuildPath(components.AddDelimitersOnPath(), 0, level - 1);
       path = Data.Helper.BuildPath(path, "parameters".AddDelimiter('"'));
 
-      lst.Add(createNewOneTableDefinition(TableTypeEnum.ParametersOfCube, path, "Parameters for cube " + basePath, parentType));
+      lst.Add(createNewOneTableDefinition(TableTypeEnum.Parameters, path, "Parameters for cube " + basePath, parentType));
     }
 
     private void addMdx(ITablesListImpl lst, string[] components, int level, Enum parentType) {
@@ -544,10 +544,10 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
     private void addParametersVariables(ITablesListImpl lst, string cubePath, string cubeERPConnectPath) {
       string path = Data.Helper.BuildPath(cubePath, "parameters".AddDelimiter('"'), '.');
 
-      BWVariables variables = cnx.SapCubeDefinitionCache.GetCube(cubeERPConnectPath).Variables;
+      BWVariableCollection variables = cnx.SapCubeDefinitionCache.GetCube(cubeERPConnectPath).Variables;
       foreach (BWVariable oneVariable in variables) {
         var path2 = Data.Helper.BuildPath(path, oneVariable.Name.AddDelimiter('"'), '.');
-        lst.Add(base.createNewOneTableDefinition(TableTypeEnum.QueryParametersVariables, path2, "Parameter values for dimension " + oneVariable.ReferenceDimensionName + " for cube query" + cubePath));
+        lst.Add(base.createNewOneTableDefinition(TableTypeEnum.ParameterVirtualTable, path2, "Parameter values for dimension " + oneVariable.ReferenceDimensionName + " for cube query" + cubePath));
       }
     }
 
@@ -555,10 +555,10 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
       var cubePath = Data.Helper.BuildPath(components.AddDelimitersOnPath(), 0, level - 2);
       var cubePath2 = Data.Helper.BuildPath(components.AddDelimitersOnPath(), 0, level - 1);
 
-      BWVariables variables = cnx.SapCubeDefinitionCache.GetCube(cubeERPConnectPath).Variables;
+      BWVariableCollection variables = cnx.SapCubeDefinitionCache.GetCube(cubeERPConnectPath).Variables;
 
       foreach (BWVariable oneVariable in variables) {
-        lst.Add(Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.QueryParametersVariables, Data.Helper.BuildPath(cubePath2, oneVariable.Name.AddDelimiter('"'), '.'), "Variable Values for dimension " + oneVariable.ReferenceDimensionName + " for cube query " + cubePath));
+        lst.Add(Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.ParameterVirtualTable, Data.Helper.BuildPath(cubePath2, oneVariable.Name.AddDelimiter('"'), '.'), "Variable Values for dimension " + oneVariable.ReferenceDimensionName + " for cube query " + cubePath));
       }
     }
 
@@ -566,7 +566,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
       var cubePath = Data.Helper.BuildPath(components.AddDelimitersOnPath(), 0, level - 2);
       var cubePath2 = Data.Helper.BuildPath(components.AddDelimitersOnPath(), 0, level - 1);
 
-      Dimensions dimensions = cnx.SapCubeDefinitionCache.GetCube(cubeERPConnectPath).Dimensions;
+      DimensionCollection dimensions = cnx.SapCubeDefinitionCache.GetCube(cubeERPConnectPath).Dimensions;
 
       foreach (global::ERPConnect.BW.Dimension oneDimension in dimensions) {
         string comment = "Values for dimension [" + oneDimension.Name + "] for cube query " + cubePath;

@@ -1,5 +1,4 @@
-using ZalviRo.D7Sql.Arguments.Execute.Export.Generic;
-using ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias;
+using static ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias;
 using ZalviRo.D7Sql.Arguments.Values;
 using ZalviRo.Data;
 using ZalviRo.Data.Ddi.Common;
@@ -17,7 +16,7 @@ using System.Text;
 
 namespace ZalviRo.Sap.Client.Data.Cubes.Extract
 {
-    class Data : ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.Execute.Extract.DataBase, ZalviRo.D7Sql.Arguments.Execute.IExtractData, ZalviRo.ggotools.Diagnostics.ITraceHelperMsgProvider
+    class Data : ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.Execute.Extract.DataBase, ZalviRo.D7Sql.Arguments.Execute.IExtractData, ZalviRo.dordelix.Diagnostics.ITraceHelperMsgProvider
     {
         R3connectionProvider r3ConnectionProvider;
 
@@ -25,7 +24,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
 
         #region properties
 
-        ggotools.Diagnostics.TraceHelper currentTraceHelper;
+        dordelix.Diagnostics.TraceHelper currentTraceHelper;
 
         R3connection cnx { get { return r3ConnectionProvider.GetCnx(); } }
 
@@ -249,7 +248,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
 
                                 // The event delegate is copied to a local first, so the null check
                                 // and the call use the same delegate.
-                                Action<string> f = Diagnostics.MDXEvent;
+                                Diagnostics.MDXEventDelegate f = Diagnostics.MDXEvent;
                                 if (f != null)
                                 {
                                     currentTraceHelper.WriteLine(Trace.TraceMainLevelEnum.Cubes,
@@ -431,7 +430,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
                         Trace.TraceCubeSubLevelEnum.CubeExecute, this, MessagesEnum.SelectFields, oneTableData);
                     var dataToRebuildDataTableBecauseFlatOrdinalIsNotWorking = selectFields(cube, oneTableData);
 
-                    Action<string> f = Diagnostics.MDXEvent;
+                    Diagnostics.MDXEventDelegate f = Diagnostics.MDXEvent;
                     if (f != null)
                     {
                         currentTraceHelper.WriteLine(Trace.TraceMainLevelEnum.Cubes,
@@ -608,7 +607,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
 
                     try
                     {
-                        SingleValueList val = (SingleValueList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(data.RightFieldEqualPredicat[i], ArgumentTypeEnum.SingleValueList, true);
+                        SingleValueList val = (SingleValueList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(data.RightFieldEqualPredicat[i], ArgumentTypeEnum.SinglesList, true);
 
                         if (flatMdx == null)
                             flatMdx = cube.GetFlatMDX();
@@ -651,7 +650,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
                         insertString.Append("}");
 
                         // The matched text is cut out and the set is placed where it was.
-                        flatMdx = ggotools.Strings.Helper.SmartSubString(flatMdx, 0, iStartInsert) + insertString.ToString() + ggotools.Strings.Helper.SmartSubString(flatMdx, iStartInsert + toSearch.Length);
+                        flatMdx = dordelix.Strings.Helper.SmartSubString(flatMdx, 0, iStartInsert) + insertString.ToString() + dordelix.Strings.Helper.SmartSubString(flatMdx, iStartInsert + toSearch.Length);
                     }
                     catch (ZalviRo.D7Sql.Arguments.CnDD7SqlArgumentsException ex)
                     {
@@ -669,7 +668,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
         /// </summary>
         void applyCriterias(ERPConnect.BW.BWCube cube, OneTableData data)
         {
-            using (new ggotools.Globalization.SetResetCultureInfo())
+            using (new dordelix.Globalization.SetResetCultureInfo())
             {
                 Dictionary<string, int> criteriasApplied = new Dictionary<string, int>();
                 for (int i = 0; i < data.LeftFieldEqualPredicat.Count; i++)
@@ -725,7 +724,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
         {
             currentTraceHelper.WriteLine(Trace.TraceMainLevelEnum.Cubes,
                 Trace.TraceCubeSubLevelEnum.CubeExecute, this, MessagesEnum.ManageSingleValueVariable, var, value);
-            SingleValue val = (SingleValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.SingleValue, true);
+            SingleValue val = (SingleValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.Single, true);
             ZalviRo.Sap.Client.Data.Queries.Ranges.Helper.UpdateRange(var.SingleRange, val);
         }
 
@@ -733,7 +732,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
         {
             currentTraceHelper.WriteLine(Trace.TraceMainLevelEnum.Cubes,
                 Trace.TraceCubeSubLevelEnum.CubeExecute, this, MessagesEnum.ManageMultiValueVariable, var, value);
-            SingleValueList val = (SingleValueList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.SingleValueList, true);
+            SingleValueList val = (SingleValueList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.SinglesList, true);
             ZalviRo.Sap.Client.Data.Queries.Ranges.Helper.UpdateRangeCollection(var.ComplexRanges, val);
         }
 
@@ -741,7 +740,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
         {
             currentTraceHelper.WriteLine(Trace.TraceMainLevelEnum.Cubes,
                 Trace.TraceCubeSubLevelEnum.CubeExecute, this, MessagesEnum.ManageRangeValueVariable, var, value);
-            ValueRange val = (ValueRange)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.ValueRange, true);
+            ValueRange val = (ValueRange)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.Range, true);
             // An interval is written into SingleRange, not into ComplexRanges.
             ZalviRo.Sap.Client.Data.Queries.Ranges.Helper.UpdateRange(var.SingleRange, val);
         }
@@ -757,34 +756,34 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
             ArgumentTypeEnum argumentType = value.ArgumentType;
             switch (argumentType)
             {
-                case ArgumentTypeEnum.ComplexValue:
+                case ArgumentTypeEnum.Complex:
                     {
-                        ComplexValue val = (ComplexValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.ComplexValue, true);
+                        ComplexValue val = (ComplexValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.Complex, true);
                         foreach (IValue v in val.GetIValueList())
                             manageComplexValueVariable(v, var);
                     }
                     break;
-                case ArgumentTypeEnum.SingleValue:
+                case ArgumentTypeEnum.Single:
                     {
-                        SingleValue val = (SingleValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.SingleValue, true);
+                        SingleValue val = (SingleValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.Single, true);
                         ZalviRo.Sap.Client.Data.Queries.Ranges.Helper.UpdateRangeCollection(var.ComplexRanges, val);
                     }
                     break;
-                case ArgumentTypeEnum.SingleValueList:
+                case ArgumentTypeEnum.SinglesList:
                     {
-                        SingleValueList val = (SingleValueList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.SingleValueList, true);
+                        SingleValueList val = (SingleValueList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.SinglesList, true);
                         ZalviRo.Sap.Client.Data.Queries.Ranges.Helper.UpdateRangeCollection(var.ComplexRanges, val);
                     }
                     break;
-                case ArgumentTypeEnum.ValueRange:
+                case ArgumentTypeEnum.Range:
                     {
-                        ValueRange val = (ValueRange)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.ValueRange, true);
+                        ValueRange val = (ValueRange)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.Range, true);
                         ZalviRo.Sap.Client.Data.Queries.Ranges.Helper.UpdateRangeCollection(var.ComplexRanges, val);
                     }
                     break;
-                case ArgumentTypeEnum.ValueRangeList:
+                case ArgumentTypeEnum.RangesList:
                     {
-                        ValueRangeList val = (ValueRangeList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.ValueRangeList, true);
+                        ValueRangeList val = (ValueRangeList)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(value, ArgumentTypeEnum.RangesList, true);
                         ZalviRo.Sap.Client.Data.Queries.Ranges.Helper.UpdateRangeCollection(var.ComplexRanges, val);
                     }
                     break;
@@ -816,7 +815,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
             if (dimMembers.Rows.Count <= 0)
                 return;
 
-            DataRow member0hierNode = dimMembers.Rows.Cast<DataRow>().Where(data => (ZalviRo.Data.Helper.IsNullOrDBNull(data["MemberName"]) ? string.Empty : ZalviRo.ggotools.Strings.Helper.SmartSubString(data["MemberName"].ToString(), 32, 255).Trim()) == "0HIER_NODE").FirstOrDefault();
+            DataRow member0hierNode = dimMembers.Rows.Cast<DataRow>().Where(data => (ZalviRo.Data.Helper.IsNullOrDBNull(data["MemberName"]) ? string.Empty : ZalviRo.dordelix.Strings.Helper.SmartSubString(data["MemberName"].ToString(), 32, 255).Trim()) == "0HIER_NODE").FirstOrDefault();
             if (member0hierNode == null)
             {
                 return;
@@ -879,7 +878,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
 
         #region ITraceHelperMsgProvider
 
-        string ZalviRo.ggotools.Diagnostics.ITraceHelperMsgProvider.GetMessage(Enum id, object[] data)
+        string ZalviRo.dordelix.Diagnostics.ITraceHelperMsgProvider.GetMessage(Enum id, object[] data)
         {
             // Each trace line starts with the message id and a line counter, followed by a tab.
             // The text after it depends on the message.
@@ -912,7 +911,7 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
                     }
                     break;
                 default:
-                    retString += ggotools.Diagnostics.TraceHelper.GetStringFromObjects(data);
+                    retString += dordelix.Diagnostics.TraceHelper.GetStringFromObjects(data);
                     break;
             }
             return retString;

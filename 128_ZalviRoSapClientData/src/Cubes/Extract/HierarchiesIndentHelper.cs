@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 
 namespace ZalviRo.Sap.Client.Data.Cubes.Extract
 {
@@ -122,8 +122,8 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
     /// </summary>
     public static string ExtractInfosFromMemberName(string memberName, out string hierarchyPart)
     {
-      var ret = ZalviRo.ggotools.Strings.Helper.SmartSubString(memberName, 0, 32).Trim();
-      hierarchyPart = ZalviRo.ggotools.Strings.Helper.SmartSubString(memberName, 32, 32).Trim();
+      var ret = ZalviRo.dordelix.Strings.Helper.SmartSubString(memberName, 0, 32).Trim();
+      hierarchyPart = ZalviRo.dordelix.Strings.Helper.SmartSubString(memberName, 32, 32).Trim();
       return ret;
     }
     
@@ -137,10 +137,10 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
     {
       const char separatorAsChar = '.';
       var nDot = parentUniqueName.IndexOf(separatorAsChar);
-      var messyRet = ZalviRo.ggotools.Strings.Helper.SmartSubString(parentUniqueName, nDot + 1, 255).Trim();
-      var ret = ZalviRo.ggotools.Strings.Helper.SmartSubString(messyRet, 1, 32).Trim();
-      hierarchyPart = ZalviRo.ggotools.Strings.Helper.SmartSubString(messyRet, 33, 33).Trim();
-      hierarchyPart = ZalviRo.ggotools.Strings.Helper.SmartSubString(hierarchyPart, 0, hierarchyPart.Length - 1);
+      var messyRet = ZalviRo.dordelix.Strings.Helper.SmartSubString(parentUniqueName, nDot + 1, 255).Trim();
+      var ret = ZalviRo.dordelix.Strings.Helper.SmartSubString(messyRet, 1, 32).Trim();
+      hierarchyPart = ZalviRo.dordelix.Strings.Helper.SmartSubString(messyRet, 33, 33).Trim();
+      hierarchyPart = ZalviRo.dordelix.Strings.Helper.SmartSubString(hierarchyPart, 0, hierarchyPart.Length - 1);
       return ret;
     }
 

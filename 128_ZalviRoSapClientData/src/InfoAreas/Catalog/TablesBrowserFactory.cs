@@ -10,7 +10,7 @@ using Collections = ZalviRo.Data.Catalog.Generic;
 using ZalviRo.Data.Catalog.Generic;
 using ZalviRo.Data.Catalog.Generic.ArtificialLevel;
 
-using ggoZalviRoStrings = ZalviRo.ggotools.Strings;
+using ggoZalviRoStrings = ZalviRo.dordelix.Strings;
 
 using ZalviRo.Sap.Client.Data.Catalog.Caching;
 

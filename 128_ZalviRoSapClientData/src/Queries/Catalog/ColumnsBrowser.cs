@@ -1,7 +1,7 @@
 using System;
 
-using ZalviRo.ggotools.Strings;
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Strings;
+using ZalviRo.dordelix.Collections;
 
 using System.Data;
 using ERPConnect;
@@ -12,9 +12,8 @@ using ZalviRo.Data.Ddi;
 using ZalviRo.Data.Catalog.Generic;
 using ZalviRo.Data.Ddi.Common;
 
-using ZalviRo.D7Sql.Arguments.Execute.Parameters;
+using ZalviRo.D7Sql.Arguments.Parameters;
 using ZalviRo.D7Sql.Arguments.Values;
-using ZalviRo.D7Sql.Arguments.Values.Factory;
 
 using ZalviRo.Sap.ERPconnect.Tables;
 using ZalviRo.Sap.ERPconnect.Enumerators.RFCStructureCollection;
@@ -75,7 +74,7 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 						int columnLength;
 						int columnPrecision;
 						System.Data.SqlDbType t = Helper.ABAPType2SqlDbType(f.ABAPType, f.Length, f.Decimals, out columnLength, out columnPrecision);
-						var column = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.SapResultField, t, columnLength, columnPrecision, ZalviRo.Data.Helper.AddDelimiter(f.Name, '"'), f.Description);
+						var column = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Field, t, columnLength, columnPrecision, ZalviRo.Data.Helper.AddDelimiter(f.Name, '"'), f.Description);
 						ret.Add(column);
 						}
 					// Until the query has run, the field descriptions may still be incomplete, so
@@ -107,7 +106,7 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 						int columnLength;
 						int columnPrecision;
 						System.Data.SqlDbType t = Helper.ABAPType2SqlDbType(selParam.ABAPType, selParam.Length, 0, out columnLength, out columnPrecision);
-						var column = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.ConditionValue, t, columnLength, columnPrecision, ZalviRo.Data.Helper.AddDelimiter(selParam.Name, '"'), desc);
+						var column = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Parameter, t, columnLength, columnPrecision, ZalviRo.Data.Helper.AddDelimiter(selParam.Name, '"'), desc);
 						// Keeps the ERP range and type details so a later step can turn this
 						// column's values into range filters.
 						column.Extra["ElementInfo"] = elementInformation;
@@ -116,9 +115,9 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 
 					// MaxRows and Variant are extra columns, not selection parameters, and come
 					// after all real parameters.
-					var columnMaxRows = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.SapResultField, System.Data.SqlDbType.Int, 4, 0, ZalviRo.Data.Helper.AddDelimiter("MaxRows", '"'), "Maximum number of rows to retrieve for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
+					var columnMaxRows = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Field, System.Data.SqlDbType.Int, 4, 0, ZalviRo.Data.Helper.AddDelimiter("MaxRows", '"'), "Maximum number of rows to retrieve for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
 					ret.Add(columnMaxRows);
-					var columnVariants = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.SapResultField, System.Data.SqlDbType.VarChar, 255, 0, ZalviRo.Data.Helper.AddDelimiter("Variant", '"'), "Predefined Selection Values for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
+					var columnVariants = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Field, System.Data.SqlDbType.VarChar, 255, 0, ZalviRo.Data.Helper.AddDelimiter("Variant", '"'), "Predefined Selection Values for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
 					ret.Add(columnVariants);
 					}
 					break;
@@ -128,9 +127,9 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 					if (c != null)
 						return c;
 
-					var columnValue = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.SapResultField, System.Data.SqlDbType.VarChar, 255, 0, ZalviRo.Data.Helper.AddDelimiter("Value", '"'), "Variant value for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
+					var columnValue = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Field, System.Data.SqlDbType.VarChar, 255, 0, ZalviRo.Data.Helper.AddDelimiter("Value", '"'), "Variant value for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
 					ret.Add(columnValue);
-					columnValue = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.SapResultField, System.Data.SqlDbType.VarChar, 255, 0, ZalviRo.Data.Helper.AddDelimiter("Meaning", '"'), "Meaning of variant value for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
+					columnValue = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Field, System.Data.SqlDbType.VarChar, 255, 0, ZalviRo.Data.Helper.AddDelimiter("Meaning", '"'), "Meaning of variant value for [" + pathRemovedQuotes[0] + "/" + pathRemovedQuotes[1] + "]");
 					ret.Add(columnValue);
 					}
 					break;

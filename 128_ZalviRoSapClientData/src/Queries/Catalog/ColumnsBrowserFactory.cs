@@ -8,7 +8,7 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 	/// Creates a column browser for each request with the connection provider and options given
 	/// here.
 	/// </summary>
-	public class ColumnsBrowserFactory<TIOneColumnDefinition> : ISubLevelColumnsBrowserFactory<LevelDefinition>
+	public class ColumnsBrowserFactory<TIOneColumnDefinition> : ISubLevelColumnsBrowserFactory, ISubLevelColumnsBrowserFactory<LevelDefinition>
 		where TIOneColumnDefinition : IOneColumnDefinitionImplBase, new()
 		{   
 		IR3connectionProvider cnxProvider;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-using ZalviRo.ggotools.Strings;
-using ZalviRo.ggotools.Collections;
+using ZalviRo.dordelix.Strings;
+using ZalviRo.dordelix.Collections;
 using ZalviRo.Data.Ddi.Common;
 
 using ERPConnect;
@@ -12,9 +12,8 @@ using ERPConnect.Queries;
 using ZalviRo.Data;
 using ZalviRo.Data.Catalog.Generic;
 
-using ZalviRo.D7Sql.Arguments.Execute.Parameters;
+using ZalviRo.D7Sql.Arguments.Parameters;
 using ZalviRo.D7Sql.Arguments.Values;
-using ZalviRo.D7Sql.Arguments.Values.Factory;
 
 using ZalviRo.Sap.ERPconnect.Tables;
 using ZalviRo.Sap.ERPconnect.Enumerators.RFCStructureCollection;
@@ -174,10 +173,10 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 
 						// The persistent list keeps every group, while ret keeps only those that
 						// match the mask.
-						persistentList.Add(new ZalviRo.Sap.Client.Data.Catalog.Caching.Serialization.TableDefinition() { Path = UserGroup, Comment = description, Type=TableTypeEnum.Group });
+						persistentList.Add(new ZalviRo.Sap.Client.Data.Catalog.Caching.Serialization.TableDefinition() { Path = UserGroup, Comment = description, Type=TableTypeEnum.Level });
 
 						if (UserGroup.Like(lastSegmentMask))
-							ret.Add(ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.Group, UserGroup, description));
+							ret.Add(ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.Level, UserGroup, description));
 						}
 					if (options.HasFlag(Sap.Client.Data.Catalog.OptionsEnum.CacheQueryGroupsList) && options.HasFlag(Sap.Client.Data.Catalog.OptionsEnum.PersistentCacheQueryGroupsList))
 						{
@@ -253,7 +252,7 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 
 		IOneTableDefinition createNewOneTableDefinition(string path, string comment)
 			{
-			return ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.Unknown, path, comment);
+			return ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(TableTypeEnum.Zero, path, comment);
 			}
 
 		void addParameters(ITablesListImpl lst, string basePath)

@@ -3,7 +3,7 @@ using ZalviRo.Data.Catalog.Generic;
 
 namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 	{
-	public class TablesBrowserFactory<TIOneTableDefinition> : ISubLevelTablesBrowserFactory<LevelDefinition>
+	public class TablesBrowserFactory<TIOneTableDefinition> : ISubLevelTablesBrowserFactory, ISubLevelTablesBrowserFactory<LevelDefinition>
 		where TIOneTableDefinition : IOneTableDefinitionImplBase, new()
 		{   
 		IR3connectionProvider cnxProvider;

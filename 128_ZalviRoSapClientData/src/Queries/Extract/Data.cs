@@ -7,18 +7,21 @@ namespace ZalviRo.Sap.Client.Data.Queries.Extract
   using ZalviRo.Data.Reader.Reusable;
   using ZalviRo.D7Sql.Arguments;
   using ZalviRo.D7Sql.Arguments.Execute;
-  using ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias;
+  using static ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias;
+  using Helper = ZalviRo.Sap.Client.Data.Helper;
+  using DataTableDataReader = ZalviRo.D7Sql.Arguments.Execute.DataTableDataReader;
   using ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.Execute.Extract;
   using ZalviRo.D7Sql.Arguments.Execute.Export;
   using ZalviRo.D7Sql.Arguments.Values;
-  using ZalviRo.ggotools.Collections;
-  using ZalviRo.ggotools.Globalization;
+  using ZalviRo.dordelix.Collections;
+  using ZalviRo.dordelix.Globalization;
 
   using ZalviRo.Data.Catalog.Generic.ArtificialLevel;
   using ERPConnect;
   using ERPConnect.Queries;
 
   using ZalviRo.Sap.Client.Data.Queries;
+  using Query = ZalviRo.Sap.Client.Data.Queries.Query;
   using ZalviRo.Sap.ERPconnect;
 
   internal class Data : DataBase, IExtractData
@@ -285,7 +288,7 @@ namespace ZalviRo.Sap.Client.Data.Queries.Extract
               case ArgumentTypeEnum.Single: manageSingle(value, selectionParameter); break;
               case ArgumentTypeEnum.SinglesList: manageSinglesList(value, selectionParameter); break;
               case ArgumentTypeEnum.Range: manageRange(value, selectionParameter); break;
-              case ArgumentTypeEnum.RangeList: manageRangeList(value, selectionParameter); break;
+              case ArgumentTypeEnum.RangesList: manageRangeList(value, selectionParameter); break;
               case ArgumentTypeEnum.Complex: manageComplex(value, selectionParameter); break;
               default:
                 ZalviRoSapClientDataException.ThrowUnsupportedArgumentType(value.ArgumentType);

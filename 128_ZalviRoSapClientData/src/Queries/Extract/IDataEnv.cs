@@ -1,6 +1,4 @@
 using System;
-using ZalviRo.Proxy.Client.Web.Services.Common;
-using ZalviRo.Proxy.Client.Web.Services.Common.Converters;
 
 using ZalviRo.Sap.Client.Data.Extract;
 using ZalviRo.Sap.Client.Data.Cubes;

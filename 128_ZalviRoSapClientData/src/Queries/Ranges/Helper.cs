@@ -2,7 +2,6 @@ using System;
 
 using ZalviRo.D7Sql.Arguments.Execute;
 using ZalviRo.D7Sql.Arguments.Values;
-using ZalviRo.D7Sql.Arguments.Values.Range;
 
 using ERPConnect.Queries;
 

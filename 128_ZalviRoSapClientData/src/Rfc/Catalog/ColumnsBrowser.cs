@@ -1,8 +1,9 @@
 using ZalviRo.Data.Catalog.Generic;
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.ggotools.Globalization;
+using ZalviRo.dordelix.Globalization;
 using ZalviRo.Microsoft.Practices.EnterpriseLibrary.Caching.Helpers;
 using ZalviRo.Sap.Client.Data.Catalog.Caching;
+using OptionsEnum = ZalviRo.Sap.Client.Data.Catalog.OptionsEnum;
 using ZalviRo.Sap.ERPconnect;
 using DDIXLib;
 using ERPConnect;
@@ -11,6 +12,7 @@ using System;
 using System.Data;
 using System.Linq;
 using ZalviRo.Sap.Client.Data.D7Sql;
+using IArgumentsHelperImpl = ZalviRo.Sap.Client.Data.D7Sql.IArgumentsHelperImpl;
 using ZalviRo.Sap.Client.Data.Catalog;
 using ZalviRo.Data.Catalog.Generic.ArtificialLevel;
 using ZalviRo.Data;
@@ -316,7 +318,7 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Catalog
                             // It is an Int of length 4 with 0 decimals, named "<id>" in quotes so
                             // it is read as a single delimited identifier.
                             var colRowIndex = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>(
-                                                table, ColumnTypeEnum.Primitive, SqlDbType.Int, 4, 0, ZalviRo.Data.Helper.AddDelimiter("<id>", '"'), "Row index");
+                                                table, ColumnTypeEnum.Field, SqlDbType.Int, 4, 0, ZalviRo.Data.Helper.AddDelimiter("<id>", '"'), "Row index");
                             columns.Add(colRowIndex);
                         }
 
@@ -331,7 +333,7 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Catalog
                                 // the lookups but quoted names are expected in the catalog.
                                 var col = ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneColumnDefinition<TIOneColumnDefinition>
                                     (
-                                    table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Primitive,
+                                    table, ZalviRo.Data.Catalog.Generic.ColumnTypeEnum.Field,
                                          (SqlDbType)(dr["sqldbtype"]),
                                          int.Parse(dr[ZalviRo.Data.Ddi.Common.Helper.DDI_COLUMN_DT_len].ToString()), int.Parse(dr[ZalviRo.Data.Ddi.Common.Helper.DDI_COLUMN_DT_dec].ToString()),
                                          ZalviRo.Data.Helper.AddDelimiter(dr[ZalviRo.Data.Ddi.Common.Helper.DDI_COLUMN_DT_name].ToString(), '"'),
@@ -355,7 +357,7 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Catalog
     /// <summary>
     /// Hands out a new ColumnsBrowser on each request, passing on the same provider and options.
     /// </summary>
-    public class ColumnsBrowserFactory<TIOneColumnDefinition> : ISubLevelColumnsBrowserFactory<LevelDefinition>
+    public class ColumnsBrowserFactory<TIOneColumnDefinition> : ISubLevelColumnsBrowserFactory, ISubLevelColumnsBrowserFactory<LevelDefinition>
         where TIOneColumnDefinition :
         IOneColumnDefinitionImplBase, new()
     {

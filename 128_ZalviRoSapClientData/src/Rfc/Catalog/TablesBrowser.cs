@@ -5,10 +5,12 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Catalog
     using ZalviRo.Data;
     using ZalviRo.Sap.Client.Data.Catalog;
     using ZalviRo.Sap.Client.Data.Catalog.Caching;
+    using OptionsEnum = ZalviRo.Sap.Client.Data.Catalog.OptionsEnum;
     using ZalviRo.dordelix.Strings;
     using System.Collections.Generic;
     using System.Data;
     using ZalviRo.Sap.Client.Data.D7Sql;
+    using IArgumentsHelperImpl = ZalviRo.Sap.Client.Data.D7Sql.IArgumentsHelperImpl;
     using System.Linq;
     using TableTypeEnum = ZalviRo.Sap.Client.Data.Catalog.TableTypeEnum;
 
@@ -204,7 +206,7 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Catalog
         void addParameters(ITablesListImpl lst, string basePath)
         {
             var path = ZalviRo.Data.Helper.BuildPath(basePath, "parameters".AddDelimiter('"'), '.');
-            lst.Add(ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(ZalviRo.Data.Catalog.Generic.TableTypeEnum.ObjectPrameters, path, "Parameters for Rfc" + basePath));
+            lst.Add(ZalviRo.Data.Catalog.Generic.Helper.CreateNewOneTableDefinition<TIOneTableDefinition>(ZalviRo.Data.Catalog.Generic.TableTypeEnum.Parameters, path, "Parameters for Rfc" + basePath));
         }
     }
 }

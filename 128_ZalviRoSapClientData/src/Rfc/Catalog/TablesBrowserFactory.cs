@@ -9,7 +9,7 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Catalog
     /// Creates a new TablesBrowser for each request, which fetches the interface functions again
     /// each time.
     /// </summary>
-    public class TablesBrowserFactory<TIOneTableDefinition> : ISubLevelTablesBrowserFactory<LevelDefinition> where TIOneTableDefinition : IOneTableDefinitionImplBase, new()
+    public class TablesBrowserFactory<TIOneTableDefinition> : ISubLevelTablesBrowserFactory, ISubLevelTablesBrowserFactory<LevelDefinition> where TIOneTableDefinition : IOneTableDefinitionImplBase, new()
     {
         IR3connectionProvider cnxProvider;
         IList<string> rfcList;

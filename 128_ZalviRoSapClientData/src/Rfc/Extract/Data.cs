@@ -6,7 +6,9 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Extract
     using ZalviRo.Data.Reader.Reusable;
     using System.Data;
     using System.Collections.Generic;
-    using ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias;
+    using static ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias;
+    using Helper = ZalviRo.Sap.Client.Data.Helper;
+    using DataTableDataReader = ZalviRo.D7Sql.Arguments.Execute.DataTableDataReader;
     using ZalviRo.Sap.ERPconnect;
     using ZalviRo.dordelix.Misc;
     using ZalviRo.dordelix.Globalization;
@@ -188,7 +190,7 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Extract
                     var parameter = rfcFunc.Exports[leftString];
                     // The result is never used, but the call still runs, and any exception it
                     // throws stops the loop.
-                    var singleValue = (SingleValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(rightTermValue, ArgumentTypeEnum.SingleValue, true);
+                    var singleValue = (SingleValue)ZalviRo.D7Sql.Arguments.Values.Helper.TransformArgument(rightTermValue, ArgumentTypeEnum.Single, true);
                     var dstRFCType = parameter.Type;
                     
                     switch (dstRFCType)

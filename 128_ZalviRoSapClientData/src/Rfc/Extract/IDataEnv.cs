@@ -1,5 +1,3 @@
-using ZalviRo.Proxy.Client.Web.Services.Common;
-using ZalviRo.Proxy.Client.Web.Services.Common.Converters;
 
 using ZalviRo.Sap.Client.Data.Extract;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Xml.Serialization;
 using ZalviRo.Configuration.Common;
 using ZalviRo.Data.Catalog.Generic;
-using ZalviRo.ggotools.IO;
+using ZalviRo.dordelix.IO;
 
 namespace ZalviRo.Sap.Client.Data.Catalog.Caching.Serialization
 {
@@ -41,7 +41,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog.Caching.Serialization
             var sfolders = ((ISettingsFolders)(new SettingsFolders()));
             var programData = sfolders.GetRENRINOProgramDataFolder();
             // Trim throws when configurationName is null.
-            var ret = Path.Combine(programData, "SAP", _configurationName.Trim(), @"Caching\Catalog", ValidFileNameHelper.Encode(_whichCache.ToString()));
+            var ret = Path.Combine(programData, "SAP", _configurationName.Trim(), @"Caching\Catalog", ZalviRo.Core.IO.ValidNTFSFileNameHelper.Encode(_whichCache.ToString()));
             if (null != _extraSubdirectory)
                 ret = Path.Combine(ret, _extraSubdirectory);
             // Creates the folder only when asked, so reading does not create folders.
@@ -53,7 +53,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog.Caching.Serialization
         /// <summary>
         /// Build a cache file name identified by the path. 
         /// </summary>
-        /// <param name="path">Cache identifier. The path is used as is, only trimed and encoded (<see cref="ZalviRo.ggotools.IO.ValidFileNameHelper"/>). If path is '" or empty str then default cache file is used. If path is directory then the default file is used in this directory. Existing (at time of writing) map directly indentifier => cache file (no history, no modification or access time etc...)</param>
+        /// <param name="path">Cache identifier. The path is used as is, only trimed and encoded (<see cref="ZalviRo.dordelix.IO.ValidFileNameHelper"/>). If path is '" or empty str then default cache file is used. If path is directory then the default file is used in this directory. Existing (at time of writing) map directly indentifier => cache file (no history, no modification or access time etc...)</param>
         /// <param name="createFolder"> if true then create folder</param>
         /// <returns></returns>
         public String BuildCacheFilePath(String path , Boolean createFolder = false)
@@ -64,7 +64,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog.Caching.Serialization
                 path = "*";
             else
                 path = path.Trim();
-            var file = Path.Combine(GetCacheFilesPath(createFolder), ValidFileNameHelper.Encode(path.Trim()) + ".xml");
+            var file = Path.Combine(GetCacheFilesPath(createFolder), ZalviRo.Core.IO.ValidNTFSFileNameHelper.Encode(path.Trim()) + ".xml");
             return file;
         }
 

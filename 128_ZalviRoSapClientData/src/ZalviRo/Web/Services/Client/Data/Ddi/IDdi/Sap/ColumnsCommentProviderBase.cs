@@ -88,10 +88,10 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
             var wtablePath = ZalviRo.Data.Helper.RemoveDelimitersFromPath(tablePath, '.', '\"');
             var cacheHelper = getCache();
             String tablePath2;
-            // The level decides the path: None gives no comments, Parameters takes comments from
+            // The level decides the path: Zero gives no comments, Parameters takes comments from
             // the table comment provider, otherwise they are looked up per column.
             CommentProviderHelperLevelEnum level = iCommentsProvidersHelper.GetTableLevel(tablePath, out tablePath2, out table);
-            if (CommentProviderHelperLevelEnum.None == level)
+            if (CommentProviderHelperLevelEnum.Zero == level)
             {   // nothing more ... no comment: no parameter no field
                 return;
             }
@@ -184,7 +184,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
                                     {   // if parameter find in parameter interface
                                         // EXID "u" marks a parameter typed by a dictionary table,
                                         // so the comment comes from that table's fields.
-                                        if ("u" == (ZalviRo.ggotools.Misc.Converter.EmptyStringIfNull(field.EXID) + String.Empty) && null != field.TABNAME)
+                                        if ("u" == (ZalviRo.dordelix.Misc.Converter.EmptyStringIfNull(field.EXID) + String.Empty) && null != field.TABNAME)
                                         {   // if u : table type => type of sap table
                                             var fieldsCache = getTableFieldsCache();
                                             var arrayIRpy_Fiel = fieldsCache[wtablePath] as IRpy_Fiel[];

@@ -1,6 +1,6 @@
 using System;
 using System.Linq;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Sap.Client.Data;
 using Microsoft.Practices.EnterpriseLibrary.Caching;
 using ZalviRo.Microsoft.Practices.EnterpriseLibrary.Caching.Helpers;
