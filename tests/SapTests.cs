@@ -102,5 +102,33 @@ namespace Backend.Tests
             string idoc = XElement.Parse(lines[1]).Elements("a").Single(a => (string)a.Attribute("n") == "data").Attribute("v1").Value;
             Assert.Equal("4711", XElement.Parse(idoc).Descendants("BELNR").Single().Value);
         }
+
+        [Fact]
+        public void SapDriverLogsOnAndListsItsLevels()
+        {
+            // the driver's obfuscation check is turned off by its own setting, read from the working folder
+            File.WriteAllText("selnenor.ini", "[General]\r\ndisableCheckCurrentAssemblyIsSmartAssemblied=1\r\n");
+            string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), "ddisap.ini");
+            Directory.CreateDirectory(Path.GetDirectoryName(ini));
+            File.WriteAllText(ini, "[SAPTEST43]\r\nHost=127.0.0.1\r\nSystemNumber=43\r\nMandt=800\r\nrfc=Z_COMPANY_LIST\r\nShowCubes=0\r\n");
+            using (startSystem(43))
+            {
+                DDIXLib.IDdi ddi = new ZalviRo.Sap.Client.Data.Ddi.IDdi.DdiX();
+                ddi.SetQuietMode(true);
+                ddi.Connect("SAPTEST43", "DEMO", "demo");
+                try
+                {
+                    // logged on to the system, the driver shows its levels (the cube level is off)
+                    Assert.Equal(2, ddi.FirstTable(string.Empty));
+                    Assert.Equal("\"Queries\"", ddi.GetData(1));
+                    Assert.True(ddi.NextData());
+                    Assert.Equal("\"RFC\"", ddi.GetData(1));
+                }
+                finally
+                {
+                    ((DDIXLib.IDdiEx)ddi).Disconnect();
+                }
+            }
+        }
     }
 }

@@ -376,6 +376,12 @@ namespace ZalviRo.Data.Ddi.Common
             /// Driver flags below the join-style range: the host filters table/column listings with
             /// wildcards itself unless the driver sets the first two; rTrim asks it to trim trailing blanks.
             /// </summary>
+            /// <summary>
+            /// The host may cast numbers in the SQL it sends; in the date mode it writes dates as plain
+            /// numbers (no format) compared with LIKE.
+            /// </summary>
+            SET_OP_NUM_CAST = 0x00000010,
+            SET_OP_NUM_CAST_MODE_DATE_NO_FORMAT_LIKE = 0x00000008,
             wildcard_filter_get_catalog = 0x00000004,
             wildcard_filter_get_column = 0x00000002,
             rTrim = 0x00000001,

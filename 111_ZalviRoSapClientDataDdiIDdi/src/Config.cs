@@ -220,7 +220,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 
             if (UseSapGuiConfig)
             {
-                IOneEntry oneEntry = Helper.LoadOneEntry(SapGuiConfig, SapGuiConfig, SapLogonIniPath);
+                IOneEntry oneEntry = ZalviRo.Sap.Client.Config.SapLogon.Helper.LoadOneEntry(SapGuiConfig, SapGuiConfig, SapLogonIniPath);
 
                 // The router string is put in front of the host, so a saved logon entry reached
                 // through a router keeps its route.
@@ -257,6 +257,21 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
             }
 
             return r3Connection;
+        }
+
+        /// <summary>
+        /// True when the configuration saved under configurationName still holds what this one was
+        /// read with (the driver reconnects otherwise).
+        /// </summary>
+        public bool MatchesSavedConfig(string configurationName)
+        {
+            return configurationName == ConfigurationName && new Config(configurationName).savedValues() == savedValues();
+        }
+
+        string savedValues()
+        {
+            return string.Join("|", UseSapGuiConfig, SapGuiConfig, SapLogonIniPath, Host, SystemNumber, MessageServer, LogonGroup, Sid, Mandt,
+                Language, UseLoadBalancing, ShowCubes, GlobalArea, ShowMdx, ShowMdxVirtualTable, LogDir, Options, string.Join(",", RFCList));
         }
 
         protected override string getIniFileName()

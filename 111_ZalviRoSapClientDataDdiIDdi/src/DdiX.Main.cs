@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Windows.Forms;
 
 using ZalviRo.D7Sql;
-using ZalviRo.ggotools.Environment;
+using ZalviRo.dordelix.Environment;
 
 namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 {
@@ -181,8 +181,8 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 					oneRow["ColumnSize"] = matchingReadTableField.Length;
 					oneRow["NumericScale"] = matchingReadTableField.Decimals;
 
-					var sqlTypeHlp = ZalviRo.ggotools.Misc.Converter.SystemTypeToSqlType(dataType);
-					var dbHlp = ZalviRo.ggotools.Misc.Converter.SqlTypeToSqlDbType(sqlTypeHlp, true);
+					var sqlTypeHlp = ZalviRo.dordelix.Misc.Converter.SystemTypeToSqlType(dataType);
+					var dbHlp = ZalviRo.dordelix.Misc.Converter.SqlTypeToSqlDbType(sqlTypeHlp, true);
 					oneRow[System.Data.Common.SchemaTableColumn.ProviderType] = dbHlp;
 				}
 				else
@@ -294,18 +294,18 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 		#endregion
 
 		#region SQL translation functions
-		private static ggotools.Environment.AddPathIfNotPresent addVisionPathIfNotPresent = new ggotools.Environment.AddPathIfNotPresent(
-				ggotools.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH")
+		private static dordelix.Environment.AddPathIfNotPresent addVisionPathIfNotPresent = new dordelix.Environment.AddPathIfNotPresent(
+				dordelix.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH")
 		);
-		private static ggotools.Environment.AddPathIfNotPresent addVisionPathIfNotPresent2 = new ggotools.Environment.AddPathIfNotPresent(
+		private static dordelix.Environment.AddPathIfNotPresent addVisionPathIfNotPresent2 = new dordelix.Environment.AddPathIfNotPresent(
 				System.IO.Path.GetDirectoryName(
 						Assembly.GetAssembly(typeof(DdiX)).Location
 				),
 				true
 		);
 
-		private static ggotools.AssemblyResolver.SimpleCurrentDomainAssemblyResolver assemblyResolver =
-					new ggotools.AssemblyResolver.SimpleCurrentDomainAssemblyResolver(
+		private static dordelix.AssemblyResolver.SimpleCurrentDomainAssemblyResolver assemblyResolver =
+					new dordelix.AssemblyResolver.SimpleCurrentDomainAssemblyResolver(
 							System.IO.Path.GetDirectoryName(
 									Assembly.GetAssembly(typeof(DdiX)).Location
 							),

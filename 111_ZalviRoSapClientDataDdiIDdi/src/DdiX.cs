@@ -2,11 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
-using ZalviRo.ggotools.Diagnostics;
-using ZalviRo.ggotools.Strings;
+using ZalviRo.dordelix.Diagnostics;
+using ZalviRo.dordelix.Strings;
 using ZalviRo.Core.Exceptions;
 
-using ZalviRo.ggotools.AssemblyResolver;
+using ZalviRo.dordelix.AssemblyResolver;
 using ZalviRo.Data.Ddi.IDdi;
 using ZalviRo.d7fc32.Wrapper;
 
@@ -23,7 +23,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 
 		private string g_LogFile;
 
-		private ggotools.Diagnostics.FileLogger fileLogger;
+		private dordelix.Diagnostics.FileLogger fileLogger;
 
 		private Members m;
 
@@ -39,7 +39,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 			// instance can find this one through setInfo(45).
 			m = new Members(this);
 			m.myID = addThisInMap();
-			fileLogger = new ggotools.Diagnostics.FileLogger(g_LogFile);
+			fileLogger = new dordelix.Diagnostics.FileLogger(g_LogFile);
 		}
 
 		public DdiX(Config config)
@@ -115,7 +115,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 			}
 			catch (ZalviRo.Data.ZalviRoDataException e)
 			{
-				if (ZalviRo.Data.ZalviRoDataExceptionEnum.TableNotFound == e.Type)
+				if (ZalviRo.Data.ZalviRoDataExceptionEnum.CatalogGenericLevelNotFound == e.Type)
 				{
 					// An unknown table gives an empty column list instead of an error; every other
 					// data exception is rethrown.
@@ -307,7 +307,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 			// is created.
 			registerComponentsIfRequired();
 
-			using (new ZalviRo.ggotools.Globalization.SetResetCultureInfo())
+			using (new ZalviRo.dordelix.Globalization.SetResetCultureInfo())
 			{
 				m.configurationName = ConfigurationName;
 				// User and password are stored normalised, because reconnectIfNeeded reuses them
@@ -343,9 +343,9 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 				// configuration.
 				traceHelper.OnWriteLine += fileLogger.WriteLine;
 				traceHelper.SetMainLevelEnumType(typeof(Trace.TraceMainLevelEnum));
-				traceHelper.SetSubLevelEnumType(Trace.TraceMainLevelEnum.TRACE_CUBE, typeof(Trace.TraceCubeSubLevelEnum));
+				traceHelper.SetSubLevelEnumType(Trace.TraceMainLevelEnum.Cubes, typeof(Trace.TraceCubeSubLevelEnum));
 				traceHelper.EnableLevels(m.config.ZalviRoSapClientDataTraceMainLevel);
-				traceHelper.EnableSubLevels(Trace.TraceMainLevelEnum.TRACE_CUBE, m.config.ZalviRoSapClientDataTraceCubeLevel);
+				traceHelper.EnableSubLevels(Trace.TraceMainLevelEnum.Cubes, m.config.ZalviRoSapClientDataTraceCubeLevel);
 
 				m.CreateNewCatalogBrowsers();
 
@@ -373,11 +373,11 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 			// already exists.
 			if (
 				options.HasFlag(
-					Catalog.OptionsEnum.CACHING_INDIVIDUAL_TABLES_QUERIES
+					Catalog.OptionsEnum.CacheQueryGroupsList
 				)
 				&&
 				options.HasFlag(
-					Catalog.OptionsEnum.PERSISTENT_CACHING_INDIVIDUAL_TABLES
+					Catalog.OptionsEnum.PersistentCacheQueryGroupsList
 				)
 			)
 			{
@@ -388,7 +388,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 					// SAP user has a file of their own.
 					pch = new Catalog.Caching.Serialization.PersistentCacheHelper(
 						m.configurationName,
-						Catalog.OptionsEnum.CACHING_INDIVIDUAL_TABLES_QUERIES,
+						Catalog.OptionsEnum.CacheQueryGroupsList,
 						"$Global$"
 					);
 				}
@@ -396,7 +396,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 				{
 					pch = new Catalog.Caching.Serialization.PersistentCacheHelper(
 						m.configurationName,
-						Catalog.OptionsEnum.CACHING_INDIVIDUAL_TABLES_QUERIES,
+						Catalog.OptionsEnum.CacheQueryGroupsList,
 						m.user
 					);
 				}
@@ -414,14 +414,14 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 					);
 					// The same list is stored under both "*" and the empty key, which
 					// ClearQueryGroupListCache also clears together.
-					cqlh1.SetData(tList, Catalog.OptionsEnum.CACHING_INDIVIDUAL_TABLES_QUERIES);
+					cqlh1.SetData(tList, Catalog.OptionsEnum.CacheQueryGroupsList);
 
 					var cqlh2 = new Catalog.Caching.Helper<ZalviRo.Data.Catalog.Generic.ITablesList>(
 						r3c.CatalogCache,
 						options,
 						string.Empty
 					);
-					cqlh2.SetData(tList, Catalog.OptionsEnum.CACHING_INDIVIDUAL_TABLES_QUERIES);
+					cqlh2.SetData(tList, Catalog.OptionsEnum.CacheQueryGroupsList);
 				}
 			}
 		}
@@ -436,14 +436,14 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 				options,
 				"*"
 			);
-			cqlh1.SetData(null, Catalog.OptionsEnum.CACHING_INDIVIDUAL_TABLES_QUERIES);
+			cqlh1.SetData(null, Catalog.OptionsEnum.CacheQueryGroupsList);
 
 			var cqlh2 = new Catalog.Caching.Helper<ZalviRo.Data.Catalog.Generic.ITablesList>(
 				r3c.CatalogCache,
 				options,
 				string.Empty
 			);
-			cqlh2.SetData(null, Catalog.OptionsEnum.CACHING_INDIVIDUAL_TABLES_QUERIES);
+			cqlh2.SetData(null, Catalog.OptionsEnum.CacheQueryGroupsList);
 		}
 
 		protected override void disconnect()
@@ -514,7 +514,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 				ZalviRo.D7Sql.Arguments.Execute.IMapLevelInSqlToTablesFieldsAndCriterias mapLevelInSqlToTablesFieldsAndCriterias;
 				try
 				{
-					Diagnostics.MDXEvent += new MDXEventDelegate(mdxEvent);
+					Diagnostics.MDXEvent += new Diagnostics.MDXEventDelegate(mdxEvent);
 					steps += Environment.NewLine + "execute()";
 					mapLevelInSqlToTablesFieldsAndCriterias = execute(mapLevel2FieldsAndCriterias, out mapLevelTree2PathMaps, out m.tempTablesHolderList);
 				}
@@ -538,7 +538,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 					m.firstDataStep = FirstDataSteps.Zero;
 					// A new delegate still removes the handler, because delegates compare equal on
 					// target and method.
-					Diagnostics.MDXEvent -= new MDXEventDelegate(mdxEvent);
+					Diagnostics.MDXEvent -= new Diagnostics.MDXEventDelegate(mdxEvent);
 				}
 
 				var colReplacer = new ZalviRo.D7Sql.Arguments.Execute.Columns.Replacer(mapLevelInSqlToTablesFieldsAndCriterias);
@@ -649,7 +649,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 
 			var initial = new ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm()
 			{
-				ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SNULL
+				ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE
 			};
 			oneForm = initial;
 			// Each form adds one level to the one before: level 1 is CHAR NULL, and level 2 is
@@ -662,10 +662,10 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 				item.RemoveAt(item.Count - 1);
 				if (i != 0)
 				{
-					item.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SOPER);
+					item.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_POINT);
 				}
-				item.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SCHAR);
-				item.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SNULL);
+				item.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_ID);
+				item.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);
 
 				cnxInfos.ParserRules.Forms.Add(item);
 
@@ -889,12 +889,12 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 			{
 				if (config.ShowCubes)
 				{
-					options |= Client.Data.Catalog.OptionsEnum.Cubes;
+					options |= Client.Data.Catalog.OptionsEnum.ShowCubes;
 				}
 
 				if (config.ShowMdxVirtualTable)
 				{
-					options |= Client.Data.Catalog.OptionsEnum.DfltShowMdxVirtualTable;
+					options |= Client.Data.Catalog.OptionsEnum.ShowMdxVirtualTable;
 				}
 
 				if (config.GlobalArea)

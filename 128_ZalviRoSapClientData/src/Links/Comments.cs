@@ -4,6 +4,7 @@ using ZalviRo.Sap.Client.Data.Rfc;
 using ZalviRo.Sap.Client.Data.Rfc.Catalog;
 using ZalviRo.dordelix.Misc;
 using ZalviRo.Data.Ddi;
+using Ini = ZalviRo.Data.Ddi.Ini;
 using ERPConnect;
 using System.Diagnostics.CodeAnalysis;
 using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap;

@@ -1,0 +1,14 @@
+// Stand-in for the product's certificate (licence) library d7fc32, which the data drivers ask
+// which data sources the installed certificate allows. No certificate can be had here and a
+// licence check stays in force: the stand-in allows no data source.
+namespace ZalviRo.d7fc32.Wrapper
+{
+    public class D7Certificates
+    {
+        /// <summary>Whether the certificate allows the SAP data source: never, here.</summary>
+        public bool IsSAP()
+        {
+            return false;
+        }
+    }
+}
