@@ -42,7 +42,7 @@ namespace Backend.Tests
                 for (int i = 0; i < 2; i++) // the second definition comes from the registry cache
                 {
                     RFCFunction f = RFCPersist.GetRFCFunction(cnx, "Z_COMPANY_LIST", true, "tests");
-                    f.Imports["LAND1"].ParamValue = "GB";
+                    f.Exports["LAND1"].ParamValue = "GB";
                     f.Execute();
                     RFCTable companies = f.Tables["COMPANIES"];
                     Assert.Equal(1, companies.RowCount);
@@ -104,13 +104,13 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void SapDriverLogsOnAndListsItsLevels()
+        public void SapDriverListsTheSystemsLevelsAndTables()
         {
             // the driver's obfuscation check is turned off by its own setting, read from the working folder
             File.WriteAllText("selnenor.ini", "[General]\r\ndisableCheckCurrentAssemblyIsSmartAssemblied=1\r\n");
-            string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), "ddisap.ini");
-            Directory.CreateDirectory(Path.GetDirectoryName(ini));
-            File.WriteAllText(ini, "[SAPTEST43]\r\nHost=127.0.0.1\r\nSystemNumber=43\r\nMandt=800\r\nrfc=Z_COMPANY_LIST\r\nShowCubes=0\r\n");
+            var config = new ZalviRo.Sap.Client.Data.Ddi.IDdi.Config { Host = "127.0.0.1", SystemNumber = 43, Mandt = "800", ShowCubes = false };
+            config.RFCList.Add("Z_COMPANY_LIST");
+            config.WriteConfig("SAPTEST43");
             using (startSystem(43))
             {
                 DDIXLib.IDdi ddi = new ZalviRo.Sap.Client.Data.Ddi.IDdi.DdiX();
@@ -123,6 +123,14 @@ namespace Backend.Tests
                     Assert.Equal("\"Queries\"", ddi.GetData(1));
                     Assert.True(ddi.NextData());
                     Assert.Equal("\"RFC\"", ddi.GetData(1));
+                    // the configured function module, and the tables of its interface
+                    Assert.Equal(1, ddi.FirstTable("\"RFC\""));
+                    Assert.Equal("\"RFC\".\"Z_COMPANY_LIST\"", ddi.GetData(1));
+                    int n = ddi.FirstTable("\"RFC\".\"Z_COMPANY_LIST\"");
+                    var names = new System.Collections.Generic.List<string> { ddi.GetData(1) };
+                    for (int i = 1; i < n && ddi.NextData(); i++)
+                        names.Add(ddi.GetData(1));
+                    Assert.Contains("\"RFC\".\"Z_COMPANY_LIST\".\"COMPANIES\"", names);
                 }
                 finally
                 {

@@ -92,10 +92,10 @@ namespace ERPConnect.Utils
         private DataTable call(int skip, int count, bool noData)
         {
             RFCFunction f = connection.CreateFunction("RFC_READ_TABLE");
-            f.Imports["QUERY_TABLE"].ParamValue = TableName;
-            f.Imports["ROWSKIPS"].ParamValue = skip;
-            f.Imports["ROWCOUNT"].ParamValue = count;
-            f.Imports["NO_DATA"].ParamValue = noData ? "X" : string.Empty;
+            f.Exports["QUERY_TABLE"].ParamValue = TableName;
+            f.Exports["ROWSKIPS"].ParamValue = skip;
+            f.Exports["ROWCOUNT"].ParamValue = count;
+            f.Exports["NO_DATA"].ParamValue = noData ? "X" : string.Empty;
             foreach (string c in criteria)
                 f.Tables["OPTIONS"].AddRow()["TEXT"] = c;
             foreach (ReadTableField field in Fields)

@@ -217,8 +217,33 @@ namespace ERPConnect
         {
             if (Connection == null)
                 throw new ERPException("No connection attached to function " + Name);
-            XElement answer = Connection.Link.Call(new XElement("call", SapXml.Function(this, true)));
+            SwapSides(this);
+            XElement answer;
+            try
+            {
+                answer = Connection.Link.Call(new XElement("call", SapXml.Function(this, true)));
+            }
+            finally
+            {
+                SwapSides(this);
+            }
             SapXml.Function(this, answer.Element("f"));
+            SwapSides(this);
+        }
+
+        /// <summary>
+        /// The system names parameters from the function module's side (its imports are what the
+        /// caller sends); the client names them from the caller's side: Exports go to the system,
+        /// Imports come back. The wire carries the module's side.
+        /// </summary>
+        internal static void SwapSides(RFCFunction f)
+        {
+            var sent = f.Imports.Cast<RFCParameter>().ToList();
+            var back = f.Exports.Cast<RFCParameter>().ToList();
+            f.Imports.Clear();
+            f.Exports.Clear();
+            foreach (RFCParameter p in back) f.Imports.Add(p);
+            foreach (RFCParameter p in sent) f.Exports.Add(p);
         }
 
         public string SaveToXML()
@@ -305,6 +330,7 @@ namespace ERPConnect
             XElement answer = Link.Call(new XElement("interface", new XAttribute("n", name)));
             var f = new RFCFunction(name);
             SapXml.Function(f, answer.Element("f"));
+            RFCFunction.SwapSides(f);
             f.Connection = this;
             return f;
         }

@@ -16,7 +16,7 @@ using ERPConnect;
 
 namespace SapStandIn
 {
-    public class SapSystem : IDisposable
+    public partial class SapSystem : IDisposable
     {
         private readonly XElement data;
         private TcpListener listener;
@@ -121,6 +121,8 @@ namespace SapStandIn
         private RFCFunction function(string name)
         {
             var f = new RFCFunction(name);
+            if (dictionaryInterface(f))
+                return f;
             if (name == "RFC_READ_TABLE")
             {
                 f.Imports.Add(scalar("QUERY_TABLE", RFCTYPE.TYPE_CHAR, 30));
@@ -165,6 +167,8 @@ namespace SapStandIn
                 readTable(f, language);
                 return f;
             }
+            if (dictionaryCall(f))
+                return f;
             XElement d = data.Elements("function").First(e => (string)e.Attribute("name") == f.Name);
             // Exports take the file's values; each table takes the rows of its source table whose
             // columns match every non-empty import of the same name.
