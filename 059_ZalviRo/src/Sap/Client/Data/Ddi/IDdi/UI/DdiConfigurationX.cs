@@ -2,11 +2,11 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi.UI {
 	using System;
 	using System.Runtime.InteropServices;
 	using System.Windows.Forms;
-	using ZalviRo.ggotools.Gui;
-	using ZalviRo.ggotools.Gui.Misc;
+	using ZalviRo.dordelix.Gui;
+	using ZalviRo.dordelix.Gui.Misc;
 	using ZalviRo.Sap.Client.Data.Catalog;
 	using ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Config;
-	using ZalviRo.Sap.ERPConnect;
+	using ZalviRo.Sap.ERPconnect;
 	using IDdiConfigurationDefinitionLib;
 
 	// http://msdn.microsoft.com/en-us/library/bb384179.aspx

@@ -2,7 +2,6 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Config {
 	using System.Collections.Generic;
 	using ZalviRo.Data.Ddi.IDdi;
 	using ZalviRo.Sap.Client.Data.Catalog;
-	using ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Events.Filter;
 
 	public class Controller : IController {
 		private IModel model;

@@ -1,5 +1,4 @@
 using ZalviRo.Sap.Client.Data.Catalog;
-using ZalviRo.Sap.Client.Data.Ddi.IDdi.Misc;
 using System;
 using System.Collections.Generic;
 

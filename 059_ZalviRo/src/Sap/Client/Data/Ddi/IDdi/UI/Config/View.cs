@@ -963,7 +963,7 @@ public partial class View : Form
 			{
                 using (new dordelix.Gui.Misc.WaitCursor(this))
                 {
-                    Microsoft.VisualBasic.FileIO.FileSystem.DeleteDirectory(path, Microsoft.VisualBasic.FileIO.UIOption.AllDialogs, Microsoft.VisualBasic.FileIO.RecycleOption.SendToRecycleBin, Microsoft.VisualBasic.FileIO.UICancelOption.DoNothing);
+                    global::Microsoft.VisualBasic.FileIO.FileSystem.DeleteDirectory(path, global::Microsoft.VisualBasic.FileIO.UIOption.AllDialogs, global::Microsoft.VisualBasic.FileIO.RecycleOption.SendToRecycleBin, global::Microsoft.VisualBasic.FileIO.UICancelOption.DoNothing);
                 }
 			}
 

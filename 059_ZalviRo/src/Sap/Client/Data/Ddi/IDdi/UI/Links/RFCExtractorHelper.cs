@@ -6,12 +6,12 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Links {
 	using System.Windows.Forms;
 	using ZalviRo.Data;
 	using ZalviRo.Data.Ddi;
-	using ZalviRo.ggotools.Gui.Misc;
+	using ZalviRo.dordelix.Gui.Misc;
 	using ZalviRo.Sap.Client.Data.Ddi.IDdi;
 	using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Misc;
 	using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Sap.MethodsViewer;
 	using DDIXLib;
-	using Microsoft.VisualBasic;
+	using global::Microsoft.VisualBasic;
 
 	/// <summary>
 	///   helper class for the LINKS project

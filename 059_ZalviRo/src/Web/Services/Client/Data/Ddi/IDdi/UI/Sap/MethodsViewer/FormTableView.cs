@@ -1,5 +1,5 @@
-using ZalviRo.ggotools.Gui;
-using ZalviRo.ggotools.Gui.Misc;
+using ZalviRo.dordelix.Gui;
+using ZalviRo.dordelix.Gui.Misc;
 using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Sap.MethodsViewer;
 using DDIXLib;
 using System;
