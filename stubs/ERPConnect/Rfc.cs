@@ -39,6 +39,14 @@ namespace ERPConnect
         {
             return date.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
         }
+
+        /// <summary>yyyyMMdd to a date; the empty date (blank or 00000000) gives DateTime.MinValue.</summary>
+        public static DateTime SAPDate2NetDate(string date)
+        {
+            if (string.IsNullOrWhiteSpace(date) || date.Trim('0', ' ').Length == 0)
+                return DateTime.MinValue;
+            return DateTime.ParseExact(date.Trim(), "yyyyMMdd", CultureInfo.InvariantCulture);
+        }
     }
 
     public class RFCTableColumn
@@ -119,6 +127,7 @@ namespace ERPConnect
         public RFCStructureCollection Rows { get; } = new RFCStructureCollection();
         public int RowCount => Rows.Count;
         public RFCStructure this[int index] => Rows[index];
+        public void Clear() => Rows.Clear();
         public RFCStructure AddRow()
         {
             var s = new RFCStructure(Columns);
@@ -168,6 +177,9 @@ namespace ERPConnect
         public bool Optional { get; set; }
         /// <summary>A value, or an RFCStructure (TYPE_STRUCTURE), or an RFCTable (TYPE_ITAB).</summary>
         public object ParamValue { get; set; }
+        /// <summary>True for a structured parameter: a structure or a table.</summary>
+        public bool IsStructure() => Type == RFCTYPE.TYPE_STRUCTURE || Type == RFCTYPE.TYPE_ITAB;
+        public bool IsTable() => Type == RFCTYPE.TYPE_ITAB;
     }
 
     public class RFCParameterCollection : IEnumerable
@@ -205,8 +217,33 @@ namespace ERPConnect
         {
             if (Connection == null)
                 throw new ERPException("No connection attached to function " + Name);
-            XElement answer = Connection.Link.Call(new XElement("call", SapXml.Function(this, true)));
+            SwapSides(this);
+            XElement answer;
+            try
+            {
+                answer = Connection.Link.Call(new XElement("call", SapXml.Function(this, true)));
+            }
+            finally
+            {
+                SwapSides(this);
+            }
             SapXml.Function(this, answer.Element("f"));
+            SwapSides(this);
+        }
+
+        /// <summary>
+        /// The system names parameters from the function module's side (its imports are what the
+        /// caller sends); the client names them from the caller's side: Exports go to the system,
+        /// Imports come back. The wire carries the module's side.
+        /// </summary>
+        internal static void SwapSides(RFCFunction f)
+        {
+            var sent = f.Imports.Cast<RFCParameter>().ToList();
+            var back = f.Exports.Cast<RFCParameter>().ToList();
+            f.Imports.Clear();
+            f.Exports.Clear();
+            foreach (RFCParameter p in back) f.Imports.Add(p);
+            foreach (RFCParameter p in sent) f.Exports.Add(p);
         }
 
         public string SaveToXML()
@@ -241,6 +278,8 @@ namespace ERPConnect
         public bool IsUnicode { get; private set; }
 
         public SapLink Link => link ?? throw new ERPException("Connection is not open");
+        /// <summary>The RFC library handle of the open connection (registered with stubs/SapRfc), IntPtr.Zero when closed.</summary>
+        public IntPtr RFCHandle { get; private set; }
 
         public void Open()
         {
@@ -266,6 +305,7 @@ namespace ERPConnect
                 throw;
             }
             link = l;
+            RFCHandle = SapRfc.RfcLibrary.Open(host + " " + SystemNumber.ToString("00"), UserName);
         }
 
         public void Close()
@@ -274,6 +314,8 @@ namespace ERPConnect
             {
                 link.Dispose();
                 link = null;
+                SapRfc.RfcLibrary.Close(RFCHandle);
+                RFCHandle = IntPtr.Zero;
             }
         }
 
@@ -288,6 +330,7 @@ namespace ERPConnect
             XElement answer = Link.Call(new XElement("interface", new XAttribute("n", name)));
             var f = new RFCFunction(name);
             SapXml.Function(f, answer.Element("f"));
+            RFCFunction.SwapSides(f);
             f.Connection = this;
             return f;
         }

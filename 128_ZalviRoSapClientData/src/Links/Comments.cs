@@ -1,8 +1,10 @@
+using System.Linq;
 using ZalviRo.Data;
 using ZalviRo.Sap.Client.Data.Rfc;
 using ZalviRo.Sap.Client.Data.Rfc.Catalog;
 using ZalviRo.dordelix.Misc;
 using ZalviRo.Data.Ddi;
+using Ini = ZalviRo.Data.Ddi.Ini;
 using ERPConnect;
 using System.Diagnostics.CodeAnalysis;
 using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap;
