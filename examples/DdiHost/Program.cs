@@ -37,6 +37,7 @@ namespace DdiHost
                 if (args.Length > 4)
                 {
                     Console.WriteLine("Query: " + args[4]);
+                    ddi.AbortIntegration(); // ends the column listing, as the engine does before a query
                     bool more = ddi.FirstData(args[4]);
                     short count = ddi.GetFieldCount();
                     var names = new string[count];

@@ -3,7 +3,8 @@
 // managed driver that the connection's alias names and hands the SQL to it:
 //   alias = "<driver class>:<configuration name>"
 // where <driver class> is a driver's full .NET type name or its ProgId (a class implementing
-// DDIXLib.IDdi, e.g. a DdiX). The configuration name is passed to the driver's Connect. What the
+// DDIXLib.IDdi, e.g. a DdiX). The configuration name is passed to the driver's Connect. An alias
+// without a driver class goes to the stand-in of the engine's SQL driver (SqlDriver.cs). What the
 // engine answers itself (native date formats, "more rows", XML support) is answered here; every other
 // GetInfo/SetInfo goes to the driver.
 using System;
@@ -119,7 +120,12 @@ namespace D7DCCXLib
         {
             int colon = ConfigurationName.IndexOf(':');
             if (colon <= 0)
-                throw new COMException("Alias [" + ConfigurationName + "] does not name its driver (driver:configuration).");
+            {
+                // an alias naming no managed driver: the engine's own SQL driver (SqlDriver.cs)
+                driver = new SqlDriver();
+                driver.Connect(ConfigurationName, User, Password);
+                return;
+            }
             driver = CreateDriver(ConfigurationName.Substring(0, colon));
             driver.Connect(ConfigurationName.Substring(colon + 1), User, Password);
         }

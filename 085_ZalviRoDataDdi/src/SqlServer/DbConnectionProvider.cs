@@ -1,5 +1,7 @@
 using System;
+using System.Configuration;
 using System.Data;
+using System.Data.Common;
 using System.Data.SqlClient;
 using System.Security;
 using ZalviRo.Core.Strings;
@@ -44,10 +46,26 @@ namespace ZalviRo.Data.Ddi.SqlServer
             return builder.ConnectionString;
         }
 
+        /// <summary>
+        /// A new connection to the staging database: where the program's connectionStrings hold an
+        /// entry named like the DDI configuration, through its providerName's factory (where SQL Server
+        /// can't be had, e.g. System.Data.SQLite); else SQL Server at the configuration's server.
+        /// </summary>
+        protected virtual IDbConnection CreateConnection()
+        {
+            string name = GetSqlServerDdiConfigurationName();
+            var setting = name == null ? null : ConfigurationManager.ConnectionStrings[name];
+            if (setting == null || string.IsNullOrEmpty(setting.ProviderName))
+                return new SqlConnection(GetConnectionString());
+            var connection = DbProviderFactories.GetFactory(setting.ProviderName).CreateConnection();
+            connection.ConnectionString = setting.ConnectionString;
+            return connection;
+        }
+
         public IDbConnection GetConnection(string whyItWillBeUsed = null)
         {
             if (_connection == null)
-                _connection = new SqlConnection(GetConnectionString());
+                _connection = CreateConnection();
             if (_connection.State != ConnectionState.Open)
                 _connection.Open();
             return _connection;
@@ -103,9 +121,15 @@ namespace ZalviRo.Data.Ddi.SqlServer
                 GetDdiConnection().GetInfo((short)GetInfoEnum.MI_GETINFO_CONNECTED, 0);
         }
 
+        /// <summary>
+        /// The login's default schema (SQL Server); null on a database without schemas (SQLite).
+        /// </summary>
         public string GetUserDefaultSchema(string database = "", string whyItWillBeUsed = null)
         {
-            using (var command = GetConnection(whyItWillBeUsed).CreateCommand())
+            var connection = GetConnection(whyItWillBeUsed);
+            if (!(connection is SqlConnection))
+                return null;
+            using (var command = connection.CreateCommand())
             {
                 command.CommandText = string.IsNullOrEmpty(database) ? "SELECT SCHEMA_NAME()" : "EXEC('SELECT SCHEMA_NAME()') -- " + database;
                 return Convert.ToString(command.ExecuteScalar());

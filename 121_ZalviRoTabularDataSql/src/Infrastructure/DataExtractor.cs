@@ -45,7 +45,7 @@ namespace ZalviRo.TabularData.Sql.Infrastructure
 		/// <summary>
 		/// Rows of one table of the query: the entity at TablePath, read with the equality criteria
 		/// as its parameter values (each converted to its field's type), exposing the selected
-		/// fields in their order. A reader already exported in the staging server is handed on as
+		/// fields in their order, named by the table's path. A reader already exported in the staging server is handed on as
 		/// such, so the exporter references its table in place.
 		/// </summary>
 		public ZalviRo.Data.Reader.Reusable.IReusableDataReader Execute(ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias.OneTableData oneTableData)
@@ -72,11 +72,19 @@ namespace ZalviRo.TabularData.Sql.Infrastructure
 
 			IOrmRowsProvider ormRowsProvider;
 			IAlreadyExportedInSqlServer alreadyExported = FindOutIfADbDataReaderIsOrUsesAnIAlreadyExportedInSqlServer(reader, out ormRowsProvider);
-			var selected = new xDataReader(reader, entity, oneTableData.SelectedFields.Select(f => ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(f, '"')).ToList());
+			// no field named (SELECT *): every field of the entity
+			IList<string> fields = oneTableData.SelectedFields.Count == 0 ? entity.Fields.Select(f => f.Name).ToList() : oneTableData.SelectedFields;
+			var selected = new xDataReader(reader, entity, fields.Select(f => ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(f, '"')).ToList());
 			var map = new ZalviRo.D7Sql.Arguments.Execute.MapSelectedFieldToActualFieldName();
+			// each selected field to the name its column is exported under
+			for (int i = 0; i < fields.Count; i++)
+				map[fields[i]] = selected.GetName(i);
+			// named by its path in the source (undelimited), which the exporter maps to its staged
+			// table and the path replacer looks up
+			string tableName = ZalviRo.Data.Helper.RemoveDelimitersFromPath(oneTableData.TablePath, '.', '"');
 			if (alreadyExported != null)
-				return new AlreadyExportedInSqlServerDataReader(alreadyExported, map, oneTableData.Alias, selected);
-			return new ZalviRo.D7Sql.Arguments.Execute.DataReader(map, oneTableData.Alias, selected);
+				return new AlreadyExportedInSqlServerDataReader(alreadyExported, map, tableName, selected);
+			return new ZalviRo.D7Sql.Arguments.Execute.DataReader(map, tableName, selected);
 		}
 
 		static object ConvertSingleIValue(object data, Type targetType)
@@ -233,6 +241,11 @@ namespace ZalviRo.TabularData.Sql.Infrastructure
 		{
 			return _reader.GetFieldType(_mapOrdinalToUnderlyingReaderOrdinal[i]);
 		}
+
+		public override string GetName(int i)
+		{
+			return _reader.GetName(_mapOrdinalToUnderlyingReaderOrdinal[i]);
+		}
 	}
 
 	class ExecutorHelper : IExecutorHelper
@@ -248,20 +261,21 @@ namespace ZalviRo.TabularData.Sql.Infrastructure
 		}
 
 		/// <summary>
-		/// Gives database.schema, with the schema in double quotes, for example Staging."dbo".
+		/// Gives database.schema, with the schema in double quotes, for example Staging."dbo"; the
+		/// database alone where it has no schemas (e.g. main on SQLite).
 		/// </summary>
 		public string GetPathPrefixForExportedTable()
 		{
 			string stagingDatabase = _dbConnectionProvider.GetStagingDatabase();
 			string prefix2 = GetDelimitedUserDefaultSchema();
-			return stagingDatabase + "." + prefix2;
+			return string.IsNullOrEmpty(prefix2) ? stagingDatabase : stagingDatabase + "." + prefix2;
 		}
 
 		private string GetDelimitedUserDefaultSchema()
 		{
 			string stagingDatabase = _dbConnectionProvider.GetStagingDatabase();
 			string userDefaultSchema = _dbConnectionProvider.GetUserDefaultSchema(stagingDatabase, null);
-			return ZalviRo.Data.Helper.AddDelimiter(userDefaultSchema, '\"');
+			return string.IsNullOrEmpty(userDefaultSchema) ? null : ZalviRo.Data.Helper.AddDelimiter(userDefaultSchema, '\"');
 		}
 
 		IDbConnectionProvider _dbConnectionProvider;

@@ -87,7 +87,9 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                 int type, len, nullable;
                 short dec;
                 string name = I.Describe(n, out type, out len, out dec, out nullable);
-                schema.Rows.Add(name, n - 1, DotNetType((DDI_DataTypes)type), len, (short)len, dec, nullable != 0, type);
+                // the provider type as ADO.NET drivers give it (an SqlDbType), which DdiXImplHelper's describe reads
+                var providerType = Ddi.Common.Helper.DDIDataType2SqlDbType((DDI_DataTypes)(type & ~(int)DDI_DataTypes.avtype_UnicodeExA));
+                schema.Rows.Add(name, n - 1, DotNetType((DDI_DataTypes)type), len, (short)len, dec, nullable != 0, (int)providerType);
             }
             return schema;
         }
