@@ -1,13 +1,82 @@
 using System;
+using System.Collections.Generic;
+using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using Xunit;
 using ZalviRo.Data.Ddi.Common;
+using BuilderDdi = ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi;
 
 namespace Backend.Tests
 {
-    public class DdiTests
+    /// <summary>
+    /// The DDI layer. A report project over SQLite (customers of FR, orders) is the input; its driver
+    /// configuration is a section of the driver's INI in the product's settings folder, which each test
+    /// leaves as it found it. The staging database is the connectionStrings entry DdiTestsStaging of
+    /// the tests' App.config (SQLite).
+    /// </summary>
+    public class DdiTests : IDisposable
     {
+        const string Join = "SELECT c.\"id\", c.\"name\", o.\"customer_id\", o.\"amount\" FROM \"SALES\".\"Customers\" c, \"SALES\".\"Orders\" o WHERE c.\"id\" = o.\"customer_id\"";
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "ddi-" + Guid.NewGuid().ToString("N"));
+        readonly string _name = "Test" + Guid.NewGuid().ToString("N");
+        readonly string _ini;
+        readonly byte[] _iniBefore;
+
+        public DdiTests()
+        {
+            string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
+            Directory.CreateDirectory(settings);
+            _ini = Path.Combine(settings, BuilderDdi.Config.INI);
+            _iniBefore = File.Exists(_ini) ? File.ReadAllBytes(_ini) : null;
+
+            Directory.CreateDirectory(_dir);
+            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
+            {
+                cnx.Open();
+                using (var cmd = cnx.CreateCommand())
+                {
+                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
+                                      "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','US'),(3,'Cyd','FR');" +
+                                      "CREATE TABLE orders(id INTEGER, customer_id INTEGER, amount REAL);" +
+                                      "INSERT INTO orders VALUES (10,1,12.5),(11,2,8),(12,3,4.25);";
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            File.WriteAllText(Path.Combine(_dir, "sales.xml"),
+                "<project database=\"sales.db\">" +
+                "<query name=\"Customers\"><sql>SELECT id, name FROM customer WHERE country = @country</sql>" +
+                "<parameter name=\"country\" type=\"string\">FR</parameter>" +
+                "<column name=\"id\" type=\"long\"/><column name=\"name\" type=\"string\" length=\"20\"/></query>" +
+                "<query name=\"Orders\"><sql>SELECT id, customer_id, amount FROM orders</sql>" +
+                "<column name=\"id\" type=\"long\"/><column name=\"customer_id\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query></project>");
+            var ini = new ReadWriteConfigWithIni(BuilderDdi.Config.INI);
+            ini.WriteProfileString(_name, "Projects", "SALES|" + Path.Combine(_dir, "sales.xml"));
+            ini.WriteProfileString(_name, "CachingFeatures", "Zero");
+            ini.WriteProfileString(_name, "SqlServerDDI", StagingInfo.ConnectionName);
+            ini.WriteProfileString(_name, "StagingDatabase", "main");
+            ini.WriteProfileString(_name, "DisableAutomaticImpersonationAccordingToCurrentUser", "1");
+        }
+
+        public void Dispose()
+        {
+            if (_iniBefore == null)
+                File.Delete(_ini);
+            else
+                File.WriteAllBytes(_ini, _iniBefore);
+            Directory.Delete(_dir, true);
+        }
+
+        /// <summary>The staging database as 049 gives it to the SQL layer.</summary>
+        class StagingInfo : ZalviRo.TabularData.Ddi.IDdi.ISqlServerConnectionProviderConnectionInfo
+        {
+            public const string ConnectionName = "DdiTestsStaging";
+            public string GetSqlServerDdiConfigurationName() { return ConnectionName; }
+            public string GetSqlServerUser() { return null; }
+            public System.Security.SecureString GetSqlServerPassword() { return null; }
+            public string GetStagingDatabase() { return "main"; }
+        }
+
         [Fact]
         public void OptionCatalogDescribesTheConnectedGetInfo()
         {
@@ -19,8 +88,7 @@ namespace Backend.Tests
         [Fact]
         public void DriverConfigurationIsWrittenToItsIniAndReadBack()
         {
-            Directory.CreateDirectory(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder());
-            string name = "Test" + Guid.NewGuid().ToString("N");
+            string name = _name + "W";
             var written = new ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.Config
             {
                 StagingDatabase = "Staging1",
@@ -35,6 +103,128 @@ namespace Backend.Tests
             Assert.Equal("Staging1", read.StagingDatabase);
             Assert.Equal("Local SQLite", read.SqlServerDdiConfigurationName);
             Assert.Equal(ZalviRo.TabularData.Caching.Provider.CachingFeatures.Metadata, read.CachingFeatures);
+        }
+    
+        /// <summary>
+        /// Runs the staged queries in an AppDomain of their own, on the test assembly's configuration
+        /// (its connectionStrings): a test of a site makes this domain a hosted one, whose configuration
+        /// is the site's.
+        /// </summary>
+        static T InOwnDomain<T>(Func<Staging, T> body)
+        {
+            var setup = new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = typeof(DdiTests).Assembly.Location + ".config"
+            };
+            AppDomain domain = AppDomain.CreateDomain("DdiTests", null, setup);
+            try
+            {
+                return body((Staging)domain.CreateInstanceAndUnwrap(typeof(Staging).Assembly.FullName, typeof(Staging).FullName));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        public class Staging : MarshalByRefObject
+        {
+            /// <summary>The row count of each staged table the final SQL names, and that SQL.</summary>
+            public int[] StagedRowCounts(string name, string sql, out string finalSql)
+            {
+                var providerProvider = new ZalviRo.RENRINO.Builder.Client.TabularData.Provider.ProviderProvider
+                {
+                    CachingFeatures = ZalviRo.TabularData.Caching.Provider.CachingFeatures.Zero,
+                    DisableAutomaticImpersonationAccordingToCurrentUser = true
+                };
+                var configuration = new BuilderDdi.ProviderConfiguration(BuilderDdi.Config.INI, name);
+                configuration.Load();
+                using (var provider = providerProvider.GetProvider(configuration,
+                    new ZalviRo.TabularData.Credentials.CredentialsProvider(new ZalviRo.TabularData.Credentials.Credentials()), true))
+                using (var staging = new ZalviRo.TabularData.Ddi.IDdi.DbConnectionProvider(new StagingInfo()))
+                using (var parsed = new ZalviRo.TabularData.Sql.TabularDataSqlProvider().Parse(sql))
+                using (var executed = parsed.Execute(provider, staging))
+                {
+                    string final = finalSql = executed.GetFinalSql(staging);
+                    var staged = new List<string>();
+                    using (var cmd = staging.GetConnection().CreateCommand())
+                    {
+                        cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
+                        using (var reader = cmd.ExecuteReader())
+                            while (reader.Read())
+                                staged.Add(reader.GetString(0));
+                    }
+                    return staged.Where(t => final.Contains(t)).Select(t =>
+                    {
+                        using (var cmd = staging.GetConnection().CreateCommand())
+                        {
+                            cmd.CommandText = "SELECT COUNT(*) FROM [" + t + "]";
+                            return Convert.ToInt32(cmd.ExecuteScalar());
+                        }
+                    }).OrderBy(n => n).ToArray();
+                }
+            }
+
+            /// <summary>Fields 2 and 4 of each row of the query, through the driver's IDdi.</summary>
+            public string[] DriverRows(string name, string sql)
+            {
+                DDIXLib.IDdi ddi = new BuilderDdi.DdiX();
+                ddi.SetQuietMode(true);
+                ddi.Connect(name, "", "");
+                try
+                {
+                    var rows = new List<string>();
+                    for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                        rows.Add(ddi.GetData(2) + " " + ddi.GetData(4));
+                    return rows.ToArray();
+                }
+                finally
+                {
+                    ddi.Disconnect();
+                }
+            }
+
+            /// <summary>The column "name" of the query's rows, through the ADO.NET provider.</summary>
+            public string[] AdoNetNames(string connectionString, string sql)
+            {
+                using (var cnx = new ZalviRo.Data.Ddi.IDdi.DataProvider.DdiConnection(connectionString))
+                {
+                    cnx.Open();
+                    using (var cmd = cnx.CreateCommand())
+                    {
+                        cmd.CommandText = sql;
+                        var names = new List<string>();
+                        using (var reader = cmd.ExecuteReader())
+                            while (reader.Read())
+                                names.Add(reader.GetString(reader.GetOrdinal("name")));
+                        return names.ToArray();
+                    }
+                }
+            }
+        }
+
+        [Fact]
+        public void SqlLayerSplitsATwoTableSelectIntoOneStagedTablePerTable()
+        {
+            string finalSql = null;
+            int[] rows = InOwnDomain(staging => staging.StagedRowCounts(_name, Join, out finalSql));
+            Assert.Equal(new[] { 2, 3 }, rows);   // the FR customers, all orders
+            Assert.DoesNotContain("SALES", finalSql);
+        }
+
+        [Fact]
+        public void QueryThroughTheGenericDriverReturnsTheInputsRows()
+        {
+            string[] rows = InOwnDomain(staging => staging.DriverRows(_name, Join));
+            Assert.Equal(new[] { "Ada 12.5", "Cyd 4.25" }, rows.OrderBy(r => r));
+        }
+
+        [Fact]
+        public void AdoNetProviderReadsRowsThroughTheConnectionCacheServer()
+        {
+            string[] names = InOwnDomain(staging => staging.AdoNetNames("alias=" + typeof(BuilderDdi.DdiX).FullName + ":" + _name, "SELECT * FROM \"SALES\".\"Customers\""));
+            Assert.Equal(new[] { "Ada", "Cyd" }, names);
         }
     }
 }

@@ -74,7 +74,24 @@ namespace Backend.Tests
         {
             string aliases = new Settings().GetProperty("zalviro.data.ddi.aliases.filepath");
             Directory.CreateDirectory(Path.GetDirectoryName(aliases));
-            new ZalviRo.dordelix.Misc.Ini().WriteProfileString("General", "D7VEM_MaxRealSubscribers", "2", aliases);
+            byte[] aliasesBefore = File.Exists(aliases) ? File.ReadAllBytes(aliases) : null;
+            try
+            {
+                new ZalviRo.dordelix.Misc.Ini().WriteProfileString("General", "D7VEM_MaxRealSubscribers", "2", aliases);
+                PoolOfTwo();
+            }
+            finally
+            {
+                // the product's settings folder is left as found
+                if (aliasesBefore == null)
+                    File.Delete(aliases);
+                else
+                    File.WriteAllBytes(aliases, aliasesBefore);
+            }
+        }
+
+        void PoolOfTwo()
+        {
             var pool = new d7vemSPOffice();
             var managers = Enumerable.Range(0, 3).Select(i => pool.Enter(pool.Subscribe())).ToArray();
             var ids = new int[3];
