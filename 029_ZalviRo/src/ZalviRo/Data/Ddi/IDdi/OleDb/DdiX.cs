@@ -10,15 +10,12 @@ using ZalviRo.Data;
 using ZalviRo.Data.Ddi.Common;
 
 using ZalviRo.Data.Ddi.IDdi.OleDb;
-using ZalviRo.dordelix.Conversion;
 using ZalviRo.dordelix.Globalization;
 using ZalviRo.dordelix.AssemblyResolver;
 using ZalviRo.dordelix.Strings;
 using ZalviRo.dordelix.Security.Principal;
 using ZalviRo.dordelix.Environment;
 using ZalviRo.dordelix.Xml;
-using ZalviRo.dordelix.Debug;
-using ZalviRo.Data.DdiFactory.Common;
 
 namespace ZalviRo.Data.Ddi.IDdi.OleDb
 {    
@@ -227,6 +224,35 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
             }
         }
 
+        protected override int execDirect(string SQL)
+        {
+            reconnectIfNeeded();
+            using (var cmd = new System.Data.OleDb.OleDbCommand(SQL, m.conn))
+                return cmd.ExecuteNonQuery();
+        }
+
+        /// <summary>
+        /// The names of a path: '.' between them, '"' around them (as getConnectionInfos says).
+        /// </summary>
+        protected override string[] splitPath(string path)
+        {
+            return ZalviRo.Data.Helper.SplitPath(path, '.', new[] { '"' });
+        }
+
+        /// <summary>
+        /// The tables of the provider's ANSI catalog: name, then type as the comment.
+        /// </summary>
+        protected override string getTablesQuery(string path)
+        {
+            return "SELECT TABLE_NAME, TABLE_TYPE FROM INFORMATION_SCHEMA.TABLES";
+        }
+
+        protected override DateTime? getDataAsDateTime(int index)
+        {
+            object o = m.adr[index - 1];
+            return o == null || o == DBNull.Value ? (DateTime?)null : Convert.ToDateTime(o);
+        }
+
         protected override bool getConnected()
         {
             return this.m.connected && m.conn != null;
@@ -251,7 +277,7 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
             dci.ParserRules.FormsLevel = new List<int>();
 
             var form1 = new ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm();
-            form1.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.none);  // maximum of the characters before the text, after non-whitespace
+            form1.Add(ZalviRo.Data.Ddi.Common.DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);  // maximum of the characters before the text, after non-whitespace
             ZalviRo.Data.Ddi.Common.DdiSmallParserRules.OneForm prevForm = form1;
 
             for (int i = 0; i < dci.MaxLevel; i++)
@@ -264,11 +290,11 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
                 if (i != 0)
                 {
                     //Ignore the separator "."
-                    ofName.Add(DdiSmallParserRules.SParserConst.isEndChar);
+                    ofName.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_POINT);
                 }
 
-                ofName.Add(DdiSmallParserRules.SParserConst.textQuoted);
-                ofName.Add(DdiSmallParserRules.SParserConst.endStr);  // trailing whitespace and end of text
+                ofName.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_ID);
+                ofName.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);  // trailing whitespace and end of text
                 dci.ParserRules.Forms.Add(ofName);
 
                 prevForm = ofName;
