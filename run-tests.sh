@@ -7,7 +7,9 @@ export MONO_IOMAP=all
 dotnet build Backend.sln -nologo -v q -clp:ErrorsOnly || exit 1
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=$(mktemp -d)
-mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
+# the cloud clients wait with Windows Forms' DoEvents, which needs a display: Xvfb when there is none
+x=(); [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && x=(xvfb-run -a)
+"${x[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
 rc=$?
 python3 - "$out/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET

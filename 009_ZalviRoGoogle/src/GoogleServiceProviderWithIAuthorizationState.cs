@@ -1,4 +1,6 @@
 using ZalviRo.Google.InfraStructure;
+using ZalviRo.Google.BigQuery;
+using ZalviRo.Google.BigQuery.InfraStructure;
 using ZalviRo.Configuration;
 using System;
 using System.Linq;
@@ -11,7 +13,6 @@ using System.Security;
 using Google.Apis.Services;
 using System.Security.Cryptography;
 using ZalviRo.Configuration.Common;
-using ZalviRo.Security.Cryptography.IO;
 using System.Security.Principal;
 using ZalviRo.Core.Threading;
 using System.Web;
@@ -108,7 +109,7 @@ namespace ZalviRo.Google
 
                 BaseClientService.Initializer initializer = new BaseClientService.Initializer()
                 {
-                    Authenticator = _authenticator,
+                    HttpClientInitializer = _authenticator,
                     ApplicationName = ApplicationName,
                 };
 

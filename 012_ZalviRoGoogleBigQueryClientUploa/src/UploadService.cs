@@ -6,6 +6,7 @@ using ZalviRo.Google.BigQuery.Client.Jobs.Events;
 using ZalviRo.Google.BigQuery.Client.Upload;
 using ZalviRo.Google.BigQuery.Events;
 using ZalviRo.Google.BigQuery.InfraStructure;
+using ZalviRo.Google.InfraStructure;
 using ZalviRo.Google.BigQuery.Schema;
 using System;
 using System.Collections.Concurrent;

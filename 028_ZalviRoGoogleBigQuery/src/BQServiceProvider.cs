@@ -1,4 +1,5 @@
 using ZalviRo.Google.BigQuery.InfraStructure;
+using ZalviRo.Google.InfraStructure;
 using ZalviRo.dordelix.Strings;
 using System;
 using System.IO;
@@ -19,10 +20,10 @@ namespace ZalviRo.Google.BigQuery
 		static
 		BQServiceProvider()
 		{
-			SystemNetHttpPrimitivesAssembly =
-				Assembly.LoadFrom(
-					Path.Combine(Path.GetDirectoryName(Assembly.GetAssembly(typeof(BQServiceProvider)).Location), "System.Net.Http.Primitives.dll")
-				);
+			// The old HTTP primitives assembly ships beside the old client libraries only.
+			string primitives = Path.Combine(Path.GetDirectoryName(Assembly.GetAssembly(typeof(BQServiceProvider)).Location), "System.Net.Http.Primitives.dll");
+			if (File.Exists(primitives))
+				SystemNetHttpPrimitivesAssembly = Assembly.LoadFrom(primitives);
 			AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
 		}
 

@@ -68,7 +68,7 @@ namespace ZalviRo.Google.BigQuery
 		LogUser()
 		{
 			WindowsIdentity i = WindowsIdentity.GetCurrent();
-			Log("user=[" + i.User.ToString() + "] in [" + Process.GetCurrentProcessExecutableFilePath() + "]");
+			Log("user=[" + i.Name + "] in [" + Process.GetCurrentProcessExecutableFilePath() + "]");
 		}
 
 		#region IBigqueryServiceProvider implementation

@@ -112,6 +112,9 @@ namespace Google.Apis.Authentication.OAuth2.DotNetOpenAuth
 
         public NativeApplicationClient(AuthorizationServerDescription server) { this.server = server; }
 
+        /// <summary>The callback of an installed application: the user copies the code shown.</summary>
+        public const string OutOfBandCallbackUrl = "urn:ietf:wg:oauth:2.0:oob";
+
         public string ClientIdentifier { get; set; }
         public string ClientSecret { get; set; }
 

@@ -3,7 +3,8 @@
  * and that Mono on Linux lacks: the private-profile (INI file) functions
  * GetPrivateProfileStringW, GetPrivateProfileIntW, GetPrivateProfileSectionW,
  * GetPrivateProfileSectionNamesW, WritePrivateProfileStringW, WritePrivateProfileSectionW,
- * GetPrivateProfileStringA (077, 102 declare it without a CharSet), and OutputDebugStringW.
+ * GetPrivateProfileStringA (077, 102 declare it without a CharSet), OutputDebugStringW and
+ * GetModuleFileNameW (the program's path).
  *
  * ZalviRo/ZalviRo.csproj builds it with gcc into libkernel32.so beside the library, and every
  * project referencing ZalviRo gets a copy in its output folder, where Mono looks for "kernel32".
@@ -577,4 +578,34 @@ void OutputDebugStringW(const WCHAR *s)
     w_to_utf8(s, wlen(s), &u);
     syslog(LOG_USER | LOG_DEBUG, "%s", u);
     free(u);
+}
+
+/*
+ * GetModuleFileNameW of the process (hModule NULL): under Mono the process is mono itself, so the
+ * program is the first .exe on its command line (made absolute), else /proc/self/exe. Other
+ * modules are not known (0). Truncates to nSize - 1 characters and returns nSize, as Windows does.
+ */
+DWORD GetModuleFileNameW(void *hModule, WCHAR *lpFilename, DWORD nSize)
+{
+    char buf[4096], path[4096], *found = NULL;
+    if (hModule || !lpFilename || !nSize) return 0;
+    int fd = open("/proc/self/cmdline", O_RDONLY);
+    ssize_t n = fd < 0 ? -1 : read(fd, buf, sizeof buf - 1);
+    if (fd >= 0) close(fd);
+    for (ssize_t i = 0; n > 0 && i < n; i += strlen(buf + i) + 1) {
+        buf[n] = 0;
+        size_t l = strlen(buf + i);
+        if (l > 4 && !strcasecmp(buf + i + l - 4, ".exe")) { found = realpath(buf + i, path); break; }
+    }
+    if (!found) {
+        ssize_t k = readlink("/proc/self/exe", path, sizeof path - 1);
+        if (k < 0) return 0;
+        path[k] = 0;
+    }
+    WCHAR *w = a_to_w(path);
+    DWORD len = (DWORD)wlen(w), r = len < nSize ? len : nSize;
+    memcpy(lpFilename, w, (r < nSize ? r : nSize - 1) * sizeof(WCHAR));
+    lpFilename[r < nSize ? r : nSize - 1] = 0;
+    free(w);
+    return r;
 }

@@ -1,6 +1,7 @@
 using System;
 using ZalviRo.Configuration;
 using System.Security;
+using ZalviRo.Google.BigQuery.InfraStructure;
 using System.IO;
 using ZalviRo.Core.Strings;
 using ZalviRo.Core.Diagnostics;

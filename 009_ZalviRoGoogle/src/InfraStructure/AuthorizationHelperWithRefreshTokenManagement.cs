@@ -1,5 +1,6 @@
 using System;
 using System.Security;
+using ZalviRo.Google.BigQuery.InfraStructure;
 
 
 namespace ZalviRo.Google.InfraStructure

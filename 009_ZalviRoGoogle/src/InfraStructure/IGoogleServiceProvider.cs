@@ -1,5 +1,7 @@
 using System;
 using System.Security;
+using ZalviRo.Google.BigQuery;
+using ZalviRo.Google.BigQuery.InfraStructure;
 
 namespace ZalviRo.Google.InfraStructure
 {

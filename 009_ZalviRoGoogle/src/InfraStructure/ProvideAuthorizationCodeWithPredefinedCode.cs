@@ -1,4 +1,5 @@
 using System.Security;
+using ZalviRo.Google.BigQuery.InfraStructure;
 
 namespace ZalviRo.Google.InfraStructure
 {

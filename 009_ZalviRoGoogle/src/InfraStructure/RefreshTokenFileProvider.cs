@@ -1,4 +1,4 @@
-using ZalviRo.ggotools.IO;
+using ZalviRo.Core.IO;
 using ZalviRo.Configuration;
 using ZalviRo.Configuration.Common;
 using System.Collections.Generic;
@@ -52,7 +52,7 @@ namespace ZalviRo.Google.InfraStructure
             _passwordHelper = hlp;
             ISettingProperty iSettingProperty = new Settings();
             // The client id is encoded so it can serve as a folder name.
-            _cachesPath = Path.Combine(iSettingProperty.GetProperty(nameSpace), ValidFileNameHelper.Encode(clientId));
+            _cachesPath = Path.Combine(iSettingProperty.GetProperty(nameSpace), ValidNTFSFileNameHelper.Encode(clientId));
             Directory.CreateDirectory(_cachesPath);
             // The file path is fixed from UserId at construction.
             CacheFilePath = BuildFilePath(UserId);

@@ -1,6 +1,6 @@
 using ZalviRo.Core.Strings;
-using ZalviRo.ggotools.InteropServices;
-using ZalviRo.ggotools.Security.Principal;
+using ZalviRo.dordelix.InteropServices;
+using ZalviRo.dordelix.Security.Principal;
 using Microsoft.Win32;
 using System;
 using System.IO;
@@ -67,11 +67,11 @@ namespace ZalviRo.Google.InfraStructure
             string path = Path.Combine(baseRegistryPath, regKeySubPath);
             RegistryKey K;
             if (Helper.IsRunningUnderWellKnownSID(WellKnownSidType.LocalSystemSid))
-                K = Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path, writable);
+                K = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(path, writable);
             else
-                K = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(path, writable);
+                K = global::Microsoft.Win32.Registry.CurrentUser.OpenSubKey(path, writable);
             if (K == null)
-                K = Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path);
+                K = global::Microsoft.Win32.Registry.CurrentUser.CreateSubKey(path);
             return K;
         }
 
@@ -90,13 +90,13 @@ namespace ZalviRo.Google.InfraStructure
             // Running under LocalSystem
             if (SID == sidLcalSystem && !useHKUsersForSYSTEMToo)
             {
-                hKey = Microsoft.Win32.Registry.LocalMachine.Handle.DangerousGetHandle().ToInt32();
+                hKey = global::Microsoft.Win32.Registry.LocalMachine.Handle.DangerousGetHandle().ToInt32();
                 registryPath = baseRegistryPath;
             }
             // <<< However it's should avoid loading HKEY_USERS
             else
             {
-                hKey = Microsoft.Win32.Registry.Users.Handle.DangerousGetHandle().ToInt32();
+                hKey = global::Microsoft.Win32.Registry.Users.Handle.DangerousGetHandle().ToInt32();
                 registryPath = Path.Combine(SID, baseRegistryPath);
             }
 

@@ -1,6 +1,6 @@
 using System;
 using System.Security.Cryptography.X509Certificates;
-using Google.Apis.Auth.OAuth2;
+using ZalviRo.Google.BigQuery.InfraStructure;
 using Google.Apis.Services;
 using System.Security;
 

@@ -1,5 +1,6 @@
 using ZalviRo.DVWeb.Google.BigQuery.Interfaces;
 using ZalviRo.Google.BigQuery.InfraStructure;
+using ZalviRo.Google.InfraStructure;
 using ZalviRo.Google.BigQuery.InfraStructure.PageTokens;
 using ZalviRo.Core.Strings;
 

@@ -43,13 +43,13 @@ namespace ZalviRo.Security.Cryptography.Strings
 		}
 
 		/// <summary>
-		/// SHA-1 of the UTF-8 bytes (20 bytes).
+		/// SHA-1 of the bytes in the encoding given, UTF-8 when null (20 bytes).
 		/// </summary>
-		public static byte[] ToSHA1Bytes(this string s)
+		public static byte[] ToSHA1Bytes(this string s, Encoding encoding = null)
 		{
 			using (var sha1 = SHA1.Create())
 			{
-				return sha1.ComputeHash(Encoding.UTF8.GetBytes(s));
+				return sha1.ComputeHash((encoding ?? Encoding.UTF8).GetBytes(s));
 			}
 		}
 	}
