@@ -1,5 +1,14 @@
 using System;
+using System.Collections.Specialized;
 using System.IO;
+using System.Linq;
+using Google.Apis.Drive.v2;
+using Newtonsoft.Json.Linq;
+using Stubs.CloudStorageService;
+using ZalviRo.Google.Drive;
+using ZalviRo.OAuth2.Client;
+using ZalviRo.OAuth2.Client.Common;
+using ZalviRo.OAuth2.Client.TokensManager;
 using Google.Apis.Bigquery.v2;
 using Xunit;
 using ZalviRo.Core.Strings;
@@ -18,6 +27,44 @@ namespace Backend.Tests
 
             Assert.StartsWith("standin-refresh-", refreshToken.ToNonSecureString());
             Assert.NotNull(helper.GetProjects("client-id", "secret".ToSecureString(), refreshToken));
+        }
+
+        [Fact]
+        public void Drive_lists_uploads_and_deletes()
+        {
+            using (var storage = new CloudStorageService(Path.Combine(Path.GetTempPath(), "drive-" + Guid.NewGuid().ToString("N"))))
+            {
+                storage.SignIn.AddUser("ann@example.org", "secret");
+                DriveService.ApiUrl = storage.GoogleDriveApiUrl;
+                GoogleTokenManager.GoogleTokenEndpoint = storage.GoogleTokenEndpoint;
+                // the setup's OAuth2 configuration, then the token file the interactive sign-in leaves
+                var tokens = new ZalviRo.Google.Drive.Configuration.Settings().GetProperty("zalviro.google.drive.tokens.folder");
+                Directory.CreateDirectory(tokens);
+                new AuthorizeNativeAppConfig { OAuth2ProviderType = OAuth2ProviderType.Google, ClientId = "drive-client", ClientSecret = "drive-secret", TokenDataKeyInTokenDataMap = "drive", Scopes = DriveService.Scope.Drive }
+                    .SaveConfig(Path.Combine(Path.GetDirectoryName(tokens), "OAuth2Config.dat"));
+                storage.SignIn.Token(new NameValueCollection { { "grant_type", "password" }, { "username", "ann@example.org" }, { "password", "secret" } }, out var json);
+                var mimeTypes = new ZalviRo.Web.Configuration.Settings().GetProperty("zalviro.web.mimemapping.definitionsfilepath");
+                if (!File.Exists(mimeTypes)) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MimeTypes.xml"), mimeTypes);
+                var client = new GoogleDriveClient();
+                client.SetCredentials("ann@example.org");
+                client.SaveTokenData(client.PasswordHelper, new TokenData(OAuth2ProviderType.Google)
+                {
+                    ClientId = "drive-client", ClientSecret = "drive-secret", Scopes = DriveService.Scope.Drive, AccessToken = (string)JObject.Parse(json)["access_token"], OpenIdToken = (string)JObject.Parse(json)["id_token"], RefreshToken = (string)JObject.Parse(json)["refresh_token"], ExpirationTime = DateTime.UtcNow.AddHours(1),
+                });
+                var file = Path.Combine(storage.Folder, "..", Guid.NewGuid().ToString("N") + ".csv");
+                File.WriteAllBytes(file, Enumerable.Range(0, 700000).Select(i => (byte)i).ToArray());
+
+                Assert.Equal("ann@example.org", client.Me());
+                var item = client.Upload(file, "root", "march.csv");
+                var listed = Assert.Single(client.List("root"));
+
+                Assert.Equal("march.csv", listed.Title);
+                Assert.Equal(700000L, listed.Size);
+                Assert.Equal(item.Id, client.GetId("/march.csv"));
+                Assert.Equal(File.ReadAllBytes(file), File.ReadAllBytes(Path.Combine(storage.Folder, "march.csv")));
+                client.Delete(item.Id);
+                Assert.Empty(client.List("root"));
+            }
         }
     }
 }

@@ -17,14 +17,14 @@ namespace ZalviRo.Google
         static Assembly SystemNetHttpPrimitivesAssembly;
         static AssemblyLoaderAndResolver()
         {
-            // Runs once, on first use of the type; throws here if the file is missing beside this
-            // assembly.
-            SystemNetHttpPrimitivesAssembly = Assembly.LoadFrom(
-                Path.Combine(
+            // Runs once, on first use of the type.
+            // The old HTTP primitives assembly ships beside the old client libraries only.
+            string primitives = Path.Combine(
                 Path.GetDirectoryName(Assembly.GetAssembly(typeof(AssemblyLoaderAndResolver)).Location)
                 ,
-                "System.Net.Http.Primitives.dll")
-                );
+                "System.Net.Http.Primitives.dll");
+            if (File.Exists(primitives))
+                SystemNetHttpPrimitivesAssembly = Assembly.LoadFrom(primitives);
             AppDomain.CurrentDomain.AssemblyResolve += CurrentDomain_AssemblyResolve;
             // Touching a log4net type forces log4net to load with this assembly.
             _referenceLog4net = log4net.Core.ErrorCode.AddressParseFailure;

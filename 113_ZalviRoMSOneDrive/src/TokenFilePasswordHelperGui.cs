@@ -1,6 +1,7 @@
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using ZalviRo.Core.Strings;
+using ZalviRo.Google.InfraStructure;
 
 namespace ZalviRo.MS.OneDrive
 {

@@ -86,6 +86,14 @@ namespace Stubs.CloudStorageService
                     context.Request.InputStream.CopyTo(ms);
                     body = ms.ToArray();
                 }
+                // the Google client libraries send their request bodies gzip-compressed
+                if (string.Equals(context.Request.Headers["Content-Encoding"], "gzip", StringComparison.OrdinalIgnoreCase))
+                    using (var gz = new System.IO.Compression.GZipStream(new MemoryStream(body), System.IO.Compression.CompressionMode.Decompress))
+                    using (var ms = new MemoryStream())
+                    {
+                        gz.CopyTo(ms);
+                        body = ms.ToArray();
+                    }
                 string json;
                 var status = Answer(context.Request, body, response, out json);
                 var bytes = json == null ? new byte[0] : Encoding.UTF8.GetBytes(json);

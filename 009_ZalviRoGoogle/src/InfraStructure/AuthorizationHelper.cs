@@ -15,6 +15,10 @@ namespace ZalviRo.Google.InfraStructure
             set;
         }
 
+        public AuthorizationHelper() : this(null)
+        {
+        }
+
         public AuthorizationHelper(SecureString refreshToken)
         {
             RefreshToken = refreshToken;

@@ -1,10 +1,12 @@
 using System.Linq;
 using System.Security;
 using Google;
-using ZalviRo.ggotools.Globalization;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Globalization;
+using ZalviRo.dordelix.Misc;
 using ZalviRo.Core.Diagnostics;
 using ZalviRo.Google.InfraStructure;
+using ZalviRo.Google.BigQuery.InfraStructure;
+using Helper = ZalviRo.dordelix.Misc.Helper;
 using ZalviRo.Google.UI;
 
 

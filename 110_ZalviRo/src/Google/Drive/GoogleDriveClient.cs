@@ -16,11 +16,11 @@ using ZalviRo.Core;
 using ZalviRo.Core.Collections.Generic;
 using ZalviRo.Core.Exceptions;
 using ZalviRo.Core.IO;
-using ZalviRo.Core.Serialization;
 using ZalviRo.Core.Strings;
 using ZalviRo.Data;
 using ZalviRo.Google;
 using ZalviRo.Google.UI;
+using TokenFilePasswordHelperGui = ZalviRo.MS.OneDrive.TokenFilePasswordHelperGui;
 using ZalviRo.Google.Drive.InfraStructure.PageTokens;
 using ZalviRo.Google.InfraStructure;
 using ZalviRo.OAuth2.Client;
@@ -245,7 +245,7 @@ namespace ZalviRo.Google.Drive
                 // The salt file must exist beside the token file and hold JSON with a base64
                 // "salt" member; a missing file or member throws before any token is read.
                 string[] saltStrings = System.IO.File.ReadAllLines(Path.Combine(_cachesPath, tokenFilePasswordHelper.UserId + ".salt"));
-                dynamic dynSalt = JsonConvert.DeserializeObject(string.Join(Environment.NewLine, saltStrings));
+                dynamic dynSalt = JsonConvert.DeserializeObject(string.Join(System.Environment.NewLine, saltStrings));
 
                 string saltString = dynSalt["salt"].Value;
                 var saltData = Convert.FromBase64String(saltString);
@@ -311,7 +311,7 @@ namespace ZalviRo.Google.Drive
             if (!string.IsNullOrWhiteSpace(pwd))
             {
                 string[] saltStrings = System.IO.File.ReadAllLines(Path.Combine(_cachesPath, tokenFilePasswordHelper.UserId + ".salt"));
-                dynamic dynSalt = JsonConvert.DeserializeObject(string.Join(Environment.NewLine, saltStrings));
+                dynamic dynSalt = JsonConvert.DeserializeObject(string.Join(System.Environment.NewLine, saltStrings));
 
                 string saltString = dynSalt["salt"].Value;
                 var saltData = Convert.FromBase64String(saltString);
@@ -745,7 +745,7 @@ namespace ZalviRo.Google.Drive
                         file = files.Where(data => (data.Title ?? string.Empty).Trim() == itemName).FirstOrDefault();
 
                     if (file == null)
-                        throw new Exception("Id not found for path [" + string.Join("/", components) + "]" + Environment.NewLine + "Failed at [" + itemName + "]");
+                        throw new Exception("Id not found for path [" + string.Join("/", components) + "]" + System.Environment.NewLine + "Failed at [" + itemName + "]");
 
                     itemId = file.Id;
                 }
@@ -778,7 +778,7 @@ namespace ZalviRo.Google.Drive
 
             // Follows page tokens with no item limit, so the whole result set is returned lazily.
             return new
-                ZalviRo.Google.InfraStructure.PageTokens.PageTokenWrapperHlp<FileList, File>
+                ZalviRo.Google.BigQuery.InfraStructure.PageTokens.PageTokenWrapperHlp<FileList, File>
                 (new FileListRequest(lrq), int.MaxValue).AsEnumerable();
         }
 
@@ -880,7 +880,7 @@ namespace ZalviRo.Google.Drive
 
         private bool GetUseDefaultBrowser()
         {
-            var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\DataSet\Google\RefreshTokens\Drive", false);
+            var key = global::Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\DataSet\Google\RefreshTokens\Drive", false);
             // With no registry key the default browser is used; with a key, a missing value counts
             // as 0 and turns it off.
             if (key == null)

@@ -1,5 +1,5 @@
 using System.Collections.Generic;
-using ZalviRo.Google.InfraStructure.PageTokens;
+using ZalviRo.Google.BigQuery.InfraStructure.PageTokens;
 using Google.Apis.Drive.v2;
 using Google.Apis.Drive.v2.Data;
 
