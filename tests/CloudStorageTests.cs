@@ -8,6 +8,7 @@ using Xunit;
 
 namespace Backend.Tests
 {
+    [Collection("cloud endpoints")] // the clients' endpoints are static settings: one test at a time
     public class CloudStorageTests : IDisposable
     {
         private readonly CloudStorageService _service = new CloudStorageService(Path.Combine(Path.GetTempPath(), "storage-" + Guid.NewGuid().ToString("N")));

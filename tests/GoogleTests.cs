@@ -16,6 +16,7 @@ using ZalviRo.Google.BigQuery.DVWeb;
 
 namespace Backend.Tests
 {
+    [Collection("cloud endpoints")] // the clients' endpoints are static settings: one test at a time
     public class GoogleTests
     {
         [Fact]

@@ -8,6 +8,7 @@ using ZalviRo.OAuth2.Client.TokensManager;
 
 namespace Backend.Tests
 {
+    [Collection("cloud endpoints")] // the clients' endpoints are static settings: one test at a time
     public class OAuth2Tests : IDisposable
     {
         private readonly CloudStorageService _service = new CloudStorageService(Path.Combine(Path.GetTempPath(), "oauth2-" + Guid.NewGuid().ToString("N")));

@@ -26,9 +26,9 @@ namespace ZalviRo.MS.OneDrive
 
                 // Graph service errors carry the server's own text in Error; Message is the
                 // fallback when Error is absent.
-                if (ex is Microsoft.Graph.ServiceException)
+                if (ex is global::Microsoft.Graph.ServiceException)
                 {
-                    var ex3 = ex as Microsoft.Graph.ServiceException;
+                    var ex3 = ex as global::Microsoft.Graph.ServiceException;
 
                     if (ex3.Error != null)
                     {
@@ -49,9 +49,9 @@ namespace ZalviRo.MS.OneDrive
                     foreach (var ex2agg in ex4.InnerExceptions)
                     {
                         ret += "; ";
-                        if (ex2agg is Microsoft.Graph.ServiceException)
+                        if (ex2agg is global::Microsoft.Graph.ServiceException)
                         {
-                            var ex3 = ex2agg as Microsoft.Graph.ServiceException;
+                            var ex3 = ex2agg as global::Microsoft.Graph.ServiceException;
 
                             if (ex3.Error != null)
                             {

@@ -1,6 +1,7 @@
 namespace ZalviRo.MS.OneDrive
 {
-	using Microsoft.Graph;
+    using global::Microsoft.Graph;
+    using ZalviRo.Google.InfraStructure;
     using System;
     using System.Collections.Generic;
     using System.IO;
@@ -42,7 +43,7 @@ namespace ZalviRo.MS.OneDrive
         private static readonly string[] Scopes = { "User.Read", "User.ReadBasic.All", "Files.ReadWrite", "Sites.ReadWrite.All" };
 
 
-        private Microsoft.Graph.GraphServiceClient _client;
+        private global::Microsoft.Graph.GraphServiceClient _client;
 
         /// <summary>
         /// Null until the first authenticated call; reloaded from the token file whenever it is

@@ -1,6 +1,6 @@
 namespace ZalviRo.MS.OneDrive
 {
-    using Microsoft.Graph;
+    using global::Microsoft.Graph;
 	using System;
 
 	/// <summary>
@@ -75,7 +75,7 @@ namespace ZalviRo.MS.OneDrive
         public override string ToString()
         {
 			// ReSharper disable once UseStringInterpolation
-			var ret = Name + ", " + Id + ", " + Microsoft.VisualBasic.Strings.FormatNumber(Size, 0) + ", " + LastModifiedDateTime;
+			var ret = Name + ", " + Id + ", " + global::Microsoft.VisualBasic.Strings.FormatNumber(Size, 0) + ", " + LastModifiedDateTime;
             return ret;
         }
     }

@@ -1,7 +1,7 @@
 namespace ZalviRo.MS.OneDrive
 {
     using System.Collections.Generic;
-    using Microsoft.Graph;
+    using global::Microsoft.Graph;
 
     internal class ResultsItemList : List<OneDriveItem>
     {
