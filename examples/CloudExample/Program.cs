@@ -64,6 +64,46 @@ namespace CloudExample
                 dropbox.Delete(uploaded.Id);
                 Console.WriteLine("dropbox after delete: " + dropbox.List(folder.Id).Length + " item(s)");
 
+                // Google Drive and OneDrive: the setup's OAuth2 configuration and the token file the
+                // interactive sign-in leaves, then list, upload, download (from the stand-in's folder), delete
+                var mimeTypes = new ZalviRo.Web.Configuration.Settings().GetProperty("zalviro.web.mimemapping.definitionsfilepath");
+                if (!File.Exists(mimeTypes)) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MimeTypes.xml"), mimeTypes);
+                global::Google.Apis.Drive.v2.DriveService.ApiUrl = storage.GoogleDriveApiUrl;
+                GoogleTokenManager.GoogleTokenEndpoint = storage.GoogleTokenEndpoint;
+                var driveTokens = new ZalviRo.Google.Drive.Configuration.Settings().GetProperty("zalviro.google.drive.tokens.folder");
+                Directory.CreateDirectory(driveTokens);
+                new AuthorizeNativeAppConfig { OAuth2ProviderType = OAuth2ProviderType.Google, ClientId = "drive-client", ClientSecret = "drive-secret", TokenDataKeyInTokenDataMap = "drive", Scopes = "https://www.googleapis.com/auth/drive" }
+                    .SaveConfig(Path.Combine(Path.GetDirectoryName(driveTokens), "OAuth2Config.dat"));
+                var drive = new ZalviRo.Google.Drive.GoogleDriveClient();
+                drive.SetCredentials("ann@example.org");
+                var google = JObject.Parse(json);
+                drive.SaveTokenData(drive.PasswordHelper, new TokenData(OAuth2ProviderType.Google)
+                {
+                    ClientId = "drive-client", ClientSecret = "drive-secret", Scopes = "https://www.googleapis.com/auth/drive", ExpirationTime = DateTime.UtcNow.AddHours(1),
+                    AccessToken = (string)google["access_token"], OpenIdToken = (string)google["id_token"], RefreshToken = (string)google["refresh_token"],
+                });
+                Console.WriteLine("drive user: " + drive.Me());
+                var driveItem = drive.Upload(report, "root", "drive-report.csv");
+                Console.WriteLine("drive list root: " + string.Join(", ", drive.List("root").Select(i => i.Title + " (" + i.Size + " bytes)")));
+                Console.WriteLine("drive download: " + (File.ReadAllText(Path.Combine(storage.Folder, "drive-report.csv")) == File.ReadAllText(report) ? "same content" : "DIFFERENT"));
+                drive.Delete(driveItem.Id);
+                Console.WriteLine("drive after delete: " + drive.List("root").Count(i => i.Title == "drive-report.csv") + " item(s) named drive-report.csv");
+
+                global::Microsoft.Graph.GraphServiceClient.ApiUrl = storage.GraphApiUrl;
+                var oneDriveTokens = new ZalviRo.MS.OneDrive.Configuration.Settings().GetProperty("zalviro.ms.onedrive.tokens.folder");
+                Directory.CreateDirectory(oneDriveTokens);
+                new AuthorizeNativeAppConfig { OAuth2ProviderType = OAuth2ProviderType.Azure, TenantId = "tenant", ClientId = "client", TokenDataKeyInTokenDataMap = "onedrive", Scopes = AzureTokenManager.OneDriveScopes }
+                    .SaveConfig(Path.Combine(Path.GetDirectoryName(oneDriveTokens), "OAuth2Config.dat"));
+                var oneDrive = new ZalviRo.MS.OneDrive.OneDriveClient();
+                oneDrive.SetCredentials("ann@example.org", "token file password");
+                new ZalviRo.MS.OneDrive.TokenHlp(oneDrive.PasswordHelper).SaveTokenData(oneDrive.PasswordHelper, refreshed);
+                Console.WriteLine("onedrive user: " + oneDrive.Me());
+                var oneDriveItem = oneDrive.Upload(report, "root", "onedrive-report.csv");
+                Console.WriteLine("onedrive list root: " + string.Join(", ", oneDrive.List("root").Select(i => i.Display)));
+                Console.WriteLine("onedrive download: " + (File.ReadAllText(Path.Combine(storage.Folder, "onedrive-report.csv")) == File.ReadAllText(report) ? "same content" : "DIFFERENT"));
+                oneDrive.Delete(oneDriveItem.Id);
+                Console.WriteLine("onedrive after delete: " + oneDrive.List("root").Count(i => i.Name == "onedrive-report.csv") + " item(s) named onedrive-report.csv");
+
                 // Mail: send with an attachment, read it back from the SMTP stand-in's file
                 new MailKitHelper().SendMail(new MailKitHelperConfig
                 {
