@@ -39,7 +39,8 @@ namespace ZalviRo.OAuth2.Client.WinForms
                     {
                         try
                         {
-                            System.Threading.Thread.CurrentThread.SetApartmentState(ApartmentState.STA);
+                            if (System.Threading.Thread.CurrentThread.GetApartmentState() != ApartmentState.STA) // already STA: set before Start (Mono refuses it on a started thread)
+                                System.Threading.Thread.CurrentThread.SetApartmentState(ApartmentState.STA);
                             System.Windows.Forms.Application.EnableVisualStyles();
 
                             _formAuthorize = new FormAuthentication(events)

@@ -1,7 +1,7 @@
 using ZalviRo.Core.Forms;
 using ZalviRo.OAuth2.Client.Common;
-using Microsoft.Web.WebView2.Core;
-using Microsoft.Web.WebView2.WinForms;
+using global::Microsoft.Web.WebView2.Core;
+using global::Microsoft.Web.WebView2.WinForms;
 using System;
 using System.IO;
 using System.Windows.Forms;
@@ -92,7 +92,7 @@ namespace ZalviRo.OAuth2.Client.WinForms
             }
         }
 
-        private void _webView_NavigationCompleted(object sender, Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs e)
+        private void _webView_NavigationCompleted(object sender, global::Microsoft.Web.WebView2.Core.CoreWebView2NavigationCompletedEventArgs e)
         {
             if (FormAuthorizeReady != null)
                 FormAuthorizeReady.Set();

@@ -270,7 +270,7 @@ namespace ZalviRo.Ookii.Dialogs
                 // This runs on return, on cancel and on any exception. The null check covers a
                 // dialog that never received a password.
                 if (dialog.Password != null)
-                    dialog.Password.Wipe(WipeBehavior.OnObfuscate);
+                    dialog.Password.Wipe();
             }
         }
 
@@ -313,7 +313,7 @@ namespace ZalviRo.Ookii.Dialogs
             finally
             {
                 if (dialog.Password != null)
-                    dialog.Password.Wipe(WipeBehavior.OnObfuscate);
+                    dialog.Password.Wipe();
             }
         }
 
