@@ -1,5 +1,6 @@
 using System;
 using System.Security;
+using ZalviRo.Google.BigQuery.InfraStructure;
 
 namespace ZalviRo.Google.InfraStructure
 {
@@ -12,6 +13,10 @@ namespace ZalviRo.Google.InfraStructure
         {
             get;
             set;
+        }
+
+        public AuthorizationHelper() : this(null)
+        {
         }
 
         public AuthorizationHelper(SecureString refreshToken)
