@@ -102,6 +102,10 @@ namespace ZalviRo.MS.OData.Data.Caching
                 case CachingBehaviorMode.NoExpiration:
                     expirationDate = new DateTime(9999, 1, 1, 0, 0, 0, DateTimeKind.Utc);
                     break;
+                case CachingBehaviorMode.Seconds:
+                    expirationDate = new DateTime(utcNow.Year, utcNow.Month, utcNow.Day, utcNow.Hour, utcNow.Minute, utcNow.Second).AddSeconds(this.Value);
+                    expirationDate = expirationDate.ToUniversalTime();
+                    break;
                 case CachingBehaviorMode.Minutes:
                     // Rounds down to the whole minute before adding. For example, 10:37:45 with
                     // Value 5 gives 10:42:00, local time converted to UTC.
@@ -159,6 +163,13 @@ namespace ZalviRo.MS.OData.Data.Caching
                     break;
                 case CachingBehaviorMode.NoExpiration:
                     s = "No expiration";
+                    break;
+                case CachingBehaviorMode.Seconds:
+                    s = this.Value + " second";
+                    if (this.Value > 1)
+                    {
+                        s += "s";
+                    }
                     break;
                 case CachingBehaviorMode.Minutes:
                     s = this.Value + " minute";

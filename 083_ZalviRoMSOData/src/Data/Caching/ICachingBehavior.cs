@@ -4,9 +4,9 @@ using System;
 namespace ZalviRo.MS.OData.Data.Caching
 {
     /// <summary>
-    /// Minutes, Hours and Days name the unit used to work out an expiration date.
+    /// Seconds, Minutes, Hours and Days name the unit used to work out an expiration date.
     /// </summary>
-    public enum CachingBehaviorMode { NoCaching, NoExpiration, Minutes, Hours, Days };
+    public enum CachingBehaviorMode { NoCaching, NoExpiration, Minutes, Hours, Days, Seconds };
 
     public interface ICachingBehavior
     {

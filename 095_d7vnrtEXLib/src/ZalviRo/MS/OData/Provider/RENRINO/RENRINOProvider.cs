@@ -312,7 +312,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO
             {
                 var key = item.Key;
 
-                string value = item.Value.Value;
+                string value = item.Value.Value as string;
 
                 string associationName;
                 // Only parameters that ParseP_ODATA_ASSOCIATION recognises yield an association. A
@@ -426,18 +426,18 @@ namespace ZalviRo.MS.OData.Provider.RENRINO
             CachingBehaviorMode mode;
             switch(colGetMode)
             {
-                case 0: mode = CachingBehaviorMode.Overwrite; break;
+                case 0: mode = CachingBehaviorMode.NoCaching; break;
                 case 1:
                     var colGetModeDelayUnit = query.ODataCacheDelayUnit;
                     switch (colGetModeDelayUnit)
                     {
-                        case 0: mode = CachingBehaviorMode.CheckForExpirationByAddingSeconds; break;
-                        case 1: mode = CachingBehaviorMode.CheckForExpirationByAddingMinutes; break;
-                        case 2: mode = CachingBehaviorMode.CheckForExpirationByAddingHours; break;
+                        case 0: mode = CachingBehaviorMode.Seconds; break;
+                        case 1: mode = CachingBehaviorMode.Minutes; break;
+                        case 2: mode = CachingBehaviorMode.Hours; break;
                         default: throw new ArgumentException("Unknown ODataCacheDelayUnit [" + colGetModeDelayUnit + "] in query [" + query.Name + "].");
                     }
                     break;
-                case 2: mode = CachingBehaviorMode.Reuse; break;
+                case 2: mode = CachingBehaviorMode.NoExpiration; break;
                 default: throw new ArgumentException("Unknown ODataCacheMode [" + colGetMode + "] in query [" + query.Name + "].");
             }
             return mode;
@@ -466,7 +466,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO
                     fieldInfo = new KeyFieldInfo()
                     {
                         Name = column.Heading,
-                        DdiType = column.Type,
+                        DdiType = (DDIXLib.DDI_DataTypes)column.Type,
                         Length = column.Length,
                         Scale = (int)column.Decimal,
                         Nullable = true,
@@ -476,7 +476,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO
                     fieldInfo = new FieldInfo()
                     {
                         Name = column.Heading,
-                        DdiType = column.Type,
+                        DdiType = (DDIXLib.DDI_DataTypes)column.Type,
                         Length = column.Length,
                         Scale = (int)column.Decimal,
                         Nullable = true,

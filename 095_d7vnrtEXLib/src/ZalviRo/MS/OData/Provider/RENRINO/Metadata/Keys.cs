@@ -119,7 +119,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO.Metadata
                 offset = 0;
             }
             var multiplicityStr = strList[offset + 1].Trim();
-            var multiplicity = multiplicityStr.ToEnum<Multiplicity, MultiplicityForParse>(Multiplicity.Undef, true, false);
+            var multiplicity = multiplicityStr.ToEnum<Multiplicity, MultiplicityForParse>(Multiplicity.Unknown, true, false);
             var targetEntity = strList[offset + 2].Trim();
 
             var association = new Association

@@ -180,7 +180,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO.Metadata
 							// For one-to-one and many-to-one, the source may carry the foreign-key
 							// form and the target the key form. Otherwise the target is expected
 							// to carry the foreign-key form.
-							if (a.Multiplicity == Multiplicity.OneToOne || a.Multiplicity == Multiplicity.ManyToOne)
+							if (a.Multiplicity == Multiplicity.One || a.Multiplicity == Multiplicity.ZeroOrOne)
 							{
 								sourceKeyP_ODATA_FKEY_ = Keys.BuildP_ODATA_FKEY(sourceKey);
 								sourceKeyP_ODATA_KEY_  = Keys.BuildP_ODATA_KEY(sourceKey);
