@@ -20,6 +20,7 @@ using EdmEntityType = Microsoft.OData.Edm.EdmEntityType;
 namespace Backend.Tests
 {
     /// <summary>The OData feed engine (083), its result store (015) and its EF6 cache (060, SQLite).</summary>
+    [Collection("OData cache")]
     public class ODataTests
     {
         static EntityTypeInfo Customers()

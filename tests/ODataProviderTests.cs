@@ -1,0 +1,101 @@
+using System;
+using System.Data.SQLite;
+using System.IO;
+using System.Linq;
+using d7vnrtEXLib;
+using Xunit;
+using ZalviRo.MS.OData.Data.Caching;
+using ZalviRo.MS.OData.Metadata;
+using ZalviRo.MS.OData.Provider.RENRINO;
+using ZalviRo.MS.OData.Provider.RENRINO.Metadata;
+
+namespace Backend.Tests
+{
+    /// <summary>The OData provider over report projects (095): project queries as entity types, stored in the cache (060).</summary>
+    [Collection("OData cache")] // the cache connection string is static: one test class at a time
+    public class ODataProviderTests : IDisposable
+    {
+        readonly string _dir = Path.Combine(Path.GetTempPath(), "odata-wfv-" + Guid.NewGuid().ToString("N"));
+        readonly IZalviRoProject _project;
+
+        public ODataProviderTests()
+        {
+            Directory.CreateDirectory(_dir);
+            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
+            {
+                cnx.Open();
+                using (var cmd = cnx.CreateCommand())
+                {
+                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT);CREATE TABLE orders(num INTEGER, customer INTEGER, amount REAL);" +
+                                      "INSERT INTO customer VALUES (1,'Ada'),(2,'Bob');INSERT INTO orders VALUES (10,1,5.5),(11,2,7.0);";
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            var wfv = Path.Combine(_dir, "Sales.wfv");
+            File.WriteAllText(wfv,
+                "<project database=\"sales.db\"><metadata><meta name=\"WebPortalURL\">http://127.0.0.1/dvweb/</meta>" +
+                "<meta name=\"WebPortalPath\">?__ma=Demo&amp;__mi=7&amp;__rp=Sales.wfv</meta></metadata>" +
+                "<query name=\"Customers\" odataCacheMode=\"1\" odataCacheDelay=\"30\" odataCacheDelayUnit=\"0\"><sql>SELECT id, name FROM customer</sql>" +
+                "<parameter name=\"P_ZALVIRO_KEY_id\" type=\"long\"></parameter>" +
+                "<column name=\"id\" type=\"long\"/><column name=\"name\" type=\"string\" length=\"20\"/></query>" +
+                "<query name=\"Orders\"><sql>SELECT num, customer, amount FROM orders</sql>" +
+                "<parameter name=\"P_ZALVIRO_KEY_num\" type=\"long\"></parameter><parameter name=\"P_ZALVIRO_FKEY_customer\" type=\"long\"></parameter>" +
+                "<parameter name=\"P_ZALVIRO_ASSOCIATION_Buyer\" type=\"string\">Orders, 1, Customers, customer, id</parameter>" +
+                "<column name=\"num\" type=\"long\"/><column name=\"customer\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query>" +
+                "</project>");
+            _project = new CnDvnrtEX().GetProject();
+            _project.Open(wfv);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_dir, true);
+        }
+
+        [Fact]
+        public void ProjectQueriesStoredInTheCacheMakeOneModelWithBothEntityTypes()
+        {
+            var db = Path.Combine(_dir, "cndodata.db");
+            using (var cnx = new SQLiteConnection("Data Source=" + db))
+            {
+                cnx.Open();
+                using (var cmd = cnx.CreateCommand())
+                {
+                    cmd.CommandText = File.ReadAllText(Path.Combine(RepoRoot(), "060_ZalviRoMSODataOrmCache/Model/CnDOData.sqlite.sql"));
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            ZalviRo.MS.OData.OrmCache.Common.SetConnectionString("metadata=res://*/CnDOData.csdl|res://*/CnDOData.ssdl|res://*/CnDOData.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + db + "\"");
+            ZalviRo.MS.OData.OrmCache.Schemas.AutoCreateNameSpaces = true;
+            var schemas = new ZalviRo.MS.OData.OrmCache.Schemas();
+            var items = new[] { "Customers", "Orders" };
+            new Schema { EnableAssociations = true }.Store(schemas, _project, tagZalviRoProjectItemType.ZalviRoPrjItemQuery, items,
+                new EntityFlags[2], items.Select(i => _project.Queries[i].GetCachingBehavior()).ToArray());
+
+            var nameSpace = _project.GetODataStartNameSpace() + ".1";
+            Assert.Equal("Demo.7.Sales.wfv.1", nameSpace);
+            var model = Model.FromEntitiesTypeInfo(nameSpace, schemas.GetEntitiesTypeInfo(nameSpace));
+            var csdl = model.SerializeSchema();
+            Assert.Contains("EntityType Name=\"Customers\"", csdl);
+            Assert.Contains("EntityType Name=\"Orders\"", csdl);
+            Assert.Contains("<PropertyRef Name=\"num\" />", csdl);
+            Assert.Contains("NavigationProperty Name=\"Buyer\"", csdl);
+        }
+
+        [Fact]
+        public void CacheDelayInSecondsExpiresThatManySecondsLater()
+        {
+            var behavior = _project.Queries["Customers"].GetCachingBehavior();
+            var from = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
+            Assert.Equal(from.AddSeconds(30).ToUniversalTime(), behavior.GetExpirationDate(null, from));
+            Assert.Equal("30 seconds", behavior.ToString());
+        }
+
+        static string RepoRoot()
+        {
+            var dir = AppDomain.CurrentDomain.BaseDirectory;
+            while (!File.Exists(Path.Combine(dir, "Backend.sln"))) dir = Path.GetDirectoryName(dir);
+            return dir;
+        }
+    }
+}
