@@ -1,34 +1,6 @@
 // Stand-in for the OData v3 library Microsoft.Data.Edm 5.x (not served): the EDM model types the code
 // builds ($metadata, entity types, sets, navigation) are the served Microsoft.OData.Edm 7.x types under
 // their v3 names; the v3 members that 7.x renamed or dropped are forwarded below.
-global using IEdmModel = Microsoft.OData.Edm.IEdmModel;
-global using IEdmType = Microsoft.OData.Edm.IEdmType;
-global using IEdmEntityType = Microsoft.OData.Edm.IEdmEntityType;
-global using IEdmStructuredType = Microsoft.OData.Edm.IEdmStructuredType;
-global using IEdmTypeReference = Microsoft.OData.Edm.IEdmTypeReference;
-global using IEdmPrimitiveTypeReference = Microsoft.OData.Edm.IEdmPrimitiveTypeReference;
-global using IEdmStringTypeReference = Microsoft.OData.Edm.IEdmStringTypeReference;
-global using IEdmTemporalTypeReference = Microsoft.OData.Edm.IEdmTemporalTypeReference;
-global using IEdmProperty = Microsoft.OData.Edm.IEdmProperty;
-global using IEdmStructuralProperty = Microsoft.OData.Edm.IEdmStructuralProperty;
-global using IEdmNavigationProperty = Microsoft.OData.Edm.IEdmNavigationProperty;
-global using IEdmEntityContainer = Microsoft.OData.Edm.IEdmEntityContainer;
-global using IEdmEntitySet = Microsoft.OData.Edm.IEdmEntitySet;
-global using IEdmSchemaElement = Microsoft.OData.Edm.IEdmSchemaElement;
-global using EdmSchemaElementKind = Microsoft.OData.Edm.EdmSchemaElementKind;
-global using EdmMultiplicity = Microsoft.OData.Edm.EdmMultiplicity;
-global using EdmPrimitiveTypeKind = Microsoft.OData.Edm.EdmPrimitiveTypeKind;
-global using EdmTypeKind = Microsoft.OData.Edm.EdmTypeKind;
-global using EdmTypeSemantics = Microsoft.OData.Edm.EdmTypeSemantics;
-global using EdmModel = Microsoft.OData.Edm.EdmModel;
-global using EdmEntityType = Microsoft.OData.Edm.EdmEntityType;
-global using EdmEntityContainer = Microsoft.OData.Edm.EdmEntityContainer;
-global using EdmEntitySet = Microsoft.OData.Edm.EdmEntitySet;
-global using EdmStructuralProperty = Microsoft.OData.Edm.EdmStructuralProperty;
-global using EdmNavigationProperty = Microsoft.OData.Edm.EdmNavigationProperty;
-global using EdmNavigationPropertyInfo = Microsoft.OData.Edm.EdmNavigationPropertyInfo;
-global using EdmCoreModel = Microsoft.OData.Edm.EdmCoreModel;
-global using EdmError = Microsoft.OData.Edm.Validation.EdmError;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,21 +1,6 @@
 // Stand-in for the query part of the OData v3 library Microsoft.Data.OData 5.x (not served): the semantic
 // tree of $filter/$orderby is the served Microsoft.OData.Core 7.x tree under its v3 names, and
 // ODataUriParser keeps the v3 static/instance calls, handing the parsing on to 7.x.
-global using QueryNode = Microsoft.OData.UriParser.QueryNode;
-global using QueryNodeKind = Microsoft.OData.UriParser.QueryNodeKind;
-global using SingleValueNode = Microsoft.OData.UriParser.SingleValueNode;
-global using ConstantNode = Microsoft.OData.UriParser.ConstantNode;
-global using ConvertNode = Microsoft.OData.UriParser.ConvertNode;
-global using BinaryOperatorNode = Microsoft.OData.UriParser.BinaryOperatorNode;
-global using BinaryOperatorKind = Microsoft.OData.UriParser.BinaryOperatorKind;
-global using SingleValuePropertyAccessNode = Microsoft.OData.UriParser.SingleValuePropertyAccessNode;
-global using EntityRangeVariableReferenceNode = Microsoft.OData.UriParser.ResourceRangeVariableReferenceNode;
-global using FilterClause = Microsoft.OData.UriParser.FilterClause;
-global using OrderByClause = Microsoft.OData.UriParser.OrderByClause;
-global using OrderByDirection = Microsoft.OData.UriParser.OrderByDirection;
-global using ODataPath = Microsoft.OData.UriParser.ODataPath;
-global using ODataPathSegment = Microsoft.OData.UriParser.ODataPathSegment;
-global using EntitySetSegment = Microsoft.OData.UriParser.EntitySetSegment;
 using System;
 using System.Collections.Generic;
 using System.Linq;

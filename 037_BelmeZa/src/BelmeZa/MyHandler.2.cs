@@ -2,7 +2,7 @@ using System;
 using System.Diagnostics;
 using System.Web;
 using System.Web.SessionState;
-using ZalviRo.Core.Legacy.Globalization;
+using ZalviRo.dordelix.Globalization;
 using ZalviRo.Core.Strings;
 using ZalviRo.MS.OData.Data.Serialization;
 using ZalviRo.Secure.ProdData;

@@ -34,7 +34,7 @@ namespace BelmeZa.OData
             string msg = ExceptionBase.GetMessage(true, ex, 3);
             if (includeStackStrace && ex.StackTrace != null)
             {
-                msg += Environment.NewLine;
+                msg += System.Environment.NewLine;
                 msg += ex.StackTrace;
             }
             return GenerateODataErrorMessage(msg);

@@ -1,7 +1,6 @@
 using System.Web;
 using ZalviRo.MS.OData.Data;
 using BelmeZa.ODataRequestHandler.Actions.InfraStructure;
-using BelmeZa.ODataRequestHandler.Actions.InfraStructure.Common;
 using BelmeZa.ODataRequestHandler.Actions;
 using BelmeZa.Leo;
 

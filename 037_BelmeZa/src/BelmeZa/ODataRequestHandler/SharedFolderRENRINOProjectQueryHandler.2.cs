@@ -21,7 +21,6 @@ using System.CodeDom.Compiler;
 using System.Collections.Concurrent;
 using System.Dynamic;
 using System.Web;
-using ZalviRo.MS.OData.Server.Configuration.Support;
 using BelmeZa.Leo;
 
 namespace BelmeZa.ODataRequestHandler
@@ -214,7 +213,7 @@ namespace BelmeZa.ODataRequestHandler
         {
             HttpRequest request = context.Request;
             List<IAction> actions = new List<IAction>();
-            ICachingBehavior cachingBehavoir = null;
+            ZalviRo.MS.OData.Data.Caching.ICachingBehavior cachingBehavoir = null;
             EntityFlags flags = 0;
             // Caching behaviour and flags come from the entity's schema when it is loaded;
             // otherwise the default caching behaviour and zero flags are used.
@@ -352,7 +351,7 @@ namespace BelmeZa.ODataRequestHandler
                         actions.Add(exportToXmlData);
                         rowsProviderProvider = exportToXmlData;
                         metadataProvider = exportToXmlData;
-                        ICachingBehavior cb = cachingBehavoir;
+                        ZalviRo.MS.OData.Data.Caching.ICachingBehavior cb = cachingBehavoir;
                         // StoreExportedXmlData is added after the export so it runs once the rows
                         // exist; when the behaviour declines, no cache entry is written and later
                         // requests export again.
@@ -435,13 +434,13 @@ namespace BelmeZa.ODataRequestHandler
             ZalviRo.MS.OData.Metadata.Association result = null;
             if (sourceItemName == "Sales" && targetItemName == "Salesman")
             {
-                result = new Association()
+                result = new ZalviRo.MS.OData.Metadata.Association()
                 {
                     SourceEntity=sourceItemName,
                     TargetEntity=targetItemName,
                     Multiplicity= Multiplicity.One
                 };
-                result.Relations.Add(new Relation()
+                result.Relations.Add(new ZalviRo.MS.OData.Metadata.Relation()
                 {
                     SourceKey = "SAL",
                     TargetKey = "Sal"
@@ -449,13 +448,13 @@ namespace BelmeZa.ODataRequestHandler
             }
             if (sourceItemName == "Salesman" && targetItemName == "Sales")
             {
-                result = new Association()
+                result = new ZalviRo.MS.OData.Metadata.Association()
                 {
                     SourceEntity = sourceItemName,
                     TargetEntity = targetItemName,
                     Multiplicity = Multiplicity.One
                 };
-                result.Relations.Add(new Relation()
+                result.Relations.Add(new ZalviRo.MS.OData.Metadata.Relation()
                 {
                     SourceKey = "Sal",
                     TargetKey = "SAL"

@@ -67,7 +67,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
 
             this.ExportHlp = new VemExportHlp(
                 this.WindowsIdentity,
-                new ParameterValueProvider(context.Request, this._extraParameters),
+                new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
                 @"c:\temp\publication"
                 );
             return this.ExportHlp.PrepareNewExport(
@@ -88,7 +88,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
             {
                 this.ExportHlp = new VemExportHlp(
                     this.WindowsIdentity,
-                    new ParameterValueProvider(context.Request, this._extraParameters),
+                    new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
                     @"c:\temp\publication"
                     );
 
@@ -113,7 +113,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
             {
                 this.ExportHlp = new VemExportHlp(
                     this.WindowsIdentity,
-                    new ParameterValueProvider(context.Request, this._extraParameters),
+                    new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
                     @"c:\temp\publication"
                     );
 
@@ -137,7 +137,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
             {
                 this.ExportHlp = new VemExportHlp(
                     this.WindowsIdentity,
-                    new ParameterValueProvider(context.Request, this._extraParameters),
+                    new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
                     @"c:\temp\publication"
                     );
 

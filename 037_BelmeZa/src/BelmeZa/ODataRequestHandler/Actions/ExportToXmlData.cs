@@ -11,7 +11,6 @@ using BelmeZa.ODataRequestHandler.Actions.InfraStructure.PendingExecutions;
 using ZalviRo.MS.OData.Data.Caching;
 using BelmeZa.ODataRequestHandler.Actions.InfraStructure;
 using ZalviRo.MS.OData;
-using ZalviRo.MS.OData.Caching;
 using ZalviRo.MS.OData.Server.Configuration;
 
 namespace BelmeZa.ODataRequestHandler.Actions

@@ -43,7 +43,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
                                                     _exportToXmlData.UserAndGroups.User,
                                                     _exportToXmlData.NameSpace,
                                                     _exportToXmlData.ItemName,
-                                                    new EntityParametersValues(_exportToXmlData.ParameterNames,
+                                                    new InfraStructure.EntityParametersValues(_exportToXmlData.ParameterNames,
                                                                                _exportToXmlData.ParameterValueProvider));
       }
       catch (Exception ex)

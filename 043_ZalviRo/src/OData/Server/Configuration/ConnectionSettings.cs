@@ -55,6 +55,17 @@ namespace ZalviRo.OData.Server.Configuration
 		}
 
 		/// <summary>
+		/// The Entity Framework connection string of the cache, when it is not the SQL Server one built from
+		/// the server name (e.g. the SQLite database of the OData site).
+		/// </summary>
+		[ConfigurationProperty("EFConnectionString")]
+		public string EFConnectionString
+		{
+			get { return (string)this["EFConnectionString"]; }
+			set { this["EFConnectionString"] = value; }
+		}
+
+		/// <summary>
 		/// Gets or sets the SQL login ID.
 		/// </summary>
 		/// <value>The SQL login ID.</value>
@@ -286,7 +297,7 @@ namespace ZalviRo.OData.Server.Configuration
 		public string BuildEFConnectionStringFromServerName(string serverName)
 		{
 			//http://www.connectionstrings.com/
-			var connStr = OriginalEFConnString
+			var connStr = (string.IsNullOrWhiteSpace(EFConnectionString) ? OriginalEFConnString : EFConnectionString)
 				.Replace("data source=.\\SQLExpress", "data source=" + serverName)
 				.Replace("catalog=CnDOData", "catalog=" + Catalog);
 

@@ -120,12 +120,12 @@ namespace BelmeZa.Web.Protocol.Http
     /// </summary>
     private static void configChangedHlp_OnConfigChangesNotifierConnection(object sender, ConfigChangesNotifierConnectionEventArgs e)
     {
-      Kernel.OutputDebugString("CnDODataCustomAuthentication::OnConfigChangesNotifierConnection() => clearing HA1 + pwd caches" + Environment.NewLine);            
+      Kernel.OutputDebugString("CnDODataCustomAuthentication::OnConfigChangesNotifierConnection() => clearing HA1 + pwd caches" + System.Environment.NewLine);            
       clearCaches();      
     }
     private static void configChangedHlp_OnConfigChanged(object sender, ConfigChangedEventArgs e)
     {
-      Kernel.OutputDebugString("CnDODataCustomAuthentication::OnConfigChanged() => clearing HA1 + pwd caches" + Environment.NewLine);
+      Kernel.OutputDebugString("CnDODataCustomAuthentication::OnConfigChanged() => clearing HA1 + pwd caches" + System.Environment.NewLine);
       clearCaches();
     }
     /// <summary>

@@ -1,0 +1,1 @@
+<%@ Application Inherits="BelmeZa.Global" Language="C#" %>
