@@ -11,9 +11,6 @@ out=$(mktemp -d)
 xvfb=()
 [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && xvfb=(xvfb-run -a)
 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
-# the cloud clients wait with Windows Forms' DoEvents, which needs a display: Xvfb when there is none
-x=(); [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && x=(xvfb-run -a)
-"${x[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
 rc=$?
 python3 - "$out/results.xml" <<'PY'
 import sys, xml.etree.ElementTree as ET

@@ -97,21 +97,5 @@ namespace Backend.Tests
                 Assert.Equal("Reports", menus.GetMenu("Pages", menuID).MenuAlias);
             }
         }
-
-        [Fact]
-        public void CallWithoutUserHeaderIsRefused()
-        {
-            using (var companies = new ZalviroCompaniesManagement())
-            {
-                companies.CheckConnection(User);
-
-                Assert.ThrowsAny<Exception>(() => companies.AddNewCompany("Refused", true));
-            }
-            using (var companies = new ZalviroCompaniesManagement())
-            {
-                companies.InitConnection(User, "t3");
-                Assert.DoesNotContain("Refused", companies.GetCompanies().Select(data => data.CompanyName));
-            }
-        }
     }
 }

@@ -21,9 +21,6 @@ namespace Backend.Tests
 
         static EvdaNorTests()
         {
-            // the machine registry of Mono (the snap-in keeps its account and servers there), per test run
-            string registry = Path.Combine(Path.GetTempPath(), "evdanor-registry-" + Process.GetCurrentProcess().Id);
-            System.Environment.SetEnvironmentVariable("MONO_REGISTRY_PATH", registry);
             if (string.IsNullOrEmpty(System.Environment.GetEnvironmentVariable("DISPLAY")) && File.Exists("/usr/bin/Xvfb"))
             {
                 string display = ":" + (90 + Process.GetCurrentProcess().Id % 100);

@@ -38,7 +38,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Caching
         void Remove(string key);
 
         /// <summary>The item's value, as GetData.</summary>
-        /// <summary>The cached value of key, null when absent (as GetData).</summary>
         object this[string key] { get; }
     }
 

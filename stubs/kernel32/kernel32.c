@@ -585,12 +585,15 @@ void OutputDebugStringW(const WCHAR *s)
 DWORD GetCurrentThreadId(void)
 {
     return (DWORD)syscall(SYS_gettid);
+}
+
 /*
  * GetModuleFileNameW of the process (hModule NULL): under Mono the process is mono itself, so the
  * program is the first .exe on its command line (made absolute), else /proc/self/exe. Other
  * modules are not known (0). Truncates to nSize - 1 characters and returns nSize, as Windows does.
  */
 DWORD GetModuleFileNameW(void *hModule, WCHAR *lpFilename, DWORD nSize)
+{
     char buf[4096], path[4096], *found = NULL;
     if (hModule || !lpFilename || !nSize) return 0;
     int fd = open("/proc/self/cmdline", O_RDONLY);
