@@ -16,7 +16,7 @@ namespace Backend.Tests
     /// </summary>
     public class DriverServiceFixture : IDisposable
     {
-        private readonly string _lockFile = Path.Combine(Path.GetTempPath(), "ZalviRoDriverService.tests.lock");
+        private readonly string _lockFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZalviRoDriverService.tests.lock");
 
         public DriverServiceFixture()
         {

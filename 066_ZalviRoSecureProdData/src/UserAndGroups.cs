@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Security.Principal;
-using ZalviRo.Core.IIS;
 using ZalviRo.Secure.ProdData.Caching;
 
 namespace ZalviRo.Secure.ProdData
@@ -76,7 +75,7 @@ namespace ZalviRo.Secure.ProdData
 
             // Reading AuthWinDirectoryType here may trigger its one-time lookup.
             Groups = _windowsGroupsCache.GetOrQueryUserGroups(User, windowsIdentity, AuthWinDirectoryType);
-            AuthMode = UserManagement.UserAndAuthenticationMode.AuthMode.WinAuth;
+            AuthMode = UserManagement.UserAndAuthenticationMode.AuthMode.NT;
         }
 
         public UserAndGroups(string userName, bool throwIfNoGroupForUser = true, IsechlpSXHelpers hlp = null)

@@ -24,6 +24,13 @@ namespace SECHLPSXLib
         object GetData(string key);
     }
 
+    /// <summary>
+    /// A query or report item of a menu (066's Menu only tests for it).
+    /// </summary>
+    public interface ID7MenuQueryItemData
+    {
+    }
+
     internal static class SecurityDatabase
     {
         public static string[] GetUserGroups(CnDBAIEntities context, string user)
@@ -99,13 +106,21 @@ namespace SECHLPSXLib
         {
             using (var context = new CnDBAIEntities())
             {
-                var groups = SecurityDatabase.GetUserGroups(context, UID);
+                var groups = SecurityDatabase.GetUserGroups(context, ZalviRo.Secure.UserManagement.UserAndAuthenticationMode.FromString(UID).User);
                 return context.Menu_Links.Where(data => groups.Contains(data.User_Domain))
                     .Join(context.Menus, l => l.MenuID, m => m.MenuID, (l, m) => m)
-                    .Where(m => m.Type == Type)
-                    .Select(m => m.Description).Distinct().ToArray();
+                    .Where(m => m.Type == Type).ToList().Distinct()
+                    .Select(m => (object)new SecureUserMenusDatas { MenuAlias = m.MenuID.ToString(), MenuDescription = m.Description, MenuPath = m.MenuPath })
+                    .ToArray();
             }
         }
+    }
+
+    internal class SecureUserMenusDatas : ID7SecureUserMenusDatas
+    {
+        public string MenuDescription { get; set; }
+        public string MenuPath { get; set; }
+        public string MenuAlias { get; set; }
     }
 
     public class D7GetSecureUserMenuItemsX : ID7GetSecureUserMenuItems
@@ -134,6 +149,26 @@ namespace SECHLPSXLib
                 SessionUserGroups[User] = tab;
             }
         }
+
+        /// <summary>
+        /// The licence server is absent: every access licence is refused (1, an unknown error).
+        /// </summary>
+        public int SetSecureUserAccessLicense(int timeoutInMinutes, int product, int licType, string user, string userHostAddress, string sessionID, string leoCnxID)
+        {
+            return 1;
+        }
+
+        public void RemoveSecureUserAccessLicense(int product, string user, string sessionID)
+        {
+        }
+
+        /// <summary>
+        /// No licence edition (0) is held.
+        /// </summary>
+        public int GetLicenseEdition()
+        {
+            return 0;
+        }
     }
 
     public class CnDOAuth2AuthorizedUserPropertiesXO : ICnDOAuth2AuthorizedUserProperties
@@ -156,5 +191,30 @@ namespace SECHLPSXLib
                 return _data.TryGetValue(key, out data) ? data : null;
             }
         }
+    }
+
+    /// <summary>
+    /// Sign-in of the native server (HTTP Basic): not rebuilt; it signs nobody in.
+    /// </summary>
+    public class D7BasicAuthenticate : ID7AuthenticateHlp
+    {
+        public bool Authenticate(object iContextProps, string authHeader)
+        {
+            return false;
+        }
+
+        public string UserName { get { return null; } }
+
+        public string Password { get { return null; } }
+
+        public bool DigestQopAuthRequired { get; set; }
+    }
+
+    /// <summary>
+    /// Sign-in of the native server (HTTP Digest): not rebuilt; it signs nobody in.
+    /// </summary>
+    public class D7DigestAuthenticate : D7BasicAuthenticate, ID7DigestAuthenticate
+    {
+        public string HA1 { get { return null; } }
     }
 }

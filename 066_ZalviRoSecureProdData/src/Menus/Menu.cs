@@ -110,7 +110,7 @@ namespace ZalviRo.Secure.ProdData.Menus
             // until the result is enumerated.
             sechlpSXHelpers sechlp = new sechlpSXHelpers();
 
-            object[] objs = sechlp.GetSecureUserMenuItemsEx(_userAndGroups.User, _userAndGroups.Groups, MenuPath, MenuDescription, 1);
+            object[] objs = (object[])sechlp.GetSecureUserMenuItemsEx(_userAndGroups.User, _userAndGroups.Groups, MenuPath, MenuDescription, 1);
 
             var allObjects = ObjectArrayToID7SecureUserMenuItemsDatasArray(objs);
 

@@ -2,8 +2,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using ZalviRo.Secure.Core;
-using ZalviRo.Secure.Core.Exceptions;
 using ZalviRo.Secure.ProdData.Permissions.Exceptions;
 using ZalviRo.Secure.ProdData.Permissions.InfraStructure;
 using ZalviRo.Secure.ProdData.Properties;
@@ -394,10 +392,10 @@ namespace ZalviRo.Secure.ProdData.Permissions
 
         public void RequestObjectPermissionAccess(ObjectType objectType, Rights desiredAccess, string involvedUser, string[] involvedGroups, string involvedMenu = null, Rights defaultAccess = Rights.Zero)
         {
-            RequestObjectPermissionAccess(new InfraStructure.SecuredObject() { ObjectType = objectType }, desiredAccess, involvedUser, involvedGroups, involvedMenu, defaultAccess);
+            RequestObjectPermissionAccess(new SecuredObject() { ObjectType = objectType }, desiredAccess, involvedUser, involvedGroups, involvedMenu, defaultAccess);
         }
 
-        public void RequestObjectPermissionAccess(Core.ISecuredObject obj, Rights desiredAccess, string involvedUser, string[] involvedGroups, string involvedMenu = null, Rights defaultAccess = Rights.Zero)
+        public void RequestObjectPermissionAccess(ISecuredObject obj, Rights desiredAccess, string involvedUser, string[] involvedGroups, string involvedMenu = null, Rights defaultAccess = Rights.Zero)
         {
             // This is rejected up front because the internal call returns Zero for a Zero request.
             // The subset check below would then pass without any rule being consulted.
@@ -425,14 +423,14 @@ namespace ZalviRo.Secure.ProdData.Permissions
 
         public Rights GetObjectPermissionAccess(ObjectType objectType, string involvedUser, string[] involvedGroups, string involvedMenu = null, Rights desiredAccess = Rights.Zero, Rights defaultAccess = Rights.Zero)
         {
-            return GetObjectPermissionAccess(new InfraStructure.SecuredObject() { ObjectType = objectType }, involvedUser, involvedGroups, involvedMenu, desiredAccess, defaultAccess);
+            return GetObjectPermissionAccess(new SecuredObject() { ObjectType = objectType }, involvedUser, involvedGroups, involvedMenu, desiredAccess, defaultAccess);
         }
 
         /// <summary>
         /// With the default Zero desiredAccess this always returns Rights.Zero, so callers must
         /// name the rights they want evaluated.
         /// </summary>
-        public Rights GetObjectPermissionAccess(Core.ISecuredObject obj, string involvedUser, string[] involvedGroups, string involvedMenu = null, Rights desiredAccess = Rights.Zero, Rights defaultAccess = Rights.Zero)
+        public Rights GetObjectPermissionAccess(ISecuredObject obj, string involvedUser, string[] involvedGroups, string involvedMenu = null, Rights desiredAccess = Rights.Zero, Rights defaultAccess = Rights.Zero)
         {
             // Only this entry point substitutes the current user for a null involvedUser. The
             // Request methods pass null through.
@@ -583,10 +581,10 @@ namespace ZalviRo.Secure.ProdData.Permissions
 
         private Rights InternalGetObjectPermissionAccess(ObjectType objectType, string involvedUser, string[] involvedGroups, string involvedMenu, out FlatPermissions flatPermission, out IFlatPermissionInfo ruleWhichHasDeniedAccess, Rights desiredAccess = Rights.Zero, Rights defaultAccess = Rights.Zero)
         {
-            return InternalGetObjectPermissionAccess(new InfraStructure.SecuredObject() { ObjectType = objectType }, involvedUser, involvedGroups, involvedMenu, out flatPermission, out ruleWhichHasDeniedAccess, desiredAccess, defaultAccess);
+            return InternalGetObjectPermissionAccess(new SecuredObject() { ObjectType = objectType }, involvedUser, involvedGroups, involvedMenu, out flatPermission, out ruleWhichHasDeniedAccess, desiredAccess, defaultAccess);
         }
 
-        private Rights InternalGetObjectPermissionAccess(Core.ISecuredObject obj, string involvedUser, string[] involvedGroups, string involvedMenu, out FlatPermissions flatPermission, out IFlatPermissionInfo ruleWhichHasDeniedAccess, Rights desiredAccess = Rights.Zero, Rights defaultAccess = Rights.Zero)
+        private Rights InternalGetObjectPermissionAccess(ISecuredObject obj, string involvedUser, string[] involvedGroups, string involvedMenu, out FlatPermissions flatPermission, out IFlatPermissionInfo ruleWhichHasDeniedAccess, Rights desiredAccess = Rights.Zero, Rights defaultAccess = Rights.Zero)
         {
             Rights result = Rights.Zero;
             Rights denied = Rights.Zero;
@@ -733,7 +731,7 @@ namespace ZalviRo.Secure.ProdData.Permissions
 
         private string[] GetUserGroups(string user)
         {
-            var groups = _isechlpSXHelpers.GetUserGroups(user);
+            var groups = (string[])_isechlpSXHelpers.GetUserGroups(user);
             if (groups == null)
                 groups = new string[0];
             return groups;
