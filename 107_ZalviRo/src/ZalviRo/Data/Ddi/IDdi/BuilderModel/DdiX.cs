@@ -8,7 +8,7 @@ using System.Security;
 
 using System.Windows.Forms;
 using ZalviRo.Core;
-using ZalviRo.Core.Legacy.Globalization;
+using ZalviRo.dordelix.Globalization;
 using ZalviRo.Core.Objects;
 using ZalviRo.Core.Strings;
 using ZalviRo.Core.Win32;
@@ -126,7 +126,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                 }
                 catch (Exception ex)
                 {
-                    Trace.WriteLine(string.Format("*** Error in ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX::disconnect(): {0}", ex.GetMessage(includeTypeName: true)));
+                    Trace.WriteLine(string.Format("*** Error in ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX::disconnect(): {0}", ex.GetMessage(includeExceptionName: true)));
                 }
 
                 _modelDdiCnx = null;
@@ -160,7 +160,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
             }
             catch (Exception ex)
             {
-                Trace.WriteLine(string.Format("*** Error in ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX::GetZalviRoProject(): {0}", ex.GetMessage(includeTypeName: true)));
+                Trace.WriteLine(string.Format("*** Error in ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX::GetZalviRoProject(): {0}", ex.GetMessage(includeExceptionName: true)));
                 // Any load or reload error is replaced by one message naming the configured file;
                 // the original error survives only in the trace.
                 throw new Exception(string.Format("The Builder project model cannot be loaded.\r\n" +
@@ -249,7 +249,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
             catch (Exception ex)
             {
                 Trace.WriteLine(string.Format("*** Error in ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX::GetModelDdiConnection(): {0}",
-                                              ex.GetMessage(includeTypeName: true)));
+                                              ex.GetMessage(includeExceptionName: true)));
                 throw;
             }
             finally
@@ -276,7 +276,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
             }
             catch (Exception ex)
             {
-                Trace.WriteLine(string.Format("*** Error in ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX::GetModelDdiCapabilities(): {0}", ex.GetMessage(includeTypeName: true)));
+                Trace.WriteLine(string.Format("*** Error in ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX::GetModelDdiCapabilities(): {0}", ex.GetMessage(includeExceptionName: true)));
                 throw;
             }
 
@@ -401,6 +401,12 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
 		protected override string[] splitPath(string path)
 		{
 			return Helper.SplitPath(path);
+		}
+
+		protected override int execDirect(string SQL)
+		{
+            DDIXLib.IDdi ddiCnx = GetModelDdiConnection();
+            return ddiCnx.ExecDirect(new ModelSQLBuild(GetZalviRoProject()).BuildGlobalSQL(SQL, _config.BuilderModelFile, ddiCnx));
 		}
 
 		#region Tables and columns

@@ -1,7 +1,7 @@
 using ZalviRo.Data.Reader;
-using ZalviRo.ggotools;
-using ZalviRo.ggotools.Globalization;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix;
+using ZalviRo.dordelix.Globalization;
+using ZalviRo.dordelix.Misc;
 using DDIXLib;
 using System;
 using System.Data;
