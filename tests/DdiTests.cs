@@ -185,6 +185,45 @@ namespace Backend.Tests
                 }
             }
 
+            /// <summary>
+            /// The builder-model driver (107) over a project whose queries read a table of the
+            /// staging database: its table list, then fields 1 and 2 of the rows of the SQL.
+            /// </summary>
+            public string[] BuilderModelRows(string name, string projectFile, string sql, out string[] tables)
+            {
+                var staging = System.Configuration.ConfigurationManager.ConnectionStrings[StagingInfo.ConnectionName];
+                using (var cnx = System.Data.Common.DbProviderFactories.GetFactory(staging.ProviderName).CreateConnection())
+                {
+                    cnx.ConnectionString = staging.ConnectionString;
+                    cnx.Open();
+                    using (var cmd = cnx.CreateCommand())
+                    {
+                        cmd.CommandText = "CREATE TABLE IF NOT EXISTS model_" + name + "(id INTEGER, amount REAL);" +
+                                          "INSERT INTO model_" + name + " VALUES (10,12.5),(11,8);";
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+                DDIXLib.IDdi ddi = new ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX();
+                ddi.Connect(name, "", "");
+                try
+                {
+                    var list = new List<string>();
+                    int count = ddi.FirstTable("%");
+                    for (int i = 0; i < count; i++, ddi.NextData())
+                        list.Add(ddi.GetData(1));
+                    tables = list.ToArray();
+                    ddi.AbortIntegration();
+                    var rows = new List<string>();
+                    for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                        rows.Add(ddi.GetData(1) + " " + ddi.GetData(2));
+                    return rows.ToArray();
+                }
+                finally
+                {
+                    ddi.Disconnect();
+                }
+            }
+
             /// <summary>The column "name" of the query's rows, through the ADO.NET provider.</summary>
             public string[] AdoNetNames(string connectionString, string sql)
             {
@@ -218,6 +257,32 @@ namespace Backend.Tests
         {
             string[] rows = InOwnDomain(staging => staging.DriverRows(_name, Join));
             Assert.Equal(new[] { "Ada 12.5", "Cyd 4.25" }, rows.OrderBy(r => r));
+        }
+
+        [Fact]
+        public void BuilderModelDriverListsTheModelsQueriesAndRunsOne()
+        {
+            string model = Path.Combine(_dir, "model.xml");
+            File.WriteAllText(model, "<project database=\"sales.db\" alias=\"" + StagingInfo.ConnectionName + "\">" +
+                "<query name=\"Big orders\"><sql>SELECT id, amount FROM model_" + _name + " WHERE amount > 10</sql>" +
+                "<column name=\"id\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query></project>");
+            string ini = Path.Combine(Path.GetDirectoryName(_ini), ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI);
+            byte[] before = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
+            try
+            {
+                new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
+                string[] tables = null;
+                string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
+                Assert.Equal(new[] { "\"Big orders\"" }, tables);
+                Assert.Equal(new[] { "10 12.5" }, rows);
+            }
+            finally
+            {
+                if (before == null)
+                    File.Delete(ini);
+                else
+                    File.WriteAllBytes(ini, before);
+            }
         }
 
         [Fact]

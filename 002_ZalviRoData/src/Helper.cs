@@ -110,7 +110,7 @@ namespace ZalviRo.Data
             return AddDelimiter(identifier, new char[] { delimiter });
         }
 
-        public static string RemoveDelimiter(string identifier)
+        public static string RemoveDelimiter(this string identifier)
         {
             return RemoveDelimiter(identifier, new char[] { '"' });
         }

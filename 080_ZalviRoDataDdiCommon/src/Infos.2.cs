@@ -143,6 +143,7 @@ namespace ZalviRo.Data.Ddi.Common
         /// </summary>
         MI_DDISEC_GETINFO_NT_AUTHENTICATED = 20600,
         MI_DDISEC_GETINFO_GET_MODEL_PARAMETER_VALUE = 20800,
+        MI_DDI_MDK_SUPPORT = 20690, // 107: 1 when the driver supports the alter-stack notification; code not known from any part
         MI_ACTIVE_DDI_GETINFO_DDISRV_DDI_CONNECTION_INFOS = 30000, // FileMgt
         MI_ACTIVE_DDI_GETINFO_GET_IFCF = 30001, // FileMgt
         MI_DDID7DCC_GETINFO_PASSWORD = 20500,

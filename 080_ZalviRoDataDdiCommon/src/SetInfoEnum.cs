@@ -478,5 +478,10 @@ namespace ZalviRo.Data.Ddi.Common {
         /// Konstante für Date Direct.
         /// </summary>
         MI_SETINFO_HWND = 51,
+
+        /// <summary>
+        /// 107: asks a driver that supports it (MI_DDI_MDK_SUPPORT) for the alter-stack notification; code not known from any part.
+        /// </summary>
+        MI_BS_SETINFO_NOTIFY_ALTER_STACK = 20691,
     }
 }

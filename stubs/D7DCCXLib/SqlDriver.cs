@@ -99,6 +99,10 @@ namespace D7DCCXLib
         {
             if (Info == (short)ZalviRo.Data.Ddi.Common.GetInfoEnum.MI_GETINFO_CONNECTED)
                 return connection != null && connection.State == ConnectionState.Open;
+            if (Info == (short)ZalviRo.Data.Ddi.Common.GetInfoEnum.MI_GETINFO_DELIMITOR)
+                return "\"";
+            if (Info == (short)ZalviRo.Data.Ddi.Common.GetInfoEnum.MI_DDI_MDK_SUPPORT)
+                return (short)0;
             return null;
         }
 

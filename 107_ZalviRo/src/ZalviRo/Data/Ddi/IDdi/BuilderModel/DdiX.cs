@@ -9,6 +9,7 @@ using System.Security;
 using System.Windows.Forms;
 using ZalviRo.Core;
 using ZalviRo.dordelix.Globalization;
+using ZalviRo.Core.Exceptions;
 using ZalviRo.Core.Objects;
 using ZalviRo.Core.Strings;
 using ZalviRo.Core.Win32;
@@ -208,7 +209,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
             
             // Each new inner connection is a fresh COM object; it is cached only after every setup
             // step succeeded.
-            DDIXLib.IDdi ddi = (DDIXLib.IDdi)new DDIXLib.BothDdiX();
+            DDIXLib.IDdi ddi = (DDIXLib.IDdi)new DDIXLib.BothDdiXClass();
 
             string _modelPwdSS = string.Empty;
             if (_modelPwd != null)
@@ -222,7 +223,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                 {
                     // Passes the external identity on so the inner data source sees the same user
                     // as this driver.
-                    ddi.SetInfo((short)GetInfoEnum.MI_DDISEC_SETINFO_EXTERNALLY_AUTHENTICATED, this.ExternallyAuth);
+                    ddi.SetInfo((short)SetInfoEnum.MI_DDISEC_SETINFO_EXTERNALLY_AUTHENTICATED, this.ExternallyAuth);
                     Trace.WriteLine("*** GetModelDdiConnection() - setInfo::" +
                                     "MI_DDISEC_SETINFO_EXTERNALLY_AUTHENTICATED - " + ExternallyAuth);
                 }
@@ -234,7 +235,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                 try
                 {
                     // Quiet mode is optional on the inner driver; lacking support is only traced.
-                    ddi.SetInfo((short)GetInfoEnum.MI_SETINFO_QUIET_MODE, _quietMode);
+                    ddi.SetInfo((short)SetInfoEnum.MI_SETINFO_QUIET_MODE, _quietMode);
                 }
                 catch (NotImplementedException)
                 {
@@ -244,7 +245,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                 // The alter-stack notification is requested only when the inner driver reports MDK
                 // support as 1.
                 if ((short)ddi.GetInfo((short)GetInfoEnum.MI_DDI_MDK_SUPPORT, 0) == 1)
-                    ddi.SetInfo((short)GetInfoEnum.MI_BS_SETINFO_NOTIFY_ALTER_STACK, true);  // = MI_BS_SETINFO_NOTHING by default
+                    ddi.SetInfo((short)SetInfoEnum.MI_BS_SETINFO_NOTIFY_ALTER_STACK, true);  // = MI_BS_SETINFO_NOTHING by default
             }
             catch (Exception ex)
             {
@@ -370,7 +371,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
 			string result = getData((short)index);
 
 			// The null marker maps to a null date instead of being parsed.
-			if (result != NativeDataString.DDI_NULL_DATA)
+			if (result != Common.Helper.NullString)
 			{
 				value = Common.Helper.DdiStandardFormatToDateTime(result);
 			}
@@ -483,7 +484,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
 			// Each form is the previous one with its trailing NOTHING3 anchor replaced by an
 			// optional separator and a data item, then re-anchored. With one level this gives just
 			// DATA, NOTHING3.
-			var seqFormBase = new DdiSmallParserRules.OneForm { DdiSmallParserRules.SParserConst.NOTHING3 };
+			var seqFormBase = new DdiSmallParserRules.OneForm { DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE };
 			var seqForm = seqFormBase;
 
 			for (int i = 0; i < connectionInfo.MaxLevel; i++)
@@ -496,11 +497,11 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                 newForm.RemoveAt(newForm.Count - 1);
 
                 if (i != 0)
-					newForm.Add(DdiSmallParserRules.SParserConst.DBSEPARATOR);	// one separator
+					newForm.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_POINT);	// one separator
 
-				newForm.Add(DdiSmallParserRules.SParserConst.DATA);		// a data
+				newForm.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_ID);		// a data
                 
-                newForm.Add(DdiSmallParserRules.SParserConst.NOTHING3);
+                newForm.Add(DdiSmallParserRules.SParserConst.SPARSER_TYPE_DONT_CARE);
 				
                 connectionInfo.ParserRules.Forms.Add(newForm);
 
@@ -525,17 +526,17 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
         {
             switch ((GetInfoEnum)Info)
             {
-                case GetInfoEnum.MI_GETINFO_STR_DELIMITER:   // 20003
+                case GetInfoEnum.MI_GETINFO_DELIMITOR:   // 20003
                     return "\"";
 
                 // Replaces the arrow-and-name renaming part that follows the formula with a tab,
                 // leaving the formula first and then the quoted remainder.
-                case GetInfoEnum.MI_GETINFO_QUALIFICATION_FORMULA: // 20011
+                case GetInfoEnum.MI_GETINFO_INTERFACE_FUNCTIONS_IN_BSTR: // 20011
                     // The formula has to come first: the renaming part is replaced by a tab
                     return System.Text.RegularExpressions.Regex.Replace((string)GetModelDdiConnection().GetInfo(Info, dwReserved),
                                                                         @"\s+[-,=]>\s+""?[^""]+""?\s+""", "\t\"");
                     
-                case GetInfoEnum.MI_GETINFO_QUALIFICATION_CONDITION: // 20010
+                case GetInfoEnum.MI_GETINFO_INTERFACE_FUNCTIONS_IN_STRING2: // 20010
                     return System.Text.RegularExpressions.Regex.Replace((string)GetModelDdiConnection().GetInfo(Info, dwReserved),
                                                                         @"\s+[-,=]>\s+""?[^""]+""?\s+""", "\t\"");
             }
@@ -547,11 +548,11 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
         {
             switch (Info)
             {
-                case (short)GetInfoEnum.MI_SETINFO_USER_ID:   // 11
+                case (short)SetInfoEnum.MI_SETINFO_SECURE_USERID:   // 11
                     SecureUserID = (string)data;
                     break;
 
-                case (short)GetInfoEnum.MI_DDISEC_SETINFO_EXTERNALLY_AUTHENTICATED:    // 20600
+                case (short)SetInfoEnum.MI_DDISEC_SETINFO_EXTERNALLY_AUTHENTICATED:    // 20600
                     // The process have been previously authenticated
                     // this is really the user to consider
                     ExternallyAuth = (string)data;
@@ -561,7 +562,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                     // inner connection.
                     if (String.IsNullOrEmpty(ExternallyAuth))
                     {
-                        AuthenticationProtocol = NTAuth.protocol.none;
+                        AuthenticationProtocol = NTAuth.protocol.unknown;
                         ExternallyIdentifiedUser = string.Empty;
                         break;
                     }
@@ -569,7 +570,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                     // An already open inner connection gets the new identity immediately; a later
                     // one gets it when it is opened.
                     if (_modelDdiCnx != null)
-                        _modelDdiCnx.SetInfo((short)GetInfoEnum.MI_DDISEC_SETINFO_EXTERNALLY_AUTHENTICATED, this.ExternallyAuth);
+                        _modelDdiCnx.SetInfo((short)SetInfoEnum.MI_DDISEC_SETINFO_EXTERNALLY_AUTHENTICATED, this.ExternallyAuth);
 
                     // An unparsable string, or one with no known protocol, throws after
                     // ExternallyAuth has already been stored.
@@ -577,7 +578,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
 
                     if (parsingOk)
                     {
-                        if (protocol == NTAuth.protocol.none)
+                        if (protocol == NTAuth.protocol.unknown)
                             throw (new Exception("Unknown protocol during setInfo(20600)."));
 
                         AuthenticationProtocol = protocol;
@@ -587,7 +588,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
 
                     break;
 
-                case (short)GetInfoEnum.MI_SETINFO_PASSWORD:    // 20603
+                case (short)SetInfoEnum.MI_SETINFO_PASSWORD:    // 3
 					// BothDDICom ne renvoit pas d'erreur si on lui passe une valeur null sur la clé MI_SETINFO_PASSWORD
 					string secPwd = (string)data;
 					// A null password is stored as an empty secure string, so SecurePassword is
@@ -603,10 +604,10 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                     // this call.
                     GetModelDdiConnection().SetInfo((short)GetInfoEnum.MI_DDI_MDK_SUPPORT, data);
                     break;
-				case (short)GetInfoEnum.MI_GETINFO_CLIENT_PROCESS_ID:
+				case (short)SetInfoEnum.MI_SETINFO_CLIENT_PROCESS_ID:
 					_clientProcessID = (uint)data;
 					break;
-				case (short)GetInfoEnum.MI_GETINFO_CLIENT_THREAD_ID:
+				case (short)SetInfoEnum.MI_SETINFO_CLIENT_THREAD_ID:
 					_clientThreadID = (uint)data;
 					break;
 

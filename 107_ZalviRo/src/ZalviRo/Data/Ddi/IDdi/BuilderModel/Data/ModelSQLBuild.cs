@@ -32,10 +32,10 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel.Data
 
     internal static class DdiExtensions
     {
-        /// <summary>The identifier delimiters a driver gives (MI_GETINFO_STR_DELIMITER).</summary>
+        /// <summary>The identifier delimiters a driver gives (MI_GETINFO_DELIMITOR).</summary>
         public static char[] GetDelimiters(this DDIXLib.IDdi ddi)
         {
-            return ((string)ddi.GetInfo((short)ZalviRo.Data.Ddi.Common.GetInfoEnum.MI_GETINFO_STR_DELIMITER, 0)).ToCharArray();
+            return ((string)ddi.GetInfo((short)ZalviRo.Data.Ddi.Common.GetInfoEnum.MI_GETINFO_DELIMITOR, 0)).ToCharArray();
         }
     }
 }
