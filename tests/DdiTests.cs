@@ -286,6 +286,36 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ConfigurationDialogFromItsComEntrySavesWhatIsTyped()
+        {
+            string name = _name + "C";
+            string project = Path.Combine(_dir, "sales.xml");
+            var timer = new System.Windows.Forms.Timer { Interval = 200 };
+            timer.Tick += (s, e) =>
+            {
+                timer.Stop();
+                var form = System.Windows.Forms.Application.OpenForms.OfType<BuilderDdi.UI.View>().Single();
+                try
+                {
+                    form.Controls.Find("path", true)[0].Text = project;
+                    ((System.Windows.Forms.Button)form.Controls.Find("add", true)[0]).PerformClick();
+                    ((System.Windows.Forms.CheckBox)form.Controls.Find("indexing", true)[0]).Checked = true;
+                    ((System.Windows.Forms.Button)form.Controls.Find("ok", true)[0]).PerformClick();
+                }
+                finally
+                {
+                    form.Close();
+                }
+            };
+            timer.Start();
+            ((IDdiConfigurationDefinitionLib.IDdiConfiguration)new BuilderDdi.UI.DdiConfigurationX()).EditConfiguration(name, IntPtr.Zero, null);
+
+            var read = new BuilderDdi.Config(name);
+            Assert.Equal(new[] { project }, read.ProviderConfiguration.Projects.Values);
+            Assert.True(read.CachingFeatures.HasFlag(ZalviRo.TabularData.Caching.Provider.CachingFeatures.Indexes));
+        }
+
+        [Fact]
         public void AdoNetProviderReadsRowsThroughTheConnectionCacheServer()
         {
             string[] names = InOwnDomain(staging => staging.AdoNetNames("alias=" + typeof(BuilderDdi.DdiX).FullName + ":" + _name, "SELECT * FROM \"SALES\".\"Customers\""));

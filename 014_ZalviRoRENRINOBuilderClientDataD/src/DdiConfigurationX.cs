@@ -1,5 +1,5 @@
 using ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.UI.Config;
-using ZalviRo.ggotools.Gui.Misc;
+using ZalviRo.Core.Forms;
 using System;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
@@ -37,7 +37,7 @@ namespace ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.UI
         /// </summary>
         public object EditConfiguration(string ConfigurationName, IntPtr hwnd, object extra)
         {
-            HWNDWrapper hwndWrapper = new HWNDWrapper(hwnd);
+            Win32Window hwndWrapper = new Win32Window(hwnd);
 
             return editConfiguration(ConfigurationName, hwndWrapper, extra);
         }

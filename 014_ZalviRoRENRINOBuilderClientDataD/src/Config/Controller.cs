@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Collections;
 
-using ZalviRo.ggotools.Forms;
 using ZalviRo.TabularData;
 
 using ZalviRo.RENRINO.Builder.Client.TabularData.Provider;

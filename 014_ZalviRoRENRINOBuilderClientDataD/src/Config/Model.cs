@@ -33,12 +33,12 @@ namespace ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.UI.Config
             {
                 // Assumes the provider configuration is a Configuration; any other type throws
                 // InvalidCastException.
-                return ((Configuration)_config.ProviderConfiguration).Projects;
+                return ((ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Projects;
             }
 
             set
             {
-                ((Configuration)_config.ProviderConfiguration).Projects = value;
+                ((ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Projects = value;
 
                 if (ModelEventsHandler != null)
                     ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.ProjectsChanged));
@@ -51,7 +51,7 @@ namespace ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.UI.Config
             {
                 // HasFlag tests a single bit, so other caching features stay untouched by this
                 // property.
-                return _config.CachingFeatures.HasFlag(CachingFeatures.Index);
+                return _config.CachingFeatures.HasFlag(CachingFeatures.Indexes);
             }
 
             set
@@ -60,11 +60,11 @@ namespace ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.UI.Config
                 {
                     // OR sets only the Index bit; AND with its complement clears only it, leaving
                     // Synonyms as is.
-                    _config.CachingFeatures |= CachingFeatures.Index;
+                    _config.CachingFeatures |= CachingFeatures.Indexes;
                 }
                 else
                 {
-                    _config.CachingFeatures &= ~CachingFeatures.Index;
+                    _config.CachingFeatures &= ~CachingFeatures.Indexes;
                 }
 
                 if (ModelEventsHandler != null)
