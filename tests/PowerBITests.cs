@@ -39,6 +39,65 @@ namespace Backend.Tests
             return ds;
         }
 
+        /// <summary>A field the host describes to a driver writing a destination table.</summary>
+        class Field : DDIXCOLLLib.IDdiOneFieldDescription
+        {
+            public string Name { get; set; }
+            public short Type { get; set; }
+        }
+
+        /// <summary>The first field of each row of a table listing, as the DDI example host reads it.</summary>
+        static string[] Tables(DDIXLib.IDdi ddi, string mask)
+        {
+            var names = new System.Collections.Generic.List<string>();
+            for (int row = 0, rows = ddi.FirstTable(mask); row < rows && (row == 0 || ddi.NextData()); row++)
+                names.Add(ddi.GetData(1));
+            return names.ToArray();
+        }
+
+        [Fact]
+        public void DriverPushesRowsAndListsGroupDatasetAndTable()
+        {
+            var groupId = _service.AddGroup("Sales");
+            string name = "Test" + Guid.NewGuid().ToString("N");
+            string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
+            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
+            var storage = new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni(ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
+            storage.WriteProfileString(name, "TenantId", "tenant1");
+            storage.WriteProfileString(name, "ClientId", "app");
+            storage.WriteProfileString(name, "DisableCatalogCache", "1");
+            DDIXLib.IDdi ddi = D7DCCXLib.D7ConnectionFromCacheServerXClass.CreateDriver(typeof(ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.DdiX).FullName);
+            try
+            {
+                ddi.SetQuietMode(true);
+                ddi.Connect(name, "ann", "secret");
+                var fcf = (DDIXLib.IFcf)ddi;
+                fcf.OpenDestinationTable(2, "Sales.Orders.Lines", "", new object[]
+                {
+                    new Field { Name = "Item", Type = (short)ZalviRo.Data.Ddi.Common.DdiColumnType.ddiVarchar },
+                    new Field { Name = "Qty", Type = (short)ZalviRo.Data.Ddi.Common.DdiColumnType.ddiInt32 }
+                }, null);
+                fcf.WriteDestinationTable(new[] { "pen", "3" });
+                fcf.WriteDestinationTable(new[] { "ink", "4" });
+                fcf.CloseDestinationTable(false);
+
+                Assert.Contains("\"Sales\"", Tables(ddi, ""));
+                Assert.Equal(new[] { "\"Sales\".\"Orders\"" }, Tables(ddi, "\"Sales\""));
+                Assert.Equal(new[] { "\"Sales\".\"Orders\".\"Lines\"" }, Tables(ddi, "\"Sales\".\"Orders\""));
+                var datasetId = Client("secret").GetDatasets(groupId).GetDataset("Orders", true).id;
+                var rows = _service.Rows(datasetId, "Lines", groupId);
+                Assert.Equal(new[] { "pen 3", "ink 4" }, rows.Select(r => (string)r["Item"] + " " + (long)r["Qty"]));
+            }
+            finally
+            {
+                ddi.Disconnect();
+                if (iniBefore == null)
+                    File.Delete(ini);
+                else
+                    File.WriteAllBytes(ini, iniBefore);
+            }
+        }
+
         [Fact]
         public void ListsGroupsDatasetsAndTables()
         {

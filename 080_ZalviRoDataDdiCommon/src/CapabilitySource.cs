@@ -35,6 +35,8 @@ namespace ZalviRo.Data.Ddi.Common
             CAPABLE_CC = 0x00001000,
             CAPABLE_SYSCAT = 0x00000800,
             CAPABLE_SPECIFIC = 0x00000400,
+            /// <summary>The driver's result rows may be sorted by the host the standard way (048).</summary>
+            DDI_SUM_SORT_STANDARD = 0x00000200,
         }
 
         [Flags]
@@ -338,6 +340,9 @@ namespace ZalviRo.Data.Ddi.Common
             AGGR_COUNT_DISTINCT_COL = 0x00100000,
             AGGR_COUNT_ALL_COL = 0x00080000,
             AGGR_HAS_DISTINCT = 0x00040000,
+            /// <summary>Aggregation node and separate export headers of the Power BI driver (048).</summary>
+            DDI_AGG_AGG_NODE = 0x00020000,
+            DDI_AGG_EXPORTED_SEPARATE_HEADERS = 0x00010000,
         }
 
         [Flags]
@@ -391,6 +396,21 @@ namespace ZalviRo.Data.Ddi.Common
             wildcard_filter_get_catalog = 0x00000004,
             wildcard_filter_get_column = 0x00000002,
             rTrim = 0x00000001,
+            /// <summary>
+            /// Flags of the Power BI driver (048), on the free bits below the join-style range; like the
+            /// pairs above, the last ones share a bit with another driver's flag. TABLE_WILDCARDS: the
+            /// driver filters its table listings by wildcards itself.
+            /// </summary>
+            DDI_SET_OP_READS_SELECT_RETURNS_DDI_DATA = 0x00000800,
+            DDI_SET_OP_INTEGRATION_TABLE_NAMING_OVERLOAD = 0x00000400,
+            DDI_SET_OP_SUMMARY_SQL_WITHOUT_FROM = 0x00000200,
+            DDI_SET_OP_SUMMARY_SQL_WITHOUT_BASE_TABLE = 0x00000100,
+            DDI_SET_OP_EXPORT_SELECT_LIST = 0x00000080,
+            DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_STATISTICS = 0x00000040,
+            DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_ROWCOUNT = 0x00000020,
+            DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_OPEN_CRITERIA = 0x00000010,
+            DDI_SET_OP_SUMMARY_SQL_WHERE = 0x00000008,
+            DDI_SET_OP_TABLE_WILDCARDS = wildcard_filter_get_catalog | wildcard_filter_get_column,
         }
 
         [Flags]
@@ -462,6 +482,7 @@ namespace ZalviRo.Data.Ddi.Common
             SPEC_FIRSTDATA_ONLY_ACCEPTS_OBJECT_NAME = (0x00800000), // Filters on eDataDictionary: e.g products (long process)
             SPEC_FORMATDATA_FLAG_UNICODE_NO_SPECIFIC_PROCESS = (0x00400000), // Unicode BDD no specific update to do
             SPEC_FORMATDATA_FLAG_DOUBLE_QUOTE_STRING_DELIMITER = (0x00200000), // eDataDictionary: QuoteChar = Double Quote for BDD (far away from DDE)
+            DDI_SPEC_READS_SELECT_RETURNS_STANDARDIZED_FORMAT_FOR_DATETIMES = (0x00100000), // dates come back in NativeDateFormat / NativeTimeStampFormat (048)
         }
 
         /// <summary>

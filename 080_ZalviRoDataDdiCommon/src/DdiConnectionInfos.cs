@@ -65,6 +65,9 @@ namespace ZalviRo.Data.Ddi.Common
         /// Dates are written like numbers (unquoted) in the SQL the driver receives (GetInfo DATE_LIKE_NUM).
         /// </summary>
         public bool DateLikeNum { get; set; }
+        /// <summary>Formats of the dates and timestamps the driver returns (set by 048 and 109).</summary>
+        public string NativeDateFormat { get; set; }
+        public string NativeTimeStampFormat { get; set; }
 
         public DdiConnectionInfos()
         {

@@ -146,7 +146,11 @@ namespace ZalviRo.Data.Ddi.Common
             SPARSER_TYPE_QUESTION,
             SPARSER_TYPE_BACKSLASH,
             SPARSER_TYPE_LOWER,
-            SPARSER_TYPE_GREATER
+            SPARSER_TYPE_GREATER,
+            // names of the table-path forms the drivers build (048): a name, a level separator, the end
+            eId = SPARSER_TYPE_ID,
+            eSep = SPARSER_TYPE_POINT,
+            eEnd = SPARSER_TYPE_DONT_CARE
         };
         #endregion
 

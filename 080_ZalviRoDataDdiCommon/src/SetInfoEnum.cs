@@ -410,6 +410,12 @@ namespace ZalviRo.Data.Ddi.Common {
         MI_SETINFO_OAUTH2_AUTHENTICATE = 20012,
         
         /// <summary>
+        /// The same code under the name the Power BI driver (048) uses: the configuration name is set,
+        /// the OAuth2 sign-in runs and "user TAB refresh token" is kept for GetInfo 20012.
+        /// </summary>
+        SetInfoTypeTABRefreshTokenAfterOAuth2Authentication = MI_SETINFO_OAUTH2_AUTHENTICATE,
+        
+        /// <summary>
         /// Konstante für Date Direct.
         /// </summary>
         MI_SETINFO_PASSWORD = 3,

@@ -8,7 +8,7 @@ namespace DDIXCOLLLib
     /// Embedded COM interface matched to the component by this GUID; the dispatch ids must match
     /// its type library.
     /// </summary>
-    [Guid("762F14EE-D0DB-11D4-8983-0000B45E9E36"), TypeIdentifier, ComImport]
+    [Guid("762F14EE-D0DB-11D4-8983-0000B45E9E36"), ComImport]
     public interface IDdiOneFieldDescription
     {
         /// <summary>

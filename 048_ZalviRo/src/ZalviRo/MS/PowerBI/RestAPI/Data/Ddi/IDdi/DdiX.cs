@@ -19,11 +19,9 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 	using ZalviRo.Data.Ddi.Common;
 	using ZalviRo.Data.Ddi.IDdi;
 	using ZalviRo.Data.Microsoft.EntityDataReader;
-	using ZalviRo.ggotools.Globalization;
-	using ZalviRo.ggotools.Strings;
+	using ZalviRo.dordelix.Globalization;
 	using ZalviRo.MS.PowerBI.Api.Rest;
 	using ZalviRo.MS.PowerBI.Api.Rest.Infrastructure;
-	using ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Properties;
 
 	using DdiConnectionInfos = ZalviRo.Data.Ddi.Common.DdiConnectionInfos;
 
@@ -304,7 +302,7 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 			_configurationName = ConfigurationName;
 			// A null user becomes an empty string, and surrounding spaces are removed before it is
 			// stored.
-			User = ZalviRo.ggotools.Strings.Helper.EmptyIfNull(User).Trim();
+			User = ZalviRo.dordelix.Strings.Helper.EmptyIfNull(User).Trim();
 			_user = User;
 			_pass = Password;
 			loadConfig();
