@@ -1,5 +1,5 @@
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.ggotools.Misc;
+using ZalviRo.dordelix.Misc;
 using System;
 
 namespace ZalviRo.Data.Ddi.IDdi.AdoMD

@@ -8,7 +8,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
     using System.Net;
     using System.Runtime.InteropServices;
     using System.Security.Principal;
-    using Microsoft.AnalysisServices.AdomdClient;
+    using global::Microsoft.AnalysisServices.AdomdClient;
 
     using ZalviRo.Core.Forms;
     using ZalviRo.Core.Win32;
@@ -18,12 +18,12 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
     using ZalviRo.Data.Ddi.Common;
     using ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets;
     using ZalviRo.Data.Ddi.IDdi.AdoMD.Tabular;
-    using ZalviRo.ggotools.AssemblyResolver;
-    using ZalviRo.ggotools.Globalization;
-    using ZalviRo.ggotools.Misc;
-    using ZalviRo.ggotools.Security.Principal;
-    using ZalviRo.ggotools.Strings;
-    using ZalviRo.ggotools.Environment;
+    using ZalviRo.dordelix.AssemblyResolver;
+    using ZalviRo.dordelix.Globalization;
+    using ZalviRo.dordelix.Misc;
+    using ZalviRo.dordelix.Security.Principal;
+    using ZalviRo.dordelix.Strings;
+    using ZalviRo.dordelix.Environment;
     using ZalviRo.OAuth2.Client;
     using ZalviRo.OAuth2.Client.Common;
     using ZalviRo.OAuth2.Client.TokensManager;
@@ -35,21 +35,21 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
     {
         private static AddPathIfNotPresent addVisionPathIfNotPresent;
         private static AddPathIfNotPresent addVisionPathIfNotPresent2;
-        private static ZalviRo.ggotools.AssemblyResolver.SimpleCurrentDomainAssemblyResolver assemblyResolver;
+        private static ZalviRo.dordelix.AssemblyResolver.SimpleCurrentDomainAssemblyResolver assemblyResolver;
         private static readonly string AzureTokenEndpoint;
 
         static DdiX()
         {
             // The machine-wide install path is added before the assembly's own directory, so a
             // missing variable still leaves the local directory searchable.
-            addVisionPathIfNotPresent = new AddPathIfNotPresent(ZalviRo.ggotools.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH"));
+            addVisionPathIfNotPresent = new AddPathIfNotPresent(ZalviRo.dordelix.Environment.Helper.GetEnvironmentVariable("D7VISION_PATH"));
             addVisionPathIfNotPresent2 = new AddPathIfNotPresent(System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location), true);
             // Only assemblies whose names begin with the listed prefixes are resolved from this
             // assembly's directory; every other load goes through the normal probing.
-            assemblyResolver = new ZalviRo.ggotools.AssemblyResolver.SimpleCurrentDomainAssemblyResolver(
-                    new ZalviRo.ggotools.AssemblyResolver.CurrentDomainAssemblyResolver.SearchInfos[] { 
-                        new ZalviRo.ggotools.AssemblyResolver.CurrentDomainAssemblyResolver.SearchInfos() { Path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location), Mask = "system.runtime.compilerservices.unsafe.dll" },
-                        new ZalviRo.ggotools.AssemblyResolver.CurrentDomainAssemblyResolver.SearchInfos() { Path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location), Mask = "zalviro.*.dll" }
+            assemblyResolver = new ZalviRo.dordelix.AssemblyResolver.SimpleCurrentDomainAssemblyResolver(
+                    new ZalviRo.dordelix.AssemblyResolver.CurrentDomainAssemblyResolver.SearchInfos[] { 
+                        new ZalviRo.dordelix.AssemblyResolver.CurrentDomainAssemblyResolver.SearchInfos() { Path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location), Mask = "system.runtime.compilerservices.unsafe.dll" },
+                        new ZalviRo.dordelix.AssemblyResolver.CurrentDomainAssemblyResolver.SearchInfos() { Path = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location), Mask = "zalviro.*.dll" }
                     },
                     new string[] { "zalviro.", "system.runtime.compilerservices.unsafe" })
             { TraceSearchedAssemblies = false };
@@ -325,7 +325,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
 
                 if (m.config.TraceMDX)
                 {
-                    ZalviRo.ggotools.Misc.Helper.OutputDebugString(SQL + System.Environment.NewLine);
+                    ZalviRo.dordelix.Misc.Helper.OutputDebugString(SQL + System.Environment.NewLine);
                 }
 
                 // A "columns " prefix routes to the dataset column path; the prefix is removed
@@ -662,7 +662,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
             switch (level)
             {
                 case 0: // Just the cubes
-                    foreach (Microsoft.AnalysisServices.AdomdClient.CubeDef cube in m.conn.Cubes)
+                    foreach (global::Microsoft.AnalysisServices.AdomdClient.CubeDef cube in m.conn.Cubes)
                     {
                         // Cube names beginning with "$" are skipped.
                         if (!cube.Name.StartsWith("$"))
@@ -674,7 +674,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
                     }
                     break;
                 case 1: // The cubes + dimensions
-                    foreach (Microsoft.AnalysisServices.AdomdClient.Dimension dimension in m.conn.Cubes[parts[0]].Dimensions)
+                    foreach (global::Microsoft.AnalysisServices.AdomdClient.Dimension dimension in m.conn.Cubes[parts[0]].Dimensions)
                     {
                         dt.Rows.Add(new object[]
                         {
@@ -780,9 +780,9 @@ topn
             {
                 case 1:
                     Kernel.OutputDebugString("1");
-                    Microsoft.AnalysisServices.AdomdClient.CubeDef cube = this.m.conn.Cubes[parts[0]];
+                    global::Microsoft.AnalysisServices.AdomdClient.CubeDef cube = this.m.conn.Cubes[parts[0]];
                     Kernel.OutputDebugString("2");
-                    foreach (Microsoft.AnalysisServices.AdomdClient.Measure measure in cube.Measures)
+                    foreach (global::Microsoft.AnalysisServices.AdomdClient.Measure measure in cube.Measures)
                     {
                         Kernel.OutputDebugString("3");
                         // Measures are always reported as doubles, using the server's precision
@@ -813,7 +813,7 @@ topn
                     }
                     else
                     {
-                        Microsoft.AnalysisServices.AdomdClient.Dimension dimension = this.m.conn.Cubes[parts[0]].Dimensions[parts[1]];
+                        global::Microsoft.AnalysisServices.AdomdClient.Dimension dimension = this.m.conn.Cubes[parts[0]].Dimensions[parts[1]];
                         putHierarchy(dt, dimension.Hierarchies);
                     }
                     break;
@@ -949,7 +949,7 @@ topn
                 domain = arrUser[0];
                 user = arrUser[1];
             }
-            m.impersonatedUser = ZalviRo.ggotools.Security.Principal.Helper.ImpersonateUser(user, domain, password, ZalviRo.ggotools.Security.Principal.Helper.LOGON32_LOGON_NEW_CREDENTIALS, ZalviRo.ggotools.Security.Principal.Helper.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation);
+            m.impersonatedUser = ZalviRo.dordelix.Security.Principal.Helper.ImpersonateUser(user, domain, password, ZalviRo.dordelix.Security.Principal.Helper.LOGON32_LOGON_NEW_CREDENTIALS, ZalviRo.dordelix.Security.Principal.Helper.SECURITY_IMPERSONATION_LEVEL.SecurityImpersonation);
         }
     }
 }

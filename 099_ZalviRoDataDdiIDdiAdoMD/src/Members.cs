@@ -1,6 +1,6 @@
 namespace ZalviRo.Data.Ddi.IDdi.AdoMD
 {
-    using Microsoft.AnalysisServices.AdomdClient;
+    using global::Microsoft.AnalysisServices.AdomdClient;
     using ZalviRo.OAuth2.Client.Common;
     using System;
     using System.Data;

@@ -2,8 +2,8 @@ using System;
 using System.Collections.Generic;
 using ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets;
 using ZalviRo.Data.Reader;
-using gottis = ZalviRo.ggotools.Misc;
-using Microsoft.AnalysisServices.AdomdClient;
+using gottis = ZalviRo.dordelix.Misc;
+using global::Microsoft.AnalysisServices.AdomdClient;
 using System.Data;
 using System.Globalization;
 
@@ -14,7 +14,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets
   /// </summary>
   class CellSetDataReader : DbDataReaderBase
   {
-    Microsoft.AnalysisServices.AdomdClient.CellSet cs;
+    global::Microsoft.AnalysisServices.AdomdClient.CellSet cs;
     SchemaTable schemaTable;
     Func<Cell, string> getData;
     BrowseAxes flattener;
@@ -47,8 +47,8 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets
       // Every column is declared as a nullable NVarChar of size 255, whatever the cell data holds.
       var stc = schemaTable.SchemaTableColumns;
       var sqlType = System.Data.SqlDbType.NVarChar;
-      var providerSpecificDataType = ZalviRo.ggotools.Misc.Converter.SqlDbTypeToSqlType(sqlType);
-      var netDataType = ZalviRo.ggotools.Misc.Converter.SqlTypeToSystemType(providerSpecificDataType);
+      var providerSpecificDataType = ZalviRo.dordelix.Misc.Converter.SqlDbTypeToSqlType(sqlType);
+      var netDataType = ZalviRo.dordelix.Misc.Converter.SqlTypeToSystemType(providerSpecificDataType);
       var allowNull = true;
       var columnSize = 255;
 
@@ -125,7 +125,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets
         }
       }
 
-      foreach (Microsoft.AnalysisServices.AdomdClient.Tuple t in cs.Axes[0].Set.Tuples)
+      foreach (global::Microsoft.AnalysisServices.AdomdClient.Tuple t in cs.Axes[0].Set.Tuples)
       {
         // Only the first member's caption names a value column, so tuples spanning several
         // hierarchies can give duplicate column names.
@@ -134,11 +134,11 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets
       }
     }
 
-    bool hasFormattedValues(Microsoft.AnalysisServices.AdomdClient.CellSet cs)
+    bool hasFormattedValues(global::Microsoft.AnalysisServices.AdomdClient.CellSet cs)
     {
       bool has = false;
       // Stops at the first FORMATTED_VALUE property; the name comparison is case-sensitive.
-      foreach (Microsoft.AnalysisServices.AdomdClient.OlapInfoProperty property in cs.OlapInfo.CellInfo.CellProperties)
+      foreach (global::Microsoft.AnalysisServices.AdomdClient.OlapInfoProperty property in cs.OlapInfo.CellInfo.CellProperties)
       {
         /*  See [MC-OLEDBMDAPI]
             https://msdn.microsoft.com/en-us/library/dd926018.aspx
