@@ -99,6 +99,36 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void DriverDialogSavesWhatIsTyped()
+        {
+            string name = "Test" + Guid.NewGuid().ToString("N");
+            string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
+            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
+            try
+            {
+                using (var dlg = new ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.UI.Config.View(new ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.UI.Config.Model(name)))
+                {
+                    dlg.Show();
+                    dlg.TenantId.Text = " tenant1 ";
+                    dlg.ClientId.Text = "";
+                    dlg.ClientSecret.Text = "s3cret";
+                    dlg.OK.PerformClick();
+                }
+                var saved = new ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config(name);
+                Assert.Equal("tenant1", saved.TenantId);
+                Assert.Equal("YOUR_CLIENT_ID", saved.ClientId);
+                Assert.Equal("s3cret", saved.ClientSecret);
+            }
+            finally
+            {
+                if (iniBefore == null)
+                    File.Delete(ini);
+                else
+                    File.WriteAllBytes(ini, iniBefore);
+            }
+        }
+
+        [Fact]
         public void ListsGroupsDatasetsAndTables()
         {
             var groupId = _service.AddGroup("Sales");

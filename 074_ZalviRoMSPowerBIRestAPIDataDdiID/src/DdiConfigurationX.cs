@@ -38,7 +38,7 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.UI
         public Object EditConfiguration(string ConfigurationName, IntPtr hwnd, object extra)
         {
             // translate the IntPtr object into a Windows object
-            ggotools.Gui.Misc.HWNDWrapper hwndWrapper = new ggotools.Gui.Misc.HWNDWrapper(hwnd);
+            dordelix.Gui.Misc.HWNDWrapper hwndWrapper = new dordelix.Gui.Misc.HWNDWrapper(hwnd);
             // The wrapped handle is passed on but the dialog is not given it as owner, so the
             // window is not parented to the host.
             return editConfiguration(ConfigurationName, hwndWrapper, extra);
