@@ -21,6 +21,8 @@ namespace DVBLL
 
             using (var users = new ZalviroUsersManagement())
             {
+                // the service names the caller from the dvuser header (without it, from the Windows identity)
+                users.InitConnection(DVSecurity.BuildDVUser(authMode, uid), leoCnxID);
                 IZalviRoUser zalviroUser = users.GetUser(Company, uid);
                 if (zalviroUser == null || !zalviroUser.IsActive || zalviroUser.UserPwd != pwd)
                     return;

@@ -16,7 +16,7 @@ namespace Backend.Tests
     /// </summary>
     public class DriverServiceFixture : IDisposable
     {
-        private readonly string _lockFile = Path.Combine(Path.GetTempPath(), "ZalviRoDriverService.tests.lock");
+        private readonly string _lockFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZalviRoDriverService.tests.lock"); // per checkout
 
         public DriverServiceFixture()
         {
@@ -40,10 +40,17 @@ namespace Backend.Tests
         }
     }
 
+    /// <summary>The test classes that call the Driver service share one service.</summary>
+    [CollectionDefinition("Driver service")]
+    public class DriverServiceCollection : ICollectionFixture<DriverServiceFixture>
+    {
+    }
+
     /// <summary>
     /// 070's client -> WCF (net.tcp) -> 077's UserManagementService -> the CnDBAI database.
     /// </summary>
-    public class DriverServiceTests : IClassFixture<DriverServiceFixture>
+    [Collection("Driver service")]
+    public class DriverServiceTests
     {
         private const string User = "admin";
 
