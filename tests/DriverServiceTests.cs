@@ -17,7 +17,6 @@ namespace Backend.Tests
     public class DriverServiceFixture : IDisposable
     {
         private readonly string _lockFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZalviRoDriverService.tests.lock");
-        private readonly string _lockFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ZalviRoDriverService.tests.lock"); // per checkout
 
         public DriverServiceFixture()
         {

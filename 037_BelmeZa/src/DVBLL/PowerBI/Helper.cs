@@ -26,7 +26,7 @@ namespace DVBLL.PowerBI
             string aliaseFilename = setting.GetProperty("zalviro.data.ddi.aliases.ini");
 
        
-            Ini ini = new Ini();
+            ZalviRo.Configuration.Common.Ini ini = new ZalviRo.Configuration.Common.Ini();
 
 
             string ret = ini.GetProfileString("Web", DdiForPowerBIReportsBaseKey, DdiForPowerBIReportsDefaultDSN, aliaseFilename);
@@ -46,7 +46,7 @@ namespace DVBLL.PowerBI
              * Older versions may have left rows for the custom data source that must not be used.
              * The values are therefore searched from the last one backwards, ignoring null and empty values.
             */
-            string[] values = parameter.GetValues().Reverse().ToArray();
+            string[] values = Enumerable.Reverse(parameter.GetValues()).ToArray();
             if (values.Length > 0)
             {
                 string value = values.Where(data => data != null && ("''" != data) && !string.IsNullOrWhiteSpace(RemoveDelimiter(data, singleQuote))).FirstOrDefault();
