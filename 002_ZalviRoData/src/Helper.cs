@@ -200,7 +200,7 @@ namespace ZalviRo.Data
             return components2;
         }
         // Removes the delimiter from all components
-        public static string[] RemoveDelimiter(string[] components)
+        public static string[] RemoveDelimiter(this string[] components)
         {
             return RemoveDelimiter(components, '"');
         }
@@ -678,7 +678,7 @@ namespace ZalviRo.Data
         {
             return BuildPath(false, identifiers, startIndex, endIndex, separator);
         }
-        public static string BuildPath(string[] identifiers, int startIndex, int endIndex)
+        public static string BuildPath(this string[] identifiers, int startIndex, int endIndex)
         {
             return BuildPath(false, identifiers, startIndex, endIndex, '.');
         }

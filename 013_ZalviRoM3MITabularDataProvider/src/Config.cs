@@ -109,17 +109,17 @@ namespace ZalviRo.M3.MI.TabularData.Provider
             // every other type is sent as alphanumeric, which mirrors FromFieldsDataTableRow.
             if (field.IsNumeric)
             {
-                result.Type = Client.FieldType.N;
+                result.Type = Client.FieldType.Numeric;
             }
             else
             {
                 if (false == Client.Field.DateSupportDisabled && typeof(DateTime) == field.Type)
                 {
-                    result.Type = Client.FieldType.D;
+                    result.Type = Client.FieldType.Date;
                 }
                 else
                 {
-                    result.Type = Client.FieldType.A;
+                    result.Type = Client.FieldType.Char;
                 }
             }
 
@@ -138,7 +138,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider
         {
             // No connection cache object is passed here; caching is only toggled through
             // EnableCache below.
-            this.ConnectionProvider = new Client.Data.ConnectionProvider(config.AsIConnectionParameters(credentialsProvider), connectionCache: null);
+            this.ConnectionProvider = new Client.Data.ConnectionProvider(config.AsIConnectionParameters(credentialsProvider), cache: null);
             this.ConnectionProvider.EnableCache = !disableConnectionCache;
             this.MetadataCache = new Client.Data.Metadata.Caching.MetadataCache(this.ConnectionProvider);
             // The sub-providers reach the connection and metadata cache through this
@@ -209,11 +209,11 @@ namespace ZalviRo.M3.MI.TabularData.Provider
 
         public ProviderProvider()
         {
-            CachingFeatures = ZalviRo.TabularData.Caching.Provider.CachingFeatures.RowsProvider |
-                              ZalviRo.TabularData.Caching.Provider.CachingFeatures.Entity |
-                              ZalviRo.TabularData.Caching.Provider.CachingFeatures.FieldInfo
+            CachingFeatures = ZalviRo.TabularData.Caching.Provider.CachingFeatures.Data |
+                              ZalviRo.TabularData.Caching.Provider.CachingFeatures.Entities |
+                              ZalviRo.TabularData.Caching.Provider.CachingFeatures.Fields
             ;
-            PendingTransactionCheckMode = Client.PendingTransactionCheckMode.Comments;
+            PendingTransactionCheckMode = Client.PendingTransactionCheckMode.SkipAndThrow;
         }
 
         public ProviderProvider(Client.PendingTransactionCheckMode pendingTransactionCheckMode) : this()
@@ -255,9 +255,9 @@ namespace ZalviRo.M3.MI.TabularData.Provider
             // Wrapping needs at least one of these three flags; OrmRowsProvider alone leaves the
             // bare provider. The default constructor sets all three, so results are wrapped by
             // default.
-            if (this.CachingFeatures.HasFlag(CachingFeatures.RowsProvider) || this.CachingFeatures.HasFlag(CachingFeatures.FieldInfo) || this.CachingFeatures.HasFlag(CachingFeatures.Entity))
+            if (this.CachingFeatures.HasFlag(CachingFeatures.Data) || this.CachingFeatures.HasFlag(CachingFeatures.Fields) || this.CachingFeatures.HasFlag(CachingFeatures.Entities))
             {
-                if (CachingFeatures.HasFlag(ZalviRo.TabularData.Caching.Provider.CachingFeatures.OrmRowsProvider))
+                if (CachingFeatures.HasFlag(ZalviRo.TabularData.Caching.Provider.CachingFeatures.EnableDatabaseStorage))
                 {
                     OrmProvider ormProvider = new OrmProvider(_provider, this.CachingFeatures);
                     result = ormProvider;

@@ -36,6 +36,7 @@ namespace ZalviRo.M3.MI.Client
         /// </summary>
         AnotherTransactionWasStillActive = 256,
         NotConnected = 257,
-        WrongThread = 258 //invalid use of MvxSockj library from a Java process;
+        WrongThread = 258, //invalid use of MvxSockj library from a Java process;
+        already_logged_in = 259 // the driver retries the transaction once on this kind
     };	
 }

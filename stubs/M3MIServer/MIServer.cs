@@ -193,7 +193,7 @@ namespace M3MIServer
             {
                 case "LstPrograms":
                     foreach (var p in Programs)
-                        rows.Add(Row("MINM", (string)p.Attribute("name"), "MIDS", (string)p.Attribute("description"), "VERS", "1", "CHID", ""));
+                        rows.Add(Row("MINM", (string)p.Attribute("name"), "OBNM", (string)p.Attribute("object") ?? "", "MIDS", (string)p.Attribute("description"), "VERS", "1", "CHID", ""));
                     break;
                 case "LstTransactions":
                     var program = FindProgram(Value(input, "MINM"));

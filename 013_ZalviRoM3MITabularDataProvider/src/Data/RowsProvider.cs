@@ -1,10 +1,8 @@
 using ZalviRo.M3.MI.Client;
 using ZalviRo.M3.MI.Client.Data;
 using ZalviRo.M3.MI.TabularData.Provider.Metadata;
-using ZalviRo.M3.MI.TabularData.Provider.Metadata.FieldInfo;
 using ZalviRo.TabularData.Config;
 using ZalviRo.TabularData.Data;
-using ZalviRo.TabularData.Logging;
 using ZalviRo.TabularData.Metadata;
 using System;
 using System.Collections;
@@ -24,7 +22,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Data
 	{
 		#region Fields
 		private Provider _provider;
-		private IConnection _connection;
+		private ZalviRo.M3.MI.Client.Data.IConnection _connection;
 		private int _maxRec;
 		private bool _throwOnError;
 		private bool _dontUseCacheThisTime;
@@ -160,7 +158,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Data
 				_previousLstMaxRec = _connection.LstMaxRec;
 				_connection.SetLstMaxRec(_maxRec);
 
-				var m3Fields = Entity.Fields.Select(data => ((FieldInfo)data as FieldInfo).ToM3IField()).ToArray();
+				var m3Fields = Entity.Fields.Select(data => ((Metadata.FieldInfo)data as Metadata.FieldInfo).ToM3IField()).ToArray();
 
 				// A single virtual output field means the caller wants a status, not data: the
 				// reader is drained and replaced by one "Result" row.
@@ -270,7 +268,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Data
 					{
 						// The cancel is checked only between rows, so a cancel waits until the
 						// current row finishes.
-						_connection.PendingTransactionCheckMode = PendingTransactionCheckMode.Ignore;
+						_connection.PendingTransactionCheckMode = PendingTransactionCheckMode.Off;
 						throw new OperationCanceledException();
 					}
 

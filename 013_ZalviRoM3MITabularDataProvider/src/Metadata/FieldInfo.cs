@@ -9,7 +9,6 @@ using data_metadata = ZalviRo.M3.MI.Client.Data.Metadata;
 using mimquery_metadata = ZalviRo.TabularData.Metadata;
 using ZalviRo.Data;
 using ZalviRo.TabularData.Metadata;
-using ZalviRo.TabularData.Provider.Data;
 
 namespace ZalviRo.M3.MI.TabularData.Provider.Metadata
 {
@@ -128,14 +127,14 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Metadata
 
             switch (M3_fieldType)
             {
-                case client.FieldType.A:
+                case client.FieldType.Char:
                     field.Type = typeof(string);
                     break;
-                case client.FieldType.N:
+                case client.FieldType.Numeric:
                     // Every numeric field becomes double, whatever its decimals.
                     field.Type = typeof(double);
                     break;
-                case client.FieldType.D:
+                case client.FieldType.Date:
                     // Follows the same DateSupportDisabled switch as ToM3IField, so date fields
                     // map the same way in both directions.
                     if (client.Field.DateSupportDisabled)

@@ -2,7 +2,6 @@ using ZalviRo.Data;
 using client = ZalviRo.M3.MI.Client;
 using client_data = ZalviRo.M3.MI.Client.Data;
 using client_metadata = ZalviRo.M3.MI.Client.Data.Metadata;
-using query_data = ZalviRo.TabularData.Provider.Data;
 using query_metadata = ZalviRo.TabularData.Metadata;
 
 namespace ZalviRo.M3.MI.TabularData.Provider.Metadata

@@ -4,15 +4,13 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Data;
 
-using ZalviRo.Core.Info;
 
 using ZalviRo.TabularData.Provider;
 using ZalviRo.TabularData.Ddi.IDdi;
 using ZalviRo.TabularData.Ddi;
 using ZalviRo.TabularData.Caching.Provider;
-using ZalviRo.TabularData.Ddi.OrmCache;
-using ZalviRo.TabularData.Provider.Metadata;
-using ZalviRo.TabularData.Ddi.OrmCache.Parser;
+using ZalviRo.TabularData.Metadata;
+using ZalviRo.TabularData.Config;
 using ZalviRo.TabularData;
 
 using ZalviRo.Data.Ddi.Common;

@@ -1,0 +1,100 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+using ZalviRo.Data.Ddi.Common;
+using M3Ddi = ZalviRo.M3.MI.Client.Data.Ddi.IDdi;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// The M3 driver (067) over the stand-in MI server, driven as examples/DdiHost drives a driver. Its
+    /// configuration is a section of ddiM3.ini in the product's settings folder, left as it was found.
+    /// </summary>
+    public class M3DdiTests : IClassFixture<MIServerFixture>, IDisposable
+    {
+        readonly string _name = "Test" + Guid.NewGuid().ToString("N");
+        readonly string _ini;
+        readonly byte[] _iniBefore;
+
+        public M3DdiTests(MIServerFixture server)
+        {
+            string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
+            Directory.CreateDirectory(settings);
+            _ini = Path.Combine(settings, M3Ddi.Config.INI);
+            _iniBefore = File.Exists(_ini) ? File.ReadAllBytes(_ini) : null;
+            var ini = new ReadWriteConfigWithIni(M3Ddi.Config.INI);
+            ini.WriteProfileString(_name, "Host", "127.0.0.1");
+            ini.WriteProfileString(_name, "Port", server.Server.Port.ToString());
+            ini.WriteProfileString(_name, "CachingFeatures", "Zero");
+            ini.WriteProfileString(_name, "SqlServerDDI", "DdiTestsStaging");
+            ini.WriteProfileString(_name, "StagingDatabase", "main");
+        }
+
+        public void Dispose()
+        {
+            if (_iniBefore == null)
+                File.Delete(_ini);
+            else
+                File.WriteAllBytes(_ini, _iniBefore);
+        }
+
+        static List<string> FirstFields(DDIXLib.IDdi ddi, int rows)
+        {
+            var names = new List<string>();
+            for (int row = 0; row < rows && (row == 0 || ddi.NextData()); row++)
+                names.Add(ddi.GetData(1));
+            return names;
+        }
+
+        [Fact]
+        public void DriverListsProgramsAndTransactionsAsTablesAndReturnsATransactionsRows()
+        {
+            // in an AppDomain of its own on the tests' configuration, as DdiTests runs its driver
+            var setup = new AppDomainSetup
+            {
+                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = typeof(M3DdiTests).Assembly.Location + ".config"
+            };
+            AppDomain domain = AppDomain.CreateDomain("M3DdiTests", null, setup);
+            try
+            {
+                var driver = (Driver)domain.CreateInstanceAndUnwrap(typeof(Driver).Assembly.FullName, typeof(Driver).FullName);
+                string[] programs, transactions;
+                string[] names = driver.Run(_name, "SELECT t.\"CUNM\" FROM \"CRS610MI\".\"LstByNumber\" t", out programs, out transactions);
+                Assert.Contains("\"CRS610MI\"", programs);
+                Assert.Contains("\"CRS610MI\".\"LstByNumber\"", transactions);
+                Assert.Equal(new[] { "Northwind Traders", "Blue Harbour Supply", "Alpine Tools" }, names);
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        public class Driver : MarshalByRefObject
+        {
+            /// <summary>Lists the programs and CRS610MI's transactions, then returns field 1 of the query's rows.</summary>
+            public string[] Run(string name, string sql, out string[] programs, out string[] transactions)
+            {
+                DDIXLib.IDdi ddi = new M3Ddi.DdiX();
+                ddi.SetQuietMode(true);
+                ddi.Connect(name, "user", "pwd");
+                try
+                {
+                    programs = FirstFields(ddi, ddi.FirstTable(string.Empty)).ToArray();
+                    transactions = FirstFields(ddi, ddi.FirstTable("\"CRS610MI\"")).ToArray();
+                    ddi.AbortIntegration();
+                    var names = new List<string>();
+                    for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                        names.Add(ddi.GetData(1));
+                    return names.ToArray();
+                }
+                finally
+                {
+                    ((DDIXLib.IDdiEx)ddi).Disconnect();
+                }
+            }
+        }
+    }
+}
