@@ -1,6 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using System.Windows.Forms;
 using Xunit;
 using ZalviRo.Data.Ddi.Common;
 using M3Ddi = ZalviRo.M3.MI.Client.Data.Ddi.IDdi;
@@ -8,8 +10,9 @@ using M3Ddi = ZalviRo.M3.MI.Client.Data.Ddi.IDdi;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The M3 driver (067) over the stand-in MI server, driven as examples/DdiHost drives a driver. Its
-    /// configuration is a section of ddiM3.ini in the product's settings folder, left as it was found.
+    /// The M3 driver (067) over the stand-in MI server, driven as examples/DdiHost drives a driver, and
+    /// its configuration dialog (105). The configuration is a section of ddiM3.ini in the product's
+    /// settings folder, left as it was found.
     /// </summary>
     public class M3DdiTests : IClassFixture<MIServerFixture>, IDisposable
     {
@@ -27,7 +30,7 @@ namespace Backend.Tests
             ini.WriteProfileString(_name, "Host", "127.0.0.1");
             ini.WriteProfileString(_name, "Port", server.Server.Port.ToString());
             ini.WriteProfileString(_name, "CachingFeatures", "Zero");
-            ini.WriteProfileString(_name, "SqlServerDDI", "DdiTestsStaging");
+            ini.WriteProfileString(_name, "SqlServerDDI", "M3DdiTestsStaging");
             ini.WriteProfileString(_name, "StagingDatabase", "main");
         }
 
@@ -70,6 +73,40 @@ namespace Backend.Tests
             {
                 AppDomain.Unload(domain);
             }
+        }
+
+        [Fact]
+        public void DialogOpensAndSavesHostPortAndKey()
+        {
+            int ticks = 0;
+            var timer = new Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                var view = Application.OpenForms.OfType<ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config.View>().FirstOrDefault();
+                if (++ticks > 100)
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                        form.Close(); // never hangs: a dialog still open after 10 s is closed
+                if (view == null || ticks > 100)
+                    return;
+                ((TextBox)view.Controls.Find("textBoxHost", true)[0]).Text = "m3.local";
+                ((NumericUpDown)view.Controls.Find("numericUpDownPort", true)[0]).Value = 16500;
+                ((TextBox)view.Controls.Find("textBoxKey", true)[0]).Text = "KEY1";
+                ((Button)view.Controls.Find("IDOK", true)[0]).PerformClick();
+            };
+            timer.Start();
+            try
+            {
+                new ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.DdiConfigurationX().EditConfiguration(_name, IntPtr.Zero, null);
+            }
+            finally
+            {
+                timer.Dispose();
+            }
+
+            var read = (ZalviRo.M3.MI.TabularData.Provider.Config.Configuration)new M3Ddi.Config(_name).ProviderConfiguration;
+            Assert.Equal("m3.local", read.Host);
+            Assert.Equal(16500, read.Port);
+            Assert.Equal("KEY1", read.Key);
         }
 
         public class Driver : MarshalByRefObject

@@ -3,7 +3,6 @@ using System.Security.Permissions;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 
-using ZalviRo.ggotools.Gui.Misc;
 using IDdiConfigurationDefinitionLib;
 
 
@@ -38,7 +37,7 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI
         /// </summary>
         public object EditConfiguration(string ConfigurationName, IntPtr hwnd, object extra)
         {
-            HWNDWrapper hWND = new HWNDWrapper(hwnd);
+            ZalviRo.Core.Forms.Win32Window hWND = new ZalviRo.Core.Forms.Win32Window(hwnd);
 
             return editConfiguration(ConfigurationName, hWND, extra);
         }

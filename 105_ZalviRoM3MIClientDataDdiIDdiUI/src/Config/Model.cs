@@ -108,24 +108,24 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         }
 
         /// <summary>
-        /// Indexing support is the SupportOrderBy bit of CachingFeatures. Setting or clearing it
+        /// Indexing support is the Indexes bit of CachingFeatures. Setting or clearing it
         /// leaves the other feature bits as they are.
         /// </summary>
         public Boolean EnableIndexingSupport
         {
             get
             {
-                return ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures.HasFlag(CachingFeatures.SupportOrderBy);
+                return ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures.HasFlag(CachingFeatures.Indexes);
             }
             set
             {
                 if (value)
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures |= CachingFeatures.SupportOrderBy;
+                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures |= CachingFeatures.Indexes;
                 }
                 else
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures &= ~CachingFeatures.SupportOrderBy;
+                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures &= ~CachingFeatures.Indexes;
                 }
 
                 if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.EnableIndexingSupportChanged)); }
@@ -133,24 +133,24 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         }
 
         /// <summary>
-        /// Synonym support is the SupportSynonyms bit of CachingFeatures, toggled the same way
+        /// Synonym support is the Synonyms bit of CachingFeatures, toggled the same way
         /// without touching other bits.
         /// </summary>
         public Boolean EnableSynonymsSupport
         {
             get
             {
-                return ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures.HasFlag(CachingFeatures.SupportSynonyms);
+                return ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures.HasFlag(CachingFeatures.Synonyms);
             }
             set
             {
                 if (value)
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures |= CachingFeatures.SupportSynonyms;
+                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures |= CachingFeatures.Synonyms;
                 }
                 else
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures &= ~CachingFeatures.SupportSynonyms;
+                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures &= ~CachingFeatures.Synonyms;
                 }
 
                 if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.EnableSynonymsSupportChanged)); }
