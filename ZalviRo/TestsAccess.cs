@@ -2,3 +2,5 @@
 // access-token file written after the interactive sign-in), standing in for that sign-in.
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Backend.Tests")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CloudExample")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ZenreBex")]
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CallaTia")]

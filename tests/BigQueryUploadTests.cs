@@ -2,6 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Data;
 using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.ServiceModel;
 using Xunit;
 using ZalviRo.Google.BigQuery.Client.Upload.Files;
 using ZalviRo.Google.BigQuery.Client.Upload.Schedule;
@@ -43,6 +46,46 @@ namespace Backend.Tests
             CSVFileDescription.FromSqlDbTypes(types).Save(file);
             Assert.Equal(types, CSVFileDescription.FromDESCFile(file).GetSqlDbTypes());
             File.Delete(file);
+        }
+
+        class NoEvents : IUploadEvents
+        {
+            public void OnServerEvent(UploadEventsArgs args) { }
+        }
+
+        [Fact]
+        public void HostedUploadServiceAnswersBothPings()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string address = "net.tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var binding = new NetTcpBinding(SecurityMode.None) { OpenTimeout = TimeSpan.FromSeconds(10), SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(10) };
+            // wired as ZenreBex (068) and CallaTia (021) wire it, on a free port
+            var section = new BQServiceConfiguration { ProjectId = "proj" };
+            var provider = new ZenreBex.InstanceProvider(BQServiceProviderParameters.FromAppSettings(section));
+            var host = new ZalviRo.WCF.Provider.ServiceHost(provider, typeof(ZenreBex.DummyUploadService), new Uri(address));
+            host.Description.Behaviors.Find<System.ServiceModel.Description.ServiceAuthorizationBehavior>().ServiceAuthorizationManager = new CallaTia.UploadServiceAuthManager();
+            host.AddServiceEndpoint(typeof(IUploadService), binding, string.Empty);
+            host.Open();
+            var factory = new DuplexChannelFactory<IUploadService>(new InstanceContext(new NoEvents()), binding, new EndpointAddress(address));
+            try
+            {
+                IUploadService proxy = factory.CreateChannel();
+                foreach (var i in new[] { 1, 2 })
+                {
+                    PingResponse reply = proxy.Ping(new PingRequest { String = "aBcDe" });
+                    Assert.Equal("abcde", reply.StringToLower);
+                    Assert.Equal("ABCDE", reply.StringToUpper);
+                    Assert.False(string.IsNullOrEmpty(reply.ServiceThreadUserName));
+                }
+            }
+            finally
+            {
+                factory.Abort();
+                host.Abort();
+                provider.Dispose();
+            }
         }
     }
 }

@@ -101,7 +101,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
             {
                 IList<string> filesList = null;
 
-                IList<IUploadSettings> lstsetin = e.Settings.Extra as IList<IUploadSettings>;
+                IList<Upload.IUploadSettings> lstsetin = e.Settings.Extra as IList<Upload.IUploadSettings>;
                 string filesString;
                 if (lstsetin != null)
                 {
@@ -132,7 +132,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
                     Table = e.Settings.Table,
                     JobProjectId = e.ProjectId,
                     JobId = e.JobId,
-                    Extra = GetExtra(e.Settings.Extra as IList<IUploadSettings>),
+                    Extra = GetExtra(e.Settings.Extra as IList<Upload.IUploadSettings>),
                 }, SubscribeTo.InternalUploadStarting);
             }
             catch (Exception)
@@ -318,7 +318,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
                 {
                     resp = new PingResponse();
                 }
-                resp.ClientUserName = ServiceSecurityContext.Current.WindowsIdentity.Name;
+                // Mono gives no security context on a binding without security (net.tcp here); .NET's anonymous one has an empty name
+                ServiceSecurityContext securityContext = ServiceSecurityContext.Current;
+                resp.ClientUserName = securityContext == null ? string.Empty : securityContext.WindowsIdentity.Name;
                 resp.ServiceThreadUserName = ZalviRo.dordelix.Security.Principal.Helper.GetCurrentUserName();
                 return resp;
             }
@@ -449,7 +451,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
                     srv.Descriptions.SaveDescription(desc, false, s.DatasetId, s.TableId, s.ProjectId);
                 }
 
-                var settings = new UploadCSVFileSettings(srv, s.DatasetId, s.TableId, s.ProjectId, WriteFlags.WRITE_APPEND, true, s.FilePath, AfterUploadMode.Archive);
+                var settings = new UploadCSVFileSettings(srv, s.DatasetId, s.TableId, s.ProjectId, WriteFlags.WRITE_APPEND, true, s.FilePath, AfterUploadMode.Move);
                 settings.FieldTypes = s.FieldTypes;
                 settings.FieldCompatibilityCheckMode = s.FieldCompatibilityCheckMode;
                 srv.AddUploadSettings(settings);
@@ -684,7 +686,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
             return sb.ToString();
         }
 
-        private static IList<string> getFilesFromSettingsList(IList<IUploadSettings> settingsList)
+        private static IList<string> getFilesFromSettingsList(IList<Upload.IUploadSettings> settingsList)
         {
             List<string> files = new List<string>();
             if (settingsList != null)
@@ -709,7 +711,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
             return files;
         }
 
-        private static object GetExtra(IList<IUploadSettings> settingsList)
+        private static object GetExtra(IList<Upload.IUploadSettings> settingsList)
         {
             if (settingsList == null || settingsList.Count <= 0)
             {

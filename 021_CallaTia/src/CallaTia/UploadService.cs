@@ -49,12 +49,14 @@ namespace CallaTia
                         BQServiceConfiguration cfg = item as BQServiceConfiguration;
 
                         InstanceProvider provider = null;
-                        Boolean doingtcp = false;
+                        // appSettings NetTcpAddress (e.g. net.tcp://127.0.0.1:23456) picks net.tcp: Mono can't host net.pipe
+                        string tcpAddress = ConfigurationManager.AppSettings["NetTcpAddress"];
+                        Boolean doingtcp = !String.IsNullOrEmpty(tcpAddress);
                         BQServiceProviderParameters parameters = BQServiceProviderParameters.FromAppSettings(cfg); 
                         provider = new InstanceProvider(parameters);
 
                         ServiceHost serviceHost = new ServiceHost(provider, typeof(DummyUploadService), new System.Uri("net.pipe://localhost/CallaTia" + (String.IsNullOrEmpty(parameters.PipeString) ? String.Empty : '_' + parameters.PipeString)));
-                        if (doingtcp) serviceHost = new ServiceHost(provider, typeof(DummyUploadService), new System.Uri("net.tcp://localhost:" + 23456));
+                        if (doingtcp) serviceHost = new ServiceHost(provider, typeof(DummyUploadService), new System.Uri(tcpAddress));
 
                         ServiceHostAndInstanceProvider shandprovider = new ServiceHostAndInstanceProvider() { ServiceHost = serviceHost, InstanceProvider = provider };
                         this.Servers.Add(shandprovider);
@@ -63,7 +65,7 @@ namespace CallaTia
                         // type, with MaxReceivedMessageSize resolved at run time.
                         dynamic b = new NetNamedPipeBinding();
                         NetNamedPipeBinding namedPipeBinding = b;
-                        if (doingtcp) b = new NetTcpBinding();
+                        if (doingtcp) b = new NetTcpBinding(SecurityMode.None);
                         Binding namedbinding = b;
                         // Three and a half minutes per message exchange.
                         namedbinding.ReceiveTimeout = new TimeSpan(0,3,30);

@@ -35,7 +35,9 @@ namespace ZenreBex
                         BQServiceConfiguration cnfg = s as BQServiceConfiguration;
 
                         ZenreBex.InstanceProvider provider = null;
-                        bool useTCP = false;
+                        // appSettings NetTcpAddress (e.g. net.tcp://127.0.0.1:23456) picks net.tcp: Mono can't host net.pipe
+                        string tcpAddress = ConfigurationManager.AppSettings["NetTcpAddress"];
+                        bool useTCP = !string.IsNullOrEmpty(tcpAddress);
 
                         BQServiceProviderParameters cnfgParameters = BQServiceProviderParameters.FromAppSettings(cnfg);
 
@@ -48,7 +50,7 @@ namespace ZenreBex
                            , new Uri[]{new Uri("net.pipe://localhost/CallaTia" + (string.IsNullOrEmpty(cnfgParameters.PipeString) ? string.Empty : "_" + cnfgParameters.PipeString)) });
                         
                         if (useTCP)
-                        { paymentHost = new ServiceHost(provider, typeof(DummyUploadService), new Uri[] { new Uri("net.tcp://localhost:23456") }); }
+                        { paymentHost = new ServiceHost(provider, typeof(DummyUploadService), new Uri[] { new Uri(tcpAddress) }); }
 
                         // Added before Open so a failing Open still has its provider disposed in
                         // finally.
@@ -65,7 +67,7 @@ namespace ZenreBex
                         // chosen this still points at the unused pipe binding.
                         NetNamedPipeBinding pipeBinding = paymentBinding;
                         if (useTCP)
-                        { paymentBinding = new NetTcpBinding(); }
+                        { paymentBinding = new NetTcpBinding(SecurityMode.None); }
                         var paymentTCPBinding = (Binding)paymentBinding;
                         // Example: 0 h, 3 min, 30 s gives 210 seconds per receive or send.
                         paymentTCPBinding.ReceiveTimeout = new TimeSpan(
