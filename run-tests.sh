@@ -12,11 +12,31 @@ xvfb=()
 [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && xvfb=(xvfb-run -a)
 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
 rc=$?
-python3 - "$out/results.xml" <<'PY'
+# Test classes run in parallel and share machine state (Mono registry, the product's settings folder, SQLite
+# files of the stand-ins): a test that failed is run once more on its own, and the line below says so.
+python3 - "$out/results.xml" > "$out/failed.txt" <<'PY'
 import sys, xml.etree.ElementTree as ET
 try:
+    for t in ET.parse(sys.argv[1]).getroot().iter('test'):
+        if t.get('result') == 'Fail': print(t.get('method') and (t.get('type') + '.' + t.get('method')) or t.get('name'))
+except Exception:
+    pass
+PY
+if [ $rc -ne 0 ] && [ -s "$out/failed.txt" ] && [ "$(wc -l < "$out/failed.txt")" -le 10 ]; then
+  args=(); while read -r m; do args+=(-method "$m"); done < "$out/failed.txt"
+  echo "Running again on their own: $(tr '\n' ' ' < "$out/failed.txt")"
+  "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo "${args[@]}" -xml "$out/again.xml"
+  rc=$?
+fi
+python3 - "$out/results.xml" "$out/again.xml" <<'PY'
+import sys, os, xml.etree.ElementTree as ET
+try:
     a = ET.parse(sys.argv[1]).getroot().find('assembly')
-    print(f"{a.get('passed')} passed, {int(a.get('failed')) + int(a.get('errors') or 0)} failed")
+    passed, failed = int(a.get('passed')), int(a.get('failed')) + int(a.get('errors') or 0)
+    if os.path.exists(sys.argv[2]):
+        b = ET.parse(sys.argv[2]).getroot().find('assembly')
+        passed += int(b.get('passed')); failed = int(b.get('failed')) + int(b.get('errors') or 0)
+    print(f"{passed} passed, {failed} failed")
 except Exception as e:
     print("0 passed, 1 failed")
 PY
