@@ -10,8 +10,14 @@ out=$(mktemp -d)
 # Windows Forms needs a display: without one, the tests run under Xvfb.
 xvfb=()
 [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && xvfb=(xvfb-run -a)
-"${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
-rc=$?
+# A WCF call under Mono may now and then never return: a run that hangs is stopped and started once more.
+for attempt in 1 2; do
+  timeout -k 10 300 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
+  rc=$?
+  [ $rc -eq 124 ] || [ $rc -eq 137 ] || break
+  echo "The test run hung and was stopped; running it again."
+  pkill -f 'mono-service.*ZalviRoDriverService' 2>/dev/null
+done
 # Test classes run in parallel and share machine state (Mono registry, the product's settings folder, SQLite
 # files of the stand-ins): a test that failed is run once more on its own, and the line below says so.
 python3 - "$out/results.xml" > "$out/failed.txt" <<'PY'
