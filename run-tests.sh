@@ -10,12 +10,12 @@ out=$(mktemp -d)
 # Windows Forms needs a display: without one, the tests run under Xvfb.
 xvfb=()
 [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && xvfb=(xvfb-run -a)
-# A WCF call under Mono may now and then never return: a run that hangs is stopped and started once more.
+# A WCF call under Mono may now and then never return, and Mono may abort: such a run is stopped and started once more.
 for attempt in 1 2; do
   timeout -k 10 300 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
   rc=$?
-  [ $rc -eq 124 ] || [ $rc -eq 137 ] || break
-  echo "The test run hung and was stopped; running it again."
+  [ $rc -eq 124 ] || [ $rc -eq 137 ] || [ $rc -eq 134 ] || break
+  echo "The test run hung or aborted; running it again."
   pkill -f 'mono-service.*ZalviRoDriverService' 2>/dev/null
 done
 # Test classes run in parallel and share machine state (Mono registry, the product's settings folder, SQLite

@@ -5,6 +5,7 @@ using ZalviRo.Ookii.Dialogs;
 
 namespace Backend.Tests
 {
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
     public class CredentialDialogTests
     {
         [Fact]

@@ -15,6 +15,7 @@ namespace Backend.Tests
     /// leaves as it found it. The staging database is the connectionStrings entry DdiTestsStaging of
     /// the tests' App.config (SQLite).
     /// </summary>
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
     public class DdiTests : IDisposable
     {
         const string Join = "SELECT c.\"id\", c.\"name\", o.\"customer_id\", o.\"amount\" FROM \"SALES\".\"Customers\" c, \"SALES\".\"Orders\" o WHERE c.\"id\" = o.\"customer_id\"";

@@ -8,6 +8,7 @@ using Xunit;
 namespace Backend.Tests
 {
     // The dialogs of 129 on a project of the engine stand-in (stubs/d7vnrtEXLib); run under Xvfb.
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
     public class DesktopToolsTests
     {
         private static IZalviRoProject OpenProject()

@@ -14,6 +14,7 @@ namespace Backend.Tests
     /// its configuration dialog (105). The configuration is a section of ddiM3.ini in the product's
     /// settings folder, left as it was found.
     /// </summary>
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
     public class M3DdiTests : IClassFixture<MIServerFixture>, IDisposable
     {
         readonly string _name = "Test" + Guid.NewGuid().ToString("N");

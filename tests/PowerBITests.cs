@@ -10,6 +10,7 @@ using ZalviRo.MS.PowerBI.Api.Rest.Infrastructure;
 
 namespace Backend.Tests
 {
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
     public class PowerBITests : IDisposable
     {
         readonly PowerBIService _service = new PowerBIService();

@@ -7,6 +7,7 @@ using ZalviRo.OAuth2.Client.WinForms;
 
 namespace Backend.Tests
 {
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
     public class SignInWindowTests
     {
         [Fact]
