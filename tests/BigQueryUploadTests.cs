@@ -5,6 +5,7 @@ using System.IO;
 using System.Net;
 using System.Net.Sockets;
 using System.ServiceModel;
+using System.Threading;
 using Xunit;
 using ZalviRo.Google.BigQuery.Client.Upload.Files;
 using ZalviRo.Google.BigQuery.Client.Upload.Schedule;
@@ -12,6 +13,7 @@ using ZalviRo.Google.BigQuery.Client.Upload.WCF;
 
 namespace Backend.Tests
 {
+    [Collection("cloud endpoints")] // the BigQuery stand-in's folder is a static setting
     public class BigQueryUploadTests
     {
         [Fact]
@@ -85,6 +87,76 @@ namespace Backend.Tests
                 factory.Abort();
                 host.Abort();
                 provider.Dispose();
+            }
+        }
+        class JobEvents : IUploadEvents
+        {
+            public readonly List<UploadEventsArgs> Received = new List<UploadEventsArgs>();
+            public readonly ManualResetEvent Completed = new ManualResetEvent(false);
+            public void OnServerEvent(UploadEventsArgs args)
+            {
+                lock (Received) Received.Add(args);
+                if (args.SubscribedEvent == SubscribeTo.UploadJobCompleted) Completed.Set();
+            }
+        }
+
+        /// <summary>A service account's key for the sign-in stand-in: a self-signed p12 (openssl), no real key.</summary>
+        internal static string MakeServiceAccountP12(string folder, string password)
+        {
+            string p12 = Path.Combine(folder, "sa.p12");
+            var psi = new System.Diagnostics.ProcessStartInfo("/bin/sh", "-c \"openssl req -x509 -newkey rsa:2048 -nodes -keyout k.pem -out c.pem -days 1 -subj /CN=uploader"
+                + " && openssl pkcs12 -export -inkey k.pem -in c.pem -out sa.p12 -passout pass:" + password + " -certpbe PBE-SHA1-3DES -keypbe PBE-SHA1-3DES -macalg sha1\"")
+            { WorkingDirectory = folder, UseShellExecute = false, RedirectStandardError = true };
+            using (var p = System.Diagnostics.Process.Start(psi)) { p.StandardError.ReadToEnd(); p.WaitForExit(30000); }
+            return p12;
+        }
+
+        [Fact]
+        public void DroppedCsvIsUploadedAndTheJobStateReachesTheSubscriber()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "bq-drop-" + Guid.NewGuid().ToString("N"));
+            string watched = Path.Combine(root, "watched");
+            Directory.CreateDirectory(watched);
+            Google.Apis.Bigquery.v2.BigqueryService.StandInFolder = Path.Combine(root, "standin");
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            string address = "net.tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            var binding = new NetTcpBinding(SecurityMode.None) { OpenTimeout = TimeSpan.FromSeconds(10), SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(60) };
+            var section = new BQServiceConfiguration { ProjectId = "proj", FilesPath = watched, ScanIntervalInSeconds = 10, UploadIntervalInMinutes = 1,
+                Certificate = MakeServiceAccountP12(root, "notasecret"), ServiceAccountEmail = "uploader@proj.iam.gserviceaccount.com", Password = "notasecret" };
+            // the dataset is made beforehand, as in the console; the load job makes the table
+            using (var bq = ZalviRo.Google.BigQuery.BQServiceProvider.GetBQService("proj", section.Certificate, section.ServiceAccountEmail, section.Password))
+                bq.CreateDataSet("sales", "proj");
+            var provider = new ZenreBex.InstanceProvider(BQServiceProviderParameters.FromAppSettings(section));
+            var host = new ZalviRo.WCF.Provider.ServiceHost(provider, typeof(ZenreBex.DummyUploadService), new Uri(address));
+            host.AddServiceEndpoint(typeof(IUploadService), binding, string.Empty);
+            host.Open();
+            var events = new JobEvents();
+            var factory = new DuplexChannelFactory<IUploadService>(new InstanceContext(events), binding, new EndpointAddress(address));
+            try
+            {
+                IUploadService proxy = factory.CreateChannel();
+                proxy.SubscribeClient(new SubscribeClientRequest { What = SubscribeTo.All });
+                File.WriteAllText(Path.Combine(watched, "proj.sales.orders.csv"), "id\tregion\tamount\n1\tnorth\t12.5\n2\tsouth\t7.25\n");
+                // the folder is scanned every 10 s; the client then asks for the upload at once rather than after the interval
+                for (int i = 0; i < 30 && !events.Completed.WaitOne(TimeSpan.FromSeconds(2)); i++)
+                    proxy.PerformUploadsASAP(new PerformUploadsRequest());
+                Assert.True(events.Completed.WaitOne(0), "no job completed");
+
+                UploadEventsArgs done;
+                lock (events.Received) done = events.Received.Find(e => e.SubscribedEvent == SubscribeTo.UploadJobCompleted);
+                Assert.Equal(ZalviRo.Google.BigQuery.Jobs.JobState.Completed, done.JobState);
+                Assert.Null(done.JobErrorMessage);
+                GetTableResponse table = proxy.GetTable(new GetTableRequest { DatasetOrCompleteTableId = "proj:sales.orders" }); // as PingCallaTia /D asks
+                Assert.Equal(2L, table.NumRows);
+            }
+            finally
+            {
+                factory.Abort();
+                host.Abort();
+                provider.Dispose();
+                try { Directory.Delete(root, true); } catch (IOException) { }
             }
         }
     }

@@ -67,5 +67,31 @@ namespace Backend.Tests
                 Assert.Empty(client.List("root"));
             }
         }
+        [Fact]
+        public void Docs_upload_creates_the_folders_then_replaces_the_pdf()
+        {
+            using (var storage = new CloudStorageService(Path.Combine(Path.GetTempPath(), "docs-" + Guid.NewGuid().ToString("N"))))
+            {
+                storage.SignIn.AddUser("ann@example.org", "secret");
+                Google.GData.Documents.DocumentsListQuery.documentsBaseUri = storage.GDataDocumentsUrl;
+                Google.GData.Client.Service.ClientLoginUrl = storage.GoogleTokenEndpoint;
+                var mimeTypes = new ZalviRo.Web.Configuration.Settings().GetProperty("zalviro.web.mimemapping.definitionsfilepath");
+                if (!File.Exists(mimeTypes)) File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "MimeTypes.xml"), mimeTypes);
+                var file = Path.Combine(storage.Folder, "..", Guid.NewGuid().ToString("N") + ".pdf");
+                var password = new ZalviRo.Security.Cryptography.AESProvider().Encrypt2("secret", "ann@example.org");
+                var upload = new DraleLio.ZalviRoUpload();
+
+                File.WriteAllText(file, "first");
+                upload.UploadDocument("ann@example.org", password, file, "Reports/2024/march.pdf");
+                File.WriteAllText(file, "second");
+                upload.UploadDocument("ann@example.org", password, file, "Reports/2024/march.pdf");
+
+                var docs = new Google.Documents.DocumentsRequest(new Google.GData.Client.RequestSettings("test", "ann@example.org", "secret"));
+                Assert.Equal(new[] { "Reports", "2024" }, docs.GetFolders().Entries.Select(f => f.Title));
+                Assert.Equal("march.pdf", Assert.Single(docs.GetDocuments().Entries).Title);
+                Assert.Equal("second", File.ReadAllText(Path.Combine(storage.Folder, "Reports", "2024", "march.pdf")));
+                Assert.Throws<Google.GData.Client.AuthenticationException>(() => upload.UploadDocument("ann@example.org", "wrong", file, "x.pdf"));
+            }
+        }
     }
 }

@@ -329,7 +329,7 @@ namespace DraleLio
 			FileStream fileStream = fileInfo.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 			try
 			{
-				QUANELIA.DVMisc dvmisc = new QUANELIA.DVMisc();
+				ZalviRo.Interop.DVMisc dvmisc = new ZalviRo.Interop.DVMisc();
                 string content_type = dvmisc.GetMimeType(filePath);
 
 				// Unknown extensions are rejected before anything is sent, so no empty entry is
@@ -361,7 +361,7 @@ namespace DraleLio
 			FileStream fileStream = fileInfo.Open(FileMode.Open, FileAccess.Read, FileShare.ReadWrite);
 			try
 			{
-				QUANELIA.DVMisc dvmisc = new QUANELIA.DVMisc();
+				ZalviRo.Interop.DVMisc dvmisc = new ZalviRo.Interop.DVMisc();
 				string content_type = dvmisc.GetMimeType(replacementFileName);
 
 				if (content_type == null)

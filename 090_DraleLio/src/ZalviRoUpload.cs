@@ -17,7 +17,7 @@ namespace DraleLio
 		{
 			// The password arrives encrypted and is decrypted with the user id before the login.
 			string strPW = "";
-            QUANELIA.DVAES dvAES = new QUANELIA.DVAES();
+            ZalviRo.Interop.DVAES dvAES = new ZalviRo.Interop.DVAES();
             strPW = dvAES.Decrypt2(strPassword, strUserID);
 
             DraleLioLogin GData = new DraleLioLogin();

@@ -68,5 +68,15 @@ namespace ZalviRo.Interop
             // Decrypting needs the same key material that was set for the matching Encrypt call.
             return m_AESProvider.Decrypt(input);
         }
+
+        /// <summary>
+        /// Decrypts what Encrypt2 gave with the password text2; text without its "ENC2 " prefix was
+        /// not encrypted and comes back as it is (090's caller, as 024's copy of this class did).
+        /// </summary>
+        [ComVisible(true)]
+        public String Decrypt2(String text1, String text2)
+        {
+            return m_AESProvider.Decrypt2(text1, text2) ?? new DVMisc().TrimTags(text1);
+        }
     }
 }

@@ -111,5 +111,14 @@ namespace ZalviRo.Interop
         {
             return s;
         }
+
+        /// <summary>
+        /// The MIME type of a file, by its extension (ZalviRo.Web's mapping file, then the framework's).
+        /// </summary>
+        [ComVisible(true)]
+        public String GetMimeType(String filePath)
+        {
+            return ZalviRo.Web.MimeMapping.GetMimeType(System.IO.Path.GetExtension(filePath));
+        }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the cloud storage services (Google Drive v2, Microsoft Graph OneDrive, Dropbox v2)
+// Stand-in for the cloud storage services (Google Drive v2, Microsoft Graph OneDrive, Dropbox v2,
+// and the retired Google Documents List feed that stubs/GData calls for 090)
 // and their sign-in endpoints, which can't be had here: one HttpListener on 127.0.0.1 (free port)
 // answering the list/upload/download/delete calls the storage clients (110, 113, 011) make through
 // stubs/Google.Apis.Drive.v2, stubs/Microsoft.Graph and stubs/Dropbox.Api. All three share one
@@ -39,6 +40,8 @@ namespace Stubs.CloudStorageService
         public string GoogleDriveApiUrl => BaseUrl + "drive/v2/";
         public string GraphApiUrl => BaseUrl + "v1.0";
         public string DropboxApiUrl => BaseUrl;
+        /// <summary>For GDataDocumentsUrl (the Documents List feed of stubs/GData).</summary>
+        public string GDataDocumentsUrl => BaseUrl + "feeds/default/private/full";
         /// <summary>The user the authorize pages sign in (a browser stand-in); null refuses.</summary>
         public string SignedInUser { get; set; }
 
@@ -151,6 +154,8 @@ namespace Stubs.CloudStorageService
                     return Graph(request, path.Substring("/v1.0".Length), body, user, out json);
                 if (segments[0] == "2")
                     return Dropbox(request, string.Join("/", segments.Skip(1)), body, user, out json);
+                if (segments[0] == "feeds" && segments.Length >= 4)
+                    return Documents(request, segments.Skip(4).ToArray(), body, out json);
             }
             json = Error(404, "unknown path " + path).ToString();
             return 404;
@@ -325,6 +330,121 @@ namespace Stubs.CloudStorageService
                         return 404;
                     }
                     return 204;
+            }
+            json = Error(405, "method not allowed").ToString();
+            return 405;
+        }
+
+        // ---- Google Documents List (the feed of stubs/GData; JSON entries) ----
+        // feeds/default/private/full                 GET: the root's entries; POST: add to the root
+        // .../-/folder, .../-/document               GET: every folder / every document
+        // .../{resourceId}/contents                  GET: a folder's entries; POST: add to the folder
+        // .../{resourceId}/media                     PUT: new contents (If-Match: the etag read)
+        // POST with a JSON body {"kind":"folder","title"} makes a folder, {"id": entry URI} moves an
+        // entry there; any other body is a file, titled by the Slug header.
+        // A resourceId is folder:|document: and the base64url of the item's path ("folder:root" the root).
+
+        private static string DocsResourceId(string id, bool folder) =>
+            (folder ? "folder:" : "document:") + Convert.ToBase64String(Encoding.UTF8.GetBytes(id)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+
+        private static string FromDocsResourceId(string resourceId)
+        {
+            var b64 = resourceId.Substring(resourceId.IndexOf(':') + 1);
+            if (b64 == "root")
+                return string.Empty;
+            b64 = b64.Replace('-', '+').Replace('_', '/');
+            return Encoding.UTF8.GetString(Convert.FromBase64String(b64.PadRight(b64.Length + (4 - b64.Length % 4) % 4, '=')));
+        }
+
+        private JObject DocsEntry(string id)
+        {
+            var full = Full(id);
+            var folder = Directory.Exists(full);
+            var rid = DocsResourceId(id, folder);
+            return new JObject
+            {
+                ["resourceId"] = rid,
+                ["title"] = Name(id),
+                ["kind"] = folder ? "folder" : "document",
+                ["mimeType"] = folder ? "application/vnd.google-apps.folder" : MimeMapping.GetMimeMapping(full),
+                ["etag"] = File.GetLastWriteTimeUtc(full).Ticks.ToString(),
+                ["mediaUri"] = folder ? null : GDataDocumentsUrl + "/" + rid + "/media",
+            };
+        }
+
+        private IEnumerable<string> AllUnder(string id) =>
+            Children(id).SelectMany(c => Directory.Exists(Full(c)) ? new[] { c }.Concat(AllUnder(c)) : new[] { c });
+
+        private int Documents(HttpListenerRequest request, string[] rest, byte[] body, out string json)
+        {
+            string folder = rest.Length >= 2 && rest[1] == "contents" ? FromDocsResourceId(rest[0]) : string.Empty;
+            if (request.HttpMethod == "GET")
+            {
+                IEnumerable<string> ids;
+                if (rest.Length == 2 && rest[0] == "-")
+                    ids = AllUnder(string.Empty).Where(c => Directory.Exists(Full(c)) == (rest[1] == "folder"));
+                else
+                    ids = Children(folder);
+                if (ids == null)
+                {
+                    json = Error(404, "no such folder").ToString();
+                    return 404;
+                }
+                int max;
+                if (int.TryParse(request.QueryString["max-results"], out max))
+                    ids = ids.Take(max);
+                json = new JObject { ["entries"] = new JArray(ids.Select(DocsEntry)) }.ToString();
+                return 200;
+            }
+            if (request.HttpMethod == "PUT" && rest.Length == 2 && rest[1] == "media")
+            {
+                var id = FromDocsResourceId(rest[0]);
+                if (!File.Exists(Full(id)))
+                {
+                    json = Error(404, "no such document").ToString();
+                    return 404;
+                }
+                var ifMatch = request.Headers["If-Match"];
+                if (ifMatch != null && ifMatch != (string)DocsEntry(id)["etag"])
+                {
+                    json = Error(412, "the document has changed since it was read").ToString();
+                    return 412;
+                }
+                Write(id, body);
+                json = DocsEntry(id).ToString();
+                return 200;
+            }
+            if (request.HttpMethod == "POST" && (rest.Length == 0 || (rest.Length == 2 && rest[1] == "contents")))
+            {
+                if (!Directory.Exists(Full(folder)))
+                {
+                    json = Error(404, "no such folder").ToString();
+                    return 404;
+                }
+                string target;
+                if ((request.ContentType ?? string.Empty).StartsWith("application/json"))
+                {
+                    var meta = JObject.Parse(Encoding.UTF8.GetString(body));
+                    if ((string)meta["id"] != null)
+                    {
+                        var uri = (string)meta["id"];
+                        var from = FromDocsResourceId(uri.Substring(uri.LastIndexOf('/') + 1));
+                        target = Combine(folder, Name(from));
+                        if (Directory.Exists(Full(from))) Directory.Move(Full(from), Full(target)); else File.Move(Full(from), Full(target));
+                    }
+                    else
+                    {
+                        target = Combine(folder, (string)meta["title"]);
+                        Directory.CreateDirectory(Full(target));
+                    }
+                }
+                else
+                {
+                    target = Combine(folder, request.Headers["Slug"] ?? "Untitled");
+                    Write(target, body);
+                }
+                json = DocsEntry(target).ToString();
+                return 201;
             }
             json = Error(405, "method not allowed").ToString();
             return 405;
