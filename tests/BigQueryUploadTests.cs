@@ -111,52 +111,138 @@ namespace Backend.Tests
             return p12;
         }
 
+        /// <summary>The upload service hosted as ZenreBex (068) hosts it, watching its own folder, signing in with a p12 made here.</summary>
+        sealed class HostedUploadService : IDisposable
+        {
+            public readonly string Root = Path.Combine(Path.GetTempPath(), "bq-upload-" + Guid.NewGuid().ToString("N"));
+            public readonly string Watched;
+            readonly ZenreBex.InstanceProvider provider;
+            readonly ZalviRo.WCF.Provider.ServiceHost host;
+
+            public HostedUploadService(string address, NetTcpBinding binding)
+            {
+                Watched = Path.Combine(Root, "watched");
+                Directory.CreateDirectory(Watched);
+                Google.Apis.Bigquery.v2.BigqueryService.StandInFolder = Path.Combine(Root, "standin");
+                var section = new BQServiceConfiguration { ProjectId = "proj", FilesPath = Watched, ScanIntervalInSeconds = 10, UploadIntervalInMinutes = 1,
+                    Certificate = MakeServiceAccountP12(Root, "notasecret"), ServiceAccountEmail = "uploader@proj.iam.gserviceaccount.com", Password = "notasecret" };
+                // the dataset is made beforehand, as in the console; the load job makes the table
+                using (var bq = ZalviRo.Google.BigQuery.BQServiceProvider.GetBQService("proj", section.Certificate, section.ServiceAccountEmail, section.Password))
+                    bq.CreateDataSet("sales", "proj");
+                provider = new ZenreBex.InstanceProvider(BQServiceProviderParameters.FromAppSettings(section));
+                host = new ZalviRo.WCF.Provider.ServiceHost(provider, typeof(ZenreBex.DummyUploadService), new Uri(address));
+                host.AddServiceEndpoint(typeof(IUploadService), binding, string.Empty);
+                host.Open();
+            }
+
+            public void Dispose()
+            {
+                host.Abort();
+                provider.Dispose();
+                try { Directory.Delete(Root, true); } catch (IOException) { }
+            }
+        }
+
         [Fact]
         public void DroppedCsvIsUploadedAndTheJobStateReachesTheSubscriber()
         {
-            string root = Path.Combine(Path.GetTempPath(), "bq-drop-" + Guid.NewGuid().ToString("N"));
-            string watched = Path.Combine(root, "watched");
-            Directory.CreateDirectory(watched);
-            Google.Apis.Bigquery.v2.BigqueryService.StandInFolder = Path.Combine(root, "standin");
             var listener = new TcpListener(IPAddress.Loopback, 0);
             listener.Start();
             string address = "net.tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             var binding = new NetTcpBinding(SecurityMode.None) { OpenTimeout = TimeSpan.FromSeconds(10), SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(60) };
-            var section = new BQServiceConfiguration { ProjectId = "proj", FilesPath = watched, ScanIntervalInSeconds = 10, UploadIntervalInMinutes = 1,
-                Certificate = MakeServiceAccountP12(root, "notasecret"), ServiceAccountEmail = "uploader@proj.iam.gserviceaccount.com", Password = "notasecret" };
-            // the dataset is made beforehand, as in the console; the load job makes the table
-            using (var bq = ZalviRo.Google.BigQuery.BQServiceProvider.GetBQService("proj", section.Certificate, section.ServiceAccountEmail, section.Password))
-                bq.CreateDataSet("sales", "proj");
-            var provider = new ZenreBex.InstanceProvider(BQServiceProviderParameters.FromAppSettings(section));
-            var host = new ZalviRo.WCF.Provider.ServiceHost(provider, typeof(ZenreBex.DummyUploadService), new Uri(address));
-            host.AddServiceEndpoint(typeof(IUploadService), binding, string.Empty);
-            host.Open();
             var events = new JobEvents();
-            var factory = new DuplexChannelFactory<IUploadService>(new InstanceContext(events), binding, new EndpointAddress(address));
-            try
+            using (var service = new HostedUploadService(address, binding))
             {
-                IUploadService proxy = factory.CreateChannel();
-                proxy.SubscribeClient(new SubscribeClientRequest { What = SubscribeTo.All });
-                File.WriteAllText(Path.Combine(watched, "proj.sales.orders.csv"), "id\tregion\tamount\n1\tnorth\t12.5\n2\tsouth\t7.25\n");
-                // the folder is scanned every 10 s; the client then asks for the upload at once rather than after the interval
-                for (int i = 0; i < 30 && !events.Completed.WaitOne(TimeSpan.FromSeconds(2)); i++)
-                    proxy.PerformUploadsASAP(new PerformUploadsRequest());
-                Assert.True(events.Completed.WaitOne(0), "no job completed");
+                var factory = new DuplexChannelFactory<IUploadService>(new InstanceContext(events), binding, new EndpointAddress(address));
+                try
+                {
+                    IUploadService proxy = factory.CreateChannel();
+                    proxy.SubscribeClient(new SubscribeClientRequest { What = SubscribeTo.All });
+                    File.WriteAllText(Path.Combine(service.Watched, "proj.sales.orders.csv"), "id\tregion\tamount\n1\tnorth\t12.5\n2\tsouth\t7.25\n");
+                    // the folder is scanned every 10 s; the client then asks for the upload at once rather than after the interval
+                    for (int i = 0; i < 30 && !events.Completed.WaitOne(TimeSpan.FromSeconds(2)); i++)
+                        proxy.PerformUploadsASAP(new PerformUploadsRequest());
+                    Assert.True(events.Completed.WaitOne(0), "no job completed");
 
-                UploadEventsArgs done;
-                lock (events.Received) done = events.Received.Find(e => e.SubscribedEvent == SubscribeTo.UploadJobCompleted);
-                Assert.Equal(ZalviRo.Google.BigQuery.Jobs.JobState.Completed, done.JobState);
-                Assert.Null(done.JobErrorMessage);
-                GetTableResponse table = proxy.GetTable(new GetTableRequest { DatasetOrCompleteTableId = "proj:sales.orders" }); // as PingCallaTia /D asks
-                Assert.Equal(2L, table.NumRows);
+                    UploadEventsArgs done;
+                    lock (events.Received) done = events.Received.Find(e => e.SubscribedEvent == SubscribeTo.UploadJobCompleted);
+                    Assert.Equal(ZalviRo.Google.BigQuery.Jobs.JobState.Completed, done.JobState);
+                    Assert.Null(done.JobErrorMessage);
+                    GetTableResponse table = proxy.GetTable(new GetTableRequest { DatasetOrCompleteTableId = "proj:sales.orders" }); // as PingCallaTia /D asks
+                    Assert.Equal(2L, table.NumRows);
+                }
+                finally
+                {
+                    factory.Abort();
+                }
             }
-            finally
+        }
+
+        /// <summary>
+        /// 004's COM-facing client, run in an AppDomain of its own on the test assembly's configuration (its
+        /// appSettings NetTcpAddress): a test of a site makes the tests' domain a hosted one, whose configuration is the site's.
+        /// </summary>
+        public class ComClientRun : MarshalByRefObject
+        {
+            /// <summary>Adds a file as a COM host does; gives the events received and the table's row count.</summary>
+            public string[] AddFileAndWait(out long rows)
             {
-                factory.Abort();
-                host.Abort();
-                provider.Dispose();
-                try { Directory.Delete(root, true); } catch (IOException) { }
+                var received = new List<string>();
+                var finished = new ManualResetEvent(false);
+                var client = new ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop.UploadServiceProvider().GetUploadService(null, null);
+                // a COM host subscribes through the connection point (IUploadEvents); here the event itself
+                var onServerEvent = new ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop.ServerEventDelegate(a =>
+                {
+                    var e = (ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop.IUploadEventArgs)a;
+                    lock (received) received.Add((int)e.SubscribedEvent + " " + e.UploadState + " " + e.Table);
+                    if (e.SubscribedEvent == SubscribeTo.UploadJobCompleted) finished.Set();
+                });
+                client.GetType().GetEvent("OnServerEvent").AddEventHandler(client, onServerEvent);
+                try
+                {
+                    client.Ping();
+                    var settings = client.CreateSettings("sales", "orders", "proj", null);
+                    File.WriteAllText(settings.FilePath, "id\tregion\n1\tnorth\n2\tsouth\n3\teast\n");
+                    settings.FieldTypes = new[] { SqlDbType.BigInt, SqlDbType.NVarChar };
+                    client.AddSettings(settings, null);
+                    client.PerformUploadsASAP(null);
+                    finished.WaitOne(TimeSpan.FromSeconds(40));
+                    rows = client.GetTable("sales", "orders", "proj", null).NumRows;
+                    lock (received) return received.ToArray();
+                }
+                finally
+                {
+                    // Dispose releases a COM subscriber's object: a managed one leaves first
+                    client.GetType().GetEvent("OnServerEvent").RemoveEventHandler(client, onServerEvent);
+                    client.Dispose();
+                }
+            }
+        }
+
+        [Fact]
+        public void ComClientAddsAFileAndReceivesTheUploadEvents()
+        {
+            string config = typeof(BigQueryUploadTests).Assembly.Location + ".config";
+            string address = System.Configuration.ConfigurationManager.OpenMappedExeConfiguration(new System.Configuration.ExeConfigurationFileMap { ExeConfigFilename = config },
+                System.Configuration.ConfigurationUserLevel.None).AppSettings.Settings["NetTcpAddress"].Value;
+            var binding = new NetTcpBinding(SecurityMode.None) { OpenTimeout = TimeSpan.FromSeconds(10), SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(60) };
+            using (new HostedUploadService(address, binding))
+            {
+                AppDomain domain = AppDomain.CreateDomain("ComClientRun", null, new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = config });
+                try
+                {
+                    var run = (ComClientRun)domain.CreateInstanceAndUnwrap(typeof(ComClientRun).Assembly.FullName, typeof(ComClientRun).FullName);
+                    long rows;
+                    string[] received = run.AddFileAndWait(out rows);
+                    Assert.Contains((int)SubscribeTo.FileUploadFinished + " UploadFinished orders", received);
+                    Assert.Contains(received, e => e.StartsWith((int)SubscribeTo.UploadJobCompleted + " "));
+                    Assert.Equal(3L, rows);
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
             }
         }
     }

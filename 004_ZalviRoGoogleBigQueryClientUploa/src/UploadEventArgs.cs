@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 using System.Runtime.InteropServices;
+using ZalviRo.Google.BigQuery.Client.Upload.Events;
+using ZalviRo.Google.BigQuery.Jobs;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop
 {
@@ -27,7 +29,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop
 				{
 					EventTime = args.EventTime,
 					SubscribedEvent = args.SubscribedEvent,
-					UploadThreadState = args.UploadState,
+					UploadThreadState = args.UploadThreadState,
 					UploadState = args.UploadState,
 					UploadErrorMessage = args.UploadErrorMessage,
 					Files = args.Files == null ? new string[0] : args.Files.ToArray(),

@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
+using ZalviRo.Google.BigQuery.Client.Upload.Events;
 
 namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop
 {

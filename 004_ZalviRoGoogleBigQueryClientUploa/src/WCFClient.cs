@@ -74,6 +74,15 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop
 					// appended, so "A" gives ".../CallaTia_A".
 					EndpointAddress epAddress = new EndpointAddress("net.pipe://localhost/CallaTia" + (string.IsNullOrEmpty(pipeString) ? string.Empty : "_" + pipeString));
 					InstanceContext instanceContext = new InstanceContext(this);
+					// appSettings NetTcpAddress (e.g. net.tcp://127.0.0.1:23456) picks net.tcp, as the
+					// service and PingCallaTia do where named pipes can't be hosted (Mono).
+					string tcpAddress = System.Configuration.ConfigurationManager.AppSettings["NetTcpAddress"];
+					if (!string.IsNullOrEmpty(tcpAddress))
+					{
+						var tcpBinding = new NetTcpBinding(SecurityMode.None) { ReceiveTimeout = binding.ReceiveTimeout, SendTimeout = binding.SendTimeout, MaxReceivedMessageSize = int.MaxValue };
+						pipeFactory = new DuplexChannelFactory<ZalviRo.Google.BigQuery.Client.Upload.WCF.IUploadService>(instanceContext, tcpBinding, new EndpointAddress(tcpAddress));
+					}
+					else
 					pipeFactory = new DuplexChannelFactory<ZalviRo.Google.BigQuery.Client.Upload.WCF.IUploadService>(instanceContext, binding, epAddress);
 					Proxy = pipeFactory.CreateChannel();
 				}

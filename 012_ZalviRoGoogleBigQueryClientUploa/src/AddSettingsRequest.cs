@@ -6,6 +6,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 	/// Carries upload settings supplied by the client to the service.
 	/// </summary>
 	[DataContract]
+	[KnownType(typeof(UploadSettings))] // Mono does not read the operations' ServiceKnownType
 	public class AddSettingsRequest : ClientRequest
 	{
 		[DataMember]

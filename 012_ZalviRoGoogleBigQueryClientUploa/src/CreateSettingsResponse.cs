@@ -7,6 +7,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 	/// Returns the settings built for a create-settings request.
 	/// </summary>
 	[DataContract]
+	[KnownType(typeof(UploadSettings))] // Mono does not read the operations' ServiceKnownType
 	public class CreateSettingsResponse : ClientResponse
 	{
 		#region Properties

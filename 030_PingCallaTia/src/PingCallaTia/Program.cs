@@ -76,7 +76,7 @@ namespace PingCallaTia {
                 }
                 try {
                     var proxyAndClient = new WCFClient(pipeString);
-                    IUploadService proxy = proxyAndClient.CheckConnection(SubscribeTo.Nothing);
+                    var proxy = proxyAndClient.CheckConnection(SubscribeTo.Nothing); // the WCF contract (004's COM-facing IUploadService shares its namespace)
                     // The ping is sent twice and only the second response is kept; a failure on
                     // either one ends the run with the error printed.
                     PingResponse pingResponse = proxy.Ping(new PingRequest { String = "aBcDe" });

@@ -18,6 +18,8 @@ namespace ZalviRo.Google.BigQuery.Client.Upload {
     FieldTypesUnknownNoData = 10,
     UploadAlreadyPerformed = 11,
     InternalUploadStarting = 12,
+    // the event the COM client (004) raises itself to check that its subscriber receives events
+    InfoMessage = 13,
   }
 
 }

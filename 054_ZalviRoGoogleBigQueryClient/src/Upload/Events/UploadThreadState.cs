@@ -7,7 +7,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.Events {
     Zero,
     UploadsProcessingStarted,
     UploadsProcessingEnded,
-    InternalError
+    InternalError,
+    // what the COM client's test() (004) answers when the service can be reached
+    Running
   }
 
 }
