@@ -140,3 +140,58 @@ namespace Backend.Tests
         }
     }
 }
+
+namespace Backend.Tests
+{
+    using System.Windows.Forms;
+    using SapDdi = ZalviRo.Sap.Client.Data.Ddi.IDdi;
+
+    /// <summary>
+    /// The SAP driver's configuration dialog (059), opened as the engine opens it; ddisap.ini in
+    /// the product's settings folder is left as it was found.
+    /// </summary>
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
+    public class SapDialogTests
+    {
+        [Fact]
+        public void DialogSavesHostAndClient()
+        {
+            string name = "Test" + Guid.NewGuid().ToString("N");
+            string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
+            Directory.CreateDirectory(settings);
+            string ini = Path.Combine(settings, SapDdi.Config.INI);
+            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
+            int ticks = 0;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                var view = Application.OpenForms.OfType<SapDdi.UI.Config.View>().FirstOrDefault();
+                if (++ticks > 100)
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                        form.Close(); // never hangs: a dialog still open after 10 s is closed
+                if (view == null || ticks > 100)
+                    return;
+                ((TextBox)view.Controls.Find("textBoxHostOrIP", true)[0]).Text = " sap.local ";
+                ((TextBox)view.Controls.Find("textBoxSapClient", true)[0]).Text = "800";
+                view.ValidateChildren(); // as leaving each field does
+                ((Button)view.Controls.Find("IDOK", true)[0]).PerformClick();
+            };
+            timer.Start();
+            try
+            {
+                new SapDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null);
+                var saved = new SapDdi.Config(name);
+                Assert.Equal("sap.local", saved.Host);
+                Assert.Equal("800", saved.Mandt);
+            }
+            finally
+            {
+                timer.Dispose();
+                if (iniBefore == null)
+                    File.Delete(ini);
+                else
+                    File.WriteAllBytes(ini, iniBefore);
+            }
+        }
+    }
+}

@@ -401,7 +401,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
 
 		protected override string[] splitPath(string path)
 		{
-			return Helper.SplitPath(path);
+			return ZalviRo.Data.Helper.SplitPath(path);
 		}
 
 		protected override int execDirect(string SQL)

@@ -23,7 +23,7 @@ public partial class View : Form
 	private string  txtSystemNumber;
 	private string  txtLogonGroup;
 	
-	private System.Resources.ResourceManager resourceManager = new System.Resources.ResourceManager(typeof(ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Resource1));
+	private System.Resources.ResourceManager resourceManager = new System.Resources.ResourceManager(typeof(ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Config.Resource1));
 	  
 	Web.Services.Client.Data.Ddi.IDdi.UI.Misc.FormLoginSAP _loginBox = new Web.Services.Client.Data.Ddi.IDdi.UI.Misc.FormLoginSAP();
 
@@ -158,7 +158,7 @@ public partial class View : Form
     /// </summary>
     private void updateDataSourcesComboBox()
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
 		{
 			ZalviRo.Data.Ddi.Common.Config config = new ZalviRo.Data.Ddi.Common.Config();
 			config.Load();
@@ -185,7 +185,7 @@ public partial class View : Form
 
 	private void updateCacheCheckBoxes()
 	{
-		using (new dordelix.Gui.Misc.WaitCursor(this))
+		using (new Core.Forms.WaitCursor(this))
 		{
 			setCacheCheckBox(checkBoxCubeListCacheEnabled, ddiOptionsConstants.ddiCacheCubeList);
 			setCacheCheckBox(checkBoxCubeQueryListCacheEnabled, ddiOptionsConstants.ddiCacheCubeQueryList);
@@ -232,7 +232,7 @@ public partial class View : Form
 	/// </summary>
 	private void modelEventHandler(object sender, ModelEventArgs args)
 	{
-		using (new dordelix.Gui.Misc.WaitCursor(this))
+		using (new Core.Forms.WaitCursor(this))
 		{
 			/**********************************************************************************************
 			* Each time a change is done in the UI data, enable APPLY and CANCEL button
@@ -284,7 +284,7 @@ public partial class View : Form
 	/// </summary>
 	private void IDAPPLY_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -302,7 +302,7 @@ public partial class View : Form
 	/// </summary>
 	private void IDOK_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -572,7 +572,7 @@ public partial class View : Form
 
 	private void buttonRFCBrowser_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
 		{
 			try
 			{
@@ -624,7 +624,7 @@ public partial class View : Form
 
 	private void fillCurrentRFCsGrid()
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
 		{
 			// Fill the data grid with the names of currently selected rfcs
 			IDataReader reader = model.RfcList.Select(data => data).AsDataReader();
@@ -656,7 +656,7 @@ public partial class View : Form
 	/// </summary>
 	private void buttonClearDescriptionCache_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -679,7 +679,7 @@ public partial class View : Form
 
 	private void buttonClearDefinitionCache_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -702,7 +702,7 @@ public partial class View : Form
 
   	private void buttonImportSAPGUIConfig_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -737,7 +737,7 @@ public partial class View : Form
 
 	private void buttonSelectSapLogonINI_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -807,7 +807,7 @@ public partial class View : Form
 
 	private void buttonDisableAllMemoryCaches_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -870,7 +870,7 @@ public partial class View : Form
 	/// </summary>
 	private void buttonQueryUserGroupListPersistentCache_Click(object sender, EventArgs e)
 	{
-        using (new dordelix.Gui.Misc.WaitCursor(this))
+        using (new Core.Forms.WaitCursor(this))
         {
             try
             {
@@ -899,8 +899,8 @@ public partial class View : Form
                         // shared. Otherwise it is stored per logged-in user.
                         Data.Catalog.Caching.Serialization.PersistentCacheHelper persistentCache = 
                             checkBoxGlobalArea.Checked ? 
-                                new Data.Catalog.Caching.Serialization.PersistentCacheHelper(model.ConfigurationName, Data.Catalog.OptionsEnum.ddiPersistentCacheQueryUsergroups, "$Global$") 
-                            : new Data.Catalog.Caching.Serialization.PersistentCacheHelper(model.ConfigurationName, Data.Catalog.OptionsEnum.ddiPersistentCacheQueryUsergroups, _loginBox.User);
+                                new Data.Catalog.Caching.Serialization.PersistentCacheHelper(model.ConfigurationName, Data.Catalog.OptionsEnum.CacheQueryGroupsList, "$Global$") 
+                            : new Data.Catalog.Caching.Serialization.PersistentCacheHelper(model.ConfigurationName, Data.Catalog.OptionsEnum.CacheQueryGroupsList, _loginBox.User);
 
                         Cursor.Current = Cursors.WaitCursor;
 
@@ -916,7 +916,7 @@ public partial class View : Form
                                 {
                                     Path = path,
                                     Comment = ddix.GetData(2),
-                                    Type = ZalviRo.Data.Catalog.Generic.TableTypeEnum.ddiTableTypeQuery
+                                    Type = ZalviRo.Data.Catalog.Generic.TableTypeEnum.Query
                                 };
 
                             tableDefinitions.Add(table);
@@ -958,10 +958,10 @@ public partial class View : Form
 		{
 			// A null user is passed because only the cache folder path is needed here. The
 			// persistent cache button passes a user name or "$Global$" instead.
-			string path = (new Data.Catalog.Caching.Serialization.PersistentCacheHelper(model.ConfigurationName, Data.Catalog.OptionsEnum.ddiPersistentCacheQueryUsergroups, null)).GetCacheFilesPath(false);
+			string path = (new Data.Catalog.Caching.Serialization.PersistentCacheHelper(model.ConfigurationName, Data.Catalog.OptionsEnum.CacheQueryGroupsList, null)).GetCacheFilesPath(false);
 			if (Directory.Exists(path) && MessageBox.Show("The local folder" + Environment.NewLine + "[" + path + "] " + Environment.NewLine + "will be deleted. " + Environment.NewLine + "Do you want to continue ?", Text, MessageBoxButtons.YesNo) == DialogResult.Yes)
 			{
-                using (new dordelix.Gui.Misc.WaitCursor(this))
+                using (new Core.Forms.WaitCursor(this))
                 {
                     global::Microsoft.VisualBasic.FileIO.FileSystem.DeleteDirectory(path, global::Microsoft.VisualBasic.FileIO.UIOption.AllDialogs, global::Microsoft.VisualBasic.FileIO.RecycleOption.SendToRecycleBin, global::Microsoft.VisualBasic.FileIO.UICancelOption.DoNothing);
                 }

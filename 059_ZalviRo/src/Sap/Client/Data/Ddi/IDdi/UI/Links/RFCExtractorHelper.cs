@@ -7,6 +7,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Links {
 	using ZalviRo.Data;
 	using ZalviRo.Data.Ddi;
 	using ZalviRo.dordelix.Gui.Misc;
+	using ZalviRo.Core.Forms;
 	using ZalviRo.Sap.Client.Data.Ddi.IDdi;
 	using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Misc;
 	using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Sap.MethodsViewer;

@@ -1,5 +1,6 @@
 using ZalviRo.dordelix.Gui;
 using ZalviRo.dordelix.Gui.Misc;
+using ZalviRo.Core.Forms;
 using ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Sap.MethodsViewer;
 using DDIXLib;
 using System;
