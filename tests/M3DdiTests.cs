@@ -110,8 +110,63 @@ namespace Backend.Tests
             Assert.Equal("KEY1", read.Key);
         }
 
+        [Fact]
+        public void RowWrittenBackReachesTheServersData()
+        {
+            using (var own = new MIServerFixture()) // a server of its own: the other tests read CRS610MI's rows
+            {
+                new ReadWriteConfigWithIni(M3Ddi.Config.INI).WriteProfileString(_name, "Port", own.Server.Port.ToString());
+                var setup = new AppDomainSetup
+                {
+                    ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                    ConfigurationFile = typeof(M3DdiTests).Assembly.Location + ".config"
+                };
+                AppDomain domain = AppDomain.CreateDomain("M3DdiWriteBack", null, setup);
+                try
+                {
+                    var driver = (Driver)domain.CreateInstanceAndUnwrap(typeof(Driver).Assembly.FullName, typeof(Driver).FullName);
+                    driver.WriteBack(_name, "\"CRS610MI\".\"Add\"", new[] { "CUNO", "CUNM", "NOTE" }, new[] { "C2000", "Harbour Lights", "not a parameter" });
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+                var row = System.Xml.Linq.XDocument.Load(own.DataFile).Descendants("row").Single(r => (string)r.Attribute("CUNO") == "C2000");
+                Assert.Equal("Harbour Lights", (string)row.Attribute("CUNM"));
+                Assert.Null(row.Attribute("NOTE"));
+            }
+        }
+
+        /// <summary>A field the host describes to a driver writing a destination table.</summary>
+        class Field : DDIXCOLLLib.IDdiOneFieldDescription
+        {
+            public string Name { get; set; }
+            public short Type { get; set; }
+        }
+
         public class Driver : MarshalByRefObject
         {
+            /// <summary>Writes one row to a transaction as the host writes a destination table.</summary>
+            public void WriteBack(string name, string table, string[] fields, string[] values)
+            {
+                DDIXLib.IDdi ddi = new M3Ddi.DdiX();
+                ddi.SetQuietMode(true);
+                ddi.Connect(name, "user", "pwd");
+                try
+                {
+                    var fcf = (DDIXLib.IFcf)ddi;
+                    fcf.CheckDestinationTable(table);
+                    fcf.OpenDestinationTable(2, table, "", fields.Select(f => (object)new Field { Name = f }).ToArray(), null);
+                    fcf.WriteDestinationTable(values);
+                    fcf.CloseDestinationTable(false);
+                    fcf.Free();
+                }
+                finally
+                {
+                    ((DDIXLib.IDdiEx)ddi).Disconnect();
+                }
+            }
+
             /// <summary>Lists the programs and CRS610MI's transactions, then returns field 1 of the query's rows.</summary>
             public string[] Run(string name, string sql, out string[] programs, out string[] transactions)
             {
