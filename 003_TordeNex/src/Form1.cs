@@ -24,6 +24,7 @@ using static ZalviRo.Core.Win32.Ini;
 using static ZalviRo.dordelix.Gui.Misc.KeyStateInfo;
 using WaitCursor = ZalviRo.Core.Forms.WaitCursor;
 using KeyStateInfo = ZalviRo.Core.Win32.KeyStateInfo;
+using Keys = System.Windows.Forms.Keys;
 using ZalviRo.Core.Exceptions;
 using static ZalviRo.MS.OData.Provider.RENRINO.Extensions;
 using static ZalviRo.MS.OData.OrmCache.Common;

@@ -21,5 +21,29 @@ namespace ZalviRo.MS.OData.OrmCache
             SetProviderServices("System.Data.SQLite.EF6", services);
             SetProviderServices("System.Data.SQLite", services);
         }
+
+        /// <summary>
+        /// SQLite names databases where SQL Server names schemas: each time the context's connection opens,
+        /// its database file is attached once more as "dbo", so that SQL written as dbo.X (003's views) finds X.
+        /// Transactions then begin deferred, so that they lock only the database they write (main), not dbo.
+        /// </summary>
+        public static void NameDatabaseDbo(System.Data.Common.DbConnection connection)
+        {
+            var sqlite = connection as SQLiteConnection;
+            if (sqlite == null) return;
+            if (sqlite.State == System.Data.ConnectionState.Closed) sqlite.ConnectionString += ";Default IsolationLevel=ReadCommitted";
+            sqlite.StateChange += (sender, e) =>
+            {
+                if (e.CurrentState != System.Data.ConnectionState.Open || string.IsNullOrEmpty(sqlite.FileName)) return;
+                using (var command = sqlite.CreateCommand())
+                {
+                    command.CommandText = "select count(*) from pragma_database_list where name = 'dbo'";
+                    if (System.Convert.ToInt32(command.ExecuteScalar()) != 0) return;
+                    command.CommandText = "attach database @file as dbo";
+                    command.Parameters.AddWithValue("@file", sqlite.FileName);
+                    command.ExecuteNonQuery();
+                }
+            };
+        }
     }
 }

@@ -32,7 +32,7 @@ public class CnDODataEntities : DbContext
     public CnDODataEntities(string connectionString)
         : base(connectionString)
     {
-
+        CnDODataDbConfiguration.NameDatabaseDbo(Database.Connection);
     }
 
     /// <summary>

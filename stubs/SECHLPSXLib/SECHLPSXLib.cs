@@ -31,6 +31,41 @@ namespace SECHLPSXLib
     {
     }
 
+    /// <summary>
+    /// The OData publishing tools the server calls (061's D7ODataSchemaTools implements them).
+    /// </summary>
+    public interface ID7ODataSchemaTools
+    {
+        string UpdateODataDatabase(string UID, object userGroupsStringArray, string PWD, int AuthMode, string MenuAlias, int MenuItemID, string RelativePath);
+        bool IsRENRINOProjectODataEnabled(string UID, object userGroupsStringArray, int AuthMode, string MenuAlias, int MenuItemID, string RelativePath);
+        bool IsRENRINOQueryODataEnabled(string UID, object userGroupsStringArray, int AuthMode, string MenuAlias, int MenuItemID, string RelativePath, string QueryName);
+        string GetRENRINOProjectODataDocument(string UID, object userGroupsStringArray, int AuthMode, string MenuAlias, int MenuItemID, string RelativePath, bool metadata, string scheme, string Host, int Port);
+        D7ProjectItemODataInfoXO GetRENRINOProjectItemODataInfo(string UID, object userGroupsStringArray, string PWD, int AuthMode, string MenuAlias, int MenuItemID, string RelativePath,
+                                                               int ItemType, string ItemName, string scheme, string Host, int Port);
+        D7ProjectItemODataInfoXO GetRENRINOProjectODataInfo(string UID, object userGroupsStringArray, int AuthMode, string MenuAlias, int MenuItemID, string RelativePath,
+                                                           string scheme, string Host, int Port);
+    }
+
+    /// <summary>
+    /// What the OData tools answer about a project or one of its items (read only for the caller).
+    /// </summary>
+    public interface ID7ProjectItemODataInfo
+    {
+        int CacheDelay { get; }
+        int CacheDelayUnit { get; }
+        int CacheMode { get; }
+        bool Enabled { get; }
+        bool GlobalCache { get; }
+        string ODataUrl { get; }
+    }
+
+    /// <summary>
+    /// The coclass of ID7ProjectItemODataInfo.
+    /// </summary>
+    public interface D7ProjectItemODataInfoXO : ID7ProjectItemODataInfo
+    {
+    }
+
     internal static class SecurityDatabase
     {
         public static string[] GetUserGroups(CnDBAIEntities context, string user)

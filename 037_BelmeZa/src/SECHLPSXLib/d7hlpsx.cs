@@ -9,13 +9,13 @@ namespace SECHLPSXLib
   /// Embedded COM interop types: GUIDs, DispIds and marshalling must match the type library
   /// exactly.
   /// </summary>
-  [ComImport, Guid("77CB3CAB-2F30-41DD-9B08-4D37D20A3A6A"), TypeIdentifier]
+  [ComImport, Guid("77CB3CAB-2F30-41DD-9B08-4D37D20A3A6A")]
   public interface ID7MenuSharedFolderItemData
   {
     string PhysicalPath { [DispId(6)] [return: MarshalAs(UnmanagedType.BStr)] get; [DispId(6)] [param: In, MarshalAs(UnmanagedType.BStr)] set; }
   }
 
-  [ComImport, TypeIdentifier, Guid("BFDD495D-895F-4657-A301-FF78D20ECF21")]
+  [ComImport, Guid("BFDD495D-895F-4657-A301-FF78D20ECF21")]
   public interface ID7AuthenticateHlp
   {
     [DispId(1)]
@@ -32,7 +32,7 @@ namespace SECHLPSXLib
     bool DigestQopAuthRequired { [DispId(4)] [param: In] set; [DispId(4)] get; }
   }
 
-  [ComImport, TypeIdentifier, Guid("3C4AD8A2-3512-4B94-9ADD-D35616732589")]
+  [ComImport, Guid("3C4AD8A2-3512-4B94-9ADD-D35616732589")]
   public interface ID7DigestAuthenticate
   {
     /// <summary>

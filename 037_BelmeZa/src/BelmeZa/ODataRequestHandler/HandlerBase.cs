@@ -99,7 +99,7 @@ namespace BelmeZa.ODataRequestHandler
             {
                 // Only the too-many-rows case is rethrown with the URL and guidance, keeping the
                 // same type. All other serialization errors pass through unchanged.
-                if (ex.Type == ZalviRo.MS.OData.Data.Serialization.SerializationExceptionEnum.TooManyRowsReturnedByRowsProvider)
+                if (ex.Type == ZalviRo.MS.OData.Data.Serialization.SerializationExceptionEnum.SingleValueExpected)
                 {
                     throw new ZalviRo.MS.OData.Data.Serialization.SerializationException("Too many rows returned by a rows provider when accessing [" + _url.ToString() + "]." + Environment.NewLine + "This usually happens when a 'Zero to One' association has been defined and when the data source returned more than one row." + Environment.NewLine + "For a RENRINO provider, check that the appropriate parameter(s) named [P_ZALVIRO_KEY__xxx] where xxx is the name of the key column(s) have been defined in the target query.", ex.Type);
                 }

@@ -68,9 +68,9 @@ namespace BelmeZa.ODataRequestHandler
                     "<unknown>",
                     menuPath.Replace("/" + menuItemId.ToString() + "/", "/" + _menuItemName + "/"),
                     1,
-                    ZalviRo.LEO.D7LOGSeverity.Low,
+                    ZalviRo.LEO.D7LOGSeverity.D7LOG_INFO,
                     "OData Request");
-                _leoXmlEventReporter.Stop(ZalviRo.LEO.D7LOGSeverity.Normal);
+                _leoXmlEventReporter.Stop(ZalviRo.LEO.D7LOGSeverity.D7LOG_ERR);
                 throw;
             }
         }
@@ -128,7 +128,7 @@ namespace BelmeZa.ODataRequestHandler
                     ItemName,
                     MenuPath.Replace("/" + MenuItemId.ToString() + "/", "/" + _menuItemName + "/"),
                     1,
-                    ZalviRo.LEO.D7LOGSeverity.Low,
+                    ZalviRo.LEO.D7LOGSeverity.D7LOG_INFO,
                     "OData Request");
 
                 if (first == null)
@@ -144,14 +144,14 @@ namespace BelmeZa.ODataRequestHandler
                 {
                     ManageSegments(serviceRootUri, odp, projectPath, ItemName, context, model, entitiesTypeInfo);
                 }
-                // Success is logged with Low severity and failure with Normal, and the exception
+                // Success is logged as information and failure as an error, and the exception
                 // is rethrown unchanged.
-                _leoXmlEventReporter.Stop(ZalviRo.LEO.D7LOGSeverity.Low);
+                _leoXmlEventReporter.Stop(ZalviRo.LEO.D7LOGSeverity.D7LOG_INFO);
 
             }
             catch (Exception)
             {
-                _leoXmlEventReporter.Stop(ZalviRo.LEO.D7LOGSeverity.Normal);
+                _leoXmlEventReporter.Stop(ZalviRo.LEO.D7LOGSeverity.D7LOG_ERR);
                 throw;
             }
         }

@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using ZalviRo.Core.Exceptions;
-using ZalviRo.Core.Exceptions.IO;
-using ZalviRo.DataSecurity;
 using ZalviRo.Secure.ProdData;
 using ZalviRo.Secure.ProdData.Menus;
 using ZalviRo.Secure.UserManagement;

@@ -374,16 +374,22 @@ namespace ZalviRo.SechlpSX.OData
 
     internal class Dto
     {
+        /// <summary>
+        /// The one mapper of the process, built by ConfigureMapper; every Map call in the DTO classes goes through it.
+        /// </summary>
+        internal static IMapper Mapper { get; private set; }
+
         public static void ConfigureMapper()
         {
-            // Uses the static AutoMapper API, so these maps are shared by every Mapper.Map call in
-            // the process.
-            Mapper.CreateMap<Machine, MachineDto>();
-            Mapper.CreateMap<NameSpace, NameSpaceDto>();
-            Mapper.CreateMap<Entity, EntityDto>();
-            Mapper.CreateMap<Entity, EntityDto2>();
-            Mapper.CreateMap<Column, ColumnDto>();
-            Mapper.CreateMap<CachingRule, CachingRuleDto>();
+            Mapper = new MapperConfiguration(cfg =>
+            {
+                cfg.CreateMap<Machine, MachineDto>();
+                cfg.CreateMap<NameSpace, NameSpaceDto>();
+                cfg.CreateMap<Entity, EntityDto>();
+                cfg.CreateMap<Entity, EntityDto2>();
+                cfg.CreateMap<Column, ColumnDto>();
+                cfg.CreateMap<CachingRule, CachingRuleDto>();
+            }).CreateMapper();
         }
 
     }
@@ -396,13 +402,13 @@ namespace ZalviRo.SechlpSX.OData
         {
             // Despite the name, only machines whose Name equals Environment.MachineName are
             // returned.
-            return Mapper.Map<Machine[], MachineDto[]>(context.Machines.Where(data => data.Name == Environment.MachineName).ToArray());
+            return Dto.Mapper.Map<Machine[], MachineDto[]>(context.Machines.Where(data => data.Name == Environment.MachineName).ToArray());
         }
         public static MachineDto GetCurrentMachine(CnDODataEntities context)
         {
             // If several machines share the current name, the first one is returned. If none
             // match, the result is null.
-            return Mapper.Map<Machine[], MachineDto[]>(context.Machines.Where(data => data.Name == Environment.MachineName).ToArray()).FirstOrDefault();
+            return Dto.Mapper.Map<Machine[], MachineDto[]>(context.Machines.Where(data => data.Name == Environment.MachineName).ToArray()).FirstOrDefault();
         }
     }
 
@@ -416,7 +422,7 @@ namespace ZalviRo.SechlpSX.OData
             var machine = context.Machines.Where(data => data.Name == Environment.MachineName).FirstOrDefault();
             // An unknown machine gives an empty array, never null.
             if (null == machine) { return new NameSpaceDto[0]; }
-            return Mapper.Map<NameSpace[], NameSpaceDto[]>(context.NameSpaces.Where(data => data.Machine_ID == machine.ID).ToArray());
+            return Dto.Mapper.Map<NameSpace[], NameSpaceDto[]>(context.NameSpaces.Where(data => data.Machine_ID == machine.ID).ToArray());
         }
     }
 
@@ -456,7 +462,7 @@ namespace ZalviRo.SechlpSX.OData
             // the first match wins.
             var ns = context.NameSpaces.Where(data => data.Machine_ID == machine.ID && data.Name == nameSpace).FirstOrDefault();
             if (null == ns) { return new T[0]; }
-            return Mapper.Map<Entity[], T[]>(context.Entities.Where(data => data.NameSpace_ID == ns.ID).ToArray());
+            return Dto.Mapper.Map<Entity[], T[]>(context.Entities.Where(data => data.NameSpace_ID == ns.ID).ToArray());
         }
 
         public static EntityDto[] Get(CnDODataEntities context, string nameSpace)
@@ -514,9 +520,9 @@ namespace ZalviRo.SechlpSX.OData
         public string Parameters { get; set; }
     }
 
-    internal class NumberOfEntitiesResolver : ValueResolver<NameSpace, int>
+    internal class NumberOfEntitiesResolver : IValueResolver<NameSpace, object, int>
     {
-        protected override int ResolveCore(ZalviRo.MS.OData.OrmCache.NameSpace source)
+        public int Resolve(ZalviRo.MS.OData.OrmCache.NameSpace source, object destination, int destMember, ResolutionContext context)
         {
             // Counts the entities currently in the namespace's Entities collection.
             return source.Entities.Count;
