@@ -411,6 +411,12 @@ namespace ZalviRo.Data.Ddi.Common
             DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_OPEN_CRITERIA = 0x00000010,
             DDI_SET_OP_SUMMARY_SQL_WHERE = 0x00000008,
             DDI_SET_OP_TABLE_WILDCARDS = wildcard_filter_get_catalog | wildcard_filter_get_column,
+            /// <summary>
+            /// Functions of the ADOMD driver (099), on bits of 048's flags: the driver keeps sessions;
+            /// it runs statements through ExecDirect.
+            /// </summary>
+            CAP_FN_SESSION = 0x00000200,
+            CAP_FN_EXECDIRECT = 0x00000100,
         }
 
         [Flags]
@@ -483,6 +489,7 @@ namespace ZalviRo.Data.Ddi.Common
             SPEC_FORMATDATA_FLAG_UNICODE_NO_SPECIFIC_PROCESS = (0x00400000), // Unicode BDD no specific update to do
             SPEC_FORMATDATA_FLAG_DOUBLE_QUOTE_STRING_DELIMITER = (0x00200000), // eDataDictionary: QuoteChar = Double Quote for BDD (far away from DDE)
             DDI_SPEC_READS_SELECT_RETURNS_STANDARDIZED_FORMAT_FOR_DATETIMES = (0x00100000), // dates come back in NativeDateFormat / NativeTimeStampFormat (048)
+            CAP_SP_EMBEDDED_HTML = (0x00080000), // the driver's results may hold HTML to show as is (099)
         }
 
         /// <summary>

@@ -18,6 +18,23 @@ namespace ZalviRo.Data.Ddi.Common
     }
 
     /// <summary>
+    /// Column types a driver reports in its column listings (099), as DDIXLib.DDI_DataTypes.
+    /// </summary>
+    public enum DdiType
+    {
+        DDI_TEXT = DDIXLib.DDI_DataTypes.TYP_VARCHAR,
+        DDI_DOUBLE = DDIXLib.DDI_DataTypes.TYP_FLOAT,
+    }
+
+    /// <summary>
+    /// SetInfo codes as the drivers name them (099), in SetInfoEnum's numbering.
+    /// </summary>
+    public enum SetInfoDdix : uint
+    {
+        SETINFO_HWND = SetInfoEnum.MI_SETINFO_HWND,
+    }
+
+    /// <summary>
     /// GetInfo codes of the drivers that sign in to a cloud service for their host.
     /// </summary>
     public static class DdiCom4

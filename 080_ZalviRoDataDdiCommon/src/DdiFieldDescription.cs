@@ -150,7 +150,11 @@ namespace ZalviRo.Data.Ddi.Common
             // names of the table-path forms the drivers build (048): a name, a level separator, the end
             eId = SPARSER_TYPE_ID,
             eSep = SPARSER_TYPE_POINT,
-            eEnd = SPARSER_TYPE_DONT_CARE
+            eEnd = SPARSER_TYPE_DONT_CARE,
+            // the same three as the ADOMD driver names them (099): a delimited name, a level separator, the end
+            DELVAR = SPARSER_TYPE_ID,
+            DOT = SPARSER_TYPE_POINT,
+            I = SPARSER_TYPE_DONT_CARE
         };
         #endregion
 

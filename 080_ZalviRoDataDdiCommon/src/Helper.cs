@@ -361,7 +361,7 @@ public static class Helper {
     /// </summary>
     /// <param name="s">String to check for wildcards.</param>
     /// <returns><see langword="true"/> if the string contains F-Code DDI wildcards, <see langword="false"/> otherwise.</returns>
-    public static bool ContainsWildCards(string s) { return s.Contains('*') || s.Contains('?'); }
+    public static bool ContainsWildCards(this string s) { return s.Contains('*') || s.Contains('?'); }
 
     /// <summary>
     /// Replaces DDI wildcards by SQL wildcards in a string.

@@ -738,7 +738,7 @@ topn
             int ddiDataType = 0;
             for (sIdx = 0; sIdx < m.schema.Rows.Count; ++sIdx)
             {
-                string szColumnName = describe(sIdx + 1, ref ddiType, ref nScale, ref nLength, ref ddiDataType);
+                string szColumnName = describe(sIdx + 1, out ddiType, out nScale, out nLength, out ddiDataType);
 
                 int nDataType = ddiType;
                 string nativeType = "varchar";

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.Xml;
 
@@ -32,7 +33,10 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Tabular
 
     }
 
-    public void GetTables( XmlReader reader)
+    /// <summary>
+    /// Names of the tables (entity sets) of a CSDL model
+    /// </summary>
+    public List<string> GetTables( XmlReader reader)
     {
       // Adding the element names to the reader's name table lets later name lookups compare
       // atomized strings.
@@ -43,6 +47,13 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Tabular
 
       XmlDocument xmlDocument = new XmlDocument();
       xmlDocument.Load(reader);
+
+      List<string> tables = new List<string>();
+      foreach (XmlElement entitySet in xmlDocument.GetElementsByTagName("EntitySet"))
+      {
+        tables.Add(entitySet.GetAttribute("Name"));
+      }
+      return tables;
     }
   }
 }
