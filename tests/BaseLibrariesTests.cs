@@ -162,6 +162,31 @@ namespace Backend.Tests
         [Fact]
         public void ErrorModuleWritesThePageErrorToAnXmlFile()
         {
+            // System.Web keeps the site's virtual path for the whole domain once read: the site gets a domain of its own.
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(BaseLibrariesTests).Assembly.Location + ".config" };
+            AppDomain domain = AppDomain.CreateDomain("ErrorModule", null, setup);
+            string location, xml;
+            try
+            {
+                domain.DoCallBack(ErrorModuleWritesThePageErrorToAnXmlFileInTheSite);
+                location = (string)domain.GetData("location");
+                xml = (string)domain.GetData("info");
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+
+            Assert.StartsWith("/site/Error.aspx?info=", location);
+            var info = XDocument.Parse(xml).Root;
+            Assert.Equal("info", info.Name.LocalName);
+            Assert.Equal("http://localhost/site/Report.aspx", info.Element("Url").Value);
+            Assert.Equal("report failed", info.Element("Message").Value);
+            Assert.Contains("ErrorModuleWritesThePageErrorToAnXmlFile", info.Element("StackTrace").Value);
+        }
+
+        static void ErrorModuleWritesThePageErrorToAnXmlFileInTheSite()
+        {
             // The site's virtual path, as the ASP.NET host gives it, so that "~/" resolves.
             AppDomain.CurrentDomain.SetData(".appVPath", "/site");
             var response = new HttpResponse(new StringWriter());
@@ -180,14 +205,10 @@ namespace Backend.Tests
                 try { page.Fail(thrown); } catch (ThreadAbortException) { Thread.ResetAbort(); }
 
                 string location = response.RedirectLocation;
-                Assert.StartsWith("/site/Error.aspx?info=", location);
+                AppDomain.CurrentDomain.SetData("location", location);
                 string file = Path.Combine(Path.GetTempPath(), location.Substring(location.IndexOf("info=") + 5));
-                var info = XDocument.Load(file).Root;
+                AppDomain.CurrentDomain.SetData("info", File.ReadAllText(file));
                 File.Delete(file);
-                Assert.Equal("info", info.Name.LocalName);
-                Assert.Equal("http://localhost/site/Report.aspx", info.Element("Url").Value);
-                Assert.Equal("report failed", info.Element("Message").Value);
-                Assert.Contains("ErrorModuleWritesThePageErrorToAnXmlFile", info.Element("StackTrace").Value);
             }
             finally
             {
