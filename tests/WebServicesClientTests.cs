@@ -12,12 +12,18 @@ namespace Backend.Tests
     /// <summary>Starts stubs/SoapService (Sales.asmx) on 127.0.0.1 for the web-service tests.</summary>
     public sealed class SoapServiceFixture : IDisposable
     {
-        public const int Port = 18745;
-        public readonly string Url = "http://127.0.0.1:" + Port + "/Sales.asmx";
+        public readonly int Port;
+        public readonly string Url;
         private readonly Process process;
 
         public SoapServiceFixture()
         {
+            // A free port: other runs of the tests on this machine may hold any fixed one.
+            var free = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            Port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            Url = "http://127.0.0.1:" + Port + "/Sales.asmx";
             string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
                 "../../../../stubs/SoapService/bin/Debug/net48/SoapService.exe"));
             process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
