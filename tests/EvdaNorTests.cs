@@ -15,6 +15,7 @@ namespace Backend.Tests
     /// configuration servers of stubs/XMLConfClientX/concentrators.xml. The log-on and new-server
     /// dialogs are forms, so those tests run on a display (Xvfb started here when none is set).
     /// </summary>
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
     public class EvdaNorTests
     {
         private static readonly string Data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "concentrators.xml");
