@@ -10,11 +10,15 @@ out=$(mktemp -d)
 # Windows Forms needs a display: without one, the tests run under Xvfb.
 xvfb=()
 [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && xvfb=(xvfb-run -a)
+# Mono's net.tcp listener may throw on a pool thread after its host is closed ("Not listening"): under the
+# legacy policy such a stray exception is printed instead of ending the whole run (test failures are unaffected).
+export MONO_CONFIG="$out/mono-config"
+sed 's#</configuration>#<legacyUnhandledExceptionPolicy enabled="true"/></configuration>#' /etc/mono/config > "$MONO_CONFIG"
 # A WCF call under Mono may now and then never return, and Mono may abort: such a run is stopped and started once more.
 for attempt in 1 2; do
   timeout -k 10 300 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
   rc=$?
-  [ $rc -eq 124 ] || [ $rc -eq 137 ] || [ $rc -eq 134 ] || break
+  [ $rc -eq 124 ] || [ $rc -eq 137 ] || [ $rc -eq 134 ] || [ ! -s "$out/results.xml" ] || break
   echo "The test run hung or aborted; running it again."
   pkill -f 'mono-service.*ZalviRoDriverService' 2>/dev/null
 done
