@@ -25,6 +25,18 @@ namespace DVBLL
         public const string NavKey = "__nav";
         public const string ContentKey = "__content";
         public const string DWStateKey = "__dws";
+        public const string FormatKey = "__f";
+        public const string OptionsKey = "__o";
+        public const string ExecKey = "__x";
+        public const string TypeKey = "__t";
+        public const string LanguageKey = "__l";
+        public const string DateFolderKey = "__df";
+        public const string DateItemKey = "__di";
+        public const string FromViewTypeKey = "__fv";
+        public const string TaskNameKey = "__tn";
+        public const string ScheduleNameKey = "__sn";
+        // a parameter of a menu item travels under this prefix and its name
+        public const string ParamKeyPrefix = "__p_";
 
         private static string Get(NameValueCollection qs, string key)
         {
@@ -62,6 +74,43 @@ namespace DVBLL
             return sb.ToString();
         }
 
+        /// <summary>The query string as it came, for a link to the same request.</summary>
+        public static string RebuildQS(NameValueCollection qs)
+        {
+            return BuildQS(qs);
+        }
+
+        /// <summary>The key under which the parameter of that name travels.</summary>
+        public static string GetParamKey(string paramName)
+        {
+            return ParamKeyPrefix + paramName;
+        }
+
+        /// <summary>
+        /// The value given for the parameter; null when none is. A number typed with one of the
+        /// decimal separators of the portal's languages comes back with '.'.
+        /// </summary>
+        public static string GetParamValue(NameValueCollection qs, DVParam param, string[] decimalSeparators)
+        {
+            string value = Get(qs, GetParamKey(param.ParamName));
+            if (value == null || decimalSeparators == null)
+                return value;
+            foreach (string separator in decimalSeparators)
+            {
+                decimal d;
+                if (!string.IsNullOrEmpty(separator) && separator != "." && value.Contains(separator)
+                    && decimal.TryParse(value.Replace(separator, "."), System.Globalization.NumberStyles.Number, System.Globalization.CultureInfo.InvariantCulture, out d))
+                    return value.Replace(separator, ".");
+            }
+            return value;
+        }
+
+        public static void SetParamValue(NameValueCollection qs, string paramKey, string value) { Set(qs, paramKey, value); }
+        /// <summary>An Excel web query asks the user for the value: ["key","key"].</summary>
+        public static void SetWebQueryParam(NameValueCollection qs, string paramKey) { Set(qs, paramKey, "[\"" + paramKey + "\",\"" + paramKey + "\"]"); }
+        /// <summary>A QlikView script fills the value from its variable $(key).</summary>
+        public static void SetQlikViewParam(NameValueCollection qs, string paramKey) { Set(qs, paramKey, "$(" + paramKey + ")"); }
+
         public static string GetReturnUrl(NameValueCollection qs) { return Get(qs, ReturnUrlKey); }
         public static string GetLogout(NameValueCollection qs) { return Get(qs, LogoutKey); }
         public static string GetUid(NameValueCollection qs) { return Get(qs, UidKey); }
@@ -75,6 +124,8 @@ namespace DVBLL
         public static string GetNav(NameValueCollection qs) { return Get(qs, NavKey); }
         public static string GetContent(NameValueCollection qs) { return Get(qs, ContentKey); }
         public static string GetDWState(NameValueCollection qs) { return Get(qs, DWStateKey); }
+        public static string GetFormat(NameValueCollection qs) { return Get(qs, FormatKey); }
+        public static new string GetType(NameValueCollection qs) { return Get(qs, TypeKey); }
 
         public static void SetUAL(NameValueCollection qs, string value) { Set(qs, UALKey, value); }
         public static void SetMenuAlias(NameValueCollection qs, string value) { Set(qs, MenuAliasKey, value); }
@@ -83,5 +134,19 @@ namespace DVBLL
         public static void SetItemType(NameValueCollection qs, string value) { Set(qs, ItemTypeKey, value); }
         public static void SetItemName(NameValueCollection qs, string value) { Set(qs, ItemNameKey, value); }
         public static void SetNav(NameValueCollection qs, string value) { Set(qs, NavKey, value); }
+        public static void SetItemType(NameValueCollection qs, DVFileItemType value) { Set(qs, ItemTypeKey, ((int)value).ToString()); }
+        public static void SetFormat(NameValueCollection qs, string value) { Set(qs, FormatKey, value); }
+        public static void SetOptions(NameValueCollection qs, string value) { Set(qs, OptionsKey, value); }
+        public static void SetExec(NameValueCollection qs, string value) { Set(qs, ExecKey, value); }
+        public static void RemoveExec(NameValueCollection qs) { Set(qs, ExecKey, null); }
+        public static void SetType(NameValueCollection qs, string value) { Set(qs, TypeKey, value); }
+        public static void SetLanguage(NameValueCollection qs, string value) { Set(qs, LanguageKey, value); }
+        public static void SetUid(NameValueCollection qs, string value) { Set(qs, UidKey, value); }
+        public static void SetPwd(NameValueCollection qs, string value) { Set(qs, PwdKey, value); }
+        public static void SetDateFolder(NameValueCollection qs, string value) { Set(qs, DateFolderKey, value); }
+        public static void SetDateItem(NameValueCollection qs, string value) { Set(qs, DateItemKey, value); }
+        public static void SetFromViewType(NameValueCollection qs, string value) { Set(qs, FromViewTypeKey, value); }
+        public static void SetTaskName(NameValueCollection qs, string value) { Set(qs, TaskNameKey, value); }
+        public static void SetScheduleName(NameValueCollection qs, string value) { Set(qs, ScheduleNameKey, value); }
     }
 }

@@ -34,7 +34,7 @@ public class CurrentUserControl : System.Web.UI.UserControl
 
 	private string getCurrentUser(out DVSecurity.AuthMode authMode, out string authenticationType, out bool isKerberos)
 	{
-		authMode = DVSecurity.AuthMode.Auth_Undefined;
+		authMode = DVSecurity.AuthMode.None;
 		authenticationType = null;
 		isKerberos = false;
 		try
@@ -74,7 +74,7 @@ public class CurrentUserControl : System.Web.UI.UserControl
 					s += this.AuthenticationType;
 				}
 
-				if (this.AuthMode == DVSecurity.AuthMode.Auth_Win)
+				if (this.AuthMode == DVSecurity.AuthMode.Windows)
 				{
 					s += ", ";
 

@@ -7,12 +7,9 @@ using System.Web.UI.WebControls;
 using DVBLL;
 using System.Web.Caching;
 
-using ZalviRo.Exceptions;
-using ZalviRo.Security.FormsAuthentication;
 using DVWEB;
 using ZalviRo;
 using DVWEBRES = Resources.Resources;
-using DVWEB.OAuth2;
 
 public partial class Default : System.Web.UI.Page
 {

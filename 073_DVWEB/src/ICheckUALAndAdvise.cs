@@ -4,12 +4,9 @@ using System.Data.OleDb;
 using System.Web.UI;
 using DVBLL;
 
-using DVSRV;
 
 using ZalviRo.Web;
 using ZalviRo.Core;
-using ZalviRo.Core.Config;
-using ZalviRo.Core.Profile;
 
 /// <summary>
 /// Implementers decide whether to proceed from CheckUAL's boolean result.

@@ -11,9 +11,6 @@ using System.IO;
 using System.Collections.Specialized;
 
 using ZalviRo.Security;
-using ZalviRo.Security.UserManagement;
-using ZalviRo.RENRINO.Driver;
-using ZalviRo.RENRINO.Driver.DriverProxyClient;
 using ZalviRo.DataFormat.Converters;
 using ZalviRo.RENRINO.Project;
 using ZalviRo.Net;
@@ -21,9 +18,6 @@ using ZalviRo.Data;
 using ZalviRo.Core;
 using DVBLL;
 using ZalviRo.Driver.Interop;
-using ZalviRo.Data.ODataServer.Service;
-using ZalviRo.Data.ODataServer;
-using ZalviRo.PowerBIClient;
 
 namespace DVWEB
 {
@@ -274,9 +268,9 @@ public static class DWMenuItems
         string ret = null;
         if (item.Extension == ".csv" || item.Extension == ".gdt" || item.Extension == ".pdt")
         {
-            string s;
-            NameValueCollection nvc;
-            DWDisplay.BuildURLShortcutBase(dvMenu, dvShared, item, DWShortcutMode.ShareLink, out s, out nvc);
+            string s = null;
+            NameValueCollection nvc = null;
+            DWDisplay.BuildURLShortcutBase(dvMenu, dvShared, item, DWShortcutMode.ShareLink, ref s, ref nvc);
             ret = s + DVQS.BuildQS(nvc);
         }
         return ret;
@@ -328,7 +322,7 @@ public static class DWMenuItems
     {
         NameValueCollection qs = new NameValueCollection();
         string base_url = "";
-        DWDisplay.BuildURLShortcutBase(menu, null, null, DWShortcutMode.Standard, out base_url, out qs);
+        DWDisplay.BuildURLShortcutBase(menu, null, null, DWShortcutMode.Standard, ref base_url, ref qs);
 
         MenuLink link = new MenuLink
         {
@@ -359,7 +353,7 @@ public static class DWMenuItems
             ? System.Web.HttpUtility.ParseQueryString(request.QueryString.ToString())
             : new NameValueCollection();
 
-        DWDisplay.BuildURLShortcutBase(menu, item, null, DWShortcutMode.Standard, out base_url, out qs);
+        DWDisplay.BuildURLShortcutBase(menu, item, null, DWShortcutMode.Standard, ref base_url, ref qs);
 
         if (request != null && DVQS.GetNav(request.QueryString) == "2")
         {
@@ -388,7 +382,7 @@ public static class DWMenuItems
     {
         string base_url = "";
         NameValueCollection qs = new NameValueCollection();
-        DWDisplay.BuildURLShortcutBase(menu, shared, item, DWShortcutMode.Standard, out base_url, out qs);
+        DWDisplay.BuildURLShortcutBase(menu, shared, item, DWShortcutMode.Standard, ref base_url, ref qs);
 
         // Passing a date folder makes the link open the file within that calendar day, month or
         // year view.
@@ -439,7 +433,7 @@ public static class DWMenuItems
         NameValueCollection qs = (item is DVMenuExeItem && request != null) ?
             HttpUtility.ParseQueryString(request.QueryString.ToString()) : new NameValueCollection();
 
-        DWDisplay.BuildURLShortcutBase(menu, item, fileItem, DWShortcutMode.Standard, out base_url, out qs);
+        DWDisplay.BuildURLShortcutBase(menu, item, fileItem, DWShortcutMode.Standard, ref base_url, ref qs);
 
         if (request != null && DVQS.GetNav(request.QueryString) == "2")
         {

@@ -9,8 +9,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Xml;
 
-using ZalviRo.Configuration.Core;
-using ZalviRo.ZalviroI18nMessages;
 
 using DVBLL;
 
@@ -215,7 +213,7 @@ namespace DVWEB
                 {
                     urlBase = URLSchemeDomainAnPort + VirtualPathUtility.ToAbsolute("~/Menus/Query.ashx");
 
-                    if (Global.DWAuthMode != DVSecurity.AuthMode.ZalviroAuthentification && Global.MiscShortcutsAllowedInZalviRoAuthent)
+                    if (Global.DWAuthMode != DVSecurity.AuthMode.ZALVIRO && Global.MiscShortcutsAllowedInZalviRoAuthent)
                     {
                         DVQS.SetUid(queryString, DWCookie.UID);
                         DVQS.SetPwd(queryString, DWCookie.PWD);

@@ -6,7 +6,6 @@ using ZalviRo;
 using ZalviRo.Core;
 using ZalviRo.Core.Win32;
 using DVBLL;
-using DVWEB.Resources;
 
 namespace DVWEB
 {
@@ -307,27 +306,27 @@ namespace DVWEB
             {
                 case DVNavMenuState.Browse:
                     res.URL = "~/Menus/Menus.aspx";
-                    res.Text = DVWEB.Resources.Resources.MENUS_Section_Title;
+                    res.Text = Resources.Resources.MENUS_Section_Title;
                     res.target = t;
                     break; 
                 case DVNavMenuState.Configure:
                     res.URL = "~/Parameters/Parameters.aspx";
-                    res.Text = DVWEB.Resources.Resources.PARAMETERS_Section_Title;
+                    res.Text = Resources.Resources.PARAMETERS_Section_Title;
                     res.target = t;
                     break;
                 case DVNavMenuState.Create:
                     res.URL = "~/Create/Create.aspx";
-                    res.Text = DVWEB.Resources.Resources.CREATE_Section_Title; 
+                    res.Text = Resources.Resources.CREATE_Section_Title; 
                     res.target = t;
                     break;
                 case DVNavMenuState.Planify:
                     res.URL = "~/Tasks/Planify.aspx";
-                    res.Text = DVWEB.Resources.Tasks.TASKS_Section_Title; 
+                    res.Text = Resources.Tasks.TASKS_Section_Title; 
                     res.target = t;
                     break;
                 case DVNavMenuState.Publish:
                     res.URL = "~/Publish/EditRSS.aspx";
-                    res.Text = DVWEB.Resources.Resources.PUBLISH_Section_Title; 
+                    res.Text = Resources.Resources.PUBLISH_Section_Title; 
                     res.target = t;
                     break;
             }

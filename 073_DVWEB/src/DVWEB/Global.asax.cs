@@ -62,6 +62,8 @@ namespace DVWEB
         /// <summary>Days the navigation cookies (language, theme...) and the ID cookies live.</summary>
         public static int CookieTimeoutNav { get { return GetInt("CookieTimeoutNav", 365); } }
         public static int CookieTimeoutIDs { get { return GetInt("CookieTimeoutIDs", 30); } }
+        /// <summary>Minutes the engine's connection cookie (D7CookieID) lives.</summary>
+        public static int D7CookieTimeout { get { return GetInt("D7CookieTimeout", 20); } }
         public static int SessionTimeoutInMinutes { get { return GetInt("SessionTimeoutInMinutes", 20); } }
         public static string SessionTimeoutPage { get { return GetAppSettingValue("SessionTimeoutPage", "~/SessionTimeout.aspx"); } }
 
@@ -73,6 +75,29 @@ namespace DVWEB
         public static string HomeDashboard { get { return GetAppSettingValue("HomeDashboard", string.Empty); } }
         public static bool EnableSecure { get { return GetBool("EnableSecure", true); } }
         public static bool EnableMenuBuilder { get { return GetBool("EnableMenuBuilder", true); } }
+
+        public static bool ShowAuthenticationInfoInCurrentUserControl { get { return GetBool("ShowAuthenticationInfoInCurrentUserControl", false); } }
+        public static bool EnablePBIXFileDisplay { get { return GetBool("EnablePBIXFileDisplay", false); } }
+        /// <summary>How many of the newest output folders the purge of the output folder keeps.</summary>
+        public static int PurgeDirKeepLast { get { return GetInt("PurgeDirKeepLast", 10); } }
+        /// <summary>The QlikView script lines of a shortcut: one per parameter, then the load of the data URL.</summary>
+        public static string QlikView_Param { get { return GetAppSettingValue("QlikView_Param", "LET ZALVIRO_PNAME = Input('ZALVIRO_PTITLE', 'ZALVIRO_PTITLE');\\n"); } }
+        public static string QlikView_Exec { get { return GetAppSettingValue("QlikView_Exec", "LOAD * FROM [ZALVIRO_URL] (html, utf8, embedded labels, table is @1);\\n"); } }
+
+        /// <summary>The number formats of the portal's languages (a parameter may be typed in any of them).</summary>
+        public static IEnumerable<System.Globalization.NumberFormatInfo> NumberSeparatorsList
+        {
+            get { return Languages.Select(l => System.Globalization.CultureInfo.GetCultureInfo(l).NumberFormat); }
+        }
+
+        /// <summary>When the task lists were last reloaded (/LastSectionsUpdate.ashx answers it).</summary>
+        public static DateTime LastTasksUpdate { get; set; }
+
+        /// <summary>The report engine's subscriber of a session is named after the session.</summary>
+        public static string GetVEMSubscriberID(string sessionID)
+        {
+            return "DVWEB_" + sessionID;
+        }
 
         public static int GridPageSize { get { return GetInt("GridPageSize", 20); } }
         public static bool AutoResizeGridPageSize { get { return GetBool("AutoResizeGridPageSize", true); } }
@@ -100,7 +125,7 @@ namespace DVWEB
         public static string RSSDescription { get { return GetAppSettingValue("RSSDescription", string.Empty); } }
         public static string RSSCopyright { get { return GetAppSettingValue("RSSCopyright", string.Empty); } }
         public static int RSSTimeToLive { get { return GetInt("RSSTimeToLive", 60); } }
-        public static int RSSFeedsPageSize { get { return GetInt("RSSFeedsPageSize", 10); } }
+        public static string RSSFeedsPageSize { get { return GetAppSettingValue("RSSFeedsPageSize", "10"); } }
         public static int RSSFeedsDisplayTopN { get { return GetInt("RSSFeedsDisplayTopN", 5); } }
 
         /// <summary>Characters of the sign-in check code; 0 leaves the check code out.</summary>

@@ -10,13 +10,8 @@ using System.Drawing.Imaging;
 
 using System.Web.Script.Serialization;
 
-using DVDOC;
-using DVSRV;
 using DVBLL;
 
-using PDFCreator_;
-using ServerMsgType = DVBLL.CTSCommon.MessageType;
-using ClientMsgType = DVBLL.CTSCommon.MessageType;
 
 using NLogger = NLog.Logger;
 using NLogManager = NLog.LogManager;
@@ -25,10 +20,8 @@ using System.Dynamic;
 
 using ZalviRo.Secure.UserManagement;
 using ZalviRo.Configuration;
-using ZalviRo.Data.Oracle;
 using ZalviRo.MS.PowerBI.Api.Rest;
 using ZalviRo.Driver.WCF;
-using DVAPIV5 = DVAPI;
 using Newtonsoft.Json;
 
 

@@ -1,4 +1,3 @@
-using DVWEB.Resources;
 namespace DVWEB
 {
     public class ScheduleItem

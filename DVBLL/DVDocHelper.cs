@@ -1,0 +1,23 @@
+using System;
+using System.IO;
+using System.Web;
+
+namespace DVBLL
+{
+    /// <summary>Where the outputs of the engine are found on the site.</summary>
+    public static class DVDocHelper
+    {
+        /// <summary>
+        /// The path, under the site's root and with '/', of an output folder inside the site, for a
+        /// link to the files in it. keepLast is how many output folders the purge keeps.
+        /// </summary>
+        public static string SetPath2(HttpContext context, string folder, int keepLast)
+        {
+            string root = Path.GetFullPath(context.Request.PhysicalApplicationPath).TrimEnd(Path.DirectorySeparatorChar);
+            string full = Path.GetFullPath(folder);
+            if (!full.StartsWith(root + Path.DirectorySeparatorChar, StringComparison.OrdinalIgnoreCase))
+                throw new ArgumentException("the output folder is not inside the site: " + folder, "folder");
+            return full.Substring(root.Length + 1).Replace(Path.DirectorySeparatorChar, '/');
+        }
+    }
+}

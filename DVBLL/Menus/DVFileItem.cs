@@ -1,0 +1,134 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+
+namespace DVBLL
+{
+    /// <summary>The kind of an entry of a shared folder (the values pages pass in the query string as numbers).</summary>
+    public enum DVFileItemType
+    {
+        File,
+        Folder,
+        GroupFolder,
+        Group,
+        WFVFolder,
+        SecurityFolder,
+        SecurityGroup,
+        SecurityUser,
+        SUBFOLDER,
+        Query,
+        Report,
+        ODataReport,
+        Pivot,
+        Cube,
+        EventsCube,
+        D7VEMSharedFolderCalendarDay,
+        D7VEMSharedFolderCalendarTask,
+        D7VEMSharedFolderWFV,
+        D7VEMSharedFolderWiseDSV,
+        D7VEMSharedFolderWiseUDT,
+        D7VEMSharedFolderWiseAST,
+        D7VEMSharedFolderWiseOBE,
+        D7VEMSharedFolderWiseRDT,
+        D7VEMSharedFolderWiseADC,
+        D7VEMSharedFolderWV_VQR,
+        D7VEMSharedFolderWV_VPL,
+        D7VEMSharedFolderWV_VQL,
+        // the names the tree of the start page uses for the same kinds
+        FOLDER = Folder,
+        GLIMPSE_FOLDER = WFVFolder
+    }
+
+    /// <summary>A file named after a date (yyyyMMdd, yyyyMM or yyyy) is shown in a calendar.</summary>
+    public enum DVCalendarFileType
+    {
+        None,
+        YYYYMMDD,
+        YYYYMM,
+        YYYY,
+        Day = YYYYMMDD,
+        Month = YYYYMM,
+        Year = YYYY
+    }
+
+    /// <summary>A file or folder of a shared folder on disk.</summary>
+    [Serializable]
+    public class DVFileItem
+    {
+        public DVFileItem() { Items = new DVFileItemList(); IsValid = true; }
+
+        /// <summary>The entry at fullPath, relPath being its path under the shared folder.</summary>
+        public DVFileItem(string fullPath, string relPath) : this()
+        {
+            RelPath = relPath.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
+            ItemPath = fullPath;
+            FileName = Path.GetFileName(fullPath);
+            DisplayName = Path.GetFileNameWithoutExtension(fullPath);
+            FileSystemInfo info;
+            if (Directory.Exists(fullPath))
+            {
+                Type = DVFileItemType.Folder;
+                DisplayName = FileName;
+                info = new DirectoryInfo(fullPath);
+            }
+            else
+            {
+                Type = DVFileItemType.File;
+                Extension = Path.GetExtension(fullPath).ToLowerInvariant();
+                FileSize = new FileInfo(fullPath).Length;
+                info = new FileInfo(fullPath);
+            }
+            IsHidden = (info.Attributes & FileAttributes.Hidden) != 0 || FileName.StartsWith(".");
+            ModificationTime = info.LastWriteTime;
+            CreationTime = info.CreationTime;
+            ReadCalendarDate();
+        }
+
+        private void ReadCalendarDate()
+        {
+            string[] masks = { "yyyyMMdd", "yyyyMM", "yyyy" };
+            DVCalendarFileType[] types = { DVCalendarFileType.YYYYMMDD, DVCalendarFileType.YYYYMM, DVCalendarFileType.YYYY };
+            string name = Type == DVFileItemType.Folder ? FileName : DisplayName;
+            for (int i = 0; i < masks.Length; i++)
+            {
+                DateTime date;
+                if (name.Length == masks[i].Length && DateTime.TryParseExact(name, masks[i], CultureInfo.InvariantCulture, DateTimeStyles.None, out date))
+                {
+                    CalendarFileType = types[i];
+                    CalendarDateTime = date;
+                    return;
+                }
+            }
+        }
+
+        public DVFileItemType Type { get; set; }
+        public string FileName { get; set; }
+        public string Extension { get; set; }
+        public string DisplayName { get; set; }
+        /// <summary>A name to show instead of DisplayName; null when there is none.</summary>
+        public string NameOut { get; set; }
+        public string Description { get; set; }
+        /// <summary>The path under the shared folder, with '/'.</summary>
+        public string RelPath { get; set; }
+        /// <summary>The full path on disk.</summary>
+        public string ItemPath { get; set; }
+        /// <summary>A link to use instead of the portal's own; null when there is none.</summary>
+        public string URL { get; set; }
+        public bool IsHidden { get; set; }
+        public bool IsValid { get; set; }
+        public long FileSize { get; set; }
+        public DateTime ModificationTime { get; set; }
+        public DateTime CreationTime { get; set; }
+        public DVCalendarFileType CalendarFileType { get; set; }
+        public DateTime CalendarDateTime { get; set; }
+        /// <summary>The content of a folder, once loaded.</summary>
+        public DVFileItemList Items { get; private set; }
+    }
+
+    [Serializable]
+    public class DVGroupFolderItem : DVFileItem { }
+
+    [Serializable]
+    public class DVFileItemList : List<DVFileItem> { }
+}

@@ -1,0 +1,78 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using ZalviRo.Driver.Interop.Secure;
+
+namespace DVBLL
+{
+    /// <summary>
+    /// One of the user's menus as the Driver service keeps it (alias and folder). Its items are the
+    /// folders of the menu folder on disk: each one a shared folder of files.
+    /// </summary>
+    [Serializable]
+    public class DVMenu
+    {
+        public DVMenu(IZalviRoMenu menu)
+        {
+            Alias = menu.MenuAlias;
+            Description = menu.MenuAlias;
+            MenuPath = menu.MenuPath;
+            MenuItems = new DVMenuItemList();
+            try
+            {
+                int id = 0;
+                foreach (string dir in Directory.GetDirectories(MenuPath))
+                    MenuItems.Add(new DVMenuSharedFolderItem(this, ++id, Path.GetFileName(dir), dir));
+            }
+            catch (Exception ex)
+            {
+                LoadingError = ex.Message;
+            }
+        }
+
+        public string Alias { get; private set; }
+        public string Description { get; private set; }
+        public string MenuPath { get; private set; }
+        public DVMenuItemList MenuItems { get; private set; }
+        /// <summary>null unless the menu's folder could not be read.</summary>
+        public string LoadingError { get; private set; }
+
+        public DVMenuItem GetMenuItem(int id)
+        {
+            return GetMenuItem(MenuItems, id);
+        }
+
+        public DVMenuItem GetMenuItem(long id, string relativePath)
+        {
+            return id > int.MaxValue || id < int.MinValue ? null : GetMenuItem((int)id);
+        }
+
+        private static DVMenuItem GetMenuItem(DVMenuItemList items, int id)
+        {
+            foreach (DVMenuItem item in items)
+            {
+                if (item.Id == id)
+                    return item;
+                DVMenuFolderItem folder = item as DVMenuFolderItem;
+                DVMenuItem found = folder == null ? null : GetMenuItem(folder.MenuItems, id);
+                if (found != null)
+                    return found;
+            }
+            return null;
+        }
+    }
+
+    [Serializable]
+    public class DVMenuList : List<DVMenu>
+    {
+        public DVMenu FindByAlias(string alias)
+        {
+            return Find(m => string.Equals(m.Alias, alias, StringComparison.OrdinalIgnoreCase));
+        }
+
+        public DVMenu FindByDescription(string description)
+        {
+            return Find(m => string.Equals(m.Description, description, StringComparison.OrdinalIgnoreCase));
+        }
+    }
+}

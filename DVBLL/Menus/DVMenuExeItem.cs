@@ -1,0 +1,99 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+namespace DVBLL
+{
+    /// <summary>The kind of item of the engine's menus (the engine's own numbering).</summary>
+    public enum D7VEMMenuItemType
+    {
+        Unknown,
+        Query,
+        Report,
+        Cube,
+        CrystalReport
+    }
+
+    /// <summary>The output formats a cube offers in Excel.</summary>
+    [Serializable]
+    public class DVXLSMCubFormat
+    {
+        public bool Roambi { get; set; }
+    }
+
+    /// <summary>
+    /// A menu item the report engine runs (query, report, cube...): its parameters and the output
+    /// formats it offers.
+    /// </summary>
+    [Serializable]
+    public class DVMenuExeItem : DVMenuItem
+    {
+        public DVMenuExeItem()
+        {
+            Params = new List<DVParam>();
+            Formats = new string[0];
+            BaseConfigFormats = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            XLSMCubFormat = new DVXLSMCubFormat();
+        }
+
+        public List<DVParam> Params { get; private set; }
+        public bool PDF { get; set; }
+        public bool HTML { get; set; }
+        public bool OWCCub { get; set; }
+        public bool XLSMCub { get; set; }
+        public DVXLSMCubFormat XLSMCubFormat { get; set; }
+        /// <summary>The other output formats (DVOutputFormatInfo names) the item offers.</summary>
+        public string[] Formats { get; set; }
+        /// <summary>Format name to output file extension, as the engine's configuration maps them.</summary>
+        public Dictionary<string, string> BaseConfigFormats { get; private set; }
+        public string ItemPath { get; set; }
+        public string FileName { get; set; }
+        public string QueryName { get; set; }
+        public D7VEMMenuItemType D7VEMItemType { get; set; }
+
+        public DVMenuExeItem Clone()
+        {
+            DVMenuExeItem clone = (DVMenuExeItem)MemberwiseClone();
+            clone.Params = Params.Select(p => p.Clone()).ToList();
+            clone.Formats = (string[])Formats.Clone();
+            clone.BaseConfigFormats = new Dictionary<string, string>(BaseConfigFormats, StringComparer.OrdinalIgnoreCase);
+            return clone;
+        }
+
+        /// <summary>
+        /// For each parameter: its name, the query-string key it travels under (DVQS.GetParamKey) and
+        /// its value.
+        /// </summary>
+        public void BuildParamsNamesValuesForURL(out string[] paramsNames, out string[] paramsValues, out string[] paramsValuesWoConv)
+        {
+            paramsNames = Params.Select(p => p.ParamName).ToArray();
+            paramsValues = Params.Select(p => DVQS.GetParamKey(p.ParamName)).ToArray();
+            paramsValuesWoConv = Params.Select(p => p.Value ?? string.Empty).ToArray();
+        }
+
+        /// <summary>True when the parameter under that key holds its default value, so the link need not carry it.</summary>
+        public bool IsParamValueDefaultValue(string paramKey, string value)
+        {
+            return Params.Any(p => DVQS.GetParamKey(p.ParamName) == paramKey && p.DefaultValue == value);
+        }
+
+        /// <summary>Asks the report engine for the item's parameters (issue 22 brings the engine's client).</summary>
+        public void BuildParamsList(string subscriberID, DVUser dvUser, string pwd, int timeout, bool forceReload, bool withValues)
+        {
+            throw new NotSupportedException("the item's parameters come from the report engine");
+        }
+    }
+
+    [Serializable] public class DVMenuQueryItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuReportItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuPivotItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuCubeItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuReportBookItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuCubeOlapItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuStaticQueryItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuStaticReportItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuStaticCubeItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuLinkFileItem : DVMenuItem { }
+    [Serializable] public class DVMenuEBISItem : DVMenuItem { }
+    [Serializable] public class DVMenuDSVItem : DVMenuItem { }
+}

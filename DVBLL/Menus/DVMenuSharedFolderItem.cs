@@ -1,0 +1,155 @@
+using System;
+using System.IO;
+
+namespace DVBLL
+{
+    /// <summary>
+    /// A menu item showing a folder on disk (PhysicalPath): its files and sub-folders are read when a
+    /// page loads them.
+    /// </summary>
+    [Serializable]
+    public class DVMenuSharedFolderItem : DVMenuItem
+    {
+        public DVMenuSharedFolderItem(DVMenu menu, int id, string text, string physicalPath) : base(menu, id, text)
+        {
+            Alias = text;
+            PhysicalPath = physicalPath;
+            FileItems = new DVFileItemList();
+            CanWrite = true;
+            CanDelete = true;
+        }
+
+        public string Alias { get; set; }
+        public string PhysicalPath { get; set; }
+        public bool IsGroupSharedFolder { get; set; }
+        public bool IsUserSharedFolder { get; set; }
+        public bool ShowAsCalendar { get; set; }
+        public bool ShowVisionItemTypeAsSubdirectory { get; set; }
+        public bool CanWrite { get; set; }
+        public bool CanDelete { get; set; }
+        public DVFileItemList FileItems { get; private set; }
+
+        /// <summary>Reads the first level of the folder (and, with recursive, every level below).</summary>
+        public void LoadSharedFolderContent(DVUser dvUser, bool recursive)
+        {
+            FileItems.Clear();
+            Load(PhysicalPath, FileItems, recursive);
+        }
+
+        /// <summary>As LoadSharedFolderContent; folders without files stay in the list.</summary>
+        public void LoadSharedFolderContentWithEmptyGroupFolders(DVUser dvUser, bool recursive)
+        {
+            LoadSharedFolderContent(dvUser, recursive);
+        }
+
+        public void LoadFolderContent(DVUser dvUser, DVFileItem folder)
+        {
+            folder.Items.Clear();
+            Load(folder.ItemPath, folder.Items, false);
+        }
+
+        private void Load(string dir, DVFileItemList list, bool recursive)
+        {
+            if (!Directory.Exists(dir))
+                return;
+            foreach (string sub in Directory.GetDirectories(dir))
+            {
+                DVFileItem item = new DVFileItem(sub, GetRelativePath(sub));
+                if (recursive)
+                    Load(sub, item.Items, true);
+                list.Add(item);
+            }
+            foreach (string file in Directory.GetFiles(dir))
+                list.Add(new DVFileItem(file, GetRelativePath(file)));
+        }
+
+        private string GetRelativePath(string fullPath)
+        {
+            return fullPath.Substring(PhysicalPath.TrimEnd(Path.DirectorySeparatorChar).Length).TrimStart(Path.DirectorySeparatorChar);
+        }
+
+        /// <summary>The full path of a path relative to the folder; null when it leaves the folder.</summary>
+        public string GetFullFilePath(string relPath, bool mustExist)
+        {
+            string root = Path.GetFullPath(PhysicalPath).TrimEnd(Path.DirectorySeparatorChar);
+            string full = Path.GetFullPath(Path.Combine(root, (relPath ?? string.Empty).Replace('\\', '/').TrimStart('/')));
+            if (full != root && !full.StartsWith(root + Path.DirectorySeparatorChar))
+                return null;
+            if (mustExist && !File.Exists(full) && !Directory.Exists(full))
+                return null;
+            return full;
+        }
+
+        public string GetFilePath(DVFileItem item)
+        {
+            return GetFullFilePath(item.RelPath, false);
+        }
+
+        public DVFileItem GetFileItem(DVUser dvUser, string relPath)
+        {
+            string full = GetFullFilePath(relPath, true);
+            return full == null || !File.Exists(full) ? null : new DVFileItem(full, GetRelativePath(full));
+        }
+
+        public DVFileItem GetFolderItem(DVUser dvUser, string relPath)
+        {
+            string full = GetFullFilePath(relPath, true);
+            if (full == null || !Directory.Exists(full))
+                return null;
+            DVFileItem folder = new DVFileItem(full, GetRelativePath(full));
+            Load(full, folder.Items, false);
+            return folder;
+        }
+
+        /// <summary>path without its index-th component ('/' or '\' separated).</summary>
+        public static string PathRemoveComponent(string path, int index)
+        {
+            string[] parts = (path ?? string.Empty).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries);
+            if (index < 0 || index >= parts.Length)
+                return path;
+            var list = new System.Collections.Generic.List<string>(parts);
+            list.RemoveAt(index);
+            return string.Join(Path.DirectorySeparatorChar.ToString(), list);
+        }
+
+        /// <summary>The dated files of a folder of the shared folder, for the calendar view.</summary>
+        public DVCalendarFolderContent GetXMLContentAsCalendar(DVUser dvUser, string relPath)
+        {
+            DVFileItem folder = string.IsNullOrEmpty(relPath) ? null : GetFolderItem(dvUser, relPath);
+            if (folder == null)
+                LoadSharedFolderContent(dvUser, false);
+            DVCalendarFolderContent content = new DVCalendarFolderContent
+            {
+                MenuID = Menu == null ? null : Menu.Alias,
+                MenuItemID = Id,
+                PhysicalPath = PhysicalPath,
+                RelativePath = relPath
+            };
+            foreach (DVFileItem item in folder == null ? FileItems : folder.Items)
+                if (item.CalendarFileType != DVCalendarFileType.None)
+                    content.Items.Add(item);
+            return content;
+        }
+
+        // Vision workspace files (.wfv) and the engine's menu items are read by the report engine (issue 22).
+        public void GetWFVItems(DVUser dvUser, DVFileItem wfv)
+        {
+            throw new NotSupportedException("Vision workspace files need the report engine");
+        }
+
+        public DVFileItem GetFolderItemFromWFV(DVUser dvUser, DVFileItem wfv, DVFileItemType type)
+        {
+            throw new NotSupportedException("Vision workspace files need the report engine");
+        }
+
+        public DVFileItem GetFileItemFromWFV(DVUser dvUser, DVFileItem wfv, string itemName, DVFileItemType type)
+        {
+            throw new NotSupportedException("Vision workspace files need the report engine");
+        }
+
+        public DVMenuItem GetDVMenuExeItem(DVUser dvUser, string pwd, int timeout, DVFileItem item)
+        {
+            throw new NotSupportedException("the report engine's items need the report engine");
+        }
+    }
+}
