@@ -6,6 +6,7 @@ using ZalviRo.Configuration.Repositories;
 using ZalviRo.Driver.Interop.Secure;
 using System.Diagnostics;
 using System.Threading;
+using System.ServiceModel;
 using ZalviRo.Driver.WCF;
 
 namespace Backend.Tests
@@ -28,7 +29,7 @@ namespace Backend.Tests
             var start = new ProcessStartInfo("mono-service", "-l:" + _lockFile + " ZalviRoDriverService.exe") { WorkingDirectory = folder, UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process.Start(start).WaitForExit();
-            for (int i = 0; i < 100 && UserManagementService.ReadZalviRoLogPort(false) == null; i++)
+            for (int i = 0; i < 300 && UserManagementService.ReadZalviRoLogPort(false) == null; i++)
             {
                 Thread.Sleep(200);
             }
@@ -103,6 +104,165 @@ namespace Backend.Tests
                 Assert.Equal(new[] { "Sales", "Stock" }, homePages.GetUserHomePages("Pages", "jdoe").Select(data => data.Title));
                 Assert.Equal("Reports", menus.GetMenu("Pages", menuID).MenuAlias);
             }
+        }
+            [Fact]
+        public void DDIIsKeptAndReadBack()
+        {
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var ddis = new ZalviroDDIsManagement())
+            {
+                companies.InitConnection(User, "t3");
+                ddis.InitConnection(User, "t3");
+                companies.AddNewCompany("Data", true);
+
+                ddis.AddNewDDI("Data", "Sales DB", true, false, 5, "reader", "pwd", true, false, false, 3, false, false, false);
+
+                Assert.True(ddis.DDIExists("Data", "Sales DB"));
+                ICnDDDI ddi = ddis.GetDDI("Data", "Sales DB");
+                Assert.Equal(5, ddi.NbMaxUser);
+                Assert.Equal("reader", ddi.UserID);
+            }
+        }
+
+        [Fact]
+        public void UserPropertyValueIsKeptAndReadBack()
+        {
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var users = new ZalviroUsersManagement())
+            using (var properties = new ZalviroPropertiesManagement())
+            {
+                companies.InitConnection(User, "t4");
+                users.InitConnection(User, "t4");
+                properties.InitConnection(User, "t4");
+                companies.AddNewCompany("Props", true);
+                users.AddNewUser("Props", "ann", "Ann", "secret", true, false, false);
+
+                int id = properties.AddNewProperty("Props", "Region", "", "sales region", 0);
+                properties.SetUserPropertyByIDValue("Props", "ann", id, "EU");
+
+                Assert.True(properties.PropertyByIDHasUserValue("Props", "ann", id));
+                Assert.Equal("EU", properties.GetUserPropertyByIDValue("Props", "ann", id).PropertyValue);
+            }
+        }
+
+        [Fact]
+        public void RssFeedIsKeptAndHiddenPerUser()
+        {
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var feeds = new ZalviroRSSFeedsManagement())
+            {
+                companies.InitConnection(User, "t5");
+                feeds.InitConnection(User, "t5");
+                companies.AddNewCompany("News", true);
+
+                int id = feeds.AddRSSFeed("News", DateTime.Now, "Q3 figures", "the figures", "http://127.0.0.1/q3", "", "reports", "Sales");
+                feeds.HideRssNew(id, "jdoe");
+
+                Assert.Equal("Q3 figures", feeds.GetRSSFeeds("News").Single(data => data.RSSID == id).Title);
+                Assert.True(feeds.IsRssNewHidden(id, "jdoe"));
+                Assert.False(feeds.IsRssNewHidden(id, "ann"));
+            }
+        }
+
+        /// <summary>
+        /// 070's file, menu-builder, log and OAuth2 clients send no dvuser header (the service takes
+        /// the caller's Windows account, which Mono's net.tcp does not carry): these calls go over the
+        /// same endpoints with 070's dvuser behaviour.
+        /// </summary>
+        private static T Open<T>(string path)
+        {
+            var binding = new NetTcpBinding { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(20) };
+            var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/{1}", UserManagementService.ReadZalviRoLogPort(), path));
+            var factory = new ChannelFactory<T>(binding, address);
+            // 070's behaviour (the service's program holds a class of the same name, hence by its assembly)
+            var behavior = typeof(ZalviroDDIsManagement).Assembly.GetType("ZalviRo.Driver.Service.ZalviRoAuthentBehavior");
+            factory.Endpoint.Behaviors.Add((System.ServiceModel.Description.IEndpointBehavior)Activator.CreateInstance(behavior, User, "t6"));
+            return factory.CreateChannel();
+        }
+
+        [Fact]
+        public void FileIsSavedAndFoundByTheService()
+        {
+            string folder = Path.Combine(Path.GetTempPath(), "driver-files-" + Guid.NewGuid().ToString("N"));
+            var files = Open<IFileManager>("FileManagement");
+            files.CreateDirectory(folder);
+            files.SaveFileText(Path.Combine(folder, "note.txt"), "hello");
+
+            Assert.True(files.FileExists(Path.Combine(folder, "note.txt")));
+            Assert.Equal("hello", File.ReadAllText(Path.Combine(folder, "note.txt")));
+            files.DeleteDirectory(folder, true);
+            Assert.False(files.DirectoryExists(folder));
+        }
+
+        [Fact]
+        public void MenuBuilderListsTheQueriesOfAProject()
+        {
+            string path = Path.Combine(Path.GetTempPath(), "driver-menu-" + Guid.NewGuid().ToString("N") + ".wfv");
+            File.WriteAllText(path, "<project database=\"x.db\"><query name=\"Orders\"><sql>SELECT 2</sql></query><query name=\"Customers\"><sql>SELECT 1</sql></query></project>");
+            try
+            {
+                Assert.Equal(new[] { "Customers", "Orders" }, Open<ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager>("MenuBuilderManagement").GetQueriesNames(path));
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void SchedulerEventIsWrittenToTheTasksLog()
+        {
+            string source = "report-" + Guid.NewGuid().ToString("N");
+            Open<IZalviRoLogManager>("ZalviRoLog").LogSchedulerInfo(source, 101);
+
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs", "d7tasks.log");
+            Assert.Contains(File.ReadAllLines(file), line => line.Contains(" 101 " + source + " "));
+        }
+
+        [Fact]
+        public void OAuth2ClientOfTheDashboardIsCreatedOnce()
+        {
+            var oauth2 = Open<ZalviRo.Driver.WCF.OAuth2.IOAuth2Module>("OAuth2Management");
+            oauth2.CreateOAuth2ClientIDForSSD();
+            oauth2.CreateOAuth2ClientIDForSSD();
+
+            var client = oauth2.GetClientsDescriptions().Single(data => data.Name == "ClientID for Self Service Dashboard");
+            Assert.Equal(new[] { "https://portal.example/app/oauth20.htm" }, client.AuthorizedRedirectURIs);
+        }
+    }
+}
+
+namespace Backend.Tests
+{
+    using ZalviRo.Core.Strings;
+    using ZalviRo.OAuth2.Bll;
+    using ZalviRo.OAuth2.Common;
+    using ZalviRo.OAuth2.Dal;
+
+    /// <summary>
+    /// 062's token store over CnDOAuth2Entities (072) on its SQLite database (tests' CnDOAuth2.tests.db).
+    /// </summary>
+    public class OAuth2TokenStoreTests
+    {
+        [Fact]
+        public void StoredAccessTokenIsFoundByItsValueOnly()
+        {
+            using (var context = CnDOAuth2Entities.GetContext())
+            {
+                if (!context.Clients.Any(data => data.Client1 == "portal"))
+                {
+                    context.Clients.Add(new Client { Client1 = "portal", Secret = "s" });
+                    context.SaveChanges();
+                }
+            }
+            var bll = new CnDOAuth2Bll();
+            var granted = bll.AuthorizeAfterLogin(new OAuth2AuthorizationRequestData { ClientId = "portal", UserId = "ann", Scope = "read" });
+            bll.StoreAuthorizedUserData(granted);
+
+            var found = new CnDOAuth2Bll().FindAuthorizedUserData(granted.AccessToken);
+            Assert.Equal("ann", found.UserId);
+            Assert.Equal("portal", found.ClientId);
+            Assert.Null(bll.FindAuthorizedUserData("not-a-token".ToSecureString(), false));
         }
     }
 }

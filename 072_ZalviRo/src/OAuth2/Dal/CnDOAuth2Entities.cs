@@ -22,7 +22,7 @@ namespace ZalviRo.OAuth2.Dal
     using ZalviRo.OAuth2.Common.Strings;
     using ZalviRo.OAuth2.Dto;
 
-    public class CnDOAuth2Entities : DbContext
+    public partial class CnDOAuth2Entities : DbContext
     {
         private const string InitialConnectionString = @"metadata=res://*/CnDOAuth2Entities.csdl|res://*/CnDOAuth2Entities.ssdl|res://*/CnDOAuth2Entities.msl;provider=System.Data.SqlClient;provider connection string=""data source=.\SQLEXPRESS;initial catalog=CnDOAuth2;integrated security=True;multipleactiveresultsets=True;App=CnDOAuth2 EF""";
 
@@ -48,9 +48,12 @@ namespace ZalviRo.OAuth2.Dal
         {
         }
 
+        /// <summary>
+        /// The model is built from the entity classes and the mapping in CnDOAuth2Entities.Model.cs.
+        /// </summary>
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            throw new UnintentionalCodeFirstException();
+            MapTables(modelBuilder);
         }
 
         public virtual DbSet<Client> Clients { get; set; }
@@ -170,6 +173,7 @@ namespace ZalviRo.OAuth2.Dal
 
             DefaultInstanceName = string.Empty;
             DbInterception.Add(new Interceptor() { DoLog = false });
+            Database.SetInitializer(new ZalviRo.Driver.WCF.SchemaInitializer<CnDOAuth2Entities>("CnDOAuth2.sql"));
 
             try
             {
@@ -209,7 +213,12 @@ namespace ZalviRo.OAuth2.Dal
 
         public static CnDOAuth2Entities GetContext(string connectionString = null, ImpersonateUserParameters impersonateUserParameters = null)
         {
-            if (connectionString == null)
+            if (connectionString == null && ConfigurationManager.ConnectionStrings["CnDOAuth2Entities"] != null)
+            {
+                // The configured entry names its own provider (e.g. SQLite).
+                connectionString = "name=CnDOAuth2Entities";
+            }
+            else if (connectionString == null)
             {
                 var instanceName = GetInstanceName();
                 var catalog = GetCatalog();
@@ -224,10 +233,10 @@ namespace ZalviRo.OAuth2.Dal
             }
 
             var userId = GetUserId();
-            if (!string.IsNullOrWhiteSpace(userId))
+            var sqlConnection = context.Database.Connection as SqlConnection;
+            if (!string.IsNullOrWhiteSpace(userId) && sqlConnection != null)
             {
                 var sqlCredential = new SqlCredential(userId, GetPassword());
-                var sqlConnection = (SqlConnection)context.Database.Connection;
                 sqlConnection.Credential = sqlCredential;
             }
 
@@ -236,7 +245,7 @@ namespace ZalviRo.OAuth2.Dal
                 context.Database.Connection.Open();
             }
 
-            context.Azure = context.GetEngineEdition() == EngineEdition.Azure;
+            context.Azure = sqlConnection != null && context.GetEngineEdition() == EngineEdition.Azure;
             return context;
         }
 
