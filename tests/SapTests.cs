@@ -162,6 +162,7 @@ namespace Backend.Tests
             string ini = Path.Combine(settings, SapDdi.Config.INI);
             byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
             int ticks = 0;
+            bool typed = false;
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
             timer.Tick += (sender, e) =>
             {
@@ -169,8 +170,9 @@ namespace Backend.Tests
                 if (++ticks > 100)
                     foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
                         form.Close(); // never hangs: a dialog still open after 10 s is closed
-                if (view == null || ticks > 100)
+                if (view == null || ticks > 100 || typed)
                     return;
+                typed = true;
                 ((TextBox)view.Controls.Find("textBoxHostOrIP", true)[0]).Text = " sap.local ";
                 ((TextBox)view.Controls.Find("textBoxSapClient", true)[0]).Text = "800";
                 view.ValidateChildren(); // as leaving each field does

@@ -49,3 +49,59 @@ namespace Backend.Tests
         }
     }
 }
+
+namespace Backend.Tests
+{
+    using System.IO;
+    using System.Linq;
+    using System.Windows.Forms;
+    using WsDdi = ZalviRo.Web.Services.Client.Data.Ddi.IDdi;
+
+    /// <summary>
+    /// The web-service driver's configuration dialog (075), opened as the engine opens it;
+    /// ddiWebServices.ini in the product's settings folder is left as it was found.
+    /// </summary>
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
+    public class WebServicesDialogTests
+    {
+        [Fact]
+        public void DialogSavesTheTypedUrl()
+        {
+            string name = "Test" + Guid.NewGuid().ToString("N");
+            string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
+            Directory.CreateDirectory(settings);
+            string ini = Path.Combine(settings, "ddiWebServices.ini");
+            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
+            int ticks = 0;
+            bool typed = false;
+            var timer = new System.Windows.Forms.Timer { Interval = 100 };
+            timer.Tick += (sender, e) =>
+            {
+                var view = Application.OpenForms.OfType<WsDdi.UI.Config.View>().FirstOrDefault();
+                if (++ticks > 100)
+                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
+                        form.Close(); // never hangs: a dialog still open after 10 s is closed
+                if (view == null || ticks > 100 || typed)
+                    return;
+                typed = true;
+                ((TextBox)view.Controls.Find("textBoxURL", true)[0]).Text = "http://127.0.0.1:8081/Customers.asmx?WSDL";
+                view.ValidateChildren(); // as leaving each field does
+                ((Button)view.Controls.Find("IDOK", true)[0]).PerformClick();
+            };
+            timer.Start();
+            try
+            {
+                new WsDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null);
+                Assert.Equal("http://127.0.0.1:8081/Customers.asmx?WSDL", new WsDdi.Config(name).ServiceURL);
+            }
+            finally
+            {
+                timer.Dispose();
+                if (iniBefore == null)
+                    File.Delete(ini);
+                else
+                    File.WriteAllBytes(ini, iniBefore);
+            }
+        }
+    }
+}

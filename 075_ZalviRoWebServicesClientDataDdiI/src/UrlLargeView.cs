@@ -1,4 +1,5 @@
-using ZalviRo.ggotools.Gui.Misc;
+using ZalviRo.dordelix.Gui.Misc;
+using ZalviRo.Core.Forms;
 using System.Diagnostics;
 
 namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config

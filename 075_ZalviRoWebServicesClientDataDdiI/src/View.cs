@@ -21,6 +21,7 @@ using ZalviRo.dordelix.Gui.AutoComplete;
 using ZalviRo.dordelix.Gui.FormFont;
 using ZalviRo.dordelix.Gui.Misc;
 using ZalviRo.dordelix.Misc;
+using ZalviRo.Core.Forms;
 namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
 {
     public class View : System.Windows.Forms.Form
@@ -286,7 +287,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                 case ZalviRo.Web.Services.Client.CredentialsTypeEnum.Windows:
                     this.comboBoxAuthenticationMode.SelectedIndex = 1;
                     break;
-                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLoginParameters:
+                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLogin:
                     this.comboBoxAuthenticationMode.SelectedIndex = 2;
                     break;
                 case ZalviRo.Web.Services.Client.CredentialsTypeEnum.Amazon:
@@ -295,13 +296,13 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                 case ZalviRo.Web.Services.Client.CredentialsTypeEnum.Obsalia:
                     this.comboBoxAuthenticationMode.SelectedIndex = 4;
                     break;
-                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.LoginCredentialParameters:
+                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.Login:
                     this.comboBoxAuthenticationMode.SelectedIndex = 5;
                     break;
-                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.LoginCredentialParameterM3:
+                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.M3:
                     this.comboBoxAuthenticationMode.SelectedIndex = 6;
                     break;
-                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.WSSEWithPasswordText:
+                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.wsse_UsernameTokenPasswordText:
                     this.comboBoxAuthenticationMode.SelectedIndex = 7;
                     break;
                 default:
@@ -441,7 +442,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             DataGridViewComboBoxColumn parameterValueModeColumn = (DataGridViewComboBoxColumn)this.dataGridViewLoginParametersAutoUpdateInfo.Columns[2];
             switch (this.model.CredentialsType)
             {
-                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.LoginCredentialParameterM3:
+                case ZalviRo.Web.Services.Client.CredentialsTypeEnum.M3:
                     // The combo columns lose their value lists while the rows are swapped, so
                     // cells do not check values against a list that is being replaced. The lists
                     // are set again at the end of each branch.
@@ -453,9 +454,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         userParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "lwsValue.user",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "{0}",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetUserParameterAutoUpdateInfo(userParameterAutoUpdateInfo);
                     }
@@ -465,9 +466,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         passwordParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "lwsValue.password",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "{1}",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetPasswordParameterAutoUpdateInfo(passwordParameterAutoUpdateInfo);
                     }
@@ -486,9 +487,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         userParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "AWSAccessKeyId",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "{0}",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetUserParameterAutoUpdateInfo(userParameterAutoUpdateInfo);
                     }
@@ -498,9 +499,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         passwordParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetPasswordParameterAutoUpdateInfo(passwordParameterAutoUpdateInfo);
                     }
@@ -519,9 +520,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         userParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "authenticationParams",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "{0}|{1}",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetUserParameterAutoUpdateInfo(userParameterAutoUpdateInfo);
                     }
@@ -531,9 +532,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         passwordParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetPasswordParameterAutoUpdateInfo(passwordParameterAutoUpdateInfo);
                     }
@@ -554,9 +555,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         userParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetUserParameterAutoUpdateInfo(userParameterAutoUpdateInfo);
                     }
@@ -566,9 +567,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         passwordParameterAutoUpdateInfo = new LoginParameterAutoUpdateInfo
                         {
                             Parameter = "",
-                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.None,
+                            ParameterSearchMode = LoginParameterAutoUpdateInfo.LinqStringSearchModeEnum.Default,
                             ParameterValue = "",
-                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.None
+                            ParameterValueMode = LoginParameterAutoUpdateInfo.ValueUpdateModeEnum.Default
                         };
                         this.controller.SetPasswordParameterAutoUpdateInfo(passwordParameterAutoUpdateInfo);
                     }
@@ -588,7 +589,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
         /// </summary>
         private void showOrHideLoginTab()
         {
-            if (this.model.CredentialsType == ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLoginParameters)
+            if (this.model.CredentialsType == ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLogin)
             {
                 if (!this.tabControl2.TabPages.Contains(this.tabControl2tabs[1]))
                 {
@@ -668,7 +669,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                     credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Windows;
                     break;
                 case 2:
-                    credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLoginParameters;
+                    credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLogin;
                     break;
                 case 3:
                     credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Amazon;
@@ -677,7 +678,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                     credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Obsalia;
                     break;
                 case 7:
-                    credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.WSSEWithPasswordText;
+                    credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.wsse_UsernameTokenPasswordText;
                     break;
                 default:
                     // The conversion throws when the text is not an enum name. The exception is
@@ -926,10 +927,10 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                             CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Windows
                         };
                         break;
-                    case ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLoginParameters:
+                    case ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLogin:
                         credentialsInfo = new ZalviRo.Web.Services.Client.CredentialsInfo
                         {
-                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLoginParameters,
+                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLogin,
                             WindowsUser = this.model.WindowsUser,
                             WindowsPass = this.model.WindowsPass,
                             WindowsDomain = this.model.WindowsDomain
@@ -941,7 +942,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                     default:
                         credentialsInfo = new ZalviRo.Web.Services.Client.CredentialsInfo
                         {
-                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.LoginCredentialParameters
+                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Login
                         };
                         if (this.lastKnownGoodCredentialInfo == null)
                         {
@@ -994,7 +995,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                 {
                     if (this.model.SapR3Mode)
                     {
-                        sapSoapExtensionsConfigEnum |= ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.DOTNET_22682_R3;
+                        sapSoapExtensionsConfigEnum |= ZalviRo.Web.Services.Client.SoapExtensionsConfigEnum.ReworkSAPR3EnterpriseMessages;
                     }
                 }
                 sapSoapExtensionsConfig = new ZalviRo.Web.Services.Client.SoapExtensionsConfig(sapSoapExtensionsConfigEnum);
@@ -1029,7 +1030,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                                         // the one that failed is not changed.
                                         credentialsInfo = new ZalviRo.Web.Services.Client.CredentialsInfo
                                         {
-                                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.LoginCredentialParameters
+                                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Login
                                         };
                                         retryti = true;
                                         credentialsInfo.WindowsUser = fls.User;
@@ -1050,7 +1051,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                                         {
                                             credentialsInfo = new ZalviRo.Web.Services.Client.CredentialsInfo
                                             {
-                                                CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.LoginCredentialParameters
+                                                CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Login
                                             };
                                             retryti = true;
                                             credentialsInfo.WindowsUser = dialog.User;
@@ -1510,7 +1511,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                     {
                         this.lastKnownGoodCredentialInfo = new ZalviRo.Web.Services.Client.CredentialsInfo
                         {
-                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLoginParameters,
+                            CredentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.WindowsLogin,
                             WindowsUser = rFCExtractorHelper.LastUserUsed,
                             WindowsPass = rFCExtractorHelper.LastPassUsed
                         };
@@ -1518,7 +1519,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                     }
                     if (DialogResult.OK == dialogResult)
                     {
-                        this.rebuildSAPURL(sapBAPIsViewer.SelectedBAPIs);
+                        this.rebuildSAPURL(sapBAPIsViewer.SelectedBAPIs.ToList());
                     }
                 }
                 catch (Exception ex)
@@ -2203,7 +2204,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             //
             // loginParameterAutoUpdateInfoBindingSource
             //
-            this.loginParameterAutoUpdateInfoBindingSource.DataSource = typeof(ZalviRo.Web.Services.Client.LoginParameterAutoUpdateInfo);
+            this.loginParameterAutoUpdateInfoBindingSource.DataSource = typeof(ZalviRo.Web.Services.Client.Data.Ddi.IDdi.LoginParameterAutoUpdateInfo);
             //
             // tabPageWindowsLogin
             // 

@@ -67,8 +67,8 @@ namespace ZalviRo.Data.Ddi.Common
         }
 
         /// <summary>
-        /// This overload takes a bool under the WriteProfileInt name. It is not overridden by the
-        /// INI subclass, so it still throws there.
+        /// This overload takes a bool under the WriteProfileInt name; the INI subclass writes it as
+        /// WriteProfileBoolean does.
         /// </summary>
         public virtual void WriteProfileInt(string section, string entry, bool val)
         {

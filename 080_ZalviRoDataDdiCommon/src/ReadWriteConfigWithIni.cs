@@ -71,6 +71,11 @@ namespace ZalviRo.Data.Ddi.Common
             ini.WriteProfileInt(section, entry, val, this.INI);
         }
 
+        public override void WriteProfileInt(string section, string entry, bool val)
+        {
+            WriteProfileBoolean(section, entry, val);
+        }
+
         public override void WriteProfileBoolean(string section, string entry, bool val)
         {
             // Booleans are stored as 1 or 0 through the integer writer, which matches the nonzero
