@@ -7,6 +7,9 @@ export MONO_IOMAP=all
 dotnet build Backend.sln -nologo -v q -clp:ErrorsOnly || exit 1
 runner="$HOME/.nuget/packages/xunit.runner.console/2.9.3/tools/net48/xunit.console.exe"
 out=$(mktemp -d)
+# The tests write the Mono registry (HKLM): each run has its own, as a clean machine has, so that runs side by side
+# (and what earlier runs left) do not meet there, e.g. the port the Driver service publishes.
+export MONO_REGISTRY_PATH="$out/registry"
 # Windows Forms needs a display: without one, the tests run under Xvfb.
 xvfb=()
 [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null 2>&1 && xvfb=(xvfb-run -a)
@@ -16,7 +19,8 @@ for attempt in 1 2; do
   rc=$?
   [ $rc -eq 124 ] || [ $rc -eq 137 ] || [ $rc -eq 134 ] || break
   echo "The test run hung or aborted; running it again."
-  pkill -f 'mono-service.*ZalviRoDriverService' 2>/dev/null
+  lock=tests/bin/Debug/net48/ZalviRoDriverService.tests.lock   # the Driver service this run started
+  [ -s "$lock" ] && kill "$(cat "$lock")" 2>/dev/null
 done
 # Test classes run in parallel and share machine state (Mono registry, the product's settings folder, SQLite
 # files of the stand-ins): a test that failed is run once more on its own, and the line below says so.
