@@ -4,6 +4,9 @@
 set -eu
 site="$(cd "$(dirname "$0")" && pwd)"
 run="${TMPDIR:-/tmp}/belmeza-nginx"; mkdir -p "$run"
+# the security database of the security-server stand-in (web.config: CnDBAIEntities)
+mkdir -p "$site/App_Data"
+[ -s "$site/App_Data/CnDBAI.db" ] || sqlite3 "$site/App_Data/CnDBAI.db" < "$site/../077_ZalviRoDriverWCF/src/CnDBAI.sql"
 cat > "$run/nginx.conf" <<CONF
 pid $run/nginx.pid;
 error_log $run/error.log;

@@ -12,7 +12,7 @@ using ZalviRo.MS.OData.Provider.RENRINO.Metadata;
 namespace Backend.Tests
 {
     /// <summary>The OData provider over report projects (095): project queries as entity types, stored in the cache (060).</summary>
-    [Collection("OData cache")] // the cache connection string is static: one test class at a time
+    [Collection("Windows Forms")] // the cache connection string is static: one test class at a time, with TordeNex's form test that sets it too
     public class ODataProviderTests : IDisposable
     {
         readonly string _dir = Path.Combine(Path.GetTempPath(), "odata-wfv-" + Guid.NewGuid().ToString("N"));

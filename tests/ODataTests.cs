@@ -20,7 +20,7 @@ using EdmEntityType = Microsoft.OData.Edm.EdmEntityType;
 namespace Backend.Tests
 {
     /// <summary>The OData feed engine (083), its result store (015) and its EF6 cache (060, SQLite).</summary>
-    [Collection("OData cache")]
+    [Collection("Windows Forms")] // the cache connection string is static: one test class at a time, with TordeNex's form test that sets it too
     public class ODataTests
     {
         static EntityTypeInfo Customers()

@@ -12,7 +12,7 @@ using ZalviRo.MS.OData.Provider.RENRINO;
 namespace Backend.Tests
 {
     /// <summary>The publishing tool (003): its form stores the ticked queries of a project in the OData cache (060) and removes them.</summary>
-    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time ("OData cache" runs after, alone)
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time; the OData cache tests that set the same static connection string share it
     public class TordeNexTests : IDisposable
     {
         readonly string _dir = Path.Combine(Path.GetTempPath(), "tordenex-" + Guid.NewGuid().ToString("N"));
