@@ -261,7 +261,7 @@ namespace ZalviRo.SechlpSX.OData
             {
                 switch (UserAndGroups.AuthMode)
                 {
-                    case UserAndAuthenticationMode.AuthMode.Windows:
+                    case UserAndAuthenticationMode.AuthMode.NT:
                         if (_password != null)
                         {
                             // The password is turned into a plain string only for this call; the
@@ -271,13 +271,13 @@ namespace ZalviRo.SechlpSX.OData
                         Project.SetLogin(string.Empty, UserAndGroups.GetUserWithoutDomain(), password);
                         break;
 
-                    case UserAndAuthenticationMode.AuthMode.SqlServer:
-                    case UserAndAuthenticationMode.AuthMode.System:
+                    case UserAndAuthenticationMode.AuthMode.External:
+                    case UserAndAuthenticationMode.AuthMode.ZALVIRO:
                         auth = new UserAndAuthenticationMode { User = UserAndGroups.GetUserWithoutDomain(), AuthenticationMode = UserAndGroups.AuthMode }.ToString();
                         Project.SetLoginEx(string.Empty, string.Empty, string.Empty, auth);
                         break;
 
-                    case UserAndAuthenticationMode.AuthMode.Database:
+                    case UserAndAuthenticationMode.AuthMode.DDI:
                         auth = new UserAndAuthenticationMode { User = UserAndGroups.GetUserWithoutDomain(), AuthenticationMode = UserAndGroups.AuthMode }.ToString();
                         if (_password != null)
                         {

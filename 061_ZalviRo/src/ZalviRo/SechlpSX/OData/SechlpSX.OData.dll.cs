@@ -101,7 +101,7 @@ namespace ZalviRo.SechlpSX.OData
                 var message = ZalviRo.Core.ExceptionBase.GetMessage(true, ex, 5, true);
                 if (ex.StackTrace != null)
                 {
-                    message += Environment.NewLine + ex.StackTrace;
+                    message += System.Environment.NewLine + ex.StackTrace;
                 }
                 // An 80-dash separator marks the end of each logged failure in the debug output.
                 message += new string('-', 80) + "\n";
@@ -285,8 +285,8 @@ namespace ZalviRo.SechlpSX.OData
             }
             catch (System.Exception ex)
             {
-                Kernel.OutputDebugString(ZalviRo.Core.ExceptionBase.GetMessage(true, ex, 5, true) + Environment.NewLine);
-                Kernel.OutputDebugString(ex.StackTrace + Environment.NewLine);
+                Kernel.OutputDebugString(ZalviRo.Core.ExceptionBase.GetMessage(true, ex, 5, true) + System.Environment.NewLine);
+                Kernel.OutputDebugString(ex.StackTrace + System.Environment.NewLine);
                 ThrowForNonDotNetCaller(ex);
                 throw;
             }
