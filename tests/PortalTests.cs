@@ -11,6 +11,14 @@ namespace Backend.Tests
     public class PortalTests
     {
         [Fact]
+        public void GlobalReadsItsSettingFromTheConfigAndElseItsDefault()
+        {
+            Assert.Equal(25, DVWEB.Global.GridPageSize);          // appSettings of the config
+            Assert.Equal(20, DVWEB.Global.UALTimeout);            // absent: the code's default
+            Assert.Equal(DVSecurity.AuthMode.ZALVIRO, DVWEB.Global.DWAuthMode);
+        }
+
+        [Fact]
         public void DVQSReadsTheLinkItBuilds()
         {
             var qs = new NameValueCollection();

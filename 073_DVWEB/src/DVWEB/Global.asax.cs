@@ -204,6 +204,12 @@ namespace DVWEB
             }
         }
 
+        protected void Session_Start(object sender, EventArgs e)
+        {
+            // the connection ID under which the services log this session's calls
+            DWState.LeoCnxID = Guid.NewGuid().ToString("N");
+        }
+
         protected void Session_End(object sender, EventArgs e)
         {
             DVUser dvUser = Session[DWState._DVUser] as DVUser;
