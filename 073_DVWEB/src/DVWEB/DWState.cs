@@ -280,7 +280,7 @@ namespace DVWEB
         }
 
 
-        public static DWMenuItems.MenuLink GetHomeRootLink(string t)
+        public static DWMenuItems.MenuLink GetHomeRootLink(string t = "")
         {
             return new DWMenuItems.MenuLink() { Text = Resources.Resources.GLOBAL_HomePage, URL = "~/Home.aspx", target = t, AwesomeIco = "fa-home"};
         }
@@ -299,7 +299,7 @@ namespace DVWEB
             return new DWMenuItems.MenuLink() { Text = Resources.Tasks.TASKS_Tasks, URL = "~/Tasks/Tasks.aspx", target = t };
         }
         
-        public static DWMenuItems.MenuLink GetCurrentNavMenuSectionLink(string t)
+        public static DWMenuItems.MenuLink GetCurrentNavMenuSectionLink(string t = "")
         {
             DWMenuItems.MenuLink res = new DWMenuItems.MenuLink();
             switch (DWState.NavMenuState)
