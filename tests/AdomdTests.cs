@@ -59,6 +59,24 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void DriverDialogSavesWhatIsTyped()
+        {
+            using (var dlg = new ZalviRo.Data.Ddi.IDdi.AdoMD.UI.Config.View(new ZalviRo.Data.Ddi.IDdi.AdoMD.UI.Config.Model(_name)))
+            {
+                dlg.Show();
+                dlg.ConnectionString.Text = "Provider=MSOLAP;Data Source=127.0.0.1;Initial Catalog=Sales;";
+                dlg.TenantId.Text = " tenant1 ";
+                dlg.ClientSecret.Text = "s3cret";
+                dlg.OK.PerformClick();
+            }
+
+            var saved = new ZalviRo.Data.Ddi.IDdi.AdoMD.Config(_name);
+            Assert.Equal("Provider=MSOLAP;Data Source=127.0.0.1;Initial Catalog=Sales;", saved.ConnectionString);
+            Assert.Equal("tenant1", saved.TenantId);
+            Assert.Equal("s3cret", saved.ClientSecret);
+        }
+
+        [Fact]
         public void ConnectToAnUnreachableServerFails()
         {
             var ini = new ReadWriteConfigWithIni("ddiAdoMD.ini");
