@@ -1519,7 +1519,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                     }
                     if (DialogResult.OK == dialogResult)
                     {
-                        this.rebuildSAPURL(sapBAPIsViewer.SelectedBAPIs.ToList());
+                        this.rebuildSAPURL(sapBAPIsViewer.SelectedBAPIs);
                     }
                 }
                 catch (Exception ex)

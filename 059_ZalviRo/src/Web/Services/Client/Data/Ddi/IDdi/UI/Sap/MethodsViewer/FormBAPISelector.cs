@@ -44,7 +44,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Sap.MethodsViewer
 		/// <summary>
 		/// The checked function names, set when the dialog is closed with OK.
 		/// </summary>
-		public IList<string> SelectedBAPIs { get; private set; }
+		public List<string> SelectedBAPIs { get; private set; }
 
 		private void buttonSearch_Click(object sender, EventArgs e)
 		{
