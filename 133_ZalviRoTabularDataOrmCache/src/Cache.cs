@@ -478,7 +478,8 @@ namespace ZalviRo.TabularData.OrmCache
                 default:
                     throw new NotImplementedException("The [" + cacheHelper.Scope.ToString() + "] is not currently implemented.");
             }
-            string tablePath = dbConnectionProvider.GetStagingDatabase().AddDelimiter() + "." + schema.AddDelimiter();
+            // A database without schemas (SQLite) gives no user schema: the database alone.
+            string tablePath = schema == null ? dbConnectionProvider.GetStagingDatabase().AddDelimiter() : dbConnectionProvider.GetStagingDatabase().AddDelimiter() + "." + schema.AddDelimiter();
             return tablePath;
         }
 
@@ -907,6 +908,10 @@ namespace ZalviRo.TabularData.OrmCache
                     if (connection.State != ConnectionState.Open)
                         connection.Open();
 
+                    // Azure is a SQL Server edition; another database (SQLite) is not.
+                    if (!(connection is SqlConnection))
+                        _sqlAzureConnection = false;
+                    else
                     using (DbCommand command = connection.CreateCommand())
                     {
                         command.CommandTimeout = 0;

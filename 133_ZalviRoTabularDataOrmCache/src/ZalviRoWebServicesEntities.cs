@@ -13,7 +13,7 @@ namespace ZalviRo.TabularData.OrmCache
     /// configuration for this context.
     /// </summary>
     [DbConfigurationType(typeof(ZalviRoWebServicesEntitiesConfiguration))]
-    public class ZalviRoWebServicesEntities : DbContext
+    public partial class ZalviRoWebServicesEntities : DbContext
     {
         private IImpersonatedUser _impersonatedUser = null;
         private bool _disposed = false;
@@ -25,6 +25,7 @@ namespace ZalviRo.TabularData.OrmCache
         public ZalviRoWebServicesEntities(string connectionString, ImpersonateUserParameters impersonateUserParameters = null)
             : base(connectionString)
         {
+            BindStoreFunctions();
             try
             {
                 if (impersonateUserParameters != null)
@@ -75,11 +76,13 @@ namespace ZalviRo.TabularData.OrmCache
         {
         }
 
+        /// <summary>
+        /// Where the model files of the database-first mapping are not named (a configured connection,
+        /// e.g. SQLite), the model is built from the mapping in ZalviRoWebServicesEntities.Model.cs.
+        /// </summary>
         protected override void OnModelCreating(DbModelBuilder modelBuilder)
         {
-            // The model comes from the database-first mapping, so any attempt to build it
-            // code-first throws.
-            throw new UnintentionalCodeFirstException();
+            MapTables(modelBuilder);
         }
 
         public virtual DbSet<CacheCatalog> CacheCatalogs { get; set; }
@@ -125,6 +128,9 @@ namespace ZalviRo.TabularData.OrmCache
         [DbFunction("ZalviRoWebServicesEntities", "GetCurrentTimeUTC")]
         public virtual IQueryable<Nullable<System.DateTime>> GetCurrentTimeUTC()
         {
+            if (!(Database.Connection is SqlConnection))
+                return new[] { (DateTime?)GetCurrentTimeUTCWithoutFunction() }.AsQueryable();
+
             return ((IObjectContextAdapter)this).ObjectContext.CreateQuery<Nullable<System.DateTime>>("[ZalviRoWebServicesEntities].[GetCurrentTimeUTC]()");
         }
 
@@ -134,6 +140,9 @@ namespace ZalviRo.TabularData.OrmCache
         [DbFunction("ZalviRoWebServicesEntities", "GetObjectID")]
         public virtual IQueryable<Nullable<int>> GetObjectID(string objName)
         {
+            if (!(Database.Connection is SqlConnection))
+                return new[] { GetObjectIDWithoutFunction(objName) }.AsQueryable();
+
             var objNameParameter = objName != null ?
                 new ObjectParameter("objName", objName) :
                 new ObjectParameter("objName", typeof(string));
@@ -145,6 +154,9 @@ namespace ZalviRo.TabularData.OrmCache
         [DbFunction("ZalviRoWebServicesEntities", "GetObjectID2")]
         public virtual IQueryable<Nullable<int>> GetObjectID2(string objName)
         {
+            if (!(Database.Connection is SqlConnection))
+                return new[] { GetObjectIDWithoutFunction(objName) }.AsQueryable();
+
             var objNameParameter = objName != null ?
                 new ObjectParameter("objName", objName) :
                 new ObjectParameter("objName", typeof(string));
@@ -159,6 +171,9 @@ namespace ZalviRo.TabularData.OrmCache
         /// </summary>
         public virtual int TDC_AddRemoveReference(Nullable<int> cacheCatalog_ID, Nullable<bool> release)
         {
+            if (!(Database.Connection is SqlConnection))
+                return AddRemoveReferenceWithoutProcedure(cacheCatalog_ID, release);
+
             var cacheCatalog_IDParameter = cacheCatalog_ID.HasValue ?
                 new ObjectParameter("cacheCatalog_ID", cacheCatalog_ID) :
                 new ObjectParameter("cacheCatalog_ID", typeof(int));

@@ -136,9 +136,15 @@ namespace ZalviRo.Data.Ddi.SqlServer
             }
         }
 
+        /// <summary>
+        /// The user's schema, created when missing (SQL Server); null on a database without schemas (SQLite).
+        /// </summary>
         public string GetOrCreateUserSchema(string user, string database = "", string whyItWillBeUsed = null)
         {
-            using (var command = GetConnection(whyItWillBeUsed).CreateCommand())
+            var connection = GetConnection(whyItWillBeUsed);
+            if (!(connection is SqlConnection))
+                return null;
+            using (var command = connection.CreateCommand())
             {
                 command.CommandText = "IF SCHEMA_ID(@schema) IS NULL EXEC('CREATE SCHEMA ' + QUOTENAME(@schema)); SELECT @schema";
                 var parameter = command.CreateParameter();

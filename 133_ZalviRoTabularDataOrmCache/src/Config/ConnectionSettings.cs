@@ -299,6 +299,12 @@ namespace ZalviRo.TabularData.OrmCache.Config
         {
             get
             {
+                // A connectionStrings entry named ZalviRoWebServicesEntities names its own provider
+                // (e.g. SQLite, where SQL Server can't be had); the context then maps its tables in code.
+                ConnectionStringSettings configured = ConfigurationManager.ConnectionStrings["ZalviRoWebServicesEntities"];
+                if (configured != null && !string.IsNullOrEmpty(configured.ProviderName))
+                    return "name=ZalviRoWebServicesEntities";
+
                 // The template's server, catalog, security and App parts are replaced by exact
                 // text match, so these substrings must stay in sync with the Replace calls below.
                 string efConnectionString = "metadata=res://*/TabularData.csdl|res://*/TabularData.ssdl|res://*/TabularData.msl;provider=System.Data.SqlClient;provider connection string=\"data source=.\\SQLExpress;initial catalog=ZalviRoWebServices;integrated security=True;MultipleActiveResultSets=True;App=EntityFramework\""

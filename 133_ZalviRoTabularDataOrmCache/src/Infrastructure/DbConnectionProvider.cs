@@ -1,6 +1,9 @@
 using ZalviRo.Core.Strings;
 using ZalviRo.Data.Ddi.SqlServer;
 using System;
+using System.Configuration;
+using System.Data;
+using System.Data.Common;
 using System.Security;
 
 namespace ZalviRo.TabularData.OrmCache.Infrastructure
@@ -47,6 +50,20 @@ namespace ZalviRo.TabularData.OrmCache.Infrastructure
                         password.Wipe(ZalviRo.Core.Strings.WipeBehavior.Deep);
                 }
             }
+        }
+
+        /// <summary>
+        /// The cache database's connectionStrings entry (ZalviRoWebServicesEntities), where the program
+        /// names one with its provider (e.g. SQLite); else the SQL Server of the configuration.
+        /// </summary>
+        protected override IDbConnection CreateConnection()
+        {
+            ConnectionStringSettings configured = ConfigurationManager.ConnectionStrings["ZalviRoWebServicesEntities"];
+            if (configured == null || string.IsNullOrEmpty(configured.ProviderName))
+                return base.CreateConnection();
+            IDbConnection connection = DbProviderFactories.GetFactory(configured.ProviderName).CreateConnection();
+            connection.ConnectionString = configured.ConnectionString;
+            return connection;
         }
 
         protected override string GetSqlServerUser()

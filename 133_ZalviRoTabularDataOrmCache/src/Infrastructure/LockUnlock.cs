@@ -5,6 +5,7 @@ using System.Security;
 using System.Threading;
 using ZalviRo.Data.Ddi.SqlServer;
 using System.Data;
+using System.Data.SqlClient;
 
 namespace ZalviRo.TabularData.OrmCache.Infrastructure
 {
@@ -72,7 +73,8 @@ namespace ZalviRo.TabularData.OrmCache.Infrastructure
                 {
                     using (IDbCommand cmd = cnn.CreateCommand())
                     {
-                        cmd.CommandText = "NR_Lock @operation_id";
+                        // Without the procedure (SQLite), the lock is the resource's row in NR_Locks.
+                        cmd.CommandText = cnn is SqlConnection ? "NR_Lock @operation_id" : "INSERT INTO NR_Locks (operation_id) VALUES (@operation_id)";
                         AddOperationIdParameter(cmd, resourceId);
                         cmd.ExecuteNonQuery();
 
@@ -119,7 +121,7 @@ namespace ZalviRo.TabularData.OrmCache.Infrastructure
 
                         using (IDbCommand cmd = cnn.CreateCommand())
                         {
-                            cmd.CommandText = "NR_Unlock @operation_id";
+                            cmd.CommandText = cnn is SqlConnection ? "NR_Unlock @operation_id" : "DELETE FROM NR_Locks WHERE operation_id = @operation_id";
                             AddOperationIdParameter(cmd, _resourceId);
                             cmd.ExecuteNonQuery();
                         }

@@ -50,6 +50,14 @@ namespace ZalviRo.TabularData.OrmCache.Infrastructure.Export
 
         protected override global::ZalviRo.Data.IExportToSql createSqlExporter()
         {
+            // Another database than SQL Server (SQLite) takes the plain ADO.NET exporter.
+            if (!(cnx is SqlConnection))
+            {
+                var plain = new global::ZalviRo.Data.ExportToSql(cnx);
+                ((global::ZalviRo.Data.IExportToSql)plain).MaxExportedRows = MaxExportedRows;
+                return plain;
+            }
+
             // The cast assumes the connection given to the constructor is a SqlConnection; any
             // other IDbConnection throws InvalidCastException here.
             ExportToSqlServer o = new ExportToSqlServer((SqlConnection) cnx, _indexes);
