@@ -8,7 +8,6 @@ using System.Runtime.InteropServices;
 using System.Dynamic;
 using ZenteRex.Infrastrcture;
 using ZalviRo.Data;
-using ZalviRo.MapDPath;
 
 namespace ZalviRo.Server.Metrics
 {

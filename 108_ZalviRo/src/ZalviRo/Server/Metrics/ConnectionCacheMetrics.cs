@@ -5,7 +5,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using ZalviRo.Data;
 using ZalviRo.Data.Ddi.Common;
-using ZalviRo.MapDPath;
 using ZenteRex.Infrastrcture;
 
 namespace ZalviRo.Server.Metrics

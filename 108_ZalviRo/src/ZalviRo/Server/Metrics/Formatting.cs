@@ -10,6 +10,7 @@ namespace ZalviRo.Server.Metrics
         Nagios = 0,
         Json,
         Sql,
-        ExecSql
+        ExecSql,
+        Real
     }
 }

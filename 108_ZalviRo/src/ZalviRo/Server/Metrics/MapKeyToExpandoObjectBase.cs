@@ -5,7 +5,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Text;
 using ZalviRo.Core.Legacy;
-using ZalviRo.Core.Legacy.Globalization;
+using ZalviRo.dordelix.Globalization;
 using ZalviRo.Data;
 using ZalviRo.Data.Ddi.Common;
 using ZalviRo.Newtonsoft.Json;
