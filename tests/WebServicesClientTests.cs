@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
@@ -12,8 +13,18 @@ namespace Backend.Tests
     /// <summary>Starts stubs/SoapService (Sales.asmx) on 127.0.0.1 for the web-service tests.</summary>
     public sealed class SoapServiceFixture : IDisposable
     {
-        public const int Port = 18745;
+        // a free port: test runs of other checkouts may serve their own copy at the same time
+        public static readonly int Port = FreePort();
         public readonly string Url = "http://127.0.0.1:" + Port + "/Sales.asmx";
+
+        private static int FreePort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
+        }
         private readonly Process process;
 
         public SoapServiceFixture()

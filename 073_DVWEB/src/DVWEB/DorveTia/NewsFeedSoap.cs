@@ -1,7 +1,4 @@
 using System;
-using ZalviRo.Core;
-using ZalviRo.Core.Profile;
-using ZalviRo.Core.Config;
 
 namespace DVWEB.DorveTia {
     
