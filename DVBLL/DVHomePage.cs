@@ -1,0 +1,44 @@
+using System.Linq;
+using ZalviRo.Driver.Interop.Secure;
+
+namespace DVBLL
+{
+    /// <summary>Each user's home pages (the portal's start pages), kept by the Driver service (070's client).</summary>
+    public class DVHomePage
+    {
+        // the site calls as its own process account (the Windows identity the service names
+        // a caller by when no portal user is given; Mono's net.tcp carries none)
+        static ZalviroHomePagesManagement Open()
+        {
+            var m = new ZalviroHomePagesManagement();
+            m.InitConnection(System.Environment.UserName, null);
+            return m;
+        }
+
+        public IZalviRoHomePage[] GetUserHomePages(string company, string user)
+        {
+            using (var m = Open()) return m.GetUserHomePages(company, user);
+        }
+
+        public bool UserHomePageExists(string company, string user, string title)
+        {
+            return GetUserHomePages(company, user).Any(page => page.Title == title);
+        }
+
+        public void AddHomePage(string company, string user, string title, string url, int? position, string target, bool display, string thumbnail)
+        {
+            using (var m = Open()) m.AddHomePage(company, user, title, url, position, target, display, thumbnail);
+        }
+
+        public void DeleteHomePage(string company, string user, string title)
+        {
+            using (var m = Open()) m.RemoveHomePage(company, user, title);
+        }
+
+        /// <summary>Replaces the user's home pages by these (their order and display).</summary>
+        public void UpdateHomePages(string company, string user, IZalviRoHomePage[] pages)
+        {
+            using (var m = Open()) m.UpdateHomePages(company, user, pages);
+        }
+    }
+}
