@@ -20,7 +20,7 @@ namespace Backend.Tests
         public void TheNewsFeedClientReadsTheNewsOfItsLanguageAndTheSupportPartner()
         {
             var binding = new BasicHttpBinding { SendTimeout = TimeSpan.FromSeconds(20), ReceiveTimeout = TimeSpan.FromSeconds(20) };
-            var address = new EndpointAddress("http://127.0.0.1:" + SoapServiceFixture.Port + "/NewsFeed.asmx");
+            var address = new EndpointAddress("http://127.0.0.1:" + service.Port + "/NewsFeed.asmx");
             using (var client = new NewsFeedSoapClient(binding, address))
             {
                 var product = new ProductInfo { Type = ProductType.RENRINO, Version = new VersionInfo { Major = 7, Minor = 1 } };

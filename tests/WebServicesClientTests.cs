@@ -2,7 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using Xunit;
@@ -13,22 +12,18 @@ namespace Backend.Tests
     /// <summary>Starts stubs/SoapService (Sales.asmx) on 127.0.0.1 for the web-service tests.</summary>
     public sealed class SoapServiceFixture : IDisposable
     {
-        // a free port: test runs of other checkouts may serve their own copy at the same time
-        public static readonly int Port = FreePort();
-        public readonly string Url = "http://127.0.0.1:" + Port + "/Sales.asmx";
-
-        private static int FreePort()
-        {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            return port;
-        }
+        public readonly int Port;
+        public readonly string Url;
         private readonly Process process;
 
         public SoapServiceFixture()
         {
+            // A free port: other runs of the tests on this machine may hold any fixed one.
+            var free = new TcpListener(System.Net.IPAddress.Loopback, 0);
+            free.Start();
+            Port = ((System.Net.IPEndPoint)free.LocalEndpoint).Port;
+            free.Stop();
+            Url = "http://127.0.0.1:" + Port + "/Sales.asmx";
             string exe = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory,
                 "../../../../stubs/SoapService/bin/Debug/net48/SoapService.exe"));
             process = Process.Start(new ProcessStartInfo("mono", "\"" + exe + "\" " + Port) { UseShellExecute = false, RedirectStandardOutput = true });
