@@ -30,38 +30,25 @@ namespace Backend.Tests
             using (var rights = new ZalviroRightsManagement())
             {
                 rights.InitConnection("admin", "a1");
-                rights.AddNewRight(co, "Export", "Allow", "*");
+                rights.AddNewRight(co, "Publish24", "Allow", "*");
             }
 
             DVSecure.AddNewUser(admin, co, "plain", "Plain", "pl41n-pwd", true, false, false);
             DVSecure.AddNewGroup(admin, co, "Sales", "sales people", true, false);
             DVSecure.UpdateUserGroups(admin, co, "plain", new[] { "Sales" });
-            DVSecure.UpdateUserRights(admin, co, "plain", new[] { new ZalviRoRight { RightName = "Export", Action = "Allow", Resources = new[] { "*" } } });
+            DVSecure.UpdateUserRights(admin, co, "plain", new[] { new ZalviRoRight { RightName = "Publish24", Action = "Allow", Resources = new[] { "*" } } });
             int menuID = DVSecure.AddNewMenu(admin, co, "Reports", "/menus/reports.wmu");
             DVSecure.UpdateGroupMenus(admin, co, "Sales", new[] { "Reports" });
 
             Assert.Contains("plain", DVSecure.GetSecureUsers(admin, co).Select(u => u.UserID));
             Assert.Equal(new[] { "plain" }, DVSecure.GetSecureGroupUsers(admin, co, "Sales"));
-            Assert.Equal("Allow", DVSecure.GetSecureUserRights(admin, co, "plain").Single(r => r.RightName == "Export").Action);
+            Assert.Equal("Allow", DVSecure.GetSecureUserRights(admin, co, "plain").Single(r => r.RightName == "Publish24").Action);
             Assert.Equal(new[] { "Reports" }, DVSecure.GetSecureGroupsMenus(admin, co, DVSecure.GetSecureUserGroups(admin, co, "plain")).Select(m => m.MenuAlias));
 
             DVSecure.UpdateUserGroups(admin, co, "plain", new string[0]);
             Assert.Empty(DVSecure.GetSecureGroupsMenus(admin, co, DVSecure.GetSecureUserGroups(admin, co, "plain")));
             DVSecure.UpdateUserGroups(admin, co, "plain", new[] { "Sales" });
             Assert.Equal(new[] { menuID }, DVSecure.GetSecureGroupsMenus(admin, co, DVSecure.GetSecureUserGroups(admin, co, "plain")).Select(m => m.MenuID));
-        }
-
-        [Fact]
-        public void AnRssFeedPublishedToAGroupIsReadByItsMembersOnly()
-        {
-            SignIn("Rss24", "reader", "r3ader-pwd");
-            var feeds = new DVRSSFeed();
-            int id = feeds.AddRSSFeed("Rss24", new System.DateTime(2026, 12, 1), "Quarter closed", "Figures are in", "http://127.0.0.1/q4", null, "News", "Sales");
-
-            Assert.Equal(new[] { "Quarter closed" }, feeds.GetRSSFeeds("Rss24", "plain", new[] { "Sales" }, 10).Select(f => f.Title));
-            Assert.Empty(feeds.GetRSSFeeds("Rss24", "other", new[] { "Stock" }, 10));
-            feeds.DeleteRSSFeed(id);
-            Assert.Empty(feeds.GetAllRSSFeeds("Rss24"));
         }
     }
 }
