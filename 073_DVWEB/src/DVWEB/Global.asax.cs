@@ -72,6 +72,8 @@ namespace DVWEB
         public static bool IsLicenceOData { get { return GetBool("IsLicenceOData", false); } }
         public static bool IsVelrabexOEM { get { return GetBool("IsVelrabexOEM", false); } }
         public static string ProductName { get { return GetAppSettingValue("ProductName", "Web Portal"); } }
+        // the access key of the /Metrics handlers (encrypted for the machine; none: administrators only)
+        public static string MetricsAccessKey { get { return GetAppSettingValue("MetricsAccessKey", string.Empty); } }
         public static string HomeDashboard { get { return GetAppSettingValue("HomeDashboard", string.Empty); } }
         public static bool EnableSecure { get { return GetBool("EnableSecure", true); } }
         public static bool EnableMenuBuilder { get { return GetBool("EnableMenuBuilder", true); } }
@@ -194,6 +196,12 @@ namespace DVWEB
 
         protected void Application_Start(object sender, EventArgs e)
         {
+            // the metrics (108) report this worker process under "dvweb": they read its pid here
+            using (var key = global::Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\DataSet\Dynamic Data Web\General"))
+            {
+                key.SetValue("dvweb_w3wp", System.Diagnostics.Process.GetCurrentProcess().Id);
+            }
+
             DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper = EnableReverseProxySupport ? (IReverseProxyHelper)new ReverseProxyHelper() : new FakeReverseProxyHelper();
 
             // key of the cookies DWCookie encrypts (UID/PWD), new at each start

@@ -3,7 +3,6 @@ using ZalviRo.Data;
 using ZalviRo.Data.Microsoft.EntityDataReader;
 using ZalviRo.Web.UI.Controls;
 using ZalviRo.Server.Metrics;
-using ZalviRo.Core.Security.Cryptography;
 using System.Linq;
 using System.Web;
 using System.Web.SessionState;

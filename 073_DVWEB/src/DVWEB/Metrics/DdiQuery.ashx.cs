@@ -5,7 +5,6 @@ using System.Web;
 using System.Web.SessionState;
 
 using ZalviRo.Core.Collections.Generic;
-using ZalviRo.Extensions.System.Collections.Generic;
 using ZalviRo.Newtonsoft.Json;
 using ZalviRo.Server.Metrics;
 

@@ -13,6 +13,7 @@ using ZalviRo.Core.Security.Principal;
 using ZalviRo.Core.Strings;
 using System.Security.Principal;
 using System.Web;
+using DVBLL;
 
 
 namespace DVWEB.Metrics
@@ -40,7 +41,7 @@ namespace DVWEB.Metrics
             // currently logged in users
             if (context.User.Identity.IsAuthenticated)
             {
-                DvUser usr = DWState.GetDVUser(false);
+                DVUser usr = DWState.GetDVUser(false);
 
                 if (usr.IsAdministrator)
                     hasAccess = true;
