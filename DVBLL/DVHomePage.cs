@@ -6,12 +6,15 @@ namespace DVBLL
     /// <summary>Each user's home pages (the portal's start pages), kept by the Driver service (070's client).</summary>
     public class DVHomePage
     {
-        // the site calls as its own process account (the Windows identity the service names
-        // a caller by when no portal user is given; Mono's net.tcp carries none)
+        // as the signed-in portal user of the request, on his connection (the session's DVUser, as
+        // DVWEB's DWState keeps it); without a request (the site's own background work) as the
+        // site's process account
         static ZalviroHomePagesManagement Open()
         {
             var m = new ZalviroHomePagesManagement();
-            m.InitConnection(System.Environment.UserName, null);
+            DVUser user = DVUser.SignedIn;
+            if (user != null) m.InitConnection(user.DVUserName, user.LeoCnxID);
+            else m.InitConnection(System.Environment.UserName, null);
             return m;
         }
 

@@ -56,6 +56,12 @@ namespace DVBLL
             new SECHLPSXLib.D7ServerMiscToolsX().RemoveSecureUserAccessLicense((int)ual_prod.ual_webportal, user, sessionID);
         }
 
+        /// <summary>The code of the product's licence, as the security server holds it (what the news feed is asked with).</summary>
+        public static string GetCodeLicense()
+        {
+            return new SECHLPSXLib.D7ServerMiscToolsX().GetLicenseCode();
+        }
+
         public static cert_dataset_edition GetLicenseType()
         {
             return (cert_dataset_edition)new SECHLPSXLib.D7ServerMiscToolsX().GetLicenseEdition();

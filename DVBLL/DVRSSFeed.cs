@@ -9,12 +9,15 @@ namespace DVBLL
     /// </summary>
     public class DVRSSFeed
     {
-        // the site calls as its own process account (the Windows identity the service names
-        // a caller by when no portal user is given; Mono's net.tcp carries none)
+        // as the signed-in portal user of the request, on his connection (the session's DVUser, as
+        // DVWEB's DWState keeps it); without a request (the site's own background work) as the
+        // site's process account
         static ZalviroRSSFeedsManagement Open()
         {
             var m = new ZalviroRSSFeedsManagement();
-            m.InitConnection(System.Environment.UserName, null);
+            DVUser user = DVUser.SignedIn;
+            if (user != null) m.InitConnection(user.DVUserName, user.LeoCnxID);
+            else m.InitConnection(System.Environment.UserName, null);
             return m;
         }
 

@@ -149,6 +149,16 @@ namespace DVBLL
             }
         }
 
+        /// <summary>The user signed in to the current request's session (null outside a request or before sign-in).</summary>
+        internal static DVUser SignedIn
+        {
+            get
+            {
+                var context = System.Web.HttpContext.Current;
+                return context == null || context.Session == null ? null : context.Session["DVUser"] as DVUser;
+            }
+        }
+
         public DVMenu GetMenu(string alias)
         {
             return DVMenus == null ? null : DVMenus.FindByAlias(alias);

@@ -1,5 +1,10 @@
+using System;
+using System.IO;
 using System.Linq;
+using System.Web;
+using System.Web.SessionState;
 using DVBLL;
+using DVWEB;
 using Xunit;
 using ZalviRo.Driver.Interop.Secure;
 
@@ -49,6 +54,68 @@ namespace Backend.Tests
             Assert.Empty(DVSecure.GetSecureGroupsMenus(admin, co, DVSecure.GetSecureUserGroups(admin, co, "plain")));
             DVSecure.UpdateUserGroups(admin, co, "plain", new[] { "Sales" });
             Assert.Equal(new[] { menuID }, DVSecure.GetSecureGroupsMenus(admin, co, DVSecure.GetSecureUserGroups(admin, co, "plain")).Select(m => m.MenuID));
+        }
+
+        /// <summary>
+        /// Runs a request of the site in an application domain that holds the site's paths (as a web server hosts
+        /// the site: the site's classes read their settings through them), with a session where the user is signed in
+        /// (what DWState.DVUser reads). Returns what the page or handler wrote.
+        /// </summary>
+        private static string Request(string page, DVUser user, Action<HttpContext> run)
+        {
+            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                site.SetData(".appVPath", "/");
+                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                var host = (SiteHost)site.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
+                return host.Run(page, user, run);
+            }
+            finally
+            {
+                AppDomain.Unload(site);
+            }
+        }
+
+        public class SiteHost : MarshalByRefObject
+        {
+            public string Run(string page, DVUser user, Action<HttpContext> run)
+            {
+                var output = new StringWriter();
+                var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest(page, "", output));
+                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
+                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                context.Session[DWState._DVUser] = user;
+                HttpContext.Current = context;
+                try
+                {
+                    run(context);
+                    context.Response.Flush();
+                }
+                catch (Exception ex)
+                {
+                    output.Write(ex.ToString());
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                }
+                return output.ToString();
+            }
+        }
+
+        [Fact]
+        public void AnRssFeedAddedByTheAdministratorIsReadFromTheRssHandler()
+        {
+            DVUser admin = SignIn("__defaultZalviRoCompany", "rssboss", "r55-pwd");
+            string rss = Request("RSS.ashx", admin, context =>
+            {
+                int id = DWRSSItems.InsertRSS(new JSRSSItem { pubdate = "2026-12-01 09:30", title = "Q4 closing", description = "the closing dates", link = "http://127.0.0.1/q4", imageurl = "", category = "finance", groups = "" });
+                if (!DWRSSItems.GetAllRSSItems().Rows.Cast<System.Data.DataRow>().Any(r => (int)r["RssID"] == id)) throw new InvalidOperationException("not added");
+                new RSS().ProcessRequest(context);
+            });
+            Assert.Contains("<title>Q4 closing</title>", rss);
+            Assert.Contains("<link>http://127.0.0.1/q4</link>", rss);
         }
     }
 }

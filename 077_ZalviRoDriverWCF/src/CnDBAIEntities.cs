@@ -1,6 +1,7 @@
 namespace ZalviRo.Driver.WCF
 {
     using System;
+    using System.Linq;
     using System.Data.Entity;
     using System.Data.Entity.Infrastructure;
     using System.Data.Entity.Core.Objects;
@@ -131,23 +132,26 @@ namespace ZalviRo.Driver.WCF
         }
     
         /// <summary>
-        /// A null tOPN is sent as a typed int null rather than being dropped.
+        /// The user's feeds: those published to everyone, to one of his groups (groups: ';'-separated) or to him,
+        /// the latest first, the first tOPN (all when null), with his Browsed/Hidden marks. (The SQL Server schema
+        /// held this as a stored procedure; the SQLite schema holds none, so the context reads it.)
         /// </summary>
-        public virtual ObjectResult<SelectRssfeed_Result> SelectRssfeed(string groups, string user, Nullable<int> tOPN)
+        public virtual System.Collections.Generic.IEnumerable<SelectRssfeed_Result> SelectRssfeed(string groups, string user, Nullable<int> tOPN)
         {
-            var groupsParameter = groups != null ?
-                new ObjectParameter("Groups", groups) :
-                new ObjectParameter("Groups", typeof(string));
-    
-            var userParameter = user != null ?
-                new ObjectParameter("User", user) :
-                new ObjectParameter("User", typeof(string));
-    
-            var tOPNParameter = tOPN.HasValue ?
-                new ObjectParameter("TOPN", tOPN) :
-                new ObjectParameter("TOPN", typeof(int));
-    
-            return ((IObjectContextAdapter)this).ObjectContext.ExecuteFunction<SelectRssfeed_Result>("SelectRssfeed", groupsParameter, userParameter, tOPNParameter);
+            Func<string, string[]> names = list => (list ?? string.Empty).Split(';', ',').Select(n => n.Trim()).Where(n => n.Length > 0).ToArray();
+            string[] userGroups = names(groups);
+            var marks = RssFeedStatus.Where(status => status.User == user).ToList();
+            var feeds = Rssfeed.ToList()
+                .Where(feed => names(feed.Groups).Length == 0 && names(feed.Users).Length == 0
+                    || names(feed.Groups).Intersect(userGroups, StringComparer.OrdinalIgnoreCase).Any()
+                    || names(feed.Users).Contains(user, StringComparer.OrdinalIgnoreCase))
+                .OrderByDescending(feed => feed.Pubdate)
+                .Select(feed =>
+                {
+                    var mark = marks.FirstOrDefault(status => status.RssID == feed.RssID);
+                    return new SelectRssfeed_Result { RssID = feed.RssID, Pubdate = feed.Pubdate, Title = feed.Title, Link = feed.Link, Description = feed.Description, ImageUrl = feed.ImageUrl, Category = feed.Category, Browsed = mark != null && mark.Browsed, Hidden = mark != null && mark.Hidden };
+                });
+            return (tOPN.HasValue ? feeds.Take(tOPN.Value) : feeds).ToList();
         }
     }
 }

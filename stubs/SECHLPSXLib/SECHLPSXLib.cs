@@ -204,6 +204,14 @@ namespace SECHLPSXLib
         {
             return 0;
         }
+
+        /// <summary>
+        /// No licence is held: its code is empty.
+        /// </summary>
+        public string GetLicenseCode()
+        {
+            return string.Empty;
+        }
     }
 
     public class CnDOAuth2AuthorizedUserPropertiesXO : ICnDOAuth2AuthorizedUserProperties

@@ -130,7 +130,7 @@ namespace DVWEB
                 using (var client = new NewsFeedSoapClient())
                 {
                     System.Diagnostics.FileVersionInfo ver = DVMiscTools.GetVersionInfo();
-                    ProductType type = DVMiscTools.IsQUAVEVIOProduct() ? ProductType.DataViewQUAVEVIO : ProductType.DataView;
+                    ProductType type = DVMiscTools.IsQUAVEVIOProduct() ? ProductType.QUAVEVIO : ProductType.RENRINO;
                     var product = new ProductInfo
                     {
                         Type = type,

@@ -126,9 +126,11 @@ namespace DVWEB
         public static string RSSTitle { get { return GetAppSettingValue("RSSTitle", ProductName); } }
         public static string RSSDescription { get { return GetAppSettingValue("RSSDescription", string.Empty); } }
         public static string RSSCopyright { get { return GetAppSettingValue("RSSCopyright", string.Empty); } }
-        public static int RSSTimeToLive { get { return GetInt("RSSTimeToLive", 60); } }
+        public static string RSSTimeToLive { get { return GetAppSettingValue("RSSTimeToLive", "60"); } }
         public static string RSSFeedsPageSize { get { return GetAppSettingValue("RSSFeedsPageSize", "10"); } }
-        public static int RSSFeedsDisplayTopN { get { return GetInt("RSSFeedsDisplayTopN", 5); } }
+        /// <summary>The days of feeds the RSS page's purge keeps, until the user picks his own.</summary>
+        public static int PurgeDBKeepLast { get { return GetInt("PurgeDBKeepLast", 30); } }
+        public static string RSSFeedsDisplayTopN { get { return GetAppSettingValue("RSSFeedsDisplayTopN", "5"); } }
 
         /// <summary>Characters of the sign-in check code; 0 leaves the check code out.</summary>
         public static int CheckCodeLength { get { return GetInt("CheckCodeLength", 0); } }
@@ -194,6 +196,9 @@ namespace DVWEB
 
         #endregion
 
+        /// <summary>The maker's product news and the support details (Support.aspx, the users' RSS), refreshed in the background.</summary>
+        public static readonly DWNewsFeedCache NewsFeedCache = new DWNewsFeedCache();
+
         protected void Application_Start(object sender, EventArgs e)
         {
             // the metrics (108) report this worker process under "dvweb": they read its pid here
@@ -210,6 +215,13 @@ namespace DVWEB
                 Application["RMKey"] = aes.Key;
                 Application["RMIV"] = aes.IV;
             }
+
+            NewsFeedCache.StartUpdateThread();
+        }
+
+        protected void Application_End(object sender, EventArgs e)
+        {
+            NewsFeedCache.StopUpdateThread();
         }
 
         protected void Session_Start(object sender, EventArgs e)

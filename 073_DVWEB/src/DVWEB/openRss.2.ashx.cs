@@ -10,7 +10,6 @@ namespace DVWEB
     using System.Web.UI.WebControls;
     using System.Web.UI.WebControls.WebParts;
 
-using ControlDV=Zalviro.Web.UI.Controls.ImpStyleSheet;
 
     public class openRss : IHttpHandler, System.Web.SessionState.IReadOnlySessionState
     {
