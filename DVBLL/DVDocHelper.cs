@@ -19,5 +19,16 @@ namespace DVBLL
                 throw new ArgumentException("the output folder is not inside the site: " + folder, "folder");
             return full.Substring(root.Length + 1).Replace(Path.DirectorySeparatorChar, '/');
         }
+
+        /// <summary>
+        /// The file name of a path or URL with its query string, if any ("a/b/c.png?v=2" gives "c.png?v=2"),
+        /// whichever separator ('/' or '\\') the path uses.
+        /// </summary>
+        public static string GetFilenameAndQueryStringFromPath(string path)
+        {
+            int query = path.IndexOf('?');
+            string file = query < 0 ? path : path.Substring(0, query);
+            return file.Substring(file.LastIndexOfAny(new[] { '/', '\\' }) + 1) + (query < 0 ? string.Empty : path.Substring(query));
+        }
     }
 }

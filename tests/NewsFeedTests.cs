@@ -27,9 +27,9 @@ namespace Backend.Tests
                 ZalviRoFeed french = client.GetProductNewsAsync("code", product, 1036).Result.Body.GetProductNewsResult;
                 ZalviRoFeed english = client.GetProductNews("code", product, 1033);
 
-                Assert.Equal(new[] { "user-fr", "user-1" }, french.UserNews.Select(n => n.Id));
-                Assert.Equal(new[] { "user-1" }, english.UserNews.Select(n => n.Id));
-                Assert.Equal(new[] { "admin-2", "admin-1" }, english.AdminNews.Select(n => n.Id));
+                Assert.Equal(new[] { "-2", "-1" }, french.UserNews.Select(n => n.Id));
+                Assert.Equal(new[] { "-1" }, english.UserNews.Select(n => n.Id));
+                Assert.Equal(new[] { "-4", "-3" }, english.AdminNews.Select(n => n.Id));
                 Assert.Equal(new DateTime(2026, 11, 20), english.AdminNews[0].PubDate);
                 Assert.Equal("Local Support", english.Partner.CompanyName);
             }

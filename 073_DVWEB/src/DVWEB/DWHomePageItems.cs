@@ -30,7 +30,7 @@ namespace DVWEB
 
         // The secure connection string is turned into plain text for callers. Any failure is
         // traced and then rethrown.
-        DWHomePageItemsCnx = repo.GetCnDBAIConnectionSecureString(TargetDataProvider.Sqlite).ToNonSecureString();
+        DWHomePageItemsCnx = repo.GetCnDBAIConnectionSecureString(TargetDataProvider.SqlClient).ToNonSecureString();
       }
       catch (Exception ex)
       {

@@ -196,6 +196,20 @@ namespace DVWEB
 
         #endregion
 
+        /// <summary>The site's own support contact (appSettings Support*), what a plain user's support page shows.</summary>
+        public static SupportInfo GetInternalSupportInfos()
+        {
+            return new SupportInfo
+            {
+                Company = GetAppSettingValue("SupportCompany", string.Empty),
+                Address = GetAppSettingValue("SupportAddress", string.Empty),
+                Phone = GetAppSettingValue("SupportPhone", string.Empty),
+                Contact = GetAppSettingValue("SupportContact", string.Empty),
+                Mail = GetAppSettingValue("SupportMail", string.Empty),
+                WebSite = GetAppSettingValue("SupportWebSite", string.Empty)
+            };
+        }
+
         /// <summary>The maker's product news and the support details (Support.aspx, the users' RSS), refreshed in the background.</summary>
         public static readonly DWNewsFeedCache NewsFeedCache = new DWNewsFeedCache();
 

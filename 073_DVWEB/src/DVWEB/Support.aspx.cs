@@ -6,7 +6,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using ZalviRo.Core.Collections.Generic;
 using DVBLL;
-using DVWEB.ResourceProvider;
 
 namespace DVWEB
 {
