@@ -20,7 +20,7 @@ namespace DVBLL
             using (var users = new ZalviroUsersManagement())
             {
                 if (signedIn != null) users.InitConnection(signedIn.DVUserName, signedIn.LeoCnxID);
-                else users.InitConnection(DVSecurity.BuildDVUser(DVSecurity.AuthMode.ZALVIRO, uid), null);
+                else users.InitConnection(DVSecurity.BuildDVUser(DVSecurity.AuthMode.ZALVIRO, uid), Guid.NewGuid().ToString("N"));
                 IZalviRoUser user = users.GetUser(signedIn == null ? string.Empty : signedIn.Company, uid);
                 return user != null && user.IsActive && user.UserPwd == pwd;
             }

@@ -11,13 +11,13 @@ namespace DVBLL
     {
         // as the signed-in portal user of the request, on his connection (the session's DVUser, as
         // DVWEB's DWState keeps it); without a request (the site's own background work) as the
-        // site's process account
+        // site's process account, on a connection of its own (the service answers no call made without one)
         static ZalviroRSSFeedsManagement Open()
         {
             var m = new ZalviroRSSFeedsManagement();
             DVUser user = DVUser.SignedIn;
             if (user != null) m.InitConnection(user.DVUserName, user.LeoCnxID);
-            else m.InitConnection(System.Environment.UserName, null);
+            else m.InitConnection(System.Environment.UserName, Guid.NewGuid().ToString("N"));
             return m;
         }
 

@@ -1,8 +1,10 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Web;
 using System.Web.SessionState;
+using System.Web.UI.WebControls;
 using DVBLL;
 using DVWEB;
 using Xunit;
@@ -86,6 +88,12 @@ namespace Backend.Tests
                 SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
                     new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
                 context.Session[DWState._DVUser] = user;
+                // the key of the cookies the site encrypts (Global's Application_Start)
+                using (var aes = System.Security.Cryptography.Aes.Create())
+                {
+                    context.Application["RMKey"] = aes.Key;
+                    context.Application["RMIV"] = aes.IV;
+                }
                 HttpContext.Current = context;
                 try
                 {
@@ -116,6 +124,61 @@ namespace Backend.Tests
             });
             Assert.Contains("<title>Q4 closing</title>", rss);
             Assert.Contains("<link>http://127.0.0.1/q4</link>", rss);
+        }
+
+        /// <summary>The password control's own OK: the old password, the new one typed twice.</summary>
+        private static void ChangePassword(string oldPwd, string newPwd)
+        {
+            var control = new ChangePwdControl();
+            Action<string, object> set = (name, value) => typeof(ChangePwdControl).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(control, value);
+            set("txtOldPwd", new TextBox { Text = oldPwd });
+            set("txtNewPwd", new TextBox { Text = newPwd });
+            set("txtConfirmNewPwd", new TextBox { Text = newPwd });
+            set("labError", new ZalviRo.Web.UI.Controls.HighlightLabel());
+            set("butChangePwd", new ZalviRo.Web.UI.Controls.ModernButton());
+            set("panNewPassword", new Panel());
+            typeof(ChangePwdControl).GetMethod("OK_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { control, EventArgs.Empty });
+        }
+
+        private static bool SignsIn(string user, string password)
+        {
+            return new DVUser(20, user, "127.0.0.1", password, "s-" + password, "a4", DVSecurity.AuthMode.ZALVIRO, string.Empty).User != null;
+        }
+
+        [Fact]
+        public void APasswordChangeRefusesAnEmptyOrTooShortPasswordAndChangesAGoodOne()
+        {
+            using (var users = new ZalviroUsersManagement())
+            {
+                users.InitConnection("admin", "a1");
+                users.AddNewUser(string.Empty, "pwduser", "Pwd", "old-pwd1", true, false, false);
+            }
+            DVUser user = new DVUser(20, "pwduser", "127.0.0.1", "old-pwd1", "s-pwd", "a3", DVSecurity.AuthMode.ZALVIRO, string.Empty);
+            string empty, tooShort, good;
+            // the engine's folder, where the control finds chgpwd.exe: here the tests' own (stubs/chgpwd is built there)
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(@"SOFTWARE\DataSet\General"))
+            {
+                object before = key.GetValue("Installation Path");
+                key.SetValue("Installation Path", AppDomain.CurrentDomain.BaseDirectory);
+                key.Flush();
+                try
+                {
+                    empty = Request("Parameters/Identification.aspx", user, context => ChangePassword("old-pwd1", ""));
+                    tooShort = Request("Parameters/Identification.aspx", user, context => ChangePassword("old-pwd1", "abc"));
+                    Assert.True(SignsIn("pwduser", "old-pwd1"));
+                    good = Request("Parameters/Identification.aspx", user, context => ChangePassword("old-pwd1", "n3w-pwd9"));
+                }
+                finally
+                {
+                    if (before == null) key.DeleteValue("Installation Path");
+                    else key.SetValue("Installation Path", before);
+                }
+            }
+            Assert.Equal(string.Empty, empty);
+            Assert.Contains("The new password is too short", tooShort);
+            Assert.Equal(string.Empty, good);
+            Assert.False(SignsIn("pwduser", "old-pwd1"));
+            Assert.True(SignsIn("pwduser", "n3w-pwd9"));
         }
     }
 }

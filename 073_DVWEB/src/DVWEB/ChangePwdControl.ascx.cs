@@ -98,7 +98,7 @@ namespace DVWEB
                 using (System.IO.StreamReader reader = exeChgPwd.StandardOutput)
                 {
                     string sLogError = reader.ReadToEnd();
-                    Win32.Kernel.OutputDebugString(sLogError);
+                    ZalviRo.Core.Win32.Kernel.OutputDebugString(sLogError);
                     throw new Exception(sLogError);
                 }
             }
