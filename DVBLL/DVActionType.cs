@@ -9,6 +9,8 @@ namespace DVBLL
         None = 0,
         Edit = 1,
         Delete = 2,
-        Run = 4
+        Run = 4,
+        Read = 8,
+        Write = 16
     }
 }

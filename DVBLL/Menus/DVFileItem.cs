@@ -35,9 +35,24 @@ namespace DVBLL
         D7VEMSharedFolderWV_VQR,
         D7VEMSharedFolderWV_VPL,
         D7VEMSharedFolderWV_VQL,
+        None,
+        QueriesFolder,
+        ReportsFolder,
+        ReportBook,
         // the names the tree of the start page uses for the same kinds
         FOLDER = Folder,
-        GLIMPSE_FOLDER = WFVFolder
+        GLIMPSE_FOLDER = WFVFolder,
+        // and the names of the client tree's service
+        fitNone = None,
+        fitFolder = Folder,
+        fitGroupFolder = GroupFolder,
+        fitWFVFolder = WFVFolder,
+        fitWFV = WFVFolder,
+        fitQueriesFolder = QueriesFolder,
+        fitReportsFolder = ReportsFolder,
+        fitQuery = Query,
+        fitReport = Report,
+        fitReportBook = ReportBook
     }
 
     /// <summary>A file named after a date (yyyyMMdd, yyyyMM or yyyy) is shown in a calendar.</summary>
@@ -74,8 +89,9 @@ namespace DVBLL
             }
             else
             {
-                Type = DVFileItemType.File;
                 Extension = Path.GetExtension(fullPath).ToLowerInvariant();
+                // a project (.wfv) is shown as the folder of its queries and reports
+                Type = Extension == ".wfv" ? DVFileItemType.WFVFolder : DVFileItemType.File;
                 FileSize = new FileInfo(fullPath).Length;
                 info = new FileInfo(fullPath);
             }

@@ -42,6 +42,11 @@ namespace DVBLL
             return GetMenuItem(MenuItems, id);
         }
 
+        public DVMenuItem GetMenuItem(long id)
+        {
+            return GetMenuItem(id, null);
+        }
+
         public DVMenuItem GetMenuItem(long id, string relativePath)
         {
             return id > int.MaxValue || id < int.MinValue ? null : GetMenuItem((int)id);

@@ -46,7 +46,6 @@ namespace DVBLL
         public string[] Formats { get; set; }
         /// <summary>Format name to output file extension, as the engine's configuration maps them.</summary>
         public Dictionary<string, string> BaseConfigFormats { get; private set; }
-        public string ItemPath { get; set; }
         public string FileName { get; set; }
         public string QueryName { get; set; }
         public D7VEMMenuItemType D7VEMItemType { get; set; }

@@ -21,6 +21,10 @@ namespace DVBLL
         public string Text { get; set; }
         public bool Visible { get; set; }
         public string CustomIcon { get; set; }
+        public string Alias { get; set; }
+        /// <summary>The item's file or folder on disk.</summary>
+        public string ItemPath { get; set; }
+        public SECHLPSXMenuItemType SECHLPSXItemType { get; set; }
     }
 
     [Serializable]
@@ -29,13 +33,15 @@ namespace DVBLL
     [Serializable]
     public class DVMenuFolderItem : DVMenuItem
     {
-        public DVMenuFolderItem() { MenuItems = new DVMenuItemList(); }
+        public DVMenuFolderItem() { MenuItems = new DVMenuItemList(); SECHLPSXItemType = SECHLPSXMenuItemType.Menu; }
         public DVMenuItemList MenuItems { get; private set; }
     }
 
     [Serializable]
     public class DVMenuURLItem : DVMenuItem
     {
+        public DVMenuURLItem() { SECHLPSXItemType = SECHLPSXMenuItemType.URL; }
+
         public string URL { get; set; }
         public string Target { get; set; }
 

@@ -14,12 +14,14 @@ namespace DVBLL
         {
             Alias = text;
             PhysicalPath = physicalPath;
+            ItemPath = physicalPath;
+            SECHLPSXItemType = SECHLPSXMenuItemType.SharedFolder;
+            Formats = new string[0];
             FileItems = new DVFileItemList();
             CanWrite = true;
             CanDelete = true;
         }
 
-        public string Alias { get; set; }
         public string PhysicalPath { get; set; }
         public bool IsGroupSharedFolder { get; set; }
         public bool IsUserSharedFolder { get; set; }
@@ -27,6 +29,17 @@ namespace DVBLL
         public bool ShowVisionItemTypeAsSubdirectory { get; set; }
         public bool CanWrite { get; set; }
         public bool CanDelete { get; set; }
+        /// <summary>What the user may do in the folder (Read always; Write and Delete as CanWrite/CanDelete).</summary>
+        public DVActionType Rights
+        {
+            get { return DVActionType.Read | (CanWrite ? DVActionType.Write : 0) | (CanDelete ? DVActionType.Delete : 0); }
+        }
+        /// <summary>The output formats the folder's projects are offered in (beside HTML and PDF).</summary>
+        public string[] Formats { get; set; }
+        public bool HTML { get; set; }
+        public bool PDF { get; set; }
+        /// <summary>Files are listed without their extension.</summary>
+        public bool HideExtension { get; set; }
         public DVFileItemList FileItems { get; private set; }
 
         /// <summary>Reads the first level of the folder (and, with recursive, every level below).</summary>
@@ -46,6 +59,13 @@ namespace DVBLL
         {
             folder.Items.Clear();
             Load(folder.ItemPath, folder.Items, false);
+        }
+
+        /// <summary>The content of the folder at relPath under the shared folder (empty when there is none).</summary>
+        public DVFileItemList LoadFolderContent(DVUser dvUser, string relPath)
+        {
+            DVFileItem folder = GetFolderItem(dvUser, relPath);
+            return folder == null ? new DVFileItemList() : folder.Items;
         }
 
         private void Load(string dir, DVFileItemList list, bool recursive)

@@ -14,6 +14,19 @@ namespace DVBLL
         StaticCube,
         SharedFolder,
         BuilderLink,
-        LinkFile
+        LinkFile,
+        URL,
+        // the security helper's own names of the same kinds (the client tree's service uses them)
+        mitMenu = Menu,
+        mitQuery = Query,
+        mitReport = Report,
+        mitReportBook = ReportBook,
+        mitStatic_Query = StaticQuery,
+        mitStatic_Report = StaticReport,
+        mitStatic_Cube = StaticCube,
+        mitShared_Folder = SharedFolder,
+        mitLINK_FILE = LinkFile,
+        mitURL = URL,
+        mitBuilder = BuilderLink
     }
 }

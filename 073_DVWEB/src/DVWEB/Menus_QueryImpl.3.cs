@@ -3,14 +3,7 @@ using System.Collections.Specialized;
 using System.Security;
 using System.Web;
 using System.Xml.XPath;
-using WebControls;
 using DVBLL;
-using DVUtils;
-using DVDataFormats;
-using DVCalc;
-using DVReports;
-using DVReports.ReportUser;
-using DVReports.ReportTypes.ReportTypeFramesetHtml;
 using ZalviRo.Web.Google.Visualization.DataSource;
 
 namespace DVWEB

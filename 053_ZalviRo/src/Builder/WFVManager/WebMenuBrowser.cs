@@ -63,7 +63,7 @@ namespace ZalviRo.Builder.WFVManager
             _consumer.Options.extensionFile = customFileExtension == null ? new string[1] { ".wfv" } : customFileExtension;
         }
 
-        private void InitializeConsumer(string server, System.ServiceModel.HttpClientCredentialType credentialType, string username, string password, bool useDefaultCredentials)
+        private void InitializeConsumer(string server, HttpClientCredentialType credentialType, string username, string password, bool useDefaultCredentials)
         {
             _consumer.SetEndpointServer(server);
             _consumer.CredentialType = credentialType;
@@ -553,7 +553,7 @@ namespace ZalviRo.Builder.WFVManager
                 {
                     SetClientCredential(client);
                     var crypto = new Security.Cryptography.AESProvider();
-                    crypto.Initialize("<AES_KEY>", "<AES_SALT>");
+                    crypto.Initialize("CRYPTO_PASSWORD_PLACEHOLDER", "CRYPTO_SALT_PLACEHOLDER");
 
                     var timestamp = crypto.Encrypt(DateTime.UtcNow.ToString("s"));
                     var qs = crypto.Encrypt(queryString);
@@ -588,7 +588,7 @@ namespace ZalviRo.Builder.WFVManager
                 {
                     SetClientCredential(client);
                     var crypto = new Security.Cryptography.AESProvider();
-                    crypto.Initialize("<AES_KEY>", "<AES_SALT>");
+                    crypto.Initialize("CRYPTO_PASSWORD_PLACEHOLDER", "CRYPTO_SALT_PLACEHOLDER");
 
                     var timestamp = crypto.Encrypt(DateTime.UtcNow.ToString("s"));
                     var qs = crypto.Encrypt(queryString);
