@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ZalviRo.RENRINO.Project;
 
 namespace DVBLL
 {
@@ -151,20 +152,42 @@ namespace DVBLL
             return content;
         }
 
-        // Vision workspace files (.wfv) and the engine's menu items are read by the report engine (issue 22).
+        /// <summary>
+        /// The content of a project (.wfv) as the engine reads it: a folder of its queries and a folder of
+        /// its reports, each entry named after its item.
+        /// </summary>
         public void GetWFVItems(DVUser dvUser, DVFileItem wfv)
         {
-            throw new NotSupportedException("Vision workspace files need the report engine");
+            wfv.Items.Clear();
+            wfv.Items.Add(GetFolderItemFromWFV(dvUser, wfv, DVFileItemType.QueriesFolder));
+            wfv.Items.Add(GetFolderItemFromWFV(dvUser, wfv, DVFileItemType.ReportsFolder));
         }
 
+        /// <summary>The folder of the project's queries (QueriesFolder) or reports (ReportsFolder).</summary>
         public DVFileItem GetFolderItemFromWFV(DVUser dvUser, DVFileItem wfv, DVFileItemType type)
         {
-            throw new NotSupportedException("Vision workspace files need the report engine");
+            string path = GetFilePath(wfv);
+            bool queries = type == DVFileItemType.QueriesFolder;
+            DVFileItem folder = new DVFileItem { Type = type, DisplayName = queries ? "Queries" : "Reports", RelPath = wfv.RelPath, ItemPath = path, FileName = wfv.FileName };
+            foreach (string name in queries ? WFVProject.GetQueriesNames(path) : WFVProject.GetReportsName(path))
+                folder.Items.Add(new DVFileItem
+                {
+                    Type = queries ? DVFileItemType.Query : DVFileItemType.Report,
+                    DisplayName = name,
+                    FileName = wfv.FileName,
+                    RelPath = wfv.RelPath,
+                    ItemPath = path,
+                    ModificationTime = wfv.ModificationTime
+                });
+            return folder;
         }
 
+        /// <summary>The project's query or report of that name (type Query/QueriesFolder or Report/ReportsFolder); null when it has none.</summary>
         public DVFileItem GetFileItemFromWFV(DVUser dvUser, DVFileItem wfv, string itemName, DVFileItemType type)
         {
-            throw new NotSupportedException("Vision workspace files need the report engine");
+            bool report = type == DVFileItemType.Report || type == DVFileItemType.ReportsFolder;
+            DVFileItem folder = GetFolderItemFromWFV(dvUser, wfv, report ? DVFileItemType.ReportsFolder : DVFileItemType.QueriesFolder);
+            return folder.Items.Find(i => i.DisplayName == itemName);
         }
 
         public DVMenuItem GetDVMenuExeItem(DVUser dvUser, string pwd, int timeout, DVFileItem item)
