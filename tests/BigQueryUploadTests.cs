@@ -60,7 +60,7 @@ namespace Backend.Tests
             listener.Start();
             string address = "net.tcp://127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
-            var binding = new NetTcpBinding(SecurityMode.None) { OpenTimeout = TimeSpan.FromSeconds(10), SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(10) };
+            var binding = new NetTcpBinding(SecurityMode.None) { OpenTimeout = TimeSpan.FromSeconds(10), SendTimeout = TimeSpan.FromSeconds(10), ReceiveTimeout = TimeSpan.FromSeconds(10), CloseTimeout = TimeSpan.FromSeconds(10) };
             // wired as ZenreBex (068) and CallaTia (021) wire it, on a free port
             var section = new BQServiceConfiguration { ProjectId = "proj" };
             var provider = new ZenreBex.InstanceProvider(BQServiceProviderParameters.FromAppSettings(section));
@@ -72,6 +72,7 @@ namespace Backend.Tests
             try
             {
                 IUploadService proxy = factory.CreateChannel();
+                ((IContextChannel)proxy).OperationTimeout = TimeSpan.FromSeconds(10);
                 foreach (var i in new[] { 1, 2 })
                 {
                     PingResponse reply = proxy.Ping(new PingRequest { String = "aBcDe" });

@@ -25,6 +25,9 @@ namespace Backend.Tests
             File.Delete(_lockFile);
             new Repositories().SetCnDBAIConnectParameters(new RepositoryParameters { Server = "127.0.0.1", Database = "CnDBAI" });
             UserManagementService.WriteZalviRoLogPort(null);
+            // 070's clients take their send (call) timeout from this setting: a call that gets no answer fails its test in seconds.
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(UserManagementService.ZalviRoDriverDataAccessDriverKey))
+                key.SetValue("NetworkTimeoutInSeconds", "10");
             var start = new ProcessStartInfo("mono-service", "-l:" + _lockFile + " ZalviRoDriverService.exe") { WorkingDirectory = folder, UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process.Start(start).WaitForExit();
@@ -37,6 +40,8 @@ namespace Backend.Tests
         public void Dispose()
         {
             Process.GetProcessById(int.Parse(File.ReadAllText(_lockFile).Trim())).Kill();
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(UserManagementService.ZalviRoDriverDataAccessDriverKey))
+                key.DeleteValue("NetworkTimeoutInSeconds", false);
         }
     }
 

@@ -106,9 +106,15 @@ namespace Stubs.CloudStorageService
             catch (Exception ex)
             {
                 var bytes = Encoding.UTF8.GetBytes(Error(500, ex.Message).ToString());
-                response.StatusCode = 500;
-                response.ContentLength64 = bytes.Length;
-                response.OutputStream.Write(bytes, 0, bytes.Length);
+                // the caller gone or the service disposed while it was served: no one to answer, and a throw
+                // here (a pool thread) would end the whole process
+                try
+                {
+                    response.StatusCode = 500;
+                    response.ContentLength64 = bytes.Length;
+                    response.OutputStream.Write(bytes, 0, bytes.Length);
+                }
+                catch (Exception) { return; }
             }
             response.Close();
         }
