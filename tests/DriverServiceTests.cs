@@ -49,6 +49,28 @@ namespace Backend.Tests
     [CollectionDefinition("Driver service")]
     public class DriverServiceCollection : ICollectionFixture<DriverServiceFixture>
     {
+        /// <summary>
+        /// Mono's net.tcp client waits for the service's answer to its opening preamble with no timeout at all: a
+        /// connection the service never answers would hang the whole run. The calls run on a thread of their own,
+        /// stopped past the limit, so that only this test fails.
+        /// </summary>
+        public static void WithinSeconds(int seconds, Action calls)
+        {
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo error = null;
+            var thread = new Thread(() =>
+            {
+                try { calls(); }
+                catch (ThreadAbortException) { Thread.ResetAbort(); }
+                catch (Exception e) { error = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e); }
+            }) { IsBackground = true };
+            thread.Start();
+            if (!thread.Join(TimeSpan.FromSeconds(seconds)))
+            {
+                thread.Abort();
+                throw new TimeoutException("The Driver service did not answer within " + seconds + " s.");
+            }
+            error?.Throw();
+        }
     }
 
     /// <summary>
@@ -61,6 +83,11 @@ namespace Backend.Tests
 
         [Fact]
         public void CompanyUserGroupAndRightAreKeptAndReadBack()
+        {
+            DriverServiceCollection.WithinSeconds(60, KeepAndReadBackCompanyUserGroupAndRight);
+        }
+
+        private static void KeepAndReadBackCompanyUserGroupAndRight()
         {
             using (var companies = new ZalviroCompaniesManagement())
             using (var users = new ZalviroUsersManagement())
@@ -91,6 +118,11 @@ namespace Backend.Tests
 
         [Fact]
         public void HomePagesAndMenusAreKeptPerCompany()
+        {
+            DriverServiceCollection.WithinSeconds(60, KeepAndReadBackHomePagesAndMenus);
+        }
+
+        private static void KeepAndReadBackHomePagesAndMenus()
         {
             using (var companies = new ZalviroCompaniesManagement())
             using (var homePages = new ZalviroHomePagesManagement())

@@ -13,6 +13,11 @@ namespace Backend.Tests
         [Fact]
         public void DVUserSignsInWithTheRightPasswordAndIsRefusedAWrongOne()
         {
+            DriverServiceCollection.WithinSeconds(60, SignInWithTheRightPasswordAndAWrongOne);
+        }
+
+        private static void SignInWithTheRightPasswordAndAWrongOne()
+        {
             using (var companies = new ZalviroCompaniesManagement())
             using (var users = new ZalviroUsersManagement())
             {
