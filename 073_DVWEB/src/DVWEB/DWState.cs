@@ -6,7 +6,6 @@ using ZalviRo;
 using ZalviRo.Core;
 using ZalviRo.Core.Win32;
 using DVBLL;
-using DVWEB.Resources;
 
 namespace DVWEB
 {
@@ -281,7 +280,7 @@ namespace DVWEB
         }
 
 
-        public static DWMenuItems.MenuLink GetHomeRootLink(string t)
+        public static DWMenuItems.MenuLink GetHomeRootLink(string t = "")
         {
             return new DWMenuItems.MenuLink() { Text = Resources.Resources.GLOBAL_HomePage, URL = "~/Home.aspx", target = t, AwesomeIco = "fa-home"};
         }
@@ -300,34 +299,34 @@ namespace DVWEB
             return new DWMenuItems.MenuLink() { Text = Resources.Tasks.TASKS_Tasks, URL = "~/Tasks/Tasks.aspx", target = t };
         }
         
-        public static DWMenuItems.MenuLink GetCurrentNavMenuSectionLink(string t)
+        public static DWMenuItems.MenuLink GetCurrentNavMenuSectionLink(string t = "")
         {
             DWMenuItems.MenuLink res = new DWMenuItems.MenuLink();
             switch (DWState.NavMenuState)
             {
                 case DVNavMenuState.Browse:
                     res.URL = "~/Menus/Menus.aspx";
-                    res.Text = DVWEB.Resources.Resources.MENUS_Section_Title;
+                    res.Text = Resources.Resources.MENUS_Section_Title;
                     res.target = t;
                     break; 
                 case DVNavMenuState.Configure:
                     res.URL = "~/Parameters/Parameters.aspx";
-                    res.Text = DVWEB.Resources.Resources.PARAMETERS_Section_Title;
+                    res.Text = Resources.Resources.PARAMETERS_Section_Title;
                     res.target = t;
                     break;
                 case DVNavMenuState.Create:
                     res.URL = "~/Create/Create.aspx";
-                    res.Text = DVWEB.Resources.Resources.CREATE_Section_Title; 
+                    res.Text = Resources.Resources.CREATE_Section_Title; 
                     res.target = t;
                     break;
                 case DVNavMenuState.Planify:
                     res.URL = "~/Tasks/Planify.aspx";
-                    res.Text = DVWEB.Resources.Tasks.TASKS_Section_Title; 
+                    res.Text = Resources.Tasks.TASKS_Section_Title; 
                     res.target = t;
                     break;
                 case DVNavMenuState.Publish:
                     res.URL = "~/Publish/EditRSS.aspx";
-                    res.Text = DVWEB.Resources.Resources.PUBLISH_Section_Title; 
+                    res.Text = Resources.Resources.PUBLISH_Section_Title; 
                     res.target = t;
                     break;
             }
