@@ -13,9 +13,28 @@ namespace Backend.Tests
         [Fact]
         public void GlobalReadsItsSettingFromTheConfigAndElseItsDefault()
         {
-            Assert.Equal(25, DVWEB.Global.GridPageSize);          // appSettings of the config
-            Assert.Equal(20, DVWEB.Global.UALTimeout);            // absent: the code's default
-            Assert.Equal(DVSecurity.AuthMode.ZALVIRO, DVWEB.Global.DWAuthMode);
+            // in a domain of its own, on the tests' config: a test of a site or a web service makes this domain's
+            // configuration the web one
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(PortalTests).Assembly.Location + ".config" };
+            AppDomain domain = AppDomain.CreateDomain("PortalTests", null, setup);
+            try
+            {
+                domain.DoCallBack(ReadGlobalSettings);
+                Assert.Equal(25, (int)domain.GetData("GridPageSize"));          // appSettings of the config
+                Assert.Equal(20, (int)domain.GetData("UALTimeout"));            // absent: the code's default
+                Assert.Equal(DVSecurity.AuthMode.ZALVIRO, (DVSecurity.AuthMode)domain.GetData("DWAuthMode"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void ReadGlobalSettings()
+        {
+            AppDomain.CurrentDomain.SetData("GridPageSize", DVWEB.Global.GridPageSize);
+            AppDomain.CurrentDomain.SetData("UALTimeout", DVWEB.Global.UALTimeout);
+            AppDomain.CurrentDomain.SetData("DWAuthMode", DVWEB.Global.DWAuthMode);
         }
 
         [Fact]
