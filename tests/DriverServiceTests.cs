@@ -26,6 +26,9 @@ namespace Backend.Tests
             File.Delete(_lockFile);
             new Repositories().SetCnDBAIConnectParameters(new RepositoryParameters { Server = "127.0.0.1", Database = "CnDBAI" });
             UserManagementService.WriteZalviRoLogPort(null);
+            // 070's clients take their send (call) timeout from this setting: a call that gets no answer fails its test in seconds.
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(UserManagementService.ZalviRoDriverDataAccessDriverKey))
+                key.SetValue("NetworkTimeoutInSeconds", "10");
             var start = new ProcessStartInfo("mono-service", "-l:" + _lockFile + " ZalviRoDriverService.exe") { WorkingDirectory = folder, UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process.Start(start).WaitForExit();
@@ -38,6 +41,8 @@ namespace Backend.Tests
         public void Dispose()
         {
             Process.GetProcessById(int.Parse(File.ReadAllText(_lockFile).Trim())).Kill();
+            using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(UserManagementService.ZalviRoDriverDataAccessDriverKey))
+                key.DeleteValue("NetworkTimeoutInSeconds", false);
         }
     }
 
@@ -45,6 +50,28 @@ namespace Backend.Tests
     [CollectionDefinition("Driver service")]
     public class DriverServiceCollection : ICollectionFixture<DriverServiceFixture>
     {
+        /// <summary>
+        /// Mono's net.tcp client waits for the service's answer to its opening preamble with no timeout at all: a
+        /// connection the service never answers would hang the whole run. The calls run on a thread of their own,
+        /// stopped past the limit, so that only this test fails.
+        /// </summary>
+        public static void WithinSeconds(int seconds, Action calls)
+        {
+            System.Runtime.ExceptionServices.ExceptionDispatchInfo error = null;
+            var thread = new Thread(() =>
+            {
+                try { calls(); }
+                catch (ThreadAbortException) { Thread.ResetAbort(); }
+                catch (Exception e) { error = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e); }
+            }) { IsBackground = true };
+            thread.Start();
+            if (!thread.Join(TimeSpan.FromSeconds(seconds)))
+            {
+                thread.Abort();
+                throw new TimeoutException("The Driver service did not answer within " + seconds + " s.");
+            }
+            error?.Throw();
+        }
     }
 
     /// <summary>
@@ -57,6 +84,11 @@ namespace Backend.Tests
 
         [Fact]
         public void CompanyUserGroupAndRightAreKeptAndReadBack()
+        {
+            DriverServiceCollection.WithinSeconds(60, KeepAndReadBackCompanyUserGroupAndRight);
+        }
+
+        private static void KeepAndReadBackCompanyUserGroupAndRight()
         {
             using (var companies = new ZalviroCompaniesManagement())
             using (var users = new ZalviroUsersManagement())
@@ -87,6 +119,11 @@ namespace Backend.Tests
 
         [Fact]
         public void HomePagesAndMenusAreKeptPerCompany()
+        {
+            DriverServiceCollection.WithinSeconds(60, KeepAndReadBackHomePagesAndMenus);
+        }
+
+        private static void KeepAndReadBackHomePagesAndMenus()
         {
             using (var companies = new ZalviroCompaniesManagement())
             using (var homePages = new ZalviroHomePagesManagement())
