@@ -55,6 +55,33 @@ namespace Backend.Tests
         [Fact]
         public void ProjectQueriesStoredInTheCacheMakeOneModelWithBothEntityTypes()
         {
+            // The cache's Entity Framework model, named res://*, makes EF look for an ASP.NET host: that starts
+            // System.Web's runtime, which makes the domain's configuration the web one. The cache runs in a domain
+            // of its own, so the other tests keep the tests' App.config.
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(ODataProviderTests).Assembly.Location + ".config" };
+            AppDomain domain = AppDomain.CreateDomain("ODataProviderTests", null, setup);
+            string nameSpace, csdl;
+            // The domain is left loaded: under Mono, unloading a domain that built an OData model (Microsoft.OData.Edm)
+            // may crash the next model built in this domain.
+            domain.DoCallBack(StoreTheProjectQueriesInTheCache);
+            nameSpace = (string)domain.GetData("nameSpace");
+            csdl = (string)domain.GetData("csdl");
+
+            Assert.Equal("Demo.7.Sales.wfv.1", nameSpace);
+            Assert.Contains("EntityType Name=\"Customers\"", csdl);
+            Assert.Contains("EntityType Name=\"Orders\"", csdl);
+            Assert.Contains("<PropertyRef Name=\"num\" />", csdl);
+            Assert.Contains("NavigationProperty Name=\"Buyer\"", csdl);
+        }
+
+        static void StoreTheProjectQueriesInTheCache()
+        {
+            using (var test = new ODataProviderTests())
+                test.StoreTheProjectQueries();
+        }
+
+        void StoreTheProjectQueries()
+        {
             var db = Path.Combine(_dir, "cndodata.db");
             using (var cnx = new SQLiteConnection("Data Source=" + db))
             {
@@ -73,13 +100,8 @@ namespace Backend.Tests
                 new EntityFlags[2], items.Select(i => _project.Queries[i].GetCachingBehavior()).ToArray());
 
             var nameSpace = _project.GetODataStartNameSpace() + ".1";
-            Assert.Equal("Demo.7.Sales.wfv.1", nameSpace);
-            var model = Model.FromEntitiesTypeInfo(nameSpace, schemas.GetEntitiesTypeInfo(nameSpace));
-            var csdl = model.SerializeSchema();
-            Assert.Contains("EntityType Name=\"Customers\"", csdl);
-            Assert.Contains("EntityType Name=\"Orders\"", csdl);
-            Assert.Contains("<PropertyRef Name=\"num\" />", csdl);
-            Assert.Contains("NavigationProperty Name=\"Buyer\"", csdl);
+            AppDomain.CurrentDomain.SetData("nameSpace", nameSpace);
+            AppDomain.CurrentDomain.SetData("csdl", Model.FromEntitiesTypeInfo(nameSpace, schemas.GetEntitiesTypeInfo(nameSpace)).SerializeSchema());
         }
 
         [Fact]

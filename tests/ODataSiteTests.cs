@@ -17,6 +17,27 @@ namespace Backend.Tests
         [Fact]
         public void JsonFeedIsWrappedInTheCallbackAndABadCallbackNameIsRefused()
         {
+            // An HttpContext starts System.Web's runtime, which makes the domain's configuration the web one:
+            // the handler runs in a domain of its own, so the other tests keep the tests' App.config.
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(ODataSiteTests).Assembly.Location + ".config" };
+            AppDomain domain = AppDomain.CreateDomain("ODataSiteTests", null, setup);
+            string body;
+            int refused;
+            // The domain is left loaded: under Mono, unloading a domain that built an OData model (Microsoft.OData.Edm)
+            // may crash the next model built in this domain.
+            domain.DoCallBack(SendJsonDataInASiteOfItsOwn);
+            body = (string)domain.GetData("body");
+            refused = (int)domain.GetData("refused");
+
+            Assert.StartsWith("cb(", body);
+            Assert.EndsWith(");", body);
+            Assert.Contains("\"Ada\"", body);
+            Assert.Contains("\"Bob\"", body);
+            Assert.Equal(400, refused);
+        }
+
+        static void SendJsonDataInASiteOfItsOwn()
+        {
             var doc = new System.Xml.XmlDocument();
             doc.LoadXml("<data><fields><field><name>id</name><type>integer</type><len>4</len></field><field><name>name</name><type>varchar</type><len>40</len></field></fields></data>");
             var customers = EntityTypeInfo.FromXMLData("Customers", doc);
@@ -31,14 +52,12 @@ namespace Backend.Tests
             var context = Context(output);
             new SendJsonData(root, rows, metadata, "Customers", "cb").Execute(context);
             context.Response.Flush();
-            var body = output.ToString();
-            Assert.StartsWith("cb(", body);
-            Assert.EndsWith(");", body);
-            Assert.Contains("\"Ada\"", body);
-            Assert.Contains("\"Bob\"", body);
+            AppDomain.CurrentDomain.SetData("body", output.ToString());
 
-            var refused = Assert.Throws<HttpException>(() => new SendJsonData(root, rows, metadata, "Customers", "alert(1)//").Execute(Context(new StringWriter())));
-            Assert.Equal(400, refused.GetHttpCode());
+            int code = 0;
+            try { new SendJsonData(root, rows, metadata, "Customers", "alert(1)//").Execute(Context(new StringWriter())); }
+            catch (HttpException e) { code = e.GetHttpCode(); }
+            AppDomain.CurrentDomain.SetData("refused", code);
         }
 
         static HttpContext Context(TextWriter output)

@@ -111,6 +111,25 @@ namespace Backend.Tests
         [Fact]
         public void CacheKeepsSchemasAndEntityData()
         {
+            // The cache's Entity Framework model, named res://*, makes EF look for an ASP.NET host: that starts
+            // System.Web's runtime, which makes the domain's configuration the web one. The cache runs in a domain
+            // of its own, so the other tests keep the tests' App.config.
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(ODataTests).Assembly.Location + ".config" };
+            AppDomain domain = AppDomain.CreateDomain("ODataTestsCache", null, setup);
+            string[] fields;
+            int rows;
+            // The domain is left loaded: under Mono, unloading a domain that built an OData model (Microsoft.OData.Edm)
+            // may crash the next model built in this domain.
+            domain.DoCallBack(StoreAndReadTheCache);
+            fields = (string[])domain.GetData("fields");
+            rows = (int)domain.GetData("rows");
+
+            Assert.Equal(new[] { "id,name" }, fields);
+            Assert.Equal(3, rows);
+        }
+
+        static void StoreAndReadTheCache()
+        {
             var db = Path.Combine(Path.GetTempPath(), "cndodata-" + Guid.NewGuid().ToString("N") + ".db");
             using (var cnx = new SQLiteConnection("Data Source=" + db))
             {
@@ -126,14 +145,13 @@ namespace Backend.Tests
             DiskDataWriter.BasePath = Path.Combine(Path.GetTempPath(), "odata-store");
             var schemas = new ZalviRo.MS.OData.OrmCache.Schemas();
             schemas.StoreEntity("Sales.wfv.1", "Customers", Customers(), ColumnsUpdateMode.UpdateExistingWithReset);
-            var back = Assert.Single(schemas.GetEntitiesTypeInfo("Sales.wfv.1"));
-            Assert.Equal(new[] { "id", "name" }, back.Fields.Select(f => f.Name).ToArray());
+            AppDomain.CurrentDomain.SetData("fields", schemas.GetEntitiesTypeInfo("Sales.wfv.1").Select(e => string.Join(",", e.Fields.Select(f => f.Name))).ToArray());
 
             var cache = new ZalviRo.MS.OData.OrmCache.DataCache();
             var parameters = new EntityParametersValues(new Dictionary<string, string>());
             cache.StoreEntityData(Rows(), "odata-test", "Sales.wfv.1", "Customers", parameters);
             using (var rows = cache.GetEntityData("odata-test", "Sales.wfv.1", "Customers", parameters))
-                Assert.Equal(3, rows.AsEnumerable().Count());
+                AppDomain.CurrentDomain.SetData("rows", rows.AsEnumerable().Count());
         }
 
         static string RepoRoot()

@@ -19,11 +19,39 @@ namespace Backend.Tests
 
         public void Dispose()
         {
-            Directory.Delete(_dir, true);
+            if (Directory.Exists(_dir)) Directory.Delete(_dir, true);
         }
 
         [Fact]
         public void StoreButtonPublishesTheTickedQueryAndRemovesItWhenUnticked()
+        {
+            // The cache's Entity Framework model, named res://*, makes EF look for an ASP.NET host: that starts
+            // System.Web's runtime, which makes the domain's configuration the web one. The form runs in a domain
+            // of its own, so the other tests keep the tests' App.config.
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(TordeNexTests).Assembly.Location + ".config" };
+            AppDomain domain = AppDomain.CreateDomain("TordeNexTests", null, setup);
+            string[] fields;
+            object ticked;
+            int left;
+            // The domain is left loaded: under Mono, unloading a domain that built an OData model (Microsoft.OData.Edm)
+            // may crash the next model built in this domain.
+            domain.DoCallBack(StoreAndRemoveInAFormOfItsOwn);
+            fields = (string[])domain.GetData("fields");
+            ticked = domain.GetData("ticked");
+            left = (int)domain.GetData("left");
+
+            Assert.Equal(new[] { "Customers/id", "Customers/name" }, fields);
+            Assert.Equal(true, ticked);
+            Assert.Equal(0, left);
+        }
+
+        static void StoreAndRemoveInAFormOfItsOwn()
+        {
+            using (var test = new TordeNexTests())
+                test.StoreAndRemove();
+        }
+
+        void StoreAndRemove()
         {
             Directory.CreateDirectory(_dir);
             var wfv = Path.Combine(_dir, "Sales.wfv");
@@ -58,14 +86,14 @@ namespace Backend.Tests
                 items.Select("Name = 'Customers'").Single()["ODataSchema"] = true;
                 Click(form, "PB_STORE_SCHEMA_Click");
                 var fields = (DataTable)Call(form, "GetExistingFieldsForODataNameSpace", nameSpace);
-                Assert.Equal(new[] { "Customers/id", "Customers/name" }, fields.AsEnumerable().Select(r => r["EntityName"] + "/" + r["Name"]).ToArray());
+                AppDomain.CurrentDomain.SetData("fields", fields.AsEnumerable().Select(r => r["EntityName"] + "/" + r["Name"]).ToArray());
 
                 Load(form, project, nameSpace);
                 items = (DataTable)Get(form, "_projectItems");
-                Assert.Equal(true, items.Select("Name = 'Customers'").Single()["ODataSchema"]);
+                AppDomain.CurrentDomain.SetData("ticked", items.Select("Name = 'Customers'").Single()["ODataSchema"]);
                 items.Select("Name = 'Customers'").Single()["ODataSchema"] = false;
                 Click(form, "PB_STORE_SCHEMA_Click");
-                Assert.Empty(((DataTable)Call(form, "GetExistingEntitiesForODataNameSpace", nameSpace)).Rows.Cast<DataRow>());
+                AppDomain.CurrentDomain.SetData("left", ((DataTable)Call(form, "GetExistingEntitiesForODataNameSpace", nameSpace)).Rows.Count);
             }
         }
 
