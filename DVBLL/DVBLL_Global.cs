@@ -6,7 +6,7 @@ namespace DVBLL.DVBLL_Global
     /// What the portal's Global hands to the business layer at start: the helper that finds the
     /// client's address (behind a trusted reverse proxy when the site enables it).
     /// </summary>
-    public static class DVWEBGlobalPropertiesForDVBLL
+    public static partial class DVWEBGlobalPropertiesForDVBLL
     {
         private static IReverseProxyHelper _reverseProxyHelper = new FakeReverseProxyHelper();
 

@@ -31,7 +31,14 @@ namespace ZalviRo.Web
     {
       return request.QueryString.GetString(name, defaultValue).ToSecureString(wipe);
     }
-    public static SecureString GetSecureBearerFromAuthorizationHeaderOrQueryString(this HttpRequest request, bool wipe = true)
+    public static SecureString GetSecureBearerFromAuthorizationHeaderOrQueryString(this HttpRequest request, bool wipe = true, bool throwIfNotProvided_ = false)
+    {
+      var bearer = ReadSecureBearer(request, wipe);
+      if (bearer == null && throwIfNotProvided_)
+        throw new System.Security.Authentication.AuthenticationException("AccessTokenNotProvided");
+      return bearer;
+    }
+    private static SecureString ReadSecureBearer(HttpRequest request, bool wipe)
     {
       var token = request.Headers["Authorization"];
       string[] tokens = null;

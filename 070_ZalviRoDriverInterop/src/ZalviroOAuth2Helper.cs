@@ -18,7 +18,7 @@ namespace ZalviRo.Driver.Interop
     public class ZalviroOAuth2Helper : ZalviRoDriverInteropDisposableBase, IOAuth2Helper
     {
         private ChannelFactory<IOAuth2Module> m_pipeFactory = null;
-        private IOAuth2Module m_pipeProxy = null;
+        protected IOAuth2Module m_pipeProxy = null;
         protected bool m_bConnected = false;
 
         /// <summary>
@@ -40,6 +40,8 @@ namespace ZalviRo.Driver.Interop
                 var port = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/OAuth2Management", port.Value));
                 m_pipeFactory = new ChannelFactory<IOAuth2Module>(binding, endpointAddress);
+                // the service names the caller from the dvuser header (else from net.tcp's Windows identity, which Mono's has not), and answers with the connection id
+                m_pipeFactory.Endpoint.Behaviors.Add(new ZalviRo.Driver.Service.ZalviRoAuthentBehavior(System.Environment.UserName, Guid.NewGuid().ToString("N")));
                 m_pipeProxy = m_pipeFactory.CreateChannel();
             }
             catch (Exception e)

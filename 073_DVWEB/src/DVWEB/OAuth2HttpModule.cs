@@ -129,7 +129,8 @@ namespace DVWEB
 
                     // Cloning gives the request its own identity object rather than the cached
                     // one.
-                    SetPrincipal(new GenericPrincipal(record.WindowsIdentity.Clone(), new string[] { }));
+                    // (a copy on the same token: Mono's Clone gives a ClaimsIdentity without the name)
+                    SetPrincipal(new GenericPrincipal(new WindowsIdentity(record.WindowsIdentity.Token), new string[] { }));
                 }
             }
             catch (Exception ex)

@@ -11,7 +11,6 @@ using ZalviRo.Net;
 using ZalviRo.Core.Threading.Tasks;
 using DVBLL.OAuth2;
 using DVBLL.OAuth2.Api;
-using ZalviRo.Collections.Generic;
 using System.Collections.Concurrent;
 using DVBLL.OAuth2.Jwt;
 using ZalviRo;
@@ -76,11 +75,11 @@ namespace DVWEB.oauth2
 
                 var httpClient = new System.Net.Http.HttpClient();
                 var formContent = new System.Net.Http.FormUrlEncodedContent(formVariables);
-                var httpResponseMessage = httpClient.PostAsync(tokenEndpoint, formContent).WaitWithEvents(uiEventRaisePeriodInMilliseconds: 100);
-                var responseString = httpResponseMessage.Content.ReadAsStringAsync().WaitWithEvents(uiEventRaisePeriodInMilliseconds: 100);
+                var httpResponseMessage = httpClient.PostAsync(tokenEndpoint, formContent).WaitWithEvents(delay: 100);
+                var responseString = httpResponseMessage.Content.ReadAsStringAsync().WaitWithEvents(delay: 100);
                 if ((int)httpResponseMessage.StatusCode >= 400)
                 {
-                    throw new Exception("StatusCode=" + httpResponseMessage.ReasonPhrase + (responseString == null ? string.Empty : Environment.NewLine + responseString));
+                    throw new Exception("StatusCode=" + httpResponseMessage.ReasonPhrase + (responseString == null ? string.Empty : System.Environment.NewLine + responseString));
                 }
 
                 var authorizedResponse = ResponseBase.FromJson<AuthorizedResponse>(responseString);

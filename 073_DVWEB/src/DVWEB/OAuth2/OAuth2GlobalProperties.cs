@@ -3,6 +3,7 @@ using System.Security.Cryptography;
 using DVBLL.OAuth2.OAuth2FlowData;
 using DVBLL.OAuth2;
 using ZalviroHelpers = ZalviRo.Core;
+using ZalviRo.Core.Strings;
 
 namespace DVWEB.oauth2
 {
@@ -51,9 +52,9 @@ namespace DVWEB.oauth2
                     try
                     {
                         var dynamicClientSecret = Global.GetAppSettingValue("oauth2_clientSecret", OAuth2DefaultClientSecret);
-                        var clientSecret = new ZalviRo.Security.Cryptography.EncryptDecryptPassword(System.Security.Cryptography.DataProtectionScope.LocalMachine).Decrypt(
+                        var clientSecret = new ZalviRo.Core.Security.Principal.EncryptDecryptPassword(System.Security.Cryptography.DataProtectionScope.LocalMachine).Decrypt(
                             dynamicClientSecret
-                        );
+                        ).ToNonSecureString();
                         return clientSecret;
                     }
                     catch (Exception)

@@ -4,7 +4,6 @@ using System.Runtime.CompilerServices;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web;
-using ZalviRo.Core.Net;
 using ZalviRo.Core.Strings;
 using DVBLL.OAuth2.Api;
 

@@ -10,7 +10,7 @@ using System.Security.Cryptography.X509Certificates;
 using System.Web.Security;
 using System.Web.SessionState;
 
-using G = Global;
+using G = DVWEB.Global;
 using W = ZalviRo.Core.Win32;
 using ISP = ZalviRo.Configuration.Common.ISettingProperty;
 using S = ZalviRo.Configuration.Common.Settings;
@@ -111,10 +111,11 @@ namespace DVWEB.OAuth2
             var windows_user_identity = context.User.Identity as WindowsIdentity;
             // The cloned identity is stored with the token so later requests presented with this
             // token can map back to the Windows user.
-            WindowsIdentity windows_impersonation_context = (WindowsIdentity)windows_user_identity.Clone();
+            // (a copy on the same token: Mono's Clone gives a ClaimsIdentity, not a WindowsIdentity)
+            WindowsIdentity windows_impersonation_context = new WindowsIdentity(windows_user_identity.Token);
 
             requestData.UserId = windows_user_identity.Name;
-            requestData.AuthMode = UserAndAuthenticationMode.AuthMode.eAuthMode_OAuth2;
+            requestData.AuthMode = UserAndAuthenticationMode.AuthMode.External;
 
             bool response_is_in_fragment = false;
 

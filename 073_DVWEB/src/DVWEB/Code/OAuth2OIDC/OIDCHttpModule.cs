@@ -10,11 +10,9 @@ using DVBLL.OAuth2;
 using DVBLL.OAuth2.Api;
 using DVBLL.OAuth2.Jwt;
 using Jose;
-using ZalviRo.Core.Messages;
 using ZalviRo.Core.Configuration;
 using ZalviRo.Core.Exceptions;
-using ZalviRo.Security.Cryptography.Strings;
-using ZalviRo.Diagnostics;
+using ZalviRo.Core.Strings;
 
 namespace DVWEB.Code.OAuth2OIDC
 {
@@ -208,7 +206,8 @@ namespace DVWEB.Code.OAuth2OIDC
                         if (Global.OAuth2GlobalProperties.PKCE && !tokenim)
                         {
                             var code_verifier = GenerateCodeVerifier(32);
-                            _code_challenge = code_verifier.ToHashedBase64String(System.Security.Cryptography.SHA256.Create(), true);
+                            // S256 of RFC 7636: BASE64URL(SHA256(verifier)), what the provider checks
+                            _code_challenge = Base64Url.Encode(System.Security.Cryptography.SHA256.Create().ComputeHash(System.Text.Encoding.ASCII.GetBytes(code_verifier)));
                             session["oauth2:code_verifier"] = code_verifier;
                         }
                     }

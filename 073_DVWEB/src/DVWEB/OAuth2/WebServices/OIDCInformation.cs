@@ -1,7 +1,6 @@
 using System.Web;
 using System.Data.SqlClient;
 using ZalviRo;
-using ZalviRo.Collections;
 using ZalviRo.Core.Collections;
 using ZalviroHelpers = ZalviRo.Core;
 using ZalviRo.Core.Strings;

@@ -4,7 +4,7 @@ using System.Net.Http;
 using System.Web.Services;
 using ZalviRo.Core.Threading.Tasks;
 using ZalviRo.Net;
-using startup = Global;
+using startup = DVWEB.Global;
 
 
 namespace DVWEB.oauth2.WebServices

@@ -1,0 +1,1 @@
+<%@ WebHandler Language="C#" Class="DVWEB.oauth2.OAuth2AuthenticatedStep2" %>

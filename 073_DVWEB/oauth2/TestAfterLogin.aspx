@@ -1,0 +1,10 @@
+<%@ Page Language="C#" AutoEventWireup="true" Inherits="DVWEB.oauth2.TestAfterLogin" %>
+<!DOCTYPE html>
+<html>
+<head runat="server"><title></title></head>
+<body>
+    <form id="form1" runat="server">
+        <asp:GridView ID="GridView1" runat="server" />
+    </form>
+</body>
+</html>

@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using System.Reflection;
+using System.Security.Principal;
+using System.ServiceModel;
+using System.Threading;
+using System.Web;
+using System.Web.Hosting;
+using System.Web.SessionState;
+using System.Xml.Linq;
+using Xunit;
+using ZalviRo.Driver.Interop.Secure;
+using ZalviRo.Driver.WCF;
+using ZalviRo.Driver.WCF.OAuth2;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// The portal's OAuth2 pieces (issue 25) as the site joins them (web.config modules, the .ashx/.aspx
+    /// classes), each run in an AppDomain of its own: System.Web keeps the site's virtual path (/dvweb) and
+    /// the site's settings (oauth2_*) for the whole domain.
+    /// </summary>
+    [Collection("Driver service")]
+    public class PortalOAuth2Tests
+    {
+        /// <summary>A request of the site at /dvweb, with an Authorization header when given.</summary>
+        class SiteRequest : SimpleWorkerRequest
+        {
+            private readonly string _page, _authorization;
+            public SiteRequest(string page, string query, string authorization, TextWriter output)
+                : base(page, query, output)
+            {
+                _page = page;
+                _authorization = authorization;
+            }
+            // (Mono's takes the first folder of a page in a sub-folder for the file, the rest for path info)
+            public override string GetFilePath() { return GetAppPath() + "/" + _page; }
+            public override string GetPathInfo() { return string.Empty; }
+            public override string GetKnownRequestHeader(int index)
+            {
+                return index == HeaderAuthorization ? _authorization : base.GetKnownRequestHeader(index);
+            }
+        }
+
+        static HttpContext Context(string page, string query, string authorization = null, HttpSessionStateContainer session = null)
+        {
+            var context = new HttpContext(new SiteRequest(page, query, authorization, new StringWriter()));
+            var application = new HttpApplication();
+            typeof(HttpApplication).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(application, context);
+            context.ApplicationInstance = application;
+            if (session != null)
+                SessionStateUtility.AddHttpSessionStateToContext(context, session);
+            HttpContext.Current = context;
+            return context;
+        }
+
+        static void Invoke(object target, string method, params object[] args)
+        {
+            try
+            {
+                target.GetType().GetMethod(method, BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance).Invoke(target, args);
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is ThreadAbortException)
+            {
+                Thread.ResetAbort();
+            }
+        }
+
+        /// <summary>
+        /// Hosts the site at /dvweb in a domain of its own (as the ASP.NET host does: its web.config holds the
+        /// given appSettings, its bin is the tests' folder) and returns what the site's classes run there.
+        /// </summary>
+        static T Site<T>(IDictionary<string, string> appSettings, Func<SiteHost, T> run)
+        {
+            string site = Path.Combine(Path.GetTempPath(), "dvweb-oauth2-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(site);
+            try
+            {
+                new XDocument(new XElement("configuration", new XElement("appSettings",
+                    appSettings.Select(setting => new XElement("add", new XAttribute("key", setting.Key), new XAttribute("value", setting.Value)))))).Save(Path.Combine(site, "web.config"));
+                System.Diagnostics.Process.Start("ln", "-s \"" + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "\" \"" + Path.Combine(site, "bin") + "\"").WaitForExit();
+                // as ApplicationHost.CreateApplicationHost sets a site's domain up, without its shadow copy of bin
+                // (the library's native stand-ins, libkernel32.so..., lie beside it)
+                var setup = new AppDomainSetup { ApplicationBase = site, ConfigurationFile = Path.Combine(site, "web.config"), PrivateBinPath = "bin", DisallowCodeDownload = true };
+                var domain = AppDomain.CreateDomain("DVWEB", null, setup);
+                domain.SetData(".appDomain", "*");
+                domain.SetData(".appPath", site + Path.DirectorySeparatorChar);
+                domain.SetData(".appVPath", "/dvweb");
+                domain.SetData(".appId", "dvweb");
+                domain.SetData(".domainId", "dvweb");
+                domain.SetData(".hostingVirtualPath", "/dvweb");
+                domain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(object).Assembly.Location));
+                var host = (SiteHost)domain.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
+                try
+                {
+                    return run(host);
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                }
+            }
+            finally
+            {
+                File.Delete(Path.Combine(site, "bin"));
+                Directory.Delete(site, true);
+            }
+        }
+
+        [Fact]
+        public void RegisteredClientGetsATokenThatTheBearerPageTakesAndNoOrAnUnknownTokenIsRefused()
+        {
+            var result = Site(new Dictionary<string, string>(), host => host.TokenAndBearer());
+            {
+                var location = new Uri(Get(result, "location"));
+                Assert.Equal("https://app.example/cb", location.GetLeftPart(UriPartial.Path));
+                var fragment = HttpUtility.ParseQueryString(location.Fragment.TrimStart('#'));
+                Assert.Equal("s1", fragment["state"]);
+                Assert.Equal("bearer", fragment["token_type"]);
+                Assert.False(string.IsNullOrEmpty(fragment["access_token"]));
+
+                Assert.Equal("200", Get(result, "status.good"));
+                Assert.Equal(WindowsIdentity.GetCurrent().Name, Get(result, "user.good"));
+                Assert.Equal("401", Get(result, "status.none"));
+                Assert.StartsWith("Bearer realm=", Get(result, "www.none"));
+                Assert.Equal("401", Get(result, "status.unknown"));
+                Assert.Null(Get(result, "user.unknown"));
+            }
+        }
+
+        static string Get(Dictionary<string, string> result, string name)
+        {
+            string value;
+            return result.TryGetValue(name, out value) ? value : null;
+        }
+
+        /// <summary>The site's side of the tests: it runs in the site's domain.</summary>
+        public class SiteHost : MarshalByRefObject
+        {
+        public Dictionary<string, string> TokenAndBearer()
+        {
+            var domain = new Dictionary<string, string>();
+            // a client registered with the Driver service's OAuth2Management (as the portal's Identification page does);
+            // read in this domain: Mono's registry keeps what a process read of a key, and the service wrote its port later
+            string clientId = "app-" + Guid.NewGuid().ToString("N");
+            var factory = new ChannelFactory<IOAuth2Module>(new NetTcpBinding { SendTimeout = TimeSpan.FromSeconds(20) },
+                new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/OAuth2Management", UserManagementService.ReadZalviRoLogPort())));
+            factory.Endpoint.Behaviors.Add((System.ServiceModel.Description.IEndpointBehavior)Activator.CreateInstance(
+                typeof(ZalviroUsersManagement).Assembly.GetType("ZalviRo.Driver.Service.ZalviRoAuthentBehavior"), "admin", "o1"));
+            factory.CreateChannel().AddNewClientID(new OAuth2ClientCredentials
+            {
+                Name = "Report viewer", ClientID = clientId, Secret = "s", CreationDate = DateTime.Now,
+                AuthorizedRedirectURIs = new List<string> { "https://app.example/cb" }, AuthorizedJSOrigins = new List<string> { "https://app.example" }
+            });
+            factory.Close();
+
+            // /oauth2/token.ashx, asked by a user the web server signed in (Windows)
+            var query = "response_type=token&client_id=" + clientId + "&redirect_uri=" + HttpUtility.UrlEncode("https://app.example/cb") + "&state=s1";
+            var context = Context("oauth2/token.ashx", query);
+            context.User = new WindowsPrincipal(WindowsIdentity.GetCurrent());
+            new DVWEB.OAuth2.Token().ProcessRequest(context);
+            string location = context.Response.RedirectLocation;
+            domain.Add("location", location);
+            string token = HttpUtility.ParseQueryString(new Uri(location).Fragment.TrimStart('#'))["access_token"];
+
+            // the page registered for bearer tokens (web.config's OAuth2HttpModule, before the page runs)
+            foreach (var call in new[] { Tuple.Create("good", "Bearer " + token), Tuple.Create("none", (string)null), Tuple.Create("unknown", "Bearer x" + token) })
+            {
+                context = Context("oauth2/TestAfterLogin.aspx", string.Empty, call.Item2);
+                Invoke(new DVWEB.OAuth2HttpModule(), "OnApplicationAuthenticateRequest", context.ApplicationInstance, EventArgs.Empty);
+                domain.Add("status." + call.Item1, context.Response.StatusCode.ToString());
+                domain.Add("www." + call.Item1, context.Response.Headers["WWW-Authenticate"]);
+                domain.Add("user." + call.Item1, context.User?.Identity.Name);
+            }
+            HttpContext.Current = null;
+            return domain;
+        }
+        }
+    }
+}
