@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using ZalviRo.RENRINO.Project;
 
 namespace DVBLL
 {
@@ -14,12 +15,14 @@ namespace DVBLL
         {
             Alias = text;
             PhysicalPath = physicalPath;
+            ItemPath = physicalPath;
+            SECHLPSXItemType = SECHLPSXMenuItemType.SharedFolder;
+            Formats = new string[0];
             FileItems = new DVFileItemList();
             CanWrite = true;
             CanDelete = true;
         }
 
-        public string Alias { get; set; }
         public string PhysicalPath { get; set; }
         public bool IsGroupSharedFolder { get; set; }
         public bool IsUserSharedFolder { get; set; }
@@ -27,6 +30,17 @@ namespace DVBLL
         public bool ShowVisionItemTypeAsSubdirectory { get; set; }
         public bool CanWrite { get; set; }
         public bool CanDelete { get; set; }
+        /// <summary>What the user may do in the folder (Read always; Write and Delete as CanWrite/CanDelete).</summary>
+        public DVActionType Rights
+        {
+            get { return DVActionType.Read | (CanWrite ? DVActionType.Write : 0) | (CanDelete ? DVActionType.Delete : 0); }
+        }
+        /// <summary>The output formats the folder's projects are offered in (beside HTML and PDF).</summary>
+        public string[] Formats { get; set; }
+        public bool HTML { get; set; }
+        public bool PDF { get; set; }
+        /// <summary>Files are listed without their extension.</summary>
+        public bool HideExtension { get; set; }
         public DVFileItemList FileItems { get; private set; }
 
         /// <summary>Reads the first level of the folder (and, with recursive, every level below).</summary>
@@ -46,6 +60,13 @@ namespace DVBLL
         {
             folder.Items.Clear();
             Load(folder.ItemPath, folder.Items, false);
+        }
+
+        /// <summary>The content of the folder at relPath under the shared folder (empty when there is none).</summary>
+        public DVFileItemList LoadFolderContent(DVUser dvUser, string relPath)
+        {
+            DVFileItem folder = GetFolderItem(dvUser, relPath);
+            return folder == null ? new DVFileItemList() : folder.Items;
         }
 
         private void Load(string dir, DVFileItemList list, bool recursive)
@@ -131,20 +152,42 @@ namespace DVBLL
             return content;
         }
 
-        // Vision workspace files (.wfv) and the engine's menu items are read by the report engine (issue 22).
+        /// <summary>
+        /// The content of a project (.wfv) as the engine reads it: a folder of its queries and a folder of
+        /// its reports, each entry named after its item.
+        /// </summary>
         public void GetWFVItems(DVUser dvUser, DVFileItem wfv)
         {
-            throw new NotSupportedException("Vision workspace files need the report engine");
+            wfv.Items.Clear();
+            wfv.Items.Add(GetFolderItemFromWFV(dvUser, wfv, DVFileItemType.QueriesFolder));
+            wfv.Items.Add(GetFolderItemFromWFV(dvUser, wfv, DVFileItemType.ReportsFolder));
         }
 
+        /// <summary>The folder of the project's queries (QueriesFolder) or reports (ReportsFolder).</summary>
         public DVFileItem GetFolderItemFromWFV(DVUser dvUser, DVFileItem wfv, DVFileItemType type)
         {
-            throw new NotSupportedException("Vision workspace files need the report engine");
+            string path = GetFilePath(wfv);
+            bool queries = type == DVFileItemType.QueriesFolder;
+            DVFileItem folder = new DVFileItem { Type = type, DisplayName = queries ? "Queries" : "Reports", RelPath = wfv.RelPath, ItemPath = path, FileName = wfv.FileName };
+            foreach (string name in queries ? WFVProject.GetQueriesNames(path) : WFVProject.GetReportsName(path))
+                folder.Items.Add(new DVFileItem
+                {
+                    Type = queries ? DVFileItemType.Query : DVFileItemType.Report,
+                    DisplayName = name,
+                    FileName = wfv.FileName,
+                    RelPath = wfv.RelPath,
+                    ItemPath = path,
+                    ModificationTime = wfv.ModificationTime
+                });
+            return folder;
         }
 
+        /// <summary>The project's query or report of that name (type Query/QueriesFolder or Report/ReportsFolder); null when it has none.</summary>
         public DVFileItem GetFileItemFromWFV(DVUser dvUser, DVFileItem wfv, string itemName, DVFileItemType type)
         {
-            throw new NotSupportedException("Vision workspace files need the report engine");
+            bool report = type == DVFileItemType.Report || type == DVFileItemType.ReportsFolder;
+            DVFileItem folder = GetFolderItemFromWFV(dvUser, wfv, report ? DVFileItemType.ReportsFolder : DVFileItemType.QueriesFolder);
+            return folder.Items.Find(i => i.DisplayName == itemName);
         }
 
         public DVMenuItem GetDVMenuExeItem(DVUser dvUser, string pwd, int timeout, DVFileItem item)
