@@ -56,6 +56,7 @@ namespace Backend.Tests
             Assert.Empty(DVSecure.GetSecureGroupsMenus(admin, co, DVSecure.GetSecureUserGroups(admin, co, "plain")));
             DVSecure.UpdateUserGroups(admin, co, "plain", new[] { "Sales" });
             Assert.Equal(new[] { menuID }, DVSecure.GetSecureGroupsMenus(admin, co, DVSecure.GetSecureUserGroups(admin, co, "plain")).Select(m => m.MenuID));
+            DVSecure.ApplySecurity(admin);   // the engine's data files follow the security database
         }
 
         /// <summary>

@@ -269,10 +269,8 @@ namespace ZalviRo.Driver.WCF
         {
           SendLeoSecureEvent(DateTime.UtcNow, SecureLeoXmlEvent.SecureAction.ApplySecurity, SecureLeoXmlEvent.SecureItemType.None, null, null);
         }
-        // Late-bound COM object created from its ProgID. If the ProgID is not registered,
-        // GetTypeFromProgID returns null and CreateInstance throws, which ends up as a
-        // FaultException.
-        dynamic theObj = Activator.CreateInstance(Type.GetTypeFromProgID("UPDTDATF.UpdateServerDataFilesXO"));
+        // Late-bound COM object created from its ProgID (CreateUpdateServerDataFiles).
+        dynamic theObj = CreateUpdateServerDataFiles();
         theObj.UpdateDataNOGUI(UpdateFlags.ExportSecureDbAll);
 
       }
@@ -282,6 +280,24 @@ namespace ZalviRo.Driver.WCF
       }
     }
     /// <summary>
+    /// The engine's COM server UPDTDATF.UpdateServerDataFilesXO by its ProgID; where COM is not at hand
+    /// (the ProgID not registered, or Mono: no unmanaged activation) its stand-in class (stubs/UPDTDATF).
+    /// </summary>
+    private static object CreateUpdateServerDataFiles()
+    {
+      Type type;
+      try
+      {
+        type = Type.GetTypeFromProgID("UPDTDATF.UpdateServerDataFilesXO", false);
+      }
+      catch (NotImplementedException)
+      {
+        type = null;
+      }
+      return Activator.CreateInstance(type ?? typeof(UPDTDATF.UpdateServerDataFilesXO));
+    }
+
+    /// <summary>
     /// UpdateSecureDatFiles
     /// </summary>
     public void UpdateSecureDatFiles(UpdateFlags flags)
@@ -290,7 +306,7 @@ namespace ZalviRo.Driver.WCF
 
       try
       {
-        dynamic theObj = Activator.CreateInstance(Type.GetTypeFromProgID("UPDTDATF.UpdateServerDataFilesXO"));
+        dynamic theObj = CreateUpdateServerDataFiles();
         theObj.UpdateDataNOGUI(flags);
       }
       catch (Exception ex)
