@@ -62,6 +62,39 @@ namespace DVBLL
             return new SECHLPSXLib.D7ServerMiscToolsX().GetLicenseCode();
         }
 
+        /// <summary>
+        /// The web portal's licence counts as the security server holds them: named users (CAL) in use,
+        /// concurrent users in use, named users granted, concurrent users granted, and whether client access is allowed.
+        /// </summary>
+        public static void GetWebPortalInfo(out int cnt, out int deviceCnt, out int conCnt, out int devideConCnt, out bool hasClientAccess)
+        {
+            new SECHLPSXLib.D7ServerMiscToolsX().GetWebPortalInfo(out cnt, out deviceCnt, out conCnt, out devideConCnt, out hasClientAccess);
+        }
+
+        /// <summary>
+        /// The web portal's access licences the server holds (Parameters/Admin.aspx's list): one row each, user ("CAL"
+        /// for a static-IP licence), host address and session; a row is given back by RemoveSecureUserAccessLicense.
+        /// </summary>
+        public static System.Data.DataTable GetWebPortalUsers()
+        {
+            var table = new System.Data.DataTable("WebPortalUsers");
+            table.Columns.Add("user");
+            table.Columns.Add("host");
+            table.Columns.Add("sessionID");
+            foreach (string[] row in new SECHLPSXLib.D7ServerMiscToolsX().GetSecureUserAccessLicenses((int)ual_prod.ual_webportal))
+                table.Rows.Add(row[0], row[1], row[2]);
+            return table;
+        }
+
+        /// <summary>Whether the licence grants any named (CAL) or concurrent users.</summary>
+        public static bool IsConnectUsersDefined()
+        {
+            int cnt, deviceCnt, conCnt, devideConCnt;
+            bool hasClientAccess;
+            GetWebPortalInfo(out cnt, out deviceCnt, out conCnt, out devideConCnt, out hasClientAccess);
+            return conCnt > 0 || devideConCnt > 0;
+        }
+
         public static cert_dataset_edition GetLicenseType()
         {
             return (cert_dataset_edition)new SECHLPSXLib.D7ServerMiscToolsX().GetLicenseEdition();

@@ -30,6 +30,19 @@ namespace DVBLL
         static ZalviroMenusManagement Menus(DVUser user) { return Connect(new ZalviroMenusManagement(), user, (m, u, c) => m.InitConnection(u, c)); }
         static ZalviroSecureManagement Secure(DVUser user) { return Connect(new ZalviroSecureManagement(), user, (m, u, c) => m.InitConnection(u, c)); }
 
+        #region directory attributes
+        /// <summary>The directory attributes a property of type AD_User / AD_Group can read (the Driver service's lists).</summary>
+        public static string[] GetADUserAttrList(DVUser user)
+        {
+            using (var m = Properties(user)) return m.GetADUserAttrList();
+        }
+
+        public static string[] GetADGroupAttrList(DVUser user)
+        {
+            using (var m = Properties(user)) return m.GetADGroupAttrList();
+        }
+        #endregion
+
         #region users
         public static IZalviRoUser[] GetSecureUsers(DVUser user, string company)
         {

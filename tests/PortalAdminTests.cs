@@ -181,5 +181,23 @@ namespace Backend.Tests
             Assert.False(SignsIn("pwduser", "old-pwd1"));
             Assert.True(SignsIn("pwduser", "n3w-pwd9"));
         }
+
+        [Fact]
+        public void TheSecurityPagesWebMethodsCreateAUser()
+        {
+            DVUser admin = SignIn("Secure24", "secboss", "s3c-pwd");
+            string shown = Request("Secure/Secure.aspx", admin, context =>
+            {
+                // as the page's script does: a new user's form, filled in, then saved as a new user
+                SecureUserInfos infos = DVWEB_Secure_Secure.GetNewUserInfos("Secure24");
+                infos.UserName = "webuser";
+                infos.UserLastName = "Web User";
+                infos.UserPassword = "w3b-pwd1";
+                DVWEB_Secure_Secure.UpdateUserInfos("Secure24", string.Empty, infos, true, false);
+                context.Response.Write(DVWEB_Secure_Secure.GetUserInfos("Secure24", "webuser").UserLastName);
+            });
+            Assert.Equal("Web User", shown);
+            Assert.Contains("webuser", DVSecure.GetSecureUsers(admin, "Secure24").Select(u => u.UserID));
+        }
     }
 }

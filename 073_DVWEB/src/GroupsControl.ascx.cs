@@ -11,7 +11,6 @@ using System.Web.Security;
 using ZalviRo.RENRINO.Project;
 using DVBLL;
 using DVWEB;
-using DVWEB.Localization;
 
 public partial class GroupsControl : System.Web.UI.UserControl
 {

@@ -206,6 +206,23 @@ namespace SECHLPSXLib
         }
 
         /// <summary>
+        /// No licence is held: no user is counted and none is granted, client access refused.
+        /// </summary>
+        public void GetWebPortalInfo(out int cnt, out int deviceCnt, out int conCnt, out int devideConCnt, out bool hasClientAccess)
+        {
+            cnt = deviceCnt = conCnt = devideConCnt = 0;
+            hasClientAccess = false;
+        }
+
+        /// <summary>
+        /// The access licences held for a product (user, host, session): none, as none is ever granted.
+        /// </summary>
+        public string[][] GetSecureUserAccessLicenses(int product)
+        {
+            return new string[0][];
+        }
+
+        /// <summary>
         /// No licence is held: its code is empty.
         /// </summary>
         public string GetLicenseCode()

@@ -72,7 +72,7 @@ namespace DVWEB
         public static List<string> GetUserGroups(string company, string user)
         {
             List<string> groups;
-            if (DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.eActiveDirectory)
+            if (DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.Windows)
             {
                 groups = DWSecure.GetWindowsUserGroups(company, user);
             }
@@ -168,7 +168,7 @@ namespace DVWEB
             userInfos.UserCAL = false;
             userInfos.UserWebBuilder = false;
             // Under Active Directory, group membership is read from Windows even for a new user.
-            if (DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.eActiveDirectory)
+            if (DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.Windows)
             {
                 userInfos.UserGroups = DWSecure.GetWindowsUserGroups(company, user).ToList();
             }
@@ -266,7 +266,7 @@ namespace DVWEB
             company = userInfos.UserCompany;
             username = userInfos.UserName;
 
-            bool bIsWindows = DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.eActiveDirectory;
+            bool bIsWindows = DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.Windows;
             // Under Active Directory an empty group list is written, since membership comes from
             // Windows and not from the store.
             DVBLL.DVSecure.UpdateUserGroups(DWState.DVUser, company, username, bIsWindows ? new List<string>().ToArray() : userInfos.UserGroups.ToArray());
@@ -524,7 +524,7 @@ namespace DVWEB
             company = groupInfos.GroupCompany;
             groupname = groupInfos.GroupName;
 
-            bool bIsWindows = DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.eActiveDirectory;
+            bool bIsWindows = DWState.DVUser.AuthMode == DVBLL.DVSecurity.AuthMode.Windows;
             // Under Active Directory, group users come from Windows, so stored membership is left
             // untouched.
             if (!bIsWindows)

@@ -304,7 +304,7 @@ namespace DVWEB
 
             // AD user and group attributes are only meaningful when the session authenticates
             // through Active Directory.
-            bool bIncludeADAttributes = DWState.DVUser.AuthMode == DVSecurity.AuthMode.Active_Directory;
+            bool bIncludeADAttributes = DWState.DVUser.AuthMode == DVSecurity.AuthMode.Windows;
 
             List<SecureProperty> props = new List<SecureProperty>();
 
@@ -331,7 +331,7 @@ namespace DVWEB
         {
             // Same filtering as GetAllProperties, applied to the values of one user.
             IZalviRoProperty[] properties = DVSecure.GetSecureUserProperties(DWState.DVUser, company, user);
-            bool bIncludeADAttributes = DWState.DVUser.AuthMode == DVSecurity.AuthMode.Active_Directory;
+            bool bIncludeADAttributes = DWState.DVUser.AuthMode == DVSecurity.AuthMode.Windows;
 
             List<SecureProperty> props = new List<SecureProperty>();
 
@@ -357,7 +357,7 @@ namespace DVWEB
             // Same filtering as GetAllProperties, applied to the values of one group.
             IZalviRoProperty[] properties = DVSecure.GetSecureGroupProperties(DWState.DVUser, company, group);
 
-            bool bIncludeADAttributes = DWState.DVUser.AuthMode == DVSecurity.AuthMode.Active_Directory;
+            bool bIncludeADAttributes = DWState.DVUser.AuthMode == DVSecurity.AuthMode.Windows;
 
             List<SecureProperty> props = new List<SecureProperty>();
 

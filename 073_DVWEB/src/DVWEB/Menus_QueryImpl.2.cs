@@ -177,6 +177,9 @@ namespace DVWEB
 		Time,
 		Timestamp,
 		Unknown,
+		// 6 and 7: values read from the directory (the Driver service's IsADUserProperty / IsADGroupProperty)
+		AD_User,
+		AD_Group,
 		/// <summary>
 		/// Code may use Last as the count of property types, so new types go above it.
 		/// </summary>

@@ -3,7 +3,6 @@ using System.Data;
 using System.Linq;
 
 using ZalviRo;
-using ZalviRo.Collections.Generic;
 using ZalviRo.Configuration;
 using ZalviRo.Data;
 using DVBLL;
