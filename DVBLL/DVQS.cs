@@ -143,6 +143,7 @@ namespace DVBLL
         public static void SetLanguage(NameValueCollection qs, string value) { Set(qs, LanguageKey, value); }
         public static void SetUid(NameValueCollection qs, string value) { Set(qs, UidKey, value); }
         public static void SetPwd(NameValueCollection qs, string value) { Set(qs, PwdKey, value); }
+        public static string GetDateFolder(NameValueCollection qs) { return Get(qs, DateFolderKey); }
         public static void SetDateFolder(NameValueCollection qs, string value) { Set(qs, DateFolderKey, value); }
         public static void SetDateItem(NameValueCollection qs, string value) { Set(qs, DateItemKey, value); }
         public static void SetFromViewType(NameValueCollection qs, string value) { Set(qs, FromViewTypeKey, value); }

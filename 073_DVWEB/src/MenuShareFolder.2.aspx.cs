@@ -12,6 +12,7 @@ using System.Collections.Specialized;
 using System.Text;
 
 using DVBLL;
+using DVBLL_Global = DVBLL.DVBLL_Global;
 using ZalviRo.Web.UI.Controls;
 
 using DVWEB;

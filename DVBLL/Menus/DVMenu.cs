@@ -52,6 +52,27 @@ namespace DVBLL
             return id > int.MaxValue || id < int.MinValue ? null : GetMenuItem((int)id);
         }
 
+        /// <summary>The items from the menu's top down to the item of that id (empty when the menu has none).</summary>
+        public List<DVMenuItem> GetMenuItemPath(long id, string relativePath)
+        {
+            List<DVMenuItem> path = new List<DVMenuItem>();
+            FindPath(MenuItems, id, path);
+            return path;
+        }
+
+        private static bool FindPath(DVMenuItemList items, long id, List<DVMenuItem> path)
+        {
+            foreach (DVMenuItem item in items)
+            {
+                path.Add(item);
+                DVMenuFolderItem folder = item as DVMenuFolderItem;
+                if (item.Id == id || (folder != null && FindPath(folder.MenuItems, id, path)))
+                    return true;
+                path.RemoveAt(path.Count - 1);
+            }
+            return false;
+        }
+
         private static DVMenuItem GetMenuItem(DVMenuItemList items, int id)
         {
             foreach (DVMenuItem item in items)

@@ -41,6 +41,10 @@ namespace DVBLL
         public bool PDF { get; set; }
         /// <summary>Files are listed without their extension.</summary>
         public bool HideExtension { get; set; }
+        /// <summary>The folder's sub-folders are listed (else only its files).</summary>
+        public bool DisplaySubfolders { get; set; } = true;
+        /// <summary>Sub-folders without files are left out of the list.</summary>
+        public bool MaskEmptyDirs { get; set; }
         public DVFileItemList FileItems { get; private set; }
 
         /// <summary>Reads the first level of the folder (and, with recursive, every level below).</summary>
