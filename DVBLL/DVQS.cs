@@ -111,6 +111,16 @@ namespace DVBLL
         /// <summary>A QlikView script fills the value from its variable $(key).</summary>
         public static void SetQlikViewParam(NameValueCollection qs, string paramKey) { Set(qs, paramKey, "$(" + paramKey + ")"); }
 
+        /// <summary>The query string without the portal's own keys: what is left are the values of parameters.</summary>
+        public static NameValueCollection PurgeQS(NameValueCollection qs)
+        {
+            var purged = new NameValueCollection();
+            foreach (string key in qs.AllKeys)
+                if (key != null && !key.StartsWith("__") && key != ReturnUrlKey && key != LogoutKey && key != UidKey && key != PwdKey && key != UALKey)
+                    purged[key] = qs[key];
+            return purged;
+        }
+
         public static string GetReturnUrl(NameValueCollection qs) { return Get(qs, ReturnUrlKey); }
         public static string GetLogout(NameValueCollection qs) { return Get(qs, LogoutKey); }
         public static string GetUid(NameValueCollection qs) { return Get(qs, UidKey); }
@@ -146,6 +156,8 @@ namespace DVBLL
         public static void SetDateFolder(NameValueCollection qs, string value) { Set(qs, DateFolderKey, value); }
         public static void SetDateItem(NameValueCollection qs, string value) { Set(qs, DateItemKey, value); }
         public static void SetFromViewType(NameValueCollection qs, string value) { Set(qs, FromViewTypeKey, value); }
+        public static string GetTaskName(NameValueCollection qs) { return Get(qs, TaskNameKey); }
+        public static string GetScheduleName(NameValueCollection qs) { return Get(qs, ScheduleNameKey); }
         public static void SetTaskName(NameValueCollection qs, string value) { Set(qs, TaskNameKey, value); }
         public static void SetScheduleName(NameValueCollection qs, string value) { Set(qs, ScheduleNameKey, value); }
     }

@@ -8,7 +8,6 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using System.Web.UI.Design;
 using System.Web.UI.HtmlControls;
 
 using System.Net.Mail;
@@ -26,32 +25,17 @@ using ZalviRo.DataFormat.Converters;
 using ZalviRo.Driver.WCF;
 using ZalviRo.MS.OData.Server.Configuration;
 
-using BC = Microsoft.Office.Interop.OWC11.BarComponent;
-using PC = Microsoft.Office.Interop.OWC11.PieComponent;
-using LC = Microsoft.Office.Interop.OWC11.LineComponent;
-using AC = Microsoft.Office.Interop.OWC11.AreaComponent;
 
-using InternetDE = ZalviRo.Driver.Interop.InternetDE;
-using ImageKind = ZalviRo.Driver.Interop.ImageKind;
-using ImageSize = ZalviRo.Driver.Interop.ImageSize;
-using TransparencyKind = ZalviRo.Driver.Interop.TransparencyKind;
 
-using DVSharedServer;
-using DVSharedData;
 
-using ServerMsgType = DVBLL.CTSCommon.MessageType;
-using ClientMsgType = DVBLL.CTSCommon.MessageType;
 
 using URLEncoder = System.Net.WebUtility;
 
 using ZalviRo.Core;
-using ZalviRo.Core.Profile;
-using ZalviRo.Core.Config;
 
 using System.Dynamic;
 using System.Web.Script.Serialization;
 
-using DVAPIV5 = DVAPI;
 
 #pragma warning disable 1591
 /// <summary>

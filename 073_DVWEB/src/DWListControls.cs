@@ -9,8 +9,6 @@ using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 
 using DVBLL;
-using DVDOC;
-using DVSRV;
 
 /// <summary>
 /// ValueListEventHandler delegate.

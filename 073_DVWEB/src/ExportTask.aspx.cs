@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Zalviro.Web.UI.Controls.ImpStyleSheet;
+using ZalviRo.Web.UI.Controls.ImpStyleSheet;
 using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;

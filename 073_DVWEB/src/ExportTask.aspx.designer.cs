@@ -1,7 +1,7 @@
 public partial class DVWEB_Tasks_ExportTask
 {
-    protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
-    protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.Style Style1;
+    protected global::ZalviRo.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
+    protected global::ZalviRo.Web.UI.Controls.ImpStyleSheet.Style Style1;
     protected global::System.Web.UI.ScriptManagerProxy ScriptManagerProxy1;
     protected global::NavBarControl ctrlNavBar;
     protected global::System.Web.UI.UpdatePanel upanGeneral;

@@ -11,7 +11,7 @@ using Resources;
 using DVWEB;
 using DVBLL;
 
-using DVWEB.DWMenuItems;
+using static DVWEB.DWMenuItems;
 
 using ZalviRo.Security.Cryptography;
 using ZalviRo;

@@ -10,7 +10,7 @@ using System.Linq;
 using System.Xml;
 using System.Text;
 
-using DVWEB.DWMenuItems;
+using static DVWEB.DWMenuItems;
 
 using DVBLL;
 using DVWEB;
@@ -197,7 +197,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
 
             // A menuitemid that is not a number throws a FormatException here, and the caller
             // shows it as a general error.
-            DVMenuItem menuitems = menu.GetMenuItem(Convert.ToInt64(menuitemid));
+            DVMenuItem menuitems = menu.GetMenuItem(Convert.ToInt64(menuitemid), null);
             if (menuitems == null) {
                 s = s + ((s.Length > 0) ? "," : "") + jobname;
                 continue;
@@ -337,7 +337,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
                 foreach (XmlNode menuNode in exportMenus)
                 {
                     string menuName = menuNode.InnerText;
-                    DVMenu menu = objUser.GetMenuByAlias(menuName);
+                    DVMenu menu = objUser.DVMenus.FindByAlias(menuName);
                     if (menu != null)
                     {
                         menuNode.InnerText = menu.Description;
@@ -372,14 +372,14 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
                 XmlNode userNameNode = exportNode.SelectSingleNode("user");
                 // The exported auth mode is inferred from which credential siblings are present,
                 // with AD as the default.
-                DVSecurity.AuthMode DWAuthMode = DVSecurity.AuthMode.AD;
+                DVSecurity.AuthMode DWAuthMode = DVSecurity.AuthMode.Windows;
                 if(exportNode.SelectSingleNode("password")!=null)
                 {
-                    DWAuthMode = DVSecurity.AuthMode.DVPassword;    
+                    DWAuthMode = DVSecurity.AuthMode.ZALVIRO;    
                 }
                 else if(userNode.SelectSingleNode("wauthgroups")!=null)
                 {
-                    DWAuthMode = DVSecurity.AuthMode.DVGroups;
+                    DWAuthMode = DVSecurity.AuthMode.Windows;
                 }
                 
                 // With several users, only jobs already under the importer's name and the same
@@ -416,7 +416,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
                         }
                     }
 
-                    if(Global.DWAuthMode == DVSecurity.AuthMode.DVGroups)
+                    if(Global.DWAuthMode == DVSecurity.AuthMode.Windows)
                     {
                         // add user groups
                         XmlNode groupsNode = xmlSchedulerDocument.CreateNode(XmlNodeType.Element, "wauthgroups", null);
@@ -433,7 +433,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
                             groupsNode.AppendChild(subNode);
                         }
                     }
-                    else if (Global.DWAuthMode == DVSecurity.AuthMode.DVRadius)
+                    else if (Global.DWAuthMode == DVSecurity.AuthMode.RADIUS)
                     {
                         XmlNode radiusNode = xmlSchedulerDocument.CreateNode(XmlNodeType.Element, "radiusmode", null);
                         exportNode.InsertAfter(radiusNode, userNameNode);
@@ -491,7 +491,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
                 // wauthgroups.
                 string xPath    = "scheduler/jobs/job[type='export' and (user!=";
                 xPath += ToXPathLiteral(objUser.User);
-                if(Global.DWAuthMode == DVSecurity.AuthMode.DVGroups)
+                if(Global.DWAuthMode == DVSecurity.AuthMode.Windows)
                 {
                     xPath += " or password)]/jobname";
                 }

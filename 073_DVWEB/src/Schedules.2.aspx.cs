@@ -172,7 +172,7 @@ public partial class DVWEB_Tasks_Schedules : System.Web.UI.Page
                     // The shortcut is built from the scheme, credentials, host and port of the
                     // current request, so it points back at the address the user reached the site
                     // through.
-                    txtRunShortcut.Text = DWTasks.BuildRunScheduleURLShortcut(ZalviRo.ZalviroUri.GetSchemeUserPaswordHostAndPort(System.Web.HttpContext.Current.Request.Url), strSchedName);
+                    txtRunShortcut.Text = DWTasks.BuildRunScheduleURLShortcut(ZalviRo.ZalviroUri.GetSchemeUserPasswordHostAndPort(System.Web.HttpContext.Current.Request), strSchedName);
 
                     labRunShortcut.Text = string.Format(Resources.Tasks.ShareRunTitle, strSchedName);
 

@@ -14,7 +14,7 @@ namespace DVBLL
 
     /// <summary>A parameter of a menu item the engine runs.</summary>
     [Serializable]
-    public class DVParam
+    public partial class DVParam
     {
         public string ParamName { get; set; }
         public string Value { get; set; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Xml.Serialization;
 
 namespace DVBLL
 {
@@ -9,23 +10,49 @@ namespace DVBLL
         Other,
         Pdf,
         Html,
-        Pivot
+        Pivot,
+        ExcelPT,
+        ExcelRoambi,
+        OtherFormat = Other
+    }
+
+    /// <summary>What the scheduler does when a task fails: stop the schedule, mail, log.</summary>
+    [Serializable]
+    public class DVTaskFailMgt
+    {
+        public int CriticalTask { get; set; }
+        public int SendErrorMail { get; set; }
+        public int SendErrorToEventViewer { get; set; }
+        public string TokenPassword { get; set; }
+        public string MailFrom { get; set; }
+        public string MailTo { get; set; }
+        public string MailSubject { get; set; }
+        public string MailBody { get; set; }
     }
 
     /// <summary>A task of the scheduler: "export" (a menu item's output), "sql" or "generic" (a command).</summary>
     [Serializable]
+    [XmlInclude(typeof(DVExportTaskItem)), XmlInclude(typeof(DVSQLTaskItem)), XmlInclude(typeof(DVGenericTaskItem))]
     public class DVTaskItem
     {
+        public const string TASK_EXPORT_TYPE = "export";
+        public const string TASK_SQL_TYPE = "sql";
+        public const string TASK_GENERIC_TYPE = "generic";
+
         public DVTaskItem()
         {
             ScheduleItems = new List<DVScheduleItem>();
             Params = new List<DVTaskParam>();
+            FailMgt = new DVTaskFailMgt();
             RunResult = -1;
         }
 
+        [XmlElement("jobname")]
         public string TaskName { get; set; }
         /// <summary>"export", "sql" or "generic".</summary>
+        [XmlElement("type")]
         public string TaskType { get; set; }
+        [XmlElement("owner")]
         public string TaskOwner { get; set; }
         public string Comment { get; set; }
         /// <summary>The user's rights on the task (DVActionType flags).</summary>
@@ -35,8 +62,23 @@ namespace DVBLL
         public string RunError { get; set; }
         /// <summary>The values the task gives the parameters of what it runs.</summary>
         public List<DVTaskParam> Params { get; private set; }
-        /// <summary>The schedules that run the task.</summary>
+        public DVTaskFailMgt FailMgt { get; set; }
+        /// <summary>The schedules that run the task (the task manager fills it).</summary>
+        [XmlIgnore]
         public List<DVScheduleItem> ScheduleItems { get; private set; }
+
+        public void ResetParams()
+        {
+            Params.Clear();
+        }
+
+        public void SetParamValue(string name, string value)
+        {
+            DVTaskParam param = Params.Find(p => p.Name == name);
+            if (param == null)
+                Params.Add(param = new DVTaskParam { Name = name });
+            param.Value = value;
+        }
 
         public bool CanEdit()
         {
@@ -66,12 +108,43 @@ namespace DVBLL
     [Serializable]
     public class DVTaskItemList : List<DVTaskItem> { }
 
-    [Serializable]
+    [Serializable, XmlType("export")]
     public class DVExportTaskItem : DVTaskItem
     {
+        public DVExportTaskItem()
+        {
+            TaskType = TASK_EXPORT_TYPE;
+        }
+
+        /// <summary>The user the export runs as.</summary>
+        [XmlElement("user")]
+        public string User { get; set; }
+        /// <summary>The parameter whose values the export iterates on; null for one run.</summary>
+        public string ParamIterate { get; set; }
+        /// <summary>The destination: menu alias, shared-folder item id and file under it ("[file]sheet!cell!mode" for Excel).</summary>
+        public string OutMenuAlias { get; set; }
+        public int OutSharedFolderId { get; set; }
+        public string FileDest { get; set; }
+        public string Suffix { get; set; }
+        public int AllViewsInSameSheet { get; set; }
+        public int IncludeRowHeadings { get; set; }
+
+        public void SetExportToFile(long exportType, string formatName, string outMenuAlias, int outSharedFolderId, string fileDest, string suffix)
+        {
+            TypeExport = (DVTaskExportType)exportType;
+            OutputFormat = formatName;
+            OutMenuAlias = outMenuAlias;
+            OutSharedFolderId = outSharedFolderId;
+            FileDest = fileDest;
+            Suffix = suffix;
+        }
+
+        [XmlElement("menualias")]
         public string MenuAlias { get; set; }
+        [XmlElement("menuitemid")]
         public int MenuItemId { get; set; }
         /// <summary>The project path under the shared folder; null for an item of the menu itself.</summary>
+        [XmlElement("relativepath")]
         public string RelativePath { get; set; }
         public DVFileItemType VisionItemType { get; set; }
         public string VisionItem { get; set; }
@@ -85,16 +158,35 @@ namespace DVBLL
         public string DataBaseAlias { get; set; }
     }
 
-    [Serializable]
+    [Serializable, XmlType("sql")]
     public class DVSQLTaskItem : DVTaskItem
     {
-        public object SelectedDataSourceEx { get; set; }
+        public DVSQLTaskItem()
+        {
+            TaskType = TASK_SQL_TYPE;
+        }
+
+        /// <summary>The data source alias the statement runs on, with its login.</summary>
+        public string Datasource { get; set; }
+        public string User { get; set; }
+        public string Password { get; set; }
+        /// <summary>The data source as the scheduler describes it (a DVSQLDataSourceItem).</summary>
+        [XmlIgnore]
+        public object SelectedDataSourceEx
+        {
+            get { return new DVSQLDataSourceItem { DataBaseAlias = Datasource }; }
+        }
         public string Sql { get; set; }
     }
 
-    [Serializable]
+    [Serializable, XmlType("generic")]
     public class DVGenericTaskItem : DVTaskItem
     {
+        public DVGenericTaskItem()
+        {
+            TaskType = TASK_GENERIC_TYPE;
+        }
+
         public string Runcommand { get; set; }
     }
 }

@@ -17,7 +17,7 @@ namespace DVWEB
     /// The portal's application: its settings (appSettings of web.config, else the defaults below),
     /// the keys of the cookie encryption, and the session and licence (UAL) checks the pages share.
     /// </summary>
-    public class Global : HttpApplication
+    public partial class Global : HttpApplication
     {
         #region settings
 

@@ -4,7 +4,6 @@ using System.Web;
 using System.Web.UI;
 using System.Collections.Specialized;
 using DVBLL;
-using DVWEB.ResourceProvider;
 
 namespace DVWEB
 {
