@@ -196,7 +196,7 @@ namespace Backend.Tests
                 DVWEB_Secure_Secure.UpdateUserInfos("Secure24", string.Empty, infos, true, false);
                 context.Response.Write(DVWEB_Secure_Secure.GetUserInfos("Secure24", "webuser").UserLastName);
             });
-            Assert.Equal("Web User", shown);
+            Assert.True(shown == "Web User", shown);
             Assert.Contains("webuser", DVSecure.GetSecureUsers(admin, "Secure24").Select(u => u.UserID));
         }
     }
