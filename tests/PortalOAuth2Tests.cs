@@ -87,6 +87,7 @@ namespace Backend.Tests
                 var setup = new AppDomainSetup { ApplicationBase = site, ConfigurationFile = Path.Combine(site, "web.config"), PrivateBinPath = "bin", DisallowCodeDownload = true };
                 var domain = AppDomain.CreateDomain("DVWEB", null, setup);
                 domain.SetData(".appDomain", "*");
+                domain.SetData(".:!MonoAspNetHostedApp!:.", "yes");   // (Mono's web configuration reads the site's web.config only then)
                 domain.SetData(".appPath", site + Path.DirectorySeparatorChar);
                 domain.SetData(".appVPath", "/dvweb");
                 domain.SetData(".appId", "dvweb");
@@ -100,7 +101,9 @@ namespace Backend.Tests
                 }
                 finally
                 {
-                    AppDomain.Unload(domain);
+                    // (a Response.End of the site's page, caught there, leaves its abort pending until the domain goes)
+                    try { AppDomain.Unload(domain); }
+                    catch (ThreadAbortException) { Thread.ResetAbort(); }
                 }
             }
             finally
@@ -128,6 +131,37 @@ namespace Backend.Tests
                 Assert.StartsWith("Bearer realm=", Get(result, "www.none"));
                 Assert.Equal("401", Get(result, "status.unknown"));
                 Assert.Null(Get(result, "user.unknown"));
+            }
+        }
+
+        [Fact]
+        public void SignInThroughTheOIDCProviderLandsOnTheAskedPageAndAWrongVerifierIsRefused()
+        {
+            using (var provider = new Stubs.OIDCProvider.OIDCProvider())
+            {
+                provider.AddUser("ann", "pw");
+                provider.AddClient("portal");
+                string company = "OIDC" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                var settings = new Dictionary<string, string>
+                {
+                    ["oauth2_enabled"] = "true",
+                    ["oauth2_apiuri"] = provider.BaseUrl,
+                    ["oauth2_authuri"] = provider.BaseUrl + "/auth",
+                    ["oauth2_tokenuri"] = provider.BaseUrl + "/token",
+                    ["oauth2_jwtCertificateFilePath"] = provider.BaseUrl + "/certs",
+                    ["oauth2_client_id"] = "portal",
+                    ["DataSourceForWebLogin"] = company,
+                };
+
+                var signedIn = Site(settings, host => host.OIDCSignIn(company, false));
+                Assert.Null(Get(signedIn, "error"));
+                Assert.Equal("http://127.0.0.1/dvweb/Default.aspx", Get(signedIn, "location"));
+                Assert.Equal("ann", Get(signedIn, "user"));
+
+                var refused = Site(settings, host => host.OIDCSignIn(company, true));
+                Assert.EndsWith("/dvweb/Error.aspx", Get(refused, "location"));
+                Assert.Contains("invalid_grant", Get(refused, "error"));
+                Assert.Null(Get(refused, "user"));
             }
         }
 
@@ -177,6 +211,50 @@ namespace Backend.Tests
             }
             HttpContext.Current = null;
             return domain;
+        }
+
+        /// <summary>A browser asks /Default.aspx, signs in at the provider, and comes back with the code.</summary>
+        public Dictionary<string, string> OIDCSignIn(string company, bool wrongVerifier)
+        {
+            var result = new Dictionary<string, string>();
+            if (!wrongVerifier)   // (the first sign-in, the company's user a portal admin made)
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var users = new ZalviroUsersManagement())
+            {
+                companies.InitConnection("admin", "o2");
+                users.InitConnection("admin", "o2");
+                companies.AddNewCompany(company, true);
+                users.AddNewUser(company, "ann", "Ann", "secret", true, false, false);
+            }
+            var session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            var context = Context("Default.aspx", string.Empty, null, session);
+            context.Session["LeoCnxID"] = "oidc";   // as the site's Session_Start
+            var module = new DVWEB.Code.OAuth2OIDC.OIDCHttpModule();
+            module.OnPostAcquireRequestState(null, EventArgs.Empty);
+            Invoke(module, "OnPreRequestHandlerExecute", null, EventArgs.Empty);
+            var authorize = new Uri(context.Response.RedirectLocation);
+
+            var form = HttpUtility.ParseQueryString(authorize.Query);
+            form["username"] = "ann";
+            form["password"] = "pw";
+            Uri back;
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(20) })
+            {
+                var answer = http.PostAsync(authorize.GetLeftPart(UriPartial.Path), new FormUrlEncodedContent(form.AllKeys.ToDictionary(k => k, k => form[k]))).Result;
+                back = answer.Headers.Location;
+            }
+            if (wrongVerifier)
+                context.Session["oauth2:code_verifier"] = "x" + context.Session["oauth2:code_verifier"];
+
+            context = Context("oauth2/OAuth2AuthorizedByCodePKCE.aspx", back.Query.TrimStart('?'), null, session);
+            var page = (DVWEB.oauth2.OAuth2AuthorizedByCodePKCE)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DVWEB.oauth2.OAuth2AuthorizedByCodePKCE));
+            typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
+            Invoke(page, "Page_Load", null, EventArgs.Empty);
+            result.Add("location", context.Response.RedirectLocation);
+            result.Add("user", (context.Session["DVUser"] as DVBLL.DVUser)?.User);
+            result.Add("error", (context.Session["lastError"] as Exception)?.Message);
+            HttpContext.Current = null;
+            return result;
         }
         }
     }

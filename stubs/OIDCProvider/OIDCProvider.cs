@@ -57,7 +57,8 @@ namespace Stubs.OIDCProvider
 
         public void Dispose()
         {
-            _listener.Close();
+            try { _listener.Close(); }
+            catch (SocketException) { }   // (Mono's listener may look its port up again on closing and find it taken)
         }
 
         private void Listen()

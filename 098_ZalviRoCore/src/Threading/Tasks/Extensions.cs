@@ -14,7 +14,7 @@ namespace ZalviRo.Core.Threading.Tasks
 		public static void WaitWithEvents(this Task task, int delay = 100)
 		{
 			while (!task.Wait(delay))
-				Application.DoEvents();
+				if (Application.MessageLoop) Application.DoEvents();   // (a web request has no loop to pump; Mono's DoEvents needs a display)
 		}
 
 
@@ -44,7 +44,7 @@ namespace ZalviRo.Core.Threading.Tasks
 		{
 			while (!task.Wait(delay))
 			{
-				Application.DoEvents();
+				if (Application.MessageLoop) Application.DoEvents();
 				if (ct != null)
 				{
 					if (throwOnTimeout)
