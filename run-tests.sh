@@ -39,7 +39,7 @@ PY
 if [ $rc -ne 0 ] && [ -s "$out/failed.txt" ] && [ "$(wc -l < "$out/failed.txt")" -le 10 ]; then
   args=(); while read -r m; do args+=(-method "$m"); done < "$out/failed.txt"
   echo "Running again on their own: $(tr '\n' ' ' < "$out/failed.txt")"
-  "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo "${args[@]}" -xml "$out/again.xml"
+  timeout -k 10 300 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo "${args[@]}" -xml "$out/again.xml"
   rc=$?
 fi
 python3 - "$out/results.xml" "$out/again.xml" <<'PY'
