@@ -1,6 +1,7 @@
 #!/usr/bin/env bash
 # Builds every project of Backend.sln and runs the xunit tests under Mono.
 # Ends by printing "N passed, N failed" alone on a line; exits non-zero when a test fails.
+# Arguments go to the xunit runner, e.g. `bash run-tests.sh -class Backend.Tests.PortalTests`.
 set -u
 cd "$(dirname "$0")"
 export MONO_IOMAP=all
@@ -19,7 +20,7 @@ export MONO_CONFIG="$out/mono-config"
 sed 's#</configuration>#<legacyUnhandledExceptionPolicy enabled="true"/></configuration>#' /etc/mono/config > "$MONO_CONFIG"
 # A WCF call under Mono may now and then never return, and Mono may abort: such a run is stopped and started once more.
 for attempt in 1 2; do
-  timeout -k 10 600 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml"
+  timeout -k 10 600 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml" "$@"
   rc=$?
   [ $rc -eq 124 ] || [ $rc -eq 137 ] || [ $rc -eq 134 ] || [ ! -s "$out/results.xml" ] || break
   echo "The test run hung or aborted; running it again."
