@@ -65,5 +65,14 @@ namespace DVBLL
                 return System.Web.VirtualPathUtility.ToAbsolute("~/Images/CustomIcos/SplashLogo.png");
             return context == null ? "Images/SplashLogo.png" : System.Web.VirtualPathUtility.ToAbsolute("~/Images/SplashLogo.png");
         }
+
+        /// <summary>
+        /// The file the export office (D7VEMLib) wrote for export exportID of the subscriber cookieID (the
+        /// report engine's client session).
+        /// </summary>
+        public static string GetTempFileFromVEMExportID(string cookieID, int exportID)
+        {
+            return new D7VEMLib.VEMOfficeClass().Enter(cookieID).Enter(exportID).GetPagePath(0);
+        }
     }
 }

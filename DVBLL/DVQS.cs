@@ -35,6 +35,10 @@ namespace DVBLL
         public const string FromViewTypeKey = "__fv";
         public const string TaskNameKey = "__tn";
         public const string ScheduleNameKey = "__sn";
+        public const string SaveOutputKey = "__so";
+        public const string VemExportIdKey = "__ve";
+        public const string CookieIDKey = "__ci";
+        public const string ForceCubExtKey = "__cub";
         // a parameter of a menu item travels under this prefix and its name
         public const string ParamKeyPrefix = "__p_";
 
@@ -161,5 +165,15 @@ namespace DVBLL
         public static string GetScheduleName(NameValueCollection qs) { return Get(qs, ScheduleNameKey); }
         public static void SetTaskName(NameValueCollection qs, string value) { Set(qs, TaskNameKey, value); }
         public static void SetScheduleName(NameValueCollection qs, string value) { Set(qs, ScheduleNameKey, value); }
+        // the readers of the menu and folder pages (issue 22)
+        public static string GetExec(NameValueCollection qs) { return Get(qs, ExecKey); }
+        public static string GetOptions(NameValueCollection qs) { return Get(qs, OptionsKey); }
+        public static string GetDateItem(NameValueCollection qs) { return Get(qs, DateItemKey); }
+        public static string GetFromViewType(NameValueCollection qs) { return Get(qs, FromViewTypeKey); }
+        /// <summary>The output is saved (downloaded) rather than shown: "1".</summary>
+        public static bool GetSaveOutput(NameValueCollection qs) { return Get(qs, SaveOutputKey) == "1"; }
+        public static string GetVemExportId(NameValueCollection qs) { return Get(qs, VemExportIdKey); }
+        public static string GetCookieID(NameValueCollection qs) { return Get(qs, CookieIDKey); }
+        public static string GetForceCubExt(NameValueCollection qs) { return Get(qs, ForceCubExtKey); }
     }
 }

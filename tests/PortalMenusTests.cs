@@ -1,5 +1,6 @@
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Web;
 using Xunit;
 using DVBLL;
@@ -24,25 +25,7 @@ namespace Backend.Tests
                 + "<query name=\"Customers\"><sql>SELECT 1</sql></query><query name=\"Orders\"><sql>SELECT 2</sql></query><report name=\"By country\" /></project>");
             try
             {
-                using (var companies = new ZalviroCompaniesManagement())
-                using (var users = new ZalviroUsersManagement())
-                using (var groups = new ZalviroGroupsManagement())
-                using (var links = new ZalviroUsersGroupsManagement())
-                using (var menus = new ZalviroMenusManagement())
-                {
-                    companies.InitConnection("admin", "t1");
-                    users.InitConnection("admin", "t1");
-                    groups.InitConnection("admin", "t1");
-                    links.InitConnection("admin", "t1");
-                    menus.InitConnection("admin", "t1");
-                    companies.AddNewCompany("PortalTree", true);
-                    users.AddNewUser("PortalTree", "builder", "Builder", "pw", true, false, false);
-                    groups.AddNewGroup("PortalTree", "Builders", true, false, "Builders");
-                    links.AddUserToGroup("PortalTree", "Builders", "builder");
-                    menus.AddNewMenu("PortalTree", "BuildMenu", menuPath, 0);
-                    groups.AddMenuToGroup("PortalTree", "Builders", "BuildMenu");
-                }
-                var user = new DVUser(20, "builder", "127.0.0.1", "pw", "menus", "t2", DVSecurity.AuthMode.ZALVIRO, "PortalTree");
+                DVUser user = PortalSignIn.SignIn("PortalTree", "builder", "pw", "Builders", menuPath, new[] { "BuildMenu" });
 
                 DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem item = null, leafItem = null; DVFileItem file = null, leaf = null;
                 DWDisplay.GetMenuItem(user, user.DVMenus, "BuildMenu", "1", "sales.wfv", "vision", ((int)DVFileItemType.fitQueriesFolder).ToString(), null, true,
@@ -76,6 +59,185 @@ namespace Backend.Tests
             catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
             Assert.Equal(301, response.StatusCode);
             Assert.Equal(longUrl, response.RedirectLocation);
+        }
+
+        /// <summary>
+        /// Runs a request of the site in an application domain of the site's own (as PortalAdminTests does), with
+        /// its query string and, for a POST, its body; the user signed in (session and principal). Returns what
+        /// the site wrote.
+        /// </summary>
+        private static string Request(string page, string query, string contentType, byte[] body, DVUser user, System.Action<HttpContext> run)
+        {
+            System.AppDomain site = System.AppDomain.CreateDomain("site", null, System.AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                site.SetData(".appVPath", "/");
+                site.SetData(".appPath", System.AppDomain.CurrentDomain.BaseDirectory);
+                var host = (SiteHost)site.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
+                return host.Run(page, query, contentType, body, user, run);
+            }
+            finally
+            {
+                System.AppDomain.Unload(site);
+            }
+        }
+
+        class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly string contentType;
+            readonly byte[] body;
+
+            public SiteRequest(string page, string query, string contentType, byte[] body, TextWriter output) : base(page, query, output)
+            {
+                this.contentType = contentType;
+                this.body = body;
+            }
+
+            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
+            public override byte[] GetPreloadedEntityBody() { return body; }
+            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
+            public override string GetKnownRequestHeader(int index)
+            {
+                if (index == HeaderContentType) return contentType;
+                if (index == HeaderContentLength) return body == null ? null : body.Length.ToString();
+                return base.GetKnownRequestHeader(index);
+            }
+        }
+
+        public class SiteHost : System.MarshalByRefObject
+        {
+            public string Run(string page, string query, string contentType, byte[] body, DVUser user, System.Action<HttpContext> run)
+            {
+                var output = new StringWriter();
+                var context = new HttpContext(new SiteRequest(page, query, contentType, body, output));
+                System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(context, new System.Web.SessionState.HttpSessionStateContainer("s1",
+                    new System.Web.SessionState.SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies,
+                    System.Web.SessionState.SessionStateMode.InProc, false));
+                context.Session[DWState._DVUser] = user;
+                context.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(user.User), new string[0]);
+                HttpContext.Current = context;
+                try
+                {
+                    run(context);
+                    context.Response.Flush();
+                }
+                catch (System.Exception ex)
+                {
+                    output.Write(ex.ToString());
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                }
+                return output.ToString();
+            }
+        }
+
+        private static string NewMenuFolder(string name, params string[] folders)
+        {
+            string menuPath = Path.Combine(Path.GetTempPath(), name + System.Guid.NewGuid().ToString("N"));
+            foreach (string folder in folders)
+                Directory.CreateDirectory(Path.Combine(menuPath, folder));
+            return menuPath;
+        }
+
+        [Fact]
+        public void TheMenuTreeOfTheStartPageListsTheMenusOfTheSignedInUser()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                string menuPath = NewMenuFolder("PortalStart", "Reports");
+                try
+                {
+                    DVUser user = PortalSignIn.SignIn("PortalStart", "starter", "pw", "Starters", menuPath, new[] { "Sales", "Stock" }, "Finance");
+                    string tree = Request("Default.aspx", "", null, null, user, context =>
+                    {
+                        // the start page's own tree loading, on the tree control its markup holds
+                        var page = new Default();
+                        var tree = new System.Web.UI.WebControls.TreeView();
+                        typeof(Default).GetField("treeMenuItems", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, tree);
+                        typeof(Default).GetMethod("LoadTreeMenuItems", BindingFlags.NonPublic | BindingFlags.Instance, null, System.Type.EmptyTypes, null).Invoke(page, null);
+                        context.Response.Write(string.Join("|", tree.Nodes.Cast<System.Web.UI.WebControls.TreeNode>().Select(n => n.Text + ">" + n.NavigateUrl)));
+                    });
+                    Assert.Equal(new[] { "Sales", "Stock" }, tree.Split('|').Select(n => n.Split('>')[0]).OrderBy(n => n));
+                    Assert.Contains("Menu.aspx?__ma=Sales", tree);
+                }
+                finally
+                {
+                    Directory.Delete(menuPath, true);
+                }
+            });
+        }
+
+        [Fact(Skip = "waits for issue 15: FileManager (the upload) calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
+        public void AFolderListsItsFilesAndAFileUploadedThroughTheUploadHandler()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                string menuPath = NewMenuFolder("PortalFiles", "Reports");
+                File.WriteAllText(Path.Combine(menuPath, "Reports", "march.csv"), "a;b");
+                try
+                {
+                    DVUser user = PortalSignIn.SignIn("PortalFiles", "filer", "pw", "Filers", menuPath, new[] { "Files" });
+                    const string boundary = "----zalviro22";
+                    byte[] body = System.Text.Encoding.UTF8.GetBytes("--" + boundary + "\r\nContent-Disposition: form-data; name=\"file0\"; filename=\"april.csv\"\r\n"
+                        + "Content-Type: text/csv\r\n\r\nc;d\r\n--" + boundary + "--\r\n");
+                    string answer = Request("UploadFile.ashx", "__ma=Files&__mi=1", "multipart/form-data; boundary=" + boundary, body, user,
+                        context => new UploadFile().ProcessRequest(context));
+                    Assert.True(answer.Contains("\"success\":\"1\""), answer);
+                    Assert.Equal("c;d", File.ReadAllText(Path.Combine(menuPath, "Reports", "april.csv")));
+
+                    string listed = Request("Menus/MenuItemFileFolder.aspx", "__ma=Files&__mi=1", null, null, user, context =>
+                    {
+                        // as the folder page loads its grid
+                        DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem item = null, leafItem = null; DVFileItem file = null, leaf = null;
+                        DWDisplay.GetMenuItem(DWState.DVUser, DWState.DVUser.DVMenus, "Files", "1", null, "", null, null, true, ref menu, ref shared, ref item, ref file, ref leaf, ref leafItem);
+                        context.Response.Write(string.Join("|", DWMenuItems.GetMenuFileItems(context, menu, shared, leaf).Select(l => l.Text)));
+                    });
+                    Assert.Equal(new[] { "april", "march" }, listed.Split('|').OrderBy(n => n));
+                }
+                finally
+                {
+                    Directory.Delete(menuPath, true);
+                }
+            });
+        }
+
+        [Fact]
+        public void AFavoriteMarkedThroughTheControlMethodsIsListedOnTheFavoritesPageAndNotTwice()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                DVUser user = PortalSignIn.SignIn("__defaultZalviRoCompany", "favuser22", "pw");
+                string favorites = Request("Favorites.aspx", "", null, null, user, context =>
+                {
+                    new ControlMethodsService().MarkPageAsFavorite("Q4 sales", "/Menus/Menu.aspx?__ma=Sales");
+                    try { new ControlMethodsService().MarkPageAsFavorite("Q4 sales", "/Menus/Menu.aspx?__ma=Stock"); }
+                    catch (System.Exception ex) { context.Response.Write(ex.Message + "|"); }
+                    // what the favorites page binds its list to
+                    foreach (System.Data.DataRow row in DWHomePageItems.GetHomePageItems().Rows)
+                        context.Response.Write(row["Title"] + ">" + row["URL"] + "|");
+                });
+                Assert.Equal("A favorite with this title already exists.|Q4 sales>/Menus/Menu.aspx?__ma=Sales|", favorites);
+            });
+        }
+
+        [Fact(Skip = "waits for issue 15: /Ddi/Aliases.ashx calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
+        public void TheAliasesHandlerListsTheDriverAliasesOfTheUsersGroups()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                DVUser user = PortalSignIn.SignIn("__defaultZalviRoCompany", "ddiuser22", "pw", "Ddi22");
+                using (var groups = new ZalviroGroupsManagement())
+                {
+                    groups.InitConnection("admin", "ddi22");
+                    groups.AddDDIPathToGroup("__defaultZalviRoCompany", "Ddi22", "SALESDB", "/sales");
+                    groups.AddDDIPathToGroup("__defaultZalviRoCompany", "Ddi22", "STOCKDB", "/stock");
+                }
+                string aliases = Request("Ddi/Aliases.ashx", "", null, null, user, context => new DVWEB.Ddi.Aliases().ProcessRequest(context));
+                Assert.True(aliases.StartsWith("["), aliases);
+                Assert.Equal(new[] { "SALESDB", "STOCKDB" }, Newtonsoft.Json.JsonConvert.DeserializeObject<string[]>(aliases).OrderBy(a => a));
+            });
         }
     }
 }

@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 using DVBLL;
 using ZalviRo.Driver.Interop.Secure;
@@ -19,16 +20,7 @@ namespace Backend.Tests
 
         private static void SignInWithTheRightPasswordAndAWrongOne()
         {
-            using (var companies = new ZalviroCompaniesManagement())
-            using (var users = new ZalviroUsersManagement())
-            {
-                companies.InitConnection("admin", "p1");
-                users.InitConnection("admin", "p1");
-                companies.AddNewCompany("Portal", true);
-                users.AddNewUser("Portal", "webuser", "Web", "s3cret", true, false, false);
-            }
-
-            var signedIn = new DVUser(20, "webuser", "127.0.0.1", "s3cret", "session1", "p2", DVSecurity.AuthMode.ZALVIRO, "Portal");
+            DVUser signedIn = PortalSignIn.SignIn("Portal", "webuser", "s3cret");
             Assert.Equal("webuser", signedIn.User);
             Assert.False(signedIn.IsAdministrator);
 
@@ -43,27 +35,7 @@ namespace Backend.Tests
             File.WriteAllText(Path.Combine(menuPath, "Reports", "20240131.pdf"), "%PDF");
             try
             {
-                using (var companies = new ZalviroCompaniesManagement())
-                using (var users = new ZalviroUsersManagement())
-                using (var groups = new ZalviroGroupsManagement())
-                using (var links = new ZalviroUsersGroupsManagement())
-                using (var menus = new ZalviroMenusManagement())
-                {
-                    companies.InitConnection("admin", "m1");
-                    users.InitConnection("admin", "m1");
-                    groups.InitConnection("admin", "m1");
-                    links.InitConnection("admin", "m1");
-                    menus.InitConnection("admin", "m1");
-                    companies.AddNewCompany("PortalMenus", true);
-                    users.AddNewUser("PortalMenus", "reader", "Reader", "pw", true, false, false);
-                    groups.AddNewGroup("PortalMenus", "Sales", true, false, "Sales");
-                    links.AddUserToGroup("PortalMenus", "Sales", "reader");
-                    menus.AddNewMenu("PortalMenus", "SalesMenu", menuPath, 0);
-                    menus.AddNewMenu("PortalMenus", "OtherMenu", menuPath, 0);
-                    groups.AddMenuToGroup("PortalMenus", "Sales", "SalesMenu");
-                }
-
-                var user = new DVUser(20, "reader", "127.0.0.1", "pw", "session3", "m2", DVSecurity.AuthMode.ZALVIRO, "PortalMenus");
+                DVUser user = PortalSignIn.SignIn("PortalMenus", "reader", "pw", "Sales", menuPath, new[] { "SalesMenu" }, "OtherMenu");
                 DVMenu menu = Assert.Single(user.DVMenus);
                 Assert.Equal("SalesMenu", menu.Alias);
                 var shared = Assert.IsType<DVMenuSharedFolderItem>(Assert.Single(menu.MenuItems));
@@ -77,6 +49,43 @@ namespace Backend.Tests
             {
                 Directory.Delete(menuPath, true);
             }
+        }
+    }
+
+    /// <summary>
+    /// What the portal's tests start with, through the Driver service: a company and a user in it (with his
+    /// group and its menus, each showing the folder menuPath, and menus of the company outside the group),
+    /// signed in to the portal.
+    /// </summary>
+    internal static class PortalSignIn
+    {
+        public static DVUser SignIn(string company, string user, string password, string group = null, string menuPath = null, string[] groupMenus = null, params string[] otherMenus)
+        {
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var users = new ZalviroUsersManagement())
+            using (var groups = new ZalviroGroupsManagement())
+            using (var links = new ZalviroUsersGroupsManagement())
+            using (var menus = new ZalviroMenusManagement())
+            {
+                companies.InitConnection("admin", "t-" + company);
+                users.InitConnection("admin", "t-" + company);
+                if (!companies.GetCompanies().Any(c => c.CompanyName == company))   // the default company is shared
+                    companies.AddNewCompany(company, true);
+                users.AddNewUser(company, user, user, password, true, false, false);
+                if (group != null)
+                {
+                    groups.InitConnection("admin", "t-" + company);
+                    links.InitConnection("admin", "t-" + company);
+                    menus.InitConnection("admin", "t-" + company);
+                    groups.AddNewGroup(company, group, true, false, group);
+                    links.AddUserToGroup(company, group, user);
+                    foreach (string menu in (groupMenus ?? new string[0]).Concat(otherMenus))
+                        menus.AddNewMenu(company, menu, menuPath, 0);
+                    foreach (string menu in groupMenus ?? new string[0])
+                        groups.AddMenuToGroup(company, group, menu);
+                }
+            }
+            return new DVUser(20, user, "127.0.0.1", password, "s-" + company, "t-" + user, DVSecurity.AuthMode.ZALVIRO, company);
         }
     }
 }

@@ -30,5 +30,11 @@ namespace ZalviRo
         {
             return GetUriToUseToBuildSchemeUserPasswordHostAndPort(request).GetLeftPart(UriPartial.Authority);
         }
+
+        /// <summary>"scheme://[user[:password]@]host[:port]" of that URI.</summary>
+        public static string GetSchemeUserPasswordHostAndPort(Uri uri)
+        {
+            return uri.GetLeftPart(UriPartial.Authority);
+        }
     }
 }

@@ -5,7 +5,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Zalviro.Web.UI.Controls.ImpStyleSheet;
+using ZalviRo.Web.UI.Controls.ImpStyleSheet;
 using DVBLL;
 using DVWEB;
 using System.Web.Services;

@@ -1,5 +1,6 @@
 using DVBLL;
 using DVWEB;
+using DVBLL_Global = DVBLL.DVBLL_Global;
 using System;
 using System.Collections.Generic;
 using System.Collections.Specialized;

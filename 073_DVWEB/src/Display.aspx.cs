@@ -4,7 +4,7 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using Zalviro.Web;
+using ZalviRo.Web;
 
 using DVBLL;
 using DVWEB;

@@ -1,8 +1,8 @@
 public partial class DVWEB_Menus_Display
 {
-	protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
+	protected global::ZalviRo.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
 
-	protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.Style Style1;
+	protected global::ZalviRo.Web.UI.Controls.ImpStyleSheet.Style Style1;
 
 	protected global::System.Web.UI.ScriptManagerProxy ScriptManagerProxy1;
 

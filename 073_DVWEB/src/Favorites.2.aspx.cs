@@ -15,7 +15,7 @@ using Newtonsoft.Json;
 
 using DVWEB;
 
-using ControlDV = Zalviro.Web.UI.Controls.ImpStyleSheet;
+using ControlDV = ZalviRo.Web.UI.Controls.ImpStyleSheet;
 
 
 public partial class DVWEB_Favorites : System.Web.UI.Page
@@ -99,7 +99,7 @@ public partial class DVWEB_Favorites : System.Web.UI.Page
         var menuLinks = new List<DWMenuItems.MenuLink>();
         menuLinks.Add(DWState.GetHomeRootLink(""));
 
-        var dataSource = menuLinks.Select(lnk => new { LinkText = lnk.Text, LinkURL = lnk.URL, LinkTarget = lnk.target });
+        var dataSource = menuLinks.Select(lnk => new { lnk.Text, lnk.URL, lnk.target });
         this.ctrlNavBar.DataSource = dataSource;
         this.ctrlNavBar.DataBind();
 

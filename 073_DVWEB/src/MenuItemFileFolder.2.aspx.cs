@@ -182,15 +182,15 @@ public partial class DVWEB_Menus_MenuItemFileFolder : System.Web.UI.Page
 	protected void LoadGridFileItems(bool bReloadSharedFolders)
 	{
 		DVUser _user = DWState.DVUser;
-		DVMenu _menu;
-		DVMenuSharedFolderItem menuItemSharedFolder;
-		DVMenuItem menuItemRoot;
-		DVFileItem menuItemFile;
-		DVFileItem menuItemParentFile;
-		DVMenuItem menuItemParent;
+		DVMenu _menu = null;
+		DVMenuSharedFolderItem menuItemSharedFolder = null;
+		DVMenuItem menuItemRoot = null;
+		DVFileItem menuItemFile = null;
+		DVFileItem menuItemParentFile = null;
+		DVMenuItem menuItemParent = null;
 
 		DWDisplay.GetMenuItem(_user, _user.DVMenus, this.MenuID, this.MenuItemID, this.RelativePath, "", null, null,
-			bReloadSharedFolders, out _menu, out menuItemSharedFolder, out menuItemRoot, out menuItemFile, out menuItemParentFile, out menuItemParent);
+			bReloadSharedFolders, ref _menu, ref menuItemSharedFolder, ref menuItemRoot, ref menuItemFile, ref menuItemParentFile, ref menuItemParent);
 
 		if (menuItemFile != null)
 		{
@@ -236,14 +236,14 @@ public partial class DVWEB_Menus_MenuItemFileFolder : System.Web.UI.Page
 	protected void LoadUploadedFiles(string[] filenames)
 	{
 		DVUser _user = DWState.DVUser;
-		DVMenu _menu;
-		DVMenuSharedFolderItem menuItemSharedFolder;
-		DVMenuItem menuItemRoot;
-		DVFileItem menuItemFile;
-		DVFileItem menuItemParentFile;
-		DVMenuItem menuItemParent;
+		DVMenu _menu = null;
+		DVMenuSharedFolderItem menuItemSharedFolder = null;
+		DVMenuItem menuItemRoot = null;
+		DVFileItem menuItemFile = null;
+		DVFileItem menuItemParentFile = null;
+		DVMenuItem menuItemParent = null;
 		DWDisplay.GetMenuItem(_user, _user.DVMenus, this.MenuID, this.MenuItemID, this.RelativePath, "", null, null,
-			false, out _menu, out menuItemSharedFolder, out menuItemRoot, out menuItemFile, out menuItemParentFile, out menuItemParent);
+			false, ref _menu, ref menuItemSharedFolder, ref menuItemRoot, ref menuItemFile, ref menuItemParentFile, ref menuItemParent);
 
 		// Matching is by exact file name against FileLink rows only; other link types are left in
 		// place.

@@ -87,15 +87,15 @@ public partial class DVWEB_Menus_MenuItemFolder : System.Web.UI.Page
 	protected void LoadGridMenuItems(bool bReloadSharedFolders)
 	{
 		DVBLL.DVUser _user = DVWEB.DWState.DVUser;
-		DVBLL.DVMenu _menu;
-		DVBLL.DVMenuSharedFolderItem menuItemSharedFolder;
-		DVBLL.DVMenuItem menuItemFolder;
-		DVBLL.DVFileItem menuItemFile;
-		DVBLL.DVFileItem menuItemParentFile;
-		DVBLL.DVMenuItem menuItemParent;
+		DVBLL.DVMenu _menu = null;
+		DVBLL.DVMenuSharedFolderItem menuItemSharedFolder = null;
+		DVBLL.DVMenuItem menuItemFolder = null;
+		DVBLL.DVFileItem menuItemFile = null;
+		DVBLL.DVFileItem menuItemParentFile = null;
+		DVBLL.DVMenuItem menuItemParent = null;
 		DVWEB.DWDisplay.GetMenuItem(_user, _user.DVMenus, this.MenuID, this.MenuItemID,
 			null, "", null, null,
-			bReloadSharedFolders, out _menu, out menuItemSharedFolder, out menuItemFolder, out menuItemFile, out menuItemParentFile, out menuItemParent);
+			bReloadSharedFolders, ref _menu, ref menuItemSharedFolder, ref menuItemFolder, ref menuItemFile, ref menuItemParentFile, ref menuItemParent);
 
 		if (menuItemFolder != null)
 		{

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Text;
 using System.Web;
 
-using Zalviro.Web.UI.Controls.ImpStyleSheet;
+using ZalviRo.Web.UI.Controls.ImpStyleSheet;
 using System.Web.Services;
 using DVBLL;
 using System.Web.UI;
@@ -92,7 +92,7 @@ public partial class PivotTable : System.Web.UI.Page
 
         var fromList =
             from lnk in links
-            select new Tripple<string, string, string>(lnk.Text, lnk.URL, lnk.target);
+            select new h<string, string, string>(lnk.Text, lnk.URL, lnk.target);
 
         ctrlNavBar.DataSource = fromList;
         ctrlNavBar.DataBind();

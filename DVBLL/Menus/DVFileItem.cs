@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
+using System.Linq;
 
 namespace DVBLL
 {
@@ -139,6 +140,9 @@ namespace DVBLL
         public DateTime CreationTime { get; set; }
         public DVCalendarFileType CalendarFileType { get; set; }
         public DateTime CalendarDateTime { get; set; }
+        /// <summary>The text of the name before and after its date (the series a dated file belongs to).</summary>
+        public string Prefix { get; set; } = string.Empty;
+        public string Suffix { get; set; } = string.Empty;
         /// <summary>The content of a folder, once loaded.</summary>
         public DVFileItemList Items { get; private set; }
     }
@@ -147,5 +151,12 @@ namespace DVBLL
     public class DVGroupFolderItem : DVFileItem { }
 
     [Serializable]
-    public class DVFileItemList : List<DVFileItem> { }
+    public class DVFileItemList : List<DVFileItem>
+    {
+        /// <summary>The dated files of the list belong to more than one series (prefix and suffix).</summary>
+        public bool IsCalendarFolderMultiFiles
+        {
+            get { return FindAll(f => f.CalendarFileType != DVCalendarFileType.None).Select(f => f.Prefix + "\0" + f.Suffix).Distinct().Count() > 1; }
+        }
+    }
 }

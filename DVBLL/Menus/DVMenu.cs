@@ -53,7 +53,7 @@ namespace DVBLL
         }
 
         /// <summary>The items from the menu's top down to the item of that id (empty when the menu has none).</summary>
-        public List<DVMenuItem> GetMenuItemPath(long id, string relativePath)
+        public List<DVMenuItem> GetMenuItemPath(long id, string relativePath = null)
         {
             List<DVMenuItem> path = new List<DVMenuItem>();
             FindPath(MenuItems, id, path);

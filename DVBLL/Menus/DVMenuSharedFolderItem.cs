@@ -126,6 +126,54 @@ namespace DVBLL
             return folder;
         }
 
+        /// <summary>The entry at relPath under the folder (a folder with its content, or a file); null at the folder's top or when there is none.</summary>
+        public DVFileItem GetMenuItem(string relPath, DVUser dvUser, bool loadContent)
+        {
+            if (string.IsNullOrEmpty(relPath))
+                return null;
+            return GetFolderItem(dvUser, relPath) ?? GetFileItem(dvUser, relPath);
+        }
+
+        /// <summary>The entries from the folder's top down to the one at relPath (the pages' navigation bar).</summary>
+        public System.Collections.Generic.List<DVFileItem> GetMenuItemPath(string relPath, DVUser dvUser)
+        {
+            var path = new System.Collections.Generic.List<DVFileItem>();
+            string walked = string.Empty;
+            foreach (string part in (relPath ?? string.Empty).Split(new[] { '/', '\\' }, StringSplitOptions.RemoveEmptyEntries))
+            {
+                walked = walked.Length == 0 ? part : walked + "/" + part;
+                DVFileItem item = GetMenuItem(walked, dvUser, false);
+                if (item == null)
+                    break;
+                path.Add(item);
+            }
+            return path;
+        }
+
+        /// <summary>
+        /// As GetMenuItemPath; below a project (.wfv) the path goes on to the folder of its queries or reports
+        /// (itemType, a DVFileItemType number) and to the query or report named itemName.
+        /// </summary>
+        public System.Collections.Generic.List<DVFileItem> GetMenuItemPath(string relPath, string itemType, string itemName, DVUser dvUser)
+        {
+            var path = GetMenuItemPath(relPath, dvUser);
+            DVFileItem wfv = path.Count == 0 ? null : path[path.Count - 1];
+            int type;
+            if (wfv == null || wfv.Type != DVFileItemType.WFVFolder || !int.TryParse(itemType, out type))
+                return path;
+            DVFileItemType fileType = (DVFileItemType)type;
+            bool report = fileType == DVFileItemType.Report || fileType == DVFileItemType.ReportsFolder;
+            if (report || fileType == DVFileItemType.Query || fileType == DVFileItemType.QueriesFolder)
+                path.Add(GetFolderItemFromWFV(dvUser, wfv, report ? DVFileItemType.ReportsFolder : DVFileItemType.QueriesFolder));
+            if (!string.IsNullOrEmpty(itemName) && (fileType == DVFileItemType.Query || fileType == DVFileItemType.Report))
+            {
+                DVFileItem leaf = GetFileItemFromWFV(dvUser, wfv, itemName, fileType);
+                if (leaf != null)
+                    path.Add(leaf);
+            }
+            return path;
+        }
+
         /// <summary>path without its index-th component ('/' or '\' separated).</summary>
         public static string PathRemoveComponent(string path, int index)
         {

@@ -1,18 +1,12 @@
- using ZalviRo.Data.Query;
 using System;
 using System.Transactions;
 using System.IO;
 using System.Web;
 
-using DVBLL.Scheduler;
-using DVBLL.BigQuery;
 using ZalviRo;
 using ZalviRo.Configuration.Common;
-using ZalviRo.Configuration.Common.QConfig;
-using ZalviRo.Configuration.Common.ExprConfig;
 using ZalviRo.Core;
 using DVBLL;
-using DVBLL.Caching;
 
 namespace DVWEB
 {

@@ -2,14 +2,12 @@ using System.Linq;
 using System.Web;
 using System.Web.SessionState;
 
-using DVBLL.Ddi;
 
 using DVWEB.Common;
 
 using ZalviRo.Core.Strings;
 using ZalviRo.Newtonsoft.Json;
 using ZalviRo.Driver.Interop.Secure;
-using ZalviRo.Extensions.System.Linq.Expressions;
 
 namespace DVWEB.Ddi
 {
