@@ -48,6 +48,28 @@ namespace ZalviRo.Server.Metrics
             return processes;
         }
 
+        /// <summary>
+        /// Hands the process of this id to the action if it runs; a pid of 0 or a process that is
+        /// not running does nothing.
+        /// </summary>
+        public static void WithRunningProcess(int pid, Action<Process> action)
+        {
+            if (pid != 0)
+            {
+                try
+                {
+                    using (Process process = Process.GetProcessById(pid))
+                    {
+                        action(process);
+                    }
+                }
+                catch (ArgumentException)
+                {
+                    // not running
+                }
+            }
+        }
+
         public static string[] GetCounterInstanceNames(string processName)
         {
             var processCategory = new PerformanceCounterCategory("Process");

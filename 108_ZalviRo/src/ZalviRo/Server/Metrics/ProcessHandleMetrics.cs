@@ -38,21 +38,7 @@ namespace ZalviRo.Server.Metrics
         public static ProcessHandleMetrics FromProcessIdProviderAndDisplayName(ProcessIdProviderAndDisplayName providerAndDisplayName)
         {
             var metrics = new ProcessHandleMetrics(providerAndDisplayName.DisplayName);
-            int pid = providerAndDisplayName.GetProcessId.Invoke();
-            if (pid != 0)
-            {
-                try
-                {
-                    using (Process process = Process.GetProcessById(pid))
-                    {
-                        metrics.Add(process);
-                    }
-                }
-                catch (ArgumentException)
-                {
-                    // not running: zero
-                }
-            }
+            Common.WithRunningProcess(providerAndDisplayName.GetProcessId.Invoke(), metrics.Add);
             return metrics;
         }
 

@@ -28,21 +28,7 @@ namespace ZalviRo.Server.Metrics
         public static ProcessMemoryMetrics FromProcessIdProviderAndDisplayName(ProcessIdProviderAndDisplayName providerAndDisplayName)
         {
             var metrics = new ProcessMemoryMetrics(providerAndDisplayName.DisplayName);
-            int pid = providerAndDisplayName.GetProcessId.Invoke();
-            if (pid != 0)
-            {
-                try
-                {
-                    using (Process process = Process.GetProcessById(pid))
-                    {
-                        metrics.Add(process);
-                    }
-                }
-                catch (ArgumentException)
-                {
-                    // not running: zero
-                }
-            }
+            Common.WithRunningProcess(providerAndDisplayName.GetProcessId.Invoke(), metrics.Add);
             return metrics;
         }
 
