@@ -20,19 +20,16 @@ namespace Backend.Tests
     {
         readonly string _name = "Test" + Guid.NewGuid().ToString("N");
         readonly string _ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), "ddiAdoMD.ini");
-        readonly byte[] _iniBefore;
+        readonly KeptFile _iniKept;
 
         public AdomdTests()
         {
-            _iniBefore = File.Exists(_ini) ? File.ReadAllBytes(_ini) : null;
+            _iniKept = new KeptFile(_ini);
         }
 
         public void Dispose()
         {
-            if (_iniBefore == null)
-                File.Delete(_ini);
-            else
-                File.WriteAllBytes(_ini, _iniBefore);
+            _iniKept.Dispose();
         }
 
         static int ClosedPort()

@@ -22,14 +22,14 @@ namespace Backend.Tests
         readonly string _dir = Path.Combine(Path.GetTempPath(), "ddi-" + Guid.NewGuid().ToString("N"));
         readonly string _name = "Test" + Guid.NewGuid().ToString("N");
         readonly string _ini;
-        readonly byte[] _iniBefore;
+        readonly KeptFile _iniKept;
 
         public DdiTests()
         {
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
             _ini = Path.Combine(settings, BuilderDdi.Config.INI);
-            _iniBefore = File.Exists(_ini) ? File.ReadAllBytes(_ini) : null;
+            _iniKept = new KeptFile(_ini);
 
             Directory.CreateDirectory(_dir);
             using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
@@ -61,10 +61,7 @@ namespace Backend.Tests
 
         public void Dispose()
         {
-            if (_iniBefore == null)
-                File.Delete(_ini);
-            else
-                File.WriteAllBytes(_ini, _iniBefore);
+            _iniKept.Dispose();
             Directory.Delete(_dir, true);
         }
 

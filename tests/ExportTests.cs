@@ -74,19 +74,10 @@ namespace Backend.Tests
         {
             string aliases = new Settings().GetProperty("zalviro.data.ddi.aliases.filepath");
             Directory.CreateDirectory(Path.GetDirectoryName(aliases));
-            byte[] aliasesBefore = File.Exists(aliases) ? File.ReadAllBytes(aliases) : null;
-            try
+            using (new KeptFile(aliases)) // the product's settings folder is left as found
             {
                 new ZalviRo.dordelix.Misc.Ini().WriteProfileString("General", "D7VEM_MaxRealSubscribers", "2", aliases);
                 PoolOfTwo();
-            }
-            finally
-            {
-                // the product's settings folder is left as found
-                if (aliasesBefore == null)
-                    File.Delete(aliases);
-                else
-                    File.WriteAllBytes(aliases, aliasesBefore);
             }
         }
 

@@ -62,7 +62,7 @@ namespace Backend.Tests
             var groupId = _service.AddGroup("Sales");
             string name = "Test" + Guid.NewGuid().ToString("N");
             string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
-            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
+            var kept = new KeptFile(ini);
             var storage = new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni(ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
             storage.WriteProfileString(name, "TenantId", "tenant1");
             storage.WriteProfileString(name, "ClientId", "app");
@@ -92,10 +92,7 @@ namespace Backend.Tests
             finally
             {
                 ddi.Disconnect();
-                if (iniBefore == null)
-                    File.Delete(ini);
-                else
-                    File.WriteAllBytes(ini, iniBefore);
+                kept.Dispose();
             }
         }
 
@@ -104,8 +101,7 @@ namespace Backend.Tests
         {
             string name = "Test" + Guid.NewGuid().ToString("N");
             string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
-            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
-            try
+            using (new KeptFile(ini))
             {
                 using (var dlg = new ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.UI.Config.View(new ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.UI.Config.Model(name)))
                 {
@@ -119,13 +115,6 @@ namespace Backend.Tests
                 Assert.Equal("tenant1", saved.TenantId);
                 Assert.Equal("YOUR_CLIENT_ID", saved.ClientId);
                 Assert.Equal("s3cret", saved.ClientSecret);
-            }
-            finally
-            {
-                if (iniBefore == null)
-                    File.Delete(ini);
-                else
-                    File.WriteAllBytes(ini, iniBefore);
             }
         }
 

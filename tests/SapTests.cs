@@ -160,7 +160,6 @@ namespace Backend.Tests
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
             string ini = Path.Combine(settings, SapDdi.Config.INI);
-            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
             int ticks = 0;
             bool typed = false;
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -179,6 +178,7 @@ namespace Backend.Tests
                 ((Button)view.Controls.Find("IDOK", true)[0]).PerformClick();
             };
             timer.Start();
+            using (new KeptFile(ini))
             try
             {
                 new SapDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null);
@@ -189,10 +189,6 @@ namespace Backend.Tests
             finally
             {
                 timer.Dispose();
-                if (iniBefore == null)
-                    File.Delete(ini);
-                else
-                    File.WriteAllBytes(ini, iniBefore);
             }
         }
     }

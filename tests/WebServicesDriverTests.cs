@@ -71,7 +71,6 @@ namespace Backend.Tests
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
             string ini = Path.Combine(settings, "ddiWebServices.ini");
-            byte[] iniBefore = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
             int ticks = 0;
             bool typed = false;
             var timer = new System.Windows.Forms.Timer { Interval = 100 };
@@ -89,6 +88,7 @@ namespace Backend.Tests
                 ((Button)view.Controls.Find("IDOK", true)[0]).PerformClick();
             };
             timer.Start();
+            using (new KeptFile(ini))
             try
             {
                 new WsDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null);
@@ -97,10 +97,6 @@ namespace Backend.Tests
             finally
             {
                 timer.Dispose();
-                if (iniBefore == null)
-                    File.Delete(ini);
-                else
-                    File.WriteAllBytes(ini, iniBefore);
             }
         }
     }
