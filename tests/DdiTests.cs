@@ -265,21 +265,13 @@ namespace Backend.Tests
                 "<query name=\"Big orders\"><sql>SELECT id, amount FROM model_" + _name + " WHERE amount > 10</sql>" +
                 "<column name=\"id\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query></project>");
             string ini = Path.Combine(Path.GetDirectoryName(_ini), ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI);
-            byte[] before = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
-            try
+            using (new KeptFile(ini))
             {
                 new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
                 string[] tables = null;
                 string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
                 Assert.Equal(new[] { "\"Big orders\"" }, tables);
                 Assert.Equal(new[] { "10 12.5" }, rows);
-            }
-            finally
-            {
-                if (before == null)
-                    File.Delete(ini);
-                else
-                    File.WriteAllBytes(ini, before);
             }
         }
 
