@@ -160,35 +160,16 @@ namespace Backend.Tests
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
             string ini = Path.Combine(settings, SapDdi.Config.INI);
-            int ticks = 0;
-            bool typed = false;
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
-            {
-                var view = Application.OpenForms.OfType<SapDdi.UI.Config.View>().FirstOrDefault();
-                if (++ticks > 100)
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                        form.Close(); // never hangs: a dialog still open after 10 s is closed
-                if (view == null || ticks > 100 || typed)
-                    return;
-                typed = true;
-                ((TextBox)view.Controls.Find("textBoxHostOrIP", true)[0]).Text = " sap.local ";
-                ((TextBox)view.Controls.Find("textBoxSapClient", true)[0]).Text = "800";
-                view.ValidateChildren(); // as leaving each field does
-                ((Button)view.Controls.Find("IDOK", true)[0]).PerformClick();
-            };
-            timer.Start();
             using (new KeptFile(ini))
-            try
             {
-                new SapDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null);
+                ModalDialog.Fill<SapDdi.UI.Config.View>(view =>
+                {
+                    ModalDialog.TextBox(view, "textBoxHostOrIP").Text = " sap.local ";
+                    ModalDialog.TextBox(view, "textBoxSapClient").Text = "800";
+                }, () => new SapDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null));
                 var saved = new SapDdi.Config(name);
                 Assert.Equal("sap.local", saved.Host);
                 Assert.Equal("800", saved.Mandt);
-            }
-            finally
-            {
-                timer.Dispose();
             }
         }
     }

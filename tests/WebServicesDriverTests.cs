@@ -71,32 +71,11 @@ namespace Backend.Tests
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
             string ini = Path.Combine(settings, "ddiWebServices.ini");
-            int ticks = 0;
-            bool typed = false;
-            var timer = new System.Windows.Forms.Timer { Interval = 100 };
-            timer.Tick += (sender, e) =>
-            {
-                var view = Application.OpenForms.OfType<WsDdi.UI.Config.View>().FirstOrDefault();
-                if (++ticks > 100)
-                    foreach (Form form in Application.OpenForms.Cast<Form>().ToArray())
-                        form.Close(); // never hangs: a dialog still open after 10 s is closed
-                if (view == null || ticks > 100 || typed)
-                    return;
-                typed = true;
-                ((TextBox)view.Controls.Find("textBoxURL", true)[0]).Text = "http://127.0.0.1:8081/Customers.asmx?WSDL";
-                view.ValidateChildren(); // as leaving each field does
-                ((Button)view.Controls.Find("IDOK", true)[0]).PerformClick();
-            };
-            timer.Start();
             using (new KeptFile(ini))
-            try
             {
-                new WsDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null);
+                ModalDialog.Fill<WsDdi.UI.Config.View>(view => ModalDialog.TextBox(view, "textBoxURL").Text = "http://127.0.0.1:8081/Customers.asmx?WSDL",
+                    () => new WsDdi.UI.DdiConfigurationX().EditConfiguration(name, IntPtr.Zero, null));
                 Assert.Equal("http://127.0.0.1:8081/Customers.asmx?WSDL", new WsDdi.Config(name).ServiceURL);
-            }
-            finally
-            {
-                timer.Dispose();
             }
         }
     }
