@@ -22,16 +22,14 @@ using Stubs.AzureADSignIn;
 
 namespace Stubs.CloudStorageService
 {
-    public class CloudStorageService : IDisposable
+    public class CloudStorageService : LocalHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
         // upload session id -> target path, bytes so far
         private readonly ConcurrentDictionary<string, Tuple<string, MemoryStream>> _sessions = new ConcurrentDictionary<string, Tuple<string, MemoryStream>>();
 
         public SignInService SignIn { get; } = new SignInService();
         public string Folder { get; }
-        public int Port { get; }
         public string BaseUrl => "http://127.0.0.1:" + Port + "/";
         /// <summary>For AzureAuthorizeEndpoint / AzureDeviceAuthorizeEndpoint / AzureTokenEndpoint ({0} is the tenant).</summary>
         public string AzureEndpoint(string kind) => BaseUrl + "{0}/oauth2/v2.0/" + kind;
@@ -45,37 +43,16 @@ namespace Stubs.CloudStorageService
         /// <summary>The user the authorize pages sign in (a browser stand-in); null refuses.</summary>
         public string SignedInUser { get; set; }
 
-        public CloudStorageService(string folder, int port = 0)
+        public CloudStorageService(string folder, int port = 0) : base(port)
         {
             Folder = Path.GetFullPath(folder);
             Directory.CreateDirectory(Folder);
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
-            _listener.Prefixes.Add(BaseUrl);
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start();
         }
 
-        public void Dispose()
+        protected override void Handle(HttpListenerContext context)
         {
-            _listener.Close();
-        }
-
-        private void Listen()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                ThreadPool.QueueUserWorkItem(_ => Serve(context));
-            }
+            ThreadPool.QueueUserWorkItem(_ => Serve(context));
         }
 
         private void Serve(HttpListenerContext context)

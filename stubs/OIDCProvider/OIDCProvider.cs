@@ -21,9 +21,8 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.OIDCProvider
 {
-    public class OIDCProvider : IDisposable
+    public class OIDCProvider : LocalHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly RSACryptoServiceProvider _key = new RSACryptoServiceProvider(2048);
         private readonly string _kid = Guid.NewGuid().ToString("N");
         private readonly ConcurrentDictionary<string, string> _passwords = new ConcurrentDictionary<string, string>();
@@ -32,45 +31,28 @@ namespace Stubs.OIDCProvider
         private readonly ConcurrentDictionary<string, string[]> _codes = new ConcurrentDictionary<string, string[]>();
         private readonly ConcurrentDictionary<string, string> _accessTokens = new ConcurrentDictionary<string, string>();
 
-        public int Port { get; }
         /// <summary>The realm's openid-connect base (oauth2_apiuri); auth, token, userinfo and certs lie under it.</summary>
         public string BaseUrl => "http://127.0.0.1:" + Port + "/realms/portal/protocol/openid-connect";
 
-        public OIDCProvider(int port = 0)
+        public OIDCProvider(int port = 0) : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
-            _listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start();
         }
 
         public void AddUser(string userName, string password) { _passwords[userName] = password; }
 
         public void AddClient(string clientId) { _clients[clientId] = clientId; }
 
-        public void Dispose()
+        public override void Dispose()
         {
-            try { _listener.Close(); }
+            try { base.Dispose(); }
             catch (SocketException) { }   // (Mono's listener may look its port up again on closing and find it taken)
         }
 
-        private void Listen()
+        protected override void Handle(HttpListenerContext context)
         {
-            while (_listener.IsListening)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(context); }
-                catch (Exception ex) { Write(context.Response, 500, "application/json", new JObject { ["error"] = "server_error", ["error_description"] = ex.Message }.ToString()); }
-            }
+            try { Answer(context); }
+            catch (Exception ex) { Write(context.Response, 500, "application/json", new JObject { ["error"] = "server_error", ["error_description"] = ex.Message }.ToString()); }
         }
 
         private static void Write(HttpListenerResponse response, int status, string contentType, string body)

@@ -20,9 +20,8 @@ using Stubs.AzureADSignIn;
 
 namespace Stubs.PowerBIService
 {
-    public class PowerBIService : IDisposable
+    public class PowerBIService : LocalHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
         private readonly object _lock = new object();
         private readonly JArray _groups = new JArray();
         // Per group id ("" for the root): "datasets" (each with "tables", each with "columns" and
@@ -30,7 +29,6 @@ namespace Stubs.PowerBIService
         private readonly Dictionary<string, JObject> _spaces = new Dictionary<string, JObject>();
 
         public SignInService SignIn { get; } = new SignInService();
-        public int Port { get; }
         public string ApiUrl => "http://127.0.0.1:" + Port + "/v1.0/myorg/";
         public string AuthorityUrl => "http://127.0.0.1:" + Port + "/";
         /// <summary>The files received by imports, by import id.</summary>
@@ -38,20 +36,10 @@ namespace Stubs.PowerBIService
         public int RefreshCount { get; private set; }
 
         /// <summary>Starts listening on the port given, or on a free one for 0.</summary>
-        public PowerBIService(int port = 0)
+        public PowerBIService(int port = 0) : base(port)
         {
-            if (port == 0)
-            {
-                var probe = new TcpListener(IPAddress.Loopback, 0);
-                probe.Start();
-                port = ((IPEndPoint)probe.LocalEndpoint).Port;
-                probe.Stop();
-            }
-            Port = port;
             _spaces[string.Empty] = NewSpace();
-            _listener.Prefixes.Add(AuthorityUrl);
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start();
         }
 
         public string AddGroup(string name)
@@ -72,11 +60,6 @@ namespace Stubs.PowerBIService
                 return FindTable(datasetId, tableName, groupId)?["rows"].Cast<JObject>().ToArray();
         }
 
-        public void Dispose()
-        {
-            _listener.Close();
-        }
-
         private static JObject NewSpace()
         {
             return new JObject { ["datasets"] = new JArray(), ["reports"] = new JArray() };
@@ -91,27 +74,15 @@ namespace Stubs.PowerBIService
             return (JObject)dataset?["tables"].FirstOrDefault(t => (string)t["name"] == tableName);
         }
 
-        private void Listen()
+        protected override void Handle(HttpListenerContext context)
         {
-            while (_listener.IsListening)
+            try
             {
-                HttpListenerContext context;
-                try
-                {
-                    context = _listener.GetContext();
-                }
-                catch (Exception)
-                {
-                    return;
-                }
-                try
-                {
-                    Answer(context);
-                }
-                catch (Exception ex)
-                {
-                    Write(context.Response, 500, Error("InternalError", ex.Message));
-                }
+                Answer(context);
+            }
+            catch (Exception ex)
+            {
+                Write(context.Response, 500, Error("InternalError", ex.Message));
             }
         }
 

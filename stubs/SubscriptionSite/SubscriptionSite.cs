@@ -13,41 +13,21 @@ using Newtonsoft.Json.Linq;
 
 namespace Stubs.SubscriptionSite
 {
-    public class SubscriptionSite : IDisposable
+    public class SubscriptionSite : LocalHttpServer
     {
-        private readonly HttpListener _listener = new HttpListener();
-
         public string Host => "127.0.0.1";
-        public int Port { get; }
         /// <summary>How many requests were refused.</summary>
         public int Refused { get; private set; }
 
-        public SubscriptionSite()
+        public SubscriptionSite() : base(0)
         {
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            Port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-            _listener.Prefixes.Add("http://127.0.0.1:" + Port + "/");
-            _listener.Start();
-            new Thread(Listen) { IsBackground = true }.Start();
+            Start();
         }
 
-        public void Dispose()
+        protected override void Handle(HttpListenerContext context)
         {
-            _listener.Close();
-        }
-
-        private void Listen()
-        {
-            while (true)
-            {
-                HttpListenerContext context;
-                try { context = _listener.GetContext(); }
-                catch (Exception) { return; }
-                try { Answer(context); }
-                catch (Exception) { }
-            }
+            try { Answer(context); }
+            catch (Exception) { }
         }
 
         private void Answer(HttpListenerContext context)
