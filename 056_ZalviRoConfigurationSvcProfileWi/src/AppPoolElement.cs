@@ -1,36 +1,9 @@
-using System.Configuration;
-
 namespace ZalviRo.Configuration.SvcProfileWizard
 {
     /// <summary>
     /// One IIS application pool, by its name in IIS, with the text shown for it.
     /// </summary>
-    class AppPoolElement : ConfigurationElement
+    class AppPoolElement : NamedElement
     {
-        [ConfigurationProperty("name", IsRequired = true, IsKey = true, DefaultValue = "")]
-        public string Name
-        {
-            get
-            {
-                return (string)this["name"];
-            }
-            set
-            {
-                this["name"] = value;
-            }
-        }
-
-        [ConfigurationProperty("display", IsRequired = true, DefaultValue = "")]
-        public string Display
-        {
-            get
-            {
-                return (string)this["display"];
-            }
-            set
-            {
-                this["display"] = value;
-            }
-        }
     }
 }
