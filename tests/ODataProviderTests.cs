@@ -83,17 +83,8 @@ namespace Backend.Tests
         void StoreTheProjectQueries()
         {
             var db = Path.Combine(_dir, "cndodata.db");
-            using (var cnx = new SQLiteConnection("Data Source=" + db))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = File.ReadAllText(Path.Combine(RepoRoot(), "060_ZalviRoMSODataOrmCache/Model/CnDOData.sqlite.sql"));
-                    cmd.ExecuteNonQuery();
-                }
-            }
-            ZalviRo.MS.OData.OrmCache.Common.SetConnectionString("metadata=res://*/CnDOData.csdl|res://*/CnDOData.ssdl|res://*/CnDOData.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + db + "\"");
-            ZalviRo.MS.OData.OrmCache.Schemas.AutoCreateNameSpaces = true;
+            OrmCacheDatabase.Create(db);
+            OrmCacheDatabase.Use(db);
             var schemas = new ZalviRo.MS.OData.OrmCache.Schemas();
             var items = new[] { "Customers", "Orders" };
             new Schema { EnableAssociations = true }.Store(schemas, _project, tagZalviRoProjectItemType.ZalviRoPrjItemQuery, items,
@@ -111,13 +102,6 @@ namespace Backend.Tests
             var from = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
             Assert.Equal(from.AddSeconds(30).ToUniversalTime(), behavior.GetExpirationDate(null, from));
             Assert.Equal("30 seconds", behavior.ToString());
-        }
-
-        static string RepoRoot()
-        {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Backend.sln"))) dir = Path.GetDirectoryName(dir);
-            return dir;
         }
     }
 }

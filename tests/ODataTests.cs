@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -131,17 +130,8 @@ namespace Backend.Tests
         static void StoreAndReadTheCache()
         {
             var db = Path.Combine(Path.GetTempPath(), "cndodata-" + Guid.NewGuid().ToString("N") + ".db");
-            using (var cnx = new SQLiteConnection("Data Source=" + db))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = File.ReadAllText(Path.Combine(RepoRoot(), "060_ZalviRoMSODataOrmCache/Model/CnDOData.sqlite.sql"));
-                    cmd.ExecuteNonQuery();
-                }
-            }
-            ZalviRo.MS.OData.OrmCache.Common.SetConnectionString("metadata=res://*/CnDOData.csdl|res://*/CnDOData.ssdl|res://*/CnDOData.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + db + "\"");
-            ZalviRo.MS.OData.OrmCache.Schemas.AutoCreateNameSpaces = true;
+            OrmCacheDatabase.Create(db);
+            OrmCacheDatabase.Use(db);
             DiskDataWriter.BasePath = Path.Combine(Path.GetTempPath(), "odata-store");
             var schemas = new ZalviRo.MS.OData.OrmCache.Schemas();
             schemas.StoreEntity("Sales.wfv.1", "Customers", Customers(), ColumnsUpdateMode.UpdateExistingWithReset);
@@ -152,13 +142,6 @@ namespace Backend.Tests
             cache.StoreEntityData(Rows(), "odata-test", "Sales.wfv.1", "Customers", parameters);
             using (var rows = cache.GetEntityData("odata-test", "Sales.wfv.1", "Customers", parameters))
                 AppDomain.CurrentDomain.SetData("rows", rows.AsEnumerable().Count());
-        }
-
-        static string RepoRoot()
-        {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Backend.sln"))) dir = Path.GetDirectoryName(dir);
-            return dir;
         }
     }
 }

@@ -1,6 +1,5 @@
 using System;
 using System.Data;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -60,23 +59,14 @@ namespace Backend.Tests
                 "<query name=\"Customers\"><sql>SELECT id, name FROM customer</sql><column name=\"id\" type=\"long\"/><column name=\"name\" type=\"string\" length=\"20\"/></query>" +
                 "<query name=\"Orders\"><sql>SELECT num FROM orders</sql><column name=\"num\" type=\"long\"/></query></project>");
             var db = Path.Combine(_dir, "cndodata.db");
-            using (var cnx = new SQLiteConnection("Data Source=" + db))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = File.ReadAllText(Path.Combine(RepoRoot(), "060_ZalviRoMSODataOrmCache/Model/CnDOData.sqlite.sql"));
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            OrmCacheDatabase.Create(db);
             IZalviRoProject project = new CnDvnrtEX().GetProject();
             project.Open(wfv);
 
             using (var form = new TordeNex.Form1())
             {
                 // the form read the settings' cache connection; this test's database replaces it
-                ZalviRo.MS.OData.OrmCache.Common.SetConnectionString("metadata=res://*/CnDOData.csdl|res://*/CnDOData.ssdl|res://*/CnDOData.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + db + "\"");
-                ZalviRo.MS.OData.OrmCache.Schemas.AutoCreateNameSpaces = true;
+                OrmCacheDatabase.Use(db);
                 var nameSpace = project.GetODataStartNameSpace();
                 // what loading the project leaves in the form (the manager program that hands the project over is not run here)
                 Set(form, "_project", project);
@@ -123,12 +113,5 @@ namespace Backend.Tests
 
         static void Set(object o, string name, object value) =>
             o.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(o, value);
-
-        static string RepoRoot()
-        {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Backend.sln"))) dir = Path.GetDirectoryName(dir);
-            return dir;
-        }
     }
 }
