@@ -32,18 +32,11 @@ namespace Backend.Tests
             _iniKept = new KeptFile(_ini);
 
             Directory.CreateDirectory(_dir);
-            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
-                                      "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','US'),(3,'Cyd','FR');" +
-                                      "CREATE TABLE orders(id INTEGER, customer_id INTEGER, amount REAL);" +
-                                      "INSERT INTO orders VALUES (10,1,12.5),(11,2,8),(12,3,4.25);";
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            SqliteFile.Execute(Path.Combine(_dir, "sales.db"),
+                "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
+                "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','US'),(3,'Cyd','FR');" +
+                "CREATE TABLE orders(id INTEGER, customer_id INTEGER, amount REAL);" +
+                "INSERT INTO orders VALUES (10,1,12.5),(11,2,8),(12,3,4.25);");
             File.WriteAllText(Path.Combine(_dir, "sales.xml"),
                 "<project database=\"sales.db\">" +
                 "<query name=\"Customers\"><sql>SELECT id, name FROM customer WHERE country = @country</sql>" +

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using d7vnrtEXLib;
@@ -21,16 +20,9 @@ namespace Backend.Tests
         public ODataProviderTests()
         {
             Directory.CreateDirectory(_dir);
-            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT);CREATE TABLE orders(num INTEGER, customer INTEGER, amount REAL);" +
-                                      "INSERT INTO customer VALUES (1,'Ada'),(2,'Bob');INSERT INTO orders VALUES (10,1,5.5),(11,2,7.0);";
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            SqliteFile.Execute(Path.Combine(_dir, "sales.db"),
+                "CREATE TABLE customer(id INTEGER, name TEXT);CREATE TABLE orders(num INTEGER, customer INTEGER, amount REAL);" +
+                "INSERT INTO customer VALUES (1,'Ada'),(2,'Bob');INSERT INTO orders VALUES (10,1,5.5),(11,2,7.0);");
             var wfv = Path.Combine(_dir, "Sales.wfv");
             File.WriteAllText(wfv,
                 "<project database=\"sales.db\"><metadata><meta name=\"WebPortalURL\">http://127.0.0.1/dvweb/</meta>" +

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 
 namespace Backend.Tests
@@ -12,15 +11,7 @@ namespace Backend.Tests
         /// <summary>Creates the cache's tables in the database at this path.</summary>
         public static void Create(string db)
         {
-            using (var cnx = new SQLiteConnection("Data Source=" + db))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = File.ReadAllText(Path.Combine(RepoRoot(), "060_ZalviRoMSODataOrmCache/Model/CnDOData.sqlite.sql"));
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            SqliteFile.Execute(db, File.ReadAllText(Path.Combine(RepoRoot(), "060_ZalviRoMSODataOrmCache/Model/CnDOData.sqlite.sql")));
         }
 
         /// <summary>Points the cache at the database at this path; its name spaces are made as they are met.</summary>

@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Text;
 using Xunit;
@@ -16,16 +15,9 @@ namespace Backend.Tests
         public ReportProjectTests()
         {
             Directory.CreateDirectory(_dir);
-            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
-                                      "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','US'),(3,'Cyd','FR');";
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            SqliteFile.Execute(Path.Combine(_dir, "sales.db"),
+                "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
+                "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','US'),(3,'Cyd','FR');");
             _wfv = Path.Combine(_dir, "sales.wfv");
             File.WriteAllText(_wfv,
                 "<project database=\"sales.db\">" +
