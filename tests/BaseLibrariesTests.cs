@@ -163,8 +163,7 @@ namespace Backend.Tests
         public void ErrorModuleWritesThePageErrorToAnXmlFile()
         {
             // System.Web keeps the site's virtual path for the whole domain once read: the site gets a domain of its own.
-            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(BaseLibrariesTests).Assembly.Location + ".config" };
-            AppDomain domain = AppDomain.CreateDomain("ErrorModule", null, setup);
+            AppDomain domain = TestDomain.Create("ErrorModule");
             string location, xml;
             try
             {

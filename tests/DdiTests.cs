@@ -103,12 +103,7 @@ namespace Backend.Tests
         /// </summary>
         static T InOwnDomain<T>(Func<Staging, T> body)
         {
-            var setup = new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = typeof(DdiTests).Assembly.Location + ".config"
-            };
-            AppDomain domain = AppDomain.CreateDomain("DdiTests", null, setup);
+            AppDomain domain = TestDomain.Create("DdiTests");
             try
             {
                 return body((Staging)domain.CreateInstanceAndUnwrap(typeof(Staging).Assembly.FullName, typeof(Staging).FullName));

@@ -19,8 +19,7 @@ namespace Backend.Tests
         {
             // An HttpContext starts System.Web's runtime, which makes the domain's configuration the web one:
             // the handler runs in a domain of its own, so the other tests keep the tests' App.config.
-            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(ODataSiteTests).Assembly.Location + ".config" };
-            AppDomain domain = AppDomain.CreateDomain("ODataSiteTests", null, setup);
+            AppDomain domain = TestDomain.Create("ODataSiteTests");
             string body;
             int refused;
             // The domain is left loaded: under Mono, unloading a domain that built an OData model (Microsoft.OData.Edm)

@@ -113,8 +113,7 @@ namespace Backend.Tests
             // The cache's Entity Framework model, named res://*, makes EF look for an ASP.NET host: that starts
             // System.Web's runtime, which makes the domain's configuration the web one. The cache runs in a domain
             // of its own, so the other tests keep the tests' App.config.
-            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(ODataTests).Assembly.Location + ".config" };
-            AppDomain domain = AppDomain.CreateDomain("ODataTestsCache", null, setup);
+            AppDomain domain = TestDomain.Create("ODataTestsCache");
             string[] fields;
             int rows;
             // The domain is left loaded: under Mono, unloading a domain that built an OData model (Microsoft.OData.Edm)

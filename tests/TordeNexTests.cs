@@ -27,8 +27,7 @@ namespace Backend.Tests
             // The cache's Entity Framework model, named res://*, makes EF look for an ASP.NET host: that starts
             // System.Web's runtime, which makes the domain's configuration the web one. The form runs in a domain
             // of its own, so the other tests keep the tests' App.config.
-            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(TordeNexTests).Assembly.Location + ".config" };
-            AppDomain domain = AppDomain.CreateDomain("TordeNexTests", null, setup);
+            AppDomain domain = TestDomain.Create("TordeNexTests");
             string[] fields;
             object ticked;
             int left;
