@@ -246,5 +246,56 @@ namespace Backend.Tests
                 }
             }
         }
+        [Fact]
+        public void DriverListsAnUploadedTableAndQueriesItsRows()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "bq-ddi-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            Google.Apis.Bigquery.v2.BigqueryService.StandInFolder = Path.Combine(root, "standin");
+            string p12 = MakeServiceAccountP12(root, "notasecret"), csv = Path.Combine(root, "orders.csv");
+            File.WriteAllText(csv, "id\tregion\tamount\n1\tnorth\t12.5\n2\tsouth\t7.25\n");
+            using (var bq = ZalviRo.Google.BigQuery.BQServiceProvider.GetBQService("proj", p12, "uploader@proj.iam.gserviceaccount.com", "notasecret"))
+            {
+                bq.CreateDataSet("sales", "proj");
+                var fields = new List<Google.Apis.Bigquery.v2.Data.TableFieldSchema> { new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "id", Type = "INTEGER" },
+                    new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "region", Type = "STRING" }, new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "amount", Type = "FLOAT" } };
+                bq.Upload(new ZalviRo.Google.BigQuery.BQUploadMediaSettings("sales", "orders", "proj") { SkipLeadingRows = 1 }, csv, fields); // the stand-in runs the load job at once
+            }
+            // the driver's configuration, as its dialog saves it: the service account's key and its password
+            string name = "Test" + Guid.NewGuid().ToString("N");
+            string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.Config.INI);
+            byte[] before = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
+            try
+            {
+                var iniFile = new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni(ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.Config.INI);
+                iniFile.WriteProfileString(name, "ProjectId", "proj");
+                iniFile.WriteProfileString(name, "CertificateFilePath", p12);
+                iniFile.WriteProfileString(name, "DefaultEmail", "uploader@proj.iam.gserviceaccount.com");
+                iniFile.WriteProfileString(name, "ClearDefaultPass", "notasecret");
+                // created by name and driven as the example host (examples/DdiHost) drives it
+                DDIXLib.IDdi ddi = D7DCCXLib.D7ConnectionFromCacheServerXClass.CreateDriver(typeof(ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.DdiX).FullName);
+                ddi.SetQuietMode(true);
+                ddi.Connect(name, string.Empty, string.Empty);
+                try
+                {
+                    Assert.Equal(1, ddi.FirstTable("\"proj\".\"sales\""));
+                    Assert.Equal("\"proj\".\"sales\".\"orders\"", ddi.GetData(1));
+                    ddi.AbortIntegration(); // ends the listing, as the engine does before a query
+                    var rows = new List<string>();
+                    for (bool more = ddi.FirstData("SELECT region, amount FROM proj.sales.orders WHERE id = 2"); more; more = ddi.NextData())
+                        rows.Add(ddi.GetData(1) + " " + ddi.GetData(2));
+                    Assert.Equal(new[] { "south 7.25" }, rows);
+                }
+                finally
+                {
+                    ((DDIXLib.IDdiEx)ddi).Disconnect();
+                }
+            }
+            finally
+            {
+                if (before == null) File.Delete(ini); else File.WriteAllBytes(ini, before);
+                try { Directory.Delete(root, true); } catch (IOException) { }
+            }
+        }
     }
 }

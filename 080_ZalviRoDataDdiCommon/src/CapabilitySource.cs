@@ -37,6 +37,8 @@ namespace ZalviRo.Data.Ddi.Common
             CAPABLE_SPECIFIC = 0x00000400,
             /// <summary>The driver's result rows may be sorted by the host the standard way (048).</summary>
             DDI_SUM_SORT_STANDARD = 0x00000200,
+            /// <summary>The driver reports table sizes (109); next free bit.</summary>
+            supSummarySizes = 0x00000100,
         }
 
         [Flags]
@@ -343,6 +345,9 @@ namespace ZalviRo.Data.Ddi.Common
             /// <summary>Aggregation node and separate export headers of the Power BI driver (048).</summary>
             DDI_AGG_AGG_NODE = 0x00020000,
             DDI_AGG_EXPORTED_SEPARATE_HEADERS = 0x00010000,
+            /// <summary>The BigQuery driver's names (109): DISTINCT is AGGR_DISTINCT; functions in WHERE on the next free bit.</summary>
+            aopDistinct = AGGR_DISTINCT,
+            aopFunctionWhere = 0x00008000,
         }
 
         [Flags]
@@ -417,6 +422,21 @@ namespace ZalviRo.Data.Ddi.Common
             /// </summary>
             CAP_FN_SESSION = 0x00000200,
             CAP_FN_EXECDIRECT = 0x00000100,
+            /// <summary>
+            /// Flags of the BigQuery driver (109): no bit is free, so like 048's and 099's they take the
+            /// bits below the join-style range from the top, in the order the driver lists them, and share
+            /// them with the other drivers' flags.
+            /// </summary>
+            sopAddColumn = 0x00000800,
+            sopDeleteTable = 0x00000400,
+            sopDeleteColumn = 0x00000200,
+            sopMakeJunctionTable = 0x00000100,
+            sopCreateKeyOrIndex = 0x00000080,
+            sopWhereLikeDateString = 0x00000040,
+            sopOrderByAscDesc = 0x00000020,
+            sopWhereInSubset = 0x00000010,
+            sopReturnExecutedSql = 0x00000008,
+            sopReturnExecutedSqlInGeneralQuery = 0x00000004,
         }
 
         [Flags]
@@ -490,6 +510,7 @@ namespace ZalviRo.Data.Ddi.Common
             SPEC_FORMATDATA_FLAG_DOUBLE_QUOTE_STRING_DELIMITER = (0x00200000), // eDataDictionary: QuoteChar = Double Quote for BDD (far away from DDE)
             DDI_SPEC_READS_SELECT_RETURNS_STANDARDIZED_FORMAT_FOR_DATETIMES = (0x00100000), // dates come back in NativeDateFormat / NativeTimeStampFormat (048)
             CAP_SP_EMBEDDED_HTML = (0x00080000), // the driver's results may hold HTML to show as is (099)
+            spcColAccess = (0x00040000), // column access, as the BigQuery driver names it (109); next free bit
         }
 
         /// <summary>

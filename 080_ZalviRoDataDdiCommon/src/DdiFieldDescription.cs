@@ -154,7 +154,11 @@ namespace ZalviRo.Data.Ddi.Common
             // the same three as the ADOMD driver names them (099): a delimited name, a level separator, the end
             DELVAR = SPARSER_TYPE_ID,
             DOT = SPARSER_TYPE_POINT,
-            I = SPARSER_TYPE_DONT_CARE
+            I = SPARSER_TYPE_DONT_CARE,
+            // the same three as the BigQuery driver names them (109): a name, a level separator, the end
+            Identifier = SPARSER_TYPE_ID,
+            SkipDot = SPARSER_TYPE_POINT,
+            SkipSpace = SPARSER_TYPE_DONT_CARE
         };
         #endregion
 

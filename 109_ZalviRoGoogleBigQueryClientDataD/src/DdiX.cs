@@ -21,10 +21,10 @@ using ZalviRo.Data.Ddi.IDdi;
 using ZalviRo.dordelix.Gui.Misc;
 using ZalviRo.dordelix.Misc;
 using ZalviRo.Google.BigQuery.Client.Caching;
-using ZalviRo.Google.BigQuery.Client.UI;
-using ZalviRo.Google.BigQuery.ClientLayerInterfaces;
+using ZalviRo.Google.UI;
+using ZalviRo.Google.InfraStructure;
 using ZalviRo.Google.BigQuery.InfraStructure;
-using ZalviRo.Google.BigQuery.InternalId;
+
 using ZalviRo.Google.BigQuery.Schema;
 using ZalviRo.Google.BigQuery.Jobs;
 using ZalviRo.dordelix.Strings;
@@ -157,7 +157,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
         m.configurationName = ConfigurationName;
         loadConfig();
         // Both values unset means only the configuration is loaded and no connection is opened.
-        if((User == UnSetValue) && (Password == UnSetValue)) {
+        if((User == ZalviRo.Data.Ddi.Common.Helper.NullString) && (Password == ZalviRo.Data.Ddi.Common.Helper.NullString)) {
           return;
         }
 
@@ -505,7 +505,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
       // The framework index is 1-based, while the reader index is 0-based.
       object obj = m.adr[Index - 1];
       if(obj == null)
-        return UnSetValue;
+        return ZalviRo.Data.Ddi.Common.Helper.NullString;
       else
         return obj.ToString();
     }
@@ -517,20 +517,22 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
       return m.adr.GetDateTime(index);
     }
     protected override short getFieldCount() {
+      if(hasColumnsOrTableDataReader())
+        return base.getFieldCount();
       return (short)m.schema.Rows.Count;
     }
     protected override object getInfo(short Info, uint dwReserved) {
       switch(Info) {
-      case ZalviRo.Data.Ddi.Common.DdiMisc.DDII_Unique_Connection: //45
+      case (short)GetInfoEnum.MI_GETINFO_STRING_FOR_CANCEL_QUERY: //45
         return $"{m.myID}";
-      case ZalviRo.Data.Ddi.Common.DdiMisc.DDII_Connect_Info:
-        return $"{m.config.ConfigurationName}{ConnectInfoSeperator}{UnSetValue}{ConnectInfoSeperator}{UnSetValue}{ConnectInfoSeperator}{String.Empty}{ConnectInfoSeperator}{String.Empty}";
+      case (short)GetInfoEnum.MI_GETINFO_INFOS_FOR_IDdiProviderForCancelQuery:
+        return $"{m.config.ConfigurationName}{ConnectInfoSeperator}{ZalviRo.Data.Ddi.Common.Helper.NullString}{ConnectInfoSeperator}{ZalviRo.Data.Ddi.Common.Helper.NullString}{ConnectInfoSeperator}{String.Empty}{ConnectInfoSeperator}{String.Empty}";
       }
       return base.getInfo(Info, dwReserved);
     }//protected override object getInfo(short Info, uint dwReserved)
     protected override void setInfo(short Info, Object data) {
       switch(Info) {
-      case ZalviRo.Data.Ddi.Common.DdiMisc.DDII_Unique_Connection: {
+      case (short)SetInfoEnum.MI_SETINFO_CANCEL_QUERY: {
           // The value is the id string returned by getInfo for DDII_Unique_Connection. It is
           // looked up among the live instances and the cancel flag of that instance is set, and
           // CancelWait reports it. An unknown id throws KeyNotFoundException.
@@ -696,7 +698,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
         m.config = new Config(m.configurationName);
     }
     static private String GooglePathToStandardPath(String path) {
-      String[] splitted = Ids.SplitPath(path);
+      String[] splitted = ZalviRo.Google.BigQuery.InfraStructure.Ids.SplitPath(path);
       String result = String.Empty;
       bool first = true;
       foreach(String component in splitted) {

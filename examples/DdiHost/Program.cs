@@ -29,6 +29,15 @@ namespace DdiHost
                     ListRows(ddi, ddi.FirstTable(root), tables);
                 if (tables.Count == 0)
                     tables = roots;
+                // down to the driver's shortest table path (e.g. project.dataset.table): its MinLevel
+                int minLevel = ZalviRo.Data.Ddi.Unsafe.Helpers.BuildDdiConnectionInfoFromVariant(ddi.GetInfo(30000, 0)).MinLevel;
+                for (int level = 2; level < minLevel && tables.Count > 0; level++)
+                {
+                    var next = new System.Collections.Generic.List<string>();
+                    foreach (string path in tables)
+                        ListRows(ddi, ddi.FirstTable(path), next);
+                    tables = next;
+                }
                 foreach (string table in tables)
                 {
                     Console.WriteLine("Columns of " + table + ":");

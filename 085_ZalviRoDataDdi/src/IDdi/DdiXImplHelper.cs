@@ -59,6 +59,13 @@ namespace ZalviRo.Data.Ddi.IDdi
         /// </summary>
         public const string ColumnCommentPropName = "Comments";
 
+        /// <summary>
+        /// Stands between the fields of the connection information a driver gives for cancelling its query
+        /// from another instance (GetInfo MI_GETINFO_INFOS_FOR_IDdiProviderForCancelQuery): configuration,
+        /// user, password... The fields may hold Common.Helper.NullString, so it is the next control character.
+        /// </summary>
+        public const char ConnectInfoSeperator = '\x2';
+
         #endregion Constants
 
         #region internal state
