@@ -246,6 +246,9 @@ namespace Backend.Tests
                 }
             }
         }
+        /// <summary>Held while a test changes the BigQuery driver's INI (ddibigquery.ini): its dialog's test changes it too.</summary>
+        internal static readonly object DriverIni = new object();
+
         [Fact]
         public void DriverListsAnUploadedTableAndQueriesItsRows()
         {
@@ -264,6 +267,7 @@ namespace Backend.Tests
             // the driver's configuration, as its dialog saves it: the service account's key and its password
             string name = "Test" + Guid.NewGuid().ToString("N");
             string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.Config.INI);
+            Monitor.Enter(DriverIni);
             byte[] before = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
             try
             {
@@ -294,6 +298,7 @@ namespace Backend.Tests
             finally
             {
                 if (before == null) File.Delete(ini); else File.WriteAllBytes(ini, before);
+                Monitor.Exit(DriverIni);
                 try { Directory.Delete(root, true); } catch (IOException) { }
             }
         }

@@ -21,7 +21,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI
             new ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.Config(configurationName);
 
             // Modal; returns only when the settings dialog for the named configuration is closed.
-            var v = new View(new Model(configurationName));
+            var v = new Config.View(new Model(configurationName));
             v.ShowDialog();
 
             return null;

@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Security;
-using ZalviRo.Google.BigQuery.Client.BusinessRules;
-using ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.ConfigurationDefinition;
 using ZalviRo.Google.BigQuery.Schema;
 using ZalviRo.dordelix.Strings;
 using ZalviRo.dordelix.Gui.Misc;

@@ -5,7 +5,8 @@ using ZalviRo.Google.BigQuery.InfraStructure;
 using System.Security;
 using System.Security.Principal;
 using ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Config;
-using ZalviRo.Google.BigQuery.Client.UI;
+using ZalviRo.Google.UI;
+using ZalviRo.Google.InfraStructure;
 using ZalviRo.Google.BigQuery.Schema;
 using ZalviRo.dordelix.Strings;
 using System.Windows.Forms;
@@ -81,7 +82,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Interop {
             // Copies the same refresh token to the upload service account's SID and to LocalSystem
             // (S-1-5-18), so those accounts use this user's authorization.
             if (generateForExportServiceAndLocalSystemToo) {
-                var rt = ZalviRo.Google.BigQuery.InfraStructure.AuthorizationHelperWithRefreshTokenManagement.GetRefreshToken(configurationName);
+                var rt = ZalviRo.Google.InfraStructure.AuthorizationHelperWithRefreshTokenManagement.GetRefreshToken(configurationName);
 
                 var user = ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Config.View.GetZalviRoBigqueryUploadServiceUserSID();
                 ah.SetRefreshToken(rt, user);

@@ -157,6 +157,14 @@ namespace ZalviRo.Configuration.Common
                             }
                         }
                         catch (FileNotFoundException) { }
+                        catch (Exception)
+                        {
+                            // Nothing read, nothing written (e.g. a missing folder: the lowercased path on a
+                            // case-sensitive file system): the mutex is released before the failure goes on,
+                            // or this thread keeps it and every other thread waits for it.
+                            mutexIni.ReleaseMutex();
+                            throw;
+                        }
                         try
                         {
                             // Encoding.Unicode emits the FF FE preamble, which is what isUnicode
