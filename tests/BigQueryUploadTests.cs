@@ -289,6 +289,12 @@ namespace Backend.Tests
                     for (bool more = ddi.FirstData("SELECT region, amount FROM proj.sales.orders WHERE id = 2"); more; more = ddi.NextData())
                         rows.Add(ddi.GetData(1) + " " + ddi.GetData(2));
                     Assert.Equal(new[] { "south 7.25" }, rows);
+                    // another instance, connected on the configuration alone (null user and password), cancels this one's wait by its id
+                    DDIXLib.IDdi other = D7DCCXLib.D7ConnectionFromCacheServerXClass.CreateDriver(typeof(ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.DdiX).FullName);
+                    other.Connect(name, new string('\x1', 1), new string('\x1', 1));
+                    Assert.False(((ZalviRo.Google.BigQuery.Jobs.IWaitCallback)ddi).CancelWait());
+                    other.SetInfo((short)ZalviRo.Data.Ddi.Common.SetInfoEnum.MI_SETINFO_CANCEL_QUERY, ddi.GetInfo((short)ZalviRo.Data.Ddi.Common.GetInfoEnum.MI_GETINFO_STRING_FOR_CANCEL_QUERY, 0));
+                    Assert.True(((ZalviRo.Google.BigQuery.Jobs.IWaitCallback)ddi).CancelWait());
                 }
                 finally
                 {

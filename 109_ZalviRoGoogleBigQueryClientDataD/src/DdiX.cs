@@ -24,7 +24,6 @@ using ZalviRo.Google.BigQuery.Client.Caching;
 using ZalviRo.Google.UI;
 using ZalviRo.Google.InfraStructure;
 using ZalviRo.Google.BigQuery.InfraStructure;
-
 using ZalviRo.Google.BigQuery.Schema;
 using ZalviRo.Google.BigQuery.Jobs;
 using ZalviRo.dordelix.Strings;
