@@ -4,6 +4,7 @@ using System.Linq;
 using System.Security.Principal;
 using System.Windows.Forms;
 using Microsoft.Win32;
+using ZalviRo.Core.Forms;
 using ZalviRo.dordelix.Strings;
 
 namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Config {
@@ -12,10 +13,9 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Config {
     /// service-account fields only where the configuration shows its certificate tab); each field
     /// goes to the controller when it is left, OK saves. Lists are comma-separated.
     /// </summary>
-    public class View : Form {
+    public class View : SettingsDialog {
         private readonly IModelRO modelRO;
         private readonly IController controller;
-        private readonly TableLayoutPanel table = new TableLayoutPanel { Dock = DockStyle.Fill, ColumnCount = 2, AutoSize = true };
 
         internal readonly TextBox ProjectId = new TextBox();
         internal readonly TextBox ExtraProjectIds = new TextBox();
@@ -29,16 +29,11 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Config {
         internal readonly TextBox CertificateFilePath = new TextBox();
         internal readonly TextBox DefaultEmail = new TextBox();
         internal readonly TextBox DefaultPass = new TextBox { UseSystemPasswordChar = true };
-        internal readonly Button OK = new Button { Text = "OK", DialogResult = DialogResult.OK };
-        internal readonly Button Cancel = new Button { Text = "Cancel", DialogResult = DialogResult.Cancel };
 
-        public View(Model model) {
+        public View(Model model) : base(320) {
             modelRO = model;
             controller = new Controller(model);
             Text = "BigQuery - " + modelRO.ConfigurationName;
-            AutoSize = true;
-            AcceptButton = OK;
-            CancelButton = Cancel;
             Add("Project id", ProjectId, () => controller.SetProjectId(ProjectId.Text), () => ProjectId.Text = modelRO.ProjectId);
             Add("Extra project ids", ExtraProjectIds, () => controller.SetExtraProjectIds(ExtraProjectIds.Text.Split(',')), () => ExtraProjectIds.Text = String.Join(",", modelRO.ExtraProjectIds));
             Add("Client id", ClientId, () => controller.SetClientId(ClientId.Text), () => ClientId.Text = modelRO.ClientId);
@@ -53,10 +48,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Config {
                 Add("Service account e-mail", DefaultEmail, () => controller.SetDefaultEmail(DefaultEmail.Text), () => DefaultEmail.Text = modelRO.DefaultEmail);
                 Add("Key password", DefaultPass, () => controller.SetDefaultPass(DefaultPass.Text.ToSecureString()), () => DefaultPass.Text = modelRO.DefaultPass == null ? String.Empty : modelRO.DefaultPass.ToNonSecureString());
             }
-            table.Controls.Add(OK);
-            table.Controls.Add(Cancel);
-            Controls.Add(table);
-            OK.Click += (s, e) => Save();
+            AddButtons();
         }
 
         /// <summary>A key file that does not exist is refused (the controller's check); the model keeps its path.</summary>
@@ -69,21 +61,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi.UI.Config {
             }
         }
 
-        private event Action pushFields;
-
-        private void Add(string label, Control field, Func<object> push, Action show) {
-            field.Width = 320;
-            table.Controls.Add(new Label { Text = label, AutoSize = true, Anchor = AnchorStyles.Left });
-            table.Controls.Add(field);
-            show();
-            // what the controller made of the value (trimmed, sorted lists) is shown back
-            field.Validated += (s, e) => { push(); show(); };
-            pushFields += () => push();
-        }
-
-        /// <summary>Hands every field to the controller, then saves the configuration (OK).</summary>
-        internal void Save() {
-            pushFields();
+        protected override void SaveConfig() {
             controller.SaveConfig();
         }
 
