@@ -7,6 +7,9 @@ namespace DVBLL
     /// <summary>Where the outputs of the engine are found on the site.</summary>
     public static class DVDocHelper
     {
+        /// <summary>The answer for an output whose file is gone.</summary>
+        public const string doc_error_file_not_found = "The file was not found.";
+
         /// <summary>
         /// The path, under the site's root and with '/', of an output folder inside the site, for a
         /// link to the files in it. keepLast is how many output folders the purge keeps.

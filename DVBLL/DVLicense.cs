@@ -30,7 +30,10 @@ namespace DVBLL
         {
             ual_licCAL = 1,
             // the portal's simultaneous-users licence
-            EBIS
+            EBIS,
+            // a run of a menu item (the web player) and a request of a workspace item
+            UAL_LIC_WEBPLAYER,
+            UAL_LIC_REQUEST
         }
 
         /// <summary>

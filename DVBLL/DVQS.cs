@@ -9,7 +9,7 @@ namespace DVBLL
     /// The portal's query-string arguments: one getter (and setter where pages build links) per key.
     /// A getter gives null when the key is absent.
     /// </summary>
-    public static class DVQS
+    public static partial class DVQS
     {
         // forms authentication's own key for the page asked before the sign-in
         public const string ReturnUrlKey = "ReturnUrl";

@@ -25,6 +25,13 @@ namespace ZalviRo
             return DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper.GetUriToUseToBuildSchemeUserPasswordHostAndPort(request);
         }
 
+        /// <summary>The URL without its user and password ("http://u:p@h/a/b.xml" gives "http://h/a/b.xml").</summary>
+        public static string GetSchemeUserPaswordHostPortAndPath(string url)
+        {
+            var uri = new UriBuilder(url) { UserName = string.Empty, Password = string.Empty };
+            return uri.Uri.ToString();
+        }
+
         /// <summary>"scheme://[user[:password]@]host[:port]" of the URI the client used.</summary>
         public static string GetSchemeUserPasswordHostAndPort(HttpRequest request)
         {

@@ -73,6 +73,14 @@ namespace ZalviRo.DVWeb.Google.Visualization.DataSource.Query
 			hlp = new QueryHelper(env);
 		}
 
+        /// <summary>
+        /// The portal's form (DataSourceRequest): binPath is the site's bin folder; the query engine's
+        /// jars are found from D7VISION_PATH as for every helper.
+        /// </summary>
+        public Helper(string binPath) : this()
+        {
+        }
+
 		public static void DeleteMainJavaEnv()
 		{
 			deleteAppJavaEnv();

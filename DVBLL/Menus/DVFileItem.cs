@@ -72,6 +72,13 @@ namespace DVBLL
     [Serializable]
     public class DVFileItem
     {
+        /// <summary>The name of a kind of item for the access log ("Query", "Report"...); plural: its folder's name.</summary>
+        public static string GetDescItemType(DVFileItemType type, bool singular)
+        {
+            string name = type.ToString();
+            return singular ? name : name + "s";
+        }
+
         public DVFileItem() { Items = new DVFileItemList(); IsValid = true; }
 
         /// <summary>The entry at fullPath, relPath being its path under the shared folder.</summary>

@@ -22,7 +22,7 @@ namespace DVBLL
             {
                 int id = 0;
                 foreach (string dir in Directory.GetDirectories(MenuPath))
-                    MenuItems.Add(new DVMenuSharedFolderItem(this, ++id, Path.GetFileName(dir), dir));
+                    MenuItems.Add(new DVMenuSharedFolderItem(this, ++id, System.IO.Path.GetFileName(dir), dir));
             }
             catch (Exception ex)
             {
@@ -33,6 +33,8 @@ namespace DVBLL
         public string Alias { get; private set; }
         public string Description { get; private set; }
         public string MenuPath { get; private set; }
+        /// <summary>The menu's folder (MenuPath).</summary>
+        public string Path { get { return MenuPath; } }
         public DVMenuItemList MenuItems { get; private set; }
         /// <summary>null unless the menu's folder could not be read.</summary>
         public string LoadingError { get; private set; }

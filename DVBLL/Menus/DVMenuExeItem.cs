@@ -76,6 +76,12 @@ namespace DVBLL
             return Params.Any(p => DVQS.GetParamKey(p.ParamName) == paramKey && p.DefaultValue == value);
         }
 
+        /// <summary>The name of the item's output file: its query (or text), without the characters a file name can't hold.</summary>
+        public string BuildOutFilename()
+        {
+            return System.Text.RegularExpressions.Regex.Replace(QueryName ?? Text ?? "output", "[\\\\/:\\*\\?\"<>\\|]", "_");
+        }
+
         /// <summary>Asks the report engine for the item's parameters (issue 22 brings the engine's client).</summary>
         public void BuildParamsList(string subscriberID, DVUser dvUser, string pwd, int timeout, bool forceReload, bool withValues)
         {
@@ -89,10 +95,37 @@ namespace DVBLL
     [Serializable] public class DVMenuCubeItem : DVMenuExeItem { }
     [Serializable] public class DVMenuReportBookItem : DVMenuExeItem { }
     [Serializable] public class DVMenuCubeOlapItem : DVMenuExeItem { }
-    [Serializable] public class DVMenuStaticQueryItem : DVMenuExeItem { }
-    [Serializable] public class DVMenuStaticReportItem : DVMenuExeItem { }
+    /// <summary>A query or report published as a file (FileName, under the publication folder when relative).</summary>
+    [Serializable] public class DVMenuStaticItem : DVMenuExeItem { }
+    [Serializable] public class DVMenuStaticQueryItem : DVMenuStaticItem { }
+    [Serializable] public class DVMenuStaticReportItem : DVMenuStaticItem { }
     [Serializable] public class DVMenuStaticCubeItem : DVMenuExeItem { }
-    [Serializable] public class DVMenuLinkFileItem : DVMenuItem { }
-    [Serializable] public class DVMenuEBISItem : DVMenuItem { }
-    [Serializable] public class DVMenuDSVItem : DVMenuItem { }
+    /// <summary>A link to a file of the server (its path may hold %variables%).</summary>
+    [Serializable] public class DVMenuLinkFileItem : DVMenuItem
+    {
+        public string FilePath { get; set; }
+    }
+
+    /// <summary>
+    /// A dashboard of the engine's EBIS server: the engine makes its launch file. The engine is absent, so
+    /// the run answers its error text (the caller sends it as the request's error).
+    /// </summary>
+    [Serializable] public class DVMenuEBISItem : DVMenuItem
+    {
+        public string Run(string tempFolder, string scheme, string host, string port, string menuAlias, string user, string pwd, DVSecurity.AuthMode authMode,
+            string[] groups, string options, string subscriberID, ref string cookieId, ref string d7CookieID)
+        {
+            return "the EBIS dashboards need the report engine, which is not installed";
+        }
+    }
+
+    /// <summary>A workspace of the engine's web vision client: the engine makes its launch file (absent here, as for EBIS).</summary>
+    [Serializable] public class DVMenuDSVItem : DVMenuItem
+    {
+        public string GetVVVTempFile(string userHostAddress, string tempFolder, string url, string menuAlias, string user, string pwd, DVSecurity.AuthMode authMode,
+            string subscriberID, ref string cookieId, ref string d7CookieID)
+        {
+            return "the web vision workspaces need the report engine, which is not installed";
+        }
+    }
 }

@@ -3,6 +3,7 @@ using System.IO;
 using System.Web;
 using System.Xml;
 using ZalviRo.Web;
+using MimeMapping = ZalviRo.Web.MimeMapping;
 using DVBLL;
 namespace DVWEB
 {

@@ -14,13 +14,11 @@ using System.Web;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 
-using DVDOC;
 using DVBLL;
 using ZalviRo;
 using ZalviRo.Web;
 using ZalviRo.Web.Google.Visualization.DataSource;
 using ZalviRo.DataFormat.Converters;
-using ZalviRo.MS.PowerBI.Web;
 
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -666,7 +664,7 @@ public class DWDataXmlToJson : DWDataGeneric {
         result.Add("status", new JValue("ok"));
 
         using (TextReader reader = new StreamReader(outputPath)) {
-            string jsonConvert = converter.Convert(reader, DataFormatType.GOOGLE);
+            string jsonConvert = converter.Convert(reader, DataFormatType.Xml);
             // JRaw inserts the converter output without parsing it, so that output must already be
             // valid JSON.
             result.Add(_dataName, new JRaw(jsonConvert));

@@ -4,6 +4,7 @@ using ZalviRo.Web;
 using System.Diagnostics;
 using DVBLL;
 using DVBLL_Leo = DVBLL.DVLeo;
+using DVBLL_Global = DVBLL.DVBLL_Global;
 using System.IO;
 
 namespace DVWEB

@@ -7,8 +7,6 @@ using DateTime = System.DateTime;
 using String = System.String;
 using System.Security.Principal;
 
-using DVDOC;
-using DVSRV;
 using DVBLL;
 
 namespace DVWEB

@@ -1,5 +1,5 @@
 using System;
-using DVBLL.GQL;
+using ZalviRo.DVWeb.Google.Visualization.DataSource.Query;
 using System.Web;
 
 namespace ZalviRo.Web.Google.Visualization.DataSource
