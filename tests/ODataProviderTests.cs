@@ -1,5 +1,4 @@
 using System;
-using System.Data.SQLite;
 using System.IO;
 using System.Linq;
 using d7vnrtEXLib;
@@ -21,16 +20,9 @@ namespace Backend.Tests
         public ODataProviderTests()
         {
             Directory.CreateDirectory(_dir);
-            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT);CREATE TABLE orders(num INTEGER, customer INTEGER, amount REAL);" +
-                                      "INSERT INTO customer VALUES (1,'Ada'),(2,'Bob');INSERT INTO orders VALUES (10,1,5.5),(11,2,7.0);";
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            SqliteFile.Execute(Path.Combine(_dir, "sales.db"),
+                "CREATE TABLE customer(id INTEGER, name TEXT);CREATE TABLE orders(num INTEGER, customer INTEGER, amount REAL);" +
+                "INSERT INTO customer VALUES (1,'Ada'),(2,'Bob');INSERT INTO orders VALUES (10,1,5.5),(11,2,7.0);");
             var wfv = Path.Combine(_dir, "Sales.wfv");
             File.WriteAllText(wfv,
                 "<project database=\"sales.db\"><metadata><meta name=\"WebPortalURL\">http://127.0.0.1/dvweb/</meta>" +
@@ -58,8 +50,7 @@ namespace Backend.Tests
             // The cache's Entity Framework model, named res://*, makes EF look for an ASP.NET host: that starts
             // System.Web's runtime, which makes the domain's configuration the web one. The cache runs in a domain
             // of its own, so the other tests keep the tests' App.config.
-            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = typeof(ODataProviderTests).Assembly.Location + ".config" };
-            AppDomain domain = AppDomain.CreateDomain("ODataProviderTests", null, setup);
+            AppDomain domain = TestDomain.Create("ODataProviderTests");
             string nameSpace, csdl;
             // The domain is left loaded: under Mono, unloading a domain that built an OData model (Microsoft.OData.Edm)
             // may crash the next model built in this domain.
@@ -83,17 +74,8 @@ namespace Backend.Tests
         void StoreTheProjectQueries()
         {
             var db = Path.Combine(_dir, "cndodata.db");
-            using (var cnx = new SQLiteConnection("Data Source=" + db))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = File.ReadAllText(Path.Combine(RepoRoot(), "060_ZalviRoMSODataOrmCache/Model/CnDOData.sqlite.sql"));
-                    cmd.ExecuteNonQuery();
-                }
-            }
-            ZalviRo.MS.OData.OrmCache.Common.SetConnectionString("metadata=res://*/CnDOData.csdl|res://*/CnDOData.ssdl|res://*/CnDOData.msl;provider=System.Data.SQLite.EF6;provider connection string=\"data source=" + db + "\"");
-            ZalviRo.MS.OData.OrmCache.Schemas.AutoCreateNameSpaces = true;
+            OrmCacheDatabase.Create(db);
+            OrmCacheDatabase.Use(db);
             var schemas = new ZalviRo.MS.OData.OrmCache.Schemas();
             var items = new[] { "Customers", "Orders" };
             new Schema { EnableAssociations = true }.Store(schemas, _project, tagZalviRoProjectItemType.ZalviRoPrjItemQuery, items,
@@ -111,13 +93,6 @@ namespace Backend.Tests
             var from = new DateTime(2024, 5, 1, 10, 0, 0, DateTimeKind.Local);
             Assert.Equal(from.AddSeconds(30).ToUniversalTime(), behavior.GetExpirationDate(null, from));
             Assert.Equal("30 seconds", behavior.ToString());
-        }
-
-        static string RepoRoot()
-        {
-            var dir = AppDomain.CurrentDomain.BaseDirectory;
-            while (!File.Exists(Path.Combine(dir, "Backend.sln"))) dir = Path.GetDirectoryName(dir);
-            return dir;
         }
     }
 }
