@@ -19,28 +19,31 @@ namespace Backend.Tests
         [Fact]
         public void TheTreeFindsTheQueriesOfAProjectInASharedFolderAndRefusesAMissingItem()
         {
-            string menuPath = Path.Combine(Path.GetTempPath(), "PortalTree" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(menuPath, "Sales"));
-            File.WriteAllText(Path.Combine(menuPath, "Sales", "sales.wfv"), "<project database=\"sales.db\" alias=\"SALES\">"
-                + "<query name=\"Customers\"><sql>SELECT 1</sql></query><query name=\"Orders\"><sql>SELECT 2</sql></query><report name=\"By country\" /></project>");
-            try
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                DVUser user = PortalSignIn.SignIn("PortalTree", "builder", "pw", "Builders", menuPath, new[] { "BuildMenu" });
+                string menuPath = Path.Combine(Path.GetTempPath(), "PortalTree" + System.Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(menuPath, "Sales"));
+                File.WriteAllText(Path.Combine(menuPath, "Sales", "sales.wfv"), "<project database=\"sales.db\" alias=\"SALES\">"
+                    + "<query name=\"Customers\"><sql>SELECT 1</sql></query><query name=\"Orders\"><sql>SELECT 2</sql></query><report name=\"By country\" /></project>");
+                try
+                {
+                    DVUser user = PortalSignIn.SignIn("PortalTree", "builder", "pw", "Builders", menuPath, new[] { "BuildMenu" });
 
-                DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem item = null, leafItem = null; DVFileItem file = null, leaf = null;
-                DWDisplay.GetMenuItem(user, user.DVMenus, "BuildMenu", "1", "sales.wfv", "vision", ((int)DVFileItemType.fitQueriesFolder).ToString(), null, true,
-                    ref menu, ref shared, ref item, ref file, ref leaf, ref leafItem);
-                Assert.Equal(new[] { "Customers", "Orders" }, leaf.Items.Select(i => i.DisplayName));
-                Assert.Equal(DVFileItemType.fitQuery, leaf.Items[0].Type);
+                    DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem item = null, leafItem = null; DVFileItem file = null, leaf = null;
+                    DWDisplay.GetMenuItem(user, user.DVMenus, "BuildMenu", "1", "sales.wfv", "vision", ((int)DVFileItemType.fitQueriesFolder).ToString(), null, true,
+                        ref menu, ref shared, ref item, ref file, ref leaf, ref leafItem);
+                    Assert.Equal(new[] { "Customers", "Orders" }, leaf.Items.Select(i => i.DisplayName));
+                    Assert.Equal(DVFileItemType.fitQuery, leaf.Items[0].Type);
 
-                var ex = Assert.Throws<System.Exception>(() => DWDisplay.GetMenuItem(user, user.DVMenus, "BuildMenu", "9", null, null, null, null, true,
-                    ref menu, ref shared, ref item, ref file, ref leaf, ref leafItem));
-                Assert.Equal("The menu item is not valid!", ex.Message);
-            }
-            finally
-            {
-                Directory.Delete(menuPath, true);
-            }
+                    var ex = Assert.Throws<System.Exception>(() => DWDisplay.GetMenuItem(user, user.DVMenus, "BuildMenu", "9", null, null, null, null, true,
+                        ref menu, ref shared, ref item, ref file, ref leaf, ref leafItem));
+                    Assert.Equal("The menu item is not valid!", ex.Message);
+                }
+                finally
+                {
+                    Directory.Delete(menuPath, true);
+                }
+            });
         }
 
         [Fact]

@@ -30,25 +30,28 @@ namespace Backend.Tests
         [Fact]
         public void DVUserMenusAreTheMenusOfHisGroupsWithTheirSharedFoldersOnDisk()
         {
-            string menuPath = Path.Combine(Path.GetTempPath(), "PortalMenu" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(menuPath, "Reports"));
-            File.WriteAllText(Path.Combine(menuPath, "Reports", "20240131.pdf"), "%PDF");
-            try
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                DVUser user = PortalSignIn.SignIn("PortalMenus", "reader", "pw", "Sales", menuPath, new[] { "SalesMenu" }, "OtherMenu");
-                DVMenu menu = Assert.Single(user.DVMenus);
-                Assert.Equal("SalesMenu", menu.Alias);
-                var shared = Assert.IsType<DVMenuSharedFolderItem>(Assert.Single(menu.MenuItems));
-                Assert.Equal("Reports", shared.Text);
-                shared.LoadSharedFolderContent(user, false);
-                DVFileItem file = Assert.Single(shared.FileItems);
-                Assert.Equal("20240131.pdf", file.FileName);
-                Assert.Equal(DVCalendarFileType.YYYYMMDD, file.CalendarFileType);
-            }
-            finally
-            {
-                Directory.Delete(menuPath, true);
-            }
+                string menuPath = Path.Combine(Path.GetTempPath(), "PortalMenu" + System.Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(menuPath, "Reports"));
+                File.WriteAllText(Path.Combine(menuPath, "Reports", "20240131.pdf"), "%PDF");
+                try
+                {
+                    DVUser user = PortalSignIn.SignIn("PortalMenus", "reader", "pw", "Sales", menuPath, new[] { "SalesMenu" }, "OtherMenu");
+                    DVMenu menu = Assert.Single(user.DVMenus);
+                    Assert.Equal("SalesMenu", menu.Alias);
+                    var shared = Assert.IsType<DVMenuSharedFolderItem>(Assert.Single(menu.MenuItems));
+                    Assert.Equal("Reports", shared.Text);
+                    shared.LoadSharedFolderContent(user, false);
+                    DVFileItem file = Assert.Single(shared.FileItems);
+                    Assert.Equal("20240131.pdf", file.FileName);
+                    Assert.Equal(DVCalendarFileType.YYYYMMDD, file.CalendarFileType);
+                }
+                finally
+                {
+                    Directory.Delete(menuPath, true);
+                }
+            });
         }
     }
 
