@@ -55,24 +55,13 @@ namespace Backend.Tests
         public void DriverListsProgramsAndTransactionsAsTablesAndReturnsATransactionsRows()
         {
             // in an AppDomain of its own on the tests' configuration, as DdiTests runs its driver
-            var setup = new AppDomainSetup
+            using (var domain = new OwnDomain<Driver>("M3DdiTests"))
             {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = typeof(M3DdiTests).Assembly.Location + ".config"
-            };
-            AppDomain domain = AppDomain.CreateDomain("M3DdiTests", null, setup);
-            try
-            {
-                var driver = (Driver)domain.CreateInstanceAndUnwrap(typeof(Driver).Assembly.FullName, typeof(Driver).FullName);
                 string[] programs, transactions;
-                string[] names = driver.Run(_name, "SELECT t.\"CUNM\" FROM \"CRS610MI\".\"LstByNumber\" t", out programs, out transactions);
+                string[] names = domain.Instance.Run(_name, "SELECT t.\"CUNM\" FROM \"CRS610MI\".\"LstByNumber\" t", out programs, out transactions);
                 Assert.Contains("\"CRS610MI\"", programs);
                 Assert.Contains("\"CRS610MI\".\"LstByNumber\"", transactions);
                 Assert.Equal(new[] { "Northwind Traders", "Blue Harbour Supply", "Alpine Tools" }, names);
-            }
-            finally
-            {
-                AppDomain.Unload(domain);
             }
         }
 
@@ -116,21 +105,8 @@ namespace Backend.Tests
             using (var own = new MIServerFixture()) // a server of its own: the other tests read CRS610MI's rows
             {
                 new ReadWriteConfigWithIni(M3Ddi.Config.INI).WriteProfileString(_name, "Port", own.Server.Port.ToString());
-                var setup = new AppDomainSetup
-                {
-                    ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                    ConfigurationFile = typeof(M3DdiTests).Assembly.Location + ".config"
-                };
-                AppDomain domain = AppDomain.CreateDomain("M3DdiWriteBack", null, setup);
-                try
-                {
-                    var driver = (Driver)domain.CreateInstanceAndUnwrap(typeof(Driver).Assembly.FullName, typeof(Driver).FullName);
-                    driver.WriteBack(_name, "\"CRS610MI\".\"Add\"", new[] { "CUNO", "CUNM", "NOTE" }, new[] { "C2000", "Harbour Lights", "not a parameter" });
-                }
-                finally
-                {
-                    AppDomain.Unload(domain);
-                }
+                using (var domain = new OwnDomain<Driver>("M3DdiWriteBack"))
+                    domain.Instance.WriteBack(_name, "\"CRS610MI\".\"Add\"", new[] { "CUNO", "CUNM", "NOTE" }, new[] { "C2000", "Harbour Lights", "not a parameter" });
                 var row = System.Xml.Linq.XDocument.Load(own.DataFile).Descendants("row").Single(r => (string)r.Attribute("CUNO") == "C2000");
                 Assert.Equal("Harbour Lights", (string)row.Attribute("CUNM"));
                 Assert.Null(row.Attribute("NOTE"));

@@ -70,6 +70,7 @@ namespace SECHLPSXLib
     {
         public static string[] GetUserGroups(CnDBAIEntities context, string user)
         {
+            user = ZalviRo.Secure.UserManagement.UserAndAuthenticationMode.FromString(user).User;
             return context.User_Domain_Links.Where(data => data.User_ID == user).Select(data => data.User_Domain).Distinct().ToArray();
         }
     }
@@ -86,7 +87,8 @@ namespace SECHLPSXLib
     }
 
     /// <summary>
-    /// The parameters of a model and the user's values for them (empty when the user has none).
+    /// The parameters of a model and their values for a user: one name/value pair per value, the
+    /// values of his groups first, then his own (a parameter with none gives one empty value).
     /// </summary>
     public class D7GetSecureUserModelParametersValuesX : ID7GetSecureUserModelParametersValues
     {
@@ -94,24 +96,41 @@ namespace SECHLPSXLib
         {
             using (var context = new CnDBAIEntities())
             {
+                string user = ZalviRo.Secure.UserManagement.UserAndAuthenticationMode.FromString(User).User;
+                string[] groups = SecurityDatabase.GetUserGroups(context, user);
                 var parameters = context.ModParam.Where(data => data.Model == ModelFile).OrderBy(data => data.ParamName).ToList();
-                var values = context.ModParamUserValue.Where(data => data.User_ID == User).ToList();
-                Names = parameters.Select(data => data.ParamName).ToArray();
-                Values = parameters.Select(data => values.Where(v => v.N_ == data.N_).Select(v => v.Value).FirstOrDefault() ?? string.Empty).ToArray();
+                var groupValues = context.ModParamValue.Where(data => groups.Contains(data.User_Domain)).ToList();
+                var userValues = context.ModParamUserValue.Where(data => data.User_ID == user).ToList();
+                var pairs = parameters.SelectMany(p =>
+                {
+                    var values = groupValues.Where(v => v.N_ == p.N_).Select(v => v.Value).Concat(userValues.Where(v => v.N_ == p.N_).Select(v => v.Value)).ToList();
+                    return (values.Count == 0 ? new List<string> { string.Empty } : values).Select(v => new { p.ParamName, Value = v ?? string.Empty });
+                }).ToList();
+                Names = pairs.Select(data => data.ParamName).ToArray();
+                Values = pairs.Select(data => data.Value).ToArray();
             }
         }
     }
 
     public class D7GetAllSecureUsersX : IGetUserProperties
     {
+        /// <summary>
+        /// The user's own parameter values, and UserProp_IsAdministrator: whether one of his
+        /// active groups is a supervisor group.
+        /// </summary>
         public IGenericPropertiesStore GetUserProperties(string User)
         {
             using (var context = new CnDBAIEntities())
             {
-                var values = context.ModParamUserValue.Where(data => data.User_ID == User)
+                string user = ZalviRo.Secure.UserManagement.UserAndAuthenticationMode.FromString(User).User;
+                var values = context.ModParamUserValue.Where(data => data.User_ID == user)
                     .Join(context.ModParam, v => v.N_, p => p.N_, (v, p) => new { p.ParamName, v.Value })
                     .ToList();
-                return new GenericPropertiesStore(values.ToDictionary(data => data.ParamName, data => (object)data.Value));
+                var properties = values.GroupBy(data => data.ParamName).ToDictionary(data => data.Key, data => (object)data.Last().Value);
+                properties[UserPropertiesEnum.UserProp_IsAdministrator.ToString()] = context.User_Domain_Links.Where(data => data.User_ID == user)
+                    .Join(context.User_Domains, l => new { l.CompanyID, l.User_Domain }, g => new { g.CompanyID, g.User_Domain }, (l, g) => g)
+                    .Any(g => g.Supervisor == true && g.Actived != false);
+                return new GenericPropertiesStore(properties);
             }
         }
     }
@@ -133,7 +152,7 @@ namespace SECHLPSXLib
     }
 
     /// <summary>
-    /// The menus (descriptions) reachable by a user through his groups.
+    /// The menus (descriptions) reachable by a user through his groups, of one type (0: all).
     /// </summary>
     public class D7GetSecureUserMenusX : ID7GetSecureUserMenus
     {
@@ -141,10 +160,10 @@ namespace SECHLPSXLib
         {
             using (var context = new CnDBAIEntities())
             {
-                var groups = SecurityDatabase.GetUserGroups(context, ZalviRo.Secure.UserManagement.UserAndAuthenticationMode.FromString(UID).User);
+                var groups = SecurityDatabase.GetUserGroups(context, UID);
                 return context.Menu_Links.Where(data => groups.Contains(data.User_Domain))
                     .Join(context.Menus, l => l.MenuID, m => m.MenuID, (l, m) => m)
-                    .Where(m => m.Type == Type).ToList().Distinct()
+                    .Where(m => Type == 0 || m.Type == Type).ToList().Distinct()
                     .Select(m => (object)new SecureUserMenusDatas { MenuAlias = m.MenuID.ToString(), MenuDescription = m.Description, MenuPath = m.MenuPath })
                     .ToArray();
             }
