@@ -206,15 +206,42 @@ namespace Backend.Tests
         /// the caller's Windows account, which Mono's net.tcp does not carry): these calls go over the
         /// same endpoints with 070's dvuser behaviour.
         /// </summary>
-        private static T Open<T>(string path)
+        private static T Open<T>(string path, string dvUser = User, string cnxID = "t6", int seconds = 20)
         {
-            var binding = new NetTcpBinding { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(20) };
+            var binding = new NetTcpBinding { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(seconds) };
             var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/{1}", UserManagementService.ReadZalviRoLogPort(), path));
             var factory = new ChannelFactory<T>(binding, address);
             // 070's behaviour (the service's program holds a class of the same name, hence by its assembly)
             var behavior = typeof(ZalviroDDIsManagement).Assembly.GetType("ZalviRo.Driver.Service.ZalviRoAuthentBehavior");
-            factory.Endpoint.Behaviors.Add((System.ServiceModel.Description.IEndpointBehavior)Activator.CreateInstance(behavior, User, "t6"));
+            factory.Endpoint.Behaviors.Add((System.ServiceModel.Description.IEndpointBehavior)Activator.CreateInstance(behavior, dvUser, cnxID));
             return factory.CreateChannel();
+        }
+
+        /// <summary>
+        /// The service echoes the caller's connection id in a reply header: without one, the null value has to
+        /// be written with its serializer (Mono can't type a null header value), else the call is never answered.
+        /// </summary>
+        [Fact]
+        public void CallWithoutConnectionIdIsAnswered()
+        {
+            DriverServiceCollection.WithinSeconds(30, () =>
+                Assert.NotNull(Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, null).GetCompanies()));
+        }
+
+        /// <summary>
+        /// Without the dvuser header the service takes the caller's Windows identity, which Mono's net.tcp does
+        /// not carry: the call is refused and does not run. Under Mono the refusal gets no answer (an exception
+        /// in a message inspector is never turned into a fault): the client's send timeout ends the call.
+        /// </summary>
+        [Fact]
+        public void CallWithoutUserHeaderIsRefusedAndDoesNotRun()
+        {
+            string company = "Refused" + Guid.NewGuid().ToString("N");
+            DriverServiceCollection.WithinSeconds(30, () =>
+            {
+                Assert.ThrowsAny<Exception>(() => Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", null, company, 5).AddNewCompany(company, true));
+                Assert.DoesNotContain(company, Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, "t7").GetCompanies().Select(data => data.CompanyName));
+            });
         }
 
         [Fact]

@@ -94,7 +94,7 @@ namespace ZalviRo.Driver.WCF
 
         public static int? ReadZalviRoLogPort(bool throwIfNotFound=true)
         {
-            var key = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ZalviRoDriverDataAccessDriverKey, false);
+            using (var key = global::Microsoft.Win32.Registry.LocalMachine.OpenSubKey(ZalviRoDriverDataAccessDriverKey, false))
             if (key != null)
             {
                 var portObj = key.GetValue(ZalviRoLogPortEntry);

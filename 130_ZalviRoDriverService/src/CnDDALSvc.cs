@@ -336,7 +336,8 @@ namespace ZalviRo.Driver.Service
                 isRequestValid = true;
             }
             OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
-            OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID));
+            // with its serializer, a null cnxid is written as nil (Mono's CreateHeader can't type a null value)
+            OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID, new System.Runtime.Serialization.DataContractSerializer(typeof(string))));
             return null;
         }
 
