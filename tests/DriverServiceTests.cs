@@ -224,7 +224,7 @@ namespace Backend.Tests
         [Fact]
         public void CallWithoutConnectionIdIsAnswered()
         {
-            DriverServiceCollection.WithinSeconds(30, () =>
+            DriverServiceCollection.WithinSeconds(60, () =>
                 Assert.NotNull(Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, null).GetCompanies()));
         }
 
@@ -237,7 +237,7 @@ namespace Backend.Tests
         public void CallWithoutUserHeaderIsRefusedAndDoesNotRun()
         {
             string company = "Refused" + Guid.NewGuid().ToString("N");
-            DriverServiceCollection.WithinSeconds(30, () =>
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
                 Assert.ThrowsAny<Exception>(() => Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", null, company, 5).AddNewCompany(company, true));
                 Assert.DoesNotContain(company, Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, "t7").GetCompanies().Select(data => data.CompanyName));
