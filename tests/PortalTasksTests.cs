@@ -1,9 +1,5 @@
-// OUT OF THE BUILD (.wait): setting HttpContext.Current with a session makes Mono install the System.Web configuration
-// system for the whole test process, after which PortalTests (Global reading tests/App.config) fails; these tests
-// need a hosted site (or a way to keep the config system) before they can join run-tests.sh.
 using System;
 using System.Collections.Generic;
-using System.Collections.Specialized;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -22,70 +18,128 @@ namespace Backend.Tests
     /// <summary>
     /// The portal's tasks and schedules (issue 23): the pages' classes, DWTasks and the task manager they call,
     /// signed in through the Driver service (130), with a menu whose shared folder holds a project of the engine
-    /// stand-in. The licence check of the pages' PreInit is not passed: the tests enter behind it.
+    /// stand-in. The licence check of the pages' PreInit is not passed: the tests enter behind it. The System.Web
+    /// work runs in an application domain of the site's own (Mono switches the configuration system of the domain
+    /// to the web's once a request runs), as a web server hosts the site.
     /// </summary>
     [Collection("Driver service")]
     public class PortalTasksTests : IDisposable
     {
-        readonly string _id = Guid.NewGuid().ToString("N").Substring(0, 8);
+        string _id;
         readonly string _menuPath = Path.Combine(Path.GetTempPath(), "PortalTasks" + Guid.NewGuid().ToString("N"));
-        readonly DVUser _user;
-        readonly DVMenuSharedFolderItem _reports;
+        DVUser _user;
+        DVMenuSharedFolderItem _reports;
 
         public PortalTasksTests()
         {
             ExportExample.Program.CreateProject(Path.Combine(_menuPath, "Reports"));
+            // a first call to a service just started may get no answer at all: the setting up is made again, under new names
+            for (int attempt = 1; ; attempt++)
+                try
+                {
+                    SetUp();
+                    break;
+                }
+                catch (TimeoutException) when (attempt < 3)
+                {
+                }
+        }
+
+        void SetUp()
+        {
+            _id = Guid.NewGuid().ToString("N").Substring(0, 8);
             string company = "Tasks" + _id;
-            using (var companies = new ZalviroCompaniesManagement())
-            using (var users = new ZalviroUsersManagement())
-            using (var groups = new ZalviroGroupsManagement())
-            using (var links = new ZalviroUsersGroupsManagement())
-            using (var menus = new ZalviroMenusManagement())
+            DriverServiceCollection.WithinSeconds(30, () =>
             {
-                companies.InitConnection("admin", "k1");
-                users.InitConnection("admin", "k1");
-                groups.InitConnection("admin", "k1");
-                links.InitConnection("admin", "k1");
-                menus.InitConnection("admin", "k1");
-                companies.AddNewCompany(company, true);
-                users.AddNewUser(company, "planner" + _id, "Planner", "pw", true, false, false);
-                groups.AddNewGroup(company, "Planners", true, false, "Planners");
-                links.AddUserToGroup(company, "Planners", "planner" + _id);
-                menus.AddNewMenu(company, "Reports" + _id, _menuPath, 0);
-                groups.AddMenuToGroup(company, "Planners", "Reports" + _id);
-            }
-            _user = new DVUser(20, "planner" + _id, "127.0.0.1", "pw", "s" + _id, "k2", DVSecurity.AuthMode.ZALVIRO, company);
-            _reports = (DVMenuSharedFolderItem)_user.DVMenus.Single().MenuItems.Single();
-            SignedIn("/Tasks/Tasks.aspx", "");
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var users = new ZalviroUsersManagement())
+                using (var groups = new ZalviroGroupsManagement())
+                using (var links = new ZalviroUsersGroupsManagement())
+                using (var menus = new ZalviroMenusManagement())
+                {
+                    companies.InitConnection("admin", "k1");
+                    users.InitConnection("admin", "k1");
+                    groups.InitConnection("admin", "k1");
+                    links.InitConnection("admin", "k1");
+                    menus.InitConnection("admin", "k1");
+                    companies.AddNewCompany(company, true);
+                    users.AddNewUser(company, "planner" + _id, "Planner", "pw", true, false, false);
+                    groups.AddNewGroup(company, "Planners", true, false, "Planners");
+                    links.AddUserToGroup(company, "Planners", "planner" + _id);
+                    menus.AddNewMenu(company, "Reports" + _id, _menuPath, 0);
+                    groups.AddMenuToGroup(company, "Planners", "Reports" + _id);
+                }
+                _user = new DVUser(20, "planner" + _id, "127.0.0.1", "pw", "s" + _id, "k2", DVSecurity.AuthMode.ZALVIRO, company);
+                _reports = (DVMenuSharedFolderItem)_user.DVMenus.Single().MenuItems.Single();
+            });
         }
 
         public void Dispose()
         {
-            DVTaskManager tm = DWTasks.TaskManager;
+            DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
             foreach (DVScheduleItem s in tm.ScheduleItems.ToList())
                 tm.DeleteSchedule(s.ScheduleName);
             foreach (DVTaskItem t in tm.TaskItems.ToList())
                 tm.DeleteTask(t.TaskName);
-            HttpContext.Current = null;
             Directory.Delete(_menuPath, true);
         }
 
-        /// <summary>A request of the signed-in user, as the portal's session holds him.</summary>
-        HttpContext SignedIn(string path, string query)
+        /// <summary>
+        /// Runs the static method of this class named (its first argument the request's context) in a request of the
+        /// signed-in user, in an application domain of the site's own; returns what the request wrote.
+        /// </summary>
+        string InSite(string page, string query, string method, params object[] args)
         {
-            // the site's virtual path as the ASP.NET host gives it (the same as BaseLibrariesTests gives)
-            AppDomain.CurrentDomain.SetData(".appVPath", "/site");
-            var context = new HttpContext(new HttpRequest("", "http://127.0.0.1/site" + path, query), new HttpResponse(new StringWriter()));
-            SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s" + _id,
-                new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-            HttpContext.Current = context;
-            DWState.SetDVUserNOExtraStuff(_user);
-            return context;
+            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                site.SetData(".appVPath", "/");
+                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                var host = (SiteHost)site.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
+                string output = host.Run(page, query, _user, method, args);
+                if (output.StartsWith(SiteHost.Failed))
+                    throw new Xunit.Sdk.XunitException(output);
+                return output;
+            }
+            finally
+            {
+                AppDomain.Unload(site);
+            }
         }
 
-        DVSQLTaskItem SqlTask(string name, string sql)
+        public class SiteHost : MarshalByRefObject
         {
-            return new DVSQLTaskItem { TaskName = name, TaskOwner = _user.User, Datasource = "PortalTasksTests", Sql = sql };
+            public const string Failed = "FAILED IN THE SITE: ";
+
+            public string Run(string page, string query, DVUser user, string method, object[] args)
+            {
+                var output = new StringWriter();
+                var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest(page, query, output));
+                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
+                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                HttpContext.Current = context;
+                try
+                {
+                    DWState.SetDVUserNOExtraStuff(user);
+                    typeof(PortalTasksTests).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic)
+                        .Invoke(null, new object[] { context }.Concat(args).ToArray());
+                    context.Response.Flush();
+                    return output.ToString();
+                }
+                catch (TargetInvocationException ex)
+                {
+                    return Failed + ex.InnerException;
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                }
+            }
+        }
+
+        static DVSQLTaskItem SqlTask(string owner, string name, string sql)
+        {
+            return new DVSQLTaskItem { TaskName = name, TaskOwner = owner, Datasource = "PortalTasksTests", Sql = sql };
         }
 
         /// <summary>Sets each control the page declares (as its markup would) and returns the page.</summary>
@@ -118,67 +172,91 @@ namespace Backend.Tests
             };
             task.SetParamValue("country", "FR");
             task.SetExportToFile((long)DVTaskExportType.OtherFormat, "XLSX", "Reports" + _id, _reports.Id, "[out/customers.xlsx]Data", "");
-            DWTasks.TaskManager.SaveTask(task, null);
+            DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
+            tm.SaveTask(task, null);
             var schedule = new DVScheduleItem { ScheduleName = "Nightly " + _id };
             schedule.jobs.Add(task.TaskName);
-            DWTasks.TaskManager.SaveSchedule(schedule, null);
+            tm.SaveSchedule(schedule, null);
 
-            HttpContext run = SignedIn("/Tasks/RunSchedule.ashx", DVQS.BuildQS(new NameValueCollection { { DVQS.ScheduleNameKey, schedule.ScheduleName } }).Substring(1));
-            new DVWEB.Tasks_RunSchedule().ProcessRequest(run);
-            run.Response.Flush();
+            string output = InSite("Tasks/RunSchedule.ashx", DVQS.ScheduleNameKey + "=" + Uri.EscapeDataString(schedule.ScheduleName), nameof(RunScheduleNow));
 
-            Assert.Contains("\"Status\" : \"OK\"", ((StringWriter)run.Response.Output).ToString());
+            Assert.Contains("\"Status\" : \"OK\"", output);
+            string error = DVTaskManager.ReloadTaskManager(_user).GetTaskItem(task.TaskName).RunError;
+            Assert.True(error == null, error);
             List<string[]> rows = ExportExample.Program.ReadSheet(Path.Combine(_menuPath, "Reports", "out", "customers.xlsx"));
             Assert.Equal(new[] { "id", "name", "born", "amount" }, rows[0]);
             Assert.Equal(new[] { "Ada", "Cyd" }, rows.Skip(1).Select(r => r[1]));
-            Assert.Equal(DWTasks.SCH_STATUS_READY, DWTasks.TaskManager.GetScheduleItem(schedule.ScheduleName).Status);
+            Assert.Equal(DWTasks.SCH_STATUS_READY, DVTaskManager.ReloadTaskManager(_user).GetScheduleItem(schedule.ScheduleName).Status);
+        }
+
+        static void RunScheduleNow(HttpContext context)
+        {
+            new DVWEB.Tasks_RunSchedule().ProcessRequest(context);
         }
 
         [Fact]
         public void TasksAreListedEditedAndDeletedThroughTheTasksPage()
         {
-            DWTasks.TaskManager.SaveTask(SqlTask("Weekly " + _id, "SELECT 1"), null);
-            Assert.Equal(new[] { "Weekly " + _id }, DWTasks.GetGridTaskItems(null).Select(t => t.TaskName));
+            InSite("Tasks/Tasks.aspx", "", nameof(ListEditDelete), _user.User, _id);
+            Assert.Empty(DVTaskManager.ReloadTaskManager(_user).TaskItems);
+        }
 
-            DVSQLTaskItem edited = (DVSQLTaskItem)DWTasks.TaskManager.GetTaskItem("Weekly " + _id);
-            edited.TaskName = "Monthly " + _id;
+        static void ListEditDelete(HttpContext context, string owner, string id)
+        {
+            DWTasks.TaskManager.SaveTask(SqlTask(owner, "Weekly " + id, "SELECT 1"), null);
+            Assert.Equal(new[] { "Weekly " + id }, DWTasks.GetGridTaskItems(null).Select(t => t.TaskName));
+
+            DVSQLTaskItem edited = (DVSQLTaskItem)DWTasks.TaskManager.GetTaskItem("Weekly " + id);
+            edited.TaskName = "Monthly " + id;
             edited.Sql = "SELECT 2";
-            DWTasks.TaskManager.SaveTask(edited, "Weekly " + _id);
-            Assert.Equal("SELECT 2", ((DVSQLTaskItem)DWTasks.TaskManager.GetTaskItem("Monthly " + _id)).Sql);
-            Assert.Single(DWTasks.GetGridTaskItems(_id));
+            DWTasks.TaskManager.SaveTask(edited, "Weekly " + id);
+            Assert.Equal("SELECT 2", ((DVSQLTaskItem)DWTasks.TaskManager.GetTaskItem("Monthly " + id)).Sql);
+            Assert.Single(DWTasks.GetGridTaskItems(id));
 
             var page = PageWithControls<DVWEB_Tasks_Tasks>();
-            Call(page, "gridTaskItems_RowCommand", null, new GridViewCommandEventArgs(null, new CommandEventArgs("DeleteTask", "Monthly " + _id)));
+            Call(page, "gridTaskItems_RowCommand", null, new GridViewCommandEventArgs(null, new CommandEventArgs("DeleteTask", "Monthly " + id)));
             Assert.Empty(DWTasks.GetGridTaskItems(null));
         }
 
         [Fact]
         public void ImportOfTasksFromAFileBringsThemBack()
         {
-            DWTasks.TaskManager.SaveTask(SqlTask("Archive " + _id, "SELECT 1"), null);
+            DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
+            tm.SaveTask(SqlTask(_user.User, "Archive " + _id, "SELECT 1"), null);
             var schedule = new DVScheduleItem { ScheduleName = "Sunday " + _id };
             schedule.jobs.Add("Archive " + _id);
-            DWTasks.TaskManager.SaveSchedule(schedule, null);
+            tm.SaveSchedule(schedule, null);
             // the file: this user's part of the scheduler's document
             XDocument doc = XDocument.Load(DVTaskManager.SchedulerFilePath);
             doc.Root.Element("jobs").Elements().Where(j => (string)j.Element("owner") != _user.User).Remove();
             doc.Root.Element("tasks").Elements().Where(t => !((string)t.Element("taskname")).EndsWith(_id)).Remove();
             string file = Path.Combine(_menuPath, "tasks.xml");
             doc.Save(file);
-            DWTasks.TaskManager.DeleteSchedule("Sunday " + _id);
-            DWTasks.TaskManager.DeleteTask("Archive " + _id);
-            Assert.Empty(DWTasks.GetGridTaskItems(null));
+            tm.DeleteSchedule("Sunday " + _id);
+            tm.DeleteTask("Archive " + _id);
+            Assert.Empty(tm.TaskItems);
 
-            string xml = File.ReadAllText(file);
+            InSite("Tasks/ImportTasks.aspx", "", nameof(Import), File.ReadAllText(file));
+
+            tm = DVTaskManager.ReloadTaskManager(_user);
+            Assert.Equal("SELECT 1", ((DVSQLTaskItem)tm.GetTaskItem("Archive " + _id)).Sql);
+            Assert.Equal(new[] { "Archive " + _id }, tm.GetScheduleItem("Sunday " + _id).TaskItems.Select(t => t.TaskName));
+        }
+
+        static void Import(HttpContext context, string xml)
+        {
             DWTasks.TaskManager.PrepareXMLTasksToImport(xml, ref xml, "http://127.0.0.1/Display.aspx", 0, 0);
             DWTasks.TaskManager.ImportXMLTasks(xml);
-
-            Assert.Equal("SELECT 1", ((DVSQLTaskItem)DWTasks.TaskManager.GetTaskItem("Archive " + _id)).Sql);
-            Assert.Equal(new[] { "Archive " + _id }, DWTasks.TaskManager.GetScheduleItem("Sunday " + _id).TaskItems.Select(t => t.TaskName));
         }
 
         [Fact]
         public void ScheduleWithAnEmptyNameIsRefusedWithThePagesMessage()
+        {
+            InSite("Tasks/Schedule.aspx", "", nameof(SaveScheduleWithoutName));
+            Assert.Empty(DVTaskManager.ReloadTaskManager(_user).ScheduleItems);
+        }
+
+        static void SaveScheduleWithoutName(HttpContext context)
         {
             var page = PageWithControls<DVWEB_Tasks_Schedule>();
             Control<TextBox>(page, "txtStartDateTime").Text = DateTime.Now.ToString();
@@ -195,7 +273,35 @@ namespace Backend.Tests
             Call(page, "SaveSchedule");
 
             Assert.Equal(string.Format(Resources.Tasks.ErrorSavingSchedule, "The schedule has no name."), Control<ZalviRo.Web.UI.Controls.HighlightLabel>(page, "labScheduleError").Text);
-            Assert.Empty(DWTasks.TaskManager.ScheduleItems);
+        }
+
+        [Fact]
+        public void AnExcelExportOfAPivotTableHoldsItsRowsItsTotalAndItsMergedTitle()
+        {
+            string file = Path.Combine(_menuPath, "pivot.xlsx");
+            InSite("Menus/XptExport.aspx", "", nameof(ExportPivot), file);
+
+            using (var document = DocumentFormat.OpenXml.Packaging.SpreadsheetDocument.Open(file, false))
+            {
+                var part = document.WorkbookPart.WorksheetParts.Single();
+                var cells = part.Worksheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.Cell>().ToDictionary(c => c.CellReference.Value);
+                Assert.Equal("Customers", cells["A1"].InnerText);
+                Assert.Equal(new[] { "1", "Ada", "12.5", "3", "Cyd" }, new[] { "A2", "B2", "C2", "A3", "B3" }.Select(r => cells[r].InnerText));
+                Assert.Equal("SUM(C2:C3)", cells["C4"].CellFormula.Text);
+                Assert.Equal(new[] { "A1:B1", "A4:B4" }, part.Worksheet.Descendants<DocumentFormat.OpenXml.Spreadsheet.MergeCell>().Select(m => m.Reference.Value));
+            }
+        }
+
+        /// <summary>The pivot table of the query Customers (country FR) as the page's script posts it, with a total row.</summary>
+        static void ExportPivot(HttpContext context, string file)
+        {
+            var export = new DWXPTExport();
+            export.LoadPivotData(@"{ ""styles"": [ { ""fw"": ""bold"", ""bg"": ""#ddddddff"", ""ha"": ""center"" }, { ""co"": ""#000000ff"" } ], ""table"": [
+                [ { ""v"": ""Customers"", ""s"": 0, ""cs"": 2 }, { ""v"": ""amount"", ""s"": 0 } ],
+                [ { ""v"": 1, ""s"": 1 }, { ""v"": ""Ada"", ""s"": 1 }, { ""v"": 12.5, ""s"": 1 } ],
+                [ { ""v"": 3, ""s"": 1 }, { ""v"": ""Cyd"", ""s"": 1 }, { ""v"": null, ""s"": 1 } ],
+                [ { ""v"": ""Total"", ""s"": 0, ""cs"": 2 }, { ""v"": { ""f"": ""sum"", ""r"": { ""min"": 1, ""max"": 2 } }, ""s"": 0 } ] ] }");
+            export.ExportToExcel(file);
         }
     }
 }

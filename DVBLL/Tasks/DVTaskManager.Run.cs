@@ -98,23 +98,32 @@ namespace DVBLL
             return task.RunResult == 1 ? null : task.RunError;
         }
 
-        /// <summary>The scheduler's log of the Driver service; a run does not fail for want of its log.</summary>
+        /// <summary>
+        /// The scheduler's log of the Driver service; a run does not fail for want of its log. The call goes on a
+        /// thread of its own: under Mono, opening a net.tcp channel leaves a completed ambient transaction on the
+        /// thread that opens it, after which the task's own database connections on that thread fail.
+        /// </summary>
         private static void Log(string item, D7TasksLogEventID id, string error)
         {
-            try
+            var thread = new System.Threading.Thread(() =>
             {
-                using (var log = new ZalviroLogManagement())
+                try
                 {
-                    if (error == null)
-                        log.LogSchedulerInfo(item, (int)id);
-                    else
-                        log.LogSchedulerError(item, (int)id, error);
+                    using (var log = new ZalviroLogManagement())
+                    {
+                        if (error == null)
+                            log.LogSchedulerInfo(item, (int)id);
+                        else
+                            log.LogSchedulerError(item, (int)id, error);
+                    }
                 }
-            }
-            catch (Exception ex)
-            {
-                Trace.TraceWarning("scheduler log: " + ex.Message);
-            }
+                catch (Exception ex)
+                {
+                    Trace.TraceWarning("scheduler log: " + ex.Message);
+                }
+            });
+            thread.Start();
+            thread.Join();
         }
 
         private DVMenuSharedFolderItem GetSharedFolder(string menuAlias, int itemId)
