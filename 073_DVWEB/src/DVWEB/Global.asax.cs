@@ -67,9 +67,10 @@ namespace DVWEB
         public static int SessionTimeoutInMinutes { get { return GetInt("SessionTimeoutInMinutes", 20); } }
         public static string SessionTimeoutPage { get { return GetAppSettingValue("SessionTimeoutPage", "~/SessionTimeout.aspx"); } }
 
-        public static bool IsLicenceReporting { get { return GetBool("IsLicenceReporting", true); } }
-        public static bool IsLicenceScheduledTasks { get { return GetBool("IsLicenceScheduledTasks", true); } }
-        public static bool IsLicenceOData { get { return GetBool("IsLicenceOData", false); } }
+        // the licence's options come from the licence the security server holds (none held: none granted), no setting
+        public static bool IsLicenceReporting { get { return DVLicense.GetLicenseType() != cert_dataset_edition.none; } }
+        public static bool IsLicenceScheduledTasks { get { return DVLicense.GetLicenseType() != cert_dataset_edition.none; } }
+        public static bool IsLicenceOData { get { return DVLicense.GetLicenseType() != cert_dataset_edition.none; } }
         public static bool IsVelrabexOEM { get { return GetBool("IsVelrabexOEM", false); } }
         public static string ProductName { get { return GetAppSettingValue("ProductName", "Web Portal"); } }
         // the access key of the /Metrics handlers (encrypted for the machine; none: administrators only)
