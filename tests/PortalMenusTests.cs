@@ -172,7 +172,7 @@ namespace Backend.Tests
             });
         }
 
-        [Fact(Skip = "waits for issue 15: FileManager (the upload) calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
+        [Fact(Skip = "Mono: FileManager (the upload) calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
         public void AFolderListsItsFilesAndAFileUploadedThroughTheUploadHandler()
         {
             DriverServiceCollection.WithinSeconds(60, () =>
@@ -225,7 +225,7 @@ namespace Backend.Tests
             });
         }
 
-        [Fact(Skip = "waits for issue 15: /Ddi/Aliases.ashx calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
+        [Fact(Skip = "Mono: /Ddi/Aliases.ashx calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
         public void TheAliasesHandlerListsTheDriverAliasesOfTheUsersGroups()
         {
             DriverServiceCollection.WithinSeconds(60, () =>
