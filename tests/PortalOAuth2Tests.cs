@@ -45,9 +45,9 @@ namespace Backend.Tests
             }
         }
 
-        static HttpContext Context(string page, string query, string authorization = null, HttpSessionStateContainer session = null)
+        internal static HttpContext Context(string page, string query, string authorization = null, HttpSessionStateContainer session = null, TextWriter output = null)
         {
-            var context = new HttpContext(new SiteRequest(page, query, authorization, new StringWriter()));
+            var context = new HttpContext(new SiteRequest(page, query, authorization, output ?? new StringWriter()));
             var application = new HttpApplication();
             typeof(HttpApplication).GetField("context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(application, context);
             context.ApplicationInstance = application;
@@ -57,7 +57,7 @@ namespace Backend.Tests
             return context;
         }
 
-        static void Invoke(object target, string method, params object[] args)
+        internal static void Invoke(object target, string method, params object[] args)
         {
             try
             {
@@ -75,12 +75,18 @@ namespace Backend.Tests
         /// </summary>
         static T Site<T>(IDictionary<string, string> appSettings, Func<SiteHost, T> run)
         {
+            return Site<SiteHost, T>(appSettings, run);
+        }
+
+        /// <summary>(config: more sections of the web.config, configSections first)</summary>
+        internal static T Site<THost, T>(IDictionary<string, string> appSettings, Func<THost, T> run, params XElement[] config)
+        {
             string site = Path.Combine(Path.GetTempPath(), "dvweb-oauth2-" + Guid.NewGuid().ToString("N"));
             Directory.CreateDirectory(site);
             try
             {
-                new XDocument(new XElement("configuration", new XElement("appSettings",
-                    appSettings.Select(setting => new XElement("add", new XAttribute("key", setting.Key), new XAttribute("value", setting.Value)))))).Save(Path.Combine(site, "web.config"));
+                new XDocument(new XElement("configuration", config.Take(1), new XElement("appSettings",
+                    appSettings.Select(setting => new XElement("add", new XAttribute("key", setting.Key), new XAttribute("value", setting.Value)))), config.Skip(1))).Save(Path.Combine(site, "web.config"));
                 System.Diagnostics.Process.Start("ln", "-s \"" + AppDomain.CurrentDomain.BaseDirectory.TrimEnd('/') + "\" \"" + Path.Combine(site, "bin") + "\"").WaitForExit();
                 // as ApplicationHost.CreateApplicationHost sets a site's domain up, without its shadow copy of bin
                 // (the library's native stand-ins, libkernel32.so..., lie beside it)
@@ -94,7 +100,7 @@ namespace Backend.Tests
                 domain.SetData(".domainId", "dvweb");
                 domain.SetData(".hostingVirtualPath", "/dvweb");
                 domain.SetData(".hostingInstallDir", Path.GetDirectoryName(typeof(object).Assembly.Location));
-                var host = (SiteHost)domain.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
+                var host = (THost)domain.CreateInstanceAndUnwrap(typeof(THost).Assembly.FullName, typeof(THost).FullName);
                 try
                 {
                     return run(host);

@@ -17,7 +17,7 @@ namespace ZalviRo.MS.PowerBI.Api.Rest
 {
     /// <summary>
     /// Client of the Power BI REST service (v1.0/myorg). Each call signs in first when no
-    /// Authorization (access token) is held yet, with the CredentialsProvider: user name and
+    /// Authorization (access token, text or SecureString) is held yet, with the CredentialsProvider: user name and
     /// password, or a refresh token. A call given a groupId works in that group (workspace).
     /// Failed calls throw the WebException, as a PBIWebException when the answer holds error text.
     /// </summary>
@@ -262,7 +262,7 @@ namespace ZalviRo.MS.PowerBI.Api.Rest
             if (proxy != null)
                 request.Proxy = proxy;
             if (Authorization != null)
-                request.Headers[HttpRequestHeader.Authorization] = "Bearer " + Authorization;
+                request.Headers[HttpRequestHeader.Authorization] = "Bearer " + (Authorization is SecureString ? ((SecureString)Authorization).ToNonSecureString() : Authorization);
             return request;
         }
 

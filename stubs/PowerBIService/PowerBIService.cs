@@ -2,7 +2,8 @@
 // 127.0.0.1 answering the calls PowerBIRestClient makes (groups, datasets, tables, table schema,
 // rows push/delete, refreshes, reports, imports), in the root and in groups. It keeps what it is
 // sent: datasets with their tables and pushed rows (GET .../rows hands them back), uploaded files,
-// and the reports and datasets that imports make. Sign-in is the AzureADSignIn stand-in, answered on
+// and the reports and datasets that imports make. Sign-in is the AzureADSignIn stand-in (token and
+// devicecode paths), answered on
 // the same port: point PowerBIRestClient.ApiUrl at ApiUrl and PowerBIRestClient.AuthorityUrl (or the
 // appSettings PowerBIApiUrl / PowerBIAuthorityUrl) at AuthorityUrl.
 using System;
@@ -145,6 +146,13 @@ namespace Stubs.PowerBIService
             if (request.HttpMethod == "POST" && path.EndsWith("/oauth2/v2.0/token"))
             {
                 var status = SignIn.Token(HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body)), out json);
+                Write(context.Response, status, json);
+                return;
+            }
+
+            if (request.HttpMethod == "POST" && path.EndsWith("/oauth2/v2.0/devicecode"))
+            {
+                var status = SignIn.DeviceCode(HttpUtility.ParseQueryString(Encoding.UTF8.GetString(body)), out json);
                 Write(context.Response, status, json);
                 return;
             }

@@ -92,6 +92,9 @@ namespace SECHLPSXLib
     {
         public void GetParameters(string User, string ModelFile, out object Names, out object Values)
         {
+            // (the server reads its database apart from the caller's transaction; under Mono a WCF call leaves a
+            // completed scope on the caller's thread, which the database's Open refuses)
+            using (new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Suppress))
             using (var context = new CnDBAIEntities())
             {
                 var parameters = context.ModParam.Where(data => data.Model == ModelFile).OrderBy(data => data.ParamName).ToList();

@@ -112,7 +112,7 @@ namespace DVBLL
         }
         public static string[] GetDataSourceLogins(string User, bool bIncludePowerBI = false)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = new SECHLPSXLib.D7SecureHelperX(); // (the coclass of that CLSID: Mono aborts on Activator over GetTypeFromCLSID)
             string[] ret = SecureHelper.GetDataSourceLoginsForUser(User);
 
             if (ret != null && !bIncludePowerBI)
@@ -123,28 +123,28 @@ namespace DVBLL
 
         public static void AddDataSourceLogin(string AliasDDI, string User, string Login, string Password)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = new SECHLPSXLib.D7SecureHelperX(); // (the coclass of that CLSID: Mono aborts on Activator over GetTypeFromCLSID)
             SecureHelper.AddDataSourceLogin(AliasDDI, User, Login, Password);
 
         }
 
         public static void DeleteDataSourceLogin(string AliasDDI, string User)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = new SECHLPSXLib.D7SecureHelperX(); // (the coclass of that CLSID: Mono aborts on Activator over GetTypeFromCLSID)
             SecureHelper.DeleteDataSourceLogin(AliasDDI, User);
         }
 
 
         public static void UpdateDataSourceLogin(string AliasDDI, string User, string newAliasDDI, string newUser, string newLogin, string newPassword)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = new SECHLPSXLib.D7SecureHelperX(); // (the coclass of that CLSID: Mono aborts on Activator over GetTypeFromCLSID)
 
             SecureHelper.UpdateDataSourceLogin(AliasDDI, User, newAliasDDI, newUser, newLogin, newPassword);
         }
 
         public static string GetPowerBILogin(string User)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = new SECHLPSXLib.D7SecureHelperX(); // (the coclass of that CLSID: Mono aborts on Activator over GetTypeFromCLSID)
             string[] loginEntries = SecureHelper.GetDataSourceLoginsForUser(User);
             if (loginEntries == null)
                 return null;

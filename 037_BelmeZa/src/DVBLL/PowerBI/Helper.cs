@@ -6,7 +6,7 @@ using ZalviRo.Secure.ProdData.Model;
 
 namespace DVBLL.PowerBI
 {
-    public class Helper
+    public partial class Helper
     {
         public const string DdiForPowerBIReportsBaseKey = "Custom Power BI Datasource";
         public const string DdiForPowerBIReportsDefaultDSN = "Default Power BI";

@@ -10,7 +10,7 @@ using System.Threading;
 
 using C = ZalviRo.Core;
 using H = System.Web.HttpUtility;
-using G = Global;
+using G = DVWEB.Global;
 using S = ZalviRo.Configuration.Common;
 using V = ZalviRo.Core.Collections.Generic;
 using W = ZalviRo.Core.Win32;
@@ -252,7 +252,7 @@ namespace DVWEB.Menus
                         // A failed refresh does not abort the page. The report is still embedded
                         // and the message is shown.
                         errorMessageToDisplayInPage = C.ExceptionBase.GetMessage(true, ex, 5, true);
-                        W.Kernel.OutputDebugString(("$$$ SHOWPBIREPORT: exception while requesting a data refresh: " + errorMessageToDisplayInPage + "\n").Replace(Environment.NewLine, " ").Replace("\n", " "));
+                        W.Kernel.OutputDebugString(("$$$ SHOWPBIREPORT: exception while requesting a data refresh: " + errorMessageToDisplayInPage + "\n").Replace(System.Environment.NewLine, " ").Replace("\n", " "));
                     } 
                 }
 
@@ -261,7 +261,7 @@ namespace DVWEB.Menus
                 TryForceMobile.Text = tryForceMobile.ToString();
                 TryForceDesktop.Text = q["__undoc_cndpbi_desktop"].ToBoolean(false, true).ToString();
                 IsMobileDevice.Text = Request.Browser.IsMobileDevice.ToString();
-                AccessToken.Text = client.Authorization.ToNonSecureString();
+                AccessToken.Text = ((System.Security.SecureString)client.Authorization).ToNonSecureString();
                 EmbedUrl.Text = report.EmbedUrl;
                 ReportId.Text = report.Id;
                 ReportWasUploaded.Text = wasUploaded.ToString();
@@ -326,7 +326,7 @@ namespace DVWEB.Menus
                         foreach (var key in h)
                         {
                             var val = h[(key as string)].ToString();
-                            val = (key as string) + ": " + val + Environment.NewLine;
+                            val = (key as string) + ": " + val + System.Environment.NewLine;
                             msg += val;
                         }
                     }

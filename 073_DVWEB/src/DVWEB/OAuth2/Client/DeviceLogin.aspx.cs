@@ -13,7 +13,7 @@ using ZalviRo.OAuth2.Client.Common;
 using ZalviRo.OAuth2.Client.TokensManager;
 using DVBLL;
 using DVBLL.PowerBI;
-using startup = Global;
+using startup = DVWEB.Global;
 
 namespace DVWEB.oauth2.Client
 {

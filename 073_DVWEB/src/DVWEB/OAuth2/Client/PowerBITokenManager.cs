@@ -9,7 +9,7 @@ using ZalviRo.OAuth2.Client.TokensManager;
 using DVBLL;
 using DVBLL.PowerBI;
 
-using startup = Global;
+using startup = DVWEB.Global;
 
 namespace DVWEB.oauth2.Client
 {
@@ -148,7 +148,7 @@ namespace DVWEB.oauth2.Client
 
         private bool IsPowerBILoginDefined(System.Web.UI.Page page)
         {
-            string rt = DVSecurity.GetPowerBILogin(DWState.GetDVUser(page).User);
+            string rt = DVSecurity.GetPowerBILogin(DWState.GetDVUser(page, false).User);
             return rt != null;
         }
 
