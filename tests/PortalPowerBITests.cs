@@ -24,6 +24,7 @@ namespace Backend.Tests
     {
         readonly PowerBIService _service = new PowerBIService();
         readonly string _company = "PBI" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        readonly string _database = Path.Combine(Path.GetTempPath(), "CnDBAI.pbi." + Guid.NewGuid().ToString("N") + ".db");
 
         public PortalPowerBITests()
         {
@@ -38,7 +39,11 @@ namespace Backend.Tests
             }
         }
 
-        public void Dispose() => _service.Dispose();
+        public void Dispose()
+        {
+            _service.Dispose();
+            File.Delete(_database);
+        }
 
         Dictionary<string, string> Settings() => new Dictionary<string, string>
         {
@@ -52,11 +57,11 @@ namespace Backend.Tests
         /// The site's security database, as the security-server stand-in reads it (its model parameters: none here, so
         /// the users take the default Power BI data source), over the library's SQLite configuration.
         /// </summary>
-        static XElement[] Database() => new[]
+        XElement[] Database() => new[]
         {
             XElement.Parse("<configSections><section name=\"entityFramework\" type=\"System.Data.Entity.Internal.ConfigFile.EntityFrameworkSection, EntityFramework, Version=6.0.0.0, Culture=neutral, PublicKeyToken=b77a5c561934e089\" /></configSections>"),
             new XElement("connectionStrings", new XElement("add", new XAttribute("name", "CnDBAIEntities"), new XAttribute("providerName", "System.Data.SQLite.EF6"),
-                new XAttribute("connectionString", "Data Source=" + Path.Combine(Path.GetTempPath(), "CnDBAI.pbi." + Guid.NewGuid().ToString("N") + ".db")))),
+                new XAttribute("connectionString", "Data Source=" + _database))),
             XElement.Parse("<entityFramework codeConfigurationType=\"ZalviRo.MS.OData.OrmCache.CnDODataDbConfiguration, ZalviRo\" />"),
             XElement.Parse("<system.data><DbProviderFactories><remove invariant=\"System.Data.SQLite\" /><add name=\"SQLite\" invariant=\"System.Data.SQLite\" description=\"SQLite\" type=\"System.Data.SQLite.SQLiteFactory, System.Data.SQLite\" /></DbProviderFactories></system.data>"),
         };
