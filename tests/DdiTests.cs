@@ -116,59 +116,76 @@ namespace Backend.Tests
 
         public class Staging : MarshalByRefObject
         {
+            /// <summary>
+            /// An error of this domain as the test's domain gets it: the product's exceptions are not serializable, and
+            /// one that cannot cross would hide the real error behind a SerializationException.
+            /// </summary>
+            static Exception Crossing(Exception e)
+            {
+                return new Exception(e.ToString());
+            }
+
             /// <summary>The row count of each staged table the final SQL names, and that SQL.</summary>
             public int[] StagedRowCounts(string name, string sql, out string finalSql)
             {
-                var providerProvider = new ZalviRo.RENRINO.Builder.Client.TabularData.Provider.ProviderProvider
+                try
                 {
-                    CachingFeatures = ZalviRo.TabularData.Caching.Provider.CachingFeatures.Zero,
-                    DisableAutomaticImpersonationAccordingToCurrentUser = true
-                };
-                var configuration = new BuilderDdi.ProviderConfiguration(BuilderDdi.Config.INI, name);
-                configuration.Load();
-                using (var provider = providerProvider.GetProvider(configuration,
-                    new ZalviRo.TabularData.Credentials.CredentialsProvider(new ZalviRo.TabularData.Credentials.Credentials()), true))
-                using (var staging = new ZalviRo.TabularData.Ddi.IDdi.DbConnectionProvider(new StagingInfo()))
-                using (var parsed = new ZalviRo.TabularData.Sql.TabularDataSqlProvider().Parse(sql))
-                using (var executed = parsed.Execute(provider, staging))
-                {
-                    string final = finalSql = executed.GetFinalSql(staging);
-                    var staged = new List<string>();
-                    using (var cmd = staging.GetConnection().CreateCommand())
+                    var providerProvider = new ZalviRo.RENRINO.Builder.Client.TabularData.Provider.ProviderProvider
                     {
-                        cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
-                        using (var reader = cmd.ExecuteReader())
-                            while (reader.Read())
-                                staged.Add(reader.GetString(0));
-                    }
-                    return staged.Where(t => final.Contains(t)).Select(t =>
+                        CachingFeatures = ZalviRo.TabularData.Caching.Provider.CachingFeatures.Zero,
+                        DisableAutomaticImpersonationAccordingToCurrentUser = true
+                    };
+                    var configuration = new BuilderDdi.ProviderConfiguration(BuilderDdi.Config.INI, name);
+                    configuration.Load();
+                    using (var provider = providerProvider.GetProvider(configuration,
+                        new ZalviRo.TabularData.Credentials.CredentialsProvider(new ZalviRo.TabularData.Credentials.Credentials()), true))
+                    using (var staging = new ZalviRo.TabularData.Ddi.IDdi.DbConnectionProvider(new StagingInfo()))
+                    using (var parsed = new ZalviRo.TabularData.Sql.TabularDataSqlProvider().Parse(sql))
+                    using (var executed = parsed.Execute(provider, staging))
                     {
+                        string final = finalSql = executed.GetFinalSql(staging);
+                        var staged = new List<string>();
                         using (var cmd = staging.GetConnection().CreateCommand())
                         {
-                            cmd.CommandText = "SELECT COUNT(*) FROM [" + t + "]";
-                            return Convert.ToInt32(cmd.ExecuteScalar());
+                            cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
+                            using (var reader = cmd.ExecuteReader())
+                                while (reader.Read())
+                                    staged.Add(reader.GetString(0));
                         }
-                    }).OrderBy(n => n).ToArray();
+                        return staged.Where(t => final.Contains(t)).Select(t =>
+                        {
+                            using (var cmd = staging.GetConnection().CreateCommand())
+                            {
+                                cmd.CommandText = "SELECT COUNT(*) FROM [" + t + "]";
+                                return Convert.ToInt32(cmd.ExecuteScalar());
+                            }
+                        }).OrderBy(n => n).ToArray();
+                    }
                 }
+                catch (Exception e) { throw Crossing(e); }
             }
 
             /// <summary>Fields 2 and 4 of each row of the query, through the driver's IDdi.</summary>
             public string[] DriverRows(string name, string sql)
             {
-                DDIXLib.IDdi ddi = new BuilderDdi.DdiX();
-                ddi.SetQuietMode(true);
-                ddi.Connect(name, "", "");
                 try
                 {
-                    var rows = new List<string>();
-                    for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
-                        rows.Add(ddi.GetData(2) + " " + ddi.GetData(4));
-                    return rows.ToArray();
+                    DDIXLib.IDdi ddi = new BuilderDdi.DdiX();
+                    ddi.SetQuietMode(true);
+                    ddi.Connect(name, "", "");
+                    try
+                    {
+                        var rows = new List<string>();
+                        for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                            rows.Add(ddi.GetData(2) + " " + ddi.GetData(4));
+                        return rows.ToArray();
+                    }
+                    finally
+                    {
+                        ddi.Disconnect();
+                    }
                 }
-                finally
-                {
-                    ddi.Disconnect();
-                }
+                catch (Exception e) { throw Crossing(e); }
             }
 
             /// <summary>
@@ -177,55 +194,63 @@ namespace Backend.Tests
             /// </summary>
             public string[] BuilderModelRows(string name, string projectFile, string sql, out string[] tables)
             {
-                var staging = System.Configuration.ConfigurationManager.ConnectionStrings[StagingInfo.ConnectionName];
-                using (var cnx = System.Data.Common.DbProviderFactories.GetFactory(staging.ProviderName).CreateConnection())
-                {
-                    cnx.ConnectionString = staging.ConnectionString;
-                    cnx.Open();
-                    using (var cmd = cnx.CreateCommand())
-                    {
-                        cmd.CommandText = "CREATE TABLE IF NOT EXISTS model_" + name + "(id INTEGER, amount REAL);" +
-                                          "INSERT INTO model_" + name + " VALUES (10,12.5),(11,8);";
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                DDIXLib.IDdi ddi = new ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX();
-                ddi.Connect(name, "", "");
                 try
                 {
-                    var list = new List<string>();
-                    int count = ddi.FirstTable("%");
-                    for (int i = 0; i < count; i++, ddi.NextData())
-                        list.Add(ddi.GetData(1));
-                    tables = list.ToArray();
-                    ddi.AbortIntegration();
-                    var rows = new List<string>();
-                    for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
-                        rows.Add(ddi.GetData(1) + " " + ddi.GetData(2));
-                    return rows.ToArray();
+                    var staging = System.Configuration.ConfigurationManager.ConnectionStrings[StagingInfo.ConnectionName];
+                    using (var cnx = System.Data.Common.DbProviderFactories.GetFactory(staging.ProviderName).CreateConnection())
+                    {
+                        cnx.ConnectionString = staging.ConnectionString;
+                        cnx.Open();
+                        using (var cmd = cnx.CreateCommand())
+                        {
+                            cmd.CommandText = "CREATE TABLE IF NOT EXISTS model_" + name + "(id INTEGER, amount REAL);" +
+                                              "INSERT INTO model_" + name + " VALUES (10,12.5),(11,8);";
+                            cmd.ExecuteNonQuery();
+                        }
+                    }
+                    DDIXLib.IDdi ddi = new ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX();
+                    ddi.Connect(name, "", "");
+                    try
+                    {
+                        var list = new List<string>();
+                        int count = ddi.FirstTable("%");
+                        for (int i = 0; i < count; i++, ddi.NextData())
+                            list.Add(ddi.GetData(1));
+                        tables = list.ToArray();
+                        ddi.AbortIntegration();
+                        var rows = new List<string>();
+                        for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                            rows.Add(ddi.GetData(1) + " " + ddi.GetData(2));
+                        return rows.ToArray();
+                    }
+                    finally
+                    {
+                        ddi.Disconnect();
+                    }
                 }
-                finally
-                {
-                    ddi.Disconnect();
-                }
+                catch (Exception e) { throw Crossing(e); }
             }
 
             /// <summary>The column "name" of the query's rows, through the ADO.NET provider.</summary>
             public string[] AdoNetNames(string connectionString, string sql)
             {
-                using (var cnx = new ZalviRo.Data.Ddi.IDdi.DataProvider.DdiConnection(connectionString))
+                try
                 {
-                    cnx.Open();
-                    using (var cmd = cnx.CreateCommand())
+                    using (var cnx = new ZalviRo.Data.Ddi.IDdi.DataProvider.DdiConnection(connectionString))
                     {
-                        cmd.CommandText = sql;
-                        var names = new List<string>();
-                        using (var reader = cmd.ExecuteReader())
-                            while (reader.Read())
-                                names.Add(reader.GetString(reader.GetOrdinal("name")));
-                        return names.ToArray();
+                        cnx.Open();
+                        using (var cmd = cnx.CreateCommand())
+                        {
+                            cmd.CommandText = sql;
+                            var names = new List<string>();
+                            using (var reader = cmd.ExecuteReader())
+                                while (reader.Read())
+                                    names.Add(reader.GetString(reader.GetOrdinal("name")));
+                            return names.ToArray();
+                        }
                     }
                 }
+                catch (Exception e) { throw Crossing(e); }
             }
         }
 

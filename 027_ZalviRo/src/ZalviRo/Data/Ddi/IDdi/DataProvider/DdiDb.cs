@@ -239,7 +239,7 @@ staticctor();
                 {
                     // The caller receives no result when this throws, so the connection is
                     // released here before rethrowing.
-                    if (null != I)
+                    if (null != I && Marshal.IsComObject(I))
                         Marshal.FinalReleaseComObject(I);
                     throw;
 
@@ -266,7 +266,7 @@ staticctor();
                 }
                 catch (Exception)
                 {
-                    if (null != I)
+                    if (null != I && Marshal.IsComObject(I))
                         Marshal.FinalReleaseComObject(I);
                     throw;
 
@@ -289,7 +289,7 @@ staticctor();
                 }
                 catch (Exception)
                 {
-                    if (null != I)
+                    if (null != I && Marshal.IsComObject(I))
                         Marshal.FinalReleaseComObject(I);
                     throw;
 
