@@ -11,6 +11,7 @@ namespace Backend.Tests
     /// <summary>
     /// 062's token store over CnDOAuth2Entities (072) on its SQLite database (tests' CnDOAuth2.tests.db).
     /// </summary>
+    [Collection("Entity Framework")] // two EF6 code-first models built at once (DbModelBuilder) were seen to abort Mono (class.c): one at a time
     public class OAuth2TokenStoreTests
     {
         [Fact]

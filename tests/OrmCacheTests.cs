@@ -13,6 +13,7 @@ namespace Backend.Tests
     /// <summary>
     /// 133's result cache on SQLite (the tests' connectionStrings entry ZalviRoWebServicesEntities).
     /// </summary>
+    [Collection("Entity Framework")] // two EF6 code-first models built at once (DbModelBuilder) were seen to abort Mono (class.c): one at a time
     public class OrmCacheTests
     {
         /// <summary>An entity's rows as the cache's caller hands them over (041's OrmCacheHelper does the same).</summary>

@@ -13,6 +13,7 @@ namespace Backend.Tests
     /// stand-in over the CnDBAI database, its own SQLite file here). Runs in its own domain with
     /// the tests' config file: another class makes the main domain look like a hosted site.
     /// </summary>
+    [Collection("Entity Framework")] // two EF6 code-first models built at once (DbModelBuilder) were seen to abort Mono (class.c): one at a time
     public class SecureProdDataTests
     {
         [Fact]
