@@ -38,45 +38,48 @@ namespace Backend.Tests
         [Fact]
         public void DVUserMenusAreTheMenusOfHisGroupsWithTheirSharedFoldersOnDisk()
         {
-            string menuPath = Path.Combine(Path.GetTempPath(), "PortalMenu" + System.Guid.NewGuid().ToString("N"));
-            Directory.CreateDirectory(Path.Combine(menuPath, "Reports"));
-            File.WriteAllText(Path.Combine(menuPath, "Reports", "20240131.pdf"), "%PDF");
-            try
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                using (var companies = new ZalviroCompaniesManagement())
-                using (var users = new ZalviroUsersManagement())
-                using (var groups = new ZalviroGroupsManagement())
-                using (var links = new ZalviroUsersGroupsManagement())
-                using (var menus = new ZalviroMenusManagement())
+                string menuPath = Path.Combine(Path.GetTempPath(), "PortalMenu" + System.Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(Path.Combine(menuPath, "Reports"));
+                File.WriteAllText(Path.Combine(menuPath, "Reports", "20240131.pdf"), "%PDF");
+                try
                 {
-                    companies.InitConnection("admin", "m1");
-                    users.InitConnection("admin", "m1");
-                    groups.InitConnection("admin", "m1");
-                    links.InitConnection("admin", "m1");
-                    menus.InitConnection("admin", "m1");
-                    companies.AddNewCompany("PortalMenus", true);
-                    users.AddNewUser("PortalMenus", "reader", "Reader", "pw", true, false, false);
-                    groups.AddNewGroup("PortalMenus", "Sales", true, false, "Sales");
-                    links.AddUserToGroup("PortalMenus", "Sales", "reader");
-                    menus.AddNewMenu("PortalMenus", "SalesMenu", menuPath, 0);
-                    menus.AddNewMenu("PortalMenus", "OtherMenu", menuPath, 0);
-                    groups.AddMenuToGroup("PortalMenus", "Sales", "SalesMenu");
-                }
+                    using (var companies = new ZalviroCompaniesManagement())
+                    using (var users = new ZalviroUsersManagement())
+                    using (var groups = new ZalviroGroupsManagement())
+                    using (var links = new ZalviroUsersGroupsManagement())
+                    using (var menus = new ZalviroMenusManagement())
+                    {
+                        companies.InitConnection("admin", "m1");
+                        users.InitConnection("admin", "m1");
+                        groups.InitConnection("admin", "m1");
+                        links.InitConnection("admin", "m1");
+                        menus.InitConnection("admin", "m1");
+                        companies.AddNewCompany("PortalMenus", true);
+                        users.AddNewUser("PortalMenus", "reader", "Reader", "pw", true, false, false);
+                        groups.AddNewGroup("PortalMenus", "Sales", true, false, "Sales");
+                        links.AddUserToGroup("PortalMenus", "Sales", "reader");
+                        menus.AddNewMenu("PortalMenus", "SalesMenu", menuPath, 0);
+                        menus.AddNewMenu("PortalMenus", "OtherMenu", menuPath, 0);
+                        groups.AddMenuToGroup("PortalMenus", "Sales", "SalesMenu");
+                    }
 
-                var user = new DVUser(20, "reader", "127.0.0.1", "pw", "session3", "m2", DVSecurity.AuthMode.ZALVIRO, "PortalMenus");
-                DVMenu menu = Assert.Single(user.DVMenus);
-                Assert.Equal("SalesMenu", menu.Alias);
-                var shared = Assert.IsType<DVMenuSharedFolderItem>(Assert.Single(menu.MenuItems));
-                Assert.Equal("Reports", shared.Text);
-                shared.LoadSharedFolderContent(user, false);
-                DVFileItem file = Assert.Single(shared.FileItems);
-                Assert.Equal("20240131.pdf", file.FileName);
-                Assert.Equal(DVCalendarFileType.YYYYMMDD, file.CalendarFileType);
-            }
-            finally
-            {
-                Directory.Delete(menuPath, true);
-            }
+                    var user = new DVUser(20, "reader", "127.0.0.1", "pw", "session3", "m2", DVSecurity.AuthMode.ZALVIRO, "PortalMenus");
+                    DVMenu menu = Assert.Single(user.DVMenus);
+                    Assert.Equal("SalesMenu", menu.Alias);
+                    var shared = Assert.IsType<DVMenuSharedFolderItem>(Assert.Single(menu.MenuItems));
+                    Assert.Equal("Reports", shared.Text);
+                    shared.LoadSharedFolderContent(user, false);
+                    DVFileItem file = Assert.Single(shared.FileItems);
+                    Assert.Equal("20240131.pdf", file.FileName);
+                    Assert.Equal(DVCalendarFileType.YYYYMMDD, file.CalendarFileType);
+                }
+                finally
+                {
+                    Directory.Delete(menuPath, true);
+                }
+            });
         }
     }
 }
