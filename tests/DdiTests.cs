@@ -12,7 +12,7 @@ namespace Backend.Tests
     /// <summary>
     /// The DDI layer. A report project over SQLite (customers of FR, orders) is the input; its driver
     /// configuration is a section of the driver's INI in the product's settings folder, which each test
-    /// leaves as it found it. The staging database is the connectionStrings entry DdiTestsStaging of
+    /// takes out again. The staging database is the connectionStrings entry DdiTestsStaging of
     /// the tests' App.config (SQLite).
     /// </summary>
     [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
@@ -21,15 +21,11 @@ namespace Backend.Tests
         const string Join = "SELECT c.\"id\", c.\"name\", o.\"customer_id\", o.\"amount\" FROM \"SALES\".\"Customers\" c, \"SALES\".\"Orders\" o WHERE c.\"id\" = o.\"customer_id\"";
         readonly string _dir = Path.Combine(Path.GetTempPath(), "ddi-" + Guid.NewGuid().ToString("N"));
         readonly string _name = "Test" + Guid.NewGuid().ToString("N");
-        readonly string _ini;
-        readonly KeptFile _iniKept;
 
         public DdiTests()
         {
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
-            _ini = Path.Combine(settings, BuilderDdi.Config.INI);
-            _iniKept = new KeptFile(_ini);
 
             Directory.CreateDirectory(_dir);
             SqliteFile.Execute(Path.Combine(_dir, "sales.db"),
@@ -52,9 +48,19 @@ namespace Backend.Tests
             ini.WriteProfileString(_name, "DisableAutomaticImpersonationAccordingToCurrentUser", "1");
         }
 
+        /// <summary>
+        /// Takes out this test's sections only: test runs side by side on this machine share these INIs, and writing
+        /// back the bytes found at the start dropped the sections of another run's test while it ran.
+        /// </summary>
         public void Dispose()
         {
-            _iniKept.Dispose();
+            var ini = new ZalviRo.Configuration.Common.Ini();
+            foreach (string section in new[] { _name, _name + "W", _name + "C" })
+                ini.RemoveSection(section, BuilderDdi.Config.INI);
+            ini.RemoveSection(_name, ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI);
+            foreach (string file in new[] { BuilderDdi.Config.INI, ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI })
+                if (ini.ReadSections(file).Length == 0)
+                    File.Delete(Path.Combine(ini.PrivatePath, file));
             Directory.Delete(_dir, true);
         }
 
@@ -277,15 +283,11 @@ namespace Backend.Tests
             File.WriteAllText(model, "<project database=\"sales.db\" alias=\"" + StagingInfo.ConnectionName + "\">" +
                 "<query name=\"Big orders\"><sql>SELECT id, amount FROM model_" + _name + " WHERE amount > 10</sql>" +
                 "<column name=\"id\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query></project>");
-            string ini = Path.Combine(Path.GetDirectoryName(_ini), ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI);
-            using (new KeptFile(ini))
-            {
-                new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
-                string[] tables = null;
-                string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
-                Assert.Equal(new[] { "\"Big orders\"" }, tables);
-                Assert.Equal(new[] { "10 12.5" }, rows);
-            }
+            new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
+            string[] tables = null;
+            string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
+            Assert.Equal(new[] { "\"Big orders\"" }, tables);
+            Assert.Equal(new[] { "10 12.5" }, rows);
         }
 
         [Fact]
