@@ -145,60 +145,69 @@ namespace Backend.Tests
             [Fact]
         public void DDIIsKeptAndReadBack()
         {
-            using (var companies = new ZalviroCompaniesManagement())
-            using (var ddis = new ZalviroDDIsManagement())
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                companies.InitConnection(User, "t3");
-                ddis.InitConnection(User, "t3");
-                companies.AddNewCompany("Data", true);
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var ddis = new ZalviroDDIsManagement())
+                {
+                    companies.InitConnection(User, "t3");
+                    ddis.InitConnection(User, "t3");
+                    companies.AddNewCompany("Data", true);
 
-                ddis.AddNewDDI("Data", "Sales DB", true, false, 5, "reader", "pwd", true, false, false, 3, false, false, false);
+                    ddis.AddNewDDI("Data", "Sales DB", true, false, 5, "reader", "pwd", true, false, false, 3, false, false, false);
 
-                Assert.True(ddis.DDIExists("Data", "Sales DB"));
-                ICnDDDI ddi = ddis.GetDDI("Data", "Sales DB");
-                Assert.Equal(5, ddi.NbMaxUser);
-                Assert.Equal("reader", ddi.UserID);
-            }
+                    Assert.True(ddis.DDIExists("Data", "Sales DB"));
+                    ICnDDDI ddi = ddis.GetDDI("Data", "Sales DB");
+                    Assert.Equal(5, ddi.NbMaxUser);
+                    Assert.Equal("reader", ddi.UserID);
+                }
+            });
         }
 
         [Fact]
         public void UserPropertyValueIsKeptAndReadBack()
         {
-            using (var companies = new ZalviroCompaniesManagement())
-            using (var users = new ZalviroUsersManagement())
-            using (var properties = new ZalviroPropertiesManagement())
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                companies.InitConnection(User, "t4");
-                users.InitConnection(User, "t4");
-                properties.InitConnection(User, "t4");
-                companies.AddNewCompany("Props", true);
-                users.AddNewUser("Props", "ann", "Ann", "secret", true, false, false);
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var users = new ZalviroUsersManagement())
+                using (var properties = new ZalviroPropertiesManagement())
+                {
+                    companies.InitConnection(User, "t4");
+                    users.InitConnection(User, "t4");
+                    properties.InitConnection(User, "t4");
+                    companies.AddNewCompany("Props", true);
+                    users.AddNewUser("Props", "ann", "Ann", "secret", true, false, false);
 
-                int id = properties.AddNewProperty("Props", "Region", "", "sales region", 0);
-                properties.SetUserPropertyByIDValue("Props", "ann", id, "EU");
+                    int id = properties.AddNewProperty("Props", "Region", "", "sales region", 0);
+                    properties.SetUserPropertyByIDValue("Props", "ann", id, "EU");
 
-                Assert.True(properties.PropertyByIDHasUserValue("Props", "ann", id));
-                Assert.Equal("EU", properties.GetUserPropertyByIDValue("Props", "ann", id).PropertyValue);
-            }
+                    Assert.True(properties.PropertyByIDHasUserValue("Props", "ann", id));
+                    Assert.Equal("EU", properties.GetUserPropertyByIDValue("Props", "ann", id).PropertyValue);
+                }
+            });
         }
 
         [Fact]
         public void RssFeedIsKeptAndHiddenPerUser()
         {
-            using (var companies = new ZalviroCompaniesManagement())
-            using (var feeds = new ZalviroRSSFeedsManagement())
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                companies.InitConnection(User, "t5");
-                feeds.InitConnection(User, "t5");
-                companies.AddNewCompany("News", true);
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var feeds = new ZalviroRSSFeedsManagement())
+                {
+                    companies.InitConnection(User, "t5");
+                    feeds.InitConnection(User, "t5");
+                    companies.AddNewCompany("News", true);
 
-                int id = feeds.AddRSSFeed("News", DateTime.Now, "Q3 figures", "the figures", "http://127.0.0.1/q3", "", "reports", "Sales");
-                feeds.HideRssNew(id, "jdoe");
+                    int id = feeds.AddRSSFeed("News", DateTime.Now, "Q3 figures", "the figures", "http://127.0.0.1/q3", "", "reports", "Sales");
+                    feeds.HideRssNew(id, "jdoe");
 
-                Assert.Equal("Q3 figures", feeds.GetRSSFeeds("News").Single(data => data.RSSID == id).Title);
-                Assert.True(feeds.IsRssNewHidden(id, "jdoe"));
-                Assert.False(feeds.IsRssNewHidden(id, "ann"));
-            }
+                    Assert.Equal("Q3 figures", feeds.GetRSSFeeds("News").Single(data => data.RSSID == id).Title);
+                    Assert.True(feeds.IsRssNewHidden(id, "jdoe"));
+                    Assert.False(feeds.IsRssNewHidden(id, "ann"));
+                }
+            });
         }
 
         /// <summary>
@@ -220,51 +229,63 @@ namespace Backend.Tests
         [Fact]
         public void FileIsSavedAndFoundByTheService()
         {
-            string folder = Path.Combine(Path.GetTempPath(), "driver-files-" + Guid.NewGuid().ToString("N"));
-            var files = Open<IFileManager>("FileManagement");
-            files.CreateDirectory(folder);
-            files.SaveFileText(Path.Combine(folder, "note.txt"), "hello");
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                string folder = Path.Combine(Path.GetTempPath(), "driver-files-" + Guid.NewGuid().ToString("N"));
+                var files = Open<IFileManager>("FileManagement");
+                files.CreateDirectory(folder);
+                files.SaveFileText(Path.Combine(folder, "note.txt"), "hello");
 
-            Assert.True(files.FileExists(Path.Combine(folder, "note.txt")));
-            Assert.Equal("hello", File.ReadAllText(Path.Combine(folder, "note.txt")));
-            files.DeleteDirectory(folder, true);
-            Assert.False(files.DirectoryExists(folder));
+                Assert.True(files.FileExists(Path.Combine(folder, "note.txt")));
+                Assert.Equal("hello", File.ReadAllText(Path.Combine(folder, "note.txt")));
+                files.DeleteDirectory(folder, true);
+                Assert.False(files.DirectoryExists(folder));
+            });
         }
 
         [Fact]
         public void MenuBuilderListsTheQueriesOfAProject()
         {
-            string path = Path.Combine(Path.GetTempPath(), "driver-menu-" + Guid.NewGuid().ToString("N") + ".wfv");
-            File.WriteAllText(path, "<project database=\"x.db\"><query name=\"Orders\"><sql>SELECT 2</sql></query><query name=\"Customers\"><sql>SELECT 1</sql></query></project>");
-            try
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                Assert.Equal(new[] { "Customers", "Orders" }, Open<ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager>("MenuBuilderManagement").GetQueriesNames(path));
-            }
-            finally
-            {
-                File.Delete(path);
-            }
+                string path = Path.Combine(Path.GetTempPath(), "driver-menu-" + Guid.NewGuid().ToString("N") + ".wfv");
+                File.WriteAllText(path, "<project database=\"x.db\"><query name=\"Orders\"><sql>SELECT 2</sql></query><query name=\"Customers\"><sql>SELECT 1</sql></query></project>");
+                try
+                {
+                    Assert.Equal(new[] { "Customers", "Orders" }, Open<ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager>("MenuBuilderManagement").GetQueriesNames(path));
+                }
+                finally
+                {
+                    File.Delete(path);
+                }
+            });
         }
 
         [Fact]
         public void SchedulerEventIsWrittenToTheTasksLog()
         {
-            string source = "report-" + Guid.NewGuid().ToString("N");
-            Open<IZalviRoLogManager>("ZalviRoLog").LogSchedulerInfo(source, 101);
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                string source = "report-" + Guid.NewGuid().ToString("N");
+                Open<IZalviRoLogManager>("ZalviRoLog").LogSchedulerInfo(source, 101);
 
-            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs", "d7tasks.log");
-            Assert.Contains(File.ReadAllLines(file), line => line.Contains(" 101 " + source + " "));
+                string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs", "d7tasks.log");
+                Assert.Contains(File.ReadAllLines(file), line => line.Contains(" 101 " + source + " "));
+            });
         }
 
         [Fact]
         public void OAuth2ClientOfTheDashboardIsCreatedOnce()
         {
-            var oauth2 = Open<ZalviRo.Driver.WCF.OAuth2.IOAuth2Module>("OAuth2Management");
-            oauth2.CreateOAuth2ClientIDForSSD();
-            oauth2.CreateOAuth2ClientIDForSSD();
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                var oauth2 = Open<ZalviRo.Driver.WCF.OAuth2.IOAuth2Module>("OAuth2Management");
+                oauth2.CreateOAuth2ClientIDForSSD();
+                oauth2.CreateOAuth2ClientIDForSSD();
 
-            var client = oauth2.GetClientsDescriptions().Single(data => data.Name == "ClientID for Self Service Dashboard");
-            Assert.Equal(new[] { "https://portal.example/app/oauth20.htm" }, client.AuthorizedRedirectURIs);
+                var client = oauth2.GetClientsDescriptions().Single(data => data.Name == "ClientID for Self Service Dashboard");
+                Assert.Equal(new[] { "https://portal.example/app/oauth20.htm" }, client.AuthorizedRedirectURIs);
+            });
         }
     }
 }
