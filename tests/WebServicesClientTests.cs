@@ -57,17 +57,41 @@ namespace Backend.Tests
         [Fact]
         public void MethodOfAServiceReadFromItsWsdlReturnsItsResultAsRows()
         {
-            var sd = ServicesDescription.LoadServiceDescription(service.Url, true);
-            var omi = (OneMethodInfo)sd[0].Methods.Single(m => m.Name == "GetCustomers");
+            // Reading a WSDL starts System.Web's configuration, which then takes over the ConfigurationManager of its domain
+            // (other classes missed the tests' connection strings): the client runs in a domain of its own.
+            AppDomain domain = TestDomain.Create("WebServicesClientTests");
+            try
+            {
+                domain.SetData("url", service.Url);
+                domain.DoCallBack(CallGetCustomers);
+                Assert.Equal(new[] { "Durand", "Martin" }, (string[])domain.GetData("names"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
 
-            omi.LoadMethodInfo();
-            var parameters = omi.CreateNewParameters();
-            parameters[omi.FindParameterRootNodeIndexByName("country")].ParameterRootNode.Value = "FR";
-            object result = omi.InvokeMethod(null, parameters, null);
+        static void CallGetCustomers()
+        {
+            try
+            {
+                var sd = ServicesDescription.LoadServiceDescription((string)AppDomain.CurrentDomain.GetData("url"), true);
+                var omi = (OneMethodInfo)sd[0].Methods.Single(m => m.Name == "GetCustomers");
 
-            var ds = new ZalviRo.Web.Services.Client.Data.ObjectToDataSet(sd[0].GetIUpdateDataColumn(omi), omi.Name, omi.ReturnType).GenerateDataSet(result);
-            var customers = ds.Tables.Cast<System.Data.DataTable>().Single(t => t.Columns.Contains("Name"));
-            Assert.Equal(new[] { "Durand", "Martin" }, customers.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Name"]));
+                omi.LoadMethodInfo();
+                var parameters = omi.CreateNewParameters();
+                parameters[omi.FindParameterRootNodeIndexByName("country")].ParameterRootNode.Value = "FR";
+                object result = omi.InvokeMethod(null, parameters, null);
+
+                var ds = new ZalviRo.Web.Services.Client.Data.ObjectToDataSet(sd[0].GetIUpdateDataColumn(omi), omi.Name, omi.ReturnType).GenerateDataSet(result);
+                var customers = ds.Tables.Cast<System.Data.DataTable>().Single(t => t.Columns.Contains("Name"));
+                AppDomain.CurrentDomain.SetData("names", customers.Rows.Cast<System.Data.DataRow>().Select(r => (string)r["Name"]).ToArray());
+            }
+            catch (Exception e)
+            {
+                throw new Exception(e.ToString());   // (the product's exceptions do not cross domains)
+            }
         }
     }
 }
