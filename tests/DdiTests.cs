@@ -12,7 +12,7 @@ namespace Backend.Tests
     /// <summary>
     /// The DDI layer. A report project over SQLite (customers of FR, orders) is the input; its driver
     /// configuration is a section of the driver's INI in the product's settings folder, which each test
-    /// leaves as it found it. The staging database is the connectionStrings entry DdiTestsStaging of
+    /// takes out again. The staging database is the connectionStrings entry DdiTestsStaging of
     /// the tests' App.config (SQLite).
     /// </summary>
     [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
@@ -21,15 +21,11 @@ namespace Backend.Tests
         const string Join = "SELECT c.\"id\", c.\"name\", o.\"customer_id\", o.\"amount\" FROM \"SALES\".\"Customers\" c, \"SALES\".\"Orders\" o WHERE c.\"id\" = o.\"customer_id\"";
         readonly string _dir = Path.Combine(Path.GetTempPath(), "ddi-" + Guid.NewGuid().ToString("N"));
         readonly string _name = "Test" + Guid.NewGuid().ToString("N");
-        readonly string _ini;
-        readonly KeptFile _iniKept;
 
         public DdiTests()
         {
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
-            _ini = Path.Combine(settings, BuilderDdi.Config.INI);
-            _iniKept = new KeptFile(_ini);
 
             Directory.CreateDirectory(_dir);
             SqliteFile.Execute(Path.Combine(_dir, "sales.db"),
@@ -52,9 +48,19 @@ namespace Backend.Tests
             ini.WriteProfileString(_name, "DisableAutomaticImpersonationAccordingToCurrentUser", "1");
         }
 
+        /// <summary>
+        /// Takes out this test's sections only: test runs side by side on this machine share these INIs, and writing
+        /// back the bytes found at the start dropped the sections of another run's test while it ran.
+        /// </summary>
         public void Dispose()
         {
-            _iniKept.Dispose();
+            var ini = new ZalviRo.Configuration.Common.Ini();
+            foreach (string section in new[] { _name, _name + "W", _name + "C" })
+                ini.RemoveSection(section, BuilderDdi.Config.INI);
+            ini.RemoveSection(_name, ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI);
+            foreach (string file in new[] { BuilderDdi.Config.INI, ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI })
+                if (ini.ReadSections(file).Length == 0)
+                    File.Delete(Path.Combine(ini.PrivatePath, file));
             Directory.Delete(_dir, true);
         }
 
@@ -116,59 +122,76 @@ namespace Backend.Tests
 
         public class Staging : MarshalByRefObject
         {
+            /// <summary>
+            /// An error of this domain as the test's domain gets it: the product's exceptions are not serializable, and
+            /// one that cannot cross would hide the real error behind a SerializationException.
+            /// </summary>
+            static Exception Crossing(Exception e)
+            {
+                return new Exception(e.ToString());
+            }
+
             /// <summary>The row count of each staged table the final SQL names, and that SQL.</summary>
             public int[] StagedRowCounts(string name, string sql, out string finalSql)
             {
-                var providerProvider = new ZalviRo.RENRINO.Builder.Client.TabularData.Provider.ProviderProvider
+                try
                 {
-                    CachingFeatures = ZalviRo.TabularData.Caching.Provider.CachingFeatures.Zero,
-                    DisableAutomaticImpersonationAccordingToCurrentUser = true
-                };
-                var configuration = new BuilderDdi.ProviderConfiguration(BuilderDdi.Config.INI, name);
-                configuration.Load();
-                using (var provider = providerProvider.GetProvider(configuration,
-                    new ZalviRo.TabularData.Credentials.CredentialsProvider(new ZalviRo.TabularData.Credentials.Credentials()), true))
-                using (var staging = new ZalviRo.TabularData.Ddi.IDdi.DbConnectionProvider(new StagingInfo()))
-                using (var parsed = new ZalviRo.TabularData.Sql.TabularDataSqlProvider().Parse(sql))
-                using (var executed = parsed.Execute(provider, staging))
-                {
-                    string final = finalSql = executed.GetFinalSql(staging);
-                    var staged = new List<string>();
-                    using (var cmd = staging.GetConnection().CreateCommand())
+                    var providerProvider = new ZalviRo.RENRINO.Builder.Client.TabularData.Provider.ProviderProvider
                     {
-                        cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
-                        using (var reader = cmd.ExecuteReader())
-                            while (reader.Read())
-                                staged.Add(reader.GetString(0));
-                    }
-                    return staged.Where(t => final.Contains(t)).Select(t =>
+                        CachingFeatures = ZalviRo.TabularData.Caching.Provider.CachingFeatures.Zero,
+                        DisableAutomaticImpersonationAccordingToCurrentUser = true
+                    };
+                    var configuration = new BuilderDdi.ProviderConfiguration(BuilderDdi.Config.INI, name);
+                    configuration.Load();
+                    using (var provider = providerProvider.GetProvider(configuration,
+                        new ZalviRo.TabularData.Credentials.CredentialsProvider(new ZalviRo.TabularData.Credentials.Credentials()), true))
+                    using (var staging = new ZalviRo.TabularData.Ddi.IDdi.DbConnectionProvider(new StagingInfo()))
+                    using (var parsed = new ZalviRo.TabularData.Sql.TabularDataSqlProvider().Parse(sql))
+                    using (var executed = parsed.Execute(provider, staging))
                     {
+                        string final = finalSql = executed.GetFinalSql(staging);
+                        var staged = new List<string>();
                         using (var cmd = staging.GetConnection().CreateCommand())
                         {
-                            cmd.CommandText = "SELECT COUNT(*) FROM [" + t + "]";
-                            return Convert.ToInt32(cmd.ExecuteScalar());
+                            cmd.CommandText = "SELECT name FROM sqlite_master WHERE type = 'table'";
+                            using (var reader = cmd.ExecuteReader())
+                                while (reader.Read())
+                                    staged.Add(reader.GetString(0));
                         }
-                    }).OrderBy(n => n).ToArray();
+                        return staged.Where(t => final.Contains(t)).Select(t =>
+                        {
+                            using (var cmd = staging.GetConnection().CreateCommand())
+                            {
+                                cmd.CommandText = "SELECT COUNT(*) FROM [" + t + "]";
+                                return Convert.ToInt32(cmd.ExecuteScalar());
+                            }
+                        }).OrderBy(n => n).ToArray();
+                    }
                 }
+                catch (Exception e) { throw Crossing(e); }
             }
 
             /// <summary>Fields 2 and 4 of each row of the query, through the driver's IDdi.</summary>
             public string[] DriverRows(string name, string sql)
             {
-                DDIXLib.IDdi ddi = new BuilderDdi.DdiX();
-                ddi.SetQuietMode(true);
-                ddi.Connect(name, "", "");
                 try
                 {
-                    var rows = new List<string>();
-                    for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
-                        rows.Add(ddi.GetData(2) + " " + ddi.GetData(4));
-                    return rows.ToArray();
+                    DDIXLib.IDdi ddi = new BuilderDdi.DdiX();
+                    ddi.SetQuietMode(true);
+                    ddi.Connect(name, "", "");
+                    try
+                    {
+                        var rows = new List<string>();
+                        for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                            rows.Add(ddi.GetData(2) + " " + ddi.GetData(4));
+                        return rows.ToArray();
+                    }
+                    finally
+                    {
+                        ddi.Disconnect();
+                    }
                 }
-                finally
-                {
-                    ddi.Disconnect();
-                }
+                catch (Exception e) { throw Crossing(e); }
             }
 
             /// <summary>
@@ -177,55 +200,63 @@ namespace Backend.Tests
             /// </summary>
             public string[] BuilderModelRows(string name, string projectFile, string sql, out string[] tables)
             {
-                var staging = System.Configuration.ConfigurationManager.ConnectionStrings[StagingInfo.ConnectionName];
-                using (var cnx = System.Data.Common.DbProviderFactories.GetFactory(staging.ProviderName).CreateConnection())
-                {
-                    cnx.ConnectionString = staging.ConnectionString;
-                    cnx.Open();
-                    using (var cmd = cnx.CreateCommand())
-                    {
-                        cmd.CommandText = "CREATE TABLE IF NOT EXISTS model_" + name + "(id INTEGER, amount REAL);" +
-                                          "INSERT INTO model_" + name + " VALUES (10,12.5),(11,8);";
-                        cmd.ExecuteNonQuery();
-                    }
-                }
-                DDIXLib.IDdi ddi = new ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX();
-                ddi.Connect(name, "", "");
                 try
                 {
-                    var list = new List<string>();
-                    int count = ddi.FirstTable("%");
-                    for (int i = 0; i < count; i++, ddi.NextData())
-                        list.Add(ddi.GetData(1));
-                    tables = list.ToArray();
-                    ddi.AbortIntegration();
-                    var rows = new List<string>();
-                    for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
-                        rows.Add(ddi.GetData(1) + " " + ddi.GetData(2));
-                    return rows.ToArray();
+                    var staging = System.Configuration.ConfigurationManager.ConnectionStrings[StagingInfo.ConnectionName];
+                    using (var cnx = System.Data.Common.DbProviderFactories.GetFactory(staging.ProviderName).CreateConnection())
+                    {
+                        cnx.ConnectionString = staging.ConnectionString;
+                        cnx.Open();
+                        using (var cmd = cnx.CreateCommand())
+                        {
+                            cmd.CommandText = "CREATE TABLE IF NOT EXISTS model_" + name + "(id INTEGER, amount REAL);" +
+                                              "INSERT INTO model_" + name + " VALUES (10,12.5),(11,8);";
+                            cmd.ExecuteNonQuery();
+                        }
+                    }
+                    DDIXLib.IDdi ddi = new ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX();
+                    ddi.Connect(name, "", "");
+                    try
+                    {
+                        var list = new List<string>();
+                        int count = ddi.FirstTable("%");
+                        for (int i = 0; i < count; i++, ddi.NextData())
+                            list.Add(ddi.GetData(1));
+                        tables = list.ToArray();
+                        ddi.AbortIntegration();
+                        var rows = new List<string>();
+                        for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                            rows.Add(ddi.GetData(1) + " " + ddi.GetData(2));
+                        return rows.ToArray();
+                    }
+                    finally
+                    {
+                        ddi.Disconnect();
+                    }
                 }
-                finally
-                {
-                    ddi.Disconnect();
-                }
+                catch (Exception e) { throw Crossing(e); }
             }
 
             /// <summary>The column "name" of the query's rows, through the ADO.NET provider.</summary>
             public string[] AdoNetNames(string connectionString, string sql)
             {
-                using (var cnx = new ZalviRo.Data.Ddi.IDdi.DataProvider.DdiConnection(connectionString))
+                try
                 {
-                    cnx.Open();
-                    using (var cmd = cnx.CreateCommand())
+                    using (var cnx = new ZalviRo.Data.Ddi.IDdi.DataProvider.DdiConnection(connectionString))
                     {
-                        cmd.CommandText = sql;
-                        var names = new List<string>();
-                        using (var reader = cmd.ExecuteReader())
-                            while (reader.Read())
-                                names.Add(reader.GetString(reader.GetOrdinal("name")));
-                        return names.ToArray();
+                        cnx.Open();
+                        using (var cmd = cnx.CreateCommand())
+                        {
+                            cmd.CommandText = sql;
+                            var names = new List<string>();
+                            using (var reader = cmd.ExecuteReader())
+                                while (reader.Read())
+                                    names.Add(reader.GetString(reader.GetOrdinal("name")));
+                            return names.ToArray();
+                        }
                     }
                 }
+                catch (Exception e) { throw Crossing(e); }
             }
         }
 
@@ -252,15 +283,11 @@ namespace Backend.Tests
             File.WriteAllText(model, "<project database=\"sales.db\" alias=\"" + StagingInfo.ConnectionName + "\">" +
                 "<query name=\"Big orders\"><sql>SELECT id, amount FROM model_" + _name + " WHERE amount > 10</sql>" +
                 "<column name=\"id\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query></project>");
-            string ini = Path.Combine(Path.GetDirectoryName(_ini), ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI);
-            using (new KeptFile(ini))
-            {
-                new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
-                string[] tables = null;
-                string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
-                Assert.Equal(new[] { "\"Big orders\"" }, tables);
-                Assert.Equal(new[] { "10 12.5" }, rows);
-            }
+            new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
+            string[] tables = null;
+            string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
+            Assert.Equal(new[] { "\"Big orders\"" }, tables);
+            Assert.Equal(new[] { "10 12.5" }, rows);
         }
 
         [Fact]

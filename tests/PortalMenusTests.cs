@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -49,19 +50,41 @@ namespace Backend.Tests
         [Fact]
         public void AShortUrlAnswersItsLongUrlAndAnUnknownOneTheNotFoundPage()
         {
+            // System.Web's runtime, once touched, makes a domain's configuration the web one (other classes then miss the
+            // tests' connection strings): the handler runs in a domain of its own.
+            AppDomain domain = TestDomain.Create("PortalMenusShortUrl");
+            try
+            {
+                domain.DoCallBack(AskAShortUrlAndAnUnknownOne);
+                string longUrl = (string)domain.GetData("longUrl");
+                Assert.Equal((string)domain.GetData("shortUrl"), (string)domain.GetData("lookedUp"));
+                Assert.Equal(400, (int)domain.GetData("unknownStatus"));
+                Assert.Equal(301, (int)domain.GetData("status"));
+                Assert.Equal(longUrl, (string)domain.GetData("location"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void AskAShortUrlAndAnUnknownOne()
+        {
             string longUrl = "http://localhost/Menus/Query.ashx?m=BuildMenu&id=1&format=WebQuery";
             string shortUrl = Global.TempShortUrlCache.CreateShortUrl(longUrl);
-            Assert.Equal(shortUrl, Global.TempShortUrlCache.LookupShortUrl(longUrl));
+            AppDomain.CurrentDomain.SetData("longUrl", longUrl);
+            AppDomain.CurrentDomain.SetData("shortUrl", shortUrl);
+            AppDomain.CurrentDomain.SetData("lookedUp", Global.TempShortUrlCache.LookupShortUrl(longUrl));
 
             var response = new HttpResponse(new StringWriter());
             new ShortUrl().ProcessRequest(new HttpContext(new HttpRequest("", shortUrl.Replace("u=", "u=x"), ""), response));
-            Assert.Equal(400, response.StatusCode);
+            AppDomain.CurrentDomain.SetData("unknownStatus", response.StatusCode);
 
             response = new HttpResponse(new StringWriter());
             try { new ShortUrl().ProcessRequest(new HttpContext(new HttpRequest("", shortUrl, ""), response)); }
             catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
-            Assert.Equal(301, response.StatusCode);
-            Assert.Equal(longUrl, response.RedirectLocation);
+            AppDomain.CurrentDomain.SetData("status", response.StatusCode);
+            AppDomain.CurrentDomain.SetData("location", response.RedirectLocation);
         }
 
         /// <summary>

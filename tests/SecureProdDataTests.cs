@@ -17,6 +17,7 @@ namespace Backend.Tests
     /// domain for the class, on one database: under Mono, SQLite in a second domain after the first
     /// is unloaded finds no tables and then aborts the process.
     /// </summary>
+    [Collection("Entity Framework")] // two EF6 code-first models built at once (DbModelBuilder) were seen to abort Mono (class.c): one at a time
     public class SecureProdDataTests : IClassFixture<SecureProdDataTests.SecurityDomain>
     {
         readonly Security security;
