@@ -106,7 +106,7 @@ namespace Backend.Tests
                 users.AddNewUser("Acme", "jdoe", "Doe", "secret", true, false, false);
                 groups.AddNewGroup("Acme", "Sales", true, false, "sales people");
                 links.AddUserToGroup("Acme", "Sales", "jdoe");
-                rights.AddNewRight("Acme", "Export", "Allow", "*");
+                rights.AddNewRight("Acme", "Export", "export", "[*]");   // description, resource types in brackets
                 rights.SetUserRight("Acme", "jdoe", "Export", "Allow", "*");
 
                 Assert.Contains("Acme", companies.GetCompanies().Select(data => data.CompanyName));

@@ -37,7 +37,7 @@ namespace Backend.Tests
             using (var rights = new ZalviroRightsManagement())
             {
                 rights.InitConnection("admin", "a1");
-                rights.AddNewRight(co, "Publish24", "Allow", "*");
+                rights.AddNewRight(co, "Publish24", "publishing", "[*]");   // description, then the resource types in brackets
             }
 
             DVSecure.AddNewUser(admin, co, "plain", "Plain", "pl41n-pwd", true, false, false);
@@ -182,11 +182,12 @@ namespace Backend.Tests
             Assert.True(SignsIn("pwduser", "n3w-pwd9"));
         }
 
-        [Fact(Skip = "fails among the parallel classes (the Driver service answers GetAllRights with an internal error) and hangs when run again alone in the same run: to be settled (issue 24)")]
+        [Fact]
         public void TheSecurityPagesWebMethodsCreateAUser()
         {
             DVUser admin = SignIn("Secure24", "secboss", "s3c-pwd");
-            string shown = Request("Secure/Secure.aspx", admin, context =>
+            string shown = null;
+            DriverServiceCollection.WithinSeconds(60, () => shown = Request("Secure/Secure.aspx", admin, context =>
             {
                 // as the page's script does: a new user's form, filled in, then saved as a new user
                 SecureUserInfos infos = DVWEB_Secure_Secure.GetNewUserInfos("Secure24");
@@ -195,7 +196,7 @@ namespace Backend.Tests
                 infos.UserPassword = "w3b-pwd1";
                 DVWEB_Secure_Secure.UpdateUserInfos("Secure24", string.Empty, infos, true, false);
                 context.Response.Write(DVWEB_Secure_Secure.GetUserInfos("Secure24", "webuser").UserLastName);
-            });
+            }));
             Assert.True(shown == "Web User", shown);
             Assert.Contains("webuser", DVSecure.GetSecureUsers(admin, "Secure24").Select(u => u.UserID));
         }
