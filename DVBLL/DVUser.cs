@@ -126,6 +126,8 @@ namespace DVBLL
         public bool CanCreateDashboard { get { return Can("CanCreateDashboard"); } }
         public bool CanManageFlows { get { return Can("CanManageFlows"); } }
         public bool CanManageUsers { get { return Can("CanManageUsers"); } }
+        /// <summary>Only the security database's own users keep their password there (Windows, RADIUS, DDI users' live elsewhere).</summary>
+        public bool CanChangePassword { get { return AuthMode == DVSecurity.AuthMode.ZALVIRO; } }
 
         /// <summary>The menus of the user's groups, read from the Driver service on first use.</summary>
         public DVMenuList DVMenus

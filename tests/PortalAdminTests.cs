@@ -183,6 +183,35 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ADataSourceLoginAddedOnTheIdentificationPageIsReadBack()
+        {
+            using (var users = new ZalviroUsersManagement())
+            {
+                users.InitConnection("admin", "a1");
+                users.AddNewUser(string.Empty, "dsuser", "Ds", "d5-pwd12", true, false, false);
+            }
+            DVUser user = new DVUser(20, "dsuser", "127.0.0.1", "d5-pwd12", "s-ds", "a5", DVSecurity.AuthMode.ZALVIRO, string.Empty);
+            string shown = null;
+            DriverServiceCollection.WithinSeconds(60, () => shown = Request("Parameters/Identification.aspx", user, context =>
+            {
+                // the logins control's Add, with the new login typed in its item control
+                var item = new DataSourceLoginItemControl();
+                Action<object, string, object> set = (o, name, value) => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+                set(item, "ddlDataSource", new DropDownList());
+                set(item, "txtUserID", new TextBox { Text = "sales-reader" });
+                set(item, "txtPassword", new TextBox { Text = "r34der" });
+                item.DataSource = "Sales DB";
+                var control = new DataSourceLoginsControl();
+                set(control, "DataSourceLoginItemControl1", item);
+                set(control, "labError", new ZalviRo.Web.UI.Controls.HighlightLabel());
+                set(control, "gridDataSourceLogins", new ZalviRo.Web.UI.Controls.GridView());
+                typeof(DataSourceLoginsControl).GetMethod("Add_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { control, EventArgs.Empty });
+                context.Response.Write(string.Join(";", DWDataSourceLoginItems.GetDataSourceLoginItems().Select(l => l.DataSource + "=" + l.UserID)));
+            }));
+            Assert.True(shown == "Sales DB=sales-reader", shown);
+        }
+
+        [Fact]
         public void TheSecurityPagesWebMethodsCreateAUser()
         {
             DVUser admin = SignIn("Secure24", "secboss", "s3c-pwd");

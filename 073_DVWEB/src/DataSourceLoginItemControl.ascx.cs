@@ -89,7 +89,7 @@ public class DataSourceLoginItemControl : System.Web.UI.UserControl
             string[] dsns;
             // Under Windows authentication the permitted data sources come from the user's domain
             // groups. Otherwise they come from the user built for the current auth mode.
-            if (Global.DWAuthMode == DVBLL.DVSecurity.AuthMode.Win)
+            if (Global.DWAuthMode == DVBLL.DVSecurity.AuthMode.Windows)
             {
                 dsns = DVBLL.DVSecurity.GetDDisFromUserDomains(DWState.DVUser.Groups, false);
             }

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.ServiceModel;
 using System.Web;
 using Newtonsoft.Json;
@@ -94,6 +95,27 @@ namespace DVBLL.OAuth2
             {
                 throw new UnauthorizedAccessException(ex.Message);
             }
+        }
+
+        /// <summary>The OAuth2 client IDs the service keeps (/Parameters/Identification.aspx, administrators).</summary>
+        public List<OAuth2ClientCredentials> GetClientsDescriptions(HttpContext context)
+        {
+            return Module.GetClientsDescriptions();
+        }
+
+        public void CreateNewOAuth2ClientID(OAuth2ClientCredentials client)
+        {
+            Module.AddNewClientID(client);
+        }
+
+        public void UpdateOAuth2ClientID(string clientID, OAuth2ClientCredentials client)
+        {
+            Module.UpdateClientID(clientID, client);
+        }
+
+        public void DeleteOAuth2ClientID(string clientID)
+        {
+            Module.DeleteClientID(clientID);
         }
 
         /// <summary>

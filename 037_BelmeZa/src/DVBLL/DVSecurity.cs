@@ -85,10 +85,16 @@ namespace DVBLL
             return DVBLL.DVSecurity.BuildDVUser(DVBLL.DVSecurity.AuthMode.RADIUS, user);
         }
 
+        /// <summary>The security server's secure helper (COM); under Mono, which has no COM, its stand-in (stubs/SECHLPSXLib).</summary>
+        private static dynamic CreateSecureHelper()
+        {
+            return Type.GetType("Mono.Runtime") != null ? new SECHLPSXLib.SecureHelper() : Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+        }
+
         public static string[] GetDDisFromUserDomains(string[] UserDomains, bool bIncludePowerBI = false)
         {
 
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = CreateSecureHelper();
 
             string[] ret = SecureHelper.GetDDIsForUserDomains(UserDomains);
 
@@ -101,7 +107,7 @@ namespace DVBLL
         public static string[] GetDDisFromUser(string User, bool bIncludePowerBI = false)
         {
 
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = CreateSecureHelper();
             string[] ret = SecureHelper.GetDDIsForUser(User);
 
 
@@ -112,7 +118,7 @@ namespace DVBLL
         }
         public static string[] GetDataSourceLogins(string User, bool bIncludePowerBI = false)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = CreateSecureHelper();
             string[] ret = SecureHelper.GetDataSourceLoginsForUser(User);
 
             if (ret != null && !bIncludePowerBI)
@@ -123,28 +129,28 @@ namespace DVBLL
 
         public static void AddDataSourceLogin(string AliasDDI, string User, string Login, string Password)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = CreateSecureHelper();
             SecureHelper.AddDataSourceLogin(AliasDDI, User, Login, Password);
 
         }
 
         public static void DeleteDataSourceLogin(string AliasDDI, string User)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = CreateSecureHelper();
             SecureHelper.DeleteDataSourceLogin(AliasDDI, User);
         }
 
 
         public static void UpdateDataSourceLogin(string AliasDDI, string User, string newAliasDDI, string newUser, string newLogin, string newPassword)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = CreateSecureHelper();
 
             SecureHelper.UpdateDataSourceLogin(AliasDDI, User, newAliasDDI, newUser, newLogin, newPassword);
         }
 
         public static string GetPowerBILogin(string User)
         {
-            dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("D5DB9FE2-E4E8-11D1-BF9C-400000000113")));
+            dynamic SecureHelper = CreateSecureHelper();
             string[] loginEntries = SecureHelper.GetDataSourceLoginsForUser(User);
             if (loginEntries == null)
                 return null;

@@ -10,7 +10,6 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using DVBLL;
 using ZalviRo.Secure.UserManagement;
-using ZalviRo.RENRINO.Project.Util;
 
 namespace DVWEB
 {

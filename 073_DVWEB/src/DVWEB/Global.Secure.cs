@@ -7,6 +7,9 @@ namespace DVWEB
     /// <summary>What the security administration (DWSecure, Secure.aspx) asks of the application.</summary>
     public partial class Global
     {
+        /// <summary>Whether /Parameters/Identification.aspx offers the password change.</summary>
+        public static bool ChangePasswordAllowed { get { return GetBool("ChangePasswordAllowed", true); } }
+
         /// <summary>The rights the security server knows, for the signed-in administrator's company.</summary>
         public static List<SecureRightInfos> GetRightsInfos()
         {
