@@ -38,5 +38,15 @@ namespace Backend.Tests
                 }
             }
         }
+
+        [Fact]
+        public void TheDdiHandlersReportTheConnectionCacheWithItsTotalRow()
+        {
+            // what /Metrics/Ddi.ashx and DdiConnect.ashx format (the engine's connection cache: its stand-in under Mono)
+            string ddi = new ConnectionCacheMetrics(Formatting.Json).ToDictionary().Format(Formatting.Json);
+            string connect = new ConnectionCacheDdiMetrics(Formatting.Json, "Connect").ToDictionary().Format(Formatting.Json);
+            Assert.Contains("\"Key\":\"_ALL\"", ddi);
+            Assert.Contains("\"Key\":\"_ALL\"", connect);
+        }
     }
 }

@@ -10,7 +10,7 @@ using Microsoft.Win32;
 
 namespace ZalviRo.Server.Metrics
 {
-    public class Common
+    public static class Common
     {
         /// <summary>
         /// With no array, looks processes up by name, and a null name means the current process.
@@ -172,7 +172,15 @@ namespace ZalviRo.Server.Metrics
             }
         }
 
-        public static Formatting GetFormat(string formatStr)
+        /// <summary>The engine's connection-cache server (COM); under Mono, which has no COM, its stand-in (stubs/D7DCCXLib).</summary>
+        internal static D7DCCXLib.ID7ConnectionCacheServer3 GetConnectionCacheServer()
+        {
+            if (Type.GetType("Mono.Runtime") != null)
+                return new D7DCCXLib.D7ConnectionCacheServerXClass();
+            return Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("70A418D1-EBD9-11D1-BFA9-400000000113"))) as D7DCCXLib.ID7ConnectionCacheServer3;
+        }
+
+        public static Formatting GetFormat(this string formatStr)
         {
             Formatting format;
             // The match is case-insensitive, so "json" works. A null or unknown name falls back to
@@ -185,7 +193,7 @@ namespace ZalviRo.Server.Metrics
             return format;
         }
 
-        public static string GetContentType(Formatting format)
+        public static string GetContentType(this Formatting format)
         {
             switch (format)
             {
@@ -201,7 +209,7 @@ namespace ZalviRo.Server.Metrics
         /// Returns a positive count or null. For example, "25" gives 25, while "0", "-3", "abc" and
         /// null give null.
         /// </summary>
-        public static Int32? GetTake(string takeStr)
+        public static Int32? GetTake(this string takeStr)
         {
             Int32 take;
             bool hasCorrectly = Int32.TryParse(takeStr, out take);

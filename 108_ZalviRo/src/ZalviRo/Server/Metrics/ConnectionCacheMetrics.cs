@@ -16,7 +16,7 @@ namespace ZalviRo.Server.Metrics
     {
         public ConnectionCacheMetrics(Formatting format = Formatting.None, int? take = null)
         {
-            var cc = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("70A418D1-EBD9-11D1-BFA9-400000000113"))) as D7DCCXLib.ID7ConnectionCacheServer3;
+            var cc = Common.GetConnectionCacheServer();
 
             var commonIni = Common.GetAliasesIni();
             var sources = Common.ReadSources(commonIni);

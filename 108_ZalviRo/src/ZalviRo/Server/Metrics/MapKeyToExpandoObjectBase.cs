@@ -19,7 +19,7 @@ namespace ZalviRo.Server.Metrics
     public class MapKeyToExpandoObjectBase
     {
         #region Properties
-        public IDictionary<string, object> MapKeyToValue { get; private set; }
+        public IDictionary<string, dynamic> MapKeyToValue { get; private set; }
         #endregion
 
         #region Constructors
