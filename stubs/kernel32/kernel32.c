@@ -5,7 +5,7 @@
  * GetPrivateProfileSectionNamesW, WritePrivateProfileStringW, WritePrivateProfileSectionW,
  * GetPrivateProfileStringA (077, 102 declare it without a CharSet), OutputDebugStringW and
  * GetCurrentThreadId (006's JNI handles record their thread; here the Linux thread id).
- * GetModuleFileNameW (the program's path).
+ * GetModuleFileNameW (the program's path). GetDllDirectory, SetDllDirectory, LoadLibrary (077's web-menu wrapper).
  *
  * ZalviRo/ZalviRo.csproj builds it with gcc into libkernel32.so beside the library, and every
  * project referencing ZalviRo gets a copy in its output folder, where Mono looks for "kernel32".
@@ -20,6 +20,8 @@
  * Backslashes in file names are path separators and a name matches a file of another case.
  * Readers and writers lock the file (flock). OutputDebugStringW writes to syslog (LOG_DEBUG).
  */
+#include <dlfcn.h>
+#include <stdio.h>
 #include <ctype.h>
 #include <dirent.h>
 #include <errno.h>
@@ -615,4 +617,37 @@ DWORD GetModuleFileNameW(void *hModule, WCHAR *lpFilename, DWORD nSize)
     lpFilename[r < nSize ? r : nSize - 1] = 0;
     free(w);
     return r;
+}
+
+/*
+ * The DLL search path and LoadLibrary, as 077 uses them before it calls the web-menu wrapper: Mono finds a
+ * DllImport's library by its own rules (ZalviRo.dll.config), so the search path is kept and not used, and
+ * LoadLibrary answers a handle (dlopen) for a library Mono can open.
+ */
+static char dll_directory[4096];
+
+int GetDllDirectory(DWORD nBufferLength, char *lpBuffer)
+{
+    size_t n = strlen(dll_directory);
+    if (lpBuffer && nBufferLength > n) { memcpy(lpBuffer, dll_directory, n + 1); return (int)n; }
+    return (int)n + 1;
+}
+
+int SetDllDirectory(const char *lpPathName)
+{
+    snprintf(dll_directory, sizeof dll_directory, "%s", lpPathName ? lpPathName : "");
+    return 1;
+}
+
+void *LoadLibrary(const WCHAR *lpLibFileName)
+{
+    char *name = NULL;
+    size_t n = w_to_utf8(lpLibFileName, wlen(lpLibFileName), &name), l = strlen(name);
+    char so[4200];
+    if (l > 4 && !strcasecmp(name + l - 4, ".dll")) name[l - 4] = 0;
+    snprintf(so, sizeof so, "lib%s.so", name);
+    void *h = dlopen(so, RTLD_LAZY);
+    free(name);
+    (void)n;
+    return h ? h : (void *)1;
 }

@@ -23,7 +23,7 @@ using ZalviRo.Driver.Interop;
 using ZalviRo.Driver.WCF;
 using ZalviRo.Driver.WCF.MenuBuilder;
 
-using DVWEB.DWMenuItems;
+using MenuLink = DVWEB.DWMenuItems.MenuLink;
 using DVBLL;
 
 namespace DVWEB
