@@ -37,7 +37,7 @@ namespace Backend.Tests
             using (var rights = new ZalviroRightsManagement())
             {
                 rights.InitConnection("admin", "a1");
-                rights.AddNewRight(co, "Publish24", "Allow", "*");
+                rights.AddNewRight(co, "Publish24", "publishing", "[*]");   // description, then the resource types in brackets
             }
 
             DVSecure.AddNewUser(admin, co, "plain", "Plain", "pl41n-pwd", true, false, false);
@@ -182,11 +182,41 @@ namespace Backend.Tests
             Assert.True(SignsIn("pwduser", "n3w-pwd9"));
         }
 
-        [Fact(Skip = "fails among the parallel classes (the Driver service answers GetAllRights with an internal error) and hangs when run again alone in the same run: to be settled (issue 24)")]
+        [Fact]
+        public void ADataSourceLoginAddedOnTheIdentificationPageIsReadBack()
+        {
+            using (var users = new ZalviroUsersManagement())
+            {
+                users.InitConnection("admin", "a1");
+                users.AddNewUser(string.Empty, "dsuser", "Ds", "d5-pwd12", true, false, false);
+            }
+            DVUser user = new DVUser(20, "dsuser", "127.0.0.1", "d5-pwd12", "s-ds", "a5", DVSecurity.AuthMode.ZALVIRO, string.Empty);
+            string shown = null;
+            DriverServiceCollection.WithinSeconds(60, () => shown = Request("Parameters/Identification.aspx", user, context =>
+            {
+                // the logins control's Add, with the new login typed in its item control
+                var item = new DataSourceLoginItemControl();
+                Action<object, string, object> set = (o, name, value) => o.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(o, value);
+                set(item, "ddlDataSource", new DropDownList());
+                set(item, "txtUserID", new TextBox { Text = "sales-reader" });
+                set(item, "txtPassword", new TextBox { Text = "r34der" });
+                item.DataSource = "Sales DB";
+                var control = new DataSourceLoginsControl();
+                set(control, "DataSourceLoginItemControl1", item);
+                set(control, "labError", new ZalviRo.Web.UI.Controls.HighlightLabel());
+                set(control, "gridDataSourceLogins", new ZalviRo.Web.UI.Controls.GridView());
+                typeof(DataSourceLoginsControl).GetMethod("Add_Click", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(control, new object[] { control, EventArgs.Empty });
+                context.Response.Write(string.Join(";", DWDataSourceLoginItems.GetDataSourceLoginItems().Select(l => l.DataSource + "=" + l.UserID)));
+            }));
+            Assert.True(shown == "Sales DB=sales-reader", shown);
+        }
+
+        [Fact]
         public void TheSecurityPagesWebMethodsCreateAUser()
         {
             DVUser admin = SignIn("Secure24", "secboss", "s3c-pwd");
-            string shown = Request("Secure/Secure.aspx", admin, context =>
+            string shown = null;
+            DriverServiceCollection.WithinSeconds(60, () => shown = Request("Secure/Secure.aspx", admin, context =>
             {
                 // as the page's script does: a new user's form, filled in, then saved as a new user
                 SecureUserInfos infos = DVWEB_Secure_Secure.GetNewUserInfos("Secure24");
@@ -195,7 +225,7 @@ namespace Backend.Tests
                 infos.UserPassword = "w3b-pwd1";
                 DVWEB_Secure_Secure.UpdateUserInfos("Secure24", string.Empty, infos, true, false);
                 context.Response.Write(DVWEB_Secure_Secure.GetUserInfos("Secure24", "webuser").UserLastName);
-            });
+            }));
             Assert.True(shown == "Web User", shown);
             Assert.Contains("webuser", DVSecure.GetSecureUsers(admin, "Secure24").Select(u => u.UserID));
         }
