@@ -1,7 +1,8 @@
 // Stand-in for the output formats of the engine's export service (D7VEMLib): a query's run is written
 // with the product's own writers, 018 (XML data, Google DataTable JSON, pivot JSON) and 100 (.xlsx).
-// Format names: "XML Data", "XML Big Data", "DataTable JSON", "Pivot JSON", "XLSX". Atom and the
-// engine's other formats come from its renderer and are refused.
+// Format names: "XML Data", "XML Big Data", "DataTable JSON", "Pivot JSON", "XLSX", and "HTML" (a plain
+// table of the rows, where the renderer makes its page). Atom and the engine's other formats come from its
+// renderer and are refused.
 using System;
 using System.Collections;
 using System.Globalization;
@@ -31,6 +32,8 @@ namespace D7VEMLib
                     return ".json";
                 case "XLSX":
                     return ".xlsx";
+                case "HTML":
+                    return ".htm";
                 default:
                     throw new NotSupportedException("D7VEM: the output format [" + outputFormatName + "] comes from the engine's renderer, which the stand-in does not have.");
             }
@@ -53,6 +56,11 @@ namespace D7VEMLib
                 types[i] = ToDdiType(column.Type);
                 lengths[i] = column.Length;
                 decimals[i] = column.Decimal;
+            }
+            if (outputFormatName == "HTML")
+            {
+                WriteHtml(path, names, types, data);
+                return;
             }
             if (outputFormatName == "XLSX")
             {
@@ -89,6 +97,26 @@ namespace D7VEMLib
                 xml?.Close();
                 dataTable?.Close();
                 pivot?.Close();
+            }
+        }
+
+        /// <summary>A page holding one table: the headings, then one line a row.</summary>
+        private static void WriteHtml(string path, string[] names, DDI_DataTypes[] types, IZalviRoData data)
+        {
+            using (var w = new StreamWriter(path, false, new System.Text.UTF8Encoding(false)))
+            {
+                w.Write("<!DOCTYPE html>\n<html><head><meta charset=\"utf-8\" /></head><body><table>\n<tr>");
+                foreach (string name in names)
+                    w.Write("<th>" + System.Net.WebUtility.HtmlEncode(name) + "</th>");
+                w.Write("</tr>\n");
+                foreach (object[] values in Rows(data))
+                {
+                    w.Write("<tr>");
+                    for (int i = 0; i < values.Length; i++)
+                        w.Write("<td>" + System.Net.WebUtility.HtmlEncode(values[i] is DateTime ? ToDdiText(values[i], types[i]) : Convert.ToString(values[i], CultureInfo.InvariantCulture)) + "</td>");
+                    w.Write("</tr>\n");
+                }
+                w.Write("</table></body></html>\n");
             }
         }
 

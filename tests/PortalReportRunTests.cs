@@ -1,0 +1,212 @@
+using System;
+using System.Collections.Specialized;
+using System.Data.SQLite;
+using System.IO;
+using System.Web;
+using System.Web.SessionState;
+using DVBLL;
+using DVWEB;
+using Xunit;
+using ZalviRo.Driver.Interop.Secure;
+using ZalviRo.Web.Google.Visualization.DataSource;
+
+namespace Backend.Tests
+{
+    /// <summary>
+    /// The portal's report run (issue 22): a query of a project in a shared folder of the user's menu runs with the
+    /// request's parameter values and is answered as Query.ashx and Download.ashx answer it (DWAsyncProcess.Send /
+    /// Download). The run starts behind the web-player licence check of DWAsyncProcess.Begin (the licence stand-in
+    /// refuses), as Begin starts it once the check has passed.
+    /// </summary>
+    [Collection("Driver service")]
+    public class PortalReportRunTests
+    {
+        private static DVUser MenuWithAProject(string company, out string menuPath)
+        {
+            menuPath = Path.Combine(Path.GetTempPath(), "PortalRun" + Guid.NewGuid().ToString("N"));
+            string sales = Path.Combine(menuPath, "Sales");
+            Directory.CreateDirectory(sales);
+            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(sales, "sales.db")))
+            {
+                cnx.Open();
+                using (var cmd = cnx.CreateCommand())
+                {
+                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
+                                      "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','DE'),(3,'Cyd','FR');";
+                    cmd.ExecuteNonQuery();
+                }
+            }
+            File.WriteAllText(Path.Combine(sales, "sales.wfv"), "<project database=\"sales.db\" alias=\"SALES\"><query name=\"Customers\">" +
+                "<sql>SELECT id, name FROM customer WHERE country = @country ORDER BY id</sql><parameter name=\"country\" type=\"string\">FR</parameter>" +
+                "<column name=\"id\" type=\"long\" /><column name=\"name\" type=\"string\" length=\"20\" heading=\"Name\" /></query></project>");
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var users = new ZalviroUsersManagement())
+            using (var groups = new ZalviroGroupsManagement())
+            using (var links = new ZalviroUsersGroupsManagement())
+            using (var menus = new ZalviroMenusManagement())
+            {
+                companies.InitConnection("admin", "r1");
+                users.InitConnection("admin", "r1");
+                groups.InitConnection("admin", "r1");
+                links.InitConnection("admin", "r1");
+                menus.InitConnection("admin", "r1");
+                companies.AddNewCompany(company, true);
+                users.AddNewUser(company, "runner", "Runner", "pw", true, false, false);
+                groups.AddNewGroup(company, "Runners", true, false, "Runners");
+                links.AddUserToGroup(company, "Runners", "runner");
+                menus.AddNewMenu(company, "RunMenu", menuPath, 0);
+                groups.AddMenuToGroup(company, "Runners", "RunMenu");
+            }
+            return new DVUser(20, "runner", "127.0.0.1", "pw", "run-" + company, "r2", DVSecurity.AuthMode.ZALVIRO, company);
+        }
+
+        private const string Customers = "__ma=RunMenu&__mi=1&__rp=sales.wfv&__in=Customers";
+
+        /// <summary>What Begin runs once the licence check passed (BeginDynamic for Query.ashx), then the handler's end.</summary>
+        public static void Run(HttpContext context)
+        {
+            NameValueCollection qs = HttpUtility.ParseQueryString(context.Request.QueryString.ToString());
+            var param = new DVAsyncProcessParamSendMode
+            {
+                ProcessID = qs.ToString(),
+                User = DWState.DVUser,
+                QueryString = qs,
+                DestPath = Global.TempFolder,
+                OutFilename = DWAsyncProcess.BuildOutFilename(DVQS.GetItemName(qs)),
+                OutputFormat = DVOutputFormatInfo.Parse(DVQS.GetFormat(qs), null),
+                ExtraData = qs["tqx"] == null ? null : new DataSourceRequest(context.Request)
+            };
+            DVAsyncProcessResult result = DVAsyncProcess.BeginExecute(context, null, param);
+            if (!result.AsyncWaitHandle.WaitOne(60000))
+                throw new TimeoutException("the run did not end");
+            Global.AsyncProcessCache.Add(param.User, qs, result);
+            if (qs["download"] == "1")
+                DWAsyncProcess.Download(result);
+            else
+            {
+                // what Query.ashx's end does (Menus_QueryImpl.InternalEnd)
+                Global.AsyncProcessCache.Remove(result);
+                DWAsyncProcess.Send(result);
+            }
+        }
+
+        private static string Request(DVUser user, string query)
+        {
+            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                site.SetData(".appVPath", "/");
+                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                var host = (QueryHost)site.CreateInstanceAndUnwrap(typeof(QueryHost).Assembly.FullName, typeof(QueryHost).FullName);
+                return host.Run(user, query);
+            }
+            finally
+            {
+                AppDomain.Unload(site);
+            }
+        }
+
+        /// <summary>A request that writes the files the handler transmits into its output, as a web server sends them.</summary>
+        private class FileSendingRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            private readonly TextWriter _output;
+
+            public FileSendingRequest(string page, string query, TextWriter output) : base(page, query, output) { _output = output; }
+
+            public override void SendResponseFromFile(string filename, long offset, long length)
+            {
+                byte[] data = File.ReadAllBytes(filename);
+                _output.Write(System.Text.Encoding.UTF8.GetString(data, (int)offset, (int)(length < 0 ? data.Length - offset : length)));
+            }
+        }
+
+        public class QueryHost : MarshalByRefObject
+        {
+            public string Run(DVUser user, string query)
+            {
+                var output = new StringWriter();
+                var context = new HttpContext(new FileSendingRequest("Menus/Query.ashx", query, output));
+                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
+                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                context.Session[DWState._DVUser] = user;
+                HttpContext.Current = context;
+                try
+                {
+                    PortalReportRunTests.Run(context);
+                    context.Response.Flush();
+                    return context.Response.Headers["Content-Disposition"] + "\n" + output;
+                }
+                catch (Exception ex)
+                {
+                    return ex.ToString();
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void AReportQueryRunsWithTwoParameterValuesAndGivesDifferentRows()
+        {
+            string menuPath;
+            DVUser user = MenuWithAProject("PortalRun1", out menuPath);
+            try
+            {
+                string fr = Request(user, Customers + "&__f=HTML&__p_country=FR");
+                string de = Request(user, Customers + "&__f=HTML&__p_country=DE");
+                Assert.Contains("<td>Ada</td>", fr);
+                Assert.Contains("<td>Cyd</td>", fr);
+                Assert.DoesNotContain("Bob", fr);
+                Assert.Contains("<td>Bob</td>", de);
+                Assert.DoesNotContain("Ada", de);
+            }
+            finally
+            {
+                Directory.Delete(menuPath, true);
+            }
+        }
+
+        [Fact]
+        public void QueryAnswersTheSameRowsAsHtmlXmlAndTheDataTableJson()
+        {
+            string menuPath;
+            DVUser user = MenuWithAProject("PortalRun2", out menuPath);
+            try
+            {
+                string html = Request(user, Customers + "&__f=HTML&__p_country=DE");
+                string xml = Request(user, Customers + "&__f=XML&__p_country=DE");
+                string json = Request(user, Customers + "&__f=Google+Data+Table&__p_country=DE&tqx=reqId:7");
+                Assert.Contains("<td>Bob</td>", html);
+                Assert.Contains("Bob", xml);
+                Assert.DoesNotContain("Ada", xml);
+                Assert.Contains("\"reqId\":7", json);
+                Assert.Contains("\"status\":\"ok\"", json);
+                Assert.Contains("Bob", json);
+                Assert.DoesNotContain("Ada", json);
+            }
+            finally
+            {
+                Directory.Delete(menuPath, true);
+            }
+        }
+
+        [Fact]
+        public void AFileMadeByARunDownloadsAsAnAttachment()
+        {
+            string menuPath;
+            DVUser user = MenuWithAProject("PortalRun3", out menuPath);
+            try
+            {
+                string download = Request(user, Customers + "&__f=XLSX&__p_country=FR&download=1");
+                Assert.StartsWith("attachment; filename*=UTF-8''Customers.xlsx", download);
+                Assert.Contains("PK", download);
+            }
+            finally
+            {
+                Directory.Delete(menuPath, true);
+            }
+        }
+    }
+}
