@@ -82,10 +82,31 @@ namespace DVBLL
             return System.Text.RegularExpressions.Regex.Replace(QueryName ?? Text ?? "output", "[\\\\/:\\*\\?\"<>\\|]", "_");
         }
 
-        /// <summary>Asks the report engine for the item's parameters (issue 22 brings the engine's client).</summary>
+        /// <summary>
+        /// Asks the report engine for the parameters of the item's query (its project FileName, QueryName): name and
+        /// value, the value also the default. Kept parameters stay unless forceReload.
+        /// </summary>
         public void BuildParamsList(string subscriberID, DVUser dvUser, string pwd, int timeout, bool forceReload, bool withValues)
         {
-            throw new NotSupportedException("the item's parameters come from the report engine");
+            if (Params.Count > 0 && !forceReload)
+                return;
+            Params.Clear();
+            d7vnrtEXLib.IZalviRoProject project = new d7vnrtEXLib.CnDvnrtEXO().GetProject();
+            project.Open2(FileName);
+            try
+            {
+                foreach (d7vnrtEXLib.IZalviRoPrjItemQueryBase query in project.Queries)
+                    if (query.Name == QueryName)
+                        foreach (d7vnrtEXLib.IZalviRoParameter p in query[0])
+                        {
+                            string value = withValues && p.Value != null ? Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture) : null;
+                            Params.Add(new DVParam { ParamName = p.Name, Value = value, ValueToUse = value, DefaultValue = value, Visible = true });
+                        }
+            }
+            finally
+            {
+                project.Close();
+            }
         }
     }
 

@@ -196,7 +196,10 @@ namespace DVBLL
 
         public DVMenuItem GetDVMenuExeItem(DVUser dvUser, string pwd, int timeout, DVFileItem item)
         {
-            throw new NotSupportedException("the report engine's items need the report engine");
+            // a query of a project: the engine opens the project and gives the query's parameters (name, value)
+            var exe = new DVMenuQueryItem { Menu = Menu, Id = Id, Text = item.DisplayName, ItemPath = item.ItemPath, FileName = item.ItemPath, QueryName = item.DisplayName, D7VEMItemType = D7VEMMenuItemType.Query, HTML = true };
+            exe.BuildParamsList(null, dvUser, pwd, timeout, true, true);
+            return exe;
         }
     }
 }
