@@ -22,28 +22,21 @@ namespace Backend.Tests
         readonly string _dir = Path.Combine(Path.GetTempPath(), "ddi-" + Guid.NewGuid().ToString("N"));
         readonly string _name = "Test" + Guid.NewGuid().ToString("N");
         readonly string _ini;
-        readonly byte[] _iniBefore;
+        readonly KeptFile _iniKept;
 
         public DdiTests()
         {
             string settings = new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder();
             Directory.CreateDirectory(settings);
             _ini = Path.Combine(settings, BuilderDdi.Config.INI);
-            _iniBefore = File.Exists(_ini) ? File.ReadAllBytes(_ini) : null;
+            _iniKept = new KeptFile(_ini);
 
             Directory.CreateDirectory(_dir);
-            using (var cnx = new SQLiteConnection("Data Source=" + Path.Combine(_dir, "sales.db")))
-            {
-                cnx.Open();
-                using (var cmd = cnx.CreateCommand())
-                {
-                    cmd.CommandText = "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
-                                      "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','US'),(3,'Cyd','FR');" +
-                                      "CREATE TABLE orders(id INTEGER, customer_id INTEGER, amount REAL);" +
-                                      "INSERT INTO orders VALUES (10,1,12.5),(11,2,8),(12,3,4.25);";
-                    cmd.ExecuteNonQuery();
-                }
-            }
+            SqliteFile.Execute(Path.Combine(_dir, "sales.db"),
+                "CREATE TABLE customer(id INTEGER, name TEXT, country TEXT);" +
+                "INSERT INTO customer VALUES (1,'Ada','FR'),(2,'Bob','US'),(3,'Cyd','FR');" +
+                "CREATE TABLE orders(id INTEGER, customer_id INTEGER, amount REAL);" +
+                "INSERT INTO orders VALUES (10,1,12.5),(11,2,8),(12,3,4.25);");
             File.WriteAllText(Path.Combine(_dir, "sales.xml"),
                 "<project database=\"sales.db\">" +
                 "<query name=\"Customers\"><sql>SELECT id, name FROM customer WHERE country = @country</sql>" +
@@ -61,10 +54,7 @@ namespace Backend.Tests
 
         public void Dispose()
         {
-            if (_iniBefore == null)
-                File.Delete(_ini);
-            else
-                File.WriteAllBytes(_ini, _iniBefore);
+            _iniKept.Dispose();
             Directory.Delete(_dir, true);
         }
 
@@ -113,12 +103,7 @@ namespace Backend.Tests
         /// </summary>
         static T InOwnDomain<T>(Func<Staging, T> body)
         {
-            var setup = new AppDomainSetup
-            {
-                ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
-                ConfigurationFile = typeof(DdiTests).Assembly.Location + ".config"
-            };
-            AppDomain domain = AppDomain.CreateDomain("DdiTests", null, setup);
+            AppDomain domain = TestDomain.Create("DdiTests");
             try
             {
                 return body((Staging)domain.CreateInstanceAndUnwrap(typeof(Staging).Assembly.FullName, typeof(Staging).FullName));
@@ -268,21 +253,13 @@ namespace Backend.Tests
                 "<query name=\"Big orders\"><sql>SELECT id, amount FROM model_" + _name + " WHERE amount > 10</sql>" +
                 "<column name=\"id\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query></project>");
             string ini = Path.Combine(Path.GetDirectoryName(_ini), ZalviRo.Data.Ddi.IDdi.BuilderModel.Config.INI);
-            byte[] before = File.Exists(ini) ? File.ReadAllBytes(ini) : null;
-            try
+            using (new KeptFile(ini))
             {
                 new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
                 string[] tables = null;
                 string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
                 Assert.Equal(new[] { "\"Big orders\"" }, tables);
                 Assert.Equal(new[] { "10 12.5" }, rows);
-            }
-            finally
-            {
-                if (before == null)
-                    File.Delete(ini);
-                else
-                    File.WriteAllBytes(ini, before);
             }
         }
 
