@@ -23,19 +23,18 @@ namespace Backend.Tests
     public class PortalPowerBITests : IDisposable
     {
         readonly PowerBIService _service = new PowerBIService();
-        readonly string _company = "PBI" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        // no company: the secure-helper stand-in keeps the data-source logins (the Power BI refresh token) there
+        readonly string _company = string.Empty;
+        readonly string _user = "ann" + Guid.NewGuid().ToString("N").Substring(0, 8);
         readonly string _database = Path.Combine(Path.GetTempPath(), "CnDBAI.pbi." + Guid.NewGuid().ToString("N") + ".db");
 
         public PortalPowerBITests()
         {
             _service.SignIn.AddUser("ann@example.com", "secret");
-            using (var companies = new ZalviroCompaniesManagement())
             using (var users = new ZalviroUsersManagement())
             {
-                companies.InitConnection("admin", "p1");
                 users.InitConnection("admin", "p1");
-                companies.AddNewCompany(_company, true);
-                users.AddNewUser(_company, "ann", "Ann", "pw", true, false, false);
+                users.AddNewUser(_company, _user, "Ann", "pw", true, false, false);
             }
         }
 
@@ -71,7 +70,7 @@ namespace Backend.Tests
         /// <summary>The device sign-in of the DeviceLogin page: the user enters the code shown at the sign-in service.</summary>
         string DeviceSignIn(SiteHost host)
         {
-            string code = (string)JObject.Parse(host.GetDeviceCode(_company))["UserCode"];
+            string code = (string)JObject.Parse(host.GetDeviceCode(_company, _user))["UserCode"];
             Assert.True(_service.SignIn.ApproveDevice(code, "ann@example.com"));
             return (string)JObject.Parse(host.CheckLoginStatus())["Status"];
         }
@@ -92,7 +91,7 @@ namespace Backend.Tests
         {
             var result = PortalOAuth2Tests.Site<SiteHost, string[]>(Settings(), host =>
             {
-                host.GetDeviceCode(_company);
+                host.GetDeviceCode(_company, _user);
                 return new[] { host.CheckLoginStatus("expired" + Guid.NewGuid().ToString("N")), host.UsePBIApi(Pbix) };
             }, Database());
             Assert.Equal("failure", (string)JObject.Parse(result[0])["Status"]);
@@ -116,15 +115,15 @@ namespace Backend.Tests
                     groups.InitConnection("admin", "p2");
                     links.InitConnection("admin", "p2");
                     menus.InitConnection("admin", "p2");
-                    groups.AddNewGroup(_company, "Viewers", true, false, "Viewers");
-                    links.AddUserToGroup(_company, "Viewers", "ann");
-                    menus.AddNewMenu(_company, "Reports", menuPath, 0);
-                    groups.AddMenuToGroup(_company, "Viewers", "Reports");
+                    groups.AddNewGroup(_company, "Viewers" + _user, true, false, "Viewers");
+                    links.AddUserToGroup(_company, "Viewers" + _user, _user);
+                    menus.AddNewMenu(_company, "Reports" + _user, menuPath, 0);
+                    groups.AddMenuToGroup(_company, "Viewers" + _user, "Reports" + _user);
                 }
                 var result = PortalOAuth2Tests.Site<SiteHost, Dictionary<string, string>>(Settings(), host =>
                 {
                     Assert.Equal("success", DeviceSignIn(host));
-                    return host.ShowPBIReport("Reports", "Sales.pbix");
+                    return host.ShowPBIReport("Reports" + _user, "Sales.pbix");
                 }, Database());
                 Assert.Null(result["error"]);
                 Assert.Equal("True", result["ReportWasUploaded"]);
@@ -144,7 +143,7 @@ namespace Backend.Tests
             private readonly HttpSessionStateContainer _session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
 
-            public string GetDeviceCode(string company)
+            public string GetDeviceCode(string company, string userName)
             {
                 PortalOAuth2Tests.Context("oauth2/Client/DeviceLogin.aspx", string.Empty, null, _session);
                 HttpContext.Current.Session["LeoCnxID"] = "pbi";
@@ -152,7 +151,7 @@ namespace Backend.Tests
                 // transaction scope on the thread it calls from, which the security stand-in's database then refuses)
                 string sessionId = HttpContext.Current.Session.SessionID;
                 DVBLL.DVUser user = null;
-                var login = new System.Threading.Thread(() => user = new DVBLL.DVUser(20, "ann", "127.0.0.1", "pw", sessionId, "pbi", DVBLL.DVSecurity.AuthMode.ZALVIRO, company));
+                var login = new System.Threading.Thread(() => user = new DVBLL.DVUser(20, userName, "127.0.0.1", "pw", sessionId, "pbi", DVBLL.DVSecurity.AuthMode.ZALVIRO, company));
                 login.Start();
                 login.Join();
                 HttpContext.Current.Session["DVUser"] = user;
