@@ -24,6 +24,7 @@ http {
   }
 }
 CONF
+cd "$site"   # (web.config names the Driver service's database from here)
 MONO_IOMAP=all fastcgi-mono-server4 /applications=/:"$site" /socket=tcp:127.0.0.1:9073 &
 echo $! > "$run/fastcgi.pid"
 nginx -c "$run/nginx.conf"

@@ -108,7 +108,9 @@ namespace Backend.Tests
                 finally
                 {
                     // (a Response.End of the site's page, caught there, leaves its abort pending until the domain goes)
-                    try { AppDomain.Unload(domain); }
+                    // A domain that opened the SQLite database stays: under Mono, SQLite in a domain after another
+                    // that used it was unloaded aborts the process.
+                    try { if (config.Length == 0) AppDomain.Unload(domain); }
                     catch (ThreadAbortException) { Thread.ResetAbort(); }
                 }
             }
