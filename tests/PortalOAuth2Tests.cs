@@ -103,7 +103,10 @@ namespace Backend.Tests
                 var host = (THost)domain.CreateInstanceAndUnwrap(typeof(THost).Assembly.FullName, typeof(THost).FullName);
                 try
                 {
-                    return run(host);
+                    // (the site's calls of the Driver service are bounded: under Mono its net.tcp listener now and then stalls)
+                    T result = default(T);
+                    DriverServiceCollection.WithinSeconds(120, () => result = run(host));
+                    return result;
                 }
                 finally
                 {

@@ -31,11 +31,14 @@ namespace Backend.Tests
         public PortalPowerBITests()
         {
             _service.SignIn.AddUser("ann@example.com", "secret");
-            using (var users = new ZalviroUsersManagement())
+            DriverServiceCollection.WithinSeconds(60, () =>
             {
-                users.InitConnection("admin", "p1");
-                users.AddNewUser(_company, _user, "Ann", "pw", true, false, false);
-            }
+                using (var users = new ZalviroUsersManagement())
+                {
+                    users.InitConnection("admin", "p1");
+                    users.AddNewUser(_company, _user, "Ann", "pw", true, false, false);
+                }
+            });
         }
 
         public void Dispose()
@@ -108,18 +111,21 @@ namespace Backend.Tests
             File.Copy(Pbix, Path.Combine(menuPath, "Reports", "Sales.pbix"));
             try
             {
-                using (var groups = new ZalviroGroupsManagement())
-                using (var links = new ZalviroUsersGroupsManagement())
-                using (var menus = new ZalviroMenusManagement())
+                DriverServiceCollection.WithinSeconds(60, () =>
                 {
-                    groups.InitConnection("admin", "p2");
-                    links.InitConnection("admin", "p2");
-                    menus.InitConnection("admin", "p2");
-                    groups.AddNewGroup(_company, "Viewers" + _user, true, false, "Viewers");
-                    links.AddUserToGroup(_company, "Viewers" + _user, _user);
-                    menus.AddNewMenu(_company, "Reports" + _user, menuPath, 0);
-                    groups.AddMenuToGroup(_company, "Viewers" + _user, "Reports" + _user);
-                }
+                    using (var groups = new ZalviroGroupsManagement())
+                    using (var links = new ZalviroUsersGroupsManagement())
+                    using (var menus = new ZalviroMenusManagement())
+                    {
+                        groups.InitConnection("admin", "p2");
+                        links.InitConnection("admin", "p2");
+                        menus.InitConnection("admin", "p2");
+                        groups.AddNewGroup(_company, "Viewers" + _user, true, false, "Viewers");
+                        links.AddUserToGroup(_company, "Viewers" + _user, _user);
+                        menus.AddNewMenu(_company, "Reports" + _user, menuPath, 0);
+                        groups.AddMenuToGroup(_company, "Viewers" + _user, "Reports" + _user);
+                    }
+                });
                 var result = PortalOAuth2Tests.Site<SiteHost, Dictionary<string, string>>(Settings(), host =>
                 {
                     Assert.Equal("success", DeviceSignIn(host));
