@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.IO;
 using System.Web;
 using System.Web.SessionState;
+using System.Web.UI.WebControls;
 using DVBLL;
 using DVWEB;
 using Xunit;
@@ -144,6 +145,65 @@ namespace Backend.Tests
                 {
                     HttpContext.Current = null;
                 }
+            }
+
+            /// <summary>The parameter control (its slots as its markup holds them) shown for the query of the project: each visible slot's title=value.</summary>
+            public string ShowParams(string project)
+            {
+                HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Menus/ShowParameters.aspx", string.Empty, new StringWriter()));
+                try
+                {
+                    var item = new DVMenuQueryItem { FileName = project, QueryName = "Customers" };
+                    item.BuildParamsList(null, null, null, 0, true, true);
+                    var control = new ParamsControl();
+                    for (int i = 0; i < 30; i++)
+                    {
+                        control.Controls.Add(new TableRow { ID = "trParams" + i });
+                        control.Controls.Add(new Label { ID = "Title" + i });
+                        control.Controls.Add(new TextBox { ID = "Value" + i });
+                        control.Controls.Add(new CheckBox { ID = "NotIgnore" + i });
+                        control.Controls.Add(new CheckBox { ID = "RecalcParam" + i });
+                        control.Controls.Add(new ListValuesControl { ID = "ListValuesControl" + i });
+                        control.Controls.Add(new TimePickerControl { ID = "TimePicker" + i });
+                        control.Controls.Add(new ImageButton { ID = "LoadValues" + i });
+                        control.Controls.Add(new ImageButton { ID = "LoadTimePicker" + i });
+                        control.Controls.Add(new ZalviRo.Web.UI.Controls.HighlightLabel { ID = "ParamError" + i });
+                    }
+                    control.Show(item);
+                    var shown = new System.Collections.Generic.List<string>();
+                    for (int i = 0; i < 30; i++)
+                        if (control.FindControl("trParams" + i).Visible)
+                            shown.Add(((Label)control.FindControl("Title" + i)).Text + "=" + ((TextBox)control.FindControl("Value" + i)).Text);
+                    return string.Join(";", shown);
+                }
+                catch (Exception ex)
+                {
+                    return ex.ToString();
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                }
+            }
+        }
+
+        [Fact]
+        public void TheParameterControlOfAQueryListsItsParameterWithItsDefaultValue()
+        {
+            string menuPath;
+            MenuWithAProject("PortalRun4", out menuPath);
+            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                site.SetData(".appVPath", "/");
+                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                var host = (QueryHost)site.CreateInstanceAndUnwrap(typeof(QueryHost).Assembly.FullName, typeof(QueryHost).FullName);
+                Assert.Equal("country=FR", host.ShowParams(Path.Combine(menuPath, "Sales", "sales.wfv")));
+            }
+            finally
+            {
+                AppDomain.Unload(site);
+                Directory.Delete(menuPath, true);
             }
         }
 

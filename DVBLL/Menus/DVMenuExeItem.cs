@@ -100,13 +100,71 @@ namespace DVBLL
                         foreach (d7vnrtEXLib.IZalviRoParameter p in query[0])
                         {
                             string value = withValues && p.Value != null ? Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture) : null;
-                            Params.Add(new DVParam { ParamName = p.Name, Value = value, ValueToUse = value, DefaultValue = value, Visible = true });
+                            Params.Add(new DVParam { ParamName = p.Name, Title = p.Name, DataType = ToDataType(p.Type), Value = value, ValueToUse = value, DefaultValue = value, Visible = true, Edit = true });
                         }
             }
             finally
             {
                 project.Close();
             }
+        }
+
+        private static DVParamDataType ToDataType(d7vnrtEXLib.tagZalviRoDataTypeEnum type)
+        {
+            switch (type)
+            {
+                case d7vnrtEXLib.tagZalviRoDataTypeEnum.vsLong: return DVParamDataType.tInteger;
+                case d7vnrtEXLib.tagZalviRoDataTypeEnum.vsDouble: return DVParamDataType.tDouble;
+                case d7vnrtEXLib.tagZalviRoDataTypeEnum.vsDate: return DVParamDataType.tDate;
+                case d7vnrtEXLib.tagZalviRoDataTypeEnum.vsTime: return DVParamDataType.tTime;
+                case d7vnrtEXLib.tagZalviRoDataTypeEnum.vsTimeStamp: return DVParamDataType.tTimestamp;
+                default: return DVParamDataType.tText;
+            }
+        }
+
+        /// <summary>
+        /// Asks the report engine for the list of values of parameter iParam of the item's query: the engine gives the
+        /// parameter's value, a list of entries. Answers the error text, empty when the list was filled.
+        /// </summary>
+        public string BuildParamListValues(string subscriberID, DVUser dvUser, string pwd, int iParam)
+        {
+            DVParam param = Params[iParam];
+            d7vnrtEXLib.IZalviRoProject project = new d7vnrtEXLib.CnDvnrtEXO().GetProject();
+            try
+            {
+                project.Open2(FileName);
+                try
+                {
+                    foreach (d7vnrtEXLib.IZalviRoPrjItemQueryBase query in project.Queries)
+                        if (query.Name == QueryName)
+                            foreach (d7vnrtEXLib.IZalviRoParameter p in query[0])
+                                if (p.Name == param.ParamName)
+                                {
+                                    string list = Convert.ToString(p.Value, System.Globalization.CultureInfo.InvariantCulture) ?? string.Empty;
+                                    param.ListValues = ZalviRo.RENRINO.Project.ZalviRoParameters.SplitList(list).Where(v => v.Length > 0).ToList();
+                                    return string.Empty;
+                                }
+                }
+                finally
+                {
+                    project.Close();
+                }
+            }
+            catch (Exception ex)
+            {
+                return ex.Message;
+            }
+            return "The query " + QueryName + " has no parameter " + param.ParamName;
+        }
+
+        /// <summary>
+        /// The default values of the parameters after the named one, recomputed once its value changed: the engine
+        /// gives no formula defaults here, so each keeps its default value.
+        /// </summary>
+        public string[] RecalcDefaultValueParams(string subscriberID, DVUser dvUser, string pwd, string paramName)
+        {
+            int i = Params.FindIndex(p => p.ParamName == paramName);
+            return Params.Skip(i + 1).Select(p => p.DefaultValue).ToArray();
         }
     }
 
