@@ -18,9 +18,9 @@ xvfb=()
 # legacy policy such a stray exception is printed instead of ending the whole run (test failures are unaffected).
 export MONO_CONFIG="$out/mono-config"
 sed 's#</configuration>#<legacyUnhandledExceptionPolicy enabled="true"/></configuration>#' /etc/mono/config > "$MONO_CONFIG"
-# A WCF call under Mono may now and then never return, and Mono may abort: such a run is stopped and started once more.
-for attempt in 1 2; do
-  timeout -k 10 600 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml" "$@"
+# A WCF call under Mono may now and then never return, and Mono may abort: such a run is stopped (after 6 minutes; a whole run takes about 2) and started again, at most twice.
+for attempt in 1 2 3; do
+  timeout -k 10 360 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml" "$@"
   rc=$?
   [ $rc -eq 124 ] || [ $rc -eq 137 ] || [ $rc -eq 134 ] || [ ! -s "$out/results.xml" ] || break
   echo "The test run hung or aborted; running it again."
