@@ -68,9 +68,10 @@ namespace DVWEB
         public static string SessionTimeoutPage { get { return GetAppSettingValue("SessionTimeoutPage", "~/SessionTimeout.aspx"); } }
 
         // the licence's options come from the licence the security server holds (none held: none granted), no setting
-        public static bool IsLicenceReporting { get { return DVLicense.GetLicenseType() != cert_dataset_edition.none; } }
-        public static bool IsLicenceScheduledTasks { get { return DVLicense.GetLicenseType() != cert_dataset_edition.none; } }
-        public static bool IsLicenceOData { get { return DVLicense.GetLicenseType() != cert_dataset_edition.none; } }
+        private static bool IsLicenceHeld { get { return DVLicense.GetLicenseType() != cert_dataset_edition.none; } }
+        public static bool IsLicenceReporting { get { return IsLicenceHeld; } }
+        public static bool IsLicenceScheduledTasks { get { return IsLicenceHeld; } }
+        public static bool IsLicenceOData { get { return IsLicenceHeld; } }
         public static bool IsVelrabexOEM { get { return GetBool("IsVelrabexOEM", false); } }
         public static string ProductName { get { return GetAppSettingValue("ProductName", "Web Portal"); } }
         // the access key of the /Metrics handlers (encrypted for the machine; none: administrators only)
