@@ -215,7 +215,7 @@ namespace Backend.Tests
         /// the caller's Windows account, which Mono's net.tcp does not carry): these calls go over the
         /// same endpoints with 070's dvuser behaviour.
         /// </summary>
-        private static T Open<T>(string path, string dvUser = User, string cnxID = "t6", int seconds = 20)
+        internal static T Open<T>(string path, string dvUser = User, string cnxID = "t6", int seconds = 20)
         {
             var binding = new NetTcpBinding { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(seconds) };
             var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/{1}", UserManagementService.ReadZalviRoLogPort(), path));

@@ -9,6 +9,10 @@ using DVBLL;
 using DVWEB;
 using Xunit;
 using ZalviRo.Driver.Interop.Secure;
+using ZalviRoMenu = ZalviRo.Driver.WCF.MenuBuilder.ZalviRoMenu;
+using ZalviRoMenuItem = ZalviRo.Driver.WCF.MenuBuilder.ZalviRoMenuItem;
+using _MenuItemType = ZalviRo.Driver.WCF.MenuBuilder._MenuItemType;
+using IMenuBuilderManager = ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager;
 
 namespace Backend.Tests
 {
@@ -16,7 +20,8 @@ namespace Backend.Tests
     [Collection("Driver service")]
     public class PortalAdminTests
     {
-        private static DVUser SignIn(string company, string user, string password)
+        /// <summary>(administrator: the user is put in the company's group of administrators)</summary>
+        private static DVUser SignIn(string company, string user, string password, bool administrator = false)
         {
             using (var companies = new ZalviroCompaniesManagement())
             using (var users = new ZalviroUsersManagement())
@@ -26,6 +31,15 @@ namespace Backend.Tests
                 companies.AddNewCompany(company, true);
                 users.AddNewUser(company, user, user, password, true, false, false);
             }
+            if (administrator)
+                using (var groups = new ZalviroGroupsManagement())
+                using (var links = new ZalviroUsersGroupsManagement())
+                {
+                    groups.InitConnection("admin", "a1");
+                    links.InitConnection("admin", "a1");
+                    groups.AddNewGroup(company, "Administrators", true, true, "administrators");
+                    links.AddUserToGroup(company, "Administrators", user);
+                }
             return new DVUser(20, user, "127.0.0.1", password, "s-" + company, "a2", DVSecurity.AuthMode.ZALVIRO, company);
         }
 
@@ -228,6 +242,118 @@ namespace Backend.Tests
             }));
             Assert.True(shown == "Web User", shown);
             Assert.Contains("webuser", DVSecure.GetSecureUsers(admin, "Secure24").Select(u => u.UserID));
+        }
+
+        /// <summary>A menu item of the builder's page script: a folder, or a query of a project.</summary>
+        private static ZalviRoMenuItem BuilderItem(long id, string text, string project = null, string query = null, params ZalviRoMenuItem[] items)
+        {
+            return new ZalviRoMenuItem { ItemID = id, Alias = text, bVisible = true, customIco = "", ItemType = project == null ? _MenuItemType.Folder : _MenuItemType.Query,
+                WFVProject = project, QueryOrReportName = query, OutputFormats = new ZalviRo.Driver.WCF.MenuBuilder.ZalviRoOutputFormat[0], subItems = items.ToList() };
+        }
+
+        // the site's domain gets only what crosses it: the folder of the menus built is a fixed one
+        private static readonly string MenuBuilderFolder = Path.Combine(Path.GetTempPath(), "MenuBuilder24");
+
+        [Fact]
+        public void AMenuBuiltAndSavedInTheMenuBuilderIsShownInTheMenuTree()
+        {
+            const string co = "Builder24";
+            DVUser builder = SignIn(co, "mbboss", "mb-pwd1", true);
+            string folder = MenuBuilderFolder;
+            Directory.CreateDirectory(folder);
+            // the product's temp folder (zalviro.webportal.tempfolder), where the service writes the menu's XML: the installer makes it
+            string temp = new ZalviRo.Configuration.Common.Settings().GetProperty("zalviro.webportal.tempfolder");
+            bool made = !Directory.Exists(temp);
+            Directory.CreateDirectory(temp);
+            string saved = null, tree = null;
+            try
+            {
+                DriverServiceCollection.WithinSeconds(60, () => saved = Request("Secure/MenuBuilder.aspx", builder, context =>
+                {
+                    // as the builder's script does: take the menu's lock, save the menu built, give the lock back
+                    string wmu = Path.Combine(MenuBuilderFolder, "sales");
+                    DVWEB_Secure_MenuBuilder.SetWebMenuLock(wmu + ".wmu", false);
+                    var menu = new ZalviRoMenu { NextItemID = 4, RootItem = BuilderItem(0, "", null, null,
+                        BuilderItem(1, "Sales", null, null, BuilderItem(2, "Customers", Path.Combine(MenuBuilderFolder, "sales.prj"), "Customers")), BuilderItem(3, "Stock")) };
+                    // the WebMethod SaveWebMenu hands the menu on through 070's menu-builder client, which sends no dvuser header
+                    // (the service then takes the site's Windows account, which Mono's net.tcp does not carry): the same call to the
+                    // service's endpoint, with the signed-in user's header
+                    string file = wmu + ".wmu";
+                    DriverServiceTests.Open<IMenuBuilderManager>("MenuBuilderManagement", "mbboss", "t-mb").SaveWebMenu(menu, file);
+                    DVWEB_Secure_MenuBuilder.RemoveLockWebMenu(wmu + ".wmu");
+                    context.Response.Write(file);
+                }));
+                Assert.True(File.Exists(saved), saved);
+
+                // the security page adds the menu file as a menu; signed in again, the administrator sees its folders in the start page's tree
+                DVSecure.AddNewMenu(builder, co, "SalesWeb", saved);
+                DVUser user = new DVUser(20, "mbboss", "127.0.0.1", "mb-pwd1", "s-" + co, "t-mb2", DVSecurity.AuthMode.ZALVIRO, co);
+                DriverServiceCollection.WithinSeconds(60, () => tree = Request("Default.aspx", user, context =>
+                {
+                    var page = new Default();
+                    var treeView = new TreeView();
+                    typeof(Default).GetField("treeMenuItems", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, treeView);
+                    typeof(Default).GetMethod("LoadTreeMenuItems", BindingFlags.NonPublic | BindingFlags.Instance, null, Type.EmptyTypes, null).Invoke(page, null);
+                    // a menu's node opened, as the tree loads its items
+                    TreeNode node = treeView.Nodes[0];
+                    typeof(Default).GetMethod("LoadTreeMenuItems", BindingFlags.NonPublic | BindingFlags.Instance, null, new[] { typeof(DVMenu), typeof(DVMenuFolderItem), typeof(TreeNode) }, null)
+                        .Invoke(page, new object[] { DWState.DVUser.DVMenus[0], null, node });
+                    context.Response.Write(node.Text + ":" + string.Join(",", node.ChildNodes.Cast<TreeNode>().Select(n => n.Text)));
+                }));
+                Assert.Equal("SalesWeb:Sales,Stock", tree);
+            }
+            finally
+            {
+                Directory.Delete(folder, true);
+                if (made) Directory.Delete(temp);
+            }
+        }
+
+        [Fact]
+        public void TheSupportPageShowsTheSupportPartnerOfTheNewsFeed()
+        {
+            DVUser admin = SignIn("Support24", "supboss", "sup-pwd1", true);
+            using (var feed = new SoapServiceFixture())
+            {
+                // the site's endpoint of the maker's news feed, at its stand-in
+                var client = new System.Xml.Linq.XElement("system.serviceModel", new System.Xml.Linq.XElement("client", new System.Xml.Linq.XElement("endpoint",
+                    new System.Xml.Linq.XAttribute("name", "DorveTia.NewsFeedSoap"), new System.Xml.Linq.XAttribute("address", "http://127.0.0.1:" + feed.Port + "/NewsFeed.asmx"),
+                    new System.Xml.Linq.XAttribute("binding", "basicHttpBinding"), new System.Xml.Linq.XAttribute("contract", "DorveTia.NewsFeedSoap"))));
+                string shown = PortalOAuth2Tests.Site<SupportHost, string>(new System.Collections.Generic.Dictionary<string, string>(), host => host.Support(admin), client);
+                Assert.True(shown.StartsWith("Local Support|"), shown);
+            }
+        }
+
+        public class SupportHost : MarshalByRefObject
+        {
+            /// <summary>The controls of a page or user control (and of its user controls), as its markup makes them.</summary>
+            static void MakeControls(System.Web.UI.Control control)
+            {
+                foreach (FieldInfo field in control.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
+                {
+                    var child = (System.Web.UI.Control)Activator.CreateInstance(field.FieldType);
+                    field.SetValue(control, child);
+                    if (child is System.Web.UI.UserControl) MakeControls(child);
+                }
+            }
+
+            /// <summary>The site started (its news-feed refresh), an administrator asks /Support.aspx: the company and address shown.</summary>
+            public string Support(DVUser admin)
+            {
+                var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Support.aspx", "", new StringWriter()));
+                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s24", new SessionStateItemCollection(),
+                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                context.Session[DWState._DVUser] = admin;
+                HttpContext.Current = context;
+                Global.NewsFeedCache.StartUpdateThread();
+                for (int i = 0; i < 200 && string.IsNullOrEmpty(Global.NewsFeedCache.GetSupportInfo().Company); i++)
+                    System.Threading.Thread.Sleep(100);
+                var page = new Support();
+                MakeControls(page);
+                typeof(Support).GetMethod("Page_Load", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
+                Func<string, string> text = name => ((System.Web.UI.ITextControl)typeof(Support).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).Text;
+                return text("labCompanyZalviRo") + "|" + text("labAddressZalviRo");
+            }
         }
     }
 }

@@ -6,8 +6,8 @@ using ZalviRo.Driver.Interop.Secure;
 namespace DVBLL
 {
     /// <summary>
-    /// One of the user's menus as the Driver service keeps it (alias and folder). Its items are the
-    /// folders of the menu folder on disk: each one a shared folder of files.
+    /// One of the user's menus as the Driver service keeps it (alias and folder, or web menu file). Its items
+    /// are the folders of the menu folder on disk, each one a shared folder of files, or those of the web menu.
     /// </summary>
     [Serializable]
     public class DVMenu
@@ -21,12 +21,34 @@ namespace DVBLL
             try
             {
                 int id = 0;
-                foreach (string dir in Directory.GetDirectories(MenuPath))
-                    MenuItems.Add(new DVMenuSharedFolderItem(this, ++id, System.IO.Path.GetFileName(dir), dir));
+                if (File.Exists(MenuPath))   // a web menu (.wmu, as the menu builder saves it), read as the engine's converter gives it
+                    AddWebMenuItems(new ZalviRo.DVWeb.WebMenu.Client.WMUConnection(MenuPath).XmlDoc.SelectSingleNode("/document/root"), MenuItems);
+                else
+                    foreach (string dir in Directory.GetDirectories(MenuPath))
+                        MenuItems.Add(new DVMenuSharedFolderItem(this, ++id, System.IO.Path.GetFileName(dir), dir));
             }
             catch (Exception ex)
             {
                 LoadingError = ex.Message;
+            }
+        }
+
+        /// <summary>The web menu's folders and query items under that node of its XML.</summary>
+        private void AddWebMenuItems(System.Xml.XmlNode parent, DVMenuItemList items)
+        {
+            foreach (System.Xml.XmlElement node in parent.SelectNodes("right/data/item"))
+            {
+                int id = int.Parse(node["id"].InnerText);
+                string text = node["text"].InnerText;
+                if (node.GetAttribute("classname") == "xmlCOneMenuFolderItemData")
+                {
+                    var folder = new DVMenuFolderItem { Menu = this, Id = id, Text = text, Alias = text };
+                    AddWebMenuItems(node, folder.MenuItems);
+                    items.Add(folder);
+                }
+                else if (node.GetAttribute("classname") == "xmlCOneMenuQueryItemData")
+                    items.Add(new DVMenuQueryItem { Menu = this, Id = id, Text = text, Alias = text, ItemPath = node["filename"].InnerText, FileName = node["filename"].InnerText,
+                        QueryName = node["queryorreportname"].InnerText, D7VEMItemType = D7VEMMenuItemType.Query, HTML = true });
             }
         }
 
