@@ -351,6 +351,7 @@ namespace Backend.Tests
                 var page = new Support();
                 MakeControls(page);
                 typeof(Support).GetMethod("Page_Load", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { page, EventArgs.Empty });
+                Global.NewsFeedCache.StopUpdateThread();   // as the site ends
                 Func<string, string> text = name => ((System.Web.UI.ITextControl)typeof(Support).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page)).Text;
                 return text("labCompanyZalviRo") + "|" + text("labAddressZalviRo");
             }
