@@ -59,58 +59,9 @@ namespace Backend.Tests
             DVSecure.ApplySecurity(admin);   // the engine's data files follow the security database
         }
 
-        /// <summary>
-        /// Runs a request of the site in an application domain that holds the site's paths (as a web server hosts
-        /// the site: the site's classes read their settings through them), with a session where the user is signed in
-        /// (what DWState.DVUser reads). Returns what the page or handler wrote.
-        /// </summary>
         private static string Request(string page, DVUser user, Action<HttpContext> run)
         {
-            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                site.SetData(".appVPath", "/");
-                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-                var host = (SiteHost)site.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
-                return host.Run(page, user, run);
-            }
-            finally
-            {
-                AppDomain.Unload(site);
-            }
-        }
-
-        public class SiteHost : MarshalByRefObject
-        {
-            public string Run(string page, DVUser user, Action<HttpContext> run)
-            {
-                var output = new StringWriter();
-                var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest(page, "", output));
-                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
-                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-                context.Session[DWState._DVUser] = user;
-                // the key of the cookies the site encrypts (Global's Application_Start)
-                using (var aes = System.Security.Cryptography.Aes.Create())
-                {
-                    context.Application["RMKey"] = aes.Key;
-                    context.Application["RMIV"] = aes.IV;
-                }
-                HttpContext.Current = context;
-                try
-                {
-                    run(context);
-                    context.Response.Flush();
-                }
-                catch (Exception ex)
-                {
-                    output.Write(ex.ToString());
-                }
-                finally
-                {
-                    HttpContext.Current = null;
-                }
-                return output.ToString();
-            }
+            return PortalSite.Request(page, "", user, run);
         }
 
         [Fact]

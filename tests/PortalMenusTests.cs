@@ -87,76 +87,9 @@ namespace Backend.Tests
             AppDomain.CurrentDomain.SetData("location", response.RedirectLocation);
         }
 
-        /// <summary>
-        /// Runs a request of the site in an application domain of the site's own (as PortalAdminTests does), with
-        /// its query string and, for a POST, its body; the user signed in (session and principal). Returns what
-        /// the site wrote.
-        /// </summary>
         private static string Request(string page, string query, string contentType, byte[] body, DVUser user, System.Action<HttpContext> run)
         {
-            System.AppDomain site = System.AppDomain.CreateDomain("site", null, System.AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                site.SetData(".appVPath", "/");
-                site.SetData(".appPath", System.AppDomain.CurrentDomain.BaseDirectory);
-                var host = (SiteHost)site.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
-                return host.Run(page, query, contentType, body, user, run);
-            }
-            finally
-            {
-                System.AppDomain.Unload(site);
-            }
-        }
-
-        class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
-        {
-            readonly string contentType;
-            readonly byte[] body;
-
-            public SiteRequest(string page, string query, string contentType, byte[] body, TextWriter output) : base(page, query, output)
-            {
-                this.contentType = contentType;
-                this.body = body;
-            }
-
-            public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
-            public override byte[] GetPreloadedEntityBody() { return body; }
-            public override bool IsEntireEntityBodyIsPreloaded() { return true; }
-            public override string GetKnownRequestHeader(int index)
-            {
-                if (index == HeaderContentType) return contentType;
-                if (index == HeaderContentLength) return body == null ? null : body.Length.ToString();
-                return base.GetKnownRequestHeader(index);
-            }
-        }
-
-        public class SiteHost : System.MarshalByRefObject
-        {
-            public string Run(string page, string query, string contentType, byte[] body, DVUser user, System.Action<HttpContext> run)
-            {
-                var output = new StringWriter();
-                var context = new HttpContext(new SiteRequest(page, query, contentType, body, output));
-                System.Web.SessionState.SessionStateUtility.AddHttpSessionStateToContext(context, new System.Web.SessionState.HttpSessionStateContainer("s1",
-                    new System.Web.SessionState.SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies,
-                    System.Web.SessionState.SessionStateMode.InProc, false));
-                context.Session[DWState._DVUser] = user;
-                context.User = new System.Security.Principal.GenericPrincipal(new System.Security.Principal.GenericIdentity(user.User), new string[0]);
-                HttpContext.Current = context;
-                try
-                {
-                    run(context);
-                    context.Response.Flush();
-                }
-                catch (System.Exception ex)
-                {
-                    output.Write(ex.ToString());
-                }
-                finally
-                {
-                    HttpContext.Current = null;
-                }
-                return output.ToString();
-            }
+            return PortalSite.Request(page, query, user, run, contentType, body);
         }
 
         private static string NewMenuFolder(string name, params string[] folders)

@@ -93,98 +93,34 @@ namespace Backend.Tests
 
         private static string Request(DVUser user, string query)
         {
-            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                site.SetData(".appVPath", "/");
-                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-                var host = (QueryHost)site.CreateInstanceAndUnwrap(typeof(QueryHost).Assembly.FullName, typeof(QueryHost).FullName);
-                return host.Run(user, query);
-            }
-            finally
-            {
-                AppDomain.Unload(site);
-            }
+            return PortalSite.Request("Menus/Query.ashx", query, user, Run, header: "Content-Disposition");
         }
 
-        /// <summary>A request that writes the files the handler transmits into its output, as a web server sends them.</summary>
-        private class FileSendingRequest : System.Web.Hosting.SimpleWorkerRequest
+        /// <summary>The parameter control (its slots as its markup holds them) shown for the query of the project: each visible slot's title=value.</summary>
+        static void ShowParams(HttpContext context, string project)
         {
-            private readonly TextWriter _output;
-
-            public FileSendingRequest(string page, string query, TextWriter output) : base(page, query, output) { _output = output; }
-
-            public override void SendResponseFromFile(string filename, long offset, long length)
+            var item = new DVMenuQueryItem { FileName = project, QueryName = "Customers" };
+            item.BuildParamsList(null, null, null, 0, true, true);
+            var control = new ParamsControl();
+            for (int i = 0; i < 30; i++)
             {
-                byte[] data = File.ReadAllBytes(filename);
-                _output.Write(System.Text.Encoding.UTF8.GetString(data, (int)offset, (int)(length < 0 ? data.Length - offset : length)));
+                control.Controls.Add(new TableRow { ID = "trParams" + i });
+                control.Controls.Add(new Label { ID = "Title" + i });
+                control.Controls.Add(new TextBox { ID = "Value" + i });
+                control.Controls.Add(new CheckBox { ID = "NotIgnore" + i });
+                control.Controls.Add(new CheckBox { ID = "RecalcParam" + i });
+                control.Controls.Add(new ListValuesControl { ID = "ListValuesControl" + i });
+                control.Controls.Add(new TimePickerControl { ID = "TimePicker" + i });
+                control.Controls.Add(new ImageButton { ID = "LoadValues" + i });
+                control.Controls.Add(new ImageButton { ID = "LoadTimePicker" + i });
+                control.Controls.Add(new ZalviRo.Web.UI.Controls.HighlightLabel { ID = "ParamError" + i });
             }
-        }
-
-        public class QueryHost : MarshalByRefObject
-        {
-            public string Run(DVUser user, string query)
-            {
-                var output = new StringWriter();
-                var context = new HttpContext(new FileSendingRequest("Menus/Query.ashx", query, output));
-                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
-                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-                context.Session[DWState._DVUser] = user;
-                HttpContext.Current = context;
-                try
-                {
-                    PortalReportRunTests.Run(context);
-                    context.Response.Flush();
-                    return context.Response.Headers["Content-Disposition"] + "\n" + output;
-                }
-                catch (Exception ex)
-                {
-                    return ex.ToString();
-                }
-                finally
-                {
-                    HttpContext.Current = null;
-                }
-            }
-
-            /// <summary>The parameter control (its slots as its markup holds them) shown for the query of the project: each visible slot's title=value.</summary>
-            public string ShowParams(string project)
-            {
-                HttpContext.Current = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Menus/ShowParameters.aspx", string.Empty, new StringWriter()));
-                try
-                {
-                    var item = new DVMenuQueryItem { FileName = project, QueryName = "Customers" };
-                    item.BuildParamsList(null, null, null, 0, true, true);
-                    var control = new ParamsControl();
-                    for (int i = 0; i < 30; i++)
-                    {
-                        control.Controls.Add(new TableRow { ID = "trParams" + i });
-                        control.Controls.Add(new Label { ID = "Title" + i });
-                        control.Controls.Add(new TextBox { ID = "Value" + i });
-                        control.Controls.Add(new CheckBox { ID = "NotIgnore" + i });
-                        control.Controls.Add(new CheckBox { ID = "RecalcParam" + i });
-                        control.Controls.Add(new ListValuesControl { ID = "ListValuesControl" + i });
-                        control.Controls.Add(new TimePickerControl { ID = "TimePicker" + i });
-                        control.Controls.Add(new ImageButton { ID = "LoadValues" + i });
-                        control.Controls.Add(new ImageButton { ID = "LoadTimePicker" + i });
-                        control.Controls.Add(new ZalviRo.Web.UI.Controls.HighlightLabel { ID = "ParamError" + i });
-                    }
-                    control.Show(item);
-                    var shown = new System.Collections.Generic.List<string>();
-                    for (int i = 0; i < 30; i++)
-                        if (control.FindControl("trParams" + i).Visible)
-                            shown.Add(((Label)control.FindControl("Title" + i)).Text + "=" + ((TextBox)control.FindControl("Value" + i)).Text);
-                    return string.Join(";", shown);
-                }
-                catch (Exception ex)
-                {
-                    return ex.ToString();
-                }
-                finally
-                {
-                    HttpContext.Current = null;
-                }
-            }
+            control.Show(item);
+            var shown = new System.Collections.Generic.List<string>();
+            for (int i = 0; i < 30; i++)
+                if (control.FindControl("trParams" + i).Visible)
+                    shown.Add(((Label)control.FindControl("Title" + i)).Text + "=" + ((TextBox)control.FindControl("Value" + i)).Text);
+            context.Response.Write(string.Join(";", shown));
         }
 
         [Fact]
@@ -192,17 +128,13 @@ namespace Backend.Tests
         {
             string menuPath;
             MenuWithAProject("PortalRun4", out menuPath);
-            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
             try
             {
-                site.SetData(".appVPath", "/");
-                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-                var host = (QueryHost)site.CreateInstanceAndUnwrap(typeof(QueryHost).Assembly.FullName, typeof(QueryHost).FullName);
-                Assert.Equal("country=FR", host.ShowParams(Path.Combine(menuPath, "Sales", "sales.wfv")));
+                Assert.Equal("country=FR", PortalSite.Request("Menus/ShowParameters.aspx", "", null,
+                    PortalSite.Calling(typeof(PortalReportRunTests), nameof(ShowParams), Path.Combine(menuPath, "Sales", "sales.wfv"))));
             }
             finally
             {
-                AppDomain.Unload(site);
                 Directory.Delete(menuPath, true);
             }
         }

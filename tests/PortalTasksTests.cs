@@ -90,51 +90,10 @@ namespace Backend.Tests
         /// </summary>
         string InSite(string page, string query, string method, params object[] args)
         {
-            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
-            try
-            {
-                site.SetData(".appVPath", "/");
-                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
-                var host = (SiteHost)site.CreateInstanceAndUnwrap(typeof(SiteHost).Assembly.FullName, typeof(SiteHost).FullName);
-                string output = host.Run(page, query, _user, method, args);
-                if (output.StartsWith(SiteHost.Failed))
-                    throw new Xunit.Sdk.XunitException(output);
-                return output;
-            }
-            finally
-            {
-                AppDomain.Unload(site);
-            }
-        }
-
-        public class SiteHost : MarshalByRefObject
-        {
-            public const string Failed = "FAILED IN THE SITE: ";
-
-            public string Run(string page, string query, DVUser user, string method, object[] args)
-            {
-                var output = new StringWriter();
-                var context = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest(page, query, output));
-                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
-                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
-                HttpContext.Current = context;
-                try
-                {
-                    DWState.SetDVUserNOExtraStuff(user);
-                    typeof(PortalTasksTests).GetMethod(method, BindingFlags.Static | BindingFlags.NonPublic)
-                        .Invoke(null, new object[] { context }.Concat(args).ToArray());
-                    context.Response.Flush();
-                    return output.ToString();
-                }
-                catch (TargetInvocationException ex)
-                {
-                    return Failed + ex.InnerException;
-                }
-                finally
-                {
-                    HttpContext.Current = null;
-                }
-            }
+            string output = PortalSite.Request(page, query, _user, PortalSite.Calling(typeof(PortalTasksTests), method, args));
+            if (output.Contains(PortalSite.Failed))
+                throw new Xunit.Sdk.XunitException(output);
+            return output;
         }
 
         static DVSQLTaskItem SqlTask(string owner, string name, string sql)
