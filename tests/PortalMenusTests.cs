@@ -112,12 +112,18 @@ namespace Backend.Tests
         {
             readonly string contentType;
             readonly byte[] body;
+            readonly string pathInfo;
 
             public SiteRequest(string page, string query, string contentType, byte[] body, TextWriter output) : base(page, query, output)
             {
                 this.contentType = contentType;
                 this.body = body;
+                // what follows a handler's name in its URL (Mono's worker request takes it from the page's first '/')
+                int handler = page.IndexOf(".ashx/");
+                pathInfo = handler < 0 ? null : page.Substring(handler + ".ashx".Length);
             }
+
+            public override string GetPathInfo() { return pathInfo ?? base.GetPathInfo(); }
 
             public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
             public override byte[] GetPreloadedEntityBody() { return body; }
@@ -246,6 +252,55 @@ namespace Backend.Tests
                 });
                 Assert.Equal("A favorite with this title already exists.|Q4 sales>/Menus/Menu.aspx?__ma=Sales|", favorites);
             });
+        }
+
+        [Fact]
+        public void TheColumnsHandlerAnswersTheColumnsOfADdiPathAndItsErrorForAWrongOne()
+        {
+            // an alias of the engine (its driver in ddix2ddi.ini): the generic driver over a project, configured as DdiTests does
+            string dir = NewMenuFolder("PortalColumns", "");
+            string name = "PortalColumns" + System.Guid.NewGuid().ToString("N");
+            File.WriteAllText(Path.Combine(dir, "sales.xml"), "<project database=\"sales.db\"><query name=\"Customers\"><sql>SELECT id, name FROM customer</sql>"
+                + "<column name=\"id\" type=\"long\"/><column name=\"name\" type=\"string\" length=\"20\"/></query></project>");
+            var ini = new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni(ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.Config.INI);
+            ini.WriteProfileString(name, "Projects", "SALES|" + Path.Combine(dir, "sales.xml"));
+            ini.WriteProfileString(name, "CachingFeatures", "Zero");
+            ini.WriteProfileString(name, "DisableAutomaticImpersonationAccordingToCurrentUser", "1");
+            new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni("ddix2ddi.ini").WriteProfileString(name, "Provider", typeof(ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.DdiX).FullName);
+            try
+            {
+                DriverServiceCollection.WithinSeconds(60, () =>
+                {
+                    DVUser user = PortalSignIn.SignIn("__defaultZalviRoCompany", "columns22", "pw");
+                    System.Func<string, string> columns = path => Request("Ddi/Columns.ashx/" + name + "." + path, "", null, null, user, context =>
+                    {
+                        context.Session["IDVWEBPropertiesForCustomAuthentication"] = new Global.PropertiesForCustomAuthentication();   // as Session_Start does
+                        new DVWEB.Ddi.Columns().ProcessRequest(context);
+                        context.Response.Write("|" + context.Response.StatusCode);
+                    });
+
+                    string answer = columns("SALES.Customers");
+                    Assert.True(answer.EndsWith("|200"), answer);
+                    var listed = Newtonsoft.Json.JsonConvert.DeserializeObject<System.Collections.Generic.Dictionary<string, object>[]>(answer.Substring(0, answer.Length - 4));
+                    Assert.Equal(new[] { "\"id\"", "\"name\"" }, listed.Select(c => c["name"].ToString()));   // as the driver names them
+                    Assert.Equal(new[] { "System.Int32", "System.String" }, listed.Select(c => c["DataType"].ToString()));
+
+                    string wrong = columns("SALES.Suppliers");
+                    Assert.StartsWith("Error reading columns: ", wrong);
+                    Assert.EndsWith("|500", wrong);
+                });
+            }
+            finally
+            {
+                var sections = new ZalviRo.Configuration.Common.Ini();
+                foreach (string file in new[] { ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.Config.INI, "ddix2ddi.ini" })
+                {
+                    sections.RemoveSection(name, file);
+                    if (sections.ReadSections(file).Length == 0)
+                        File.Delete(Path.Combine(sections.PrivatePath, file));
+                }
+                Directory.Delete(dir, true);
+            }
         }
 
         [Fact(Skip = "Mono: /Ddi/Aliases.ashx calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]

@@ -4,7 +4,8 @@
 //   alias = "<driver class>:<configuration name>"
 // where <driver class> is a driver's full .NET type name or its ProgId (a class implementing
 // DDIXLib.IDdi, e.g. a DdiX). The configuration name is passed to the driver's Connect. An alias
-// without a driver class goes to the stand-in of the engine's SQL driver (SqlDriver.cs). What the
+// without a driver class goes to the driver its section of the engine's ddix2ddi.ini names (key Provider), else to
+// the stand-in of the engine's SQL driver (SqlDriver.cs). What the
 // engine answers itself (native date formats, "more rows", XML support) is answered here; every other
 // GetInfo/SetInfo goes to the driver.
 using System;
@@ -119,6 +120,14 @@ namespace D7DCCXLib
         public void Connect(string ConfigurationName, string User, string Password)
         {
             int colon = ConfigurationName.IndexOf(':');
+            // an alias of the engine's configuration: its managed driver is the Provider of its section in ddix2ddi.ini
+            string provider = colon > 0 ? null : new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni("ddix2ddi.ini").GetProfileString(ConfigurationName, "Provider", string.Empty);
+            if (!string.IsNullOrEmpty(provider))
+            {
+                driver = CreateDriver(provider);
+                driver.Connect(ConfigurationName, User, Password);
+                return;
+            }
             if (colon <= 0)
             {
                 // an alias naming no managed driver: the engine's own SQL driver (SqlDriver.cs)

@@ -244,6 +244,7 @@ namespace DVWEB
         {
             // the connection ID under which the services log this session's calls
             DWState.LeoCnxID = Guid.NewGuid().ToString("N");
+            Session["IDVWEBPropertiesForCustomAuthentication"] = new PropertiesForCustomAuthentication();
         }
 
         protected void Session_End(object sender, EventArgs e)

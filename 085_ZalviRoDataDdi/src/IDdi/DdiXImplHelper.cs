@@ -298,7 +298,8 @@ namespace ZalviRo.Data.Ddi.IDdi
                         // The conversion goes from the .NET type to a Sql type and then to
                         // SqlDbType. The result replaces providerType, so the normal mapping below
                         // handles it like any other provider value.
-                        providerType = Converter.SqlTypeToSqlDbType(Converter.SystemTypeToSqlType(dataType), true);
+                        // (a column listing's own table holds Sql types already: CreateDdiColumnsDataTable)
+                        providerType = Converter.SqlTypeToSqlDbType(Converter.IsSqlType(dataType) ? dataType : Converter.SystemTypeToSqlType(dataType), true);
                     }
                 }
                 catch (Exception)

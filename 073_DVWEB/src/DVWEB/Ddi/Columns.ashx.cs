@@ -4,13 +4,10 @@ using System.Web;
 using System.Web.Routing;
 using System.Web.SessionState;
 
-using ZalviRo.Driver.Interop.DBConnector;
-using ZalviRo.Data.Ddi.Common.Extensions;
 using ZalviRo.Newtonsoft.Json;
 
 using ZalviRo.Core.Strings;
 using ZalviRo.Data;
-using ZalviRo.Extensions.System.Web;
 
 using DVBLL.Ddi;
 using DVBLL.Web.Protocol.Http;
@@ -43,7 +40,7 @@ namespace DVWEB.Ddi
 
                     using (var rdr = cmd.ExecuteReader())
                     {
-                        var d3 = rdr.ToJson(false);
+                        var d3 = ((System.Data.IDataReader)rdr).ToJson(false);   // the rows, not the reader object
 
                         context.Response.ContentType = "application/json";
                         context.Response.Write(d3);
