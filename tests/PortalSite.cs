@@ -74,13 +74,19 @@ namespace Backend.Tests
             readonly string contentType;
             readonly byte[] body;
             readonly TextWriter output;
+            readonly string pathInfo;
 
             public SiteRequest(string page, string query, string contentType, byte[] body, TextWriter output) : base(page, query, output)
             {
                 this.contentType = contentType;
                 this.body = body;
                 this.output = output;
+                // what follows a handler's name in its URL (Mono's worker request takes it from the page's first '/')
+                int handler = page.IndexOf(".ashx/");
+                pathInfo = handler < 0 ? null : page.Substring(handler + ".ashx".Length);
             }
+
+            public override string GetPathInfo() { return pathInfo ?? base.GetPathInfo(); }
 
             public override string GetHttpVerbName() { return body == null ? "GET" : "POST"; }
             public override byte[] GetPreloadedEntityBody() { return body; }

@@ -22,7 +22,7 @@ namespace DVBLL
             {
                 int id = 0;
                 if (File.Exists(MenuPath))   // a web menu (.wmu, as the menu builder saves it), read as the engine's converter gives it
-                    AddWebMenuItems(new ZalviRo.DVWeb.WebMenu.Client.WMUConnection(MenuPath).XmlDoc.SelectSingleNode("/document/root"), MenuItems);
+                    AddWebMenuItems(WebMenuRoot(), MenuItems);
                 else
                     foreach (string dir in Directory.GetDirectories(MenuPath))
                         MenuItems.Add(new DVMenuSharedFolderItem(this, ++id, System.IO.Path.GetFileName(dir), dir));
@@ -31,6 +31,15 @@ namespace DVBLL
             {
                 LoadingError = ex.Message;
             }
+        }
+
+        /// <summary>
+        /// The root of the web menu's XML. In a method of its own: under Mono, compiling the constructor with the
+        /// converter's types in it held up the loading of every menu (not only web menus) in the site.
+        /// </summary>
+        private System.Xml.XmlNode WebMenuRoot()
+        {
+            return new ZalviRo.DVWeb.WebMenu.Client.WMUConnection(MenuPath).XmlDoc.SelectSingleNode("/document/root");
         }
 
         /// <summary>The web menu's folders and query items under that node of its XML.</summary>
