@@ -1,8 +1,8 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="OutputFormatControl" %>
 <asp:Panel ID="panOutputFormat" runat="server">
     <asp:Label ID="labOutputFormat" runat="server" AssociatedControlID="radFormat" />
-    <asp:RadioButtonList ID="radFormat" runat="server" />
-    <asp:DropDownList ID="ddlOthersFormat" runat="server" />
+    <asp:RadioButtonList ID="radFormat" runat="server" DataTextField="Label" DataValueField="Format" AutoPostBack="true" OnSelectedIndexChanged="SelectedIndexChanged" />
+    <asp:DropDownList ID="ddlOthersFormat" runat="server" AutoPostBack="true" OnSelectedIndexChanged="SelectedIndexChanged" />
     <asp:Panel ID="panRoambiOptions" runat="server">
         <asp:Label ID="labRoambiAllViews" runat="server" /> <asp:CheckBox ID="chkRoambiAllViews" runat="server" />
         <asp:Label ID="labRoambiSheet" runat="server" /> <asp:TextBox ID="txtRoambiSheet" runat="server" />

@@ -98,6 +98,12 @@ namespace DVBLL
             return conCnt > 0 || devideConCnt > 0;
         }
 
+        /// <summary>Whether the licence grants the alerts of export tasks.</summary>
+        public static bool IsLicenseAlerts()
+        {
+            return GetLicenseType() != cert_dataset_edition.none;
+        }
+
         public static cert_dataset_edition GetLicenseType()
         {
             return (cert_dataset_edition)new SECHLPSXLib.D7ServerMiscToolsX().GetLicenseEdition();

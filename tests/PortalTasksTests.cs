@@ -145,11 +145,16 @@ namespace Backend.Tests
         /// <summary>Sets each control the page declares (as its markup would) and returns the page.</summary>
         static T PageWithControls<T>() where T : Page, new()
         {
-            var page = new T();
+            return WithControls(new T());
+        }
+
+        /// <summary>Sets each control the page or user control declares (as its markup would) and returns it.</summary>
+        static T WithControls<T>(T parent) where T : Control
+        {
             foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 if (typeof(Control).IsAssignableFrom(f.FieldType) && !f.FieldType.IsAbstract && f.FieldType.GetConstructor(Type.EmptyTypes) != null)
-                    f.SetValue(page, Activator.CreateInstance(f.FieldType));
-            return page;
+                    f.SetValue(parent, Activator.CreateInstance(f.FieldType));
+            return parent;
         }
 
         static object Call(object page, string method, params object[] args)
@@ -163,17 +168,12 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void ExportTaskScheduledAndRunNowWritesTheRowsOfItsParameterValueToXlsx()
+        public void ExportTaskCreatedThroughItsPageScheduledAndRunNowWritesTheRowsOfItsParameterValueToXlsx()
         {
-            var task = new DVExportTaskItem
-            {
-                TaskName = "Customers " + _id, TaskOwner = _user.User, User = _user.User, MenuAlias = "Reports" + _id,
-                MenuItemId = _reports.Id, RelativePath = "sales.wfv", VisionItemType = DVFileItemType.Query, VisionItem = "Customers"
-            };
-            task.SetParamValue("country", "FR");
-            task.SetExportToFile((long)DVTaskExportType.OtherFormat, "XLSX", "Reports" + _id, _reports.Id, "[out/customers.xlsx]Data", "");
+            InSite("Tasks/ExportTask.aspx", DVQS.RelativePathKey + "=sales.wfv", nameof(CreateExportTask), "Customers " + _id, "Reports" + _id, _reports.Id);
             DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
-            tm.SaveTask(task, null);
+            var task = (DVExportTaskItem)tm.GetTaskItem("Customers " + _id);
+            Assert.Equal(new[] { "country=FR" }, task.Params.Select(p => p.Name + "=" + p.Value));
             var schedule = new DVScheduleItem { ScheduleName = "Nightly " + _id };
             schedule.jobs.Add(task.TaskName);
             tm.SaveSchedule(schedule, null);
@@ -187,6 +187,46 @@ namespace Backend.Tests
             Assert.Equal(new[] { "id", "name", "born", "amount" }, rows[0]);
             Assert.Equal(new[] { "Ada", "Cyd" }, rows.Skip(1).Select(r => r[1]));
             Assert.Equal(DWTasks.SCH_STATUS_READY, DVTaskManager.ReloadTaskManager(_user).GetScheduleItem(schedule.ScheduleName).Status);
+        }
+
+        /// <summary>
+        /// The parameters page leaves the query (country FR, offering the engine's XLSX output) under "taskkey" and opens
+        /// the page; the user names the task and its destination, a file of the shared folder, and saves it.
+        /// </summary>
+        static void CreateExportTask(HttpContext context, string name, string menu, int folderId)
+        {
+            DWState.MenuAlias = menu;
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            {
+                // the key of the sign-in cookies, as the site's start makes it
+                context.Application["RMKey"] = aes.Key;
+                context.Application["RMIV"] = aes.IV;
+            }
+            DWCookie.PWD = "pw";
+            var folder = (DVMenuSharedFolderItem)DWState.DVUser.GetMenu(menu).GetMenuItem(folderId);
+            var item = new DVMenuQueryItem { Id = folderId, FileName = folder.GetFullFilePath("sales.wfv", true), QueryName = "Customers", HTML = true, Formats = new[] { "XLSX" } };
+            item.BaseConfigFormats["XLSX"] = "xlsx";
+            item.BuildParamsList(null, null, null, 0, true, true);
+            item.Params.Single(p => p.ParamName == "country").SetValue("FR");
+            DWState.SetMenuExeItem(context, "taskkey", item);
+
+            var page = PageWithControls<DVWEB_Tasks_ExportTask>();
+            Call(page, "Page_Load", null, EventArgs.Empty);
+            var format = WithControls(Control<OutputFormatControl>(page, "CtrlOutputFormat"));
+            Control<RadioButtonList>(format, "radFormat").DataValueField = "Format";
+            Control<RadioButtonList>(format, "radFormat").DataTextField = "Label";
+            format.OutputFormatInfo = DWOutputFormatInfo.Parse("XLSX", null, item, DWOutputFormatParseOptions.IncludeDatabaseOutputs);
+            Control<TextBox>(page, "txtTaskName").Text = name;
+            Control<TextBox>(page, "txtDirDest").Text = "/" + menu + "/Reports/out";
+            Control<TextBox>(page, "txtFileDest").Text = "customers.xlsx";
+            Control<TextBox>(page, "txtSheet").Text = "Data";
+            Control<TextBox>(page, "txtCell").Text = "A1";
+            Control<DropDownList>(page, "ddlExcelWriteMode").Items.Add("ERASESHEET");
+            var destination = new ServerValidateEventArgs("", false);
+            Call(page, "CheckDestination", null, destination);
+            Assert.True(destination.IsValid);
+            // (saved, the page goes back to Tasks.aspx: a redirect, which a page outside a running request can't make)
+            Call(page, "SaveTask", null, EventArgs.Empty);
         }
 
         static void RunScheduleNow(HttpContext context)

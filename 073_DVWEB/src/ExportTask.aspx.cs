@@ -31,6 +31,20 @@ public partial class DVWEB_Tasks_ExportTask : Page
         Page.Theme = DWCookie.Theme;
     }
 
+    /// <summary>
+    /// The first load: the task named in the query string (null for a new task of the item the parameters page left
+    /// under "taskkey") and the project path of that item under its shared folder.
+    /// </summary>
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (IsPostBack)
+            return;
+        DWState.DVTaskName = DVQS.GetTaskName(Context.Request.QueryString);
+        RelativePathExportedItem = DVQS.GetRelativePath(Context.Request.QueryString);
+        // the engine's default sheet, cell and write mode of each output are not kept here: none
+        DWState.OutputDefaultTopics = new Dictionary<string, string>();
+    }
+
     private DWMenuItems.MenuLink GetCurrentPageLink()
     {
         DWMenuItems.MenuLink link = new DWMenuItems.MenuLink();
@@ -496,23 +510,23 @@ public partial class DVWEB_Tasks_ExportTask : Page
             exTaskItem.VisionItem = curMenuExeItem.QueryName;
             if (typeof(DVMenuQueryItem).Equals(curMenuExeItem.GetType()))
             {
-                exTaskItem.VisionItemType = 1;
+                exTaskItem.VisionItemType = DVFileItemType.Query;
             }
             else if (typeof(DVMenuReportItem).Equals(curMenuExeItem.GetType()))
             {
-                exTaskItem.VisionItemType = 2;
+                exTaskItem.VisionItemType = DVFileItemType.Report;
             }
             else if (typeof(DVMenuCubeItem).Equals(curMenuExeItem.GetType()))
             {
-                exTaskItem.VisionItemType = 4;
+                exTaskItem.VisionItemType = DVFileItemType.Cube;
             }
             else if (typeof(DVMenuReportBookItem).Equals(curMenuExeItem.GetType()))
             {
-                exTaskItem.VisionItemType = 6;
+                exTaskItem.VisionItemType = DVFileItemType.ReportBook;
             }
             else if (typeof(DVMenuCubeOlapItem).Equals(curMenuExeItem.GetType()))
             {
-                exTaskItem.VisionItemType = 7;
+                exTaskItem.VisionItemType = DVFileItemType.CubeOlap;
             }
         }
 
@@ -629,7 +643,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
             {
                 // The trailing '/' is trimmed so that joining with "/" and the file name leaves a
                 // single separator.
-                this.outRelPath.Value = this.outRelPath.Value.TrimEnd(Path.AltDirectorySeparatorChar);
+                this.outRelPath.Value = this.outRelPath.Value.TrimEnd('/');
 
                 string fileDest = String.Empty;
                 // A destination starting with '=' is stored as a quoted expression behind the
@@ -1053,7 +1067,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
         string zalviroPath = null;
         // Substring(1) drops the leading '/', so "/Menu/Shared/sub/file" gives Menu, Shared, sub
         // and file. The method returns null when the menu or shared folder is not found.
-        string[] newPath = wpPath.Substring(1).Split(Path.AltDirectorySeparatorChar);
+        string[] newPath = wpPath.Substring(1).Split('/');
         if (newPath.Length > 0)
         {
             DVUser curUser = DWState.DVUser;
@@ -1076,7 +1090,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
                     string strPath = string.Empty;
                     if (bGroup)
                     {
-                        strPath = newPath[path_idx - 1] + Path.AltDirectorySeparatorChar;
+                        strPath = newPath[path_idx - 1] + '/';
                     }
                     string newRelPath = String.Empty;
                     while (path_idx < newPath.Length)
@@ -1084,7 +1098,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
                         newRelPath = newRelPath + newPath[path_idx++];
                         if (path_idx < newPath.Length)
                         {
-                            newRelPath = newRelPath + Path.AltDirectorySeparatorChar;
+                            newRelPath = newRelPath + '/';
                         }
                     }
                     strPath += newRelPath;
@@ -1099,7 +1113,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
     protected string ZalviRoPath2DisplayPath(string zalviroPath)
     {
         string displayPath = string.Empty;
-        string[] newPath = zalviroPath.Split(Path.AltDirectorySeparatorChar);
+        string[] newPath = zalviroPath.Split('/');
         int len = newPath.Length;
 
         // A path "/alias/id/name/..." splits into "", alias, id, name, and so on. Fewer than four
@@ -1154,7 +1168,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
             return exportDestInfos;
         }
 
-        string[] newPath = dirDest.Substring(1).Split(Path.AltDirectorySeparatorChar);
+        string[] newPath = dirDest.Substring(1).Split('/');
         if (newPath.Length == 0)
         {
             return exportDestInfos;
@@ -1178,7 +1192,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
             int path_idx = newPath.Length - relativeItemPath.Length + 1;
             if (bGroup)
             {
-                exportDestInfos.relPath = newPath[path_idx - 1] + Path.AltDirectorySeparatorChar;
+                exportDestInfos.relPath = newPath[path_idx - 1] + '/';
             }
             string newRelPath = String.Empty;
             while (path_idx < newPath.Length)
@@ -1186,7 +1200,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
                 newRelPath = newRelPath + newPath[path_idx++];
                 if (path_idx < newPath.Length)
                 {
-                    newRelPath = newRelPath + Path.AltDirectorySeparatorChar;
+                    newRelPath = newRelPath + '/';
                 }
             }
             exportDestInfos.relPath += newRelPath;
@@ -1200,12 +1214,12 @@ public partial class DVWEB_Tasks_ExportTask : Page
 
                 if (newRelPath.Length > 0)
                 {
-                    item.RelPath = newRelPath + Path.AltDirectorySeparatorChar;
+                    item.RelPath = newRelPath + '/';
                 }
                 item.RelPath = item.RelPath + fileDest;
 
                 item.FileName = fileDest;
-                item.ItemPath = curMenuItem.ItemPath + Path.AltDirectorySeparatorChar + item.RelPath;
+                item.ItemPath = curMenuItem.ItemPath + '/' + item.RelPath;
 
                 NameValueCollection qsEmpty = new NameValueCollection();
                 string uriBase;
@@ -1244,7 +1258,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
             return exportDestInfos;
         }
 
-        string[] newPath = zalviroFMTPath.Substring(1).Split(Path.AltDirectorySeparatorChar);
+        string[] newPath = zalviroFMTPath.Substring(1).Split('/');
         if (newPath.Length == 0)
         {
             return exportDestInfos;
@@ -1266,7 +1280,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
             int path_idx = newPath.Length - relativeItemPath.Length + 1;
             if (bGroup)
             {
-                exportDestInfos.relPath = newPath[path_idx - 1] + Path.AltDirectorySeparatorChar;
+                exportDestInfos.relPath = newPath[path_idx - 1] + '/';
             }
             string newRelPath = String.Empty;
             string fileName = String.Empty;
@@ -1278,7 +1292,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
                 newRelPath += newPath[path_idx];
                 if (path_idx < newPath.Length - 1)
                 {
-                    newRelPath = newRelPath + Path.AltDirectorySeparatorChar;
+                    newRelPath = newRelPath + '/';
                 }
                 else
                 {
@@ -1301,7 +1315,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
                 }
 
                 item.FileName = fileName;
-                item.ItemPath = curMenuItem.ItemPath + Path.AltDirectorySeparatorChar + item.RelPath;
+                item.ItemPath = curMenuItem.ItemPath + '/' + item.RelPath;
 
                 NameValueCollection qsEmpty = new NameValueCollection();
                 string uriBase;

@@ -37,6 +37,7 @@ namespace DVBLL
         QueriesFolder,
         ReportsFolder,
         ReportBook,
+        CubeOlap,
         // a project (.wfv) and the folders of its queries and reports, under the engine's names
         D7VEMSharedFolderWFV = WFVFolder,
         D7VEMSharedFolderWV_VQL = QueriesFolder,
@@ -54,7 +55,9 @@ namespace DVBLL
         fitReportsFolder = ReportsFolder,
         fitQuery = Query,
         fitReport = Report,
-        fitReportBook = ReportBook
+        fitReportBook = ReportBook,
+        // the name the export task page gives a file of a shared folder
+        SharedFolder = File
     }
 
     /// <summary>A file named after a date (yyyyMMdd, yyyyMM or yyyy) is shown in a calendar.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using ZalviRo.Driver.Interop.Secure;
 
 namespace DVBLL
@@ -52,6 +53,32 @@ namespace DVBLL
         public DVMenuItem GetMenuItem(long id, string relativePath)
         {
             return id > int.MaxValue || id < int.MinValue ? null : GetMenuItem((int)id);
+        }
+
+        /// <summary>
+        /// The shared folder that a path of item names (the menu's folders, then the shared folder) leads to, or null;
+        /// relativeItemPath is left at the shared folder's name and the path under it.
+        /// </summary>
+        public DVMenuItem GetSharedFolderFromPath(DVMenuItemList items, ref string[] relativeItemPath)
+        {
+            if (relativeItemPath.Length == 0)
+                return null;
+            foreach (DVMenuItem item in items)
+            {
+                if (!string.Equals(item.Text, relativeItemPath[0], StringComparison.OrdinalIgnoreCase))
+                    continue;
+                if (item is DVMenuSharedFolderItem)
+                    return item;
+                DVMenuFolderItem folder = item as DVMenuFolderItem;
+                string[] under = relativeItemPath.Skip(1).ToArray();
+                DVMenuItem found = folder == null ? null : GetSharedFolderFromPath(folder.MenuItems, ref under);
+                if (found != null)
+                {
+                    relativeItemPath = under;
+                    return found;
+                }
+            }
+            return null;
         }
 
         /// <summary>The items from the menu's top down to the item of that id (empty when the menu has none).</summary>

@@ -34,6 +34,8 @@ namespace DVBLL
             Formats = new string[0];
             BaseConfigFormats = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
             XLSMCubFormat = new DVXLSMCubFormat();
+            InitialFiles = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
+            Topics = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
         }
 
         public List<DVParam> Params { get; private set; }
@@ -46,6 +48,9 @@ namespace DVBLL
         public string[] Formats { get; set; }
         /// <summary>Format name to output file extension, as the engine's configuration maps them.</summary>
         public Dictionary<string, string> BaseConfigFormats { get; private set; }
+        /// <summary>Format name to the destination the item keeps for it: its file ("[file]sheet") or table, and its topic ("cell[mode]").</summary>
+        public Dictionary<string, string> InitialFiles { get; private set; }
+        public Dictionary<string, string> Topics { get; private set; }
         public string FileName { get; set; }
         public string QueryName { get; set; }
         public D7VEMMenuItemType D7VEMItemType { get; set; }

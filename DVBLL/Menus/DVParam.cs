@@ -65,6 +65,8 @@ namespace DVBLL
         public void SetValueToDefaultValue() { SetValue(DefaultValue); }
 
         public string ValueToDisplay { get { return Value; } }
+        /// <summary>The value a task keeps: as the user typed it, so that a formula is worked out at each run.</summary>
+        public string ValueForJob { get { return ValueToUse; } }
 
         public bool ListValuesIsLoaded() { return ListValues != null; }
         public int ListValuesCount { get { return ListValues == null ? 0 : ListValues.Count; } }

@@ -129,6 +129,67 @@ namespace DVBLL
         public int AllViewsInSameSheet { get; set; }
         public int IncludeRowHeadings { get; set; }
 
+        /// <summary>How the export signs in when it runs: the user's Windows groups, or the password of the user's mode.</summary>
+        public DVSecurity.AuthMode AuthMode { get; set; }
+        public string Password { get; set; }
+        public List<string> Groups { get; set; }
+
+        public void SetWindowsAuthentication(List<string> groups)
+        {
+            SetAuthentication(DVSecurity.AuthMode.Windows, null, groups);
+        }
+
+        public void SetZalviroAuthentication(string password)
+        {
+            SetAuthentication(DVSecurity.AuthMode.ZALVIRO, password, null);
+        }
+
+        public void SetDDIAuthentication(string password)
+        {
+            SetAuthentication(DVSecurity.AuthMode.DDI, password, null);
+        }
+
+        public void SetRadiusAuthentication(string password)
+        {
+            SetAuthentication(DVSecurity.AuthMode.RADIUS, password, null);
+        }
+
+        private void SetAuthentication(DVSecurity.AuthMode mode, string password, List<string> groups)
+        {
+            AuthMode = mode;
+            Password = password;
+            Groups = groups;
+        }
+
+        /// <summary>A database output writes into a table (with its format file, write mode and login) instead of a file.</summary>
+        public string TableDest { get; set; }
+        public string FmtFile { get; set; }
+        public string WriteMode { get; set; }
+        public string OutUser { get; set; }
+        public string OutPwd { get; set; }
+
+        public void SetExportToDB(string formatName, string tableDest, string fmtFile, string writeMode, string outUser, string outPwd)
+        {
+            TypeExport = DVTaskExportType.OtherFormat;
+            OutputFormat = formatName;
+            TableDest = tableDest;
+            FmtFile = fmtFile;
+            WriteMode = writeMode;
+            OutUser = outUser;
+            OutPwd = outPwd;
+        }
+
+        /// <summary>A data cache update output refreshes the cache of the item: no destination.</summary>
+        public void SetExportToDataCacheUpdate(string formatName)
+        {
+            TypeExport = DVTaskExportType.OtherFormat;
+            OutputFormat = formatName;
+        }
+
+        /// <summary>1 when an alert is sent after the export (Alert), else 0.</summary>
+        public int SendAlert { get; set; }
+        public DVAlertItem Alert { get; set; }
+
         public void SetExportToFile(long exportType, string formatName, string outMenuAlias, int outSharedFolderId, string fileDest, string suffix)
         {
             TypeExport = (DVTaskExportType)exportType;

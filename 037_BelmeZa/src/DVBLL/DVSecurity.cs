@@ -16,7 +16,10 @@ namespace DVBLL
             Windows = 1,
             ZALVIRO = 2,
             DDI = 3,
-            RADIUS = 4
+            RADIUS = 4,
+            // the names the export task page gives them
+            DDILogin = DDI,
+            Radius = RADIUS
         }
 
         public static UserAndAuthenticationMode.AuthMode ToUserManagementAuthMode(this AuthMode authMode)
