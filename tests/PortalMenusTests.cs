@@ -128,13 +128,60 @@ namespace Backend.Tests
             });
         }
 
+        [Fact]
+        public void AFolderListsItsFilesAndAFileOfItDownloadsFromItsLink()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                string menuPath = NewMenuFolder("PortalFolder", "Reports");
+                File.WriteAllText(Path.Combine(menuPath, "Reports", "march.csv"), "a;b");
+                File.WriteAllText(Path.Combine(menuPath, "Reports", "april.csv"), "c;d");
+                try
+                {
+                    DVUser user = PortalSignIn.SignIn("PortalFolder", "folder", "pw", "Folders", menuPath, new[] { "Files" });
+                    string listed = Request("Menus/MenuShareFolder.aspx", "__ma=Files&__mi=1", null, null, user, context =>
+                    {
+                        // as the shared folder's page first loads its grid (LoadGridFileItems(!IsPostBack))
+                        DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem item = null, leafItem = null; DVFileItem file = null, leaf = null;
+                        DWDisplay.GetMenuItem(DWState.DVUser, DWState.DVUser.DVMenus, "Files", "1", null, "", null, null, true, ref menu, ref shared, ref item, ref file, ref leaf, ref leafItem);
+                        context.Response.Write(string.Join("|", DWMenuItems.GetMenuFileItems(context, menu, shared).Select(l => l.Text + ">" + l.URL)));
+                    });
+                    var links = listed.Split(new[] { '|' }, StringSplitOptions.RemoveEmptyEntries).ToDictionary(l => l.Split('>')[0], l => l.Split('>')[1]);
+                    Assert.Equal(new[] { "april", "march" }, links.Keys.OrderBy(n => n));
+
+                    // a file's link opens /Menus/Display.aspx, whose content comes from the handlers with the same query
+                    Assert.StartsWith("~/Menus/Display.aspx?", links["march"]);
+                    string download = PortalSite.Request("Menus/Download.ashx", links["march"].Split('?')[1], user, DownloadBehindTheLicence, header: "Content-Disposition");
+                    Assert.Equal("attachment; filename*=UTF-8''march.csv\na;b", download);
+                }
+                finally
+                {
+                    Directory.Delete(menuPath, true);
+                }
+            });
+        }
+
+        /// <summary>
+        /// What /Menus/Download.ashx runs for a shared folder's file once DWAsyncProcess.Begin's web-player licence
+        /// check passed (the licence stand-in refuses it), then the handler's end.
+        /// </summary>
+        static void DownloadBehindTheLicence(HttpContext context)
+        {
+            DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem folder = null, item = null; DVFileItem parent = null, file = null;
+            DWDisplay.GetMenuItemFromQS(DWState.DVUser, DWState.DVUser.DVMenus, context.Request.QueryString, false, DWAsyncProcessMode.Download,
+                ref menu, ref shared, ref folder, ref parent, ref file, ref item);
+            Assert.Equal(DWMenuItems.NodeType.File, DWMenuItems.GetNodeType(file));
+            var result = (DVAsyncResult)typeof(DWAsyncProcess).GetMethod("OpenFile", BindingFlags.NonPublic | BindingFlags.Static)
+                .Invoke(null, new object[] { context, null, null, shared.GetFilePath(file) });
+            DWAsyncProcess.Download(result);
+        }
+
         [Fact(Skip = "Mono: FileManager (the upload) calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
-        public void AFolderListsItsFilesAndAFileUploadedThroughTheUploadHandler()
+        public void AFileUploadedThroughTheUploadHandlerIsWrittenInTheFolder()
         {
             DriverServiceCollection.WithinSeconds(60, () =>
             {
                 string menuPath = NewMenuFolder("PortalFiles", "Reports");
-                File.WriteAllText(Path.Combine(menuPath, "Reports", "march.csv"), "a;b");
                 try
                 {
                     DVUser user = PortalSignIn.SignIn("PortalFiles", "filer", "pw", "Filers", menuPath, new[] { "Files" });
@@ -145,15 +192,6 @@ namespace Backend.Tests
                         context => new UploadFile().ProcessRequest(context));
                     Assert.True(answer.Contains("\"success\":\"1\""), answer);
                     Assert.Equal("c;d", File.ReadAllText(Path.Combine(menuPath, "Reports", "april.csv")));
-
-                    string listed = Request("Menus/MenuItemFileFolder.aspx", "__ma=Files&__mi=1", null, null, user, context =>
-                    {
-                        // as the folder page loads its grid
-                        DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem item = null, leafItem = null; DVFileItem file = null, leaf = null;
-                        DWDisplay.GetMenuItem(DWState.DVUser, DWState.DVUser.DVMenus, "Files", "1", null, "", null, null, true, ref menu, ref shared, ref item, ref file, ref leaf, ref leafItem);
-                        context.Response.Write(string.Join("|", DWMenuItems.GetMenuFileItems(context, menu, shared, leaf).Select(l => l.Text)));
-                    });
-                    Assert.Equal(new[] { "april", "march" }, listed.Split('|').OrderBy(n => n));
                 }
                 finally
                 {

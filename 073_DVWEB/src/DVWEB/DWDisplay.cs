@@ -560,6 +560,8 @@ namespace DVWEB
             if (dvMenuItem.GetType() == typeof(DVMenuSharedFolderItem))
             {
                 dvMenuSharedFolderItem = (DVMenuSharedFolderItem)dvMenuItem;
+                if (bReloadSharedFolders)
+                    dvMenuSharedFolderItem.LoadSharedFolderContent(dvUser, false);
             }
 
             if (dvMenuSharedFolderItem != null && relativePath != null)
