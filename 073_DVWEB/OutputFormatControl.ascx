@@ -1,7 +1,7 @@
 <%@ Control Language="C#" AutoEventWireup="true" Inherits="OutputFormatControl" %>
 <asp:Panel ID="panOutputFormat" runat="server">
     <asp:Label ID="labOutputFormat" runat="server" AssociatedControlID="radFormat" />
-    <asp:RadioButtonList ID="radFormat" runat="server" />
+    <asp:RadioButtonList ID="radFormat" runat="server" DataValueField="Format" DataTextField="Label" />
     <asp:DropDownList ID="ddlOthersFormat" runat="server" />
     <asp:Panel ID="panRoambiOptions" runat="server">
         <asp:Label ID="labRoambiAllViews" runat="server" /> <asp:CheckBox ID="chkRoambiAllViews" runat="server" />

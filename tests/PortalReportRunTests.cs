@@ -1,9 +1,12 @@
 using System;
 using System.Collections.Specialized;
+using System.Linq;
+using System.Reflection;
 using System.Data.SQLite;
 using System.IO;
 using System.Web;
 using System.Web.SessionState;
+using System.Web.UI;
 using System.Web.UI.WebControls;
 using DVBLL;
 using DVWEB;
@@ -147,6 +150,121 @@ namespace Backend.Tests
                 }
             }
 
+            private readonly HttpSessionStateContainer _session = new HttpSessionStateContainer("s2", new SessionStateItemCollection(),
+                new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+
+            /// <summary>
+            /// A request of /Menus/ShowParameters.aspx in this host's session (the user signed in): the page with the controls
+            /// its markup holds, through its Init and Load; then run, and what run answers.
+            /// </summary>
+            private string ShowParameters(DVUser user, string query, Func<DVWEB_Menus_ShowParameters, HttpContext, string> run)
+            {
+                var context = new HttpContext(new FileSendingRequest("Menus/ShowParameters.aspx", query, new StringWriter()));
+                SessionStateUtility.AddHttpSessionStateToContext(context, _session);
+                context.Session[DWState._DVUser] = user;
+                using (var aes = System.Security.Cryptography.Aes.Create())
+                {
+                    context.Application["RMKey"] = aes.Key;
+                    context.Application["RMIV"] = aes.IV;
+                }
+                HttpContext.Current = context;
+                try
+                {
+                    var page = new DVWEB_Menus_ShowParameters();
+                    typeof(Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
+                    AddMarkupControls(page);
+                    foreach (string shortcut in new[] { "ShortCutInternet", "ShortCutOData", "ShortCutExcelWebQuery", "ShortCutGDataTable", "ShortCutRESTWebQuery", "ShortCutQlikView" })
+                        ((DropDownList)page.FindControl("DdlShortcut")).Items.Add(shortcut);
+                    var internetOptions = (RadioButtonList)page.FindControl("RadShortcutInternetOptions");
+                    internetOptions.Items.Add("ShowParameters.aspx");
+                    internetOptions.Items.Add("Display.aspx");
+                    internetOptions.SelectedIndex = 0;
+                    var formats = (RadioButtonList)page.FindControl("CtrlOutputFormat").FindControl("radFormat");
+                    formats.DataValueField = "Format";
+                    formats.DataTextField = "Label";
+                    Invoke(page, "OnInit", EventArgs.Empty);
+                    Invoke(page, "Page_Load", page, EventArgs.Empty);
+                    Invoke(page.FindControl("ParamsControl"), "Page_Load", page, EventArgs.Empty);
+                    return run(page, context);
+                }
+                catch (Exception ex)
+                {
+                    return ex.ToString();
+                }
+                finally
+                {
+                    HttpContext.Current = null;
+                }
+            }
+
+            /// <summary>Each control field of the page and of its user controls, as the markup declares them.</summary>
+            private static void AddMarkupControls(Control owner)
+            {
+                foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                    if (typeof(Control).IsAssignableFrom(field.FieldType) && field.GetValue(owner) == null)
+                    {
+                        var control = (Control)Activator.CreateInstance(field.FieldType);
+                        control.ID = field.Name;
+                        field.SetValue(owner, control);
+                        owner.Controls.Add(control);
+                        if (control is UserControl)
+                            AddMarkupControls(control);
+                    }
+            }
+
+            private static void Invoke(object target, string method, params object[] args)
+            {
+                try
+                {
+                    target.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
+                        .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(target, args);
+                }
+                catch (TargetInvocationException ex) when (ex.InnerException is System.Threading.ThreadAbortException)
+                {
+                    System.Threading.Thread.ResetAbort();
+                }
+            }
+
+            /// <summary>The page's PreRender, then its parameter control's (as the page's tree runs them).</summary>
+            private static void PreRender(Page page)
+            {
+                Invoke(page, "OnPreRender", EventArgs.Empty);
+                Invoke(page.FindControl("ParamsControl"), "OnPreRender", EventArgs.Empty);
+            }
+
+            /// <summary>The text of the page's control (or of its parameter control's) of that id.</summary>
+            private static string Text(Page page, string id)
+            {
+                Control control = page.FindControl(id) ?? page.FindControl("ParamsControl").FindControl(id);
+                return (string)control.GetType().GetProperty("Text").GetValue(control);
+            }
+
+            /// <summary>The page's link, shortened by its web method while the Excel web query shortcut is chosen, then asked of /ShortUrl.ashx.</summary>
+            public string ShortUrl(DVUser user, string query)
+            {
+                return ShowParameters(user, query, (page, context) =>
+                {
+                    ((DropDownList)page.FindControl("DdlShortcut")).SelectedValue = "ShortCutExcelWebQuery";
+                    PreRender(page);
+                    string link = Text(page, "txtShortCutInternet");
+                    string shortUrl = DVWEB_Menus_ShowParameters.GenerateShortUrlWebMethod(link, Text(page, "LabelPageGUID"));
+                    var response = new HttpResponse(new StringWriter());
+                    try { new ShortUrl().ProcessRequest(new HttpContext(new HttpRequest("", shortUrl, ""), response)); }
+                    catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+                    return link + " " + shortUrl + " " + response.StatusCode + " " + response.RedirectLocation;
+                });
+            }
+
+            /// <summary>What the page shows for a menu item that the menu does not hold.</summary>
+            public string MissingItem(DVUser user, string query)
+            {
+                return ShowParameters(user, query, (page, context) =>
+                {
+                    PreRender(page);
+                    return Text(page, "labError");
+                });
+            }
+
             /// <summary>The parameter control (its slots as its markup holds them) shown for the query of the project: each visible slot's title=value.</summary>
             public string ShowParams(string project)
             {
@@ -205,6 +323,43 @@ namespace Backend.Tests
                 AppDomain.Unload(site);
                 Directory.Delete(menuPath, true);
             }
+        }
+
+        private const string CustomersQuery = "__ma=RunMenu&__mi=1&__rp=sales.wfv&__t=vision&__it=9&__in=Customers";
+
+        private static string OnSite(string company, Func<QueryHost, DVUser, string> run)
+        {
+            string menuPath;
+            DVUser user = MenuWithAProject(company, out menuPath);
+            AppDomain site = AppDomain.CreateDomain("site", null, AppDomain.CurrentDomain.SetupInformation);
+            try
+            {
+                site.SetData(".appVPath", "/");
+                site.SetData(".appPath", AppDomain.CurrentDomain.BaseDirectory);
+                return run((QueryHost)site.CreateInstanceAndUnwrap(typeof(QueryHost).Assembly.FullName, typeof(QueryHost).FullName), user);
+            }
+            finally
+            {
+                AppDomain.Unload(site);
+                Directory.Delete(menuPath, true);
+            }
+        }
+
+        [Fact]
+        public void TheShortUrlOfTheParameterPageRedirectsToThePage()
+        {
+            string[] answer = OnSite("PortalRun6", (host, user) => host.ShortUrl(user, CustomersQuery)).Split(' ');
+            Assert.True(answer.Length == 4, string.Join(" ", answer));
+            Assert.Contains("/Menus/ShowParameters.aspx?", answer[0]);
+            Assert.Contains("/shorturl.ashx?u=", answer[1]);
+            Assert.Equal("301", answer[2]);
+            Assert.Equal(answer[0], answer[3]);
+        }
+
+        [Fact]
+        public void TheParameterPageOfAMissingMenuItemAnswersItsError()
+        {
+            Assert.Equal("The menu item is not valid!", OnSite("PortalRun7", (host, user) => host.MissingItem(user, "__ma=RunMenu&__mi=9")));
         }
 
         [Fact]

@@ -33,7 +33,7 @@ namespace ZalviRo
         }
 
         /// <summary>"scheme://[user[:password]@]host[:port]" of the URI the client used.</summary>
-        public static string GetSchemeUserPasswordHostAndPort(HttpRequest request)
+        public static string GetSchemeUserPasswordHostAndPort(this HttpRequest request)
         {
             return GetUriToUseToBuildSchemeUserPasswordHostAndPort(request).GetLeftPart(UriPartial.Authority);
         }

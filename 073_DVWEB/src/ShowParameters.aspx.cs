@@ -11,7 +11,7 @@ using System.Web.UI.HtmlControls;
 using Resources;
 
 using Newtonsoft.Json;
-using Zalviro.Web;
+using ZalviRo.Web;
 using ZalviRo;
 using ZalviRo.Core.Collections.Generic;
 
@@ -274,7 +274,7 @@ public partial class DVWEB_Menus_ShowParameters : Page
             return string.Empty;
         }
         
-        string shortUrl = mapUrlToShortUrl.Lookup(url);        
+        string shortUrl = mapUrlToShortUrl.Lookup(url, false);
         if (shortUrl == null)
         {
             shortUrl = Global.TempShortUrlCache.LookupShortUrl(url);
@@ -318,7 +318,7 @@ public partial class DVWEB_Menus_ShowParameters : Page
             DVWEB.DWState.GetHomeRootLink(""),
             DVWEB.DWState.GetCurrentNavMenuSectionLink(""),
             DVWEB.DWMenuItems.GetMenuLink(curMenu, "")
-        }).Select(lnk => new { Text = lnk.Text, URL = lnk.URL, Tooltip = lnk.target });
+        }).Select(lnk => new { Text = lnk.Text, URL = lnk.URL, target = lnk.target });
          
         // Union drops duplicates using the anonymous types' value equality, so identical
         // breadcrumb entries collapse. The three fixed links come first, so the sequence is never
@@ -326,10 +326,10 @@ public partial class DVWEB_Menus_ShowParameters : Page
         var nav = navElements
             .Union(
                 this.MenuItemPath.Select(itm => new { itm, lnk = DVWEB.DWMenuItems.GetMenuItemLink(curMenu, itm, "", Request) })
-                .Select(a => new { Text = a.itm.Text, URL = a.lnk.URL, Tooltip = a.lnk.target }))
+                .Select(a => new { Text = a.itm.Text, URL = a.lnk.URL, target = a.lnk.target }))
             .Union(
                 this.MenuFileItemPath.Select(itm => new { itm, lnk = DVWEB.DWMenuItems.GetMenuFileItemLink(curMenu, _dvMenuItem, itm, "", Request) })
-                .Select(a => new { Text = a.itm.Text, URL = a.lnk.URL, Tooltip = a.lnk.target }));   
+                .Select(a => new { Text = a.lnk.Text, URL = a.lnk.URL, target = a.lnk.target }));   
 
         ctrlNavBar.DataSource = nav;
         ctrlNavBar.DataBind();
@@ -733,9 +733,9 @@ public partial class DVWEB_Menus_ShowParameters : Page
                 // on supprime la première partie du chemin (le nom du groupe)
                 if (sharedFolderItem.IsGroupSharedFolder)
                 {
-                    DVMenuSharedFolderItem.PathRemoveComponent(FileItemID, 0);
+                    relPath = DVMenuSharedFolderItem.PathRemoveComponent(FileItemID, 0);
                 }
-                return sharedFolderItem.GetPathMenuItems(FileItem);
+                return sharedFolderItem.GetMenuItemPath(relPath, MenuItemType, MenuItemName, DVWEB.DWState.DVUser);
             }
             return new List<DVFileItem>();
         }

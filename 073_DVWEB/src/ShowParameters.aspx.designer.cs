@@ -1,7 +1,7 @@
 public partial class DVWEB_Menus_ShowParameters
 {
-    protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
-    protected global::Zalviro.Web.UI.Controls.ImpStyleSheet.Style Style1;
+    protected global::ZalviRo.Web.UI.Controls.ImpStyleSheet.StylePlaceHolder StylePlaceHolder1;
+    protected global::ZalviRo.Web.UI.Controls.ImpStyleSheet.Style Style1;
     protected global::System.Web.UI.ScriptManagerProxy ScriptManagerProxy1;
     protected global::NavBarControl ctrlNavBar;
     protected global::System.Web.UI.UpdatePanel upanParams;
@@ -20,6 +20,8 @@ public partial class DVWEB_Menus_ShowParameters
     protected global::ZalviRo.Web.UI.Controls.HighlightLabel labODataInfo;
     protected global::System.Web.UI.WebControls.Panel ShortCutExcelWebQuery;
     protected global::System.Web.UI.WebControls.TextBox txtShortCutExcelWebQuery;
+    protected global::System.Web.UI.WebControls.Label labelShortUrlExcelWebQuery;
+    protected global::System.Web.UI.WebControls.TextBox txtShortUrlExcelWebQuery;
     protected global::System.Web.UI.WebControls.Panel ShortCutGDataTable;
     protected global::System.Web.UI.WebControls.TextBox txtShortCutGDataTable;
     protected global::System.Web.UI.WebControls.Panel ShortCutRESTWebQuery;
@@ -38,4 +40,5 @@ public partial class DVWEB_Menus_ShowParameters
     protected global::ZalviRo.Web.UI.Controls.HighlightLabel labStatus;
     protected global::ZalviRo.Web.UI.Controls.HighlightLabel labError;
     protected global::System.Web.UI.WebControls.Label labTask;
+    protected global::System.Web.UI.WebControls.Label LabelPageGUID;
 }

@@ -36,6 +36,8 @@ namespace DVBLL
         /// <summary>The menu's folder (MenuPath).</summary>
         public string Path { get { return MenuPath; } }
         public DVMenuItemList MenuItems { get; private set; }
+        /// <summary>The signed-in user may make an export task of this menu's items (his CanCreateTask right).</summary>
+        public bool CanCreateExportTask { get { DVUser user = DVUser.SignedIn; return user != null && user.CanCreateTask; } }
         /// <summary>null unless the menu's folder could not be read.</summary>
         public string LoadingError { get; private set; }
 

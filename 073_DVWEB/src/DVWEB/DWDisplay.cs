@@ -350,6 +350,7 @@ namespace DVWEB
                             DVQS.SetType(queryString, "vision");
                             DVQS.SetItemType(queryString, file.Type);
                             break;
+                        case DVFileItemType.Query:   // a query of a project (its folder's items)
                         case DVFileItemType.D7VEMSharedFolderWiseDSV:
                         case DVFileItemType.D7VEMSharedFolderWiseUDT:
                         case DVFileItemType.D7VEMSharedFolderWiseAST:
@@ -590,6 +591,7 @@ namespace DVWEB
                                 case DVFileItemType.D7VEMSharedFolderWV_VQL:
                                     dvFileItemLeaf = dvMenuSharedFolderItem.GetFolderItemFromWFV(dvUser, dvFileItem, iType);
                                     break;
+                                case DVFileItemType.Query:   // a query of a project (its folder's items)
                                 case DVFileItemType.D7VEMSharedFolderWiseDSV:
                                 case DVFileItemType.D7VEMSharedFolderWiseUDT:
                                 case DVFileItemType.D7VEMSharedFolderWiseAST:
