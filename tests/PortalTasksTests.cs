@@ -194,6 +194,47 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SqlTaskOfAScheduleRunNowRunsItsStatementOnItsDataSource()
+        {
+            string db = Path.Combine(_menuPath, "stamps.db");
+            SqliteFile.Execute(db, "CREATE TABLE stamp(v TEXT)");
+            DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
+            tm.SaveTask(SqlTask(_user.User, "Stamp " + _id, "INSERT INTO stamp VALUES ('ran')"), null);
+            var schedule = new DVScheduleItem { ScheduleName = "Hourly " + _id };
+            schedule.jobs.Add("Stamp " + _id);
+            tm.SaveSchedule(schedule, null);
+
+            InSite("Tasks/RunSchedule.ashx", DVQS.ScheduleNameKey + "=" + Uri.EscapeDataString(schedule.ScheduleName), nameof(RunScheduleOn), db);
+
+            string error = DVTaskManager.ReloadTaskManager(_user).GetTaskItem("Stamp " + _id).RunError;
+            Assert.True(error == null, error);
+            using (var cnx = new System.Data.SQLite.SQLiteConnection("Data Source=" + db))
+            {
+                cnx.Open();
+                using (var cmd = cnx.CreateCommand())
+                {
+                    cmd.CommandText = "SELECT group_concat(v) FROM stamp";
+                    Assert.Equal("ran", cmd.ExecuteScalar());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the schedule now with the SQL tasks' data source and the SQLite provider among the site's
+        /// configuration, as the site's web.config holds them (Mono reads no web.config for the request's domain:
+        /// only the machine's configuration, whose own SQLite provider does not run beside System.Data.SQLite).
+        /// </summary>
+        static void RunScheduleOn(HttpContext context, string db)
+        {
+            var factories = (System.Data.DataSet)System.Configuration.ConfigurationManager.GetSection("system.data");
+            factories.Tables["DbProviderFactories"].Rows.Add("SQLite", "SQLite", "System.Data.SQLite", typeof(System.Data.SQLite.SQLiteFactory).AssemblyQualifiedName);
+            System.Configuration.ConnectionStringSettingsCollection sources = System.Configuration.ConfigurationManager.ConnectionStrings;
+            typeof(System.Configuration.ConfigurationElement).GetField("readOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sources, false);
+            sources.Add(new System.Configuration.ConnectionStringSettings("PortalTasksTests", "Data Source=" + db, "System.Data.SQLite"));
+            RunScheduleNow(context);
+        }
+
+        [Fact]
         public void TasksAreListedEditedAndDeletedThroughTheTasksPage()
         {
             InSite("Tasks/Tasks.aspx", "", nameof(ListEditDelete), _user.User, _id);
