@@ -142,7 +142,10 @@ namespace Backend.Tests
             Assert.Contains("\"Status\" : \"OK\"", output);
             string error = DVTaskManager.ReloadTaskManager(_user).GetTaskItem(task.TaskName).RunError;
             Assert.True(error == null, error);
-            List<string[]> rows = ExportExample.Program.ReadSheet(Path.Combine(_menuPath, "Reports", "out", "customers.xlsx"));
+            string downloaded = Path.Combine(_menuPath, "downloaded.xlsx");
+            InSite("Menus/Download.ashx", DVQS.MenuAliasKey + "=Reports" + _id + "&" + DVQS.MenuItemIdKey + "=" + _reports.Id + "&" + DVQS.RelativePathKey + "=out/customers.xlsx",
+                nameof(Download), downloaded, "customers.xlsx");
+            List<string[]> rows = ExportExample.Program.ReadSheet(downloaded);
             Assert.Equal(new[] { "id", "name", "born", "amount" }, rows[0]);
             Assert.Equal(new[] { "Ada", "Cyd" }, rows.Skip(1).Select(r => r[1]));
             Assert.Equal(DWTasks.SCH_STATUS_READY, DVTaskManager.ReloadTaskManager(_user).GetScheduleItem(schedule.ScheduleName).Status);
@@ -186,6 +189,30 @@ namespace Backend.Tests
             Assert.True(destination.IsValid);
             // (saved, the page goes back to Tasks.aspx: a redirect, which a page outside a running request can't make)
             Call(page, "SaveTask", null, EventArgs.Empty);
+        }
+
+        /// <summary>
+        /// Downloads the shared folder's file that the query names (the folder page's link) as /Menus/Download.ashx
+        /// sends it, into the file named (as a browser saves it); writes the answer's Content-Disposition. The file
+        /// is found and opened as DWAsyncProcess.Begin does once the web-player licence check has passed (the
+        /// licence stand-in refuses it). The answer names the file it sends.
+        /// </summary>
+        static void Download(HttpContext context, string saveAs, string name)
+        {
+            DVMenu menu = null;
+            DVMenuSharedFolderItem folder = null;
+            DVMenuItem item = null, leafItem = null;
+            DVFileItem parent = null, file = null;
+            DWDisplay.GetMenuItemFromQS(DWState.DVUser, DWState.DVUser.DVMenus, context.Request.QueryString, false, DWAsyncProcessMode.Download, ref menu, ref folder, ref item, ref parent, ref file, ref leafItem);
+            Assert.Equal(DWMenuItems.NodeType.File, DWMenuItems.GetNodeType(file));
+            string path = folder.GetFilePath(file);
+            DVAsyncResult result = DVAsyncResult.Create(context, null, DVOutputFormatInfo.FromExtension(Path.GetExtension(path)), path, null);
+            var saved = File.Create(saveAs);
+            context.Response.Filter = saved;
+            new Menus_Download().EndProcessRequest(result);
+            context.Response.Flush();
+            saved.Flush();
+            Assert.Contains(name, context.Response.Headers["Content-Disposition"]);
         }
 
         static void RunScheduleNow(HttpContext context)
