@@ -142,7 +142,10 @@ namespace Backend.Tests
             Assert.Contains("\"Status\" : \"OK\"", output);
             string error = DVTaskManager.ReloadTaskManager(_user).GetTaskItem(task.TaskName).RunError;
             Assert.True(error == null, error);
-            List<string[]> rows = ExportExample.Program.ReadSheet(Path.Combine(_menuPath, "Reports", "out", "customers.xlsx"));
+            string downloaded = Path.Combine(_menuPath, "downloaded.xlsx");
+            InSite("Menus/Download.ashx", DVQS.MenuAliasKey + "=Reports" + _id + "&" + DVQS.MenuItemIdKey + "=" + _reports.Id + "&" + DVQS.RelativePathKey + "=out/customers.xlsx",
+                nameof(Download), downloaded, "customers.xlsx");
+            List<string[]> rows = ExportExample.Program.ReadSheet(downloaded);
             Assert.Equal(new[] { "id", "name", "born", "amount" }, rows[0]);
             Assert.Equal(new[] { "Ada", "Cyd" }, rows.Skip(1).Select(r => r[1]));
             Assert.Equal(DWTasks.SCH_STATUS_READY, DVTaskManager.ReloadTaskManager(_user).GetScheduleItem(schedule.ScheduleName).Status);
@@ -188,9 +191,74 @@ namespace Backend.Tests
             Call(page, "SaveTask", null, EventArgs.Empty);
         }
 
+        /// <summary>
+        /// Downloads the shared folder's file that the query names (the folder page's link) as /Menus/Download.ashx
+        /// sends it, into the file named (as a browser saves it); writes the answer's Content-Disposition. The file
+        /// is found and opened as DWAsyncProcess.Begin does once the web-player licence check has passed (the
+        /// licence stand-in refuses it). The answer names the file it sends.
+        /// </summary>
+        static void Download(HttpContext context, string saveAs, string name)
+        {
+            DVMenu menu = null;
+            DVMenuSharedFolderItem folder = null;
+            DVMenuItem item = null, leafItem = null;
+            DVFileItem parent = null, file = null;
+            DWDisplay.GetMenuItemFromQS(DWState.DVUser, DWState.DVUser.DVMenus, context.Request.QueryString, false, DWAsyncProcessMode.Download, ref menu, ref folder, ref item, ref parent, ref file, ref leafItem);
+            Assert.Equal(DWMenuItems.NodeType.File, DWMenuItems.GetNodeType(file));
+            string path = folder.GetFilePath(file);
+            DVAsyncResult result = DVAsyncResult.Create(context, null, DVOutputFormatInfo.FromExtension(Path.GetExtension(path)), path, null);
+            var saved = File.Create(saveAs);
+            context.Response.Filter = saved;
+            new Menus_Download().EndProcessRequest(result);
+            context.Response.Flush();
+            saved.Flush();
+            Assert.Contains(name, context.Response.Headers["Content-Disposition"]);
+        }
+
         static void RunScheduleNow(HttpContext context)
         {
             new DVWEB.Tasks_RunSchedule().ProcessRequest(context);
+        }
+
+        [Fact]
+        public void SqlTaskOfAScheduleRunNowRunsItsStatementOnItsDataSource()
+        {
+            string db = Path.Combine(_menuPath, "stamps.db");
+            SqliteFile.Execute(db, "CREATE TABLE stamp(v TEXT)");
+            DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
+            tm.SaveTask(SqlTask(_user.User, "Stamp " + _id, "INSERT INTO stamp VALUES ('ran')"), null);
+            var schedule = new DVScheduleItem { ScheduleName = "Hourly " + _id };
+            schedule.jobs.Add("Stamp " + _id);
+            tm.SaveSchedule(schedule, null);
+
+            InSite("Tasks/RunSchedule.ashx", DVQS.ScheduleNameKey + "=" + Uri.EscapeDataString(schedule.ScheduleName), nameof(RunScheduleOn), db);
+
+            string error = DVTaskManager.ReloadTaskManager(_user).GetTaskItem("Stamp " + _id).RunError;
+            Assert.True(error == null, error);
+            using (var cnx = new System.Data.SQLite.SQLiteConnection("Data Source=" + db))
+            {
+                cnx.Open();
+                using (var cmd = cnx.CreateCommand())
+                {
+                    cmd.CommandText = "SELECT group_concat(v) FROM stamp";
+                    Assert.Equal("ran", cmd.ExecuteScalar());
+                }
+            }
+        }
+
+        /// <summary>
+        /// Runs the schedule now with the SQL tasks' data source and the SQLite provider among the site's
+        /// configuration, as the site's web.config holds them (Mono reads no web.config for the request's domain:
+        /// only the machine's configuration, whose own SQLite provider does not run beside System.Data.SQLite).
+        /// </summary>
+        static void RunScheduleOn(HttpContext context, string db)
+        {
+            var factories = (System.Data.DataSet)System.Configuration.ConfigurationManager.GetSection("system.data");
+            factories.Tables["DbProviderFactories"].Rows.Add("SQLite", "SQLite", "System.Data.SQLite", typeof(System.Data.SQLite.SQLiteFactory).AssemblyQualifiedName);
+            System.Configuration.ConnectionStringSettingsCollection sources = System.Configuration.ConfigurationManager.ConnectionStrings;
+            typeof(System.Configuration.ConfigurationElement).GetField("readOnly", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(sources, false);
+            sources.Add(new System.Configuration.ConnectionStringSettings("PortalTasksTests", "Data Source=" + db, "System.Data.SQLite"));
+            RunScheduleNow(context);
         }
 
         [Fact]
