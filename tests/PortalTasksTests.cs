@@ -158,13 +158,7 @@ namespace Backend.Tests
         static void CreateExportTask(HttpContext context, string name, string menu, int folderId)
         {
             DWState.MenuAlias = menu;
-            using (var aes = System.Security.Cryptography.Aes.Create())
-            {
-                // the key of the sign-in cookies, as the site's start makes it
-                context.Application["RMKey"] = aes.Key;
-                context.Application["RMIV"] = aes.IV;
-            }
-            DWCookie.PWD = "pw";
+            SignInCookie(context);
             var folder = (DVMenuSharedFolderItem)DWState.DVUser.GetMenu(menu).GetMenuItem(folderId);
             var item = new DVMenuQueryItem { Id = folderId, FileName = folder.GetFullFilePath("sales.wfv", true), QueryName = "Customers", HTML = true, Formats = new[] { "XLSX" } };
             item.BaseConfigFormats["XLSX"] = "xlsx";
@@ -188,6 +182,56 @@ namespace Backend.Tests
             Call(page, "CheckDestination", null, destination);
             Assert.True(destination.IsValid);
             // (saved, the page goes back to Tasks.aspx: a redirect, which a page outside a running request can't make)
+            Call(page, "SaveTask", null, EventArgs.Empty);
+        }
+
+        static void SignInCookie(HttpContext context)
+        {
+            using (var aes = System.Security.Cryptography.Aes.Create())
+            {
+                // the key of the sign-in cookies, as the site's start makes it
+                context.Application["RMKey"] = aes.Key;
+                context.Application["RMIV"] = aes.IV;
+            }
+            DWCookie.PWD = "pw";
+        }
+
+        [Fact]
+        public void SavedExportTaskEditedThroughItsPageIsSavedUnderItsNameWithItsValuesAndTheChange()
+        {
+            string name = "Customers " + _id;
+            InSite("Tasks/ExportTask.aspx", DVQS.RelativePathKey + "=sales.wfv", nameof(CreateExportTask), name, "Reports" + _id, _reports.Id);
+
+            InSite("Tasks/ExportTask.aspx", DVQS.TaskNameKey + "=" + Uri.EscapeDataString(name), nameof(RenameExportFile), name, "renamed.xlsx");
+
+            var task = (DVExportTaskItem)DVTaskManager.ReloadTaskManager(_user).TaskItems.Single();
+            Assert.Equal(name, task.TaskName);
+            Assert.Equal(new[] { "country=FR" }, task.Params.Select(p => p.Name + "=" + p.Value));
+            Assert.Equal("[out/renamed.xlsx]Data!A1!ERASESHEET", task.FileDest);
+        }
+
+        /// <summary>
+        /// The Tasks page's edit link opens the page (first load and its PreRender, which shows the saved file, sheet,
+        /// cell and write mode); the user gives the file another name and saves.
+        /// </summary>
+        static void RenameExportFile(HttpContext context, string name, string file)
+        {
+            SignInCookie(context);
+            var page = PageWithControls<DVWEB_Tasks_ExportTask>();
+            typeof(Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
+            var format = WithControls(Control<OutputFormatControl>(page, "CtrlOutputFormat"));
+            Control<RadioButtonList>(format, "radFormat").DataValueField = "Format";
+            Control<RadioButtonList>(format, "radFormat").DataTextField = "Label";
+            Control<DropDownList>(page, "ddlExcelWriteMode").Items.Add("ERASESHEET");
+            page.GetType().GetField("liInsertExcel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, new ListItem());
+            Call(page, "Page_Load", null, EventArgs.Empty);
+            // the query offers the engine's XLSX (as its configuration would)
+            DVMenuExeItem item = DWState.GetMenuExeItem(context, "taskkey" + name);
+            item.Formats = new[] { "XLSX" };
+            item.BaseConfigFormats["XLSX"] = "xlsx";
+            Call(page, "OnPreRender", EventArgs.Empty);
+            Assert.Equal("customers.xlsx", Control<TextBox>(page, "txtFileDest").Text);
+            Control<TextBox>(page, "txtFileDest").Text = file;
             Call(page, "SaveTask", null, EventArgs.Empty);
         }
 

@@ -33,7 +33,7 @@ public partial class DVWEB_Tasks_ExportTask : Page
 
     /// <summary>
     /// The first load: the task named in the query string (null for a new task of the item the parameters page left
-    /// under "taskkey") and the project path of that item under its shared folder.
+    /// under "taskkey") and the project path of that item under its shared folder; a saved task fills the form.
     /// </summary>
     protected void Page_Load(object sender, EventArgs e)
     {
@@ -43,6 +43,127 @@ public partial class DVWEB_Tasks_ExportTask : Page
         RelativePathExportedItem = DVQS.GetRelativePath(Context.Request.QueryString);
         // the engine's default sheet, cell and write mode of each output are not kept here: none
         DWState.OutputDefaultTopics = new Dictionary<string, string>();
+        if (DWState.DVTaskName == null)
+            return;
+
+        // edit task
+        DVUser curUser = DWState.DVUser;
+        txtTaskName.Text = DWState.DVTaskName;
+        DVTaskItem taskItem = DWTasks.TaskManager.GetTaskItem(DWState.DVTaskName);
+        if (taskItem != null && !taskItem.CanEdit())
+            throw new HttpException(403, Resources.Resources.PageForbidden);
+        if (taskItem == null || taskItem.TaskType != DVTaskItem.TASK_EXPORT_TYPE)
+            return;
+        DVExportTaskItem exportTask = (DVExportTaskItem)taskItem;
+        // saved under the same name (SaveTask), the exported item kept under it (CurrentMenuExeItem)
+        TaskName = exportTask.TaskName;
+        txtComment.Text = exportTask.Comment;
+        DVMenu menu = curUser.GetMenu(exportTask.MenuAlias);
+        DVMenuItem exportNode = menu == null ? null : menu.GetMenuItem(exportTask.MenuItemId, exportTask.RelativePath);
+        if (exportNode == null)
+            throw new Exception(Resources.Tasks.Task_MenuItemNotExist);
+        DWState.MenuAlias = menu.Alias;
+
+        // the exported item as the engine reads it: a project's query of a shared folder, or the menu's own item
+        DVMenuExeItem exportItem;
+        if (exportNode is DVMenuSharedFolderItem)
+        {
+            DVMenuSharedFolderItem sharedItem = (DVMenuSharedFolderItem)exportNode;
+            RelativePathExportedItem = exportTask.RelativePath;
+            DVFileItem wfv = sharedItem.GetFileItem(curUser, exportTask.RelativePath);
+            DVFileItem visionItem = wfv == null ? null : sharedItem.GetFileItemFromWFV(curUser, wfv, exportTask.VisionItem, exportTask.VisionItemType);
+            if (visionItem == null)
+                throw new Exception(Resources.Tasks.Task_WebMenuItemNotValid);
+            exportItem = (DVMenuExeItem)sharedItem.GetDVMenuExeItem(curUser, DWCookie.PWD, 30, visionItem);
+        }
+        else
+        {
+            exportItem = ((DVMenuExeItem)exportNode).Clone();
+            exportItem.BuildParamsList(null, curUser, DWCookie.PWD, 30, true, true);
+        }
+        exportItem.Id = exportTask.MenuItemId;
+
+        // copy params from task
+        foreach (DVParam param in exportItem.Params)
+        {
+            DVTaskParam valueForJob = exportTask.Params.Find(p => p.Name == param.ParamName);
+            if (valueForJob != null)
+                param.SetValue(valueForJob.Value);
+        }
+        CurrentMenuExeItem = exportItem;
+
+        // Destination Management: a table, or a file of a shared folder ("[folder/file]sheet!cell!mode" for Excel,
+        // which OnPreRender splits into the file, sheet, cell and write mode)
+        if (!string.IsNullOrEmpty(exportTask.TableDest) || !string.IsNullOrEmpty(exportTask.FmtFile))
+        {
+            DWState.SetOutputFormat(WorkingState, DWOutputFormat.Others);
+            DWState.SetOutputFormatOthers(WorkingState, exportTask.OutputFormat);
+            txtTableDest.Text = exportTask.TableDest;
+            if (exportTask.WriteMode != null)
+                ddlWriteMode.Text = exportTask.WriteMode;
+            if (exportTask.FmtFile != null)
+            {
+                string txtFMTFileDest = ZalviRoPath2DisplayPath(exportTask.FmtFile);
+                txtFormatFile.Text = string.IsNullOrEmpty(txtFMTFileDest) ? exportTask.FmtFile : txtFMTFileDest;
+            }
+            txtUserId.Text = exportTask.OutUser ?? string.Empty;
+            txtPwd.Text = exportTask.OutPwd ?? string.Empty;
+            labWarningPassword.Visible = txtUserId.Text != string.Empty;
+        }
+        else
+        {
+            if (exportTask.TypeExport == DVTaskExportType.Pdf)
+                DWState.SetOutputFormat(WorkingState, DWOutputFormat.PDF);
+            else if (exportTask.TypeExport == DVTaskExportType.Html)
+                DWState.SetOutputFormat(WorkingState, DWOutputFormat.HTML);
+            else if (exportTask.TypeExport == DVTaskExportType.ExcelPT)
+                DWState.SetOutputFormat(WorkingState, DWOutputFormat.ExcelPT);
+            else if (exportTask.TypeExport == DVTaskExportType.ExcelRoambi)
+            {
+                DWState.SetOutputFormat(WorkingState, DWOutputFormat.ExcelRoambi);
+                chkAllViewsInSameSheet.Checked = exportTask.AllViewsInSameSheet == 1;
+                chkIncludeRowHeadings.Checked = exportTask.IncludeRowHeadings == 1;
+            }
+            else if (exportTask.OutputFormat == DVOutputFormatInfo.Preview)
+                DWState.SetOutputFormat(WorkingState, DWOutputFormat.Preview);
+            else
+            {
+                DWState.SetOutputFormat(WorkingState, DWOutputFormat.Others);
+                DWState.SetOutputFormatOthers(WorkingState, exportTask.OutputFormat);
+            }
+
+            // Update Destination
+            ddlSuffix.SelectedValue = exportTask.Suffix;
+            DVMenu outMenu = exportTask.OutMenuAlias == null ? null : curUser.GetMenu(exportTask.OutMenuAlias);
+            DVMenuItem outSharedFolder = outMenu == null ? null : outMenu.GetMenuItem(exportTask.OutSharedFolderId);
+            if (outSharedFolder is DVMenuSharedFolderItem && exportTask.FileDest != null)
+            {
+                // the folder as the destination field names it: the menu, then the folders down to the shared folder
+                string outMenuItemPath = "/" + outMenu.Alias + string.Concat(outMenu.GetMenuItemPath(outSharedFolder.Id).Select(i => "/" + i.Text));
+                bool fileBracket = exportTask.FileDest.StartsWith("[");
+                string outRelPath = fileBracket ? exportTask.FileDest.Substring(1) : exportTask.FileDest;
+                int sep = outRelPath.LastIndexOf('/');
+                if (sep > -1)
+                    outMenuItemPath += "/" + outRelPath.Substring(0, sep);
+                txtFileDest.Text = (fileBracket ? "[" : "") + outRelPath.Substring(sep + 1);
+                txtDirDest.Text = outMenuItemPath;
+            }
+            // Update HiddenFields
+            UpdateHiddenFieldsForDest();
+        }
+
+        // Failure management (the alert is not refilled: alerts are refused as the licence answers, OnPreRender)
+        chkCriticalTask.Checked = exportTask.FailMgt.CriticalTask == 1;
+        chkSendMailWhenFail.Checked = exportTask.FailMgt.SendErrorMail == 1;
+        if (chkSendMailWhenFail.Checked)
+        {
+            TabMail.Visible = true;
+            txtMailFrom.Text = exportTask.FailMgt.MailFrom;
+            txtMailTo.Text = exportTask.FailMgt.MailTo;
+            txtMailSubject.Text = exportTask.FailMgt.MailSubject;
+            txtMailBody.Text = exportTask.FailMgt.MailBody;
+        }
+        chkSendErrorEventViewer.Checked = exportTask.FailMgt.SendErrorToEventViewer == 1;
     }
 
     private DWMenuItems.MenuLink GetCurrentPageLink()
