@@ -263,6 +263,76 @@ namespace Backend.Tests
             Assert.Equal("The menu item is not valid!", OnSite("PortalRun7", "__ma=RunMenu&__mi=9", nameof(MissingItem)));
         }
 
+        /// <summary>
+        /// The parameter page reloaded by its run (exec 2) with the request's value: the run starts as the first tick of
+        /// the status timer starts it (BeginDynamic, once the licence check has passed), the timer ticks till the page redirects to
+        /// Display.aspx, whose frame asks /Menus/Display.ashx with the same query; the output its page shows.
+        /// </summary>
+        private static void PageRunDisplayed(HttpContext context)
+        {
+            var page = ShowParametersPage(context);
+            var item = (DVMenuExeItem)typeof(DVWEB_Menus_ShowParameters).GetField("_dvMenuExeItem", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+            NameValueCollection qs = context.Request.QueryString;
+            var param = new DVAsyncProcessParam
+            {
+                ProcessID = qs.ToString(),
+                User = DWState.DVUser,
+                MenuPath = item.Menu.Path,
+                DestPath = Global.TempFolder,
+                OutputFormat = DVOutputFormatInfo.Parse(DVQS.GetFormat(qs), null, item, false)
+            };
+            Global.AsyncProcessCache.Add(param.User, qs, DVAsyncProcess.BeginExecute(context, null, item, param));
+            Type pageType = typeof(DVWEB_Menus_ShowParameters);
+            pageType.GetProperty("State", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, Enum.Parse(pageType.GetNestedType("PageState", BindingFlags.NonPublic), "Running"));
+            for (int tick = 0; context.Response.RedirectLocation == null && tick < 100; tick++)
+            {
+                System.Threading.Thread.Sleep(200);
+                Invoke(page, "TimerStatus_Tick", page, EventArgs.Empty);
+            }
+            string display = context.Response.RedirectLocation;
+            var output = new StringWriter();
+            var frame = new HttpContext(new System.Web.Hosting.SimpleWorkerRequest("Menus/Display.ashx", display.Substring(display.IndexOf('?') + 1), output));
+            SessionStateUtility.AddHttpSessionStateToContext(frame, SessionStateUtility.GetHttpSessionStateFromContext(context));
+            HttpContext.Current = frame;
+            try
+            {
+                var handler = new Menus_Display();
+                IAsyncResult result = handler.BeginProcessRequest(frame, null, null);
+                if (!result.AsyncWaitHandle.WaitOne(60000))
+                    throw new TimeoutException("Display.ashx did not end");
+                handler.EndProcessRequest(result);
+                frame.Response.Flush();
+            }
+            finally
+            {
+                HttpContext.Current = context;
+            }
+            // the frame's page shows the output that its iframe links (a file of the site)
+            string frameSource = System.Text.RegularExpressions.Regex.Match(output.ToString(), "<iframe src=\"([^\"]*)\"").Groups[1].Value;
+            context.Response.Write(File.ReadAllText(context.Server.MapPath(new Uri(HttpUtility.HtmlDecode(frameSource)).AbsolutePath)));
+        }
+
+        [Fact]
+        public void TheParameterPageRunsWithTwoValuesAndDisplaysDifferentRows()
+        {
+            string menuPath;
+            DVUser user = MenuWithAProject("PortalRun8", out menuPath);
+            try
+            {
+                var run = PortalSite.Calling(typeof(PortalReportRunTests), nameof(PageRunDisplayed));
+                string fr = PortalSite.Request("Menus/ShowParameters.aspx", CustomersQuery + "&__f=HTML&__x=2&__p_country=FR", user, run);
+                string de = PortalSite.Request("Menus/ShowParameters.aspx", CustomersQuery + "&__f=HTML&__x=2&__p_country=DE", user, run);
+                Assert.Contains("Ada", fr);
+                Assert.DoesNotContain("Bob", fr);
+                Assert.Contains("Bob", de);
+                Assert.DoesNotContain("Ada", de);
+            }
+            finally
+            {
+                Directory.Delete(menuPath, true);
+            }
+        }
+
         [Fact]
         public void AReportQueryRunsWithTwoParameterValuesAndGivesDifferentRows()
         {

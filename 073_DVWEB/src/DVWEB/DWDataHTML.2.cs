@@ -325,7 +325,7 @@ public class DWDataCube : DWDataGeneric {
 public class DWDataIFrame : DWDataGeneric {
     #region SuccessDisplay
     public override void SuccessDisplay(HttpContext context, string outputPath) {
-        string pathApp = context.Server.MapPath(@"~\App_Data\XMLReader.html");
+        string pathApp = context.Server.MapPath("~/App_Data/XMLReader.html");
         string strUrl = DWDisplay.GetHttpUrl(context, outputPath);
 
         XmlDocument xmlTpl = new XmlDocument();

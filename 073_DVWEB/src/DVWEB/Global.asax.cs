@@ -106,7 +106,8 @@ namespace DVWEB
         public static int GridPageSize { get { return GetInt("GridPageSize", 20); } }
         public static bool AutoResizeGridPageSize { get { return GetBool("AutoResizeGridPageSize", true); } }
 
-        public static string TempFolder { get { return GetAppSettingValue("TempFolder", Path.GetTempPath()); } }
+        /// <summary>The runs' outputs: a folder of the site by default, so the display links them (DWDisplay.GetHttpUrl).</summary>
+        public static string TempFolder { get { return GetAppSettingValue("TempFolder", HttpRuntime.AppDomainAppPath == null ? Path.GetTempPath() : Path.Combine(HttpRuntime.AppDomainAppPath, "Temp")); } }
         public static string PubFolder { get { return GetAppSettingValue("PubFolder", Path.Combine(Path.GetTempPath(), "pub")); } }
         public static string ThumbFolder { get { return GetAppSettingValue("ThumbFolder", Path.Combine(Path.GetTempPath(), "thumbnails")); } }
 
