@@ -116,6 +116,15 @@ namespace Backend.Tests
             return parent;
         }
 
+        /// <summary>The page's output-format control with its controls, its format list bound as its markup binds it.</summary>
+        static OutputFormatControl FormatControl(Page page)
+        {
+            var format = WithControls(Control<OutputFormatControl>(page, "CtrlOutputFormat"));
+            Control<RadioButtonList>(format, "radFormat").DataValueField = "Format";
+            Control<RadioButtonList>(format, "radFormat").DataTextField = "Label";
+            return format;
+        }
+
         static object Call(object page, string method, params object[] args)
         {
             return page.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public).Invoke(page, args);
@@ -168,9 +177,7 @@ namespace Backend.Tests
 
             var page = PageWithControls<DVWEB_Tasks_ExportTask>();
             Call(page, "Page_Load", null, EventArgs.Empty);
-            var format = WithControls(Control<OutputFormatControl>(page, "CtrlOutputFormat"));
-            Control<RadioButtonList>(format, "radFormat").DataValueField = "Format";
-            Control<RadioButtonList>(format, "radFormat").DataTextField = "Label";
+            var format = FormatControl(page);
             format.OutputFormatInfo = DWOutputFormatInfo.Parse("XLSX", null, item, DWOutputFormatParseOptions.IncludeDatabaseOutputs);
             Control<TextBox>(page, "txtTaskName").Text = name;
             Control<TextBox>(page, "txtDirDest").Text = "/" + menu + "/Reports/out";
@@ -185,14 +192,9 @@ namespace Backend.Tests
             Call(page, "SaveTask", null, EventArgs.Empty);
         }
 
+        /// <summary>The sign-in cookie's password (encrypted with the key PortalSite puts in the application, as the site's start does).</summary>
         static void SignInCookie(HttpContext context)
         {
-            using (var aes = System.Security.Cryptography.Aes.Create())
-            {
-                // the key of the sign-in cookies, as the site's start makes it
-                context.Application["RMKey"] = aes.Key;
-                context.Application["RMIV"] = aes.IV;
-            }
             DWCookie.PWD = "pw";
         }
 
@@ -219,9 +221,7 @@ namespace Backend.Tests
             SignInCookie(context);
             var page = PageWithControls<DVWEB_Tasks_ExportTask>();
             typeof(Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
-            var format = WithControls(Control<OutputFormatControl>(page, "CtrlOutputFormat"));
-            Control<RadioButtonList>(format, "radFormat").DataValueField = "Format";
-            Control<RadioButtonList>(format, "radFormat").DataTextField = "Label";
+            FormatControl(page);
             Control<DropDownList>(page, "ddlExcelWriteMode").Items.Add("ERASESHEET");
             page.GetType().GetField("liInsertExcel", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(page, new ListItem());
             Call(page, "Page_Load", null, EventArgs.Empty);
