@@ -202,18 +202,7 @@ namespace Backend.Tests
             {
                 try
                 {
-                    var staging = System.Configuration.ConfigurationManager.ConnectionStrings[StagingInfo.ConnectionName];
-                    using (var cnx = System.Data.Common.DbProviderFactories.GetFactory(staging.ProviderName).CreateConnection())
-                    {
-                        cnx.ConnectionString = staging.ConnectionString;
-                        cnx.Open();
-                        using (var cmd = cnx.CreateCommand())
-                        {
-                            cmd.CommandText = "CREATE TABLE IF NOT EXISTS model_" + name + "(id INTEGER, amount REAL);" +
-                                              "INSERT INTO model_" + name + " VALUES (10,12.5),(11,8);";
-                            cmd.ExecuteNonQuery();
-                        }
-                    }
+                    ModelTable(name);
                     DDIXLib.IDdi ddi = new ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX();
                     ddi.Connect(name, "", "");
                     try
@@ -235,6 +224,68 @@ namespace Backend.Tests
                     }
                 }
                 catch (Exception e) { throw Crossing(e); }
+            }
+
+            /// <summary>The table the model's queries read, in the staging database: rows (10, 12.5), (11, 8).</summary>
+            static void ModelTable(string name)
+            {
+                var staging = System.Configuration.ConfigurationManager.ConnectionStrings[StagingInfo.ConnectionName];
+                using (var cnx = System.Data.Common.DbProviderFactories.GetFactory(staging.ProviderName).CreateConnection())
+                {
+                    cnx.ConnectionString = staging.ConnectionString;
+                    cnx.Open();
+                    using (var cmd = cnx.CreateCommand())
+                    {
+                        cmd.CommandText = "CREATE TABLE IF NOT EXISTS model_" + name + "(id INTEGER, amount REAL);" +
+                                          "INSERT INTO model_" + name + " VALUES (10,12.5),(11,8);";
+                        cmd.ExecuteNonQuery();
+                    }
+                }
+            }
+
+            /// <summary>
+            /// The builder-model driver created by name and driven as examples/DdiHost drives it: the
+            /// tables, those under each, the MinLevel of its connection infos, each table's column names,
+            /// the rows of the SQL (fields 1 and 2), then the refusal of the missing query's SQL.
+            /// </summary>
+            public string[] BuilderModelAsTheHost(string name, string sql, string missingSql)
+            {
+                try
+                {
+                    ModelTable(name);
+                    DDIXLib.IDdi ddi = D7DCCXLib.D7ConnectionFromCacheServerXClass.CreateDriver(typeof(ZalviRo.Data.Ddi.IDdi.BuilderModel.DdiX).FullName);
+                    ddi.SetQuietMode(true);
+                    ddi.Connect(name, "", "");
+                    try
+                    {
+                        string[] tables = Listing(ddi, ddi.FirstTable(""), 1);
+                        var lines = new List<string>(tables);
+                        foreach (string table in tables)
+                            lines.AddRange(Listing(ddi, ddi.FirstTable(table), 1));
+                        lines.Add("MinLevel " + ZalviRo.Data.Ddi.Unsafe.Helpers.BuildDdiConnectionInfoFromVariant(ddi.GetInfo(30000, 0)).MinLevel);
+                        foreach (string table in tables)
+                            lines.Add(table + ": " + string.Join(" ", Listing(ddi, ddi.FirstColumn(table), 4)));
+                        ddi.AbortIntegration();
+                        for (bool more = ddi.FirstData(sql); more; more = ddi.NextData())
+                            lines.Add(ddi.GetData(1) + " " + ddi.GetData(2));
+                        try { ddi.FirstData(missingSql); lines.Add("not refused"); }
+                        catch (Exception e) { lines.Add(e.Message); }
+                        return lines.ToArray();
+                    }
+                    finally
+                    {
+                        ((DDIXLib.IDdiEx)ddi).Disconnect();
+                    }
+                }
+                catch (Exception e) { throw Crossing(e); }
+            }
+
+            static string[] Listing(DDIXLib.IDdi ddi, int rows, short field)
+            {
+                var values = new List<string>();
+                for (int row = 0; row < rows && (row == 0 || ddi.NextData()); row++)
+                    values.Add(ddi.GetData(field));
+                return values.ToArray();
             }
 
             /// <summary>The column "name" of the query's rows, through the ADO.NET provider.</summary>
@@ -288,6 +339,22 @@ namespace Backend.Tests
             string[] rows = InOwnDomain(staging => staging.BuilderModelRows(_name, model, "SELECT \"id\", \"amount\" FROM \"Big orders\"", out tables));
             Assert.Equal(new[] { "\"Big orders\"" }, tables);
             Assert.Equal(new[] { "10 12.5" }, rows);
+        }
+
+        [Fact]
+        public void BuilderModelDriverRunsAsTheHostDrivesIt()
+        {
+            string model = Path.Combine(_dir, "model.xml");
+            File.WriteAllText(model, "<project database=\"sales.db\" alias=\"" + StagingInfo.ConnectionName + "\">" +
+                "<query name=\"Big\"><sql>SELECT id, amount FROM model_" + _name + " WHERE amount > 10</sql>" +
+                "<column name=\"id\" type=\"long\"/><column name=\"amount\" type=\"double\"/></query>" +
+                "<query name=\"Small\"><sql>SELECT id FROM model_" + _name + " WHERE 10 >= amount</sql>" +
+                "<column name=\"id\" type=\"long\"/></query></project>");
+            new ZalviRo.Data.Ddi.IDdi.BuilderModel.Config { BuilderModelFile = model, Datasource = StagingInfo.ConnectionName }.WriteConfig(_name);
+            string[] lines = InOwnDomain(staging => staging.BuilderModelAsTheHost(_name,
+                "SELECT b.\"id\", s.\"id\" FROM \"Big\" b, \"Small\" s", "SELECT * FROM \"Missing\""));
+            Assert.Equal(new[] { "\"Big\"", "\"Small\"", "MinLevel 1", "\"Big\": id amount", "\"Small\": id", "10 11" }, lines.Take(6));
+            Assert.Contains("no such table: Missing", lines[6]);
         }
 
         [Fact]

@@ -83,6 +83,7 @@ namespace Backend.Tests
                 fcf.CloseDestinationTable(false);
 
                 Assert.Contains("\"Sales\"", Tables(ddi, ""));
+                Assert.Equal(2, ddi.GetFieldCount());   // path and description, as a host prints a listing
                 Assert.Equal(new[] { "\"Sales\".\"Orders\"" }, Tables(ddi, "\"Sales\""));
                 Assert.Equal(new[] { "\"Sales\".\"Orders\".\"Lines\"" }, Tables(ddi, "\"Sales\".\"Orders\""));
                 var datasetId = Client("secret").GetDatasets(groupId).GetDataset("Orders", true).id;

@@ -1,8 +1,13 @@
 // Example host of the data drivers (issue 6): does what the report engine does with a driver and no
 // more. It creates the driver class by name (full type name or ProgId), connects it with a
-// configuration, lists the tables and the columns of each, runs a query and prints the rows.
+// configuration, lists the tables and the columns of each, runs a query and prints the rows; or first
+// writes rows into a destination table, as the engine exports a query's rows to a driver (IFcf).
+// What the driver refuses is printed ("refused: ..."); a refused connection or query ends it (exit 1).
 //   mono DdiHost.exe <driver class> <configuration> [user] [password] ["SQL"]
+//   mono DdiHost.exe <driver class> <configuration> <user> <password> -write <table> <name:type,...> ["v1,v2,..." ...]
+// (type: a DdiColumnType without its "ddi", e.g. Varchar, Int32, Float64, Date)
 using System;
+using System.Linq;
 
 namespace DdiHost
 {
@@ -12,14 +17,30 @@ namespace DdiHost
         {
             if (args.Length < 2)
             {
-                Console.Error.WriteLine("usage: DdiHost <driver class or ProgId> <configuration> [user] [password] [\"SQL\"]");
+                Console.Error.WriteLine("usage: DdiHost <driver class or ProgId> <configuration> [user] [password] [\"SQL\" | -write <table> <name:type,...> [\"v1,v2,...\" ...]]");
                 return 2;
             }
+            try
+            {
+                return Run(args);
+            }
+            catch (Exception e)
+            {
+                Console.Error.WriteLine("refused: " + e.Message.Trim());
+                return 1;
+            }
+        }
+
+        private static int Run(string[] args)
+        {
             DDIXLib.IDdi ddi = D7DCCXLib.D7ConnectionFromCacheServerXClass.CreateDriver(args[0]);
             ddi.SetQuietMode(true);
             ddi.Connect(args[1], args.Length > 2 ? args[2] : string.Empty, args.Length > 3 ? args[3] : string.Empty);
             try
             {
+                bool write = args.Length > 6 && args[4] == "-write";
+                if (write)
+                    Write((DDIXLib.IFcf)ddi, args[5], args[6], args.Skip(7).ToArray());
                 var roots = new System.Collections.Generic.List<string>();
                 var tables = new System.Collections.Generic.List<string>();
                 Console.WriteLine("Tables:");
@@ -41,9 +62,16 @@ namespace DdiHost
                 foreach (string table in tables)
                 {
                     Console.WriteLine("Columns of " + table + ":");
-                    ListRows(ddi, ddi.FirstColumn(table), null);
+                    try
+                    {
+                        ListRows(ddi, ddi.FirstColumn(table), null);
+                    }
+                    catch (Exception e)
+                    {
+                        Console.WriteLine("  refused: " + e.Message.Trim());
+                    }
                 }
-                if (args.Length > 4)
+                if (args.Length > 4 && !write)
                 {
                     Console.WriteLine("Query: " + args[4]);
                     ddi.AbortIntegration(); // ends the column listing, as the engine does before a query
@@ -65,6 +93,30 @@ namespace DdiHost
                 ((DDIXLib.IDdiEx)ddi).Disconnect();
             }
             return 0;
+        }
+
+        /// <summary>
+        /// Writes the rows (values separated by ',') into the destination table, created where it is missing
+        /// (mode 2), with the fields given as name:type.
+        /// </summary>
+        private static void Write(DDIXLib.IFcf fcf, string table, string fields, string[] rows)
+        {
+            Console.WriteLine("Write " + rows.Length + " rows into " + table);
+            fcf.OpenDestinationTable(2, table, string.Empty, fields.Split(',').Select(field => (object)new Field
+            {
+                Name = field.Split(':')[0],
+                Type = (short)(ZalviRo.Data.Ddi.Common.DdiColumnType)Enum.Parse(typeof(ZalviRo.Data.Ddi.Common.DdiColumnType), "ddi" + field.Split(':')[1], true)
+            }).ToArray(), null);
+            foreach (string row in rows)
+                fcf.WriteDestinationTable(row.Split(','));
+            fcf.CloseDestinationTable(false);
+        }
+
+        /// <summary>A field of a destination table, as the engine describes it to the driver.</summary>
+        private class Field : DDIXCOLLLib.IDdiOneFieldDescription
+        {
+            public string Name { get; set; }
+            public short Type { get; set; }
         }
 
         /// <summary>

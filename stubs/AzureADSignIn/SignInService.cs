@@ -2,7 +2,7 @@
 // tenant), which can't be had here; CloudStorageService also answers Google's token endpoint with it.
 // Plain: it knows the users it is given, hands out access and refresh tokens for the "password",
 // "refresh_token", "authorization_code" (a code from Authorize, PKCE S256 checked) and device_code
-// (once ApproveDevice names the user) grants, and refuses any other grant, user, password, code or
+// (once ApproveDevice names the user, or at once for ApproveDevicesAs) grants, and refuses any other grant, user, password, code or
 // token with 400 invalid_grant. Access and id tokens are unsigned JWTs naming the user (upn, email);
 // the scope asked for is handed back. PowerBIService and CloudStorageService answer token paths with
 // it and check bearers on it.
@@ -29,6 +29,9 @@ namespace Stubs.AzureADSignIn
         {
             _passwords[userName] = password;
         }
+
+        /// <summary>A known user whom each device code is approved for as it is asked (its host's setting); null: none is.</summary>
+        public string ApproveDevicesAs { get; set; }
 
         /// <summary>The user an access token was issued to, or null.</summary>
         public string UserOf(string accessToken)
@@ -57,7 +60,7 @@ namespace Stubs.AzureADSignIn
         {
             var device = Guid.NewGuid().ToString("N");
             var userCode = device.Substring(0, 8).ToUpperInvariant();
-            _devices[device] = new[] { userCode, null, form["scope"] };
+            _devices[device] = new[] { userCode, ApproveDevicesAs != null && _passwords.ContainsKey(ApproveDevicesAs) ? ApproveDevicesAs : null, form["scope"] };
             json = new JObject { ["device_code"] = device, ["user_code"] = userCode, ["verification_uri"] = "http://127.0.0.1/devicelogin", ["expires_in"] = 900, ["interval"] = 1 }.ToString();
             return 200;
         }

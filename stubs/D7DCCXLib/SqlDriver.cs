@@ -103,6 +103,11 @@ namespace D7DCCXLib
                 return "\"";
             if (Info == (short)ZalviRo.Data.Ddi.Common.GetInfoEnum.MI_DDI_MDK_SUPPORT)
                 return (short)0;
+            // the connection infos (what 107 takes its capabilities from): a SQL Server source,
+            // database.owner.table, the default parser rules and capabilities
+            if (Info == (short)DDIXLib.DDI_InfoTypes.INFO_DDICONNECTIONINFORMATIONS)
+                return ZalviRo.Data.Ddi.Unsafe.Helpers.BuildDdiConnectionInfoVariant(new ZalviRo.Data.Ddi.Common.DdiConnectionInfos
+                    { DDIId = ZalviRo.Data.Ddi.Common.DdiConnectionInfos.DdiIds.MSSQL, MaxLevel = 3, Separators = "...".ToCharArray() });
             return null;
         }
 

@@ -35,6 +35,8 @@ namespace Stubs.PowerBIService
         /// <summary>The files received by imports, by import id.</summary>
         public Dictionary<string, byte[]> Uploads { get; } = new Dictionary<string, byte[]>();
         public int RefreshCount { get; private set; }
+        /// <summary>Each REST call answered: verb, path and status, with the rows a push carries.</summary>
+        public event Action<string> Log;
 
         /// <summary>Starts listening on the port given, or on a free one for 0.</summary>
         public PowerBIService(int port = 0) : base(port)
@@ -148,6 +150,8 @@ namespace Stubs.PowerBIService
             lock (_lock)
             {
                 int status = Route(request.HttpMethod, s, request.QueryString, body, user, context.Response, out json);
+                Log?.Invoke(request.HttpMethod + " " + path + ": " + status + (request.HttpMethod == "POST" && path.EndsWith("/rows") && status == 200
+                    ? " " + JObject.Parse(Encoding.UTF8.GetString(body))["rows"].ToString(Newtonsoft.Json.Formatting.None) : string.Empty));
                 Write(context.Response, status, json);
             }
         }

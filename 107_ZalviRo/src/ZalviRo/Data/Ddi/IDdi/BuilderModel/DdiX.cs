@@ -432,7 +432,12 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
         protected override DataTable getTables(string path)
 		{
             ZalviRoProject zalviroPrj = GetZalviRoProject();
-            
+
+            // The queries are the model's one level: "" or a mask lists them, a query's path has
+            // no tables under it.
+            if (path.Trim() != "" && path.IndexOfAny(new[] { '*', '?', '%' }) < 0)
+                return Common.Helper.CreateDdiTablesDataTable();
+
             // The table list is built once per loaded model and then reused.
             if (_ZalviRoPrjQueriesTables == null)
                 _ZalviRoPrjQueriesTables = BuilderModelTablesInfos.GetQueriesAsTables(zalviroPrj, _config.Datasource);

@@ -10,6 +10,6 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
         public string Description { get; set; }
         public int FieldType { get; set; }
         public int FieldLen { get; set; }
-        public int FieldDec { get; set; }
+        public short FieldDec { get; set; }
     }
 }

@@ -279,6 +279,8 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 
 		protected override Int16 getFieldCount()
 		{
+			if (hasColumnsOrTableDataReader())
+				return base.getFieldCount();
 			if (_currentSchema != null)
 				return (Int16)_currentSchema.Rows.Count;
 			else
