@@ -79,7 +79,7 @@ namespace DVWEB.Code.OAuth2OIDC
                 string authUri;
                 if (Global.OAuth2GlobalProperties.PKCE && !_disablePKCE)
                 {
-                    uriBuilder.Path += "/oauth2/OAuth2AuthorizedByCodePKCE.aspx";
+                    uriBuilder.Path = uriBuilder.Path.TrimEnd('/') + "/oauth2/OAuth2AuthorizedByCodePKCE.aspx";
                     redirectUri = uriBuilder.Uri.ToString();
                     //
                     // GET https://server.example.com/authorize?response_type=code
@@ -98,7 +98,7 @@ namespace DVWEB.Code.OAuth2OIDC
                 }
                 else
                 {
-                    uriBuilder.Path += "/oauth2/OAuth2Authenticated.aspx";
+                    uriBuilder.Path = uriBuilder.Path.TrimEnd('/') + "/oauth2/OAuth2Authenticated.aspx";
                     redirectUri = uriBuilder.Uri.ToString();
                     authUri = Global.OAuth2GlobalProperties.AuthUri + "?state=" + System.Web.HttpUtility.UrlEncode(_state)
                         + (string.IsNullOrWhiteSpace(Global.OAuth2GlobalProperties.Scope) ? string.Empty : ("&scope=" + Global.OAuth2GlobalProperties.Scope))
