@@ -14,7 +14,7 @@ namespace Backend.Tests
     {
         // A small SAP system: one user, one table, one function module reading it, and what it sends
         // to the registered program CNDNSINOTIFY.
-        static SapSystem startSystem(int sysnr)
+        internal static SapSystem startSystem(int sysnr)
         {
             string file = Path.GetTempFileName();
             new XElement("sap", new XAttribute("sysnr", sysnr.ToString("00")),
@@ -79,31 +79,6 @@ namespace Backend.Tests
         }
 
         [Fact]
-        public void DradaViaForwardsCallAndIdocToTheQueue()
-        {
-            string queue = NRFILTERENGINELib.NRNQueueClientX.FilePath;
-            File.Delete(queue);
-            using (SapSystem system = startSystem(44))
-            {
-                var config = new DradaVia.Config();
-                config.SapHostsConfig["default"] = new DradaVia.OneSapHostConfig { Host = "127.0.0.1", SystemNumber = 44, ServerName = "CNDNSINOTIFY", IDocServer = true };
-                var server = new DradaVia.Server(config);
-                server.Start();
-                for (int i = 0; i < 100 && system.Delivered.Count < 2; i++)
-                    Thread.Sleep(50);
-                server.Stop();
-                Assert.Equal(new[] { "call ZZ_ZALVIRO_QUAVEVIO_NOTIFY: ok", "idoc ORDERS05: ok" }, system.Delivered);
-            }
-            string[] lines = File.ReadAllLines(queue);
-            Assert.Equal(2, lines.Length);
-            XElement call = XElement.Parse(lines[0]);
-            Assert.Equal("42", call.Elements("a").Single(a => (string)a.Attribute("n") == "id").Attribute("v1").Value);
-            Assert.Equal("order released", call.Elements("a").Single(a => (string)a.Attribute("n") == "data").Attribute("v1").Value);
-            string idoc = XElement.Parse(lines[1]).Elements("a").Single(a => (string)a.Attribute("n") == "data").Attribute("v1").Value;
-            Assert.Equal("4711", XElement.Parse(idoc).Descendants("BELNR").Single().Value);
-        }
-
-        [Fact]
         public void SapDriverListsTheSystemsLevelsAndTables()
         {
             // the driver's obfuscation check is turned off by its own setting, read from the working folder
@@ -137,6 +112,48 @@ namespace Backend.Tests
                     ((DDIXLib.IDdiEx)ddi).Disconnect();
                 }
             }
+        }
+    }
+
+    /// <summary>DradaVia as its user runs it: its window, Start over the system of DradaVia.xml beside it.</summary>
+    [Collection("Windows Forms")] // libgdiplus under Mono is not thread-safe: one window at a time
+    public class DradaViaTests
+    {
+        [Fact]
+        public void DradaViaForwardsCallAndIdocToTheQueue()
+        {
+            string queue = NRFILTERENGINELib.NRNQueueClientX.FilePath;
+            File.Delete(queue);
+            string configFile = DradaVia.Config.GetDefaultConfigFilePath();
+            using (new KeptFile(configFile))
+            using (SapSystem system = SapTests.startSystem(44))
+            {
+                var config = new DradaVia.Config();
+                config.SapHostsConfig["default"] = new DradaVia.OneSapHostConfig { Host = "127.0.0.1", SystemNumber = 44, ServerName = "CNDNSINOTIFY", IDocServer = true };
+                config.Save(configFile);
+                using (var form = new DradaVia.Form1())
+                using (var closer = new System.Windows.Forms.Timer { Interval = 10000 })
+                {
+                    // an error box (Start failed) is closed, so the test fails instead of waiting
+                    closer.Tick += (sender, e) => { foreach (var box in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().Where(f => f != form).ToArray()) box.Close(); };
+                    closer.Start();
+                    form.Show();
+                    var start = (System.Windows.Forms.Button)form.Controls["button1"];
+                    start.PerformClick();
+                    Assert.Equal("Stop", start.Text);
+                    for (int i = 0; i < 100 && system.Delivered.Count < 2; i++)
+                        Thread.Sleep(50);
+                    start.PerformClick();
+                }
+                Assert.Equal(new[] { "call ZZ_ZALVIRO_QUAVEVIO_NOTIFY: ok", "idoc ORDERS05: ok" }, system.Delivered);
+            }
+            string[] lines = File.ReadAllLines(queue);
+            Assert.Equal(2, lines.Length);
+            XElement call = XElement.Parse(lines[0]);
+            Assert.Equal("42", call.Elements("a").Single(a => (string)a.Attribute("n") == "id").Attribute("v1").Value);
+            Assert.Equal("order released", call.Elements("a").Single(a => (string)a.Attribute("n") == "data").Attribute("v1").Value);
+            string idoc = XElement.Parse(lines[1]).Elements("a").Single(a => (string)a.Attribute("n") == "data").Attribute("v1").Value;
+            Assert.Equal("4711", XElement.Parse(idoc).Descendants("BELNR").Single().Value);
         }
     }
 }

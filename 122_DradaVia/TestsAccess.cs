@@ -1,2 +1,0 @@
-// Lets the tests drive the internal Server class of DradaVia.
-[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Backend.Tests")]
