@@ -80,8 +80,11 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
 
             IColumnsListImpl lst = new IColumnsListImpl();
 
-            // Both child elements must exist on the item found by getXmlNode, and the item itself
-            // must be found, or these lookups throw.
+            // A folder item is a level (TablesBrowser lists it so): it names no project or query
+            // and has no columns. Query items hold both child elements, and the item itself must
+            // be found, or these lookups throw.
+            if (System.Convert.ToInt32(table.Type) == (int)ZalviRo.Data.Catalog.Generic.TableTypeEnum.Level)
+                return lst;
             var filename = xmlNode.SelectSingleNode("filename").InnerText;
             var queryorreportname = xmlNode.SelectSingleNode("queryorreportname").InnerText;
 

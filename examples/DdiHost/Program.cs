@@ -1,6 +1,7 @@
 // Example host of the data drivers (issue 6): does what the report engine does with a driver and no
 // more. It creates the driver class by name (full type name or ProgId), connects it with a
-// configuration, lists the tables and the columns of each, runs a query and prints the rows.
+// configuration, lists the tables and the columns of each (and the tables under a level that has
+// none), runs a query and prints the rows.
 //   mono DdiHost.exe <driver class> <configuration> [user] [password] ["SQL"]
 using System;
 
@@ -38,10 +39,17 @@ namespace DdiHost
                         ListRows(ddi, ddi.FirstTable(path), next);
                     tables = next;
                 }
-                foreach (string table in tables)
+                for (int t = 0; t < tables.Count; t++)
                 {
-                    Console.WriteLine("Columns of " + table + ":");
-                    ListRows(ddi, ddi.FirstColumn(table), null);
+                    Console.WriteLine("Columns of " + tables[t] + ":");
+                    int columns = ddi.FirstColumn(tables[t]);
+                    ListRows(ddi, columns, null);
+                    // no columns: a level (e.g. a web menu's folder); the tables under it are listed too
+                    if (columns == 0)
+                    {
+                        Console.WriteLine("Tables under " + tables[t] + ":");
+                        ListRows(ddi, ddi.FirstTable(tables[t]), tables);
+                    }
                 }
                 if (args.Length > 4)
                 {
