@@ -11,7 +11,7 @@ using ZalviRo.MS.OData.Metadata;
 
 namespace Backend.Tests
 {
-    /// <summary>The site's request handler actions (037), driven in-process as MyHandler runs them once sign-in and the licence check have passed.</summary>
+    /// <summary>The site's sign-in module (037 over 034) and its request handler actions, driven in-process as MyHandler runs them once sign-in and the licence check have passed.</summary>
     public class ODataSiteTests
     {
         [Fact]
@@ -57,6 +57,53 @@ namespace Backend.Tests
             try { new SendJsonData(root, rows, metadata, "Customers", "alert(1)//").Execute(Context(new StringWriter())); }
             catch (HttpException e) { code = e.GetHttpCode(); }
             AppDomain.CurrentDomain.SetData("refused", code);
+        }
+
+        [Fact]
+        public void RefusedBasicSignInAnswers401WithTheModulesChallenge()
+        {
+            // the site's authentication module as its web.config sets it (Basic, over the security stand-in, which signs nobody in)
+            var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
+                ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "037_BelmeZa", "web.config") };
+            AppDomain domain = AppDomain.CreateDomain("ODataSignIn", null, setup);
+            try
+            {
+                domain.DoCallBack(SignInWithBasicCredentials);
+                Assert.Equal("401 Basic realm=\"localhost\"", domain.GetData("answer"));
+            }
+            finally
+            {
+                AppDomain.Unload(domain);
+            }
+        }
+
+        static void SignInWithBasicCredentials()
+        {
+            // the module reads its section when the site starts it (Init), before a request makes the configuration the web one
+            var module = new BelmeZa.Web.Protocol.Http.CnDODataCustomAuthentication();
+            module.Init(new HttpApplication());
+            var context = new HttpContext(new BasicRequest("demo:secret"));
+            HttpContext.Current = context;
+            // the request's AuthenticateRequest, which the module's Init hooks in the site
+            typeof(ZalviRo.Web.Protocol.Http.CustomAuthentication).GetMethod("OnAuthenticateRequest", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
+                .Invoke(module, new object[] { null, EventArgs.Empty });
+            AppDomain.CurrentDomain.SetData("answer", context.Response.StatusCode + " " + context.Response.Headers["WWW-Authenticate"]);
+        }
+
+        /// <summary>A feed request with Basic credentials.</summary>
+        class BasicRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly string credentials;
+
+            public BasicRequest(string credentials) : base("odata/Demo/7/Sales.wfv/1/Customers", "", new StringWriter())
+            {
+                this.credentials = credentials;
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                return index == HeaderAuthorization ? "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(credentials)) : base.GetKnownRequestHeader(index);
+            }
         }
 
         static HttpContext Context(TextWriter output)

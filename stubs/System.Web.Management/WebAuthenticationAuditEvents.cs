@@ -1,8 +1,10 @@
 // Stand-in for the ASP.NET health-monitoring audit events WebAuthenticationSuccessAuditEvent and
 // WebAuthenticationFailureAuditEvent, which Mono's System.Web lacks: 034's authentication events
 // derive from them, and without these types no reflection over ZalviRo.dll (EF6 loading its
-// entity types, for one) can list its types under Mono. They are plain WebBaseEvents, raised the
-// same way; the name that was authenticated is kept.
+// entity types, for one) can list its types under Mono. They are plain WebBaseEvents; the name that
+// was authenticated is kept. Raising one notifies the health-monitoring providers configured for it:
+// none is here (the sites' web.config have no healthMonitoring rules and Mono has no machine-wide
+// ones; its WebBaseEvent.Raise throws NotImplementedException), so, as ASP.NET does then, it returns.
 namespace System.Web.Management
 {
     public class WebAuthenticationSuccessAuditEvent : WebBaseEvent
@@ -14,6 +16,10 @@ namespace System.Web.Management
         }
 
         public string NameToAuthenticate { get; }
+
+        public override void Raise()
+        {
+        }
     }
 
     public class WebAuthenticationFailureAuditEvent : WebBaseEvent
@@ -25,5 +31,9 @@ namespace System.Web.Management
         }
 
         public string NameToAuthenticate { get; }
+
+        public override void Raise()
+        {
+        }
     }
 }

@@ -57,7 +57,8 @@ namespace DVBLL.Web.Protocol.Http
             {
                 Kernel.OutputDebugString("Using SECHLPSXLib.D7BasicAuthenticate.ID7AuthenticateHlp to validate user/password combination for user [" + username + "]" + Environment.NewLine);
 
-                dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("74ED4CA3-FBB6-4DB9-84DE-75CFB939E58A")));
+                // the server's COM class; under Mono, which has no COM (creating one aborts it), its stand-in (stubs/SECHLPSXLib)
+                dynamic SecureHelper = Type.GetType("Mono.Runtime") != null ? new D7BasicAuthenticate() : Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("74ED4CA3-FBB6-4DB9-84DE-75CFB939E58A")));
                 ID7AuthenticateHlp d7AuthenticateHlp = SecureHelper as ID7AuthenticateHlp;
 
                 return (d7AuthenticateHlp.Authenticate(iContextProps, authHeader));

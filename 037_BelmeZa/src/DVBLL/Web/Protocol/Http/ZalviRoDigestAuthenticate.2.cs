@@ -127,7 +127,8 @@ namespace DVBLL.Web.Protocol.Http
                 if (TraceHA1Cache)
                     Kernel.OutputDebugString("Using SECHLPSXLib.D7DigestAuthenticate.Authenticate() to authenticateuser [" + d["username"] + "]" + Environment.NewLine);
 
-                dynamic SecureHelper = Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("5B2E023B-9331-4D73-AB89-7200A9A74D6E")));
+                // the server's COM class; under Mono, which has no COM (creating one aborts it), its stand-in (stubs/SECHLPSXLib)
+                dynamic SecureHelper = Type.GetType("Mono.Runtime") != null ? new D7DigestAuthenticate() : Activator.CreateInstance(Type.GetTypeFromCLSID(new Guid("5B2E023B-9331-4D73-AB89-7200A9A74D6E")));
 
                 ID7AuthenticateHlp d7AuthenticateHlp = SecureHelper as ID7AuthenticateHlp;
 
