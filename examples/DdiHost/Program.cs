@@ -1,7 +1,8 @@
 // Example host of the data drivers (issue 6): does what the report engine does with a driver and no
 // more. It creates the driver class by name (full type name or ProgId), connects it with a
-// configuration, lists the tables and the columns of each, runs a query and prints the rows; or first
-// writes rows into a destination table, as the engine exports a query's rows to a driver (IFcf).
+// configuration, lists the tables and the columns of each (and the tables under a level that has
+// none), runs a query and prints the rows; or first writes rows into a destination table, as the
+// engine exports a query's rows to a driver (IFcf).
 // What the driver refuses is printed ("refused: ..."); a refused connection or query ends it (exit 1).
 //   mono DdiHost.exe <driver class> <configuration> [user] [password] ["SQL"]
 //   mono DdiHost.exe <driver class> <configuration> <user> <password> -write <table> <name:type,...> ["v1,v2,..." ...]
@@ -59,16 +60,25 @@ namespace DdiHost
                         ListRows(ddi, ddi.FirstTable(path), next);
                     tables = next;
                 }
-                foreach (string table in tables)
+                for (int t = 0; t < tables.Count; t++)
                 {
-                    Console.WriteLine("Columns of " + table + ":");
+                    Console.WriteLine("Columns of " + tables[t] + ":");
+                    int columns;
                     try
                     {
-                        ListRows(ddi, ddi.FirstColumn(table), null);
+                        columns = ddi.FirstColumn(tables[t]);
+                        ListRows(ddi, columns, null);
                     }
                     catch (Exception e)
                     {
                         Console.WriteLine("  refused: " + e.Message.Trim());
+                        continue;
+                    }
+                    // no columns: a level (e.g. a web menu's folder); the tables under it are listed too
+                    if (columns == 0)
+                    {
+                        Console.WriteLine("Tables under " + tables[t] + ":");
+                        ListRows(ddi, ddi.FirstTable(tables[t]), tables);
                     }
                 }
                 if (args.Length > 4 && !write)
