@@ -19,7 +19,8 @@ namespace Microsoft.Data.OData.Query
         public ODataUriParser(IEdmModel model, Uri serviceRoot)
         {
             _model = model;
-            _serviceRoot = serviceRoot;
+            // the root's path only: 7.x adds the root's closing '/' at the end of the whole text, after a query string
+            _serviceRoot = serviceRoot.IsAbsoluteUri ? new UriBuilder(serviceRoot) { Query = "" }.Uri : serviceRoot;
         }
 
         /// <summary>Parses the resource path of fullUri (absolute, or relative to the service root).</summary>

@@ -180,6 +180,10 @@ namespace SECHLPSXLib
         public string MenuAlias { get; set; }
     }
 
+    /// <summary>
+    /// The items of a menu the user reaches through his groups: each folder of the menu's folder on disk is a
+    /// shared-folder item, numbered from 1 as the portal numbers them (DVBLL.DVMenu).
+    /// </summary>
     public class D7GetSecureUserMenuItemsX : ID7GetSecureUserMenuItems
     {
         public object GetSecureUserMenuItemsEx(string user, string[] groups, string menuPath, string menuDescription, int type)
@@ -187,12 +191,34 @@ namespace SECHLPSXLib
             using (var context = new CnDBAIEntities())
             {
                 var allGroups = (groups ?? new string[0]).Concat(SecurityDatabase.GetUserGroups(context, user)).ToArray();
-                return context.Menu_Links.Where(data => allGroups.Contains(data.User_Domain))
+                var paths = context.Menu_Links.Where(data => allGroups.Contains(data.User_Domain))
                     .Join(context.Menus, l => l.MenuID, m => m.MenuID, (l, m) => m)
                     .Where(m => m.MenuPath == menuPath || m.Description == menuDescription)
                     .Select(m => m.MenuPath).Distinct().ToArray();
+                int id = 0;
+                return paths.Where(System.IO.Directory.Exists).SelectMany(System.IO.Directory.GetDirectories)
+                    .Select(dir => (object)new SecureUserMenuItemsDatas
+                    {
+                        Type = 8, // a shared folder (066's MenuItemType.SharedFolder)
+                        Item = new object[] { new MenuSharedFolderItemData { Id = ++id, Text = System.IO.Path.GetFileName(dir), Alias = System.IO.Path.GetFileName(dir), PhysicalPath = dir } },
+                    }).ToArray();
             }
         }
+    }
+
+    public class SecureUserMenuItemsDatas : ID7SecureUserMenuItemsDatas
+    {
+        public int Type { get; set; }
+        public object Item { get; set; }
+        public object Right { get; set; }
+    }
+
+    public class MenuSharedFolderItemData : ID7MenuSharedFolderItemData
+    {
+        public int Id { get; set; }
+        public string Text { get; set; }
+        public string Alias { get; set; }
+        public string PhysicalPath { get; set; }
     }
 
     public class D7ServerMiscToolsX

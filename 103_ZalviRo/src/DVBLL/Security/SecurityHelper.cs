@@ -27,11 +27,7 @@ namespace DVBLL.Security
 
         private static void StaticCtor()
         {
-            ISettingsFolders settingsFolders = new SettingsFolders();
-
-            // The path comes from the install folder, so the DLL is loaded from there rather than
-            // from the application's probing path.
-            _zalviroCoreCpp = Assembly.LoadFrom(Path.Combine(settingsFolders.GetRENRINOInstallFolder(), @"ZalviRo\ZalviRo.Core.Cpp.dll"));
+            _zalviroCoreCpp = typeof(ZalviRo.Core.Cpp.Security.SecurityHelper).Assembly; // 117 is built into this library
             _grantAccessOnCurrentProcessAndThreadToSID = _zalviroCoreCpp.GetType("ZalviRo.Core.Cpp.Security.SecurityHelper").GetMethod("GrantAccessOnCurrentProcessAndThreadToSID", BindingFlags.Public | BindingFlags.Static );
         }
 

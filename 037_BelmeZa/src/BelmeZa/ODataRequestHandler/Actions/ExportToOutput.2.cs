@@ -28,6 +28,12 @@ namespace BelmeZa.ODataRequestHandler.Actions
         public IList<string> ParameterNames => ExportHlp.VemData.ParameterNames.ToList();
         protected NameValueCollection _extraParameters;
 
+        /// <summary>
+        /// Folder the engine writes the exports into: appSettings "ODataExportPath" when set, else the
+        /// Windows folder the site was written for.
+        /// </summary>
+        public static string ExportFolder { get; set; } = System.Configuration.ConfigurationManager.AppSettings["ODataExportPath"] ?? @"c:\temp\publication";
+
         public ExportToOutput(
             WindowsIdentity wi,
             string nameSpace,
@@ -68,7 +74,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
             this.ExportHlp = new VemExportHlp(
                 this.WindowsIdentity,
                 new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
-                @"c:\temp\publication"
+                ExportFolder
                 );
             return this.ExportHlp.PrepareNewExport(
                 this.UserAndGroups.User,
@@ -89,7 +95,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
                 this.ExportHlp = new VemExportHlp(
                     this.WindowsIdentity,
                     new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
-                    @"c:\temp\publication"
+                    ExportFolder
                     );
 
                 return this.ExportHlp.ExportToXMLBigData(
@@ -114,7 +120,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
                 this.ExportHlp = new VemExportHlp(
                     this.WindowsIdentity,
                     new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
-                    @"c:\temp\publication"
+                    ExportFolder
                     );
 
                 return this.ExportHlp.ExportToXMLData(
@@ -138,7 +144,7 @@ namespace BelmeZa.ODataRequestHandler.Actions
                 this.ExportHlp = new VemExportHlp(
                     this.WindowsIdentity,
                     new InfraStructure.ParameterValueProvider(context.Request, this._extraParameters),
-                    @"c:\temp\publication"
+                    ExportFolder
                     );
 
                 return this.ExportHlp.ExportToAtom(
