@@ -28,7 +28,8 @@ namespace DVBLL
             {
                 // the service names the caller from the dvuser header (without it, from the Windows identity)
                 users.InitConnection(DVSecurity.BuildDVUser(authMode, uid), leoCnxID);
-                IZalviRoUser zalviroUser = users.GetUser(Company, uid);
+                // (the service's GetUser throws for a name it doesn't know: such a name is refused as a wrong password is)
+                IZalviRoUser zalviroUser = users.UserExists(Company, uid) ? users.GetUser(Company, uid) : null;
                 if (zalviroUser == null || !zalviroUser.IsActive || zalviroUser.UserPwd != pwd)
                     return;
 
@@ -61,7 +62,7 @@ namespace DVBLL
             using (var users = new ZalviroUsersManagement())
             {
                 users.InitConnection(DVSecurity.BuildDVUser(AuthMode, logonName), leoCnxID);
-                IZalviRoUser zalviroUser = users.GetUser(Company, logonName);
+                IZalviRoUser zalviroUser = users.UserExists(Company, logonName) ? users.GetUser(Company, logonName) : null;
                 if (zalviroUser == null || !zalviroUser.IsActive)
                     return;
 

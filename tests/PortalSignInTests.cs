@@ -1,5 +1,9 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Web;
 using Xunit;
 using DVBLL;
 using ZalviRo.Driver.Interop.Secure;
@@ -13,7 +17,7 @@ namespace Backend.Tests
     public class PortalSignInTests
     {
         [Fact]
-        public void DVUserSignsInWithTheRightPasswordAndIsRefusedAWrongOne()
+        public void DVUserSignsInWithTheRightPasswordAndIsRefusedAWrongOneOrAnUnknownName()
         {
             DriverServiceCollection.WithinSeconds(60, SignInWithTheRightPasswordAndAWrongOne);
         }
@@ -25,6 +29,44 @@ namespace Backend.Tests
             Assert.False(signedIn.IsAdministrator);
 
             Assert.Null(new DVUser(20, "webuser", "127.0.0.1", "guess", "session2", "p3", DVSecurity.AuthMode.ZALVIRO, "Portal").User);
+            Assert.Null(new DVUser(20, "nobody", "127.0.0.1", "s3cret", "session3", "p4", DVSecurity.AuthMode.ZALVIRO, "Portal").User);
+        }
+
+        [Fact]
+        public void TheErrorPageShowsTheErrorOfThePageThatSentTheUserThere()
+        {
+            string[] shown = PortalOAuth2Tests.Site(new Dictionary<string, string>(), (ErrorSite site) => site.FailAndShowTheError());
+            Assert.StartsWith("/dvweb/Error.aspx?info=", shown[0]);
+            Assert.Equal("http://127.0.0.1/dvweb/Home.aspx", shown[1]);
+            Assert.Equal("The security database is out of reach", shown[2]);
+            Assert.Equal("Backend.Tests", shown[3]);
+            Assert.Contains("FailAndShowTheError", shown[4]);
+        }
+
+        /// <summary>The site's side: a page fails (web.config's ErrorModule, 089, hooked its Error event), then the
+        /// browser follows the module's redirect to the error page.</summary>
+        public class ErrorSite : MarshalByRefObject
+        {
+            public string[] FailAndShowTheError()
+            {
+                HttpContext context = PortalOAuth2Tests.Context("Home.aspx", string.Empty);
+                try { throw new InvalidOperationException("The security database is out of reach"); }
+                catch (Exception ex) { context.AddError(ex); }
+                PortalOAuth2Tests.Invoke(new DVERROR.ErrorModule(), "app_ErrorFullAndPartialPostBack", null, EventArgs.Empty);
+                string location = context.Response.RedirectLocation;
+                string info = HttpUtility.ParseQueryString(new Uri(new Uri("http://127.0.0.1"), location).Query)["info"];
+
+                context = PortalOAuth2Tests.Context("Error.aspx", "info=" + info);
+                var page = new DVWEB_Error();
+                typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
+                typeof(DVWEB_Error).GetField("labError", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, new ZalviRo.Web.UI.Controls.HighlightLabel());
+                PortalOAuth2Tests.Invoke(page, "Page_Load", null, EventArgs.Empty);
+                HttpContext.Current = null;
+                File.Delete(Path.Combine(Path.GetTempPath(), info));
+                // what the page binds its URL, source, message and stack trace to
+                var shown = (DVWEB_Error.CViewData)typeof(DVWEB_Error).GetProperty("ViewData", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+                return new[] { location, shown.Url.ToString(), shown.Ex.Message, shown.Ex.Source, shown.Ex.StackTrace };
+            }
         }
 
         [Fact]

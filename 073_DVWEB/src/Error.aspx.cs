@@ -1,5 +1,7 @@
 using System;
+using System.IO;
 using System.Web;
+using System.Xml.Linq;
 using System.Resources;
 using System.Web.UI;
 
@@ -21,6 +23,23 @@ public partial class DVWEB_Error : System.Web.UI.Page
     }
 
     private CViewData viewData = new CViewData();
+
+    /// <summary>The error that 089's ErrorModule recorded (its info file) before it sent the user here.</summary>
+    private class RecordedError : Exception
+    {
+        private readonly string stackTrace;
+
+        public RecordedError(XElement info) : base((string)info.Element("Message"))
+        {
+            Source = (string)info.Element("Source");
+            stackTrace = (string)info.Element("StackTrace");
+        }
+
+        public override string StackTrace
+        {
+            get { return stackTrace; }
+        }
+    }
 
     private bool IsUserError(Exception ex)
     {
@@ -59,6 +78,16 @@ public partial class DVWEB_Error : System.Web.UI.Page
                 catch (Exception)
                 {
                 }
+            }
+
+            //Else ErrorModule (089) recorded it in a file of the temp folder,
+            //named by ?info=.
+            string info = Request.QueryString["info"];
+            if (LastError == null && !string.IsNullOrEmpty(info))
+            {
+                XElement record = XElement.Load(Path.Combine(Path.GetTempPath(), Path.GetFileName(info)));
+                Url = new Uri((string)record.Element("Url"));
+                LastError = new RecordedError(record);
             }
 
             try
