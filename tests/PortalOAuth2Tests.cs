@@ -176,6 +176,59 @@ namespace Backend.Tests
             }
         }
 
+        [Fact]
+        public void OIDCWebServiceGivesTheSignInAddressAndTradesACodeForTokensAndAWrongVerifierIsRefused()
+        {
+            using (var provider = new Stubs.OIDCProvider.OIDCProvider())
+            {
+                provider.AddUser("ann", "pw");
+                provider.AddClient("portal");
+                var settings = new Dictionary<string, string>
+                {
+                    ["oauth2_authuri"] = provider.BaseUrl + "/auth",
+                    ["oauth2_tokenuri"] = provider.BaseUrl + "/token",
+                    ["oauth2_client_id"] = "portal",
+                };
+                // a client of the service (an application signing its user in): the sign-in address, the user signs in
+                // there with a PKCE challenge, the service trades the code (once with the verifier, once with a wrong one)
+                const string redirect = "http://127.0.0.1/app/back", verifier = "a-verifier-of-the-application-0123456789";
+                string challenge;
+                using (var sha = System.Security.Cryptography.SHA256.Create())
+                    challenge = Convert.ToBase64String(sha.ComputeHash(System.Text.Encoding.ASCII.GetBytes(verifier))).TrimEnd('=').Replace('+', '-').Replace('/', '_');
+                var result = Site(settings, host =>
+                {
+                    string authUri = host.OIDCInfo();
+                    var answers = new List<string> { authUri };
+                    foreach (string sent in new[] { verifier, "x" + verifier })
+                    {
+                        var form = HttpUtility.ParseQueryString(new Uri(authUri).Query);
+                        form["redirect_uri"] = redirect;
+                        form["code_challenge"] = challenge;
+                        form["code_challenge_method"] = "S256";
+                        form["username"] = "ann";
+                        form["password"] = "pw";
+                        using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(20) })
+                        {
+                            var back = http.PostAsync(authUri.Substring(0, authUri.IndexOf('?')), new FormUrlEncodedContent(form.AllKeys.ToDictionary(k => k, k => form[k]))).Result.Headers.Location;
+                            answers.Add(host.OIDCToken(HttpUtility.ParseQueryString(back.Query)["code"], redirect, sent));
+                        }
+                    }
+                    return answers.ToArray();
+                });
+                Assert.StartsWith(provider.BaseUrl + "/auth?response_type=code&scope=openid profile&client_id=portal", result[0]);
+                var tokens = Newtonsoft.Json.Linq.JObject.Parse(result[1]);
+                Assert.Equal("ann", (string)Newtonsoft.Json.Linq.JObject.Parse(System.Text.Encoding.UTF8.GetString(Jose.Base64Url.Decode(((string)tokens["id_token"]).Split('.')[1])))["preferred_username"]);
+                Assert.Equal("invalid_grant", (string)Newtonsoft.Json.Linq.JObject.Parse(result[2])["error"]);
+            }
+        }
+
+        [Fact]
+        public void PasswordCallbackServiceTakesThePasswordOfARequestWithItsSecretAndRefusesAWrongSecret()
+        {
+            string[] result = Site(new Dictionary<string, string>(), host => host.PasswordCallback());
+            Assert.Equal(new[] { "False", "True", "pw", "True", "False", "True", "False" }, result);
+        }
+
         static string Get(Dictionary<string, string> result, string name)
         {
             string value;
@@ -222,6 +275,44 @@ namespace Backend.Tests
             }
             HttpContext.Current = null;
             return domain;
+        }
+
+        /// <summary>/oauth2/WebServices/OIDCWebService.asmx: GetOIDCInfo's sign-in address.</summary>
+        public string OIDCInfo()
+        {
+            Context("oauth2/WebServices/OIDCWebService.asmx", string.Empty);
+            try { return new DVWEB.oauth2.WebServices.OIDCWebService().GetOIDCInfo(0, null).AuthUri; }
+            finally { HttpContext.Current = null; }
+        }
+
+        /// <summary>/oauth2/WebServices/OIDCWebService.asmx: Token's answer (the provider's) for the code.</summary>
+        public string OIDCToken(string code, string redirectUri, string codeVerifier)
+        {
+            Context("oauth2/WebServices/OIDCWebService.asmx", string.Empty);
+            try { return new DVWEB.oauth2.WebServices.OIDCWebService().Token(code, redirectUri, codeVerifier, 0, null); }
+            finally { HttpContext.Current = null; }
+        }
+
+        /// <summary>
+        /// /oauth2/WebServices/SechlpSXZalviRoUserPasswordCallbackWS.asmx, called back by the security helper for two open
+        /// password requests: an unknown request, then the first one's secret and password; the second with a wrong secret.
+        /// </summary>
+        public string[] PasswordCallback()
+        {
+            Context("oauth2/WebServices/SechlpSXZalviRoUserPasswordCallbackWS.asmx", string.Empty);
+            var requests = DVWEB.oauth2.WebServices.StaticSechlpSXZalviRoUserPasswordCallbackWS.GetInstance().GetKnownReqIds();
+            var first = new DVBLL.OAuth2.GetPwdRequestData { Secret = "s1" };
+            var second = new DVBLL.OAuth2.GetPwdRequestData { Secret = "s2" };
+            requests["r1"] = first;
+            requests["r2"] = second;
+            var service = new DVWEB.oauth2.WebServices.SechlpSXZalviRoUserPasswordCallbackWS();
+            bool unknown = service.ValidateSecret("r0", "s1");
+            bool accepted = service.ValidateSecret("r1", "s1");
+            service.GivePassword("r1", "pw");
+            bool refused = service.ValidateSecret("r2", "s1");
+            HttpContext.Current = null;
+            return new[] { unknown, accepted }.Select(b => b.ToString()).Concat(new[] { first.Password, first.AcceptedEvent.WaitOne(0).ToString(),
+                refused.ToString(), second.NotAcceptedEvent.WaitOne(0).ToString(), second.AcceptedEvent.WaitOne(0).ToString() }).ToArray();
         }
 
         /// <summary>A browser asks /Default.aspx, signs in at the provider, and comes back with the code.</summary>

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.Serialization;
+using System.Threading;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI.WebControls;
@@ -49,6 +50,7 @@ namespace Backend.Tests
 
         Dictionary<string, string> Settings() => new Dictionary<string, string>
         {
+            ["AzureAuthorizeEndpoint"] = _service.AuthorityUrl + "{0}/oauth2/v2.0/authorize",
             ["AzureDeviceAuthorizeEndpoint"] = _service.AuthorityUrl + "{0}/oauth2/v2.0/devicecode",
             ["AzureTokenEndpoint"] = _service.AuthorityUrl + "{0}/oauth2/v2.0/token",
             ["PowerBIApiUrl"] = _service.ApiUrl,
@@ -143,15 +145,41 @@ namespace Backend.Tests
             }
         }
 
+        [Fact]
+        public void TheCodeSignInStoresTheRefreshTokenAndARefusedSignInIsAnError()
+        {
+            var result = PortalOAuth2Tests.Site<SiteHost, string[]>(Settings(), host =>
+            {
+                // the Authorize page sends the browser to the sign-in page, which sends it back to TokenCallback
+                string authorize = host.Authorize(_company, _user);
+                var query = HttpUtility.ParseQueryString(new Uri(authorize).Query);
+                string back = _service.SignIn.Authorize(query, "ann@example.com");
+                string refused = _service.SignIn.Authorize(query, "mallory@example.com");
+                return new[] { authorize, host.TokenCallback(back), host.TokenCallback(refused), host.Authorize(_company, _user, true) };
+            }, Database());
+            Assert.StartsWith(_service.AuthorityUrl + "common/oauth2/v2.0/authorize?", result[0]);
+            Assert.Equal("/dvweb/Parameters/Identification.aspx#divPowerBIAuthentication", result[1]);
+            Assert.Contains("error: access_denied", result[2]);
+            // in a new session the refresh token stored serves: no sign-in
+            Assert.Equal("/dvweb/oauth2/Client/UsePBIApi.aspx", result[3]);
+        }
+
         /// <summary>The site's side: one browser session of a portal user.</summary>
         public class SiteHost : MarshalByRefObject
         {
-            private readonly HttpSessionStateContainer _session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(),
+            private HttpSessionStateContainer _session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(),
                 new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
 
             public string GetDeviceCode(string company, string userName)
             {
                 PortalOAuth2Tests.Context("oauth2/Client/DeviceLogin.aspx", string.Empty, null, _session);
+                SignIn(company, userName);
+                return DVWEB.oauth2.Client.DeviceLogin.GetDeviceCodeApi();
+            }
+
+            /// <summary>The user signs in to the portal in this session.</summary>
+            void SignIn(string company, string userName)
+            {
                 HttpContext.Current.Session["LeoCnxID"] = "pbi";
                 // (signed in as by the site's login request, on a thread of its own: Mono's WCF client leaves a completed
                 // transaction scope on the thread it calls from, which the security stand-in's database then refuses)
@@ -161,7 +189,33 @@ namespace Backend.Tests
                 login.Start();
                 login.Join();
                 HttpContext.Current.Session["DVUser"] = user;
-                return DVWEB.oauth2.Client.DeviceLogin.GetDeviceCodeApi();
+            }
+
+            /// <summary>/oauth2/Client/Authorize.aspx: where it sends the browser.</summary>
+            public string Authorize(string company, string userName, bool newSession = false)
+            {
+                if (newSession)
+                    _session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(),
+                        new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+                var context = PortalOAuth2Tests.Context("oauth2/Client/Authorize.aspx", string.Empty, null, _session);
+                SignIn(company, userName);
+                PageContext.Run(() => PortalOAuth2Tests.Invoke(Page<DVWEB.oauth2.Client.Authorize>(context), "Page_Load", null, EventArgs.Empty));
+                return context.Response.RedirectLocation;
+            }
+
+            /// <summary>/oauth2/Client/TokenCallback.aspx at the address given: where it sends the browser, or what it threw.</summary>
+            public string TokenCallback(string address)
+            {
+                var context = PortalOAuth2Tests.Context("oauth2/Client/TokenCallback.aspx", new Uri(address).Query.TrimStart('?'), null, _session);
+                try
+                {
+                    PageContext.Run(() => PortalOAuth2Tests.Invoke(Page<DVWEB.oauth2.Client.TokenCallback>(context), "Page_Load", null, EventArgs.Empty));
+                    return context.Response.RedirectLocation + (context.Session["lastError"] as Exception)?.Message;
+                }
+                catch (Exception ex)
+                {
+                    return ex.Message;
+                }
             }
 
             /// <summary>The page's status check, with the session's device code or the one given.</summary>
@@ -217,6 +271,39 @@ namespace Backend.Tests
                     result[box.Name] = ((TextBox)box.GetValue(page)).Text;
                 HttpContext.Current = null;
                 return result;
+            }
+        }
+    }
+
+    /// <summary>
+    /// What the site does for an async page (Async="true"): its async void Page_Load and the continuations of its awaits
+    /// run one after the other on the request's thread until it has completed; what it threw is thrown there.
+    /// </summary>
+    internal class PageContext : SynchronizationContext
+    {
+        readonly System.Collections.Concurrent.BlockingCollection<Tuple<SendOrPostCallback, object>> _work = new System.Collections.Concurrent.BlockingCollection<Tuple<SendOrPostCallback, object>>();
+        int _operations;
+
+        public override void OperationStarted() { Interlocked.Increment(ref _operations); }
+        public override void OperationCompleted() { if (Interlocked.Decrement(ref _operations) == 0) _work.CompleteAdding(); }
+        public override void Post(SendOrPostCallback d, object state) { _work.Add(Tuple.Create(d, state)); }
+
+        public static void Run(Action page)
+        {
+            var context = new PageContext();
+            SynchronizationContext previous = Current;
+            SetSynchronizationContext(context);
+            try
+            {
+                context.OperationStarted();
+                page();
+                context.OperationCompleted();
+                foreach (var work in context._work.GetConsumingEnumerable(new CancellationTokenSource(TimeSpan.FromSeconds(60)).Token))
+                    work.Item1(work.Item2);
+            }
+            finally
+            {
+                SetSynchronizationContext(previous);
             }
         }
     }

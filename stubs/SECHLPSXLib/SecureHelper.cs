@@ -34,15 +34,21 @@ namespace SECHLPSXLib
             return GetDDIsForUser(string.Empty);
         }
 
+        /// <summary>The key of the stored Power BI password, which the portal's token manager (PowerBITokenManager) decrypts with.</summary>
+        private const string PowerBIPasswordKey = "<encryption-key>";
+
         /// <summary>
         /// One "data source TAB login" entry per login of the user (what the identification page lists); the entry of the
-        /// Power BI reports data source also carries its stored password (the refresh token the portal's token manager reads).
+        /// Power BI reports data source also carries its stored password (the refresh token the portal's token manager reads),
+        /// encrypted as the token manager reads it.
         /// </summary>
         public string[] GetDataSourceLoginsForUser(string user)
         {
+            var crypt = new ZalviRo.Driver.WCF.ZalviRoCrypt();
+            crypt.SetKey(PowerBIPasswordKey, ZalviRo.Driver.WCF.EncryptMode.RijndaelManaged);
             using (var users = Users(user))
                 return (users.GetUserDataSourceLogins(Company, user) ?? new ICnDDSLogin[0])
-                    .Select(l => l.Datasource + "\t" + l.DSLogin + (l.Datasource == DVBLL.PowerBI.Helper.DdiForPowerBIReportsDefaultDSN ? "\t" + l.DSPassword : "")).ToArray();
+                    .Select(l => l.Datasource + "\t" + l.DSLogin + (l.Datasource == DVBLL.PowerBI.Helper.DdiForPowerBIReportsDefaultDSN ? "\t" + crypt.EncryptString(l.DSPassword ?? string.Empty) : "")).ToArray();
         }
 
         public void AddDataSourceLogin(string aliasDDI, string user, string login, string password)

@@ -27,6 +27,9 @@ namespace DVWEB.oauth2.Client
 
             using (ZalviroUsersManagement usersMgnt = new ZalviroUsersManagement())
             {
+                // the signed-in user names the caller (without it the service takes the site's Windows identity,
+                // which Mono's net.tcp does not carry: the call would only end at the client's timeout)
+                usersMgnt.InitConnection(DWState.DVUser.DVUserName, DWState.DVUser.LeoCnxID);
                 if (!usersMgnt.UserExists(UserManagementService.ZALVIRO_DEFAULT_COMPANY, user))
                 {
                     usersMgnt.AddNewUser(UserManagementService.ZALVIRO_DEFAULT_COMPANY, user, string.Empty, string.Empty, true, false, false);
@@ -64,7 +67,7 @@ namespace DVWEB.oauth2.Client
                 {
                     throw new Exception("dontuseRT == 1");
                 }
-                await ((PowerBITokenManager) Global.PowerBITokenManager).GetAccessToken(this, powerBITenantId,
+                await ((PowerBITokenManager) Global.PowerBITokenManager).GetAccessToken(Session, powerBITenantId,
                     Global.AzureTokenEndpoint, clientId, clientSecret, sessionID, GetPowerBIProxy(this));
                 // redirect to debug dv web specific page
                 Response.Redirect("~/oauth2/Client/UsePBIApi.aspx", false);
