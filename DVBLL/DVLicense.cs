@@ -22,8 +22,8 @@ namespace DVBLL
 
         public enum ual_prod
         {
-            ual_connect = 1,
-            ual_webportal
+            ual_prodConnect = 1,
+            ual_prodWebPortal
         }
 
         public enum ual_lictype
@@ -45,7 +45,7 @@ namespace DVBLL
             int ret;
             try
             {
-                ret = new SECHLPSXLib.D7ServerMiscToolsX().SetSecureUserAccessLicense(timeoutInMinutes, (int)ual_prod.ual_webportal, (int)licType, user, userHostAddress, sessionID, leoCnxID);
+                ret = new SECHLPSXLib.D7ServerMiscToolsX().SetSecureUserAccessLicense(timeoutInMinutes, (int)ual_prod.ual_prodWebPortal, (int)licType, user, userHostAddress, sessionID, leoCnxID);
             }
             catch (Exception ex)
             {
@@ -56,7 +56,7 @@ namespace DVBLL
 
         public static void RemoveSecureUserAccessLicense(string user, string sessionID)
         {
-            new SECHLPSXLib.D7ServerMiscToolsX().RemoveSecureUserAccessLicense((int)ual_prod.ual_webportal, user, sessionID);
+            new SECHLPSXLib.D7ServerMiscToolsX().RemoveSecureUserAccessLicense((int)ual_prod.ual_prodWebPortal, user, sessionID);
         }
 
         /// <summary>The code of the product's licence, as the security server holds it (what the news feed is asked with).</summary>
@@ -75,18 +75,15 @@ namespace DVBLL
         }
 
         /// <summary>
-        /// The web portal's access licences the server holds (Parameters/Admin.aspx's list): one row each, user ("CAL"
-        /// for a static-IP licence), host address and session; a row is given back by RemoveSecureUserAccessLicense.
+        /// The access licences the security server holds (Parameters/Admin.aspx's connected users, DWUsers): product,
+        /// licence type, user, host address and minutes left of each; one is given back by RemoveSecureUserAccessLicense.
         /// </summary>
-        public static System.Data.DataTable GetWebPortalUsers()
+        public static PendingSecureUserList GetSecureUserAccessLicenseList()
         {
-            var table = new System.Data.DataTable("WebPortalUsers");
-            table.Columns.Add("user");
-            table.Columns.Add("host");
-            table.Columns.Add("sessionID");
-            foreach (string[] row in new SECHLPSXLib.D7ServerMiscToolsX().GetSecureUserAccessLicenses((int)ual_prod.ual_webportal))
-                table.Rows.Add(row[0], row[1], row[2]);
-            return table;
+            var list = new PendingSecureUserList();
+            foreach (string[] row in new SECHLPSXLib.D7ServerMiscToolsX().GetSecureUserAccessLicenses())
+                list.Add(new PendingSecureUser { Prod = (ual_prod)int.Parse(row[0]), Type = (ual_lictype)int.Parse(row[1]), User = row[2], IP = row[3], Lifetime = int.Parse(row[4]) });
+            return list;
         }
 
         /// <summary>Whether the licence grants any named (CAL) or concurrent users.</summary>
@@ -108,6 +105,21 @@ namespace DVBLL
         {
             return (cert_dataset_edition)new SECHLPSXLib.D7ServerMiscToolsX().GetLicenseEdition();
         }
+    }
+
+    /// <summary>An access licence the security server holds (DVLicense.GetSecureUserAccessLicenseList).</summary>
+    public class PendingSecureUser
+    {
+        public DVLicense.ual_prod Prod { get; set; }
+        public DVLicense.ual_lictype Type { get; set; }
+        public string User { get; set; }
+        public string IP { get; set; }
+        /// <summary>Minutes left before the licence is given back without a request.</summary>
+        public int Lifetime { get; set; }
+    }
+
+    public class PendingSecureUserList : System.Collections.Generic.List<PendingSecureUser>
+    {
     }
 
     public enum cert_dataset_edition

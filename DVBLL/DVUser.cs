@@ -42,7 +42,7 @@ namespace DVBLL
         /// A Windows user whom the web server has authenticated: logonName (DOMAIN\user) and his
         /// Windows groups. He is a portal user when the security database knows him.
         /// </summary>
-        public DVUser(int ualTimeout, string authWinDirectoryType, string logonName, string userHostAddress, IdentityReferenceCollection winGroups, string sessionID, string leoCnxID, bool searchWindowsGroupsInAD, bool bQueryMode)
+        public DVUser(int ualTimeout, int authWinDirectoryType, string logonName, string userHostAddress, IdentityReferenceCollection winGroups, string sessionID, string leoCnxID, bool searchWindowsGroupsInAD, bool bQueryMode)
         {
             UALTimeout = ualTimeout;
             UserHostAddress = userHostAddress;
@@ -51,7 +51,7 @@ namespace DVBLL
             AuthMode = DVSecurity.AuthMode.Windows;
             Company = string.Empty;
             WinUser = logonName;
-            AuthenticationType = string.IsNullOrEmpty(authWinDirectoryType) ? "Windows" : authWinDirectoryType;
+            AuthenticationType = authWinDirectoryType == 0 ? "Windows" : ((ZalviRo.Secure.UserManagement.WindowsAuthentication.DirectoryType)authWinDirectoryType).ToString();
             WinGroups = winGroups == null ? new string[0] : winGroups.Cast<IdentityReference>().Select(g =>
             {
                 try { return g.Translate(typeof(NTAccount)).Value; }

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Text;
 using System.Web;
 using Xunit;
@@ -77,6 +78,23 @@ namespace Backend.Tests
             Assert.True(new BasicAuthenticate().Authenticate(props, header("bob:bob"), provider));
             Assert.False(new BasicAuthenticate().Authenticate(props, header("bob:nope"), provider));
             Assert.Throws<HttpException>(() => new BasicAuthenticate().Authenticate(props, "Basic !!", provider));
+        }
+
+        static void ThemeFile(HttpContext context)
+        {
+            new DVWEB.ActiveTheme().ProcessRequest(context);
+            context.Response.Write("|" + context.Response.StatusCode);
+        }
+
+        [Fact]
+        public void TheThemeHandlerAnswersAFileOfTheThemeAndRefusesAMissingFileAndAPathClimbingOut()
+        {
+            // (the tests' folder holds the site's theme, App_Themes/Default)
+            string[] answers = new[] { "Default.css", "missing.css", "../../Backend.Tests.dll.config" }
+                .Select(p => PortalSite.Request("ActiveTheme.ashx", "p=" + Uri.EscapeDataString(p), null, PortalSite.Calling(typeof(PortalTests), nameof(ThemeFile)))).ToArray();
+            Assert.EndsWith("|200", answers[0]);
+            Assert.Contains("body", answers[0]);
+            Assert.Equal(new[] { "|404", "|403" }, answers.Skip(1));
         }
     }
 }

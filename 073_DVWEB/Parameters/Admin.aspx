@@ -4,12 +4,12 @@
     <dv:NavBar ID="ctrlNavBar" runat="server" />
     <asp:UpdatePanel ID="upanDWUsers" runat="server"><ContentTemplate>
         <zv:HighlightLabel ID="labLicenseInfo" runat="server" />
-        <zv:GridView ID="gridDWUsers" runat="server" DataSourceID="dsDWUsers" AutoGenerateColumns="true" DataKeyNames="user,sessionID"
+        <zv:GridView ID="gridDWUsers" runat="server" DataSourceID="dsDWUsers" AutoGenerateColumns="true" DataKeyNames="Name,IP"
             OnRowCreated="gridDWUsers_RowCreated" OnRowDeleted="gridDWUsers_RowDeleted">
             <Columns><asp:TemplateField><ItemTemplate><asp:ImageButton ID="imaDelete" runat="server" CommandName="Delete" /></ItemTemplate></asp:TemplateField></Columns>
         </zv:GridView>
-        <asp:ObjectDataSource ID="dsDWUsers" runat="server" TypeName="DVBLL.DVLicense" SelectMethod="GetWebPortalUsers" DeleteMethod="RemoveSecureUserAccessLicense">
-            <DeleteParameters><asp:Parameter Name="user" /><asp:Parameter Name="sessionID" /></DeleteParameters>
+        <asp:ObjectDataSource ID="dsDWUsers" runat="server" TypeName="DVWEB.DWUsers" SelectMethod="GetAllUsers" DeleteMethod="DeleteUser">
+            <DeleteParameters><asp:Parameter Name="Name" /><asp:Parameter Name="IP" /></DeleteParameters>
         </asp:ObjectDataSource>
         <asp:Label ID="labError" runat="server" />
     </ContentTemplate></asp:UpdatePanel>

@@ -237,9 +237,9 @@ namespace SECHLPSXLib
         }
 
         /// <summary>
-        /// The access licences held for a product (user, host, session): none, as none is ever granted.
+        /// The access licences held (product, licence type, user, host, minutes left): none, as none is ever granted.
         /// </summary>
-        public string[][] GetSecureUserAccessLicenses(int product)
+        public string[][] GetSecureUserAccessLicenses()
         {
             return new string[0][];
         }

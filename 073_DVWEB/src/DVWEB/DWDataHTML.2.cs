@@ -3,6 +3,7 @@ using System.IO;
 using System.Collections.Specialized;
 using System.Linq;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Xml;
 using System.Xml.Xsl;
 using System.Security;
@@ -24,6 +25,86 @@ using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
 namespace DVWEB {
+    internal class XmlAndXslTransformer
+    {
+        static Regex _docTypeRegex = new Regex(@"<!DOCTYPE[\s\S]*?>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        static Regex _titleRegex = new Regex(@"<title\s+([^>]*)\s*/>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+        static Regex _scriptRegex = new Regex(@"<script\s+type=""text/javascript""([^>]*)\s*/>", RegexOptions.IgnoreCase | RegexOptions.Compiled);
+
+        internal static string ApplyXsl(XmlDocument xmlDoc, string xslFilePath)
+        {
+            // Création d'un objet XmlReader pour le fichier XSL
+            // Création d'un objet XmlWriter, puis transformation du fichier XML
+            var xslt = new XslCompiledTransform();
+            using (var f = new StreamReader(xslFilePath))
+            {
+                using (var xtFile = XmlReader.Create(f))
+                {
+                    xslt.Load(xtFile);
+                }
+            }
+
+            using (var wr = new ZalviRo.Core.IO.Utf8StringWriter())
+                using (XmlNodeReader nr = new XmlNodeReader(xmlDoc))
+                {
+                    xslt.Transform(nr, null, wr);
+
+                    // Récupération du code HTML résultant
+                    return wr.ToString();
+                }
+        }
+
+        internal static string ApplyXsl(string xmlFilePath, string xslFilePath)
+        {
+            XmlDocument xmlDoc = new XmlDocument();
+            xmlDoc.XmlResolver = null;
+
+            xmlDoc.Load(xmlFilePath);
+
+            return ApplyXsl(xmlDoc, xslFilePath);
+        }
+
+        internal static string ReplaceCssLinkByInlineCss(string html, string cssFilePath)
+        {
+            html = _docTypeRegex.Replace(html, string.Empty);
+
+            var doc = new XmlDocument();
+            doc.LoadXml(html);
+
+            var manager = new XmlNamespaceManager(doc.NameTable);
+            manager.AddNamespace("x", "http://www.w3.org/1999/xhtml");
+
+            foreach (XmlNode link in doc.SelectNodes("//x:link[@rel='stylesheet' and @type='text/css']", manager))
+            {
+                string href = link.Attributes["href"]?.Value;
+                if (href != null && !Path.IsPathRooted(href))
+                {
+                    string CSSContent = File.ReadAllText(Path.Combine(cssFilePath, href));
+                    XmlNode p = link.ParentNode;
+                    p.RemoveChild(link);
+
+                    var pipo = doc.CreateElement("style", "http://www.w3.org/1999/xhtml");
+                    pipo.InnerText = "\n" + CSSContent + "\n";
+                    p.AppendChild(pipo);
+                }
+            }
+
+            html = doc.OuterXml;
+
+            html = "<!DOCTYPE html>\n" + html;
+
+            return html;
+        }
+
+        internal static string FixSomeHtmlTags(string html)
+        {
+            html = _titleRegex.Replace(html, @"<title $1></title>");
+            html = _scriptRegex.Replace(html, @"<script type=""text/javascript""$1></script>");
+
+            return html;
+        }
+    }
+
 #region DWDataHTML
 /// <summary>
 /// Renders paged report or pivot XML output as a page, and falls back to that same page when the

@@ -49,7 +49,8 @@ namespace DVWEB
 
         public static DVSecurity.AuthMode DWAuthMode { get { return GetEnum("DWAuthMode", DVSecurity.AuthMode.ZALVIRO); } }
         public static string DataSourceForWebLogin { get { return GetAppSettingValue("DataSourceForWebLogin", string.Empty); } }
-        public static string AuthWinDirectoryType { get { return GetAppSettingValue("AuthWinDirectoryType", string.Empty); } }
+        /// <summary>The Windows directory (WindowsAuthentication.DirectoryType: 1 LDAP, 2 WinNT; 0 unset) the Windows users and groups are read from.</summary>
+        public static int AuthWinDirectoryType { get { return GetInt("AuthWinDirectoryType", 0); } }
         public static bool UseCustomAuthentication { get { return GetBool("UseCustomAuthentication", false); } }
         public static bool UsePostWindowsAuthenticate { get { return GetBool("UsePostWindowsAuthenticate", false); } }
         public static bool SearchWindowsGroupsInAD { get { return GetBool("SearchWindowsGroupsInAD", false); } }
@@ -65,6 +66,11 @@ namespace DVWEB
         /// <summary>Minutes the engine's connection cookie (D7CookieID) lives.</summary>
         public static int D7CookieTimeout { get { return GetInt("D7CookieTimeout", 20); } }
         public static int SessionTimeoutInMinutes { get { return GetInt("SessionTimeoutInMinutes", 20); } }
+        /// <summary>Whether the sessions are kept out of the site's process (sessionState mode of web.config other than InProc).</summary>
+        public static bool NotInProcessSession
+        {
+            get { return ((System.Web.Configuration.SessionStateSection)ConfigurationManager.GetSection("system.web/sessionState")).Mode != SessionStateMode.InProc; }
+        }
         public static string SessionTimeoutPage { get { return GetAppSettingValue("SessionTimeoutPage", "~/SessionTimeout.aspx"); } }
 
         // the licence's options come from the licence the security server holds (none held: none granted), no setting
