@@ -2,7 +2,10 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Runtime.ExceptionServices;
 using System.Web;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
 using System.Web.SessionState;
 using System.Web.UI.WebControls;
 using DVBLL;
@@ -28,7 +31,8 @@ namespace Backend.Tests
             {
                 companies.InitConnection("admin", "a1");
                 users.InitConnection("admin", "a1");
-                companies.AddNewCompany(company, true);
+                if (!companies.GetCompanies().Any(c => c.CompanyName == company))
+                    companies.AddNewCompany(company, true);
                 users.AddNewUser(company, user, user, password, true, false, false);
             }
             if (administrator)
@@ -275,10 +279,156 @@ namespace Backend.Tests
             }
         }
 
+        /// <summary>
+        /// The page of the request as the site runs it (behind the sign-in's licence check): the controls of its markup,
+        /// under the master page that holds ScriptManager1, its Page_ handlers wired as AutoEventWireup wires them, then
+        /// its PreInit (where it checks the user's rights), Load and PreRender.
+        /// </summary>
+        static T Open<T>(HttpContext context) where T : Page, new()
+        {
+            var page = new T();
+            typeof(Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
+            SupportHost.MakeControls(page);
+            var master = new DVWEB_MasterPageView();
+            master.Controls.Add(new ScriptManager { ID = "ScriptManager1" });
+            page.MasterPageFile = "~/MasterPageView.master";
+            typeof(Page).GetField("masterPage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, master);
+            foreach (string e in new[] { "PreInit", "Load" })
+            {
+                MethodInfo handler = typeof(T).GetMethod("Page_" + e, BindingFlags.NonPublic | BindingFlags.Instance);
+                if (handler != null)
+                    typeof(T).GetEvent(e).AddEventHandler(page, Delegate.CreateDelegate(typeof(EventHandler), page, handler));
+            }
+            try
+            {
+                foreach (string step in new[] { "OnPreInit", "OnLoad", "OnPreRender" })
+                    typeof(Page).GetMethod(step, BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { EventArgs.Empty });
+            }
+            catch (TargetInvocationException ex)
+            {
+                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+            }
+            return page;
+        }
+
+        static T Control<T>(Page page, string name)
+        {
+            return (T)page.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(page);
+        }
+
+        /// <summary>The page opened again for the user given: the status of the error it refuses him with.</summary>
+        static void OpenedBy<T>(HttpContext context, DVUser user) where T : Page, new()
+        {
+            context.Session[DWState._DVUser] = user;
+            try { Open<T>(context); context.Response.Write("|opened"); }
+            catch (HttpException ex) { context.Response.Write("|" + ex.GetHttpCode()); }
+        }
+
+        static void ConnectedUsers(HttpContext context, DVUser plain)
+        {
+            var page = Open<DVWEB.Parameters.Admin>(context);
+            // the grid's data source, as Parameters/Admin.aspx declares it
+            var source = Control<ObjectDataSource>(page, "dsDWUsers");
+            source.TypeName = "DVWEB.DWUsers";
+            source.SelectMethod = "GetAllUsers";
+            var users = (System.Data.DataView)source.Select();
+            context.Response.Write(Control<ZalviRo.Web.UI.Controls.HighlightLabel>(page, "labLicenseInfo").Text + "|"
+                + string.Join(",", users.Table.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName)) + "=" + users.Count);
+            OpenedBy<DVWEB.Parameters.Admin>(context, plain);
+        }
+
+        [Fact]
+        public void TheConnectedUsersPageShowsTheLicenceCountsAndItsUsersToAManagerOnly()
+        {
+            DVUser admin = SignIn("Users33", "usrboss", "usr-pwd1", true);
+            DVUser plain = SignIn("Users33", "usrplain", "usr-pwd2");
+            string shown = PortalSite.Request("Parameters/Admin.aspx", "", admin, PortalSite.Calling(typeof(PortalAdminTests), nameof(ConnectedUsers), plain));
+            // the licence stand-in holds no licence: none counted, granted or connected
+            Assert.Equal("0 / 0 CAL(s)<br/>0 / 0 Concurrent(s) <br/>|License,Product,Name,IP,Lifetime=0|403", shown);
+        }
+
+        static void ParametersLinks(HttpContext context, DVUser plain)
+        {
+            Func<Page, string> rows = page => string.Join(",", new[] { "trUsers", "trSecure", "trMenuBuilder" }.Where(row => Control<HtmlTableRow>(page, row).Visible));
+            context.Response.Write(rows(Open<DVWEB_Parameters_Parameters>(context)));
+            context.Session[DWState._DVUser] = plain;
+            context.Response.Write("|" + rows(Open<DVWEB_Parameters_Parameters>(context)));
+        }
+
+        [Fact]
+        public void TheParametersPageLinksTheAdministrationPagesForAnAdministratorOnly()
+        {
+            DVUser admin = SignIn("Params33", "prmboss", "prm-pwd1", true);
+            DVUser plain = SignIn("Params33", "prmplain", "prm-pwd2");
+            Assert.Equal("trUsers,trSecure,trMenuBuilder|", PortalSite.Request("Parameters/Parameters.aspx", "", admin,
+                PortalSite.Calling(typeof(PortalAdminTests), nameof(ParametersLinks), plain)));
+        }
+
+        static void HomePagesListed(HttpContext context)
+        {
+            DVWEB.Parameters.HomePages.SaveFavorites(new[] {
+                new JSHomePageItem { title = "Sales", link = "http://127.0.0.1/sales", target = "_blank", display = true, thumbnail = "" },
+                new JSHomePageItem { title = "Stock", link = "http://127.0.0.1/stock", target = "_self", display = true, thumbnail = "" } });
+            string refused = null;
+            try
+            {
+                DVWEB.Parameters.HomePages.SaveFavorites(new[] { new JSHomePageItem { title = "Big", link = "http://127.0.0.1/big", target = "_self", display = true,
+                    thumbnail = "data:image/png;base64," + Convert.ToBase64String(new byte[102401]) } });
+            }
+            catch (Exception ex) { refused = ex.Message; }
+            var page = Open<DVWEB.Parameters.HomePages>(context);
+            var favorites = Control<Repeater>(page, "rptFavorites");
+            context.Response.Write(string.Join(",", ((System.Data.DataTable)favorites.DataSource).Rows.Cast<System.Data.DataRow>().Select(r => r["Title"] + "=" + r["URL"]))
+                + "|" + favorites.Items.Count + "|" + Control<DropDownList>(page, "ddlTargetList").Items.Count + "|" + refused);
+        }
+
+        [Fact]
+        public void TheHomePagesPageListsTheFavoritesSavedAndRefusesATooBigThumbnail()
+        {
+            DVUser user = SignIn("__defaultZalviRoCompany", "homeuser33", "hm-pwd1");
+            Assert.Equal("Sales=http://127.0.0.1/sales,Stock=http://127.0.0.1/stock|2|3|Thumbnail is too big!",
+                PortalSite.Request("Parameters/HomePages.aspx", "", user, PortalSite.Calling(typeof(PortalAdminTests), nameof(HomePagesListed))));
+        }
+
+        static void RssItemsListed(HttpContext context, DVUser plain)
+        {
+            // the page's WebMethod takes the date as the user's culture writes it
+            DVWEB_Publish_EditRSS.AddRSSItem(new JSRSSItem { pubdate = "12/2/2026 8:00 AM", title = "Budget 33", description = "the budget", link = "http://127.0.0.1/budget", imageurl = "", category = "finance", groups = "" });
+            DVWEB_Publish_EditRSS.AddRSSItem(new JSRSSItem { pubdate = "12/3/2026 4:30 PM", title = "Audit 33", description = "the audit", link = "http://127.0.0.1/audit", imageurl = "", category = "finance", groups = "" });
+            var page = Open<DVWEB_Publish_EditRSS>(context);
+            var feeds = Control<Repeater>(page, "rptRSS");
+            context.Response.Write(string.Join(",", ((System.Data.DataTable)feeds.DataSource).Rows.Cast<System.Data.DataRow>().Where(r => ((string)r["Title"]).EndsWith(" 33"))
+                .OrderBy(r => r["Title"]).Select(r => r["Title"] + "@" + ((DateTime)r["Pubdate"]).ToString("yyyy-MM-dd HH:mm"))) + "|" + (feeds.Items.Count == ((System.Data.DataTable)feeds.DataSource).Rows.Count));
+            OpenedBy<DVWEB_Publish_EditRSS>(context, plain);
+        }
+
+        [Fact]
+        public void TheRssEditingPageListsTheFeedsAddedToAFlowsManagerOnly()
+        {
+            DVUser admin = SignIn("__defaultZalviRoCompany", "rssedit33", "rss-pwd1", true);
+            DVUser plain = SignIn("__defaultZalviRoCompany", "rssplain33", "rss-pwd2");
+            string shown = PortalSite.Request("Publish/EditRSS.aspx", "", admin, PortalSite.Calling(typeof(PortalAdminTests), nameof(RssItemsListed), plain));
+            Assert.True(shown == "Audit 33@2026-12-03 16:30,Budget 33@2026-12-02 08:00|True|403", shown);
+        }
+
+        static void FlowsOpened(HttpContext context, DVUser plain)
+        {
+            context.Response.Write(Open<DVWEB_Publish_Flows>(context).Title);
+            OpenedBy<DVWEB_Publish_Flows>(context, plain);
+        }
+
+        [Fact]
+        public void TheFlowsPageOpensForAFlowsManagerOnly()
+        {
+            DVUser admin = SignIn("Flows33", "flwboss", "flw-pwd1", true);
+            DVUser plain = SignIn("Flows33", "flwplain", "flw-pwd2");
+            Assert.Equal("Home - Publish|403", PortalSite.Request("Publish/Flows.aspx", "", admin, PortalSite.Calling(typeof(PortalAdminTests), nameof(FlowsOpened), plain)));
+        }
+
         public class SupportHost : MarshalByRefObject
         {
             /// <summary>The controls of a page or user control (and of its user controls), as its markup makes them.</summary>
-            static void MakeControls(System.Web.UI.Control control)
+            internal static void MakeControls(System.Web.UI.Control control)
             {
                 foreach (FieldInfo field in control.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance).Where(f => typeof(System.Web.UI.Control).IsAssignableFrom(f.FieldType)))
                 {

@@ -6,7 +6,7 @@
 <asp:Content ID="Content1" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
     <asp:ScriptManagerProxy ID="ScriptManagerProxy1" runat="server" />
     <dv:NavBar ID="ctrlNavBar" runat="server" />
-    <asp:DropDownList ID="ddlTargetList" runat="server" />
+    <asp:DropDownList ID="ddlTargetList" runat="server" DataTextField="Value" DataValueField="Key" />
     <asp:Repeater ID="rptFavorites" runat="server" OnItemDataBound="rptFavorites_ItemDataBound">
         <ItemTemplate>
             <asp:Panel ID="panFavoriteThumbnail" runat="server" CssClass="zalviroFavorite">
