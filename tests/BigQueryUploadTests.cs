@@ -93,11 +93,20 @@ namespace Backend.Tests
         class JobEvents : IUploadEvents
         {
             public readonly List<UploadEventsArgs> Received = new List<UploadEventsArgs>();
-            public readonly ManualResetEvent Completed = new ManualResetEvent(false);
+            public readonly CountdownEvent Completed = new CountdownEvent(2);
             public void OnServerEvent(UploadEventsArgs args)
             {
                 lock (Received) Received.Add(args);
-                if (args.SubscribedEvent == SubscribeTo.UploadJobCompleted) Completed.Set();
+                if (args.SubscribedEvent == SubscribeTo.UploadJobCompleted && !Completed.IsSet) Completed.Signal();
+            }
+            /// <summary>The completion of the job that loads the file of that table.</summary>
+            public UploadEventsArgs CompletionOf(string table)
+            {
+                lock (Received)
+                {
+                    string jobId = Received.Find(e => e.SubscribedEvent == SubscribeTo.FileUploadFinished && e.Files[0].Contains("." + table + ".")).JobId;
+                    return Received.Find(e => e.SubscribedEvent == SubscribeTo.UploadJobCompleted && e.JobId == jobId);
+                }
             }
         }
 
@@ -155,21 +164,29 @@ namespace Backend.Tests
             var events = new JobEvents();
             using (var service = new HostedUploadService(address, binding))
             {
+                // a first client's session ends before any file comes (as PingCallaTia's /D): the service outlives it
+                var first = new DuplexChannelFactory<IUploadService>(new InstanceContext(new NoEvents()), binding, new EndpointAddress(address));
+                first.CreateChannel().PerformUploadsASAP(new PerformUploadsRequest());
+                first.Close();
                 var factory = new DuplexChannelFactory<IUploadService>(new InstanceContext(events), binding, new EndpointAddress(address));
                 try
                 {
                     IUploadService proxy = factory.CreateChannel();
                     proxy.SubscribeClient(new SubscribeClientRequest { What = SubscribeTo.All });
                     File.WriteAllText(Path.Combine(service.Watched, "proj.sales.orders.csv"), "id\tregion\tamount\n1\tnorth\t12.5\n2\tsouth\t7.25\n");
+                    // a row short of the header's columns: the load job fails
+                    File.WriteAllText(Path.Combine(service.Watched, "proj.sales.returns.csv"), "id\tregion\tamount\n1\tnorth\t4.5\n3\teast\n");
                     // the folder is scanned every 10 s; the client then asks for the upload at once rather than after the interval
-                    for (int i = 0; i < 30 && !events.Completed.WaitOne(TimeSpan.FromSeconds(2)); i++)
+                    for (int i = 0; i < 30 && !events.Completed.Wait(TimeSpan.FromSeconds(2)); i++)
                         proxy.PerformUploadsASAP(new PerformUploadsRequest());
-                    Assert.True(events.Completed.WaitOne(0), "no job completed");
+                    Assert.True(events.Completed.IsSet, "not both jobs completed");
 
-                    UploadEventsArgs done;
-                    lock (events.Received) done = events.Received.Find(e => e.SubscribedEvent == SubscribeTo.UploadJobCompleted);
+                    UploadEventsArgs done = events.CompletionOf("orders"), failed = events.CompletionOf("returns");
                     Assert.Equal(ZalviRo.Google.BigQuery.Jobs.JobState.Completed, done.JobState);
                     Assert.Null(done.JobErrorMessage);
+                    Assert.Contains("Too few columns", failed.JobErrorMessage);
+                    // its file was archived when its job started, as every started upload's
+                    Assert.Single(Directory.GetFiles(Path.Combine(service.Watched, "Archive"), "proj.sales.returns.*.csv"));
                     GetTableResponse table = proxy.GetTable(new GetTableRequest { DatasetOrCompleteTableId = "proj:sales.orders" }); // as PingCallaTia /D asks
                     Assert.Equal(2L, table.NumRows);
                 }
@@ -203,6 +220,9 @@ namespace Backend.Tests
                 try
                 {
                     client.Ping();
+                    // asked before its first upload (as PingCallaTia /D is), the table is missing: the service's fault comes back
+                    try { client.GetTable("sales", "orders", "proj", null); }
+                    catch (Exception e) { lock (received) received.Add("GetTable " + e.Message); }
                     var settings = client.CreateSettings("sales", "orders", "proj", null);
                     File.WriteAllText(settings.FilePath, "id\tregion\n1\tnorth\n2\tsouth\n3\teast\n");
                     settings.FieldTypes = new[] { SqlDbType.BigInt, SqlDbType.NVarChar };
@@ -236,6 +256,7 @@ namespace Backend.Tests
                     var run = (ComClientRun)domain.CreateInstanceAndUnwrap(typeof(ComClientRun).Assembly.FullName, typeof(ComClientRun).FullName);
                     long rows;
                     string[] received = run.AddFileAndWait(out rows);
+                    Assert.Contains(received, e => e.StartsWith("GetTable ") && e.Contains("Not found: Table"));
                     Assert.Contains((int)SubscribeTo.FileUploadFinished + " UploadFinished orders", received);
                     Assert.Contains(received, e => e.StartsWith((int)SubscribeTo.UploadJobCompleted + " "));
                     Assert.Equal(3L, rows);

@@ -84,6 +84,14 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop
 					}
 					else
 					pipeFactory = new DuplexChannelFactory<ZalviRo.Google.BigQuery.Client.Upload.WCF.IUploadService>(instanceContext, binding, epAddress);
+					// Mono's duplex channel hands a call only the messages its operation names and drops a
+					// fault sent under its fault contract's action (the call then waits out SendTimeout):
+					// name those faults too, before the reply (Mono's formatter reads the last one), so the
+					// ServerFault reaches the caller.
+					if (Type.GetType("Mono.Runtime") != null)
+						foreach (var op in pipeFactory.Endpoint.Contract.Operations)
+							foreach (var fault in op.Faults)
+								op.Messages.Insert(1, new System.ServiceModel.Description.MessageDescription(fault.Action, System.ServiceModel.Description.MessageDirection.Output));
 					Proxy = pipeFactory.CreateChannel();
 				}
 				catch (Exception)

@@ -1,4 +1,5 @@
 using System;
+using System.ServiceModel;
 using ZalviRo.Google.BigQuery.Client.Upload.WCF;
 
 namespace ZenreBex
@@ -7,6 +8,9 @@ namespace ZenreBex
     /// Only the contract type handed to ServiceHost; every call reaches the shared UploadService
     /// from InstanceProvider, so none of these members are ever meant to run.
     /// </summary>
+    // The host reads its instancing from this type: one instance context for the host's life, as
+    // UploadService declares, so no session's end disposes the shared service.
+    [ServiceBehavior(InstanceContextMode = InstanceContextMode.Single, ConcurrencyMode = ConcurrencyMode.Multiple)]
     class DummyUploadService : IUploadService, IDisposable
     {
         public PingResponse Ping(PingRequest request)
