@@ -5,3 +5,5 @@
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("ZenreBex")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("CallaTia")]
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("PingCallaTia")]
+// the OData site's module (037) sets the DVBLL authenticators' cache and data source as the portal's does
+[assembly: System.Runtime.CompilerServices.InternalsVisibleTo("BelmeZa")]

@@ -62,7 +62,7 @@ namespace Backend.Tests
         [Fact]
         public void RefusedBasicSignInAnswers401WithTheModulesChallenge()
         {
-            // the site's authentication module as its web.config sets it (Basic, over the security stand-in, which signs nobody in)
+            // the site's authentication module as its web.config sets it (Basic, over the security stand-in: demo is no user of the security database)
             var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory,
                 ConfigurationFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "037_BelmeZa", "web.config") };
             AppDomain domain = AppDomain.CreateDomain("ODataSignIn", null, setup);

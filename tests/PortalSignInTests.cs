@@ -1,5 +1,9 @@
+using System;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Web;
+using System.Web.SessionState;
 using Xunit;
 using DVBLL;
 using ZalviRo.Driver.Interop.Secure;
@@ -52,6 +56,84 @@ namespace Backend.Tests
                     Directory.Delete(menuPath, true);
                 }
             });
+        }
+    }
+
+    /// <summary>
+    /// The portal switched to Basic sign-in by DVWEBSiteConfig's b mode: its module (DVBLL over 034) in a domain that holds the
+    /// switched web.config, as the site's; a request runs its AuthenticateRequest, its PostAcquireRequestState, then what a page asks
+    /// first (DWState.DVUser).
+    /// </summary>
+    [Collection("Driver service")]
+    public class PortalBasicSignInTests
+    {
+        [Fact]
+        public void AWrongPasswordGetsTheChallengeAndTheRightOneMeetsTheLicenceCheck()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var users = new ZalviroUsersManagement())   // in the company the portal signs in to (DataSourceForWebLogin "")
+                {
+                    users.InitConnection("admin", "t-basic");
+                    users.AddNewUser("", "basicuser", "basicuser", "s3cret", true, false, false);
+                }
+                string site = Path.Combine(Path.GetTempPath(), "PortalBasic" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(site);
+                File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "..", "..", "..", "..", "073_DVWEB", "web.config"), Path.Combine(site, "web.config"));
+                Type.GetType("DVWEBSiteConfig.Program, DVWEBSiteConfig", true).GetMethod("UpdateWebConfig", BindingFlags.NonPublic | BindingFlags.Static)
+                    .Invoke(null, new object[] { false, site, "b", "SQL01" });
+                var setup = new AppDomainSetup { ApplicationBase = AppDomain.CurrentDomain.BaseDirectory, ConfigurationFile = Path.Combine(site, "web.config") };
+                AppDomain domain = AppDomain.CreateDomain("PortalBasic", null, setup);
+                try
+                {
+                    domain.SetData(".:!MonoAspNetHostedApp!:.", "yes");   // (Mono's web configuration reads the site's web.config only then)
+                    domain.SetData(".appVPath", "/");
+                    domain.SetData(".appPath", site + Path.DirectorySeparatorChar);
+                    domain.DoCallBack(SignInWithAWrongPasswordThenTheRightOne);
+                    Assert.Equal(new[] { "401 Basic realm=\"ZalviRo Authentication\"", "302 /SessionTimeout.aspx?ual=ual_error_unknown" }, (string[])domain.GetData("answers"));
+                }
+                finally
+                {
+                    AppDomain.Unload(domain);
+                    Directory.Delete(site, true);
+                }
+            });
+        }
+
+        static void SignInWithAWrongPasswordThenTheRightOne()
+        {
+            // the module reads its section when the site starts it (Init), before a request makes the configuration the web one
+            var module = new DVBLL.Web.Protocol.Http.ZalviRoCustomAuthentication();
+            module.Init(new HttpApplication());
+            AppDomain.CurrentDomain.SetData("answers", new[] { "wrong", "s3cret" }.Select(password =>
+            {
+                var context = new HttpContext(new BasicRequest("basicuser:" + password));
+                SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
+                    new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
+                HttpContext.Current = context;
+                typeof(ZalviRo.Web.Protocol.Http.CustomAuthentication).GetMethod("OnAuthenticateRequest", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { null, EventArgs.Empty });
+                if (context.Response.StatusCode == 401)
+                    return "401 " + context.Response.Headers["WWW-Authenticate"];
+                module.GetType().GetMethod("onPostAcquireRequestState", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(module, new object[] { null, EventArgs.Empty });
+                DVWEB.DWState.GetDVUser(false);
+                return context.Response.StatusCode + " " + context.Response.RedirectLocation;
+            }).ToArray());
+        }
+
+        /// <summary>A request of the start page with Basic credentials.</summary>
+        class BasicRequest : System.Web.Hosting.SimpleWorkerRequest
+        {
+            readonly string credentials;
+
+            public BasicRequest(string credentials) : base("Default.aspx", "", new StringWriter())
+            {
+                this.credentials = credentials;
+            }
+
+            public override string GetKnownRequestHeader(int index)
+            {
+                return index == HeaderAuthorization ? "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(credentials)) : base.GetKnownRequestHeader(index);
+            }
         }
     }
 

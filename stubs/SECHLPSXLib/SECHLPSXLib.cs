@@ -1,10 +1,13 @@
 // Stand-in for the security server of the native engine (SECHLPSXLib COM classes, absent here).
 // Plain: it reads what the security database (CnDBAI) holds, through the Driver service's EF
 // context, and keeps what it is given (authorized-user data, session groups) for as long as the
-// process lives, like the server does for the instances it hands out.
+// process lives, like the server does for the instances it hands out. Its Basic/Digest sign-in checks the
+// security database's users through the Driver service (070's client), as the portal's sign-in does.
 using System.Collections.Generic;
 using System.Linq;
 using ZalviRo.Driver.WCF;
+using ZalviRo.Driver.Interop.Secure;
+using ZalviRo.Web.Protocol.Http;
 
 namespace SECHLPSXLib
 {
@@ -79,6 +82,8 @@ namespace SECHLPSXLib
     {
         public object GetUserGroups(string User)
         {
+            // (apart from the caller's transaction, as GetParameters below: a Basic sign-in's WCF call precedes it)
+            using (new System.Transactions.TransactionScope(System.Transactions.TransactionScopeOption.Suppress))
             using (var context = new CnDBAIEntities())
             {
                 return SecurityDatabase.GetUserGroups(context, User);
@@ -276,27 +281,59 @@ namespace SECHLPSXLib
     }
 
     /// <summary>
-    /// Sign-in of the native server (HTTP Basic): not rebuilt; it signs nobody in.
+    /// Sign-in of the native server (HTTP Basic): the header's user and password are checked against the security
+    /// database, through the Driver service as the portal's sign-in (DVBLL.DVUser) checks them.
     /// </summary>
     public class D7BasicAuthenticate : ID7AuthenticateHlp
     {
-        public bool Authenticate(object iContextProps, string authHeader)
+        public virtual bool Authenticate(object iContextProps, string authHeader)
         {
-            return false;
+            var basic = new BasicAuthenticate();
+            if (!basic.Authenticate((IContextProps)iContextProps, authHeader, new SecurityDatabasePasswords()))
+                return false;
+            UserName = basic.UserName;
+            Password = basic.Password;
+            return true;
         }
 
-        public string UserName { get { return null; } }
+        public string UserName { get; protected set; }
 
-        public string Password { get { return null; } }
+        public string Password { get; protected set; }
 
         public bool DigestQopAuthRequired { get; set; }
     }
 
     /// <summary>
-    /// Sign-in of the native server (HTTP Digest): not rebuilt; it signs nobody in.
+    /// Sign-in of the native server (HTTP Digest): the header's response is checked with the user's password in the
+    /// security database (the nonce is the caller's to check).
     /// </summary>
     public class D7DigestAuthenticate : D7BasicAuthenticate, ID7DigestAuthenticate
     {
-        public string HA1 { get { return null; } }
+        public string HA1 { get; private set; }
+
+        public override bool Authenticate(object iContextProps, string authHeader)
+        {
+            var digest = new DigestAuthenticate { AuthRequired = DigestQopAuthRequired };
+            if (!digest.Authenticate((IContextProps)iContextProps, authHeader, new SecurityDatabasePasswords()))
+                return false;
+            UserName = digest.UserName;
+            Password = digest.Password;
+            HA1 = digest.HA1;
+            return true;
+        }
+    }
+
+    /// <summary>An active user's password in the security database (the default company), from the Driver service.</summary>
+    class SecurityDatabasePasswords : IProvidePassword
+    {
+        public string GetPassword(string user, int flags, object extra)
+        {
+            using (var users = new ZalviroUsersManagement())
+            {
+                users.InitConnection(user, System.Guid.NewGuid().ToString("N"));
+                IZalviRoUser found = users.GetUser(string.Empty, user);
+                return found != null && found.IsActive ? found.UserPwd : null;
+            }
+        }
     }
 }

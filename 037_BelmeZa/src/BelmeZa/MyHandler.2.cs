@@ -85,7 +85,8 @@ namespace BelmeZa
         private void ManageLicenseStuff(HttpContext context, UserAndGroups userAndGroups)
         {
             Type tKernel = Type.GetTypeFromCLSID(new Guid("CC93A902-59FE-11D3-87CC-0000B45E9E36"));
-            SECHLPSXLib.D7ServerMiscToolsX miscToolsX = (SECHLPSXLib.D7ServerMiscToolsX)Activator.CreateInstance(tKernel);
+            // the server's COM class; under Mono, which has no COM (creating one aborts it), its stand-in (stubs/SECHLPSXLib)
+            SECHLPSXLib.D7ServerMiscToolsX miscToolsX = Type.GetType("Mono.Runtime") != null ? new SECHLPSXLib.D7ServerMiscToolsX() : (SECHLPSXLib.D7ServerMiscToolsX)Activator.CreateInstance(tKernel);
             int ret = miscToolsX.SetSecureUserAccessLicense(UALTimeout, (int)ual_prod.ual_webportal, (int)ual_lictype.ual_lic_sim, userAndGroups.GetUserWithoutDomain(), context.Request.UserHostAddress, context.Session.SessionID, null);
             if ((ual_retcode)ret != ual_retcode.ual_ok)
                 throw new Exception("License exception: " + ((ual_retcode)ret).ToString());

@@ -50,7 +50,16 @@ namespace DVWEB
         public static DVSecurity.AuthMode DWAuthMode { get { return GetEnum("DWAuthMode", DVSecurity.AuthMode.ZALVIRO); } }
         public static string DataSourceForWebLogin { get { return GetAppSettingValue("DataSourceForWebLogin", string.Empty); } }
         public static string AuthWinDirectoryType { get { return GetAppSettingValue("AuthWinDirectoryType", string.Empty); } }
-        public static bool UseCustomAuthentication { get { return GetBool("UseCustomAuthentication", false); } }
+        /// <summary>The Basic/Digest module signs users in when its section is enabled (DVWEBSiteConfig's b and c modes).</summary>
+        public static bool UseCustomAuthentication { get { return GetBool("UseCustomAuthentication", CustomAuthenticationSectionEnabled); } }
+        private static bool CustomAuthenticationSectionEnabled
+        {
+            get
+            {
+                var section = ConfigurationManager.GetSection("ZalviRoAuthentication") as CustomAuthenticationSection;
+                return section != null && section.Enabled;
+            }
+        }
         public static bool UsePostWindowsAuthenticate { get { return GetBool("UsePostWindowsAuthenticate", false); } }
         public static bool SearchWindowsGroupsInAD { get { return GetBool("SearchWindowsGroupsInAD", false); } }
         public static bool DoNotShowWindowsGroups { get { return GetBool("DoNotShowWindowsGroups", false); } }
