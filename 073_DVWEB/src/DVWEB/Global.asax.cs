@@ -51,7 +51,16 @@ namespace DVWEB
         public static string DataSourceForWebLogin { get { return GetAppSettingValue("DataSourceForWebLogin", string.Empty); } }
         /// <summary>The Windows directory (WindowsAuthentication.DirectoryType: 1 LDAP, 2 WinNT; 0 unset) the Windows users and groups are read from.</summary>
         public static int AuthWinDirectoryType { get { return GetInt("AuthWinDirectoryType", 0); } }
-        public static bool UseCustomAuthentication { get { return GetBool("UseCustomAuthentication", false); } }
+        /// <summary>The Basic/Digest module signs users in when its section is enabled (DVWEBSiteConfig's b and c modes).</summary>
+        public static bool UseCustomAuthentication { get { return GetBool("UseCustomAuthentication", CustomAuthenticationSectionEnabled); } }
+        private static bool CustomAuthenticationSectionEnabled
+        {
+            get
+            {
+                var section = ConfigurationManager.GetSection("ZalviRoAuthentication") as CustomAuthenticationSection;
+                return section != null && section.Enabled;
+            }
+        }
         public static bool UsePostWindowsAuthenticate { get { return GetBool("UsePostWindowsAuthenticate", false); } }
         public static bool SearchWindowsGroupsInAD { get { return GetBool("SearchWindowsGroupsInAD", false); } }
         public static bool DoNotShowWindowsGroups { get { return GetBool("DoNotShowWindowsGroups", false); } }
