@@ -213,9 +213,10 @@ namespace Backend.Tests
         /// <summary>
         /// 070's file, menu-builder, log and OAuth2 clients send no dvuser header (the service takes
         /// the caller's Windows account, which Mono's net.tcp does not carry): these calls go over the
-        /// same endpoints with 070's dvuser behaviour.
+        /// same endpoints with 070's dvuser behaviour. The channel is closed when disposed: one left open
+        /// keeps one of the service's sessions (Mono's service serves 10 at once) until this process ends.
         /// </summary>
-        internal static T Open<T>(string path, string dvUser = User, string cnxID = "t6", int seconds = 20)
+        internal static ServiceChannel<T> Open<T>(string path, string dvUser = User, string cnxID = "t6", int seconds = 20)
         {
             var binding = new NetTcpBinding { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(seconds) };
             var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/{1}", UserManagementService.ReadZalviRoLogPort(), path));
@@ -223,7 +224,25 @@ namespace Backend.Tests
             // 070's behaviour (the service's program holds a class of the same name, hence by its assembly)
             var behavior = typeof(ZalviroDDIsManagement).Assembly.GetType("ZalviRo.Driver.Service.ZalviRoAuthentBehavior");
             factory.Endpoint.Behaviors.Add((System.ServiceModel.Description.IEndpointBehavior)Activator.CreateInstance(behavior, dvUser, cnxID));
-            return factory.CreateChannel();
+            return new ServiceChannel<T>(factory);
+        }
+
+        internal sealed class ServiceChannel<T> : IDisposable
+        {
+            private ChannelFactory<T> _factory;
+            public readonly T Service;
+
+            public ServiceChannel(ChannelFactory<T> factory)
+            {
+                _factory = factory;
+                Service = ZalviRo.Driver.Interop.Common.OpenChannel(ref _factory);   // (as 070's clients open theirs)
+            }
+
+            public void Dispose()
+            {
+                try { _factory.Close(); }
+                catch (Exception) { _factory.Abort(); }   // (a channel whose call failed)
+            }
         }
 
         /// <summary>
@@ -234,7 +253,10 @@ namespace Backend.Tests
         public void CallWithoutConnectionIdIsAnswered()
         {
             DriverServiceCollection.WithinSeconds(60, () =>
-                Assert.NotNull(Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, null).GetCompanies()));
+            {
+                using (var companies = Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, null))
+                    Assert.NotNull(companies.Service.GetCompanies());
+            });
         }
 
         /// <summary>
@@ -248,8 +270,10 @@ namespace Backend.Tests
             string company = "Refused" + Guid.NewGuid().ToString("N");
             DriverServiceCollection.WithinSeconds(60, () =>
             {
-                Assert.ThrowsAny<Exception>(() => Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", null, company, 5).AddNewCompany(company, true));
-                Assert.DoesNotContain(company, Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, "t7").GetCompanies().Select(data => data.CompanyName));
+                using (var refused = Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", null, company, 5))
+                    Assert.ThrowsAny<Exception>(() => refused.Service.AddNewCompany(company, true));
+                using (var companies = Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, "t7"))
+                    Assert.DoesNotContain(company, companies.Service.GetCompanies().Select(data => data.CompanyName));
             });
         }
 
@@ -259,14 +283,17 @@ namespace Backend.Tests
             DriverServiceCollection.WithinSeconds(60, () =>
             {
                 string folder = Path.Combine(Path.GetTempPath(), "driver-files-" + Guid.NewGuid().ToString("N"));
-                var files = Open<IFileManager>("FileManagement");
-                files.CreateDirectory(folder);
-                files.SaveFileText(Path.Combine(folder, "note.txt"), "hello");
+                using (var channel = Open<IFileManager>("FileManagement"))
+                {
+                    IFileManager files = channel.Service;
+                    files.CreateDirectory(folder);
+                    files.SaveFileText(Path.Combine(folder, "note.txt"), "hello");
 
-                Assert.True(files.FileExists(Path.Combine(folder, "note.txt")));
-                Assert.Equal("hello", File.ReadAllText(Path.Combine(folder, "note.txt")));
-                files.DeleteDirectory(folder, true);
-                Assert.False(files.DirectoryExists(folder));
+                    Assert.True(files.FileExists(Path.Combine(folder, "note.txt")));
+                    Assert.Equal("hello", File.ReadAllText(Path.Combine(folder, "note.txt")));
+                    files.DeleteDirectory(folder, true);
+                    Assert.False(files.DirectoryExists(folder));
+                }
             });
         }
 
@@ -279,7 +306,8 @@ namespace Backend.Tests
                 File.WriteAllText(path, "<project database=\"x.db\"><query name=\"Orders\"><sql>SELECT 2</sql></query><query name=\"Customers\"><sql>SELECT 1</sql></query></project>");
                 try
                 {
-                    Assert.Equal(new[] { "Customers", "Orders" }, Open<ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager>("MenuBuilderManagement").GetQueriesNames(path));
+                    using (var builder = Open<ZalviRo.Driver.WCF.MenuBuilder.IMenuBuilderManager>("MenuBuilderManagement"))
+                        Assert.Equal(new[] { "Customers", "Orders" }, builder.Service.GetQueriesNames(path));
                 }
                 finally
                 {
@@ -294,7 +322,8 @@ namespace Backend.Tests
             DriverServiceCollection.WithinSeconds(60, () =>
             {
                 string source = "report-" + Guid.NewGuid().ToString("N");
-                Open<IZalviRoLogManager>("ZalviRoLog").LogSchedulerInfo(source, 101);
+                using (var log = Open<IZalviRoLogManager>("ZalviRoLog"))
+                    log.Service.LogSchedulerInfo(source, 101);
 
                 string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "logs", "d7tasks.log");
                 Assert.Contains(File.ReadAllLines(file), line => line.Contains(" 101 " + source + " "));
@@ -306,12 +335,15 @@ namespace Backend.Tests
         {
             DriverServiceCollection.WithinSeconds(60, () =>
             {
-                var oauth2 = Open<ZalviRo.Driver.WCF.OAuth2.IOAuth2Module>("OAuth2Management");
-                oauth2.CreateOAuth2ClientIDForSSD();
-                oauth2.CreateOAuth2ClientIDForSSD();
+                using (var channel = Open<ZalviRo.Driver.WCF.OAuth2.IOAuth2Module>("OAuth2Management"))
+                {
+                    var oauth2 = channel.Service;
+                    oauth2.CreateOAuth2ClientIDForSSD();
+                    oauth2.CreateOAuth2ClientIDForSSD();
 
-                var client = oauth2.GetClientsDescriptions().Single(data => data.Name == "ClientID for Self Service Dashboard");
-                Assert.Equal(new[] { "https://portal.example/app/oauth20.htm" }, client.AuthorizedRedirectURIs);
+                    var client = oauth2.GetClientsDescriptions().Single(data => data.Name == "ClientID for Self Service Dashboard");
+                    Assert.Equal(new[] { "https://portal.example/app/oauth20.htm" }, client.AuthorizedRedirectURIs);
+                }
             });
         }
     }

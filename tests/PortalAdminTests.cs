@@ -230,7 +230,8 @@ namespace Backend.Tests
                     // (the service then takes the site's Windows account, which Mono's net.tcp does not carry): the same call to the
                     // service's endpoint, with the signed-in user's header
                     string file = wmu + ".wmu";
-                    DriverServiceTests.Open<IMenuBuilderManager>("MenuBuilderManagement", "mbboss", "t-mb").SaveWebMenu(menu, file);
+                    using (var menuBuilder = DriverServiceTests.Open<IMenuBuilderManager>("MenuBuilderManagement", "mbboss", "t-mb"))
+                        menuBuilder.Service.SaveWebMenu(menu, file);
                     DVWEB_Secure_MenuBuilder.RemoveLockWebMenu(wmu + ".wmu");
                     context.Response.Write(file);
                 }));

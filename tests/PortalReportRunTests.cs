@@ -43,22 +43,31 @@ namespace Backend.Tests
             File.WriteAllText(Path.Combine(sales, "sales.wfv"), "<project database=\"sales.db\" alias=\"SALES\"><query name=\"Customers\">" +
                 "<sql>SELECT id, name FROM customer WHERE country = @country ORDER BY id</sql><parameter name=\"country\" type=\"string\">FR</parameter>" +
                 "<column name=\"id\" type=\"long\" /><column name=\"name\" type=\"string\" length=\"20\" heading=\"Name\" /></query></project>");
+            // each client made when it is called (under Mono one made and not called holds up the service's next connections)
             using (var companies = new ZalviroCompaniesManagement())
-            using (var users = new ZalviroUsersManagement())
-            using (var groups = new ZalviroGroupsManagement())
-            using (var links = new ZalviroUsersGroupsManagement())
-            using (var menus = new ZalviroMenusManagement())
             {
                 companies.InitConnection("admin", "r1");
-                users.InitConnection("admin", "r1");
-                groups.InitConnection("admin", "r1");
-                links.InitConnection("admin", "r1");
-                menus.InitConnection("admin", "r1");
                 companies.AddNewCompany(company, true);
+            }
+            using (var users = new ZalviroUsersManagement())
+            {
+                users.InitConnection("admin", "r1");
                 users.AddNewUser(company, "runner", "Runner", "pw", true, false, false);
+            }
+            using (var groups = new ZalviroGroupsManagement())
+            {
+                groups.InitConnection("admin", "r1");
                 groups.AddNewGroup(company, "Runners", true, false, "Runners");
-                links.AddUserToGroup(company, "Runners", "runner");
-                menus.AddNewMenu(company, "RunMenu", menuPath, 0);
+                using (var links = new ZalviroUsersGroupsManagement())
+                {
+                    links.InitConnection("admin", "r1");
+                    links.AddUserToGroup(company, "Runners", "runner");
+                }
+                using (var menus = new ZalviroMenusManagement())
+                {
+                    menus.InitConnection("admin", "r1");
+                    menus.AddNewMenu(company, "RunMenu", menuPath, 0);
+                }
                 groups.AddMenuToGroup(company, "Runners", "RunMenu");
             }
             return new DVUser(20, "runner", "127.0.0.1", "pw", "run-" + company, "r2", DVSecurity.AuthMode.ZALVIRO, company);

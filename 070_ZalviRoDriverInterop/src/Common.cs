@@ -92,5 +92,36 @@ namespace ZalviRo.Driver.Interop
 
         private const int DefaultNetworkTimeoutInSeconds = 20;
         private static readonly TimeSpan _defaultTimeSpan = new TimeSpan(0, 0, DefaultNetworkTimeoutInSeconds);
+
+        /// <summary>
+        /// Creates the factory's channel and opens it at once. Under Mono, a channel connects when it is created
+        /// and the service's listener waits for its opening before it takes the next connection; and the listener
+        /// drops a connection that reaches it while it closes another one (the opening is then never answered,
+        /// and Mono's client waits for that answer with no timeout). An opening not answered within 3 seconds is
+        /// given up and made again on a new connection, until the binding's send (network) timeout has passed.
+        /// (Aborting the channel disposes its factory under Mono: the next try has a factory of the same endpoint.)
+        /// </summary>
+        internal static T OpenChannel<T>(ref System.ServiceModel.ChannelFactory<T> factory)
+        {
+            TimeSpan timeout = factory.Endpoint.Binding.SendTimeout;
+            Stopwatch elapsed = Stopwatch.StartNew();
+            while (true)
+            {
+                T proxy = factory.CreateChannel();
+                var channel = (System.ServiceModel.IClientChannel)proxy;
+                IAsyncResult open = channel.BeginOpen(null, null);
+                if (open.AsyncWaitHandle.WaitOne(OpenAttempt))
+                {
+                    channel.EndOpen(open);
+                    return proxy;
+                }
+                channel.Abort();
+                factory = new System.ServiceModel.ChannelFactory<T>(factory.Endpoint);
+                if (elapsed.Elapsed >= timeout)
+                    throw new TimeoutException("The ZalviRo Driver service did not answer the opening of the connection within " + timeout + ".");
+            }
+        }
+
+        private static readonly TimeSpan OpenAttempt = TimeSpan.FromSeconds(3);
     }
 }

@@ -69,7 +69,7 @@ namespace ZalviRo.Driver.Interop
                 // CreateChannel does not contact the service. The channel opens on its first call,
                 // so an unreachable service shows up as an exception in the calling method, not in
                 // this try block.
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {

@@ -38,7 +38,7 @@ namespace ZalviRo.Driver.Interop
                 // The endpoint is loopback only, so the service must run on the same machine.
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/ZalviRoLog", port.Value));
                 m_tcpFactory = new ChannelFactory<IZalviRoLogManager>(binding, endpointAddress);
-                m_tcpProxy = m_tcpFactory.CreateChannel();
+                m_tcpProxy = Common.OpenChannel(ref m_tcpFactory);
 
             }
             catch (Exception e)

@@ -44,7 +44,7 @@ namespace ZalviRo.Driver.Interop
                 var port = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/MenuBuilderManagement", port.Value));
                 m_pipeFactory = new ChannelFactory<IMenuBuilderManager>(binding, endpointAddress);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {

@@ -42,7 +42,7 @@ namespace ZalviRo.Driver.Interop
                 m_pipeFactory = new ChannelFactory<IOAuth2Module>(binding, endpointAddress);
                 // the service names the caller from the dvuser header (else from net.tcp's Windows identity, which Mono's has not), and answers with the connection id
                 m_pipeFactory.Endpoint.Behaviors.Add(new ZalviRo.Driver.Service.ZalviRoAuthentBehavior(System.Environment.UserName, Guid.NewGuid().ToString("N")));
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {

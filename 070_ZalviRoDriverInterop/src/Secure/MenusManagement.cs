@@ -146,7 +146,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
                 // CreateChannel does not contact the service. The connection opens on the first
                 // operation call, so an unreachable service shows up there, not here.
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {
@@ -184,7 +184,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     "net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Menus", portNumber.Value)
                     );
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {
@@ -231,7 +231,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // afterwards, they would not apply to this channel.
                 m_pipeFactory.Endpoint.Behaviors.Add(objAuthentCtx);
 
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {

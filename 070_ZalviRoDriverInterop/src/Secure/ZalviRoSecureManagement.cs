@@ -74,7 +74,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
 
                 // Create the channel
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception exSrvc)
             {
@@ -112,7 +112,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
 
                 // Create the channel
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception exSrvc)
             {
@@ -151,7 +151,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory.Endpoint.Behaviors.Add(endPointBehavior);
 
                 // Create the channel
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception exSrvc)
             {

@@ -64,7 +64,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
                 // CreateChannel does not contact the service. An unreachable service only shows up
                 // on the first operation call, not here.
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {
@@ -99,7 +99,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? port = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/UsersGroups", port.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {
@@ -136,7 +136,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Endpoint behaviours are applied when the factory opens, so this must happen
                 // before CreateChannel.
                 m_pipeFactory.Endpoint.Behaviors.Add(authent);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {

@@ -48,7 +48,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies",logPort.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
 
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -75,7 +75,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies", logPort.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
 
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -111,7 +111,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // behaviors cannot be changed once the factory is open.
                 m_pipeFactory.Endpoint.Behaviors.Add(behavior);
 
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {

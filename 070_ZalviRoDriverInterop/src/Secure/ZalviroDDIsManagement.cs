@@ -48,7 +48,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Loopback address only, so the service must run on the same machine.
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/DDIs", port.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {
@@ -79,7 +79,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? port = Driver.WCF.UserManagementService.ReadZalviRoLogPort();
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/DDIs", port.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {
@@ -114,7 +114,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // factory and its endpoint description can no longer change.
                 m_pipeFactory.Endpoint.Behaviors.Add(myBehavior);
 
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
             {

@@ -85,7 +85,7 @@ namespace ZalviRo.Driver.Interop.Secure
 				m_pipeFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
 				// CreateChannel does not contact the service. An unreachable service shows up on
 				// the first operation, not here.
-				m_pipeProxy = m_pipeFactory.CreateChannel();
+				m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
 			}
 			catch(Exception excp)
 			{
@@ -127,7 +127,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Groups", zalviroPort.Value));
 
                 m_pipeFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception excp)
             {
@@ -169,7 +169,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // The behavior must be added before CreateChannel, which opens the factory.
                 // Changes to the endpoint after that are not applied to the channel.
                 m_pipeFactory.Endpoint.Behaviors.Add(zalviRoAuthentBehavior);
-				m_pipeProxy = m_pipeFactory.CreateChannel();
+				m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
 			}
 			catch(Exception excp)
 			{

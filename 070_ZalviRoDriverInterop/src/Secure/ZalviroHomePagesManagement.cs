@@ -64,7 +64,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<IHomePage>(binding, address);           
                 
                 // Create channel proxy
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -99,7 +99,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<IHomePage>(binding, address);           
                 
                 // Create channel proxy
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -142,7 +142,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory.Endpoint.Behaviors.Add(authent);
                 
                 // Create channel proxy
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {

@@ -82,7 +82,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // CreateChannel does not contact the service. The channel opens on its first call,
                 // so a service that is down is reported by the first property method, not here. A
                 // true flag therefore only means that a proxy was built.
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception excp)
             {
@@ -119,7 +119,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress l_endPoint = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Properties", serverPort.Value));
 
                 m_pipeFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception excp)
             {
@@ -165,7 +165,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // applies to every call made through this proxy.
                 ZalviRoAuthentBehavior l_authentBehav = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 m_pipeFactory.Endpoint.Behaviors.Add(l_authentBehav);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception excp)
             {

@@ -67,7 +67,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
                 // The channel opens on its first call. An unreachable service therefore fails in
                 // that call, not here, and the flag is still set to true.
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -100,7 +100,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/RSSFeeds", port.Value));
                 
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -138,7 +138,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 m_pipeFactory.Endpoint.Behaviors.Add(authentBehavior);
                                
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {

@@ -75,7 +75,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // CreateChannel does not contact the service. A wrong port or a stopped service
                 // shows up on the first operation, not here, and m_bConnected is set to true
                 // anyway.
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -113,7 +113,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress endpointAddr = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Rights", intPortZalviRo.Value));
                 m_pipeFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
 
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -156,7 +156,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // adds the identity headers to calls made through the proxy built below.
                 this.m_pipeFactory.Endpoint.Behaviors.Add(auth);
 
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {

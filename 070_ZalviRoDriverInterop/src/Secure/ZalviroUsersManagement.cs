@@ -69,7 +69,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 //Endpoint
                 EndpointAddress edAddress = new EndpointAddress("net.tcp://127.0.0.1:" + nPort + "/ZalviRoDriverService/Secure/Users");
                 m_pipeFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -105,7 +105,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 int nPort = WCF.UserManagementService.ReadZalviRoLogPort(true).Value;
                 EndpointAddress edAddress = new EndpointAddress(string.Format(@"net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Users", nPort));
                 m_pipeFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
@@ -139,7 +139,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Must come before CreateChannel. Behaviours are applied when the factory opens
                 // for the first channel, so one added later does not reach this proxy.
                 m_pipeFactory.Endpoint.Behaviors.Add(newInspector);
-                m_pipeProxy = m_pipeFactory.CreateChannel();
+                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
             {
