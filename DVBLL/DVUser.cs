@@ -28,7 +28,8 @@ namespace DVBLL
             {
                 // the service names the caller from the dvuser header (without it, from the Windows identity)
                 users.InitConnection(DVSecurity.BuildDVUser(authMode, uid), leoCnxID);
-                IZalviRoUser zalviroUser = users.GetUser(Company, uid);
+                // (the service's GetUser throws for a name it doesn't know: such a name is refused as a wrong password is)
+                IZalviRoUser zalviroUser = users.UserExists(Company, uid) ? users.GetUser(Company, uid) : null;
                 if (zalviroUser == null || !zalviroUser.IsActive || zalviroUser.UserPwd != pwd)
                     return;
 
@@ -42,7 +43,7 @@ namespace DVBLL
         /// A Windows user whom the web server has authenticated: logonName (DOMAIN\user) and his
         /// Windows groups. He is a portal user when the security database knows him.
         /// </summary>
-        public DVUser(int ualTimeout, string authWinDirectoryType, string logonName, string userHostAddress, IdentityReferenceCollection winGroups, string sessionID, string leoCnxID, bool searchWindowsGroupsInAD, bool bQueryMode)
+        public DVUser(int ualTimeout, int authWinDirectoryType, string logonName, string userHostAddress, IdentityReferenceCollection winGroups, string sessionID, string leoCnxID, bool searchWindowsGroupsInAD, bool bQueryMode)
         {
             UALTimeout = ualTimeout;
             UserHostAddress = userHostAddress;
@@ -51,7 +52,7 @@ namespace DVBLL
             AuthMode = DVSecurity.AuthMode.Windows;
             Company = string.Empty;
             WinUser = logonName;
-            AuthenticationType = string.IsNullOrEmpty(authWinDirectoryType) ? "Windows" : authWinDirectoryType;
+            AuthenticationType = authWinDirectoryType == 0 ? "Windows" : ((ZalviRo.Secure.UserManagement.WindowsAuthentication.DirectoryType)authWinDirectoryType).ToString();
             WinGroups = winGroups == null ? new string[0] : winGroups.Cast<IdentityReference>().Select(g =>
             {
                 try { return g.Translate(typeof(NTAccount)).Value; }
@@ -61,7 +62,7 @@ namespace DVBLL
             using (var users = new ZalviroUsersManagement())
             {
                 users.InitConnection(DVSecurity.BuildDVUser(AuthMode, logonName), leoCnxID);
-                IZalviRoUser zalviroUser = users.GetUser(Company, logonName);
+                IZalviRoUser zalviroUser = users.UserExists(Company, logonName) ? users.GetUser(Company, logonName) : null;
                 if (zalviroUser == null || !zalviroUser.IsActive)
                     return;
 
