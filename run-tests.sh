@@ -18,9 +18,10 @@ xvfb=()
 # legacy policy such a stray exception is printed instead of ending the whole run (test failures are unaffected).
 export MONO_CONFIG="$out/mono-config"
 sed 's#</configuration>#<legacyUnhandledExceptionPolicy enabled="true"/></configuration>#' /etc/mono/config > "$MONO_CONFIG"
-# A WCF call under Mono may now and then never return, and Mono may abort: such a run is stopped (after 6 minutes; a whole run takes about 2) and started again, at most twice.
+# Mono may abort, and a run that hangs must still end: a run is stopped after 15 minutes (a whole run takes about 4 on
+# 2 cores of a loaded machine, 4.5 on one core) and started again, at most twice (3 x 15 minutes stay well inside CI's 90).
 for attempt in 1 2 3; do
-  timeout -k 10 360 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml" "$@"
+  timeout -k 10 900 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml" "$@"
   rc=$?
   [ $rc -eq 124 ] || [ $rc -eq 137 ] || [ $rc -eq 134 ] || [ ! -s "$out/results.xml" ] || break
   echo "The test run hung or aborted; running it again."
