@@ -19,7 +19,8 @@ xvfb=()
 export MONO_CONFIG="$out/mono-config"
 sed 's#</configuration>#<legacyUnhandledExceptionPolicy enabled="true"/></configuration>#' /etc/mono/config > "$MONO_CONFIG"
 # Mono may abort, and a run that hangs must still end: a run is stopped after 15 minutes (a whole run takes about 4 on
-# 2 cores of a loaded machine, 4.5 on one core) and started again, at most twice (3 x 15 minutes stay well inside CI's 90).
+# 2 cores, 5 when they are busy with other work too, 4.5 on one core) and started again, at most twice (3 x 15 minutes
+# stay well inside CI's 90).
 for attempt in 1 2 3; do
   timeout -k 10 900 "${xvfb[@]}" mono "$runner" tests/bin/Debug/net48/Backend.Tests.dll -noshadow -nologo -xml "$out/results.xml" "$@"
   rc=$?

@@ -248,7 +248,7 @@ namespace Backend.Tests
                 new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/OAuth2Management", UserManagementService.ReadZalviRoLogPort())));
             factory.Endpoint.Behaviors.Add((System.ServiceModel.Description.IEndpointBehavior)Activator.CreateInstance(
                 typeof(ZalviroUsersManagement).Assembly.GetType("ZalviRo.Driver.Service.ZalviRoAuthentBehavior"), "admin", "o1"));
-            factory.CreateChannel().AddNewClientID(new OAuth2ClientCredentials
+            ZalviRo.Driver.Interop.Common.OpenChannel(ref factory).AddNewClientID(new OAuth2ClientCredentials
             {
                 Name = "Report viewer", ClientID = clientId, Secret = "s", CreationDate = DateTime.Now,
                 AuthorizedRedirectURIs = new List<string> { "https://app.example/cb" }, AuthorizedJSOrigins = new List<string> { "https://app.example" }
