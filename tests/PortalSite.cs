@@ -68,8 +68,69 @@ namespace Backend.Tests
             }
         }
 
+        /// <summary>
+        /// The page of that class in the request, with the controls its markup declares (each control field of the
+        /// page and of its user controls) inside the form of the master page, beside the master's ScriptManager1:
+        /// what the page's own events find once the master's licence check (the master's Load, not run) has passed.
+        /// </summary>
+        public static T Page<T>(HttpContext context) where T : System.Web.UI.Page, new()
+        {
+            var page = new T();
+            typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
+            var master = new DVWEB_MasterPageView();
+            var form = new System.Web.UI.HtmlControls.HtmlForm { ID = "form1" };
+            master.Controls.Add(form);
+            form.Controls.Add(new System.Web.UI.ScriptManager { ID = "ScriptManager1" });
+            page.Controls.Add(master);
+            typeof(System.Web.UI.Page).GetField("masterPageFile", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, "~/MasterPageView.master");
+            typeof(System.Web.UI.Page).GetField("masterPage", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(page, master);
+            typeof(System.Web.UI.Page).GetMethod("RegisterForm", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { form });
+            AddMarkupControls(page, form);
+            return page;
+        }
+
+        static void AddMarkupControls(System.Web.UI.Control owner, System.Web.UI.Control parent)
+        {
+            foreach (FieldInfo field in owner.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly))
+                if (typeof(System.Web.UI.Control).IsAssignableFrom(field.FieldType) && !field.FieldType.IsAbstract && field.FieldType.GetConstructor(Type.EmptyTypes) != null)
+                {
+                    var control = (System.Web.UI.Control)Activator.CreateInstance(field.FieldType);
+                    control.ID = field.Name;
+                    field.SetValue(owner, control);
+                    parent.Controls.Add(control);
+                    if (control is System.Web.UI.UserControl)
+                        AddMarkupControls(control, control);
+                }
+        }
+
+        /// <summary>The control of the page (or user control) that its markup declares under that name.</summary>
+        public static TControl Control<TControl>(object owner, string name)
+        {
+            return (TControl)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+        }
+
+        /// <summary>Calls the page's (or control's) method of that name with the arguments; a redirect's end of the request is taken as the page's end.</summary>
+        public static object Call(object target, string method, params object[] args)
+        {
+            try
+            {
+                return target.GetType().GetMethods(BindingFlags.NonPublic | BindingFlags.Public | BindingFlags.Instance)
+                    .First(m => m.Name == method && m.GetParameters().Length == args.Length).Invoke(target, args);
+            }
+            catch (TargetInvocationException ex) when (ex.InnerException is System.Threading.ThreadAbortException)
+            {
+                System.Threading.Thread.ResetAbort();
+                return null;
+            }
+            catch (TargetInvocationException ex)
+            {
+                ExceptionDispatchInfo.Capture(ex.InnerException).Throw();
+                throw;
+            }
+        }
+
         /// <summary>A request with its body and content type, which writes the files the site transmits into its output, as a web server sends them.</summary>
-        class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
+        internal class SiteRequest : System.Web.Hosting.SimpleWorkerRequest
         {
             readonly string contentType;
             readonly byte[] body;
