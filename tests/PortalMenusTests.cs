@@ -3,6 +3,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Web;
+using System.Web.UI.WebControls;
 using Xunit;
 using DVBLL;
 using DVWEB;
@@ -174,6 +175,153 @@ namespace Backend.Tests
             var result = (DVAsyncResult)typeof(DWAsyncProcess).GetMethod("OpenFile", BindingFlags.NonPublic | BindingFlags.Static)
                 .Invoke(null, new object[] { context, null, null, shared.GetFilePath(file) });
             DWAsyncProcess.Download(result);
+        }
+
+        /// <summary>The links the menu's page lists (its shared folders), then the calendar page of the dated one and of the one without files.</summary>
+        [Fact]
+        public void ACalendarFolderShowsTheDatesOfItsFilesAndOneWithoutFilesGoesToTheFolderPage()
+        {
+            string menuPath = NewMenuFolder("PortalCalendar", "daily", "monthly/archive");
+            File.WriteAllText(Path.Combine(menuPath, "daily", "20240301.csv"), "a;b");
+            File.WriteAllText(Path.Combine(menuPath, "daily", "20240415.csv"), "c;d");
+            string web = Path.Combine(menuPath, "dated.wmu");
+            File.WriteAllText(web, "sharedfolder Daily = daily | calendar\nsharedfolder Monthly = monthly | calendar\n");
+            try
+            {
+                DVUser user = null;
+                DriverServiceCollection.WithinSeconds(60, () => user = PortalSignIn.SignIn("PortalCalendar", "calendar", "pw", "Calendars", web, new[] { "Dated" }));
+                string links = Request("Menus/Menu.aspx", "__ma=Dated", null, null, user, context =>
+                    context.Response.Write(string.Join("|", DWMenuItems.GetMenuItems(context, DWState.DVUser.GetMenu("Dated")).Select(l => l.Text + ">" + l.URL))));
+                Assert.Equal("Daily>~/Menus/MenuCalendarSharedFolder.aspx?__ma=Dated&__mi=1|Monthly>~/Menus/MenuCalendarSharedFolder.aspx?__ma=Dated&__mi=2", links);
+
+                string daily = Request("Menus/MenuCalendarSharedFolder.aspx", "__ma=Dated&__mi=1", null, null, user, CalendarPage);
+                Assert.Contains("var g_filesbydate = {\"20240301\":{\"Filenames\":[\"20240301.csv\"],\"Url\":\"/Menus/Display.aspx?__ma=Dated&__mi=1&__rp=20240301.csv\"},"
+                    + "\"20240415\":{\"Filenames\":[\"20240415.csv\"],\"Url\":\"/Menus/Display.aspx?__ma=Dated&__mi=1&__rp=20240415.csv\"}};", daily);
+                Assert.Contains("<input type=\"hidden\" id=\"currentDate\" value=\"20240415\"/>", daily);
+                Assert.Equal("/Menus/MenuShareFolder.aspx?__ma=Dated&__mi=2", Request("Menus/MenuCalendarSharedFolder.aspx", "__ma=Dated&__mi=2", null, null, user, CalendarPage));
+            }
+            finally
+            {
+                Directory.Delete(menuPath, true);
+            }
+        }
+
+        /// <summary>The calendar page's first load, then its form as it renders (or where the page redirects).</summary>
+        static void CalendarPage(HttpContext context)
+        {
+            var page = PortalSite.Page<DVWEB_Menus_MenuCalendarSharedFolder>(context);
+            PortalSite.Call(page, "Page_PreInit", page, EventArgs.Empty);
+            PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+            var html = new StringWriter();
+            if (context.Response.RedirectLocation == null)
+                page.Form.RenderControl(new System.Web.UI.HtmlTextWriter(html));
+            string location = context.Response.RedirectLocation;
+            context.Response.Clear();
+            context.Response.Write(location ?? html.ToString());
+        }
+
+        [Fact]
+        public void AProjectsPageListsItsQueriesAndRefusesAMissingItem()
+        {
+            string menuPath = NewMenuFolder("PortalWfv", "Sales");
+            File.WriteAllText(Path.Combine(menuPath, "Sales", "sales.wfv"), "<project database=\"sales.db\" alias=\"SALES\">"
+                + "<query name=\"Customers\"><sql>SELECT 1</sql></query><query name=\"Orders\"><sql>SELECT 2</sql></query><report name=\"By country\" /></project>");
+            try
+            {
+                DVUser user = null;
+                DriverServiceCollection.WithinSeconds(60, () => user = PortalSignIn.SignIn("PortalWfv", "wfv", "pw", "Projects", menuPath, new[] { "Sales" }));
+                // the folder's link to the project, then the project's link to its queries
+                string project = Request("Menus/WFVFolder.aspx", "__ma=Sales&__mi=1&__rp=sales.wfv", null, null, user, ProjectPage);
+                Assert.Equal("Home - sales|Queries>~/Menus/WFVFolder.aspx?__ma=Sales&__mi=1&__rp=sales.wfv&__t=vision&__it=" + (int)DVFileItemType.fitQueriesFolder
+                    + "|Reports>~/Menus/WFVFolder.aspx?__ma=Sales&__mi=1&__rp=sales.wfv&__t=vision&__it=" + (int)DVFileItemType.fitReportsFolder, project);
+                string queries = Request("Menus/WFVFolder.aspx", project.Split('|')[1].Split('?')[1], null, null, user, ProjectPage);
+                Assert.Equal(new[] { "Customers", "Orders" }, queries.Split('|').Skip(1).Select(l => l.Split('>')[0]));
+                Assert.StartsWith("~/Menus/ShowParameters.aspx?", queries.Split('|')[1].Split('>')[1]);
+
+                string missing = Request("Menus/WFVFolder.aspx", "__ma=Sales&__mi=9&__rp=sales.wfv", null, null, user, ProjectPage);
+                Assert.StartsWith(PortalSite.Failed + "System.Exception: The menu item is not valid!", missing);
+            }
+            finally
+            {
+                Directory.Delete(menuPath, true);
+            }
+        }
+
+        /// <summary>The project page's first load, its grid bound to its data source as its markup binds it: its title, then each row's link.</summary>
+        static void ProjectPage(HttpContext context)
+        {
+            var page = PortalSite.Page<DVWEB_Menus_WFVFolder>(context);
+            var source = PortalSite.Control<ObjectDataSource>(page, "dsMenuItems");
+            source.TypeName = "DVWEB.DWMenuItems";
+            source.SelectMethod = "GetGridItems";
+            var grid = PortalSite.Control<GridView>(page, "gridMenuItems");
+            grid.DataSourceID = source.ID;
+            PortalSite.Call(page, "Page_PreInit", page, EventArgs.Empty);
+            PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+            context.Response.Write(page.Title + string.Concat(grid.Rows.Cast<GridViewRow>().Select(r => (DWMenuItems.MenuLink)r.DataItem).Select(l => "|" + l.Text + ">" + l.URL)));
+        }
+
+        [Fact]
+        public void AShortcutLeadsToThePageOfItsFileOrQueryAndAMissingItemIsRefused()
+        {
+            string menuPath = NewMenuFolder("PortalShortcut", "Sales");
+            File.WriteAllText(Path.Combine(menuPath, "Sales", "march.csv"), "a;b");
+            File.WriteAllText(Path.Combine(menuPath, "Sales", "sales.wfv"), "<project database=\"sales.db\" alias=\"SALES\">"
+                + "<query name=\"Customers\"><sql>SELECT 1</sql></query></project>");
+            try
+            {
+                DVUser user = null;
+                DriverServiceCollection.WithinSeconds(60, () => user = PortalSignIn.SignIn("PortalShortcut", "shortcut", "pw", "Shortcuts", menuPath, new[] { "Sales" }));
+                Func<string, string> shortcut = query => Request("Display.aspx", query, null, null, user, context =>
+                {
+                    var page = PortalSite.Page<Display>(context);
+                    PortalSite.Call(page, "Page_PreInit", page, EventArgs.Empty);
+                    string location = context.Response.RedirectLocation;
+                    context.Response.Clear();
+                    context.Response.Write(location);
+                });
+                Assert.Equal("http://127.0.0.1/Menus/Display.aspx?__ma=Sales&__mi=1&__rp=march.csv", shortcut("__ma=Sales&__mi=1&__rp=march.csv"));
+                Assert.Equal("http://127.0.0.1/Menus/Display.ashx?__ma=Sales&__mi=1&__rp=march.csv", shortcut("__ma=Sales&__mi=1&__rp=march.csv&__content=1"));
+                Assert.Equal("http://127.0.0.1/Menus/ShowParameters.aspx?__ma=Sales&__mi=1&__rp=sales.wfv&__t=vision&__it=" + (int)DVFileItemType.Query + "&__in=Customers&__f=HTML&__x=0",
+                    shortcut("__ma=Sales&__mi=1&__rp=sales.wfv&__t=vision&__it=" + (int)DVFileItemType.Query + "&__in=Customers"));
+                Assert.StartsWith(PortalSite.Failed + "System.Exception: The menu item is not valid!", shortcut("__ma=Sales&__mi=9&__rp=march.csv"));
+            }
+            finally
+            {
+                Directory.Delete(menuPath, true);
+            }
+        }
+
+        [Fact]
+        public void TheViewPageListsTheLanguagesAndFormatsAndKeepsTheLanguageChosen()
+        {
+            DVUser user = null;
+            DriverServiceCollection.WithinSeconds(60, () => user = PortalSignIn.SignIn("__defaultZalviRoCompany", "viewer33", "pw"));
+            string view = Request("Parameters/View.aspx", "", null, null, user, context =>
+            {
+                var page = PortalSite.Page<DVWEB_Parameters_View>(context);
+                // the language list's templates, as its markup holds them
+                var languages = PortalSite.Control<ListView>(page, "lvLanguages");
+                languages.LayoutTemplate = new System.Web.UI.CompiledTemplateBuilder(c => c.Controls.Add(new PlaceHolder { ID = "itemPlaceholder" }));
+                languages.ItemTemplate = new System.Web.UI.CompiledTemplateBuilder(c =>
+                {
+                    var label = new Label { ID = "labLanguage" };
+                    label.DataBinding += (sender, e) => label.Text = (string)((ListViewDataItem)label.NamingContainer).DataItem;
+                    c.Controls.Add(label);
+                    c.Controls.Add(new ImageButton { ID = "butLanguage" });
+                });
+                PortalSite.Call(page, "Page_PreInit", page, EventArgs.Empty);
+                PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+                string shown = string.Join(",", PortalSite.Control<DropDownList>(page, "ddlTheme").Items.Cast<ListItem>().Select(i => i.Value)) + "|"
+                    + string.Join(",", PortalSite.Control<DropDownList>(page, "ddlLanguageFormats").Items.Cast<ListItem>().Select(i => i.Value)) + "|"
+                    + string.Join(",", languages.Items.Select(i => ((Label)i.FindControl("labLanguage")).Text)) + "|";
+                // the French button
+                PortalSite.Call(page, "Language_Click", languages.Items[1].FindControl("butLanguage"), EventArgs.Empty);
+                string location = context.Response.RedirectLocation;
+                context.Response.Clear();
+                context.Response.Write(shown + context.Response.Cookies["DVLanguage"].Value + "|" + location);
+            });
+            Assert.Equal("Default|de-DE,en-GB,en-US,es-ES,fr-FR,it-IT|en-US,fr-FR|fr-FR|http://127.0.0.1/Parameters/View.aspx?refresh=parent", view);
         }
 
         [Fact(Skip = "Mono: FileManager (the upload) calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]

@@ -43,7 +43,7 @@ namespace DVBLL
             return new ZalviRo.DVWeb.WebMenu.Client.WMUConnection(MenuPath).XmlDoc.SelectSingleNode("/document/root");
         }
 
-        /// <summary>The web menu's folders and query items under that node of its XML.</summary>
+        /// <summary>The web menu's folders, query items and shared folders under that node of its XML.</summary>
         private void AddWebMenuItems(System.Xml.XmlNode parent, DVMenuItemList items)
         {
             foreach (System.Xml.XmlElement node in parent.SelectNodes("right/data/item"))
@@ -59,6 +59,8 @@ namespace DVBLL
                 else if (node.GetAttribute("classname") == "xmlCOneMenuQueryItemData")
                     items.Add(new DVMenuQueryItem { Menu = this, Id = id, Text = text, Alias = text, ItemPath = node["filename"].InnerText, FileName = node["filename"].InnerText,
                         QueryName = node["queryorreportname"].InnerText, D7VEMItemType = D7VEMMenuItemType.Query, HTML = true });
+                else if (node.GetAttribute("classname") == "xmlCOneMenuSharedFolderItemData")
+                    items.Add(new DVMenuSharedFolderItem(this, id, text, node["physicalpath"].InnerText) { ShowAsCalendar = node["bshowfolderascalendar"].InnerText == "1" });
             }
         }
 

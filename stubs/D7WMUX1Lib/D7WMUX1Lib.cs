@@ -3,6 +3,7 @@
 // files read here are a plain text format of this stand-in's own (stubs/D7WMUX1Lib/README.md):
 //   folder <text>                            a menu folder; deeper-indented lines below it are its items
 //   query <text> = <project file> | <query>  a query item of a report project
+//   sharedfolder <text> = <folder> [| calendar]  a shared folder (shown as a calendar of its dated files)
 // Blank lines and lines starting with '#' are skipped; items are numbered 1, 2, ... in file order.
 using System;
 using System.Collections.Generic;
@@ -22,6 +23,7 @@ namespace D7WMUX1Lib
         public const string ArrayClass = "xmlArrayOfCOneMenuItemData";
         public const string FolderClass = "xmlCOneMenuFolderItemData";
         public const string QueryClass = "xmlCOneMenuQueryItemData";
+        public const string SharedFolderClass = "xmlCOneMenuSharedFolderItemData";
 
         private string _xml;
 
@@ -80,6 +82,18 @@ namespace D7WMUX1Lib
                     addChild(item, "text", rest.Substring(0, eq).Trim());
                     addChild(item, "filename", Path.Combine(folder, project));
                     addChild(item, "queryorreportname", rest.Substring(bar + 1).Trim());
+                }
+                else if (kind == "sharedfolder")
+                {
+                    int eq = rest.IndexOf('='), bar = rest.IndexOf('|');
+                    if (eq < 0)
+                        throw new FormatException(path + "(" + lineNo + "): expected 'sharedfolder <text> = <folder> [| calendar]'.");
+                    string target = (bar < eq ? rest.Substring(eq + 1) : rest.Substring(eq + 1, bar - eq - 1)).Trim();
+                    item.SetAttribute("classname", SharedFolderClass);
+                    addChild(item, "id", id.ToString());
+                    addChild(item, "text", rest.Substring(0, eq).Trim());
+                    addChild(item, "physicalpath", Path.Combine(folder, target));
+                    addChild(item, "bshowfolderascalendar", bar > eq && rest.Substring(bar + 1).Trim() == "calendar" ? "1" : "0");
                 }
                 else
                 {

@@ -84,6 +84,10 @@ namespace DVWEB
 		/// <summary>Initializes controls's attributes like ListView's DataSource or ListBox Items.Add() located in the page header or footer.</summary>
 		public static void InitView(HttpContext httpContext, DropDownList ddlTheme, ListView lvLanguages, DropDownList ddlLanguageFormats)
 		{
+			// the languages offered (the page's buttons)
+			lvLanguages.DataSource = Global.Languages;
+			lvLanguages.DataBind();
+
 			ddlTheme.Items.Clear();
 			// The theme list is rebuilt on every call, so any earlier selection is lost until the
 			// cookie value is selected again below.
