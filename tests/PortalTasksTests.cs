@@ -81,7 +81,38 @@ namespace Backend.Tests
                 tm.DeleteSchedule(s.ScheduleName);
             foreach (DVTaskItem t in tm.TaskItems.ToList())
                 tm.DeleteTask(t.TaskName);
+            if (_administrator != null)
+            {
+                // (an administrator's list holds every user's tasks: only this test's)
+                tm = DVTaskManager.ReloadTaskManager(_administrator);
+                foreach (DVTaskItem t in tm.TaskItems.Where(t => t.TaskName.EndsWith(_id)).ToList())
+                    tm.DeleteTask(t.TaskName);
+            }
             Directory.Delete(_menuPath, true);
+        }
+
+        DVUser _administrator;
+
+        /// <summary>An administrator of the test's company (a member of its administrators' group), signed in.</summary>
+        DVUser Administrator()
+        {
+            string company = "Tasks" + _id;
+            DriverServiceCollection.WithinSeconds(30, () =>
+            {
+                using (var users = new ZalviroUsersManagement())
+                using (var groups = new ZalviroGroupsManagement())
+                using (var links = new ZalviroUsersGroupsManagement())
+                {
+                    users.InitConnection("admin", "k3");
+                    groups.InitConnection("admin", "k3");
+                    links.InitConnection("admin", "k3");
+                    users.AddNewUser(company, "chief" + _id, "Chief", "pw", true, false, false);
+                    groups.AddNewGroup(company, "Chiefs", true, true, "Chiefs");
+                    links.AddUserToGroup(company, "Chiefs", "chief" + _id);
+                }
+                _administrator = new DVUser(20, "chief" + _id, "127.0.0.1", "pw", "c" + _id, "k4", DVSecurity.AuthMode.ZALVIRO, company);
+            });
+            return _administrator;
         }
 
         /// <summary>
@@ -90,7 +121,12 @@ namespace Backend.Tests
         /// </summary>
         string InSite(string page, string query, string method, params object[] args)
         {
-            string output = PortalSite.Request(page, query, _user, PortalSite.Calling(typeof(PortalTasksTests), method, args));
+            return InSite(_user, page, query, method, args);
+        }
+
+        static string InSite(DVUser user, string page, string query, string method, params object[] args)
+        {
+            string output = PortalSite.Request(page, query, user, PortalSite.Calling(typeof(PortalTasksTests), method, args));
             if (output.Contains(PortalSite.Failed))
                 throw new Xunit.Sdk.XunitException(output);
             return output;
@@ -413,6 +449,183 @@ namespace Backend.Tests
                 [ { ""v"": 3, ""s"": 1 }, { ""v"": ""Cyd"", ""s"": 1 }, { ""v"": null, ""s"": 1 } ],
                 [ { ""v"": ""Total"", ""s"": 0, ""cs"": 2 }, { ""v"": { ""f"": ""sum"", ""r"": { ""min"": 1, ""max"": 2 } }, ""s"": 0 } ] ] }");
             export.ExportToExcel(file);
+        }
+
+        /// <summary>
+        /// (The page's PreInit refuses everyone while the scheduled-tasks licence is refused, as the licence stand-in does:
+        /// the page is entered behind it; its links to the schedules and tasks stay hidden for the same reason.)
+        /// </summary>
+        [Fact]
+        public void ThePlanningPageOffersTheImportOfTasksToAnAdministratorAndNotToAPlainUser()
+        {
+            Assert.Equal("False|False|True", InSite(Administrator(), "Tasks/Planify.aspx", "", nameof(PlanningLinks)));
+            Assert.Equal("False|False|False", InSite("Tasks/Planify.aspx", "", nameof(PlanningLinks)));
+        }
+
+        /// <summary>The planning page through its Load and PreRender: which of its links it shows.</summary>
+        static void PlanningLinks(HttpContext context)
+        {
+            var page = PortalSite.Page<DVWEB_Tasks_Planify>(context);
+            PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+            PortalSite.Call(page, "OnPreRender", EventArgs.Empty);
+            context.Response.Write(string.Join("|", new[] { "ASchedules", "ATasks", "butImport" }.Select(link => PortalSite.Control<HyperLink>(page, link).Visible)));
+        }
+
+        /// <summary>(The page's PreInit refuses everyone while the scheduled-tasks licence is refused: the page is entered behind it.)</summary>
+        [Fact]
+        public void TheSchedulesPageListsAndSearchesTheUsersSchedulesAndDeletesOne()
+        {
+            DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
+            tm.SaveTask(SqlTask(_user.User, "Stamp " + _id, "SELECT 1"), null);
+            foreach (string name in new[] { "Nightly " + _id, "Weekly " + _id })
+            {
+                var schedule = new DVScheduleItem { ScheduleName = name };
+                schedule.jobs.Add("Stamp " + _id);
+                tm.SaveSchedule(schedule, null);
+            }
+            Assert.Equal("Nightly " + _id + "|Nightly " + _id + ",Weekly " + _id + "|Weekly " + _id, InSite("Tasks/Schedules.aspx", "", nameof(SearchAndDelete)));
+            Assert.Equal(new[] { "Weekly " + _id }, DVTaskManager.ReloadTaskManager(_user).ScheduleItems.Select(s => s.ScheduleName));
+        }
+
+        /// <summary>
+        /// The schedules page (its grid bound to its data source, the search box its parameter, as its markup binds them):
+        /// the schedules a search finds, all of them once the search is cancelled, those left once the first one's delete
+        /// command ran.
+        /// </summary>
+        static void SearchAndDelete(HttpContext context)
+        {
+            var page = PortalSite.Page<DVWEB_Tasks_Schedules>(context);
+            var source = PortalSite.Control<ObjectDataSource>(page, "dsScheduleItems");
+            source.TypeName = "DVWEB.DWTasks";
+            source.SelectMethod = "GetGridScheduleItems";
+            source.SelectParameters.Add(new ControlParameter("searchTxt", "txtSearch", "Text") { ConvertEmptyStringToNull = true });
+            var grid = PortalSite.Control<GridView>(page, "gridScheduleItems");
+            grid.DataSourceID = source.ID;
+            PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+            Func<string> listed = () => string.Join(",", grid.Rows.Cast<GridViewRow>().Select(r => ((ScheduleItem)r.DataItem).ScheduleName));
+            PortalSite.Control<TextBox>(page, "txtSearch").Text = "nightly";
+            PortalSite.Call(page, "SearchSchedulesClick", null, EventArgs.Empty);
+            string found = listed();
+            PortalSite.Call(page, "CancelSearchSchedulesClick", null, EventArgs.Empty);
+            string all = listed();
+            PortalSite.Call(page, "gridScheduleItems_RowCommand", grid, new GridViewCommandEventArgs(null, new CommandEventArgs("DeleteSchedule", found)));
+            context.Response.Write(found + "|" + all + "|" + listed());
+        }
+
+        /// <summary>
+        /// (The page's first load sends to the start page while the scheduled-tasks licence is refused: the form is posted
+        /// behind it, as its postback's load leaves it.)
+        /// </summary>
+        [Fact]
+        public void AnSqlTaskIsSavedThroughItsPageAndASecondOneOfItsNameIsRefused()
+        {
+            DVUser administrator = Administrator();
+            string name = "Purge " + _id;
+            Assert.Matches(@"^\|/(Tasks/)?Tasks\.aspx$", InSite(administrator, "Tasks/SQLTask.aspx", "", nameof(SqlTaskSaved), name, "DELETE FROM stamp"));
+            Assert.Equal(Resources.Tasks.Task_ExistTaskNameError + "|", InSite(administrator, "Tasks/SQLTask.aspx", "", nameof(SqlTaskSaved), name, "SELECT 1"));
+            var task = (DVSQLTaskItem)DVTaskManager.ReloadTaskManager(administrator).GetTaskItem(name);
+            Assert.Equal("DELETE FROM stamp", task.Sql);
+            Assert.Equal(administrator.User, task.TaskOwner);
+        }
+
+        /// <summary>The SQL task page's form for a new task filled and posted (OK): its error, then where it goes.</summary>
+        static void SqlTaskSaved(HttpContext context, string name, string sql)
+        {
+            var page = PortalSite.Page<DVWEB_Tasks_SQLTask>(context);
+            PortalSite.Call(page, "Page_PreInit", page, EventArgs.Empty);
+            PortalSite.Control<TextBox>(page, "txtTaskName").Text = name;
+            PortalSite.Control<TextBox>(page, "txtDataSource").Text = "PortalTasksTests";
+            PortalSite.Control<TextBox>(page, "txtSQL").Text = sql;
+            Saved(context, page);
+        }
+
+        /// <summary>The form posted with its OK button (validated first), then the page's error and where it went.</summary>
+        static void Saved(HttpContext context, Page page)
+        {
+            page.Validate();
+            PortalSite.Call(page, "FinishClick", null, EventArgs.Empty);
+            string error = PortalSite.Control<ZalviRo.Web.UI.Controls.HighlightLabel>(page, "labTaskError").Text;
+            string location = context.Response.RedirectLocation;
+            context.Response.Clear();
+            context.Response.Write(error + "|" + location);
+        }
+
+        /// <summary>(The page's PreInit refuses everyone while the scheduled-tasks licence is refused: the page is entered behind it.)</summary>
+        [Fact]
+        public void AGenericTaskIsSavedAndShownAgainThroughItsPageAndASecondOneOfItsNameIsRefused()
+        {
+            DVUser administrator = Administrator();
+            string name = "Archive " + _id;
+            Assert.Matches(@"^\|/(Tasks/)?Tasks\.aspx$", InSite(administrator, "Tasks/GenericTask.aspx", "", nameof(GenericTaskSaved), name, "tar czf /tmp/archive.tgz /tmp/out"));
+            Assert.Equal("tar czf /tmp/archive.tgz /tmp/out", InSite(administrator, "Tasks/GenericTask.aspx", DVQS.TaskNameKey + "=" + Uri.EscapeDataString(name), nameof(GenericTaskShown)));
+            Assert.Equal(Resources.Tasks.Task_ExistTaskNameError + "|", InSite(administrator, "Tasks/GenericTask.aspx", "", nameof(GenericTaskSaved), name, "true"));
+            Assert.Equal("tar czf /tmp/archive.tgz /tmp/out", ((DVGenericTaskItem)DVTaskManager.ReloadTaskManager(administrator).GetTaskItem(name)).Runcommand);
+        }
+
+        static void GenericTaskSaved(HttpContext context, string name, string command)
+        {
+            var page = PortalSite.Page<DVWEB_Tasks_GenericTask>(context);
+            PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+            PortalSite.Control<TextBox>(page, "txtTaskName").Text = name;
+            PortalSite.Control<TextBox>(page, "txtRunCommand").Text = command;
+            Saved(context, page);
+        }
+
+        static void GenericTaskShown(HttpContext context)
+        {
+            var page = PortalSite.Page<DVWEB_Tasks_GenericTask>(context);
+            PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+            context.Response.Write(PortalSite.Control<TextBox>(page, "txtRunCommand").Text);
+        }
+
+        [Fact]
+        public void TheRunSchedulePageShowsTheScheduleOfItsShortcutAndTheErrorOfAnUnknownOrMissingName()
+        {
+            DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
+            tm.SaveTask(SqlTask(_user.User, "Stamp " + _id, "SELECT 1"), null);
+            var schedule = new DVScheduleItem { ScheduleName = "Hourly " + _id };
+            schedule.jobs.Add("Stamp " + _id);
+            tm.SaveSchedule(schedule, null);
+
+            Assert.Equal("Hourly " + _id + ":" + DWTasks.GetStatusLabel(DWTasks.SCH_STATUS_READY) + "|", InSite("Tasks/RunSchedule.aspx", DVQS.ScheduleNameKey + "=" + Uri.EscapeDataString("Hourly " + _id), nameof(ScheduleToRun)));
+            Assert.Equal("|" + HttpUtility.HtmlEncode(Resources.Tasks.Error_ScheduleName_NoRunPermission), InSite("Tasks/RunSchedule.aspx", DVQS.ScheduleNameKey + "=Unknown", nameof(ScheduleToRun)));
+            Assert.Equal("|" + HttpUtility.HtmlEncode(Resources.Tasks.Error_ScheduleName_Missing), InSite("Tasks/RunSchedule.aspx", "", nameof(ScheduleToRun)));
+        }
+
+        /// <summary>The run page of a schedule's shortcut: the schedule its grid shows (name and status), then its error.</summary>
+        static void ScheduleToRun(HttpContext context)
+        {
+            var page = PortalSite.Page<DVWEB_Tasks_RunSchedule>(context);
+            PortalSite.Call(page, "Page_PreInit", page, EventArgs.Empty);
+            PortalSite.Call(page, "Page_Load", page, EventArgs.Empty);
+            var grid = PortalSite.Control<GridView>(page, "gridScheduleItem");
+            context.Response.Write(string.Join(",", grid.Rows.Cast<GridViewRow>().Select(r => (ScheduleItem)r.DataItem).Select(s => s.ScheduleName + ":" + s.Status))
+                + "|" + PortalSite.Control<ZalviRo.Web.UI.Controls.HighlightLabel>(page, "labError").Text);
+        }
+
+        [Fact]
+        public void TheLastUpdateOfTheTasksIsAnsweredOnceTheTasksAreRead()
+        {
+            string[] answers = InSite("LastSectionsUpdate.ashx", "", nameof(LastUpdates)).Split('|');
+            Assert.Equal("{ \"LastUpdates\" : { \"TasksSection\" : \"0001/01/01 00:00:00\" } }", answers[0]);
+            string time = answers[1].Substring("{ \"LastUpdates\" : { \"TasksSection\" : \"".Length, 19);
+            Assert.InRange(DateTime.ParseExact(time, "yyyy/MM/dd HH:mm:ss", System.Globalization.CultureInfo.InvariantCulture), DateTime.Now.AddMinutes(-2), DateTime.Now.AddMinutes(1));
+        }
+
+        /// <summary>/LastSectionsUpdate.ashx's answer in the site, then again once a tasks page has read the user's tasks.</summary>
+        static void LastUpdates(HttpContext context)
+        {
+            Func<string> answer = () =>
+            {
+                var output = new StringWriter();
+                var request = new HttpContext(new PortalSite.SiteRequest("LastSectionsUpdate.ashx", "", null, null, output));
+                new LastSectionsUpdates().ProcessRequest(request);
+                request.Response.Flush();
+                return output.ToString();
+            };
+            string before = answer();
+            DWTasks.TaskManager.ToString();
+            context.Response.Write(before + "|" + answer());
         }
     }
 }
