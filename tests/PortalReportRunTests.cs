@@ -64,34 +64,60 @@ namespace Backend.Tests
             return new DVUser(20, "runner", "127.0.0.1", "pw", "run-" + company, "r2", DVSecurity.AuthMode.ZALVIRO, company);
         }
 
-        private const string Customers = "__ma=RunMenu&__mi=1&__rp=sales.wfv&__in=Customers";
+        private const string Customers = "__ma=RunMenu&__mi=1&__rp=sales.wfv&__t=vision&__it=9&__in=Customers";
 
-        /// <summary>What Begin runs once the licence check passed (BeginDynamic for Query.ashx), then the handler's end.</summary>
+        /// <summary>
+        /// The request's handler as the site gives it (Query.ashx: its handler factory; Download.ashx with download=1),
+        /// then what DWAsyncProcess.Begin runs once its web-player licence check has passed (the licence stand-in refuses
+        /// it): the query's item found from the query string and its run started by Begin's own BeginDynamic (a Google
+        /// Data Table's from the query string alone), then the handler's end.
+        /// </summary>
         public static void Run(HttpContext context)
         {
+            bool download = context.Request.QueryString["download"] == "1";
+            IHttpAsyncHandler handler = download ? new Menus_Download() : QueryHandler(context);
+            // what the handler's begin hands Begin (Menus_QueryImpl.InternalBegin)
             NameValueCollection qs = HttpUtility.ParseQueryString(context.Request.QueryString.ToString());
-            var param = new DVAsyncProcessParamSendMode
+            DVQS.SetParamValueOptions(qs, DVQS.ParamValueOptions.FirstValue);
+            qs["__reqId"] = Guid.NewGuid().ToString("N");
+            DataSourceRequest request = null;
+            if (qs["tqx"] != null)
             {
-                ProcessID = qs.ToString(),
-                User = DWState.DVUser,
-                QueryString = qs,
-                DestPath = Global.TempFolder,
-                OutFilename = DWAsyncProcess.BuildOutFilename(DVQS.GetItemName(qs)),
-                OutputFormat = DVOutputFormatInfo.Parse(DVQS.GetFormat(qs), null),
-                ExtraData = qs["tqx"] == null ? null : new DataSourceRequest(context.Request)
-            };
-            DVAsyncProcessResult result = DVAsyncProcess.BeginExecute(context, null, param);
-            if (!result.AsyncWaitHandle.WaitOne(60000))
-                throw new TimeoutException("the run did not end");
-            Global.AsyncProcessCache.Add(param.User, qs, result);
-            if (qs["download"] == "1")
-                DWAsyncProcess.Download(result);
+                request = new DataSourceRequest(context.Request);
+                request.ValidateParameters();
+                request.ParseQuery();
+            }
+            var beginDynamic = typeof(DWAsyncProcess).GetMethods(BindingFlags.NonPublic | BindingFlags.Static).Where(m => m.Name == "BeginDynamic");
+            object result;
+            if (!download && DVQS.GetFormat(qs) == "Google Data Table")
+                result = beginDynamic.Single(m => m.GetParameters().Length == 5).Invoke(null, new object[] { context, null, DWState.DVUser, qs, request });
             else
             {
-                // what Query.ashx's end does (Menus_QueryImpl.InternalEnd)
-                Global.AsyncProcessCache.Remove(result);
-                DWAsyncProcess.Send(result);
+                DVMenu menu = null; DVMenuSharedFolderItem shared = null; DVMenuItem folder = null, item = null; DVFileItem parent = null, file = null;
+                DWDisplay.GetMenuItemFromQS(DWState.DVUser, DWState.DVUser.DVMenus, qs, false, download ? DWAsyncProcessMode.Download : DWAsyncProcessMode.Send,
+                    ref menu, ref shared, ref folder, ref parent, ref file, ref item);
+                var query = (DVMenuExeItem)item;
+                result = beginDynamic.Single(m => m.GetParameters().Length == 7).Invoke(null, new object[] { context, null, DWState.DVUser, qs, request, query.Menu.Path, query });
             }
+            if (!((IAsyncResult)result).AsyncWaitHandle.WaitOne(60000))
+                throw new TimeoutException("the run did not end");
+            handler.EndProcessRequest((IAsyncResult)result);
+        }
+
+        /// <summary>The handler that Query.ashx's factory gives for the request (the site's application, Global).</summary>
+        static IHttpAsyncHandler QueryHandler(HttpContext context)
+        {
+            context.ApplicationInstance = new Global();
+            IHttpHandler handler = new Menu_QueryHandlerFactory().GetHandler(context, "GET", context.Request.Path, null);
+            Assert.IsType<Menus_Query>(handler);   // a known session: the handler with the read-only session
+            return (IHttpAsyncHandler)handler;
+        }
+
+        /// <summary>Query.ashx's handler (its factory's) through its begin and end: a Google request that the handler refuses before the run.</summary>
+        static void Refused(HttpContext context)
+        {
+            IHttpAsyncHandler handler = QueryHandler(context);
+            handler.EndProcessRequest(handler.BeginProcessRequest(context, null, null));
         }
 
         private static string Request(DVUser user, string query)
@@ -230,8 +256,6 @@ namespace Backend.Tests
             }
         }
 
-        private const string CustomersQuery = "__ma=RunMenu&__mi=1&__rp=sales.wfv&__t=vision&__it=9&__in=Customers";
-
         private static string OnSite(string company, string query, string method)
         {
             string menuPath;
@@ -249,7 +273,7 @@ namespace Backend.Tests
         [Fact]
         public void TheShortUrlOfTheParameterPageRedirectsToThePage()
         {
-            string[] answer = OnSite("PortalRun6", CustomersQuery, nameof(ShortenedLink)).Split(' ');
+            string[] answer = OnSite("PortalRun6", Customers, nameof(ShortenedLink)).Split(' ');
             Assert.True(answer.Length == 4, string.Join(" ", answer));
             Assert.Contains("/Menus/ShowParameters.aspx?", answer[0]);
             Assert.Contains("/shorturl.ashx?u=", answer[1]);
@@ -320,8 +344,8 @@ namespace Backend.Tests
             try
             {
                 var run = PortalSite.Calling(typeof(PortalReportRunTests), nameof(PageRunDisplayed));
-                string fr = PortalSite.Request("Menus/ShowParameters.aspx", CustomersQuery + "&__f=HTML&__x=2&__p_country=FR", user, run);
-                string de = PortalSite.Request("Menus/ShowParameters.aspx", CustomersQuery + "&__f=HTML&__x=2&__p_country=DE", user, run);
+                string fr = PortalSite.Request("Menus/ShowParameters.aspx", Customers + "&__f=HTML&__x=2&__p_country=FR", user, run);
+                string de = PortalSite.Request("Menus/ShowParameters.aspx", Customers + "&__f=HTML&__x=2&__p_country=DE", user, run);
                 Assert.Contains("Ada", fr);
                 Assert.DoesNotContain("Bob", fr);
                 Assert.Contains("Bob", de);
@@ -371,6 +395,11 @@ namespace Backend.Tests
                 Assert.Contains("\"status\":\"ok\"", json);
                 Assert.Contains("Bob", json);
                 Assert.DoesNotContain("Ada", json);
+
+                string refused = PortalSite.Request("Menus/Query.ashx", Customers + "&__f=Google+Data+Table&tqx=reqId:8;out:csv", user, Refused);
+                Assert.Contains("\"reqId\":8", refused);
+                Assert.Contains("\"status\":\"error\"", refused);
+                Assert.Contains("Output format not supported.", refused);
             }
             finally
             {
@@ -392,6 +421,63 @@ namespace Backend.Tests
             finally
             {
                 Directory.Delete(menuPath, true);
+            }
+        }
+
+        [Fact]
+        public void TheDataHandlerSendsTheFileOfAnExportByItsIdAndTheErrorOfAnUnknownId()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "PortalData" + Guid.NewGuid().ToString("N"));
+            string project = ExportExample.Program.CreateProject(dir);
+            try
+            {
+                DVUser user = null;
+                DriverServiceCollection.WithinSeconds(60, () => user = PortalSignIn.SignIn("__defaultZalviRoCompany", "data33", "pw"));
+                string[] answers = PortalSite.Request("Data.ashx", "", user, PortalSite.Calling(typeof(PortalReportRunTests), nameof(ExportsSent), project))
+                    .Split(new[] { "\n--\n" }, StringSplitOptions.None);
+                Assert.True(answers.Length == 3, string.Join("\n--\n", answers));
+                Assert.StartsWith("filename=Customers.xml|", answers[0]);
+                Assert.Contains("Bob", answers[0]);
+                Assert.StartsWith("filename=Customers.xlsx|PK", answers[1]);
+                Assert.Equal("|D7VEM: no item with ID 9 for export.\nParameter name: ID", answers[2]);
+            }
+            finally
+            {
+                Directory.Delete(dir, true);
+            }
+        }
+
+        /// <summary>
+        /// Two exports of the project's query (its XML data, then an .xlsx) made by a subscriber of the export office, each
+        /// asked of /Data.ashx by the subscriber and its id, then an id the subscriber has not: each answer's
+        /// Content-Disposition and content.
+        /// </summary>
+        static void ExportsSent(HttpContext context, string project)
+        {
+            var office = new D7VEMLib.VEMOfficeClass();
+            string subscriber = office.SubscribeEx(null);
+            try
+            {
+                D7VEMLib.VEMExportManager exports = office.Enter(subscriber);
+                var ids = new System.Collections.Generic.List<int>();
+                foreach (string format in new[] { "XML Data", "XLSX" })
+                {
+                    ids.Add(exports.PrepareNewExport(project, 1, "Customers"));
+                    exports.Enter(ids.Last()).ExportOutputFormat(null, format, "", "", "", Global.TempFolder, 0);
+                }
+                ids.Add(9);
+                context.Response.Write(string.Join("\n--\n", ids.Select(id =>
+                {
+                    var output = new StringWriter();
+                    var data = new HttpContext(new PortalSite.SiteRequest("Data.ashx", DVQS.CookieIDKey + "=" + subscriber + "&" + DVQS.VemExportIdKey + "=" + id, null, null, output));
+                    new DVWEB.Data().ProcessRequest(data);
+                    data.Response.Flush();
+                    return data.Response.Headers["Content-Disposition"] + "|" + output;
+                })));
+            }
+            finally
+            {
+                office.Delete(subscriber);
             }
         }
     }
