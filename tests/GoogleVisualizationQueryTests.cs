@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using Microsoft.Win32;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using ZalviRo.DVWeb.Google.Visualization.DataSource.Query;
@@ -10,22 +9,12 @@ namespace Backend.Tests
 {
     public class GoogleVisualizationQueryTests : IDisposable
     {
-        const string EnvironmentKey = @"SYSTEM\CurrentControlSet\Control\Session Manager\Environment";
         const string Query = "select name, sales where sales > 10 order by sales desc";
         readonly string _dir = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
         readonly string _file;
-        readonly object _savedPath;
-        readonly bool _keyExisted;
 
         public GoogleVisualizationQueryTests()
         {
-            using (var existing = Registry.LocalMachine.OpenSubKey(EnvironmentKey))
-                _keyExisted = existing != null;
-            using (var key = Registry.LocalMachine.CreateSubKey(EnvironmentKey))
-            {
-                _savedPath = key.GetValue("D7VISION_PATH");
-                key.SetValue("D7VISION_PATH", _dir);
-            }
             Directory.CreateDirectory(_dir);
             _file = Path.Combine(_dir, "table.json");
             File.WriteAllText(_file, "{\"cols\":[{\"id\":\"name\",\"type\":\"string\"},{\"id\":\"region\",\"type\":\"string\"},{\"id\":\"sales\",\"type\":\"number\"}]," +
@@ -34,14 +23,6 @@ namespace Backend.Tests
 
         public void Dispose()
         {
-            if (!_keyExisted)
-                Registry.LocalMachine.DeleteSubKeyTree(EnvironmentKey, false);
-            else
-                using (var key = Registry.LocalMachine.CreateSubKey(EnvironmentKey))
-                {
-                    if (_savedPath == null) key.DeleteValue("D7VISION_PATH", false);
-                    else key.SetValue("D7VISION_PATH", _savedPath);
-                }
             Directory.Delete(_dir, true);
         }
 
