@@ -262,28 +262,12 @@ namespace Backend.Tests
             // the module reads its section when the site starts it (Init), before a request makes the configuration the web one
             var module = new BelmeZa.Web.Protocol.Http.CnDODataCustomAuthentication();
             module.Init(new HttpApplication());
-            var context = new HttpContext(new BasicRequest("demo:secret"));
+            var context = new HttpContext(new BasicRequest("odata/Demo/7/Sales.wfv/1/Customers", "demo:secret"));
             HttpContext.Current = context;
             // the request's AuthenticateRequest, which the module's Init hooks in the site
             typeof(ZalviRo.Web.Protocol.Http.CustomAuthentication).GetMethod("OnAuthenticateRequest", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)
                 .Invoke(module, new object[] { null, EventArgs.Empty });
             AppDomain.CurrentDomain.SetData("answer", context.Response.StatusCode + " " + context.Response.Headers["WWW-Authenticate"]);
-        }
-
-        /// <summary>A feed request with Basic credentials.</summary>
-        class BasicRequest : System.Web.Hosting.SimpleWorkerRequest
-        {
-            readonly string credentials;
-
-            public BasicRequest(string credentials) : base("odata/Demo/7/Sales.wfv/1/Customers", "", new StringWriter())
-            {
-                this.credentials = credentials;
-            }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                return index == HeaderAuthorization ? "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(credentials)) : base.GetKnownRequestHeader(index);
-            }
         }
 
         static HttpContext Context(TextWriter output)

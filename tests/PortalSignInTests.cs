@@ -146,7 +146,7 @@ namespace Backend.Tests
             module.Init(new HttpApplication());
             AppDomain.CurrentDomain.SetData("answers", new[] { "wrong", "s3cret" }.Select(password =>
             {
-                var context = new HttpContext(new BasicRequest("basicuser:" + password));
+                var context = new HttpContext(new BasicRequest("Default.aspx", "basicuser:" + password));
                 SessionStateUtility.AddHttpSessionStateToContext(context, new HttpSessionStateContainer("s1", new SessionStateItemCollection(),
                     new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false));
                 HttpContext.Current = context;
@@ -157,22 +157,6 @@ namespace Backend.Tests
                 DVWEB.DWState.GetDVUser(false);
                 return context.Response.StatusCode + " " + context.Response.RedirectLocation;
             }).ToArray());
-        }
-
-        /// <summary>A request of the start page with Basic credentials.</summary>
-        class BasicRequest : System.Web.Hosting.SimpleWorkerRequest
-        {
-            readonly string credentials;
-
-            public BasicRequest(string credentials) : base("Default.aspx", "", new StringWriter())
-            {
-                this.credentials = credentials;
-            }
-
-            public override string GetKnownRequestHeader(int index)
-            {
-                return index == HeaderAuthorization ? "Basic " + Convert.ToBase64String(System.Text.Encoding.UTF8.GetBytes(credentials)) : base.GetKnownRequestHeader(index);
-            }
         }
     }
 
