@@ -399,7 +399,7 @@ namespace ZalviRo.Data
                         }
                         // Invariant-style text with milliseconds, e.g. 2021-03-04 05:06:07.089,
                         // passed instead of a DateTime.
-                        vs = dt.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                        vs = dt.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
                         return vs;
                     }
                     return o;

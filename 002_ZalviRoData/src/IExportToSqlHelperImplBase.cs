@@ -51,7 +51,7 @@ namespace ZalviRo.Data
                 }
                 // Dates come back as fixed-format text rather than DateTime, e.g. "2020-03-04
                 // 05:06:07.089", which is 23 characters.
-                strNative = dt.ToString("yyyy-MM-dd HH:mm:ss.fff");
+                strNative = dt.ToString("yyyy-MM-dd HH:mm:ss.fff", System.Globalization.CultureInfo.InvariantCulture);
                 return strNative;
             }
             return objTreated;

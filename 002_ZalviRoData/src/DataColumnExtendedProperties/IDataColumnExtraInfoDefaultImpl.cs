@@ -159,9 +159,9 @@ namespace ZalviRo.Data.DataColumnExtendedProperties
                 case TreatStringAsEnum.Date:
                     // This writes back the same yyyy-MM-dd shape that the forward conversion
                     // parses.
-                    return dt.ToString("yyyy-MM-dd");
+                    return dt.ToString("yyyy-MM-dd", CultureInfo.InvariantCulture);
                 case TreatStringAsEnum.Time:
-                    return dt.ToString("HH:mm:ss");
+                    return dt.ToString("HH:mm:ss", CultureInfo.InvariantCulture);
             }
             // case DateTime: default: treat as is... 
 
