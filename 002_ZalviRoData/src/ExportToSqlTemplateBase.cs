@@ -219,7 +219,7 @@ namespace ZalviRo.Data
                             {
                                 maxLength = 4000;
                             }
-                            createVariableText += "nvarchar(" + maxLength.ToString() + ")";
+                            createVariableText += "nvarchar(" + (maxLength > 4000 && cnx is System.Data.SqlClient.SqlConnection ? "max" : maxLength.ToString()) + ")";
                         }
                         break;
                     // Any other TreatStringAs value falls back to a 4000-character text column.
