@@ -384,6 +384,10 @@ namespace ZalviRo.Data
                 case TreatStringAsEnum.Date:
                 case TreatStringAsEnum.Time:
                 default:
+                    if (obj is DBNull)
+                    {
+                        return obj;
+                    }
                     // Any non-Default treatment expects the value to be a string; another type
                     // throws InvalidCastException.
                     string vs = (string)obj;

@@ -36,6 +36,10 @@ namespace ZalviRo.Data
             {
                 return obj;
             }
+            if (obj is DBNull)
+            {
+                return obj;
+            }
             // Any column marked TreatStringAs must hold a string here; another type makes this
             // cast throw.
             string strNative = (string)obj; 
