@@ -56,7 +56,7 @@ namespace ZalviRo.Data.Sql
         /// may come before a write or admin keyword, which is matched as a whole word,
         /// case-insensitively.
         /// </summary>
-        static readonly Regex _dangerousSqlPattern = new Regex(@"^\s*(?:(?:WITH\s+\w+\s+AS\s*\([^)]*\)\s*)?,)?\s*(?:evaluate|execute|sp_executesql|EXEC|EXECUTE|CREATE|CALL|INSERT|UPDATE|MERGE|REPLACE|UPSERT|ALTER|DROP|TRUNCATE|DELETE(?:\s+FROM\s+)?|INSERT\s+(?:INTO\s+)?|UPDATE\s+(?:\w+\s+)?|MERGE\s+|EXEC(?:UTE)?\s+|BACKUP\s+|RESTORE\s+|BULK\s+INSERT\s+|DBCC\s+\w+|RECONFIGURE|SHUTDOWN|DENY\s+|GRANT\s+|REVOKE\s+|ENABLE\s+(?:TRIGGER|INDEX)|DISABLE\s+(?:TRIGGER|INDEX)|KILL\s+\d+|CHECKPOINT|UPDATE\s+STATISTICS)\b",
+        static readonly Regex _dangerousSqlPattern = new Regex(@"(?:^|;)\s*(?:(?:WITH\s+\w+\s+AS\s*\([^)]*\)\s*)?,)?\s*(?:evaluate|execute|sp_executesql|EXEC|EXECUTE|CREATE|CALL|INSERT|UPDATE|MERGE|REPLACE|UPSERT|ALTER|DROP|TRUNCATE|DELETE(?:\s+FROM\s+)?|INSERT\s+(?:INTO\s+)?|UPDATE\s+(?:\w+\s+)?|MERGE\s+|EXEC(?:UTE)?\s+|BACKUP\s+|RESTORE\s+|BULK\s+INSERT\s+|DBCC\s+\w+|RECONFIGURE|SHUTDOWN|DENY\s+|GRANT\s+|REVOKE\s+|ENABLE\s+(?:TRIGGER|INDEX)|DISABLE\s+(?:TRIGGER|INDEX)|KILL\s+\d+|CHECKPOINT|UPDATE\s+STATISTICS)\b",
             RegexOptions.IgnoreCase | RegexOptions.Multiline | RegexOptions.Compiled);
 
         /// <summary>
@@ -160,7 +160,8 @@ namespace ZalviRo.Data.Sql
         }
 
         /// <summary>
-        /// Order matters: comments go first, so quotes inside them cannot pair with real ones. Then
+        /// Comments and quoted text are found in one left-to-right pass, so quotes inside comments
+        /// and comment markers inside quotes are not confused. Comments are removed, then
         /// '...', "..." and [...] are emptied. Example: "SELECT 'DROP x' -- DELETE" becomes "SELECT
         /// '' ".
         /// </summary>
@@ -170,13 +171,10 @@ namespace ZalviRo.Data.Sql
                     Regex.Replace(
                         Regex.Replace(
                             Regex.Replace(
-                            Regex.Replace(
                                 sql,
-                                @"/\*.*?\*/",
-                                "",
+                                @"'[^']*'|""[^""]*""|\[[^\]]*\]|/\*.*?\*/|--[^\r\n]*",
+                                m => m.Value.StartsWith("/*", StringComparison.Ordinal) || m.Value.StartsWith("--", StringComparison.Ordinal) ? "" : m.Value,
                                 RegexOptions.Singleline),
-                                @"--.*$",
-                                "", RegexOptions.Multiline),
                             @"'[^']*'", "''"),
                         "\"[^\"]*\"", "\"\""),
                     @"\[[^\]]*\]", "[]");
