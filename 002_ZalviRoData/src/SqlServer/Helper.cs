@@ -263,7 +263,7 @@ namespace ZalviRo.Data.SqlServer
 						context = new Dictionary<string, string>();
 						allContextes[minor_id] = context;
 					}
-					context[rdr.GetString(2)] = rdr.GetString(1);
+					context[rdr.GetString(2)] = rdr.IsDBNull(1) ? null : rdr.GetString(1);
 				}
 				return allContextes;
 			}
