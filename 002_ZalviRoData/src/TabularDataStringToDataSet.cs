@@ -57,10 +57,10 @@ namespace ZalviRo.Data
 				int nbGroups = match.Groups.Count;
 				Group groupeData = match.Groups["DATA"];
 
-				// The column count is fixed by the first line; a later line with more captures
-				// makes row[j] throw.
-				if (iLine == 0)
-					for (int i = 0; i < groupeData.Captures.Count; i++)
+				// The column count is set by the first line and grows when a later line has more
+				// captures.
+				if (dataTable.Columns.Count < groupeData.Captures.Count)
+					for (int i = dataTable.Columns.Count; i < groupeData.Captures.Count; i++)
 						dataTable.Columns.Add("col" + (i + 1).ToString(), typeof(string)).MaxLength = -1;
 				DataRow row = dataTable.NewRow();
 				int j = 0;
