@@ -127,7 +127,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop
 			try
 			{
 				var s = settings as UploadSettings;
-				s.Settings.FieldTypes = settings.FieldTypes.ToList();
+				s.Settings.FieldTypes = settings.FieldTypes == null ? null : settings.FieldTypes.ToList();
 				s.Settings.FieldCompatibilityCheckMode = settings.FieldCompatibilityCheckMode;
 				client.Proxy.AddSettings(new AddSettingsRequest()
 				{
