@@ -65,9 +65,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop
 				try
 				{
 					NetNamedPipeBinding binding = new NetNamedPipeBinding();
-					// Server callbacks may arrive long after the last call. Check that a 3-second
-					// receive timeout does not fault the idle channel before relying on events.
-					binding.ReceiveTimeout = new TimeSpan(0, 0, 3);
+					// Server callbacks may arrive long after the last call, so the receive
+					// timeout must not fault the idle channel.
+					binding.ReceiveTimeout = TimeSpan.MaxValue;
 					binding.SendTimeout = new TimeSpan(0, 3, 30);
 					binding.MaxReceivedMessageSize = int.MaxValue;
 					// Empty pipeString uses the base pipe name; otherwise "_" plus the suffix is

@@ -53,8 +53,8 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF.Interop {
                 try {
                     var pipeBinding = new NetNamedPipeBinding();
                     // Sends may take up to three and a half minutes for long uploads. The receive
-                    // timeout is only three seconds.
-                    pipeBinding.ReceiveTimeout = new TimeSpan(0,0,3);
+                    // timeout must not fault the idle channel that server callbacks arrive on.
+                    pipeBinding.ReceiveTimeout = TimeSpan.MaxValue;
                     pipeBinding.SendTimeout    = new TimeSpan(0,3,30);
                     pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
                     var pipeEndpointAddress = new EndpointAddress("net.pipe://localhost/CallaTia" + (String.IsNullOrEmpty(pipeString) ? String.Empty : "_" + pipeString)); 
