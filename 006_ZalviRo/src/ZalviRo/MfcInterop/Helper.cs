@@ -19,6 +19,7 @@ namespace ZalviRo.MfcInterop
         public class AutoReleaseIntPtr : IDisposable
         {
             unsafe IntPtr* intPtr = null;
+            bool disposed = false;
             public unsafe AutoReleaseIntPtr(IntPtr* intPtrParam)
             {
                 intPtr = intPtrParam;
@@ -34,10 +35,11 @@ namespace ZalviRo.MfcInterop
 
                 // Only the explicit Dispose path releases; without a finalizer nothing is released
                 // if Dispose is never called.
-                if (disposing)
+                if (disposing && !disposed)
                 {
                     //free all managed stuff
                     DisposeManagedStuff();
+                    disposed = true;
                 }
                 else
                 {

@@ -8,6 +8,7 @@ namespace ZalviRo.MfcInterop
         public class AutoReleaseIntPtr : IDisposable
         {
             unsafe IntPtr* intPtr;
+            bool disposed = false;
 
             public unsafe AutoReleaseIntPtr(IntPtr* intPtrParam)
             {
@@ -24,9 +25,10 @@ namespace ZalviRo.MfcInterop
 
             protected virtual void Dispose(bool Disposing)
             {
-                if (Disposing)
+                if (Disposing && !disposed)
                 {
                     ReleaseIntPtr();
+                    disposed = true;
                 } // if (Disposing)
             } // protected virtual void Dispose(bool Disposing)
 
