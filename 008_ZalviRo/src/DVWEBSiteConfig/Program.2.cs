@@ -141,7 +141,7 @@ namespace DVWEBSiteConfig
                             // aborts the whole run instead of moving on to the next site.
                             Configuration webConfig = iisManager.GetWebConfiguration(site.Name, "dvweb");
 
-                            if (webConfig == null)
+                            if (webConfig == null || site.Applications["/dvweb"] == null)
                             {
                                 continue;
                             }
@@ -199,7 +199,7 @@ namespace DVWEBSiteConfig
 
                             Application app = site.Applications["/dvweb"];
                             // The first virtual directory of "/dvweb" gives the physical folder
-                            // that holds web.config. A missing application throws here.
+                            // that holds web.config. Sites without the application were skipped above.
                             UpdateWebConfig(verbose, app.VirtualDirectories[0].PhysicalPath, mode, SQLInstance);
 
                             break;
@@ -330,9 +330,9 @@ namespace DVWEBSiteConfig
                                 else
                                     dirEntry.Properties[name][int.Parse(extensions[ext])] = shm;
                             }
-                            // The loop stops after ScriptMaps, so any property listed after it is
-                            // not processed; that can include AuthFlags, Path or DefaultDoc.
-                            break;
+                            // The loop goes on after ScriptMaps, so properties listed after it,
+                            // such as AuthFlags, Path or DefaultDoc, are still processed.
+                            continue;
                         }
                     }
 
@@ -463,7 +463,7 @@ namespace DVWEBSiteConfig
             // Add ZalviRo Digest or Basic Authentication settings
             XmlNode configurationNode = webConfigDocument.SelectSingleNode("configuration");
             XmlNode customAuthenticationNode = configurationNode.SelectSingleNode("ZalviRoAuthentication");
-            // A new section gets all its defaults with digest on. An existing section only has
+            // A new section gets all its defaults, with digest off only in mode b. An existing section only has
             // enabled and digest changed, so other settings edited by hand survive.
             if (customAuthenticationNode == null)
             {
@@ -481,7 +481,7 @@ namespace DVWEBSiteConfig
                 {
                     addAttribute(webConfigDocument, customAuthenticationNode, "enabled", "false");
                 }
-                addAttribute(webConfigDocument, customAuthenticationNode, "digest", "true");
+                addAttribute(webConfigDocument, customAuthenticationNode, "digest", mode == "b" ? "false" : "true");
                 addAttribute(webConfigDocument, customAuthenticationNode, "IDigestAuthenticate", "DVBLL.Web.Protocol.Http.ZalviRoDigestAuthenticate");
                 addAttribute(webConfigDocument, customAuthenticationNode, "IBasicAuthenticate", "DVBLL.Web.Protocol.Http.ZalviRoBasicAuthenticate");
                 addAttribute(webConfigDocument, customAuthenticationNode, "timeout", "0");

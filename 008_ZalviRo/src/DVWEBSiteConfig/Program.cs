@@ -267,8 +267,7 @@ namespace DVWEBSiteConfig
                     }
 
                     // Properties are handled in the order the metabase lists them. Path triggers
-                    // the web.config rewrite when reached. The loop ends after ScriptMaps, so
-                    // properties listed after it are left unchanged.
+                    // the web.config rewrite when reached.
                     foreach (string key in dventry.Properties.PropertyNames)
                     {
                         if (verbose)
@@ -357,7 +356,6 @@ namespace DVWEBSiteConfig
                                     dventry.Properties[key][int.Parse(mimeTypesList[ext])] = value;
                                 }
                             }
-                            break;
                         }
                     }
                     // Skipped whenever a step above throws or returns early.
