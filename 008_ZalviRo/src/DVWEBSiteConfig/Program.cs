@@ -549,7 +549,7 @@ namespace DVWEBSiteConfig
 
             XmlNode configNode = xmlDoc.SelectSingleNode("configuration");
 
-            // When created here, digest is true in every mode, including b. On an existing
+            // When created here, digest is false only in b. On an existing
             // element, only digest and enabled are rewritten.
             XmlNode authNewNode = configNode.SelectSingleNode("ZalviRoAuthentication");
             if (authNewNode == null)
@@ -569,7 +569,7 @@ namespace DVWEBSiteConfig
                 {
                     addAttribute(xmlDoc, authNewNode, "enabled", "false");
                 }
-                addAttribute(xmlDoc, authNewNode, "digest", "true");
+                addAttribute(xmlDoc, authNewNode, "digest", mode == "b" ? "false" : "true");
                 addAttribute(xmlDoc, authNewNode, "IDigestAuthenticate", "DVBLL.Web.Protocol.Http.ZalviRoDigestAuthenticate");
                 addAttribute(xmlDoc, authNewNode, "IBasicAuthenticate", "DVBLL.Web.Protocol.Http.ZalviRoBasicAuthenticate");
                 addAttribute(xmlDoc, authNewNode, "timeout", "0");
@@ -775,9 +775,9 @@ namespace DVWEBSiteConfig
         }
 
         /// <summary>
-        /// An existing authorization element is removed whatever allowEveryone is. One with allow
+        /// An existing authorization element is removed when allowEveryone is false. One with allow
         /// users="*" is added only when none exists and allowEveryone is true. A forms run on a
-        /// file that already has the element therefore removes it. The xPath must match a node, or
+        /// file that already has the element therefore keeps it. The xPath must match a node, or
         /// this throws.
         /// </summary>
         static void addOrRemoveAllowEveryone(bool allowEveryone, XmlDocument cfgDoc, string xPath)
@@ -799,7 +799,7 @@ namespace DVWEBSiteConfig
                     xmlNode.AppendChild(authzPNode);
                 }
             }
-            else
+            else if (!allowEveryone)
             {
                 // remove /configuration/location['r']/authorization/
                 xmlNode.RemoveChild(authzPNode);
