@@ -149,11 +149,11 @@ namespace ZalviRo.Core
                         {
                             _alreadySeenExceptions.Add(ex);
                             methodResult += exception.Message + Environment.NewLine;
-                            if (ex.InnerException != null)
+                            if ((ex.InnerException != null) && (maxLevelsToGet > 1))
                             {
-                                // Inner exceptions are followed by recursion with the full level
-                                // budget, not the budget left after this level.
-                                methodResult += GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet, manageAggregateException);
+                                // Inner exceptions are followed by recursion with the level
+                                // budget left after this level.
+                                methodResult += GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet - 1, manageAggregateException);
                                 _alreadySeenExceptions.Add(ex.InnerException);
                             }
                         }

@@ -80,12 +80,11 @@ namespace ZalviRo.Core
                             this._alreadySeenExceptions.Add(ex);
                             buff += tmp.Message + Environment.NewLine;
 
-                            if (ex.InnerException != null)
+                            if ((ex.InnerException != null) && (maxLevelsToGet > 1))
                             {
-                                // The recursive call receives the same maxLevelsToGet, so the
-                                // level limit applies to each call separately, not to the chain as
-                                // a whole.
-                                buff += this.GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet, manageAggregateException);
+                                // The recursive call receives the level count left after this
+                                // level, so the limit applies to the chain as a whole.
+                                buff += this.GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet - 1, manageAggregateException);
                                 if (this.IncludeAllCallStacks && !string.IsNullOrWhiteSpace(ex.InnerException.StackTrace))
                                 {
                                     buff += Environment.NewLine + ex.InnerException.StackTrace;
