@@ -24,7 +24,8 @@ namespace ZalviRo.Google.InfraStructure
         
 
         /// <summary>
-        /// Opens the authorization URL in a browser, unless the code is predefined, and returns the
+        /// Opens the authorization URL in a browser, unless the code is predefined or
+        /// DontOpenUrlInDefaultWebBrowser is set, and returns the
         /// code from the asker.
         /// </summary>
         public virtual SecureString GetAuthorization(Uri url, IAskAuthorizationCodeToUser iAskAuthorizationCodeToUser)
@@ -47,8 +48,8 @@ namespace ZalviRo.Google.InfraStructure
                 throw new Exception("Can't start a Web Browser to request authorization because there is no GUI to display it to the user (in [" + Path.GetFileName(Process.GetCurrentProcessExecutableFileName()) + "])");
             }
             // This private flag is never set, so the browser opens only when the code is not
-            // predefined.
-            if (openUrlInDefaultWebBrowserEvenIfIAskAuthorizationCodeToUserIsAProvideAuthorizationCodeWithPredefinedCode || !(isPredefined))
+            // predefined and DontOpenUrlInDefaultWebBrowser is not set.
+            if (!DontOpenUrlInDefaultWebBrowser && (openUrlInDefaultWebBrowserEvenIfIAskAuthorizationCodeToUserIsAProvideAuthorizationCodeWithPredefinedCode || !(isPredefined)))
             {
                 System.Diagnostics.Process.Start(url.ToString());
             }
