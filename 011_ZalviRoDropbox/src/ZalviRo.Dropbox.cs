@@ -294,9 +294,9 @@ namespace ZalviRo.Dropbox
                     // Chunk size is 128 KiB (131072 = 1 << 17), matching the buffer and the
                     // per-chunk offset below; change all three together. A 300000-byte file gives
                     // ceil(2.29) = 3 chunks of 131072, 131072 and 37856 bytes. An empty file gives
-                    // 0 chunks, so the loop never runs, no finish call is made and null is
+                    // one empty chunk, so the session is still finished and an item is
                     // returned.
-                    int chunkCount = (int)Math.Ceiling(fileStream.Length / 131072d);
+                    int chunkCount = Math.Max(1, (int)Math.Ceiling(fileStream.Length / 131072d));
                     byte[] buffer = new byte[1 << 17];
                     string sessionId = null;
 
