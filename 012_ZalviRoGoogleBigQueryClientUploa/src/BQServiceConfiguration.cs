@@ -40,9 +40,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.WCF
 		{
 			get {
 				object o = this["Use32BitDdiConfig"];
-				// A null value means "not set": a 64-bit build then defaults to false, any other
-				// build to true.
-				return o == null ? !compiledFor64Bit : (bool)o;
+				// A value that comes from the default means "not set": a 64-bit build then defaults
+				// to false, any other build to true.
+				return ElementInformation.Properties["Use32BitDdiConfig"].ValueOrigin == PropertyValueOrigin.Default ? !compiledFor64Bit : (bool)o;
 			}
 			set { this["Use32BitDdiConfig"] = value; }
 		}
