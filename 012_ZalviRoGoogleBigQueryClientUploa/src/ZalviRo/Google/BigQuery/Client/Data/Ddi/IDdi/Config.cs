@@ -176,7 +176,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi
 
             ini.WriteProfileString(configurationName, "ProjectId", ProjectId);
             ini.WriteProfileInt(configurationName, "AlwaysGetTableDetails", AlwaysGetTableDetails ? 1 : 0);
-            ini.WriteProfileInt(configurationName, "UseUserAndPasswordAsProjectIdAndRefreshToken ", UseUserAndPasswordAsProjectIdAndRefreshToken ? 1 : 0);
+            ini.WriteProfileInt(configurationName, "UseUserAndPasswordAsProjectIdAndRefreshToken", UseUserAndPasswordAsProjectIdAndRefreshToken ? 1 : 0);
             ini.WriteProfileInt(configurationName, "GuiUseIE", UseDefaultWebBrowserForGuiAuthorization ? 0 : 1);
             ini.WriteProfileString(configurationName, "CertificateFilePath", this.CertificateFilePath);
             ini.WriteProfileString(configurationName, "DefaultEmail", DefaultEmail);
