@@ -285,11 +285,11 @@ namespace ZalviRo.M3.MI.TabularData.Provider
         /// </summary>
         private static Client.Data.IConnectionProvider GetGuiConnectionProvider(ZalviRo.TabularData.Config.IConfiguration config, bool disableConnectionCache)
         {
-            // The assembly is loaded once per process. LoadFrom resolves this relative name
-            // against the current directory.
+            // The assembly is loaded once per process, from the directory that holds this
+            // assembly.
             if (null == ProviderProvider._gui)
             {
-                ProviderProvider._gui = Assembly.LoadFrom("ZalviRo.M3.MI.Client.Data.Gui.dll");
+                ProviderProvider._gui = Assembly.LoadFrom(System.IO.Path.Combine(System.IO.Path.GetDirectoryName(typeof(ProviderProvider).Assembly.Location), "ZalviRo.M3.MI.Client.Data.Gui.dll"));
             }
 
             // If no exported type has this full name, FirstOrDefault yields null and
