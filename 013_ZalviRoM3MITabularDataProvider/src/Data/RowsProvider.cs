@@ -294,6 +294,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Data
 				yield return row;
 			}
 
+			this.DisposeReaderAndRestoreLstMaxRec();
 			_prepared = false;
 		}
 
