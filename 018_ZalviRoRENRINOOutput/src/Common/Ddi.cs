@@ -57,7 +57,7 @@ namespace ZalviRo.RENRINO.Output.Common
                             // TS 'YYYY-MM-DD HH:MM:SS[.NNN]'
                             int ms = 0;
                             // The fraction is cut to its first three characters, so ".1234567"
-                            // becomes 123 ms, while ".5" gives 5 ms and not 500.
+                            // becomes 123 ms, and a shorter one is padded, so ".5" gives 500 ms.
                             if (m.Groups.Count - 1 >= j + 7)
                             {
                                 CaptureCollection cc = m.Groups[j + 7].Captures;
@@ -65,6 +65,7 @@ namespace ZalviRo.RENRINO.Output.Common
                                 {
                                     string msStr = cc[0].Value;
                                     if (msStr.Length > 3) msStr = msStr.Substring(0, 3);
+                                    msStr = msStr.PadRight(3, '0');
                                     ms = int.Parse(msStr);
                                 }
                             }

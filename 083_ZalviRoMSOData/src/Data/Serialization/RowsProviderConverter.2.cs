@@ -478,9 +478,10 @@ namespace ZalviRo.MS.OData.Data.Serialization
                                 {
                                     string milisStr = milisGps.Captures[0].Value;
                                     // Keeps only the first three digits, as milliseconds, so
-                                    // ".1234567" gives 123; a shorter ".5" gives 5 ms, not 500.
+                                    // ".1234567" gives 123; a shorter ".5" is padded to 500 ms.
                                     if (milisStr.Length > 3)
                                         milisStr = milisStr.Substring(0, 3);
+                                    milisStr = milisStr.PadRight(3, '0');
                                     milis = int.Parse(milisStr);
                                 }
                             }

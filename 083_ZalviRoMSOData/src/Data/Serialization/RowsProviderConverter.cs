@@ -608,8 +608,8 @@ namespace ZalviRo.MS.OData.Data.Serialization
                             int microsec = 0;
 
                             // The optional fraction is group i+7, and only its first three
-                            // characters are used: "123456" becomes 123 ms. Non-digit text there
-                            // makes int.Parse throw FormatException.
+                            // characters are used: "123456" becomes 123 ms, and "5" is padded to
+                            // 500 ms. Non-digit text there makes int.Parse throw FormatException.
                             if (match.Groups.Count - 1 >= i + 7 && match.Groups[i + 7].Captures.Count > 0)
                             {
                                 var c = match.Groups[i + 7].Captures;
@@ -619,6 +619,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
                                     var mStr = c[0].Value;
                                     if (mStr.Length > 3)
                                         mStr = mStr.Substring(0, 3);
+                                    mStr = mStr.PadRight(3, '0');
 
                                     microsec = int.Parse(mStr);
                                 }
