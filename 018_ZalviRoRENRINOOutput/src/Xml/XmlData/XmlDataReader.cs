@@ -103,6 +103,7 @@ namespace ZalviRo.RENRINO.Output.Xml.XmlData
                 {
                     if (reader.Depth == rowDepth) break;
                     reader.MoveToContent();
+                    if (reader.Depth == rowDepth) break;
                     // An empty tag such as value null="yes" gives null; a value tag holding no
                     // text gives an empty string. The formated attribute is not read back.
                     values.Add(reader.IsEmptyElement ? null : reader.ReadString());
