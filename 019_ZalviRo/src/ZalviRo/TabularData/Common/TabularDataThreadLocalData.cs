@@ -64,7 +64,13 @@ namespace ZalviRo.TabularData.Common
                 // the list while enumerating it would throw.
                 List<string> tempListID7DataObjectsToRemove = new List<string>();
 
-                foreach (string d7ObjectMonikerName in cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery)
+                List<string> monikerNamesSnapshot;
+                lock (cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery)
+                {
+                    monikerNamesSnapshot = cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery.ToList();
+                }
+
+                foreach (string d7ObjectMonikerName in monikerNamesSnapshot)
                 {
                     try
                     {
@@ -118,7 +124,10 @@ namespace ZalviRo.TabularData.Common
             if (string.IsNullOrWhiteSpace(d7dataObjectMonikerName)) return;
 
             var cache = GetCurrentThreadGuidFromCache(guid);
-            cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery.Add(d7dataObjectMonikerName);
+            lock (cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery)
+            {
+                cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery.Add(d7dataObjectMonikerName);
+            }
         }
 
         public static void RemoveID7dataObjectMonikerNameToCancelQuery(string d7dataObjectMonikerName,Guid? guid = null)
@@ -126,7 +135,10 @@ namespace ZalviRo.TabularData.Common
             if (string.IsNullOrWhiteSpace(d7dataObjectMonikerName)) return;
 
             var cache = GetCurrentThreadGuidFromCache(guid);
-            cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery.Remove(d7dataObjectMonikerName);
+            lock (cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery)
+            {
+                cache.ListOfID7DataMonikersToCancelTheUnderlyingDatabaseQuery.Remove(d7dataObjectMonikerName);
+            }
         }
 
         public static bool GetCancelFlag(Guid? guid = null)
