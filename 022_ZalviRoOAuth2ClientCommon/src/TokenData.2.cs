@@ -122,9 +122,9 @@ namespace ZalviRo.OAuth2.Client.Common
             set
             {
                 _expirationTime = value;
-                // A DateTime with Kind Unspecified or Local is taken as local time here. Only a
-                // Utc kind gives a zero offset.
-                _expirationDelay = new DateTimeOffset(_expirationTime);
+                // A DateTime with Kind Local is taken as local time here; Unspecified is taken as
+                // UTC, as TimeLeftBeforeExpiration takes it, so IsExpired agrees with it.
+                _expirationDelay = _expirationTime.Kind == DateTimeKind.Unspecified ? new DateTimeOffset(_expirationTime, TimeSpan.Zero) : new DateTimeOffset(_expirationTime);
             }
         }
 
@@ -153,7 +153,7 @@ namespace ZalviRo.OAuth2.Client.Common
         public bool ForceRefresh { get; set; }
 
         public bool IsExpired() =>
-            DateTime.UtcNow > ExpirationTime;
+            DateTimeOffset.UtcNow > ExpirationTimeOffset;
 
         /// <summary>
         /// An empty or null Scopes string gives an empty array. Repeated spaces give no empty
