@@ -40,9 +40,10 @@ namespace ZalviRo.OAuth2.Client.Common
             set
             {
                 _expirationDelay = value;
-                // Only whole seconds are copied, and the offset itself is not kept in
-                // _expirationTime.
-                _expirationTime = new DateTime(_expirationDelay.Year, _expirationDelay.Month, _expirationDelay.Day, _expirationDelay.Hour, _expirationDelay.Minute, _expirationDelay.Second);
+                // Only whole seconds are copied, converted to UTC, and the offset itself is not
+                // kept in _expirationTime.
+                var utc = _expirationDelay.UtcDateTime;
+                _expirationTime = new DateTime(utc.Year, utc.Month, utc.Day, utc.Hour, utc.Minute, utc.Second);
             }
         }
 
@@ -52,8 +53,8 @@ namespace ZalviRo.OAuth2.Client.Common
             {
                 _expirationTime = value;
                 // Rebuilds the offset from the plain time, so whichever setter ran last decides
-                // both values.
-                _expirationDelay = new DateTimeOffset(_expirationTime);
+                // both values. A time of unspecified kind is taken as UTC, as IsExpired takes it.
+                _expirationDelay = _expirationTime.Kind == DateTimeKind.Unspecified ? new DateTimeOffset(_expirationTime, TimeSpan.Zero) : new DateTimeOffset(_expirationTime);
             }
         }
 
