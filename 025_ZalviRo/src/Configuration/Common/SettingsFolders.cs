@@ -87,7 +87,7 @@ namespace ZalviRo.Configuration.Common
         }
         public string GetQUAVEVIOAllUsersTempFolder()
         {
-            string sFolderTemp = Path.Combine(CommonRENRINOAppData, "temp");
+            string sFolderTemp = Path.Combine(CommonQUAVEVIOAppData, "temp");
             if (!Directory.Exists(sFolderTemp))
             {
                 Directory.CreateDirectory(sFolderTemp);
@@ -97,7 +97,7 @@ namespace ZalviRo.Configuration.Common
 
         public string GetQUAVEVIOTempFolder() 
         { 
-            string sFolderTemp = Path.Combine(Path.Combine(Path.GetTempPath(), CompanyName), RENRINOProductName); 
+            string sFolderTemp = Path.Combine(Path.Combine(Path.GetTempPath(), CompanyName), QUAVEVIOProductName); 
             if (!Directory.Exists(sFolderTemp)) 
             { 
                 Directory.CreateDirectory(sFolderTemp); 
