@@ -824,7 +824,12 @@ namespace ZalviRo.dordelix.Misc
                     string sMutexNameHash = "zalviro_ini_lock_" + md5(file); 
                     using (System.Threading.Mutex mutex = new System.Threading.Mutex(false, sMutexNameHash, out bNewlyCreated, mutexSecurity))
                     {
-                        mutex.WaitOne();
+                        // A holder that died leaves the mutex abandoned: this thread then owns it and carries on.
+                        try
+                        {
+                            mutex.WaitOne();
+                        }
+                        catch (System.Threading.AbandonedMutexException) { }
                         System.Collections.Generic.List<string> lines = new List<string>();
                         try
                         {

@@ -136,18 +136,22 @@ namespace ZalviRo.Configuration.Common
                     // Opened without initial ownership. WaitOne has no timeout, so a holder that
                     // never releases blocks this call, and this thread keeps the in-process lock
                     // while it waits. If a holder dies, WaitOne throws AbandonedMutexException,
-                    // which the outer catch swallows.
+                    // and this thread then owns the mutex and carries on.
                     using (Mutex mutexIni = new Mutex(false, mutexName, out created, security))
                     {
-                        mutexIni.WaitOne();
+                        try
+                        {
+                            mutexIni.WaitOne();
+                        }
+                        catch (AbandonedMutexException) { }
 
                         List<string> lLines = new List<string>();
                         try
                         {
-                            // StreamReader honours an existing BOM and otherwise reads UTF-8. A
+                            // StreamReader honours an existing BOM and otherwise reads the ANSI code page. A
                             // missing file leaves the list empty, so an empty Unicode file is
                             // written.
-                            using (TextReader source = new StreamReader(file))
+                            using (TextReader source = new StreamReader(file, Encoding.Default, true))
                             {
                                 string line;
                                 while ((line = source.ReadLine()) != null)
