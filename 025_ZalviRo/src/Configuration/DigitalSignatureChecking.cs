@@ -161,7 +161,11 @@ namespace ZalviRo.Configuration
             // One signed assembly anywhere on the stack is enough to accept the call.
             foreach (StackFrame frame in stackFrames)
             {
-                var stackAssembly = frame.GetMethod().ReflectedType.Assembly;
+                var stackAssembly = frame.GetMethod()?.ReflectedType?.Assembly;
+                if (stackAssembly == null)
+                {
+                    continue;
+                }
 
                 var stackAssemblyFilePath = default(string);
                 try
