@@ -46,7 +46,7 @@ namespace ZalviRo.Configuration.Repositories
                 securePwd = (Extra as IProvideSecureCredentials).GetPassword();
             }
             else if (((Options & GetConnectionStringExOptions.EnableScriptGetConnectInfo) != 0)
-                && Marshal.IsComObject(Extra))
+                && Extra != null && Marshal.IsComObject(Extra))
             {
                 // Script callback function GetConnectInfo (first with pOptions = true, else = false)
                 // if the return pOptions = true, it's the password, else (false) userId

@@ -30,7 +30,7 @@ namespace ZalviRo.Configuration.Repositories
                 userId = (Extra as IProvideSecureCredentials).GetUserId();
             }
             else if ((Options & GetConnectionStringExOptions.EnableScriptGetConnectInfo) != 0
-                && Marshal.IsComObject(Extra))
+                && Extra != null && Marshal.IsComObject(Extra))
             {
                 if (Extra is IDispatch)
                 {
