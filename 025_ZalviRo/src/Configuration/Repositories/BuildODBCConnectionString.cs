@@ -146,19 +146,19 @@ namespace ZalviRo.Configuration.Repositories
                         serverString = ".";
                     }
 
-                    if (parameters.TCPPort != 0)
-                    {
-                        serverString += "," + parameters.TCPPort.ToString();
-                    }
                     if (!String.IsNullOrWhiteSpace(parameters.Instance))
                     {
                         serverString += "\\" + parameters.Instance;
+                    }
+                    if (parameters.TCPPort != 0)
+                    {
+                        serverString += "," + parameters.TCPPort.ToString();
                     }
 
                     ((OdbcConnectionStringBuilder)builder).Driver = driverName;
                     builder.Add("Server", serverString);
                     // Pins the network library to the same value for every driver version.
-                    builder.Add("Network Library", "dbmsrpcn");
+                    builder.Add("Network Library", "dbmssocn");
                     if ((Options & GetConnectionStringExOptions.IgnoreDatase) == 0)
                     {
                         if (!String.IsNullOrWhiteSpace(parameters.Database))
