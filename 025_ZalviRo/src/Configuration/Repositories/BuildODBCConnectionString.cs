@@ -79,6 +79,7 @@ namespace ZalviRo.Configuration.Repositories
         {
             string connect;
             string driverName;
+            builder.Clear();
             switch (parameters.DatabaseType)
             {
                 case DatabaseType.Access:

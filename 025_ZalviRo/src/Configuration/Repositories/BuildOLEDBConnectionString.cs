@@ -61,6 +61,7 @@ namespace ZalviRo.Configuration.Repositories
         private string internalBuildConnectionString(IRepositoryParameters parameters)
         {
             string connect;
+            builder.Clear();
             if (parameters.DatabaseType == DatabaseType.SQLServer)
             {
                 string serverString;
@@ -76,15 +77,15 @@ namespace ZalviRo.Configuration.Repositories
                 }
 
                 // A port of zero means none. For example, host "db1", port 1433 and instance "A"
-                // give "db1,1433\A".
-                if (parameters.TCPPort != 0)
-                {
-                    serverString += "," + parameters.TCPPort.ToString();
-                }
-
+                // give "db1\A,1433".
                 if (!String.IsNullOrWhiteSpace(parameters.Instance))
                 {
                     serverString += "\\" + parameters.Instance;
+                }
+
+                if (parameters.TCPPort != 0)
+                {
+                    serverString += "," + parameters.TCPPort.ToString();
                 }
 
                 ((OleDbConnectionStringBuilder)builder).Provider = "SQLOLEDB.1";

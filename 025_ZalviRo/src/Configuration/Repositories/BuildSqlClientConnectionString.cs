@@ -57,6 +57,7 @@ namespace ZalviRo.Configuration.Repositories
         private string internalBuildConnectionString(IRepositoryParameters parameters)
         {
             string connect;
+            builder.Clear();
             if (parameters.DatabaseType == DatabaseType.SQLServer)
             {
                 string serverString;
@@ -71,16 +72,16 @@ namespace ZalviRo.Configuration.Repositories
                     serverString = ".";
                 }
 
-                // A port of zero means none; otherwise the port comes after a comma and before the
+                // A port of zero means none; otherwise the port comes after a comma and after the
                 // instance.
-                if (parameters.TCPPort != 0)
-                {
-                    serverString += "," + parameters.TCPPort.ToString();
-                }
-
                 if (!String.IsNullOrWhiteSpace(parameters.Instance))
                 {
                     serverString += "\\" + parameters.Instance;
+                }
+
+                if (parameters.TCPPort != 0)
+                {
+                    serverString += "," + parameters.TCPPort.ToString();
                 }
 
                 builder.Add("Server", serverString);
