@@ -185,6 +185,10 @@ namespace ZalviRo.Configuration.Repositories
                 return (RepositoryParameters)ser.Deserialize(xmlReader);
 
             }
+            catch (InvalidOperationException exp) when (exp.InnerException is XmlException)
+            {
+                throw new RepositoryException("Invalid XML", exp, RepositoryExceptionExceptionEnum.Generic);
+            }
             catch (XmlException exp)
             {
                 throw new RepositoryException("Invalid XML", exp, RepositoryExceptionExceptionEnum.Generic);
