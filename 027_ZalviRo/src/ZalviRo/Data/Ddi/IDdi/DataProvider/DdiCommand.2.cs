@@ -280,8 +280,8 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                     string sql = reworkSQL(m_sCmdText);
                     int results = m_connection.DdiDb.Execute(sql, out I, CommandType.Text);
 
-                    // Any result count other than exactly 1 gives null, not the first value.
-                    if (1 != results) return null;
+                    // A result count of zero gives null; otherwise the first value is returned.
+                    if (0 == results) return null;
                     return I.GetData(1);
                 }
                 finally
