@@ -187,7 +187,11 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
         {
             // without this, opening multiple time a connection with an "_iddi" might fail.
 
-            Close();
+            if (ddiDb != null)
+            {
+                ddiDb.Dispose();
+                ddiDb = null;
+            }
 
             ddiDb = new DdiDb()
             {
@@ -269,10 +273,9 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                     _iddi.Disconnect();
 
                 _iddi = null;
-                // State becomes Closed only when a handle was held; a connection opened through
-                // the cache path keeps reporting Open after Close.
-                m_state = ConnectionState.Closed;
             }
+            // State becomes Closed whether or not a handle was held.
+            m_state = ConnectionState.Closed;
         }
 
         protected override DbCommand CreateDbCommand()
