@@ -291,10 +291,11 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
             Dispose(true);
             GC.SuppressFinalize(this);
         }
-        private void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
-            if (m_state == ConnectionState.Open)
+            if (disposing && m_state == ConnectionState.Open)
                 Close();
+            base.Dispose(disposing);
         }
 
         /* a connection string supports these keywords:

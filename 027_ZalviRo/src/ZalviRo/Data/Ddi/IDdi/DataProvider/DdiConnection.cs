@@ -209,8 +209,12 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
 
         public override void Open()
         {
-            // Closing first disposes any previous DdiDb before a new one is created.
-            this.Close();
+            // Any previous DdiDb is disposed before a new one is created; a held IDdi is kept for reuse.
+            if (ddiDb != null)
+            {
+                ddiDb.Dispose();
+                ddiDb = null;
+            }
 
             ddiDb = new DdiDb()
             {
@@ -314,8 +318,8 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                     _iddi.Disconnect();
                 }
                 _iddi = null;
-                m_state = ConnectionState.Closed;
             }
+            m_state = ConnectionState.Closed;
         }
 
         protected override System.Data.Common.DbCommand CreateDbCommand()
@@ -331,13 +335,14 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
             GC.SuppressFinalize(this);
         }
 
-        void Dispose(bool disposing)
+        protected override void Dispose(bool disposing)
         {
-            // Only an Open connection is closed.
-            if (m_state == ConnectionState.Open)
+            // Only an Open connection is closed, and not from the finalizer.
+            if (disposing && m_state == ConnectionState.Open)
             {
                 Close();
             }
+            base.Dispose(disposing);
         }
 
         /// <summary>
