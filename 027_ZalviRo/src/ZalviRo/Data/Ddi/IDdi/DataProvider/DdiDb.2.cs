@@ -96,6 +96,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
       lock (this)
       {
         //Ping
+        bool restart = false;
         if (cacheServer != null)
         {
           try
@@ -117,6 +118,8 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
               // Only "RPC server unavailable" (0x800706BA) discards the proxy; any other COM error
               // reaches the caller.
               cacheServer = null;
+              restart = serverStarted;
+              serverStarted = false;
             }
             else
             {
@@ -166,6 +169,12 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                 ("D7ConnectionCacheServerX.D7ConnectionCacheServerX.1");
             }
           }
+        }
+        if (restart)
+        {
+          // The new server is started, as the lost one was, before a connection is asked of it.
+          cacheServer.StartServer();
+          serverStarted = true;
         }
         return cacheServer;
       }

@@ -96,6 +96,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
             {
                 // The existing server is reused unless a ping reports that the RPC server is
                 // unavailable. Any other COM error is rethrown to the caller.
+                bool restart = false;
                 if (null != cacheServer)
                 {
                     try // to see if the connection is alive
@@ -110,7 +111,11 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                     {
                         //0x800706BA The RPC server is unavailable. 
                         if (unchecked((int)0x800706BA) == e.HResult)
+                        {
                             cacheServer = null; // we lost the connection - needs to be recreated
+                            restart = serverStarted;
+                            serverStarted = false;
+                        }
                         else
                             throw;
 
@@ -153,6 +158,11 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                             cacheServer = CreateComObject<D7DCCXLib.D7ConnectionCacheServerX>("D7ConnectionCacheServerX.D7ConnectionCacheServerX.1");
                     }
 
+                }
+                if (restart)
+                {
+                    cacheServer.StartServer();
+                    serverStarted = true;
                 }
                 return cacheServer;
             }
