@@ -40,9 +40,8 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
     //---
     internal string GetSQLValue()
     {
-      // Only a null reference gives "NULL"; a DBNull value falls through and is formatted with
-      // ToString.
-      if (Value == null) return "NULL";
+      // A null reference or a DBNull value gives "NULL".
+      if (Value == null || Value is DBNull) return "NULL";
 
       using (SetResetCultureInfo cultureInfo = new SetResetCultureInfo())
       {

@@ -240,7 +240,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
         /// </summary>
         internal string GetSQLValue()
 		{
-            if(Value==null)
+            if(Value==null || Value is DBNull)
                 return "NULL";
             using (SetResetCultureInfo cultureInfo = new SetResetCultureInfo())
 			{
