@@ -31,9 +31,9 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
 
         protected override DbConnection DbConnection
         {
-            // Connection is the base property, which reads DbConnection, so this getter calls
-            // itself.
-            get { return Connection; }
+            // Connection is the base property, which reads DbConnection; this placeholder
+            // transaction is bound to no connection.
+            get { return null; }
         }
 
         public new void Dispose()
