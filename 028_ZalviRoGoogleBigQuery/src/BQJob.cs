@@ -97,7 +97,7 @@ namespace ZalviRo.Google.BigQuery
                             { 
                                 // When the first result page holds fewer rows than the total, the
                                 // rows are read from the query's destination table instead.
-                                if(queryResults.Rows.Count < totalRows)
+                                if((queryResults.Rows == null ? 0 : queryResults.Rows.Count) < totalRows)
                                 {
                                     var tableReference = j.Configuration.Query.DestinationTable;
                                     return this.BQService.ReadTable(tableReference.DatasetId, tableReference.TableId, tableReference.ProjectId);
