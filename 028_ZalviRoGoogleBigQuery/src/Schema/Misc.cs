@@ -250,8 +250,8 @@ namespace ZalviRo.Google.BigQuery.Schema
 
 			#endregion Define columns of temp query table
 
-			// Counts only the leaf rows added at this level. Rows imported from a record keep the
-			// ordinals their own nested build gave them.
+			// Counts the leaf rows added so far, record leaves included. Rows imported from a
+			// record are renumbered to their position in this table.
 			int colDataTypeOrdinal = 0;
 			foreach (var fld in fields)
 			{
@@ -273,6 +273,7 @@ namespace ZalviRo.Google.BigQuery.Schema
 				{
 					IList<G2data.TableFieldSchema> subFields = fld.Fields;
 					addRecordFields(schemaTable, colName, subFields, idsHelper, dateTimeFlagsList, treatDateTimeAsVarChar, depthInRecord);
+					colDataTypeOrdinal = schemaTable.Rows.Count;
 				} else
 				{
 					switch (dataType)
@@ -287,6 +288,8 @@ namespace ZalviRo.Google.BigQuery.Schema
 						if (treatDateTimeAsVarChar)
 						{
 							dataType = SqlDbType.NVarChar;
+							dataDotNetProviderType = L2misc.Converter.SqlDbTypeToSqlType(dataType);
+							dataDotNetNativeType = L2misc.Converter.SqlTypeToSystemType(dataDotNetProviderType);
 							lastTableSize = 128;
 						} else
 						{
@@ -456,11 +459,13 @@ namespace ZalviRo.Google.BigQuery.Schema
 			ColumnsDataTable schemaTable = BuildSchema(fields, idsHelper, out dateTimeFlagsFileds, treatDateTimeAsVarChar, depthInRecord + 1);
 			DataColumn colColumnName = schemaTable.Columns[SchemaTableColumn.ColumnName];
 			DataColumn colBaseColumnName = schemaTable.Columns[SchemaTableColumn.BaseColumnName];
+			DataColumn colColumnOrdinal = schemaTable.Columns[SchemaTableColumn.ColumnOrdinal];
 
-			// The nested build locked every column; only the two name columns are reopened, since
-			// those are the only ones rewritten.
+			// The nested build locked every column; only the two name columns and the ordinal are
+			// reopened, since those are the only ones rewritten.
 			colColumnName.ReadOnly = false;
 			colBaseColumnName.ReadOnly = false;
+			colColumnOrdinal.ReadOnly = false;
 
 			foreach (DataRow row in schemaTable.Rows)
 			{
@@ -473,6 +478,7 @@ namespace ZalviRo.Google.BigQuery.Schema
 					row[colColumnName] = colName + "." + row[colColumnName].ToString();
 					row[colBaseColumnName] = colName + "." + row[colBaseColumnName].ToString();
 				}
+				row[colColumnOrdinal] = table.Rows.Count;
 				table.ImportRow(row);
 			}
 
