@@ -133,7 +133,7 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
 
             // The default of 1 keeps Variant measures as doubles when the key is absent.
             this.TreatObjectDataAsFloat = rwc.GetProfileInt(configurationName, "TreatObjectasFloat", (int)1) != 0;
-            this.ImpersonateUser = rwc.GetProfileInt(configurationName, "TreatObjectasFloat", (int)1) != 0;
+            this.ImpersonateUser = rwc.GetProfileInt(configurationName, "ImpersonateUser", (int)0) != 0;
             this.IgnoreQuietMode = rwc.GetProfileInt(configurationName, "IgnoreQuietMode", (int)0) != 0;
             this.TraceMDX = rwc.GetProfileInt(configurationName, "TraceMDX", (int)0) != 0;
         }
