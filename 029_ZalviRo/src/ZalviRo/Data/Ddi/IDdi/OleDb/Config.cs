@@ -13,12 +13,12 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
         /// by letter in either case. Group 1 is the value: either unquoted up to the next ';', or
         /// double-quoted with "" standing for one quote inside it.
         /// </summary>
-        public const string ConnectionStringPasswordPattern = @"(?:(?:(?:[;]|^)[ ]*))(?:[p|P][a|A][s|S][s|S][w|W][o|O][r|R][d|D]=((?:[^""][^;]*)|(?:[""](?:[^""]|(?:""""))*[""]))(?:[;]?|$))";
+        public const string ConnectionStringPasswordPattern = @"(?:(?:(?:[;]|^)[ ]*))(?:[p|P][a|A][s|S][s|S][w|W][o|O][r|R][d|D]=((?:[^"";][^;]*)|(?:[""](?:[^""]|(?:""""))*[""])|)(?:[;]?|$))";
         /// <summary>
         /// Same shape as the password pattern, for the key "User ID" with exactly one space between
         /// the words.
         /// </summary>
-        public const string UserIdPasswordPattern = @"(?:(?:(?:[;]|^)[ ]*))(?:[u|U][s|S][e|E][r|R][ ][i|I][d|D]=((?:[^""][^;]*)|(?:[""](?:[^""]|(?:""""))*[""]))(?:[;]?|$))";
+        public const string UserIdPasswordPattern = @"(?:(?:(?:[;]|^)[ ]*))(?:[u|U][s|S][e|E][r|R][ ][i|I][d|D]=((?:[^"";][^;]*)|(?:[""](?:[^""]|(?:""""))*[""])|)(?:[;]?|$))";
         #endregion
 
         #region variables

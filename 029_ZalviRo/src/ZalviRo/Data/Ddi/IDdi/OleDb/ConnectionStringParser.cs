@@ -27,8 +27,8 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
         private string currentConnectionString;
         private string currentUser;
         private string currentPassword;
-        private Regex useridParser = new Regex(@"(?:(?:(?:[;]|^)[ ]*))(?:[u|U][s|S][e|E][r|R][ ][i|I][d|D]=((?:[^""][^;]*)|(?:[""](?:[^""]|(?:""""))*[""]))(?:[;]?|$))");
-        private Regex passwordParser = new Regex(@"(?:(?:(?:[;]|^)[ ]*))(?:[p|P][a|A][s|S][s|S][w|W][o|O][r|R][d|D]=((?:[^""][^;]*)|(?:[""](?:[^""]|(?:""""))*[""]))(?:[;]?|$))");
+        private Regex useridParser = new Regex(@"(?:(?:(?:[;]|^)[ ]*))(?:[u|U][s|S][e|E][r|R][ ][i|I][d|D]=((?:[^"";][^;]*)|(?:[""](?:[^""]|(?:""""))*[""])|)(?:[;]?|$))");
+        private Regex passwordParser = new Regex(@"(?:(?:(?:[;]|^)[ ]*))(?:[p|P][a|A][s|S][s|S][w|W][o|O][r|R][d|D]=((?:[^"";][^;]*)|(?:[""](?:[^""]|(?:""""))*[""])|)(?:[;]?|$))");
         /// <summary>
         /// -1 means the key is absent, which matches a null currentUser or currentPassword.
         /// </summary>
