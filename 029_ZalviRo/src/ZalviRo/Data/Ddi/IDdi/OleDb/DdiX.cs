@@ -102,6 +102,8 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
             using (new SetResetCultureInfo())
             {
 
+                if (m.configurationName != ConfigurationName)
+                    this.m.config = null;
                 m.configurationName = ConfigurationName;
                 m.user = ZalviRo.dordelix.Strings.Helper.EmptyIfNull(User).Trim();
                 m.pass = ZalviRo.dordelix.Strings.Helper.EmptyIfNull(Password);
@@ -123,7 +125,7 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
                 }
                 connectionString = parser.CurrentConnectionString;
 
-                if (User != string.Empty && this.m.config.ImpersonateUser)
+                if (!string.IsNullOrEmpty(User) && this.m.config.ImpersonateUser)
                 {
                     this.Impersonate(User, Password);
                 }
