@@ -319,13 +319,13 @@ namespace ZalviRo.Web.Services.Client.Browsers
       node.SetParentNode(userData.ParentNode);
       node.SetMainParentNode(userData.MainParentNode);
 
-      if (userData.MainParentNode == null)
-      {
-        userData.MainParentNode = node;
-      }
-
       ParentAndMainParentHolder nextUserData = userData.Clone() as ParentAndMainParentHolder;
       nextUserData.ParentNode = node;
+
+      if (nextUserData.MainParentNode == null)
+      {
+        nextUserData.MainParentNode = node;
+      }
 
       return nextUserData;
     }
