@@ -334,8 +334,8 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 											continue;
 										}
 										// A returned array may carry SqlMessage objects. The first
-										// one that has a Message property is raised as an
-										// exception, and its Class value is read but not used.
+										// one above severity 10 that has a Message property is
+										// raised as an exception; informational ones are skipped.
 										if(item.GetType().Name.Contains("SqlMessage")) {
 											Type type = item.GetType();
 											PropertyInfo[] pis = type.GetProperties();
@@ -343,6 +343,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 											if(index>=0) {
 												PropertyInfo pic = pis[index];
 												int errClass = (int)pic.GetValue(item, null);
+												if(errClass <= 10) {
+													continue;	// informational message, severity 10 or lower
+												}
 											}
 											index = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "Message");
 											if(index>=0) {

@@ -337,6 +337,9 @@ namespace ZalviRo.Web.Services.Client.Data
                     tmp = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "Class");
                     if(tmp >= 0) {
                         int   optClass = (int)pis[tmp].GetValue(o, null);
+                        if(optClass <= 10) {
+                            continue;   // informational message, severity 10 or lower
+                        }
                     }
 
                     tmp = ZalviRo.dordelix.Misc.Helper.FindPropertyByName(pis, "Message");
