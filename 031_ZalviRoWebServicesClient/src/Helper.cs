@@ -192,6 +192,12 @@ namespace ZalviRo.Web.Services.Client
         // It is used to compute unique signature of the object (that will be hashed)
         private static string browseAndConcatProps(Object obj)
         {
+            return browseAndConcatProps(obj, new List<object>());
+        }
+
+        // ancestors holds the objects on the current path, so an object met again below itself is not browsed twice.
+        private static string browseAndConcatProps(Object obj, List<object> ancestors)
+        {
             if (obj == null)
             {
                 // A null contributes only the separator, so different places where null appears
@@ -208,12 +214,18 @@ namespace ZalviRo.Web.Services.Client
                 return s;
             }
 
+            if (ancestors.Exists(a => Object.ReferenceEquals(a, obj)))
+            {
+                return s;
+            }
+            ancestors.Add(obj);
             if (obj.GetType().IsArray)
             {
                 foreach (Object o in ((Array)obj))
                 {
-                    s +=  browseAndConcatProps(o);
+                    s +=  browseAndConcatProps(o, ancestors);
                 }
+                ancestors.RemoveAt(ancestors.Count - 1);
                 return s;            
             }
             foreach (PropertyInfo pi in obj.GetType().GetProperties())
@@ -226,13 +238,14 @@ namespace ZalviRo.Web.Services.Client
                     // otherwise recurse forever.
                     if (!obj.Equals(o))
                     {
-                        s += browseAndConcatProps(o) + BOM;
+                        s += browseAndConcatProps(o, ancestors) + BOM;
                     }
                 }
                 catch (Exception)
                 {
                 }
             }
+            ancestors.RemoveAt(ancestors.Count - 1);
             return s;
         }
 
@@ -467,14 +480,17 @@ namespace ZalviRo.Web.Services.Client
             }
             foreach (PropertyInfo pi in obj.GetType().GetProperties())
             {
-                // This uses the type of the PropertyInfo object itself, not the property's
-                // declared type.
-                Type t = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(pi.GetType());
+                // This uses the property's declared type.
+                Type t = ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(pi.PropertyType);
                 if (ZalviRo.dordelix.Misc.Helper.IsTypeWritable(t))
                 {
                     DataColumn dc = new DataColumn(pi.Name, t);
                     int size = ZalviRo.dordelix.Misc.Helper.GetTypeSize(t);
-                    dc.MaxLength = size;
+                    // MaxLength applies to string columns only; DataColumn refuses it on others.
+                    if (t == typeof(string))
+                    {
+                        dc.MaxLength = size;
+                    }
                     dt.Columns.Add(dc);
                 }
             }
@@ -491,13 +507,13 @@ namespace ZalviRo.Web.Services.Client
             {
                 return;
             }
-            // The row is filled but never added to dt.
+            // The row is filled and then added to dt.
             DataRow dr = dt.NewRow();
             PropertyInfo[] pis = obj.GetType().GetProperties();
             int i = 0;
             foreach (PropertyInfo pi in pis)
             {
-                if (ZalviRo.dordelix.Misc.Helper.IsTypeWritable(ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(pi.GetType())))
+                if (ZalviRo.dordelix.Misc.Helper.IsTypeWritable(ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(pi.PropertyType)))
                 {
                     Object o = pi.GetValue(obj, null);
                     // Values are set by position, so they line up with columns only if the same
@@ -505,6 +521,7 @@ namespace ZalviRo.Web.Services.Client
                     dr[i++] = ZalviRo.Data.Helper.DBNullIfNull(o, false);
                 }
             }
+            dt.Rows.Add(dr);
         }
 
         /// <summary>
