@@ -236,8 +236,12 @@ namespace AssemblyResolver
 			try
 			{
 				if (this.resolverAdded)
+				{
 					AppDomain.CurrentDomain.AssemblyResolve -=
 						CurrentDomain_AssemblyResolve;
+					this.resolverAdded = false;
+					setInitialized(false);
+				}
 			}
 			catch (Exception ex)
 			{
@@ -402,8 +406,8 @@ namespace AssemblyResolver
                 // Doubling quotes escapes the path for a verbatim string literal: a"b becomes
                 // a""b.
                 s = s.Replace("{assemblyFilePath}", pathForAssemblyResolver.Replace("\"", "\"\""));
-                s = s.Replace("{assemblyFileNameMask}", "*".Replace("\"", "\"\""));
-                s = s.Replace("{assemblyNameMask}", "*".Replace("\"", "\"\""));
+                s = s.Replace("{assemblyFileNameMask}", fileMaskForAssemblyResolver.Replace("\"", "\"\""));
+                s = s.Replace("{assemblyNameMask}", assemblyNameMaskForAssemblyResolver.Replace("\"", "\"\""));
             }
             return s;
 		}
@@ -462,11 +466,11 @@ namespace AssemblyResolver
 				cp.ReferencedAssemblies.AddRange(referencedAssemblies);
 			}
 
-			// Errors also holds warnings, so a warning alone makes Compile throw as well.
+			// Errors also holds warnings, so only entries that are real errors make Compile throw.
 			cp.CompilerOptions = "/target:library";
 
 			CompilerResults cr = provider.CompileAssemblyFromSource(cp, generateCode(typeName));
-			if (cr.Errors.Count == 0)
+			if (!cr.Errors.HasErrors)
 				return cr.CompiledAssembly;
 			throw new Exception("Can't compile JSON converter");
 		}
