@@ -224,7 +224,7 @@ namespace ZalviRo.Web.Services.Client.Invoke
                             && crit.Value.GetType() == typeof(string))
                         {
                             string _s = (string)crit.Value;
-                            if (_s[0] == '{')
+                            if (_s.Length > 0 && _s[0] == '{')
                             {
                                 DateTime _dt = ZalviRo.Data.Ddi.Common.Helper.DdiStandardFormatToDateTime(_s);
                                 treatedAsJSON = true;
@@ -240,7 +240,7 @@ namespace ZalviRo.Web.Services.Client.Invoke
                                     if (crit.Value.GetType() == typeof(string))
                                     {
                                         string _s = (string)crit.Value;
-                                        if (_s[0] == '{')
+                                        if (_s.Length > 0 && _s[0] == '{')
                                         {
                                             DateTime _dt = ZalviRo.Data.Ddi.Common.Helper.DdiStandardFormatToDateTime(_s);
                                             node.Value = node.IDataColumnExtraInfo.ConvertStringFromTreatedAsToNative(_dt);
@@ -257,7 +257,7 @@ namespace ZalviRo.Web.Services.Client.Invoke
                 }
                 else
                 {
-                    string s = crit.Value.ToString();
+                    string s = crit.Value == null ? "null" : crit.Value.ToString();
 					if (Allow_zalviroJsonTag)
 						ZalviRoJsonTag.ManageTag(ref s);
                     try
