@@ -678,7 +678,7 @@ namespace ZalviRo.Web.Services.Client
 						{
 							if (HasInvisiblePropertyAttribute(pi))
 							{
-								return;
+								continue;
 							}
 						}
 
