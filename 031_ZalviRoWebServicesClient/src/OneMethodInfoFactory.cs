@@ -19,10 +19,9 @@ namespace ZalviRo.Web.Services.Client
 			Stream stream;
 			OneMethodInfoXO oneMethodInfoXO;
 
-			// The XML is encoded with the system default ANSI code page and read back through a
-			// StreamReader, which assumes UTF-8 unless a byte order mark says otherwise, so
-			// non-ASCII text may not round-trip.
-			stream = new MemoryStream(Encoding.GetEncoding(0).GetBytes(xml));
+			// The XML is encoded as UTF-8 and read back through a StreamReader, which assumes
+			// UTF-8 unless a byte order mark says otherwise.
+			stream = new MemoryStream(Encoding.UTF8.GetBytes(xml));
 			System.Xml.Serialization.XmlSerializer xmlSerializer = new System.Xml.Serialization.XmlSerializer(typeof(OneMethodInfoXO));
 
 			{
