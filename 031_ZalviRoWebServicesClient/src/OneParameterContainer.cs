@@ -144,6 +144,7 @@ namespace ZalviRo.Web.Services.Client
 
 		protected void CopyMembersTo(OneParameterContainer target)
 		{
+			target.omi = this.omi;
 			target.sd = this.sd;
 			target.parameterRootNode = (PropertyNodeXO)((ICloneable)this.parameterRootNode).Clone();
 			target.parameterDirection = this.parameterDirection;
