@@ -157,7 +157,7 @@ namespace ZalviRo.Web.Services.Client
 				}
 
 				// Property and event accessors carry SpecialName and are left out.
-				if ((miAttrib & MethodAttributes.SpecialName) != MethodAttributes.SpecialName)
+				if ((miAttrib & MethodAttributes.SpecialName) != MethodAttributes.SpecialName && !mis.ContainsKey(mi.Name))
 				{
 					OneMethodInfoXO omi = new OneMethodInfoXO(this, mi, bLoadMethodInfo);
 					// The array size is stored on each method so later default values use it.
