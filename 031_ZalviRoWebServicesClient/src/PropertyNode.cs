@@ -721,9 +721,9 @@ namespace ZalviRo.Web.Services.Client
 			}
 			// Surplus child nodes are removed before the new array is assigned. Assigning through
 			// Value refreshes the children, and the stale ones would then index past the end.
-			if (newSize < oldArraySize)
+			if (newSize < children.Count)
 			{
-				children.RemoveRange(newSize, oldArraySize - newSize);
+				children.RemoveRange(newSize, children.Count - newSize);
 			}
 			this.Value=newArray;
 			if (newSize < oldArraySize)
@@ -799,11 +799,11 @@ namespace ZalviRo.Web.Services.Client
 				{
 					throw new NotSupportedException(NotSupportedExceptionType.MultiDimArrays);
 				}
-				// The new size is the default array size capped by the existing child count. For
+				// The new size follows the existing child count, so every child keeps a slot. For
 				// example, a default of 5 with 3 children gives 3, and with no children it gives
 				// 0.
 				int newSize=omi.DefaultArraySize;
-				if (children.Count < newSize)
+				if (children.Count != newSize)
 				{
 					newSize=children.Count;
 				}
@@ -1361,7 +1361,7 @@ namespace ZalviRo.Web.Services.Client
 			target.parentNode = null;
 			target.mainParentNode = null;
 
-			if (target.IsArray && !degradedMode)
+			if (target.IsArray && !degradedMode && null != target.value)
 			{
 				// A typed array target is resized to the source's element count before the
 				// children are cloned, so each cloned element has a slot in the new array.
