@@ -120,6 +120,8 @@ namespace ZalviRo.Web.Services.Client.Sap
             {
                 // On failure, restarts from the beginning of the buffered reply and passes it
                 // through untouched.
+                newStream.SetLength(0);
+                newStream.Position = 0;
                 tmpStream.Position = 0;
                 copyStream(tmpStream, newStream);
                 tmpStream.Dispose();
