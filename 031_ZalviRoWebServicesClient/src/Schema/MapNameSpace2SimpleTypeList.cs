@@ -27,7 +27,7 @@ namespace ZalviRo.Web.Services.Client.Schema
             // Each namespace is browsed only once; later calls return the same list instance, so
             // changes by a caller are seen by all callers.
             MakeSimpleTypeListSchemaBrowser b = new MakeSimpleTypeListSchemaBrowser(sd);
-            List<PathAndSimpleType> list = b.Go(nameSpace);
+            List<PathAndSimpleType> list = b.Go(nameSpace.Length == 0 ? null : nameSpace);
             map[nameSpace] = list;
             return list;
         }
