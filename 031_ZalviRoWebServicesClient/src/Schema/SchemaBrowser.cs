@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Web.Services.Description;
 using System.Xml;
 using System.Xml.Schema;
@@ -43,6 +44,9 @@ namespace ZalviRo.Web.Services.Client.Schema
 		/// are read from it.
 		/// </summary>
 		protected ElementsStack elementsStack = new ElementsStack();
+
+		// Complex types currently being walked below the current position.
+		private readonly List<XmlSchemaType> complexTypesInPath = new List<XmlSchemaType>();
 
 		// Manage all operations in one WSDL file
 		// Corresponds to: WSDL liste des opérations disponibles 308
@@ -111,7 +115,16 @@ namespace ZalviRo.Web.Services.Client.Schema
 					if (itemSchemaType is XmlSchemaComplexType)
 					{
 						// 378
-						manageComplexType(itemSchemaType, element);
+						if (complexTypesInPath.Contains(itemSchemaType)) return;
+						complexTypesInPath.Add(itemSchemaType);
+						try
+						{
+							manageComplexType(itemSchemaType, element);
+						}
+						finally
+						{
+							complexTypesInPath.Remove(itemSchemaType);
+						}
 					}
 					else if (itemSchemaType is XmlSchemaSimpleType)
 					{
@@ -175,8 +188,11 @@ namespace ZalviRo.Web.Services.Client.Schema
 				DebugWrite("simpleType:" + schemaSimpleType.Name);
 
 				XmlSchemaDatatype xmlSchemaDatatype = schemaSimpleType.Datatype;
-				// Datatype is not checked for null here, unlike in manageComplexType.
-				DebugWriteLine("\t ; xmlTypeCode = " + xmlSchemaDatatype.TypeCode.ToString());
+				// Datatype is checked for null here, as in manageComplexType.
+				if (xmlSchemaDatatype != null)
+				{
+					DebugWriteLine("\t ; xmlTypeCode = " + xmlSchemaDatatype.TypeCode.ToString());
+				}
 
 				// 1342
 				string sParentName = "<null>";
