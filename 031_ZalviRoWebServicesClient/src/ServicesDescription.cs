@@ -165,16 +165,17 @@ namespace ZalviRo.Web.Services.Client {
 			Dictionary<string, Int32> mapAlreadySeenUrls = new Dictionary<string, Int32>();
 			mapAlreadySeenUrls[uri] = 1;
 			foreach (System.Web.Services.Description.Import i in sd.Imports) {
-				if (!mapAlreadySeenUrls.ContainsKey(i.Location)) {
-					mapAlreadySeenUrls[i.Location] = 1;
-					WebRequest wrI = WebRequest.Create(i.Location);
+				string importLoc = new Uri(new Uri(uri), i.Location).ToString();
+				if (!mapAlreadySeenUrls.ContainsKey(importLoc)) {
+					mapAlreadySeenUrls[importLoc] = 1;
+					WebRequest wrI = WebRequest.Create(importLoc);
 					if (ic != null) {
 						wrI.AuthenticationLevel = System.Net.Security.AuthenticationLevel.MutualAuthRequested;
 						wrI.Credentials = ic;
 					}
 					System.Web.Services.Description.ServiceDescription sdI = System.Web.Services.Description.ServiceDescription.Read(wrI.GetResponse().GetResponseStream(), false);
 					servImport.AddServiceDescription(sdI, String.Empty, String.Empty);
-					manageImportedSchemas(sdI.Types.Schemas.ToArray(), i.Location, servImport, ic, mapAlreadySeenUrls);
+					manageImportedSchemas(sdI.Types.Schemas.ToArray(), importLoc, servImport, ic, mapAlreadySeenUrls);
 				}
 			}
 			manageImportedSchemas(sd.Types.Schemas.ToArray(), uri, servImport, ic, mapAlreadySeenUrls);
