@@ -4,8 +4,8 @@ using System.Runtime.InteropServices;
 namespace ZalviRo.Windows.Security
 {
     /// <summary>
-    /// Native memory helpers for the SID buffers: LocalFree for buffers the system allocated,
-    /// the COM task allocator for buffers allocated here.
+    /// Native memory helpers for the SID buffers: LocalFree for buffers the system allocated and
+    /// for those allocated here with Marshal.AllocHGlobal; the COM task allocator for others.
     /// </summary>
     internal static class MarshalEx
     {

@@ -158,13 +158,13 @@ namespace ZalviRo.Windows.Security
             {
                 throw new Win32Exception(err);
             }
-            sid = MarshalEx.AllocCoTaskMem((int)sidLength);
+            sid = Marshal.AllocHGlobal((int)sidLength);
             // The first call may have rewritten domainLength, so it is reset to the buffer's
             // usable size before the real lookup.
             domainLength = 255;
             if (!LookupAccountName(null, principal, sid, ref sidLength, domain, ref domainLength, out use))
             {
-                MarshalEx.FreeCoTaskMem(ref sid);
+                Marshal.FreeHGlobal(sid);
                 throw new Win32Exception(Marshal.GetLastWin32Error());
             }
             // The returned instance owns the allocated SID and frees it on Dispose.
