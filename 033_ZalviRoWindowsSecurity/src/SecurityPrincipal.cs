@@ -69,14 +69,14 @@ namespace ZalviRo.Windows.Security
 
 
         /// <summary>
-        /// Returns the last Win32 error after the logon attempt instead of throwing. The handle is
+        /// Returns 0 when the logon succeeds, else its Win32 error, instead of throwing. The handle is
         /// closed straight away, so this only checks the credentials.
         /// </summary>
         public int TryLogon(String password, LogonType logonType)
         {
             IntPtr ptr = IntPtr.Zero;
-            LogonUser(User, Domain, password, (int)logonType, 0, ref ptr);
-            int err = Marshal.GetLastWin32Error();
+            bool ok = LogonUser(User, Domain, password, (int)logonType, 0, ref ptr);
+            int err = ok ? 0 : Marshal.GetLastWin32Error();
             CloseHandle(ptr);
             return err;
         }
