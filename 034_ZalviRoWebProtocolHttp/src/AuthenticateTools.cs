@@ -38,7 +38,7 @@ namespace ZalviRo.Web.Protocol.Http
 
 		public bool CheckUserPassword(string username, string password, IProvidePassword iProvidePassword, int flags, object extra, int iProvidePasswordFlags, object iProvidePasswordExtra)
 		{
-			return CheckUserPassword(username, iProvidePassword.GetPassword(username, iProvidePasswordFlags, iProvidePasswordExtra), flags, extra);
+			return fixedTimeEquals(iProvidePassword.GetPassword(username, iProvidePasswordFlags, iProvidePasswordExtra), password);
 		}
 
 		public string PerformMD5(string s, AuthenticateToolsHashFlagsEnum hashFlags)
@@ -48,7 +48,7 @@ namespace ZalviRo.Web.Protocol.Http
 
 		public string PerformMD5(string s, AuthenticateToolsHashFlagsEnum hashFlags, int flags, object extra)
 		{
-			return PerformMD5(s, string.Empty, string.Empty, hashFlags, flags, extra);
+			return PerformMD5("{0}", s, string.Empty, hashFlags, flags, extra);
 		}
 
 		public string PerformMD5(string format, string username, string password, AuthenticateToolsHashFlagsEnum hashFlags)
