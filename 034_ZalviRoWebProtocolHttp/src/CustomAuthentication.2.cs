@@ -290,6 +290,7 @@ namespace ZalviRo.Web.Protocol.Http
 						  
 						context.Response.StatusCode = (int)System.Net.HttpStatusCode.Unauthorized; // 401
 						sendAuthenticationHeader();
+						((HttpApplication)sender).CompleteRequest();
 					}
 					else
 					{
@@ -300,6 +301,7 @@ namespace ZalviRo.Web.Protocol.Http
 				{
 					context.Response.StatusCode = (int)System.Net.HttpStatusCode.Unauthorized; // 401
 					sendAuthenticationHeader();
+					((HttpApplication)sender).CompleteRequest();
 				}
 			}
 			catch( Exception ex )

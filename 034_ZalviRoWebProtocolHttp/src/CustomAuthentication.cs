@@ -263,6 +263,7 @@ namespace ZalviRo.Web.Protocol.Http
                         Kernel.OutputDebugString("AUTHENTICATION FAILS\n");
                         context.Response.StatusCode = 401;
                         sendAuthenticationHeader();
+                        (sender as HttpApplication)?.CompleteRequest();
                     }
 
                     else
@@ -272,6 +273,7 @@ namespace ZalviRo.Web.Protocol.Http
                 {
                     context.Response.StatusCode = 401;
                     sendAuthenticationHeader();
+                    (sender as HttpApplication)?.CompleteRequest();
                 }
 
 
