@@ -323,15 +323,15 @@ namespace ZalviRo.Web.Protocol.Http
                         }
                         else
                         {
-                            // A low bound equal to the threshold means an earlier pass already
-                            // extended it.
+                            // The interval starts above the threshold (one holding it is handled
+                            // above), so it is extended down to 1 over the removed ones.
                             if (intervalToTest.Low.Data == stableNcValue)
                             {
                                 // already at the beginning of a merged interval (from lower than
                                 // its low bound new code to this one) : break
                                 break;
                             }
-                            intervalToTest.Low.Data = stableNcValue;
+                            intervalToTest.Low.Data = 1;
                             mergeDone = true;
                             break;
                         }
