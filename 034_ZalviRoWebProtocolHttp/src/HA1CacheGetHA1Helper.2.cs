@@ -34,10 +34,11 @@ namespace ZalviRo.Web.Protocol.Http
             while (eventArgs.HA1 == string.Empty)
             {
                 // The event is set by any HA1Calculated notification from this cache, not only for
-                // this key. After the break, eventArgs may still hold the empty marker.
+                // this key, so a signal only prompts a fresh query of the cache.
                 if (ha1CalculatedOrNotEvent.WaitOne(waitDelay))
                 {
-                    break;
+                    ha1CalculatedOrNotEvent.Reset();
+                    eventArgs = cache.GetHA1(iContextProps, username, realm, charset, timeoutInSeconds, iCalculateDigestHA1);
                 }
                 else
                 {
