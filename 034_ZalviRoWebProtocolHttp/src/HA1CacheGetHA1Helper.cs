@@ -47,7 +47,7 @@ namespace ZalviRo.Web.Protocol.Http
 			// as long as its is an empty string = pending calculation in some other thread
 			while (args.HA1 == String.Empty)
 			{
-				if (ha1CalculatedOrNotEvent.WaitOne(waitDelay)) { break; }
+				if (ha1CalculatedOrNotEvent.WaitOne(waitDelay)) { ha1CalculatedOrNotEvent.Reset(); }
 
 				if (++i >= crasyLoopWatchDogMaxCount) { throw new TimeoutException("did not get a status in a timely fashion in HA1CacheGetHA1Helper.GetHA1()"); }
 
