@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Web;
 
 namespace BelmeZa
@@ -19,6 +21,12 @@ namespace BelmeZa
             if (fileName == null)
             {
                 fileName = "test";
+            }
+
+            if (Path.IsPathRooted(fileName) || Array.IndexOf(fileName.Split('/', '\\'), "..") >= 0)
+            {
+                context.Response.StatusCode = 400;
+                return;
             }
 
             Utils.SendFile(context, fileName + ".json", "application/json; odata=minimalmetadata; charset=utf-8");
