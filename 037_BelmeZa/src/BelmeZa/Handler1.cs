@@ -169,7 +169,6 @@ namespace BelmeZa
 
         internal static void SendFile(HttpContext context, string fileName, string contentType)
         {
-            AddHeaders(context, contentType, fileName);
             string fullName;
             if (System.IO.Path.IsPathRooted(fileName))
             {
@@ -180,6 +179,7 @@ namespace BelmeZa
                 fullName = context.Server.MapPath("~/");
                 fullName = System.IO.Path.Combine(fullName, fileName);
             }
+            AddHeaders(context, contentType, fullName);
             context.Response.TransmitFile(fullName);
             context.Response.Flush();
         }
