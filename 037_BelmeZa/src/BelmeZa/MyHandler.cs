@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Web.SessionState;
+using System.Text.RegularExpressions;
 using ZalviRo.Core.Strings;
 using ZalviRo.Core.Win32;
 using ZalviRo.Core.Win32.Debug;
@@ -95,6 +96,11 @@ namespace BelmeZa
 			}
 		}
 
+		private static bool IsValidCallback(string callback)
+		{
+			return Regex.IsMatch(callback, @"^[A-Za-z_$][A-Za-z0-9_$]*(\.[A-Za-z_$][A-Za-z0-9_$]*)*$");
+		}
+
 		public void ProcessRequest(HttpContext context)
 		{
 			using (new ZalviRo.Core.Legacy.Globalization.SetResetCultureInfo())
@@ -124,7 +130,7 @@ namespace BelmeZa
 
 					var callback = request.QueryString["$callback"];
 
-					if (!string.IsNullOrWhiteSpace(callback))
+					if (!string.IsNullOrWhiteSpace(callback) && IsValidCallback(callback))
 					{
 						var jsonError = new ZalviRo.MS.OData.Data.Serialization.ErrorResponse
 							{
