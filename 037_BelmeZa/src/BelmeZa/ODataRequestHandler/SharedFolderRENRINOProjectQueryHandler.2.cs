@@ -564,13 +564,14 @@ namespace BelmeZa.ODataRequestHandler
                         throw new NotSupportedException("Unsupported navigation: navigationSegment.EdmType is not an IEdmEntityType nor an EdmCollectionType.");
                     }
                     string targetItemName = EntityTypeInfo.DecodeName(entityType.Name);
+                    string sourceItemName = lastNavigation;
                     lastNavigation = targetItemName;
                     IEdmNavigationProperty navigationProperty = navigationPropertySegment.NavigationProperty;
                     string navigationName = navigationProperty.Name;
                     // Navigation needs a loaded schema: both lookups and the association come from
                     // entitiesTypeInfo, so a model that was not ready cannot follow navigation
                     // segments.
-                    var sourceInfo = entitiesTypeInfo.FindEntityTypeInfo(itemName,true);
+                    var sourceInfo = entitiesTypeInfo.FindEntityTypeInfo(sourceItemName,true);
                     var destInfo = entitiesTypeInfo.FindEntityTypeInfo(targetItemName,true);
                     var fieldsIndex = sourceInfo.GetFieldsIndex();
                     var association=sourceInfo.Associations.Where((data) => { return data.Key == navigationName; }).Select((data) => { return data.Value; }).FirstOrDefault();
