@@ -487,6 +487,8 @@ namespace BelmeZa.ODataRequestHandler
             IRowsProvider2Provider rowsProviderProvider = null;
             IMetadataProvider metadataProvider = null;
             string lastNavigation = itemName;
+            try
+            {
             while (queryEnumeratorReturnedHasNext)
             {
 
@@ -647,6 +649,16 @@ namespace BelmeZa.ODataRequestHandler
                 {
                     queryEnumeratorReturnedHasNext = enumerator.MoveNext();
                 }
+            }
+            }
+            catch (Exception)
+            {
+                // Release any requests waiting on executions this request registered.
+                foreach (var pendingAction in actions.OfType<SetPendingExecutionsValueEvent>())
+                {
+                    pendingAction.Execute(context);
+                }
+                throw;
             }
 
             {

@@ -428,6 +428,8 @@ namespace BelmeZa.ODataRequestHandler
             rowsProvider2Provider = null;
             var inRelationshipCaller = itemName;
             var singleValue = false;
+            try
+            {
             while (shouldContinue)
             {
                 ok = true;
@@ -594,6 +596,16 @@ namespace BelmeZa.ODataRequestHandler
                 action2 = new SendJsonData(serviceRootUrl, rowsProvider2Provider, metadataProvider, inRelationshipCaller, request.QueryString["$callback"]) { Skip = this.GetSkip(request), Top = this.GetTop(request), SingleValue = singleValue };
             }
             actions.Add(action2);
+            }
+            catch (Exception)
+            {
+                // Release any requests waiting on executions this request registered.
+                foreach (var pendingAction in actions.OfType<SetPendingExecutionsValueEvent>())
+                {
+                    pendingAction.Execute(context);
+                }
+                throw;
+            }
             this.ExecuteActions(context, actions);
         }
 
