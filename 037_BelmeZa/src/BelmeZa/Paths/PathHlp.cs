@@ -213,7 +213,7 @@ namespace BelmeZa.Paths
             // Backslashes are treated as slashes only for the "/../" test. The returned path keeps
             // its original separators.
             string path = url.AbsolutePath;
-            string tmppath = path.Replace("\\", "/");
+            string tmppath = Uri.UnescapeDataString(path).Replace("\\", "/");
             bool pathValid = false;
 
             if (!tmppath.Contains("/../"))
