@@ -11,7 +11,7 @@ namespace BelmeZa
 	{
 		internal static void AddHeader(this HttpResponse response, string name, string value, bool tryAvoidDuplicates)
 		{
-			if (HttpRuntime.UsingIntegratedPipeline && string.IsNullOrWhiteSpace(response.Headers[name]))
+			if (tryAvoidDuplicates && HttpRuntime.UsingIntegratedPipeline && !string.IsNullOrWhiteSpace(response.Headers[name]))
 			{
 				return;
 			}
@@ -106,8 +106,6 @@ namespace BelmeZa
 
 		internal static void SendFile(HttpContext context, string fileName, string contentType)
 		{
-			AddHeaders(context, contentType, fileName);
-
 			string path;
 			if (Path.IsPathRooted(fileName))
 			{
@@ -118,6 +116,8 @@ namespace BelmeZa
 				path = context.Server.MapPath(@"~/");
 				path = Path.Combine(path, fileName);
 			}
+
+			AddHeaders(context, contentType, path);
 
 			context.Response.TransmitFile(path);
 			context.Response.Flush();
