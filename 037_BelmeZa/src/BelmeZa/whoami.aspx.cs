@@ -1,5 +1,6 @@
 using System;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Web;
 using System.Web.UI;
 using ZalviRo.Core.Win32;
@@ -82,6 +83,11 @@ namespace BelmeZa
 				if (string.IsNullOrWhiteSpace(callback))
                 {
 					Response.Write(sb.ToString());
+				}
+				else if (!Regex.IsMatch(callback, @"^[A-Za-z_$][A-Za-z0-9_$]*(\.[A-Za-z_$][A-Za-z0-9_$]*)*$"))
+				{
+					Response.Clear();
+					Response.StatusCode = 400;
 				}
 				else
 				{
