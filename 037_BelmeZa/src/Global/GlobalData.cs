@@ -27,6 +27,8 @@ namespace Global
         public static ISchemas Schemas { get; private set; }
         public static IPendingExecutionsForOwner PendingExecutionsForOwner { get; private set; }
 
+        private static readonly object schemasLock = new object();
+
         static GlobalData()
         {
             // The section's caching behaviour is copied before the cache is built from the same
@@ -48,12 +50,16 @@ namespace Global
         [MethodImpl(MethodImplOptions.NoInlining)]
         public static void Initialize()
         {
-            // The null check is not locked, so two first requests at once may each build and
-            // initialize a Schemas instance; the last assignment wins.
-            if (Schemas == null)
+            // The null check is locked, so only the first request builds and initializes the
+            // Schemas instance, which is published only once it is initialized.
+            lock (schemasLock)
             {
-                Schemas = new Schemas();
-                Schemas.Initialize(def6configBelmeZa.Instance.OdataServiceConfiguration.BasePath);
+                if (Schemas == null)
+                {
+                    var schemas = new Schemas();
+                    schemas.Initialize(def6configBelmeZa.Instance.OdataServiceConfiguration.BasePath);
+                    Schemas = schemas;
+                }
             }
         }
     }
