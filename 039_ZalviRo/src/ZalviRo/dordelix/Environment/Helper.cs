@@ -168,11 +168,10 @@ namespace ZalviRo.dordelix.Environment {
                 {
                     assembly = Assembly.GetExecutingAssembly();
                 }
-                // Builds a file name from the simple name plus the location's extension, e.g.
-                // "Foo" + ".dll" gives "Foo.dll", resolved relative to the current directory
-                // rather than the assembly's folder.
+                // Reads the assembly name from the full location path, so the result does not
+                // depend on the current directory.
                 AssemblyName asmname = AssemblyName.GetAssemblyName(
-                    assembly.FullName.Split(',')[0] + Path.GetExtension(assembly.Location)
+                    assembly.Location
                     );
                 return asmname.ProcessorArchitecture;
             }
