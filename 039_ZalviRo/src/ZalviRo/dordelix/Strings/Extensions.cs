@@ -216,6 +216,7 @@ namespace ZalviRo.dordelix.Strings
                             lastNonStringName = int.MaxValue;
                         }
                     }
+                    escapeCharFound = false;
                 }
             }
 
