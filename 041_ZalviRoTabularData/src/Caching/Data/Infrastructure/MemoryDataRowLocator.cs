@@ -27,7 +27,7 @@ namespace ZalviRo.TabularData.Caching.Data.Infrastructure
         /// </summary>
         public IEnumerable<DataRow> GetRows()
         {
-            var rows = MemoryDataRowWriter.GetRows(_entityData, _dt);
+            var rows = MemoryDataRowWriter.GetRows(new MemoryStream(_entityData.ToArray()), _dt);
             return rows;
         }
 
