@@ -46,8 +46,8 @@ namespace ZalviRo.TabularData.Caching.Metadata
 
         public override bool HasExpired()
         {
-            // Entity is dereferenced here, so a cached null entity would throw on expiry checks.
-            return base.HasExpired() | Entity.IsDirty();
+            // A cached null entity is only checked against its time to live.
+            return base.HasExpired() | (Entity != null && Entity.IsDirty());
         }
     }
 
@@ -117,7 +117,9 @@ namespace ZalviRo.TabularData.Caching.Metadata
         {
             // SetProvider runs on every call, cache hit or not, so cached entities always point at
             // the current provider; a result that is not ICacheableEntity throws here.
-            ICacheableEntity entity = _entitiesCache.FromPath(path, _entitiesProvider) as ICacheableEntity;
+            IEntity found = _entitiesCache.FromPath(path, _entitiesProvider);
+            if (found == null) return null;
+            ICacheableEntity entity = found as ICacheableEntity;
             entity.SetProvider(_provider);
             return entity;
         }
