@@ -149,9 +149,9 @@ namespace ZalviRo.TabularData.Config
                 return defaultValue;
             if (val.GetType() == typeof(Boolean))
                 return (val as bool?).Value ? 1 : 0;
-            // The leading "0" makes an empty string parse as 0. A negative such as "-5" becomes
-            // "0-5" and throws FormatException.
-            return Int32.Parse("0" + val.ToString());
+            // An empty string parses as 0.
+            string text = val.ToString();
+            return text.Length == 0 ? 0 : Int32.Parse(text);
         }
 
         public bool Get(string key, bool defaultValue)
