@@ -20,7 +20,7 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.Apis.wp_json.wp.v2.Users
         public MeResponse Submit()
         {
             // Reads the enveloped body, unlike UserRequest which reads a plain result.
-            return SubmitAndGetResponseBody<MeResponse, UserResult>();
+            return SubmitAndGetResponseBody<MeResponse, MeResult>();
         }
     }
 }
