@@ -108,9 +108,9 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.Tokens
         {
             var path = GetRegistryPath();
             if (!AccessRegistryAsAdmin)
-                using (var subKey = RootKey.OpenSubKey(path, true))
+                using (var subKey = RootKey.CreateSubKey(path))
                 {
-                    // The subkey is opened, not created; it must already exist under RootKey.
+                    // The subkey is opened for writing, and created under RootKey if it does not exist yet.
                     subKey.SetValue("json", json, RegistryValueKind.String);
                 }
             else
