@@ -85,11 +85,15 @@ namespace DVWEBIISCheck
                     try
                     {
                         securitySection = appHostConfigurationX.GetSection("system.webServer/security/authentication/anonymousAuthentication");
-                        // Anonymous counts as present as soon as GetSection returns without
-                        // throwing; its settings are not inspected.
-                        auth = auth ^ AuthMode.MissAnonymous;
-                        if (output)
-                            Console.WriteLine("anonymousAuthentication OK.");
+                        // The bit is cleared only when the section's enabled setting is true.
+                        if (Convert.ToBoolean(securitySection["enabled"]))
+                        {
+                            auth = auth ^ AuthMode.MissAnonymous;
+                            if (output)
+                                Console.WriteLine("anonymousAuthentication OK.");
+                        }
+                        else if (output)
+                            Console.WriteLine("anonymousAuthentication not set.");
 
                     }
 

@@ -92,10 +92,16 @@ namespace DVWEBIISCheck
                     sectionAnonAuthentication =
                         config.GetSection(
                         "system.webServer/security/authentication/anonymousAuthentication");
-                    // Only reaching this line clears the bit; the section's own settings are not
-                    // read.
-                    result ^= AuthMode.MissAnonymous;
-                    if (verbose == true) Console.WriteLine("anonymousAuthentication OK.");
+                    // The bit is cleared only when the section's enabled setting is true.
+                    if (Convert.ToBoolean(sectionAnonAuthentication["enabled"]))
+                    {
+                        result ^= AuthMode.MissAnonymous;
+                        if (verbose == true) Console.WriteLine("anonymousAuthentication OK.");
+                    }
+                    else
+                    {
+                        if (verbose == true) Console.WriteLine("anonymousAuthentication not set.");
+                    }
                 }
                 catch (Exception e)
                 {
