@@ -24,9 +24,9 @@ namespace ZalviRo.Web
         }
         if (i >= 0)
         {
-          // Text after the last newline is dropped and replaced by 1024 spaces plus "\n", so the
-          // client sees a line of at least 1024 bytes ending in "\n".
-          s = s.Substring(0, i) + new String(' ', 1024) + "\n";
+          // The last newline is replaced by 1024 spaces plus "\n", so the client sees a line of
+          // at least 1024 bytes ending in "\n"; any text after it is kept.
+          s = s.Substring(0, i) + new String(' ', 1024) + "\n" + s.Substring(s.IndexOf('\n', i) + 1);
         }
       }
       _httpResponse.Write(s);
