@@ -160,6 +160,8 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 
             storage.WriteProfileString(configurationName, "RedirectUri", RedirectUri);
 
+            storage.WriteProfileInt(configurationName, "DisableCatalogCache", DisableCatalogCache ? 1 : 0);
+
             storage.WriteProfileInt(configurationName, "WebProxyEnabled", WebProxyEnabled ? 1 : 0);
 
             // Null is written as an empty value rather than passed to the INI writer.
