@@ -255,9 +255,8 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 			connectionInfos.Capabilities.set_ops = connectionInfos.Capabilities.set_ops | CapabilitySource.Set_ops.DDI_SET_OP_EXPORT_SELECT_LIST;
 			if ((connectionInfos.Capabilities.set_ops & CapabilitySource.Set_ops.DDI_SET_OP_SUMMARY_SQL_WHERE) == CapabilitySource.Set_ops.DDI_SET_OP_SUMMARY_SQL_WHERE)
 				connectionInfos.Capabilities.set_ops = connectionInfos.Capabilities.set_ops ^ CapabilitySource.Set_ops.DDI_SET_OP_SUMMARY_SQL_WHERE;
-			// This plain assignment replaces every set_ops flag set above; only these three
-			// description flags remain.
-			connectionInfos.Capabilities.set_ops = (CapabilitySource.Set_ops.DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_STATISTICS | CapabilitySource.Set_ops.DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_ROWCOUNT | CapabilitySource.Set_ops.DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_OPEN_CRITERIA);
+			// The three description flags are added to every set_ops flag set above.
+			connectionInfos.Capabilities.set_ops = connectionInfos.Capabilities.set_ops | (CapabilitySource.Set_ops.DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_STATISTICS | CapabilitySource.Set_ops.DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_ROWCOUNT | CapabilitySource.Set_ops.DDI_SET_OP_SELECT_RESULT_TABLE_DESCRIPTION_OPEN_CRITERIA);
 			connectionInfos.NativeDateFormat = @"yyyy-mm-dd 00:00:00";
 			connectionInfos.NativeTimeStampFormat = @"yyyy-mm-dd HH:MM:SS.NNNNNN";
 			connectionInfos.Capabilities.summary = connectionInfos.Capabilities.summary | CapabilitySource.Summary.DDI_SUM_SORT_STANDARD;
@@ -308,6 +307,8 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 			_user = User;
 			_pass = Password;
 			loadConfig();
+			_client = null;
+			_credentialsProvider = null;
 			var client = GetClient();
 			// Ensure login done
 			client.GetDatasets();
@@ -355,6 +356,11 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 			{
 				// TABRefreshTokenAfterOAuth2Authentication is actually a refreshtoken
 				_configurationName = data as string;
+				if (_config != null)
+				{
+					_config.Dispose();
+					_config = null;
+				}
 				// Runs the async OAuth flow synchronously, since setInfo is called synchronously
 				// over COM.
 				_lastOAuth2AuthenticationUserTABRefreshToken = TasksUtilities.RunTaskFromSynchronousMethod(() => OAuth2GenerateRefreshToken());
@@ -490,13 +496,13 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 		internal IPowerBIRestClient GetClient()
 		{
 			// if webproxy is not empty update the default web proxy...
-			if (!String.IsNullOrWhiteSpace(_config.WebProxy))
+			if (_config.WebProxyEnabled && !String.IsNullOrWhiteSpace(_config.WebProxy))
 			{
 				PowerBIRestClient.DefaultWebProxy = new WebProxy(_config.WebProxy);
 			}
 
-			// The client and its credentials provider are built once and then reused; later config
-			// changes do not reach an existing client.
+			// The client and its credentials provider are built once per connect and then reused;
+			// later config changes reach the client on the next connect.
 			if (_client == null)
 			{
 				_client = new PowerBIRestClient(_config.TenantId)
