@@ -843,6 +843,17 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 
                 _configurationName = ConfigurationName;
                 IConfiguration tabularDataProviderConfiguration = GetTabularDataProviderConfiguration(ConfigurationName);
+                abortIntegration();
+                if (_dbConnectionProvider != null)
+                {
+                    _dbConnectionProvider.Dispose();
+                    _dbConnectionProvider = null;
+                }
+                if (_tabularDataProvider != null)
+                {
+                    _tabularDataProvider.Dispose();
+                    _tabularDataProvider = null;
+                }
 
                 _dbConnectionProvider = new DbConnectionProvider(this);
                 // When the user is "\x01", connect skips the database connection and table listing

@@ -820,6 +820,17 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 				_configurationName = ConfigurationName;
 
 				ZalviRo.TabularData.Config.IConfiguration tabularDataProviderConfiguration = GetTabularDataProviderConfiguration(ConfigurationName);
+				abortIntegration();
+				if (_dbConnectionProvider != null)
+				{
+					_dbConnectionProvider.Dispose();
+					_dbConnectionProvider = null;
+				}
+				if (_tabularDataProvider != null)
+				{
+					_tabularDataProvider.Dispose();
+					_tabularDataProvider = null;
+				}
 				_dbConnectionProvider = new DbConnectionProvider(this);
 				// User "\x0001" marks a connection that reuses the previous configuration. It
 				// skips the staging connection check here and returns before the table listing and
