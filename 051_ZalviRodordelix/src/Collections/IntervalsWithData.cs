@@ -69,9 +69,12 @@ namespace ZalviRo.dordelix.Collections
                     {
                         skipFirst = false;
                         subintervals.Add(current);
+                        var currentData = map[current];
                         current = new IntervalToAdd(current, new TData());
+                        if (currentData != null)
+                            (current as IntervalToAdd).AllNonNullElementsDataForMerge[0] = currentData;
                     }
-                    else if (sortedInterval.Value != null)
+                    if (sortedInterval.Value != null)
                     {
                         (current as IntervalToAdd).AllNonNullElementsDataForMerge.Add(sortedInterval.Value);
                     }
