@@ -55,9 +55,11 @@ namespace ZalviRo.dordelix.Collections
         public T2 this[T1 index]
         {
             get { return Forward[index]; }
-            // Overwriting a key leaves its old value still mapped in the reverse dictionary.
+            // Overwriting a key first drops its old pairing and any other key mapped to the value.
             set
             {
+                RemoveKey(index);
+                RemoveValue(value);
                 Forward[index] = value;
                 Reverse[value] = index;
             }
