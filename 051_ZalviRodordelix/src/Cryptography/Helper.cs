@@ -176,7 +176,10 @@ namespace ZalviRo.dordelix.Cryptography
             // zero, and the string overload trims them.
             decryptedTextBytes = new byte[b.Length];
             // read the decrypted data
-            decryptStream.Read(decryptedTextBytes, 0, b.Length);
+            int total = 0;
+            int read;
+            while (total < b.Length && (read = decryptStream.Read(decryptedTextBytes, total, b.Length - total)) > 0)
+                total += read;
 
             decryptStream.Close();
             encryptedStream.Close();
