@@ -118,7 +118,7 @@ namespace ZalviRo.dordelix.Environment
             {
                 if (null == assembly)
                     assembly = Assembly.GetExecutingAssembly();
-                AssemblyName asmName = AssemblyName.GetAssemblyName(assembly.FullName.Split(new char[] { ',' })[0] + System.IO.Path.GetExtension(assembly.Location));
+                AssemblyName asmName = AssemblyName.GetAssemblyName(assembly.Location);
                 return asmName.ProcessorArchitecture;
             }
             catch (Exception
