@@ -215,10 +215,12 @@ namespace ZalviRo.dordelix.Gui.AutoComplete {
 
                 if (autoCompleteCustomSource != null) {
 
-                    var xmlSerializer = new XmlSerializer(autoCompleteCustomSource.GetType());
+                    var xmlSerializer = new XmlSerializer(typeof(System.Windows.Forms.AutoCompleteStringCollection));
+                    var plain = new System.Windows.Forms.AutoCompleteStringCollection();
+                    addStrings(autoCompleteCustomSource, plain);
                     var sb = new StringBuilder();
                     var textWriter = new StringWriter(sb);
-                    xmlSerializer.Serialize(textWriter, autoCompleteCustomSource);
+                    xmlSerializer.Serialize(textWriter, plain);
 
                     // Each control's list is one named value under the key built from its parent
                     // chain.
