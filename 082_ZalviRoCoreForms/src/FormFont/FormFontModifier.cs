@@ -270,7 +270,7 @@ namespace ZalviRo.Core.Forms.FormFont
                                 break;
                               case Keys.Divide:
                                 RestoreOriginalFont(formActive, null);
-                                foreach (var ctrl in mapFormsToDefaultFont[formActive].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
+                                foreach (var ctrl in mapFormsToOriginalFont[formActive].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
                                 {
                                   bool manageFont = true;
                                   if (formActive is IFormFontModifierBehavior rhs)

@@ -201,7 +201,7 @@ namespace ZalviRo.dordelix.Gui.FormFont {
                                                         }
                                                     } else if (key == Keys.Divide) {
                                                         RestoreOriginalFont(f, null);
-                                                        foreach (var ctrl in mapFormsToDefaultFont[f].MapControlsWithDifferentFontFromParentToDefaultFont.Keys) {
+                                                        foreach (var ctrl in mapFormsToOriginalFont[f].MapControlsWithDifferentFontFromParentToDefaultFont.Keys) {
                                                             if (!(f is IFormFontModifierBehavior) || (f as IFormFontModifierBehavior).ShouldManageControlFont(ctrl)) {
                                                                 RestoreOriginalFont(f, ctrl);
                                                             }
