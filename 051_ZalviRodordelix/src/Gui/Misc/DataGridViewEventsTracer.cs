@@ -968,13 +968,14 @@ namespace ZalviRo.dordelix.Gui.Misc {
         /// <summary>
         /// Having any DataError handler attached changes grid behaviour. DataGridView shows its
         /// default error dialog only when no handler is subscribed. While this tracer is attached,
-        /// data errors reach this method instead of the dialog, and e.ThrowException stays at its
-        /// default.
+        /// data errors reach this method, which shows them in a message box of its own, and
+        /// e.ThrowException stays at its default.
         /// </summary>
         private void dgv_DataError(
             object sender,
             System.Windows.Forms.DataGridViewDataErrorEventArgs e) {
             this.trace(CategoryFilterEnum.Default, "DataError", sender, e);
+            MessageBox.Show(Convert.ToString(e.Exception), "DataError");
         }
 
         private void dgv_DataMemberChanged(object sender, System.EventArgs e) {
