@@ -118,6 +118,7 @@ namespace ZalviRo.dordelix.IO
 
             byte[] buffer = new byte[bufSize];
             int bytesLeft = (int)length;
+            Decoder decoder = Encoding.GetEncoding(0).GetDecoder();
 
             while (bytesLeft > 0)
             {
@@ -136,7 +137,9 @@ namespace ZalviRo.dordelix.IO
                     throw new EndOfStreamException("unexpected end of stream");
                 }
 
-                String tmpString = Encoding.GetEncoding(0).GetString(buffer, 0, read);
+                char[] chars = new char[decoder.GetCharCount(buffer, 0, read)];
+                decoder.GetChars(buffer, 0, read, chars, 0);
+                String tmpString = new String(chars);
                 stringBuilder.Append(tmpString);
                 bytesLeft -= read;
             }
@@ -315,7 +318,7 @@ namespace ZalviRo.dordelix.IO
             }
             else if (bom[0] == 0 && bom[1] == 0 && bom[2] == 0xfe && bom[3] == 0xff) // UTF-32BE 
             {
-                ret = Encoding.UTF32;
+                ret = new UTF32Encoding(true, true);
                 if (!leaveStreamAtAUndefinedPosition && !seekToBomBeforeReturning)
                     stream.Seek(4, SeekOrigin.Begin);
             }
@@ -383,7 +386,7 @@ namespace ZalviRo.dordelix.IO
             }
             else if (buffer[0] == 0 && buffer[1] == 0 && buffer[2] == 0xfe && buffer[3] == 0xff) // UTF-32BE 
             {
-                ret = Encoding.UTF32;
+                ret = new UTF32Encoding(true, true);
             }
             else if (buffer[0] == 0x2b && buffer[1] == 0x2f && buffer[2] == 0x76)// UTF-7 
             {
@@ -499,14 +502,15 @@ namespace ZalviRo.dordelix.IO
                 }
 
                 // When the current stream is exhausted, its row counts are recorded and it is
-                // swapped for the next one. The same request is then retried once on the new
-                // stream. After the last stream Inner stays null and every Read returns 0.
+                // swapped for the next one. The same request is then retried on each following
+                // stream until one returns data. After the last stream Inner stays null and every Read returns 0.
                 int read = Inner.Read(buffer, offset, count);
-                if (read == 0)
+                while (read == 0)
                 {
                     AddRowCount(Inner);
-                    if (this.openNext())
-                        read = inner.Read(buffer, offset, count);
+                    if (!this.openNext())
+                        break;
+                    read = inner.Read(buffer, offset, count);
                 }
 
                 return read;
@@ -569,7 +573,7 @@ namespace ZalviRo.dordelix.IO
             /// <summary>
             /// Hides Stream.Dispose rather than overriding it. The class re-implements IDisposable,
             /// so using blocks reach this method. base.Dispose runs Stream's own Close path first,
-            /// and then the stream still open is disposed. The flag makes a second call do nothing
+            /// which disposes the stream still open. The flag makes a second call do nothing
             /// beyond the base call.
             /// </summary>
             public new virtual void Dispose()
@@ -589,8 +593,20 @@ namespace ZalviRo.dordelix.IO
                 }
             }
 
+            protected override void Dispose(bool disposing)
+            {
+                base.Dispose(disposing);
+                if (disposing && this.inner != null)
+                {
+                    this.inner.Dispose();
+                    this.inner = null;
+                }
+            }
+
             public IList<int> GetRowsCount()
             {
+                if (_rowsCount == null)
+                    return new List<int>();
                 return new List<int>(_rowsCount);
             }
         }
@@ -810,6 +826,7 @@ namespace ZalviRo.dordelix.IO
             private MemoryStream tempStreamForExtraBytes;
             private bool includeBomInOutput;
             private int maxBytesByChar;
+            private Encoder encoder;
 
 
             public TextFileStream() { }
@@ -826,6 +843,7 @@ namespace ZalviRo.dordelix.IO
                 }
                 this.targetEncoding = targetEncoding;
                 this.maxBytesByChar = this.targetEncoding.GetMaxByteCount(1);
+                this.encoder = this.targetEncoding.GetEncoder();
 
                 // With no source encoding and the ANSI flag, the encoding comes from the BOM, or
                 // Encoding.Default when there is none. The already open, rewound stream from
@@ -932,7 +950,18 @@ namespace ZalviRo.dordelix.IO
 
                 if (count < 2)
                 {
-                    return stream.Read(buffer, offset, count);
+                    byte[] small = new byte[Math.Max(2, maxBytesByChar)];
+                    int got = Read(small, 0, small.Length);
+                    if (got == 0)
+                        return 0;
+                    MemoryStream rest = new MemoryStream();
+                    rest.Write(small, 1, got - 1);
+                    if (tempStreamForExtraBytes != null)
+                        tempStreamForExtraBytes.CopyTo(rest);
+                    rest.Seek(0, SeekOrigin.Begin);
+                    tempStreamForExtraBytes = rest;
+                    buffer[offset] = small[0];
+                    return 1;
                 }
 
                 // The char count is capped so that the encoded chars fit in count bytes and in the
@@ -961,7 +990,7 @@ namespace ZalviRo.dordelix.IO
                 {
                     // Lazy mode encodes straight into buffer and relies on the char cap above; no
                     // bytes are held over.
-                    ret2 = targetEncoding.GetBytes(internalCharbuffer, 0, ret, buffer, 0);
+                    ret2 = encoder.GetBytes(internalCharbuffer, 0, ret, buffer, 0, false);
                     if (ret2 > count)
                     {
                         throw new ApplicationException("StreamWithTextFile.Read failed; (ret2 > count)");
@@ -970,7 +999,8 @@ namespace ZalviRo.dordelix.IO
                 else
                 {
 
-                    byte[] tempBuff = targetEncoding.GetBytes(internalCharbuffer, 0, ret);
+                    byte[] tempBuff = new byte[encoder.GetByteCount(internalCharbuffer, 0, ret, false)];
+                    encoder.GetBytes(internalCharbuffer, 0, ret, tempBuff, 0, false);
 
                     ret2 = tempBuff.Length;
                     // Output that does not fit is split: the first count bytes go out now and the
@@ -996,6 +1026,9 @@ namespace ZalviRo.dordelix.IO
                         ret2 = count;
                     }
                 }
+
+                if (ret2 == 0)
+                    return Read(buffer, offset, count);
 
                 return ret2;
             }
