@@ -198,9 +198,15 @@ namespace ZalviRo.dordelix.InteropServices
                     if (item != null)
                     {
                         // Every non-null entry must be a COM object. A non-COM one makes
-                        // ReleaseComObject throw, and the catch below ends the rest of the
-                        // clean-up.
-                        Marshal.ReleaseComObject(item);
+                        // ReleaseComObject throw; that entry is skipped and the clean-up
+                        // goes on.
+                        try
+                        {
+                            Marshal.ReleaseComObject(item);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
                 }
 
@@ -210,10 +216,16 @@ namespace ZalviRo.dordelix.InteropServices
 
                     if (item != null)
                     {
-                        if (finalRelease)
-                            Marshal.FinalReleaseComObject(item);
-                        else
-                            Marshal.ReleaseComObject(item);
+                        try
+                        {
+                            if (finalRelease)
+                                Marshal.FinalReleaseComObject(item);
+                            else
+                                Marshal.ReleaseComObject(item);
+                        }
+                        catch (Exception)
+                        {
+                        }
                     }
 
                     
