@@ -235,9 +235,9 @@ namespace ZalviRo.dordelix.Misc {
         /// <param name="s">Any string.</param>
         /// <returns>A stream which contains the given string.</returns>
         public static Stream GetStreamFromString(string s) {
-            // Encoding 0 is the system's default ANSI code page. Characters outside that code page
-            // don't keep their value in the bytes.
-            return new MemoryStream(System.Text.Encoding.GetEncoding(0).GetBytes(s));
+            // The string is written as UTF-8, which XML readers assume when there is no byte-order
+            // mark.
+            return new MemoryStream(System.Text.Encoding.UTF8.GetBytes(s));
         }
 
         /// <summary>
@@ -357,8 +357,8 @@ namespace ZalviRo.dordelix.Misc {
         /// Maps from a OleDbType to its equivalent SqlDbType. OleDbType is an enum which from .NET delivered DataAdapters return.
         /// </summary>
         private static Dictionary<OleDbType, SqlDbType> mapOleDbType2SqlDbType = new Dictionary<OleDbType, SqlDbType>{
-                    {OleDbType.BigInt,     SqlDbType.VarChar},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
-                    {OleDbType.Binary,     SqlDbType.BigInt},  // See: https://technet.microsoft.com/de-de/library/ms711240(v=sql.105).aspx
+                    {OleDbType.BigInt,     SqlDbType.BigInt},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
+                    {OleDbType.Binary,     SqlDbType.Binary},  // See: https://technet.microsoft.com/de-de/library/ms711240(v=sql.105).aspx
                     {OleDbType.Boolean,     SqlDbType.Bit},  // Found out experimental.
                     {OleDbType.BSTR,     SqlDbType.NVarChar},  // Found out experimental.
                     {OleDbType.Char,     SqlDbType.Char},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
@@ -366,7 +366,7 @@ namespace ZalviRo.dordelix.Misc {
                     {OleDbType.Date,     SqlDbType.Date},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
                     {OleDbType.DBDate,     SqlDbType.Date},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
                     {OleDbType.DBTime,     SqlDbType.Time},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
-                    {OleDbType.DBTimeStamp,     SqlDbType.Timestamp},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
+                    {OleDbType.DBTimeStamp,     SqlDbType.DateTime},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
                     {OleDbType.Decimal,     SqlDbType.Decimal},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
                     {OleDbType.Double,     SqlDbType.Float},  // See: http://msdn.microsoft.com/de-de/library/ms711251(v=vs.85).aspx
                     {OleDbType.Empty,     SqlDbType.Variant},  // Default type
@@ -487,9 +487,9 @@ namespace ZalviRo.dordelix.Misc {
                 if (typeof(SqlBinary) == type) { // cast Binary directly into a string.
                     SqlBinary v = (SqlBinary)val;
                     byte[] bytearr = v.Value;
-                    // The bytes are decoded with the machine's default ANSI code page, so the
-                    // resulting text depends on that code page.
-                    return Encoding.GetEncoding(0).GetString(bytearr);
+                    // The bytes are decoded as UTF-16 little-endian, the same form that is used
+                    // when a string is converted into a SqlBinary.
+                    return Encoding.Unicode.GetString(bytearr);
                 }
                 // Other Sql types give their ToString text; a SqlInt32 of 42 gives "42".
                 return val.ToString();
