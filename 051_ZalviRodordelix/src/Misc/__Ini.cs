@@ -510,6 +510,7 @@ namespace ZalviRo.dordelix.Misc
         private int currentFilesSizeInMB;
         private int delayWaitForObject = int.MaxValue;
         private HashSet<MemoryReservationTicket> knownTickets = new HashSet<MemoryReservationTicket>();
+        private int releaseGeneration = 0;
 
         /// <summary>
         /// The size is tracked per thread, so a thread that already holds reservations fails at
@@ -575,6 +576,8 @@ namespace ZalviRo.dordelix.Misc
             double delay = delayInSec;
             DateTime lastTimePointWhileWaiting = DateTime.Now;
             System.Threading.WaitHandle[] waitHandles = null;
+            bool waitedBefore = false;
+            int seenReleaseGeneration = 0;
 
             objectSizeInMB = objectSizeInMB < 1 ? 1 : objectSizeInMB;
             while (unavailable)
@@ -612,6 +615,13 @@ namespace ZalviRo.dordelix.Misc
                                          objectSizeInMB.ToString() + " MB) exceeds the configured limit (" + this.maxFilesSizeInMB.ToString() + " MB)";
                             throw new MemoryReservationException(msg, MemoryReservationExceptionEnum.SizePlusCurrentThreadSizeExceedsLimit);
                         }
+                        // Pass a release signal that this waiter cannot use on to another waiter.
+                        if (waitedBefore && seenReleaseGeneration != this.releaseGeneration)
+                        {
+                            accessReleasedEvent.Set();
+                        }
+                        seenReleaseGeneration = this.releaseGeneration;
+                        waitedBefore = true;
                     }
                 }
 
@@ -686,6 +696,7 @@ namespace ZalviRo.dordelix.Misc
                 { return; }
                 this.currentFilesSizeInMB -= ticket.ObjectSizeInMB;
                 currentFilesSizeInMBByThread -= ticket.ObjectSizeInMB;
+                unchecked { releaseGeneration++; }
                 accessReleasedEvent.Set();
             }
         }
@@ -835,7 +846,7 @@ namespace ZalviRo.dordelix.Misc
                         {
                             // StreamReader detects the current encoding from any byte order mark
                             // before the lines are read. A missing file gives an empty list.
-                            using (TextReader tr = new StreamReader(file))
+                            using (TextReader tr = new StreamReader(file, Encoding.Default, true))
                             {
                                 string line;
                                 while ((line = tr.ReadLine()) != null)
