@@ -189,6 +189,8 @@ namespace ZalviRo.dordelix.Strings
                         }
                     }
                 } // else if (stringDelimiters.Contains(c))
+                else
+                    isEscaped = false;   // an ordinary character consumes any pending escape
             } // for (i = 0; i < iLen; i++)
 
             // handle case when end of string hit, but no string terminator found, so we haven't added the non-string to retVal yet
