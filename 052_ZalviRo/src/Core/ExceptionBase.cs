@@ -149,11 +149,11 @@ namespace ZalviRo.Core
 
                             msg += currentLevelException.Message + Environment.NewLine;
 
-                            if (ex.InnerException != null)
+                            if (ex.InnerException != null && maxLevelsToGet > 1)
                             {
                                 // Inner exceptions are expanded by recursion, which shares the
                                 // seen set.
-                                msg += GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet, manageAggregateException);
+                                msg += GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet - 1, manageAggregateException);
 
                                 // May 2020
                                 if (IncludeAllCallStacks && !String.IsNullOrEmpty(msg) && !String.IsNullOrWhiteSpace(ex.InnerException.StackTrace)) msg += Environment.NewLine + ex.InnerException.StackTrace;
