@@ -65,10 +65,9 @@ namespace ZalviRo.Core {
                         } else {
                             _alreadySeenExceptions.Add( ex);
                             res += ex2.Message + System.Environment.NewLine;
-                            if( ex.InnerException != null) {
-                                // The recursion gets the full maxLevelsToGet, not the remaining
-                                // count.
-                                res += GetMessage( includeExceptionName, ex.InnerException, maxLevelsToGet, manageAggregateException);
+                            if( ex.InnerException != null && maxLevelsToGet > 1) {
+                                // The recursion gets the remaining count.
+                                res += GetMessage( includeExceptionName, ex.InnerException, maxLevelsToGet - 1, manageAggregateException);
 
                                 if( IncludeAllCallStacks && !string.IsNullOrWhiteSpace( ex.InnerException.StackTrace))
                                     res += System.Environment.NewLine + ex.InnerException.StackTrace;

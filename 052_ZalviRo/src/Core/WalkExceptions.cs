@@ -73,11 +73,11 @@ namespace ZalviRo.Core
                   {
                      _alreadySeenExceptions.Add(ex);
                      ret = ret + walker.Message + Environment.NewLine;
-                     if (null != ex.InnerException)
+                     if (null != ex.InnerException && maxLevelsToGet > 1)
                      {
-                        // The recursive call runs through the whole inner chain with its own level
+                        // The recursive call runs through the inner chain with the remaining level
                         // count, and the seen-set keeps the outer loop from printing it again.
-                        ret += GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet, manageAggregateException);
+                        ret += GetMessage(includeExceptionName, ex.InnerException, maxLevelsToGet - 1, manageAggregateException);
                         _alreadySeenExceptions.Add(ex.InnerException);
                      }
                   }
