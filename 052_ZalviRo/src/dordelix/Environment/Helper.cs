@@ -170,9 +170,9 @@ namespace ZalviRo.dordelix.Environment
             if(null == assembly)
                assembly = Assembly.GetExecutingAssembly();
 
-            // Builds "Name.dll" from the simple name and the file's extension. This is a relative
-            // path, so it is resolved against the current directory, not the assembly's folder.
-            AssemblyName assemblyName = AssemblyName.GetAssemblyName(assembly.FullName.Split(',')[0] + Path.GetExtension(assembly.Location));
+            // Builds "Name.dll" from the simple name and the file's extension, in the assembly's
+            // folder, so it does not depend on the current directory.
+            AssemblyName assemblyName = AssemblyName.GetAssemblyName(Path.Combine(Path.GetDirectoryName(assembly.Location), assembly.FullName.Split(',')[0] + Path.GetExtension(assembly.Location)));
             return assemblyName.ProcessorArchitecture;
          }
          catch (Exception)
