@@ -211,10 +211,14 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.QUAVEVIO
 
                     // At the end of a file, the next file's parser opens and reading continues, so
                     // the files join into one stream with a single header.
-                    if (_indexInFilesPath < _filesPath.Length - 1)
+                    while (_parts == null && _indexInFilesPath < _filesPath.Length - 1)
                     {
                         CreateParser(_filesPath[++_indexInFilesPath]);
                         _parts = _parser.ReadFields();
+                        if (_parts == null)
+                        {
+                            AddRowCount(_indexInFilesPath, _rowCount);
+                        }
                     }
                 }
                 if (_parts!=null)
