@@ -22,6 +22,12 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.QUAVEVIO
             bool noPreamble = false, bool? manageFileOnDispose = null, string csvFilePath=null) :
             base(uploadService, datasetOrCompleteTableId, table, projectId, writeFlags, false, csvFilePath)
         {
+            _description = description;
+            if (csvFilePath != null)
+            {
+                FilesPath = new string[] { csvFilePath };
+                _stream = QUAVEVIOCsvToBQCsvStream.CreateStream(FilesPath, description, noHeader, noPreamble);
+            }
         }
 
         public UploadNSICSVFileSettings(INameAndSqlDbTypeList description, IUploadService uploadService, string datasetOrCompleteTableId,
