@@ -201,10 +201,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
          var retVal = new List<IUploadCSVFileSettings>();
          foreach (var file in csvFilesPath)
          {
-            // The caller's projectId, writeFlags and deleteFileAfterUpload are not passed on;
-            // every file uses the service project, NoIfEmpty and the default after-upload
-            // handling.
-            retVal.Add(AddCSVFile(file, datasetOrCompleteTableId, table, null, WriteFlags.NoIfEmpty, null, extra));
+            // The caller's projectId, writeFlags and deleteFileAfterUpload are passed on to each
+            // file.
+            retVal.Add(AddCSVFile(file, datasetOrCompleteTableId, table, projectId, writeFlags, deleteFileAfterUpload, extra));
          }
          return retVal;
       }
@@ -374,7 +373,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
             var tref = datasetOrCompleteTableId == null ? new TableReference() : 
                BigQuery.InfraStructure.Ids.GetTableReference(datasetOrCompleteTableId, table, projectId, BQService.ProjectId);
 
-            var tableReferenceWithSettingsLists = GetPendingUploads();
+            var tableReferenceWithSettingsLists = GetPendingUploads(datasetOrCompleteTableId, table, projectId);
             var lstListOfUploadSettingsToProcess = new List<IList<IUploadSettings>>();
             foreach (var tableReferenceWithSettingsList in tableReferenceWithSettingsLists)
             {
