@@ -122,9 +122,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
                                 }
 
                                 MapType2Count m = map[i];
-                                // Empty cells cast no vote. Only columns from index guessed - 1
+                                // Empty cells cast no vote. Only columns from index guessed
                                 // onward are scored.
-                                if (i >= guessed - 1 && string.Empty != s)
+                                if (i >= guessed && string.Empty != s)
                                 {
                                     // Each non-empty cell votes for or against boolean, integer,
                                     // float and datetime separately. A -1 argument records a miss.
