@@ -131,7 +131,10 @@ namespace ZalviRo.Configuration.SvcProfileWizard
                     InitializeFromSid(sid);
                 }
             }
-            catch { }
+            catch
+            {
+                AccountType = ServiceAccountType.Other;
+            }
 
             if (ServiceAccountType.Other == AccountType)
             {
