@@ -103,6 +103,8 @@ namespace ZalviRo.Configuration.SvcProfileWizard
     {
       // Rebuilt on every scan so that profiles from an earlier scan do not linger.
       _profilesByService = new Dictionary<string, ServiceProfile>();
+      if (_services == null)
+        return;
 
       foreach (var service in _services) {
         if (context.CancelToken.IsCancellationRequested) {
