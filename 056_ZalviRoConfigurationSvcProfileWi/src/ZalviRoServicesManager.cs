@@ -115,6 +115,11 @@ namespace ZalviRo.Configuration.SvcProfileWizard
         {
             _profilesByService = new Dictionary<string, ServiceProfile>();
 
+            if (_services == null)
+            {
+                return;
+            }
+
             foreach (ServiceElement service in _services)
             {
                 if (context.CancelToken.IsCancellationRequested)
