@@ -24,11 +24,11 @@ namespace ZalviRo.M3.MI.Client.Data.Metadata {
 		}
 
 		/// <summary>
-		/// ToDictionary throws if two rows share the same FLNM, so asking for both input and output
-		/// fields can fail when a name appears in each.
+		/// When two rows share the same FLNM (e.g. a name present in both input and output fields),
+		/// the comment of the first row is kept.
 		/// </summary>
 		public static IDictionary<string,string> BuildFieldCommentsDictionary(DataTable fieldsTable) {
-			return fieldsTable.AsEnumerable().Select(data => new { FLNM=data.Field<string>("FLNM"),FLDS=data.Field<string>("FLDS") }).ToDictionary(t => t.FLNM,t => t.FLDS);
+			return fieldsTable.AsEnumerable().Select(data => new { FLNM=data.Field<string>("FLNM"),FLDS=data.Field<string>("FLDS") }).GroupBy(t => t.FLNM).ToDictionary(g => g.Key,g => g.First().FLDS);
 		}
 
 
