@@ -243,9 +243,12 @@ public partial class View : Form
 			switch (args.EventType)
 			{
 				case ModelEventArgs.EventTypeEnum.HostChanged:
-					// For HostChanged, the box is always refilled with the host, even when load
-					// balancing is on.
-					textBoxHostOrIP.Text = model.Host;
+					// For HostChanged, the box is refilled with the host only when load balancing
+					// is off; otherwise it holds the message server.
+					if (!model.UseLoadBalancing)
+					{
+						textBoxHostOrIP.Text = model.Host;
+					}
 					break;
 				case ModelEventArgs.EventTypeEnum.SystemNumberChanged:
 					comboBoxSystemNumber.Text = model.SystemNumber.ToString("00");
