@@ -8,7 +8,7 @@ namespace ZalviRo.MS.OData.OrmCache
 /// Association has two Entity navigations, Entity and Entity1. Its Relations collection starts as
 /// an empty set so new instances never hold a null collection.
 /// </summary>
-public class Association
+public partial class Association
 {
 
     public Association()
