@@ -8,7 +8,7 @@ namespace ZalviRo.MS.OData.OrmCache
 /// The constructor starts Entities as an empty set. DataCache turns a rule into expiry times
 /// through ToCachingBehavior.
 /// </summary>
-public class CachingRule
+public partial class CachingRule
 {
 
     public CachingRule()
