@@ -153,8 +153,8 @@ namespace ZalviRo.MS.OData.OrmCache
 
         /// <summary>
         /// Find or create. If an insert loses a race to another writer, the row that writer stored
-        /// is read again. Other update failures, and duplicates when reReadOnInsertDuplicate is
-        /// false, are swallowed and return the unsaved instance. throwIfNotFound is never read.
+        /// is read again. Other update failures are thrown; duplicates when reReadOnInsertDuplicate
+        /// is false return the unsaved instance. throwIfNotFound is never read.
         /// </summary>
         internal static Machine GetMachine(CnDODataEntities context, string machineName, bool autoCreate = true, bool reReadOnInsertDuplicate = true, bool throwIfNotFound = false)
         { 
@@ -171,6 +171,11 @@ namespace ZalviRo.MS.OData.OrmCache
                     }
                     catch(DbUpdateException ex)
                     {
+                        context.Machines.Remove(machine);
+                        if (!ex.IsSqlServerDuplicateException())
+                        {
+                            throw;
+                        }
                         if (ex.IsSqlServerDuplicateException())
                         {
                             if(reReadOnInsertDuplicate == true)
@@ -208,6 +213,11 @@ namespace ZalviRo.MS.OData.OrmCache
                     }
                     catch (DbUpdateException ex)
                     {
+                        context.NameSpaces.Remove(data);
+                        if (!ex.IsSqlServerDuplicateException())
+                        {
+                            throw;
+                        }
                         if (ex.IsSqlServerDuplicateException())
                         {
                             if (reReadOnInsertDuplicate == true)
@@ -243,6 +253,11 @@ namespace ZalviRo.MS.OData.OrmCache
                     }
                     catch (DbUpdateException ex)
                     {
+                        context.Entities.Remove(data);
+                        if (!ex.IsSqlServerDuplicateException())
+                        {
+                            throw;
+                        }
                         if (ex.IsSqlServerDuplicateException())
                         {
                             if (reReadOnInsertDuplicate == true)
