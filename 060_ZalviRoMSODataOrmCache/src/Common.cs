@@ -178,12 +178,14 @@ namespace ZalviRo.MS.OData.OrmCache
                     }
                     catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
                     {
+                        context.Machines.Remove(machine);
                         if (ex.IsSqlServerDuplicateException() &&
                             reReadOnInsertDuplicate)
                         {
                             // Machine could have been inserted by someone else, retry...
                             return GetMachine(context, machineName, false, true);
                         }
+                        throw;
                     }
                 }
             }
@@ -208,12 +210,14 @@ namespace ZalviRo.MS.OData.OrmCache
                 }
                 catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
                 {
+                    context.NameSpaces.Remove(ns);
                     if (ex.IsSqlServerDuplicateException() &&
                         reReadOnInsertDuplicate)
                     {
                         // NameSpace could have been inserted by someone else, retry...
                         return GetNameSpace(context, nsName, false, true);
                     }
+                    throw;
                 }
             }
             return ns;
@@ -234,12 +238,14 @@ namespace ZalviRo.MS.OData.OrmCache
                 }
                 catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
                 {
+                    context.Entities.Remove(entity);
                     if (ex.IsSqlServerDuplicateException() &&
                         reReadOnInsertDuplicate)
                     {
                         // Entity could have been inserted by someone else, retry...
                         return GetEntity(context, nsId, entityName, false, true);
                     }
+                    throw;
                 }
             }
             return entity;
