@@ -69,6 +69,7 @@ namespace ZalviRo.MS.OData.OrmCache
                     }
                     catch (DbUpdateException ex)
                     {
+                        context.Entry(result).State = EntityState.Detached;
                         if (Common.IsSqlServerDuplicateException(ex))
                         {
                             if (reReadOnInsertDuplicate)

@@ -57,6 +57,7 @@ namespace ZalviRo.MS.OData.OrmCache
                     }
                     catch (System.Data.Entity.Infrastructure.DbUpdateException ex)
                     {
+                        context.Users.Remove(userObj);
                         if(ex.IsSqlServerDuplicateException() &&
                             reReadOnInsertDuplicate)
                         {
