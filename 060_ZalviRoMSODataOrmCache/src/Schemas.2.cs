@@ -314,6 +314,31 @@ namespace ZalviRo.MS.OData.OrmCache
             }
             // END: entity
 
+            // Every relation key is resolved before anything is removed or saved.
+            foreach (var associationEntry in entityTypeInfo.Associations)
+            {
+                var checkTargetEntity = Common.GetEntity(context, nsName, associationEntry.Value.TargetEntity, false);
+                if (checkTargetEntity == null)
+                {
+                    continue;
+                }
+                var checkSourceColumns = GetColumns(context, entity.ID);
+                var checkTargetColumns = GetColumns(context, checkTargetEntity.ID);
+                foreach (var relation in associationEntry.Value.Relations)
+                {
+                    try
+                    {
+                        GetColumnID(checkSourceColumns, relation.SourceKey);
+                        GetColumnID(checkTargetColumns, relation.TargetKey);
+                    }
+                    catch (Exception ex)
+                    {
+                        var exTxt = "An error occured while storing Association [" + associationEntry.Key + "] (" + associationEntry.Value.ToString() + ").";
+                        throw new Exception(exTxt, ex);
+                    }
+                }
+            }
+
             DeleteSourceAssociations(context, entity.ID);
 
             foreach (var associationEntry in entityTypeInfo.Associations)

@@ -378,6 +378,28 @@ namespace ZalviRo.MS.OData.OrmCache
                        MetadataExceptionEnum.EntityNotFound
                        );
                 }
+                // every relation key is resolved before anything is removed or saved
+                foreach (var kvp in entityTypeInfo.Associations)
+                {
+                    var checkTargetEntity = Common.GetEntity(context, nsName, kvp.Value.TargetEntity, false);
+                    if (checkTargetEntity != null)
+                    {
+                        var checkSourceColumns = GetColumns(context, entity.ID);
+                        var checkTargetColumns = GetColumns(context, checkTargetEntity.ID);
+                        foreach (var relationInfo in kvp.Value.Relations)
+                        {
+                            try
+                            {
+                                GetColumnID(checkSourceColumns, relationInfo.SourceKey);
+                                GetColumnID(checkTargetColumns, relationInfo.TargetKey);
+                            }
+                            catch (Exception e)
+                            {
+                                throw new Exception("An error occured while storing Association [" + kvp.Key + "] (" + kvp.Value.ToString() + ").", e);
+                            }
+                        }
+                    }
+                }
                 // delete existing associations
                 DeleteSourceAssociations(context, entity.ID);
                 // get associations
