@@ -356,7 +356,10 @@ namespace ZalviRo.SechlpSX.OData
             {
                 // The result is computed on the first call and stored in a static field, so every
                 // later call in the process reuses that first answer, whoever the caller is.
-                _calledByNonDotNetExeOrDll = Assembly.GetCallingAssembly() == Assembly.GetExecutingAssembly();
+                var thisAssembly = Assembly.GetExecutingAssembly();
+                var frames = new StackTrace().GetFrames() ?? new StackFrame[0];
+                _calledByNonDotNetExeOrDll = !frames.Select(f => f.GetMethod())
+                                                    .Any(m => m != null && m.DeclaringType != null && m.DeclaringType.Assembly != thisAssembly);
             }
             return _calledByNonDotNetExeOrDll.Value;
         }
