@@ -34,6 +34,8 @@ namespace ZalviRo.OAuth2.Bll.AuthorizationCodes
 
     class AuthorizationCodesCache : SynchronizedCache<string, AuthorizationCodesCacheValue>
     {
+        private readonly object findLock = new object();
+
         public AuthorizationCodesCache()
             : base()
         {
@@ -76,20 +78,22 @@ namespace ZalviRo.OAuth2.Bll.AuthorizationCodes
         /// <returns>The OAuth2 request the authorization request represents if found; otherwise null.</returns>
         public OAuth2AuthorizationRequestData Find(string authorizationCode, bool remove = false)
         {
-            // Expired or unknown codes both give null.
-            AuthorizationCodesCacheValue value = Lookup(authorizationCode);
-            if (value == null)
-                return null;
+            lock (findLock)
+            {
+                // Expired or unknown codes both give null.
+                AuthorizationCodesCacheValue value = Lookup(authorizationCode);
+                if (value == null)
+                    return null;
 
-            OAuth2AuthorizationRequestData ret = value.AuthRequestData;
+                OAuth2AuthorizationRequestData ret = value.AuthRequestData;
 
-            // The lookup and the removal are separate calls with no shared lock here. Two
-            // concurrent callers with remove set can therefore both receive the same request data
-            // before either one removes it.
-            if (remove)
-                Remove(authorizationCode);
+                // The lookup and the removal happen under one lock, so with remove set a code
+                // hands out its request data to one caller only.
+                if (remove)
+                    Remove(authorizationCode);
 
-            return ret;
+                return ret;
+            }
         }
     }
 }
