@@ -264,7 +264,7 @@ namespace CustomMessageBox
         /// </summary>
         public static MessageBoxOptions GetMessageBoxOptions(uint flags)
         {
-            MessageBoxOptions options = MessageBoxOptions.DefaultDesktopOnly;
+            MessageBoxOptions options = (MessageBoxOptions)0;
 
             // Only MB_RIGHT, MB_RTLREADING and MB_SERVICE_NOTIFICATION are turned into options.
             // Each is tested on its own, so any combination of them is added.
