@@ -68,7 +68,7 @@ namespace ZalviRo.Newtonsoft.Json
                 return defaultValue;
             }
 
-            if (valueToken.Value<T>() == null)
+            if (valueToken.Type == JTokenType.Null || valueToken.Type == JTokenType.Undefined)
             {
                 return defaultValue;
             }
