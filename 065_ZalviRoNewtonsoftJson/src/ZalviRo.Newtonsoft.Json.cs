@@ -46,9 +46,13 @@ namespace ZalviRo.Newtonsoft.Json
             if (obj.TryGetValue(key, out token))
             {
                 // Falls back to defaultValue when the key is absent or its value converts to null.
-                if (token.Value<T>() != null)
+                if (token.Type != JTokenType.Null)
                 {
-                    return token.ToObject<T>();
+                    T value = token.ToObject<T>();
+                    if (value != null)
+                    {
+                        return value;
+                    }
                 }
             }
             return defaultValue;
