@@ -53,8 +53,7 @@ namespace ZalviRo.Secure.ProdData.Permissions.InfraStructure.Caching
         #region IEquatable<FlatPermissionUserGroups> Members
 
         /// <summary>
-        /// User comparison is case-sensitive while groups compare ignoring case; InvolvedMenu is
-        /// only checked for null on both sides, not by value.
+        /// User and menu comparisons are case-sensitive while groups compare ignoring case.
         /// </summary>
         public virtual bool Equals(FlatPermissionUserGroups other)
         {
@@ -68,6 +67,7 @@ namespace ZalviRo.Secure.ProdData.Permissions.InfraStructure.Caching
                     && CheckForBothNullOrBothNotNull(this.InvolvedMenu, other.InvolvedMenu)
                     && this.FlatPermission == other.FlatPermission
                     && this.InvolvedUser == other.InvolvedUser
+                    && this.InvolvedMenu == other.InvolvedMenu
                     && CaseInsensitiveDistinctStringList.EqualityComparer.Equals(this._involvedGroups, other._involvedGroups)
                     )
                 {

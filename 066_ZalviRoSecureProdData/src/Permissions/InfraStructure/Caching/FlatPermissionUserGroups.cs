@@ -104,7 +104,7 @@ namespace ZalviRo.Secure.ProdData.Permissions.InfraStructure.Caching
                     if (FlatPermission == other.FlatPermission)
                     {
                         // User names compare case-sensitively with ==, unlike the groups.
-                        if (InvolvedUser == other.InvolvedUser)
+                        if (InvolvedUser == other.InvolvedUser && InvolvedMenu == other.InvolvedMenu)
                         {
                             // The backing lists are compared directly. InvolvedGroups must have
                             // been assigned on both keys, even with null, for them to match.
