@@ -73,10 +73,11 @@ namespace ZalviRo.Secure.ProdData.Permissions
                 InvolvedMenu = involvedMenu
             };
 
-            // desiredAccess and defaultAccess are not part of the key, so a cached result is
-            // returned even when a later call passes different values for them.
+            // desiredAccess and defaultAccess are not part of the key, so only calls that use
+            // their default values read from or add to the cache.
             FlatAccess flatAccess;
-            FlatPermissionAccessData cacheItem = flatPermissionsCache.Lookup(key);
+            bool useCache = desiredAccess == FlatAccess.Zero && defaultAccess == FlatAccess.Denied;
+            FlatPermissionAccessData cacheItem = useCache ? flatPermissionsCache.Lookup(key) : null;
             if (cacheItem != null)
             {
                 ruleWhichHasDeniedAccess = cacheItem.RuleWhichHasDeniedAccess;
@@ -90,7 +91,10 @@ namespace ZalviRo.Secure.ProdData.Permissions
                 cacheItem = new FlatPermissionAccessData() { FlatAccess = flatAccess, RuleWhichHasDeniedAccess = ruleWhichHasDeniedAccess };
                 // Entries are stored with no expiry here, so rule changes made after a lookup are
                 // not seen through this instance's cache.
-                flatPermissionsCache[key] = cacheItem;
+                if (useCache)
+                {
+                    flatPermissionsCache[key] = cacheItem;
+                }
             }
             return flatAccess;
         }
