@@ -58,8 +58,12 @@ namespace ZalviRo.Secure.ProdData.Permissions
                 involvedUser = UserAndAuthenticationMode.FromString(involvedUser, true).User;
             }
 
-            // The key leaves out desiredAccess and defaultAccess. A cached result is returned even
-            // when those differ from the call that stored it.
+            // The key leaves out desiredAccess and defaultAccess, so only calls with the default
+            // values of those go through the cache.
+            if (desiredAccess != FlatAccess.Zero || defaultAccess != FlatAccess.Denied)
+            {
+                return base.InternalGetFlatPermissionAccess(requestedPermission , involvedUser, involvedGroups, involvedMenu, out ruleWhichHasDeniedAccess, desiredAccess, defaultAccess);
+            }
             FlatPermissionUserGroups key = new FlatPermissionUserGroups { FlatPermission = requestedPermission, InvolvedUser = involvedUser, InvolvedGroups = involvedGroups, InvolvedMenu = involvedMenu };
 
             FlatPermissionAccessData cacheData = flatPermissionsCache.Lookup(key);
