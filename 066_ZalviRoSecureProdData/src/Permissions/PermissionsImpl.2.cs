@@ -138,12 +138,12 @@ namespace ZalviRo.Secure.ProdData.Permissions
         /// <summary>
         /// Returns the comma-separated items inside the parentheses, trimmed and with duplicates
         /// removed. For example, "Allow(a, b ,a)" gives ["a", "b"]. An element with nothing inside
-        /// the parentheses makes matchesSplit[1] throw IndexOutOfRangeException.
+        /// the parentheses gives an empty list.
         /// </summary>
         private IList<string> SplitParams(string elem)
         {
             var matchesSplit = elem.Split(new char[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
-            var all = matchesSplit[1].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
+            var all = matchesSplit.Length > 1 ? matchesSplit[1].Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries) : new string[0];
 
             var data = all.Select(d => d.Trim()).Distinct().ToList();
             return data;

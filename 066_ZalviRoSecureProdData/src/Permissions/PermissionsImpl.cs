@@ -103,10 +103,9 @@ namespace ZalviRo.Secure.ProdData.Permissions
 
         private IList<string> SplitParams(string elem)
         {
-            // The precondition is a verb followed by a non-empty parenthesised list. For "verb(a,
-            // b , a)" this returns ["a", "b"]. For "verb()" there is no second element and the
-            // index throws.
-            var parameters = elem.Split(new[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries)[1];
+            // For "verb(a, b , a)" this returns ["a", "b"]; "verb()" gives an empty list.
+            var split = elem.Split(new[] { '(', ')' }, StringSplitOptions.RemoveEmptyEntries);
+            var parameters = split.Length > 1 ? split[1] : string.Empty;
             var splitParameters = parameters.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
             var cleanedParameters = from data in splitParameters select data.Trim();
             var uniqueParameters = (from cleanedParameter in cleanedParameters select cleanedParameter).Distinct();
