@@ -68,9 +68,12 @@ namespace ZalviRo.Secure.ProdData
                         pass = (helperObj as IProvidePassword).GetPassword(user, 0, null);
 
                         SechlpSXZalviRoUserPasswordCallbackWS webservice = new SechlpSXZalviRoUserPasswordCallbackWS();
-                        // Replaces the URL the constructor read from settings, so this address is
-                        // the one used.
-                        webservice.Url = "http://localhost/dvweb/OAuth2/WebServices/SechlpSXZalviRoUserPasswordCallbackWS.asmx";
+                        // Keeps the URL the constructor read from settings; this address is used
+                        // only when none is configured.
+                        if (string.IsNullOrEmpty(webservice.Url))
+                        {
+                            webservice.Url = "http://localhost/dvweb/OAuth2/WebServices/SechlpSXZalviRoUserPasswordCallbackWS.asmx";
+                        }
 
                         // The password is sent only after the service confirms the secret for this
                         // requestId. Otherwise false is returned and nothing is sent.
