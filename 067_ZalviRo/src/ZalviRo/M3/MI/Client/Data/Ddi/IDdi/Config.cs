@@ -228,8 +228,8 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi
       // The provider configuration is cloned rather than shared, so edits to the copy leave the
       // source untouched.
       configuration.ProviderConfiguration = ProviderConfiguration.Clone<ProviderConfiguration>();
-      // DisableConnectionCache is not assigned here, so the clone keeps the value it gets from its
-      // constructor and CopyTo.
+      // DisableConnectionCache is copied explicitly so the clone keeps the source's cache setting.
+      configuration.DisableConnectionCache = DisableConnectionCache;
       configuration.TransactionFilter = TransactionFilter;
       return configuration;
     }
