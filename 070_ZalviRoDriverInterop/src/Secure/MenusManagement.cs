@@ -94,6 +94,8 @@ namespace ZalviRo.Driver.Interop.Secure
         /// m_pipeProxy.
         /// </summary>
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         #endregion Fields
 
@@ -115,6 +117,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // ATTENTION, this method opens an unsecured conversation, it means that the caller has the control on the identification
             // of the caller.
             m_bConnected = false;
+            m_authBehavior = null;
 
             // The previous channel and factory are released first so a reconnect does not leave
             // the old factory open. This also runs base.Dispose on every reconnect, not only at
@@ -159,9 +162,8 @@ namespace ZalviRo.Driver.Interop.Secure
         }
 
         /// <summary>
-        /// Lazy connect used by every operation. It never attaches ZalviRoAuthentBehavior, so
-        /// whenever the connected flag is false, later calls run without the identity that
-        /// InitConnection would set.
+        /// Lazy connect used by every operation. It attaches the ZalviRoAuthentBehavior of an
+        /// earlier InitConnection, so a reconnect keeps that identity; without one, none.
         /// </summary>
         protected void CheckConnection()
         {
@@ -184,6 +186,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     "net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Menus", portNumber.Value)
                     );
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
@@ -230,6 +233,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Behaviors must be on the endpoint before CreateChannel opens the factory. Added
                 // afterwards, they would not apply to this channel.
                 m_pipeFactory.Endpoint.Behaviors.Add(objAuthentCtx);
+                m_authBehavior = objAuthentCtx;
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
@@ -242,6 +246,16 @@ namespace ZalviRo.Driver.Interop.Secure
             // From here on, the lazy check in each operation keeps this authenticated channel
             // instead of building an anonymous one.
             m_bConnected = true;
+        }
+
+        /// <summary>
+        /// Connects again (as the same user) when the channel has faulted or closed.
+        /// </summary>
+        private void RenewFaultedChannel()
+        {
+            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+            if (channel != null && (channel.State == CommunicationState.Faulted || channel.State == CommunicationState.Closed))
+                CheckConnection();
         }
 
         /// <summary>
@@ -262,6 +276,8 @@ namespace ZalviRo.Driver.Interop.Secure
                     // CheckConnection(string) has already succeeded.
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     List<ZalviRoMenu> list = new List<ZalviRoMenu>();
                     // Each WCF record is copied into ZalviRoMenu so COM clients never receive the
@@ -302,6 +318,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     List<ZalviRoMenu> list = new List<ZalviRoMenu>();
                     // groups is passed as given. How an empty array is treated is up to the
@@ -339,6 +357,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                    return m_pipeProxy.MenuExists(company, menuID);
                 }
@@ -366,6 +386,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu = m_pipeProxy.GetMenu(company, menuID);
                     // The fields are copied into the COM-visible type so the client never holds
@@ -396,6 +418,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     // groups is forwarded along with the alias, and the service applies it to the
                     // lookup.
@@ -428,6 +452,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     // The ID comes from the service as is. This method does not check it.
                     return m_pipeProxy.AddNewMenu(company, menuAlias, menuPath, menuType);
@@ -456,6 +482,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     return m_pipeProxy.RemoveMenu(company, menuID);
                 }
@@ -484,6 +512,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     m_pipeProxy.UpdateMenu(company, menuID, newMenuAlias, newMenuPath);
                 }
@@ -511,6 +541,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     m_pipeProxy.SetMenuDescription(company, menuID, menuAlias);
                 }
@@ -538,6 +570,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     m_pipeProxy.SetMenuPath(company, menuID, menuPath);
                 }
@@ -567,6 +601,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
+                    else
+                        RenewFaultedChannel();
 
                     m_pipeProxy.RestoreMenu(company, menuID, menuAlias, menuPath, menuType);
                 }
