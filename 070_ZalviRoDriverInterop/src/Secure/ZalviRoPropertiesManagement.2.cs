@@ -179,6 +179,12 @@ namespace ZalviRo.Driver.Interop.Secure
             catch (Exception e)
             {
                 String strErr = e.Message;
+                // A faulted channel cannot be used again, so the next call reconnects.
+                ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+                if (channel != null && channel.State == CommunicationState.Faulted)
+                {
+                    m_bConnected = false;
+                }
                 // Rethrowing with "throw e" resets the stack trace to this method. The same
                 // pattern repeats in every method below.
                 throw e;

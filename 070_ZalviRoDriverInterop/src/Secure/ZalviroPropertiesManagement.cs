@@ -44,6 +44,8 @@ namespace ZalviRo.Driver.Interop.Secure
         /// The m_b connected
         /// </summary>
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         /// <summary>
         /// Checks the connection.
@@ -57,6 +59,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // as the parameterless one, without the authentication behaviour that InitConnection
             // adds.
             m_bConnected = false;
+            m_authBehavior = null;
             // Dispose closes the factory, nulls both fields and also runs the base class Dispose.
             // It is skipped when no proxy exists yet, so a first connection does no teardown.
             if (m_pipeProxy != null)
@@ -83,6 +86,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // so a service that is down is reported by the first property method, not here. A
                 // true flag therefore only means that a proxy was built.
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
@@ -119,7 +123,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress l_endPoint = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Properties", serverPort.Value));
 
                 m_pipeFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
@@ -165,7 +171,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 // applies to every call made through this proxy.
                 ZalviRoAuthentBehavior l_authentBehav = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 m_pipeFactory.Endpoint.Behaviors.Add(l_authentBehav);
+                m_authBehavior = l_authentBehav;
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
