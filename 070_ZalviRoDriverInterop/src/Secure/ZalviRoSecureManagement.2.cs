@@ -30,6 +30,15 @@ namespace ZalviRo.Driver.Interop.Secure
         protected bool m_bConnected = false;
 
         /// <summary>
+        /// True when the current channel exists and has entered the faulted state.
+        /// </summary>
+        private bool IsChannelFaulted()
+        {
+            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+            return channel != null && channel.State == CommunicationState.Faulted;
+        }
+
+        /// <summary>
         /// Check connection to the service.
         /// </summary>
         /// <param name="dvUser">Name of the user who wants to connect to the service</param>
@@ -190,9 +199,9 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                // Connects on demand without credentials when no connect method has succeeded yet.
-                // The same guard precedes every operation below.
-                if (!m_bConnected)
+                // Connects on demand without credentials when no connect method has succeeded yet
+                // or the channel has faulted. The same guard precedes every operation below.
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Runs in the service process. The 20-second send timeout set on the binding
@@ -217,7 +226,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // The flags are passed through unchanged to the service.
@@ -241,7 +250,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // The company string is passed to the service as given, with no check for null or
@@ -267,7 +276,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Can be large; the receive size limit set on the binding exists for replies like
@@ -293,7 +302,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 return m_pipeProxy.GetCSVTableContent(tableType);
@@ -317,7 +326,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // The pair "secure" and "*" names the secure-database lock. Unlock, remove, and
@@ -343,7 +352,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Must use the same application name and target as LockSecureDB.
@@ -368,7 +377,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Uses the same "secure"/"*" key as LockSecureDB.
@@ -392,7 +401,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Queries the lock held under the "secure"/"*" key.
@@ -417,7 +426,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Same "secure"/"*" key as the other secure-database lock methods.
@@ -443,7 +452,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // The path is expanded before sending, so "%VAR%\x.wmu" and its expanded form map
@@ -470,7 +479,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Expanded the same way as in LockWebMenu so the lock keys match.
@@ -496,7 +505,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Expanded the same way as in LockWebMenu so the lock keys match.
@@ -521,7 +530,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Expanded the same way as in LockWebMenu so the lock keys match.
@@ -547,7 +556,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Expanded the same way as in LockWebMenu so the lock keys match.
@@ -571,7 +580,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Clears the user's locks under every application name, both "secure" and
@@ -598,7 +607,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Changes logging on the service side for the secure-database operations.
@@ -621,7 +630,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 // Only triggers the event; the security itself is applied by ApplySecurity.
@@ -644,7 +653,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.SendLeoEventRestoreBackup();
@@ -666,7 +675,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.SendLeoEventSaveBackup();

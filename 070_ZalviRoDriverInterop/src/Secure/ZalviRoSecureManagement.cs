@@ -35,9 +35,11 @@ namespace ZalviRo.Driver.Interop.Secure
 
         /// <summary>
         /// Set only after a channel was created. Every operation checks it and connects through
-        /// CheckConnection() when it is false. Dispose does not reset it.
+        /// CheckConnection() when it is false. Dispose does not reset it; a faulted channel does.
         /// </summary>
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
         #endregion
 
         #region [=== Public methods ===]
@@ -52,6 +54,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // Cleared first so that a failed attempt leaves the object not connected, and the next
             // operation tries again.
             m_bConnected = false;
+            m_authBehavior = null;
             // Tears down any previous factory so that reconnecting never leaves an old channel
             // open.
             if (m_pipeProxy != null) Dispose();
@@ -75,6 +78,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 // Create the channel
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception exSrvc)
             {
@@ -92,7 +96,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
         /// <summary>
         /// Used by the operations to connect on first use. It takes the same steps as the public
-        /// overload and, like it, attaches no user or connection IDs.
+        /// overload and attaches the user and connection IDs of an earlier InitConnection only.
         /// </summary>
         protected void CheckConnection()
         {
@@ -110,9 +114,11 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Add IP address for localhost and port for communication with service
                 EndpointAddress endpointAddressPipe = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
                 m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
 
                 // Create the channel
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception exSrvc)
             {
@@ -149,9 +155,11 @@ namespace ZalviRo.Driver.Interop.Secure
                 // The behavior must be on the endpoint before CreateChannel, which opens the
                 // factory and applies the endpoint behaviors at that point.
                 m_pipeFactory.Endpoint.Behaviors.Add(endPointBehavior);
+                m_authBehavior = endPointBehavior;
 
                 // Create the channel
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception exSrvc)
             {
@@ -173,7 +181,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     // This connects through the protected overload, so a connection made here
-                    // carries no user or connection IDs.
+                    // carries the user and connection IDs of an earlier InitConnection only.
                     if (!m_bConnected) CheckConnection();
                     m_pipeProxy.ApplySecurity();
                 }
