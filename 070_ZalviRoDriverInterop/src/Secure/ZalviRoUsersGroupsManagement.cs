@@ -30,6 +30,8 @@ namespace ZalviRo.Driver.Interop.Secure
         private ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups> m_pipeFactory = null;
         private ZalviRo.Driver.WCF.Secure.IUsersGroups m_pipeProxy = null;
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
                 
         #region IUsersGroupsManagement Members
 
@@ -42,6 +44,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // Cleared first so that a failed attempt leaves the object unconnected and the next
             // operation tries to connect again.
             m_bConnected = false;
+            m_authBehavior = null;
 
             // Releases the previous factory before a new one replaces it, so reconnecting does not
             // leave the old one open.
@@ -79,8 +82,8 @@ namespace ZalviRo.Driver.Interop.Secure
         }
 
         /// <summary>
-        /// Used by every operation to connect lazily. Like the public overload, it adds no
-        /// authentication behaviour.
+        /// Used by every operation to connect lazily. It adds the authentication behaviour of an
+        /// earlier InitConnection only.
         /// </summary>
         protected void CheckConnection()
         {
@@ -99,6 +102,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? port = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/UsersGroups", port.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
@@ -136,6 +140,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Endpoint behaviours are applied when the factory opens, so this must happen
                 // before CreateChannel.
                 m_pipeFactory.Endpoint.Behaviors.Add(authent);
+                m_authBehavior = authent;
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
@@ -158,7 +163,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     // Without an earlier InitConnection, this connects with no authentication
                     // behaviour.
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     return m_pipeProxy.GetUserGroups(company, userName);
@@ -179,7 +184,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {                
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     return m_pipeProxy.GetGroupUsers(company, groupName);
@@ -198,7 +203,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     // The service's transfer objects are copied into COM-visible link objects so
@@ -233,7 +238,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     List<ZalviRo.Driver.Interop.Secure.ZalviRoUserGroupLnk> links = new List<ZalviRo.Driver.Interop.Secure.ZalviRoUserGroupLnk>();
@@ -262,7 +267,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     m_pipeProxy.AddUserToGroup(company, groupName, userName);
@@ -281,7 +286,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     // The service's result is returned unchanged.
@@ -301,7 +306,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     // The groups array is passed through as given, including null or empty.
@@ -321,7 +326,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     m_pipeProxy.SetGroupUsers(company, groupName, users);
