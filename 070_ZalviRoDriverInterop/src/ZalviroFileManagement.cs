@@ -70,6 +70,7 @@ namespace ZalviRo.Driver.Interop
                 // so an unreachable service shows up as an exception in the calling method, not in
                 // this try block.
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -105,8 +106,8 @@ namespace ZalviRo.Driver.Interop
 
                     #endregion
 
-                    // Connects only when no successful connection has been made yet. Later calls
-                    // reuse the same proxy.
+                    // Connects only when no successful connection has been made yet, or the
+                    // channel has faulted. Later calls reuse the same proxy.
                     if (!m_bConnected)
                         CheckConnection();
 

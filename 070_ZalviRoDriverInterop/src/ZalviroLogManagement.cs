@@ -39,6 +39,7 @@ namespace ZalviRo.Driver.Interop
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/ZalviRoLog", port.Value));
                 m_tcpFactory = new ChannelFactory<IZalviRoLogManager>(binding, endpointAddress);
                 m_tcpProxy = Common.OpenChannel(ref m_tcpFactory);
+                ((ICommunicationObject)m_tcpProxy).Faulted += delegate { m_bConnected = false; };
 
             }
             catch (Exception e)

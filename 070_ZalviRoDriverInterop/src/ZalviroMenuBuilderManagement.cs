@@ -45,6 +45,7 @@ namespace ZalviRo.Driver.Interop
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/MenuBuilderManagement", port.Value));
                 m_pipeFactory = new ChannelFactory<IMenuBuilderManager>(binding, endpointAddress);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {

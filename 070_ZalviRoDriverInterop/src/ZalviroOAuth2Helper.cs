@@ -43,6 +43,7 @@ namespace ZalviRo.Driver.Interop
                 // the service names the caller from the dvuser header (else from net.tcp's Windows identity, which Mono's has not), and answers with the connection id
                 m_pipeFactory.Endpoint.Behaviors.Add(new ZalviRo.Driver.Service.ZalviRoAuthentBehavior(System.Environment.UserName, Guid.NewGuid().ToString("N")));
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {

@@ -28,6 +28,8 @@ namespace ZalviRo.Driver.Interop.Secure
         #region virtual protected methods
 
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         /// <summary>
         /// Builds the same channel as the protected overload below, without the authentication
@@ -36,6 +38,7 @@ namespace ZalviRo.Driver.Interop.Secure
         public void CheckConnection(string dvUser)
         {
             m_bConnected = false;
+            m_authBehavior = null;
             if (m_pipeProxy != null)
                 Dispose();
 
@@ -49,6 +52,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -74,8 +78,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 var logPort = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies", logPort.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -110,8 +116,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Must be added before CreateChannel. CreateChannel opens the factory, and
                 // behaviors cannot be changed once the factory is open.
                 m_pipeFactory.Endpoint.Behaviors.Add(behavior);
+                m_authBehavior = behavior;
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
