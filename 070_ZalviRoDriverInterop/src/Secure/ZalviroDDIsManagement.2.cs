@@ -66,6 +66,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 // The pipe opens on the first service call, so connection errors appear there
                 // rather than in this try block.
                 m_pipeProxy = m_pipeFactory.CreateChannel();
+                ICommunicationObject channel = (ICommunicationObject)m_pipeProxy;
+                channel.Faulted += (s, e) => { if (ReferenceEquals(channel, m_pipeProxy)) m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -103,6 +105,8 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 m_pipeFactory = new ChannelFactory<IDDIs>(binding, epAddress);
                 m_pipeProxy = m_pipeFactory.CreateChannel();
+                ICommunicationObject channel = (ICommunicationObject)m_pipeProxy;
+                channel.Faulted += (s, e) => { if (ReferenceEquals(channel, m_pipeProxy)) m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -145,6 +149,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 ZalviRo.Driver.Service.ZalviRoAuthentBehavior authBehavior = new ZalviRo.Driver.Service.ZalviRoAuthentBehavior(dvUser, cnxId);
                 m_pipeFactory.Endpoint.Behaviors.Add(authBehavior);
                 m_pipeProxy = m_pipeFactory.CreateChannel();
+                ICommunicationObject channel = (ICommunicationObject)m_pipeProxy;
+                channel.Faulted += (s, e) => { if (ReferenceEquals(channel, m_pipeProxy)) m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -164,8 +170,8 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                // Only the flag is checked. A faulted channel still counts as connected until a
-                // connect method is called again.
+                // Only the flag is checked. A faulted channel clears the flag, so the next call
+                // connects again.
                 if (!m_bConnected)
                     CheckConnection();
 
