@@ -23,6 +23,8 @@ namespace ZalviRo.Driver.Interop.Secure
 		private ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs> m_pipeFactory = null;
 		private ZalviRo.Driver.WCF.Secure.IDDIs m_pipeProxy = null;
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         /// <summary>
         /// Closes the connection that calls CheckConnection, use it as if it would be for normal connection
@@ -32,6 +34,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // Cleared first so that if the reconnect below throws, the flag stays false and the
             // next operation tries to connect again.
             m_bConnected = false;
+            m_authBehavior = null;
             //User change, we close the connection and reestablish it
             if (m_pipeProxy != null) Dispose();
             try
@@ -62,8 +65,8 @@ namespace ZalviRo.Driver.Interop.Secure
         }
 
         /// <summary>
-        /// Used lazily by every operation while not connected; it attaches no authentication
-        /// behavior, unlike InitConnection.
+        /// Used lazily by every operation while not connected; it attaches the authentication
+        /// behavior of an earlier InitConnection only.
         /// </summary>
         protected void CheckConnection()
         {
@@ -79,6 +82,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? port = Driver.WCF.UserManagementService.ReadZalviRoLogPort();
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/DDIs", port.Value));
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception e)
@@ -91,7 +95,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
         /// <summary>
         /// Connects with the user and connection id carried by an endpoint behavior; once this
-        /// succeeds, later operations reuse this channel instead of reconnecting.
+        /// succeeds, later operations reuse this channel unless it faults.
         /// </summary>
         public void InitConnection(string dvUser, string cnxId)
         {
@@ -113,6 +117,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Must be added before CreateChannel, because creating the channel opens the
                 // factory and its endpoint description can no longer change.
                 m_pipeFactory.Endpoint.Behaviors.Add(myBehavior);
+                m_authBehavior = myBehavior;
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
@@ -122,6 +127,12 @@ namespace ZalviRo.Driver.Interop.Secure
                 throw new ZalviRoDriverException("An exception occured when connecting to the Northwind Reporting DAL Service", e);
             }
             m_bConnected = true;
+        }
+
+        private bool IsProxyFaulted()
+        {
+            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+            return channel != null && channel.State == CommunicationState.Faulted;
         }
 
         #region IDDIsManagement Members
@@ -135,9 +146,9 @@ namespace ZalviRo.Driver.Interop.Secure
 				// is disposed.
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
-                    // Connects only when not yet connected; a channel that has faulted after
-                    // connecting is not detected here.
-                    if (!m_bConnected) CheckConnection();
+                    // Connects when not yet connected or when the channel has faulted after
+                    // connecting.
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
 					return m_pipeProxy.GetAllDDIAliases(company, bIncludeInternalDDIs);
 				}
 			}
@@ -158,7 +169,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     // A null array from the service makes the foreach throw
                     // NullReferenceException, which the catch wraps; an empty array yields an
                     // empty result.
@@ -188,7 +199,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     return m_pipeProxy.GetSecuredDDIAliases(company, bIncludeInternalDDIs);
 				}
 			}
@@ -205,7 +216,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     List<CnDDDIInfos> lIsm = new List<CnDDDIInfos>();
                     ZalviRo.Driver.WCF.Secure.CnDDDIInfos_wcf[] lOutput = m_pipeProxy.GetSecuredDDIs(company);
                     foreach (ZalviRo.Driver.WCF.Secure.CnDDDIInfos_wcf lItem in lOutput)
@@ -227,7 +238,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     m_pipeProxy.AddNewDDI(company, ddiAlias, allowDA, locked, nbMaxUser, userID, pwd, useUniqueIDPwd, preventUsrChgID, alwaysUseDDP, ddiid, isSecured, runInServerProcess, useWindowsProcess);
 				}
 			}
@@ -247,7 +258,7 @@ namespace ZalviRo.Driver.Interop.Secure
 				{
                     // ddiAlias identifies the existing entry on the service; newDDIAlias below
                     // becomes its alias after the update.
-                    if (!m_bConnected) CheckConnection(); 
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     // The new values travel as one record; DDICompany repeats the company also
                     // passed separately.
                     ZalviRo.Driver.WCF.Secure.CnDDDI_wcf newDDI = new ZalviRo.Driver.WCF.Secure.CnDDDI_wcf();
@@ -282,7 +293,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     return m_pipeProxy.RemoveDDI(company, AliasDDI);
 				}
 			}
@@ -300,7 +311,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     // A null reply from the service makes the field reads below throw
                     // NullReferenceException, which the catch wraps.
                     ZalviRo.Driver.WCF.Secure.CnDDDI_wcf wcfDDI = m_pipeProxy.GetDDI(company, AliasDDI);
@@ -321,7 +332,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     return m_pipeProxy.DDIExists(company, AliasDDI);
 				}
 			}
@@ -339,7 +350,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
-                    if (!m_bConnected) CheckConnection();
+                    if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     List<CnDDDIPath> DVDDIPathList = new List<CnDDDIPath>();
                     // A null array from the service throws in the foreach and is wrapped; an empty
                     // array returns an empty result.
