@@ -42,10 +42,11 @@ namespace ZalviRo.Driver.Interop.Secure
 		private System.ServiceModel.ChannelFactory<WCF.Secure.IGroups> m_pipeFactory = null;
         private WCF.Secure.IGroups m_pipeProxy = null;
 	    /// <summary>
-	    /// True only after a channel was created without error. A failed operation does not reset
-	    /// it.
+	    /// True only after a channel was created without error. A faulted channel resets it.
 	    /// </summary>
 	    protected bool m_bConnected = false;
+	    // the user InitConnection connected as, kept when a faulted channel is made again
+	    ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
 
 		#endregion Private fields
@@ -58,6 +59,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			// Cleared first so that if building the channel throws, the next operation tries to
 			// connect again rather than using a half-built proxy.
 			m_bConnected = false;
+			m_authBehavior = null;
 
 			if(m_pipeProxy != null)
 			{
@@ -86,6 +88,7 @@ namespace ZalviRo.Driver.Interop.Secure
 				// CreateChannel does not contact the service. An unreachable service shows up on
 				// the first operation, not here.
 				m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+				((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
 			}
 			catch(Exception excp)
 			{
@@ -103,9 +106,9 @@ namespace ZalviRo.Driver.Interop.Secure
 		}
 
         /// <summary>
-        /// Every operation uses this connect path when m_bConnected is false. It adds no
-        /// authentication behavior, so the channel built here carries no user or connection id.
-        /// Operations run on an unauthenticated channel unless InitConnection has succeeded first.
+        /// Every operation uses this connect path when m_bConnected is false. It adds the
+        /// authentication behavior of an earlier InitConnection only, so without one the channel
+        /// built here carries no user or connection id.
         /// </summary>
         protected void CheckConnection()
         {
@@ -127,7 +130,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Groups", zalviroPort.Value));
 
                 m_pipeFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
@@ -169,7 +174,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 // The behavior must be added before CreateChannel, which opens the factory.
                 // Changes to the endpoint after that are not applied to the channel.
                 m_pipeFactory.Endpoint.Behaviors.Add(zalviRoAuthentBehavior);
+                m_authBehavior = zalviRoAuthentBehavior;
 				m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+				((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
 			}
 			catch(Exception excp)
 			{
@@ -214,8 +221,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 String message = excp.Message;
                 // Rethrows with the method and type name in front and the original as the inner
-                // exception. m_bConnected is left as it is, so a faulted channel keeps failing on
-                // later calls until a connect method is called again.
+                // exception.
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
         }
