@@ -206,6 +206,11 @@ namespace ZalviRo.Driver.Interop.Secure
             catch( Exception e )
             {
                 string s = e.Message;
+                if( m_pipeProxy != null && ( (ICommunicationObject)m_pipeProxy ).State == CommunicationState.Faulted )
+                {
+                    m_bConnected = false;
+                    this.Dispose();
+                }
                 throw e;
             }
         }

@@ -29,6 +29,8 @@ namespace ZalviRo.Driver.Interop.Secure
         private IHomePage m_pipeProxy = null;
 
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         /// <summary>
         /// Check that the client is connected to the service
@@ -38,6 +40,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // The flag is cleared first and set again only after the channel exists. A failure
             // part way therefore leaves the object unconnected, and the next call tries again.
             m_bConnected = false;
+            m_authBehavior = null;
 
             // Deinitialise
             if (m_pipeProxy != null)
@@ -65,6 +68,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 
                 // Create channel proxy
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -97,9 +101,11 @@ namespace ZalviRo.Driver.Interop.Secure
                 
                 // Create Channel factory
                 m_pipeFactory = new ChannelFactory<IHomePage>(binding, address);           
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 
                 // Create channel proxy
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -140,9 +146,11 @@ namespace ZalviRo.Driver.Interop.Secure
                 // opens the factory and WCF rejects endpoint behaviour changes after that. This is
                 // the only connect method that attaches ZalviRoAuthentBehavior.
                 m_pipeFactory.Endpoint.Behaviors.Add(authent);
+                m_authBehavior = authent;
                 
                 // Create channel proxy
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
