@@ -168,9 +168,9 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                // Only the flag is checked. A channel that has faulted still counts as connected,
-                // so later calls keep failing until a connect method is called.
-                if (!m_bConnected)
+                // A channel that has faulted no longer counts as connected, so the next call
+                // builds a new one.
+                if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
                     CheckConnection();
 
                 // The results are copied into COM-visible objects because the WCF contract types
@@ -268,8 +268,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     CheckConnection();
 
                 ZalviRoMenu_wcf menu = m_pipeProxy.GetMenuByAlias(company, menuAlias, groups);
-                // A null reply for an unknown alias causes a NullReferenceException here instead
-                // of a null result.
+                // The reply is a struct, never null: an unknown alias gets the service's MenuNotFound fault.
                 return new ZalviRoMenu(menu.Company, menu.MenuID, menu.MenuAlias, menu.MenuPath, menu.MenuType);
 
             }
