@@ -548,6 +548,7 @@ namespace ZalviRo.Driver.Interop
                     m_pipeProxy = null;
                 }
                 // Called on every path, including when no proxy was ever created.
+                m_bConnected = false;
                 base.Dispose();
 
                 #region Log out

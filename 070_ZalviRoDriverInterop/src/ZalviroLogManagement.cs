@@ -137,6 +137,7 @@ namespace ZalviRo.Driver.Interop
                     // first.
                     m_tcpProxy = null;
                 }
+                m_bConnected = false;
                 base.Dispose();
             }
         }

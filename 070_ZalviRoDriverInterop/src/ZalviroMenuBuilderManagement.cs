@@ -293,6 +293,7 @@ namespace ZalviRo.Driver.Interop
                     // first.
                     m_pipeProxy = null;
                 }
+                m_bConnected = false;
                 base.Dispose();
             }
         }

@@ -114,6 +114,7 @@ namespace ZalviRo.Driver.Interop
                     // CheckConnection tests this null to decide whether to dispose first.
                     m_pipeProxy = null;
                 }
+                m_bConnected = false;
                 base.Dispose();
             }
         }

@@ -651,6 +651,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 }
 
                 // This class releases its own channel before the base class cleanup runs.
+                m_bConnected = false;
                 base.Dispose();
             }
         }

@@ -35,7 +35,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
         /// <summary>
         /// Set only after a channel was created. Every operation checks it and connects through
-        /// CheckConnection() when it is false. Dispose does not reset it; a faulted channel does.
+        /// CheckConnection() when it is false. Dispose and a faulted channel reset it.
         /// </summary>
         protected bool m_bConnected = false;
         // the user InitConnection connected as, kept when a faulted channel is made again
@@ -572,6 +572,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // dispose first.
                     m_pipeProxy = null;
                 }
+                m_bConnected = false;
                 base.Dispose();
             }
         }

@@ -380,6 +380,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 }
 
                 // Runs even when no proxy was ever created.
+                m_bConnected = false;
                 base.Dispose();
             }
         }

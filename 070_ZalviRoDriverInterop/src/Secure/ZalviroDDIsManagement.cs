@@ -407,6 +407,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     m_pipeProxy = null;
                 }
 
+                m_bConnected = false;
                 base.Dispose();
             }
         }

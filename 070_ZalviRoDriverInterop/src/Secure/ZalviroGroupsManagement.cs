@@ -845,6 +845,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // A null proxy is what the connect methods check before tearing down.
                     m_pipeProxy = null;
                 }
+                m_bConnected = false;
                 base.Dispose();
             }
         }

@@ -387,6 +387,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 // The fields are nulled above, so a second Dispose skips the teardown and only
                 // runs base.Dispose again.
+                m_bConnected = false;
                 base.Dispose();
             }
         }

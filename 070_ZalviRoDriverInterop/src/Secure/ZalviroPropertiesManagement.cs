@@ -54,10 +54,9 @@ namespace ZalviRo.Driver.Interop.Secure
         public void CheckConnection(string dvUser)
         {
             // Clearing the flag first means that if building the channel throws, the flag stays
-            // false and the next property call retries through CheckConnection. Dispose does not
-            // touch the flag, so it has to be cleared here. This overload builds the same channel
-            // as the parameterless one, without the authentication behaviour that InitConnection
-            // adds.
+            // false and the next property call retries through CheckConnection. This overload
+            // builds the same channel as the parameterless one, without the authentication
+            // behaviour that InitConnection adds.
             m_bConnected = false;
             m_authBehavior = null;
             // Dispose closes the factory, nulls both fields and also runs the base class Dispose.
@@ -1547,6 +1546,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 }
                 // Runs whether or not there was a proxy. It is also reached from each connect
                 // method, because every one of them calls Dispose before building a new channel.
+                m_bConnected = false;
                 base.Dispose();
             }
         }

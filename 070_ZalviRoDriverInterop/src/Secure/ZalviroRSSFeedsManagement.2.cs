@@ -132,7 +132,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 List<ZalviroRSSFeed> rssFeeds = new List<ZalviroRSSFeed>();
@@ -163,7 +163,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.RestoreDBRSSFeed(rssFeed, pubDate, link, title, description, imageUrl, category, company, groups);
@@ -205,7 +205,14 @@ namespace ZalviRo.Driver.Interop.Secure
                 }
                 m_pipeProxy = null;
             }
+            m_bConnected = false;
 
+        }
+
+        private bool IsChannelFaulted()
+        {
+            System.ServiceModel.ICommunicationObject channel = m_pipeProxy as System.ServiceModel.ICommunicationObject;
+            return channel == null || channel.State == System.ServiceModel.CommunicationState.Faulted;
         }
 
         //
@@ -215,7 +222,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 List<ZalviroRSSFeed> rssFeeds = new List<ZalviroRSSFeed>();
@@ -246,7 +253,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 return m_pipeProxy.AddRSSFeed(company, pubDate, title, description, link, imageUrl, category, groups);
@@ -262,7 +269,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.DeleteRSSFeed(rssID);
@@ -281,7 +288,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.UpdateRSSFeed(rssID, pubdate, title, description, link, imageurl, category, groups);
@@ -300,7 +307,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.HideRssFeed(rssID, user);
@@ -316,7 +323,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.RestoreRssFeed(rssID, user);
@@ -335,7 +342,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.BrowseRssFeed(rssID, user);
@@ -354,7 +361,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.HideRssNew(rssID, user);
@@ -370,7 +377,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.RestoreRssNew(rssID, user);
@@ -386,7 +393,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.BrowseRssNew(rssID, user);
@@ -406,7 +413,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.PurgeRssFeeds(before);
@@ -422,7 +429,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 return m_pipeProxy.IsRssNewHidden(rssID, user);
@@ -438,7 +445,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 return m_pipeProxy.IsRssNewBrowsed(rssID, user);
@@ -457,7 +464,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                if (!m_bConnected)
+                if (!m_bConnected || IsChannelFaulted())
                     CheckConnection();
 
                 m_pipeProxy.PurgeRssNewStatus(rssIDs);

@@ -852,6 +852,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 // Base disposal runs on every call, including the calls that CheckConnection and
                 // InitConnection make before they reconnect.
+                m_bConnected = false;
                 base.Dispose();
             }
         }

@@ -679,6 +679,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     m_pipeProxy = null;
                 }
                 // Runs whether or not a proxy existed, so the base clean-up always happens.
+                m_bConnected = false;
                 base.Dispose();
             }
         }
