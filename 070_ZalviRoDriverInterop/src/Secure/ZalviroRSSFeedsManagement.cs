@@ -37,6 +37,8 @@ namespace ZalviRo.Driver.Interop.Secure
         /// first, so a failed attempt leaves it false and the next call tries again.
         /// </summary>
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         /// <summary>
         /// Runs the same steps as the parameterless overload. No ZalviRoAuthentBehavior is
@@ -45,6 +47,7 @@ namespace ZalviRo.Driver.Interop.Secure
         public void CheckConnection(string dvUser)
         {
             m_bConnected = false;
+            m_authBehavior = null;
 
             // Dispose also runs base.Dispose, so each reconnect tears down the base class state as
             // well as the old channel.
@@ -80,8 +83,8 @@ namespace ZalviRo.Driver.Interop.Secure
             m_bConnected = true;
         }
         /// <summary>
-        /// Every service method calls this overload when m_bConnected is false, so calls that
-        /// reconnect this way carry no authentication behavior.
+        /// Every service method calls this overload when m_bConnected is false; calls that
+        /// reconnect this way carry the authentication behavior of an earlier InitConnection only.
         /// </summary>
         protected void CheckConnection()
         {
@@ -100,6 +103,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/RSSFeeds", port.Value));
                 
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
             catch (Exception ex)
@@ -137,6 +141,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 ZalviRoAuthentBehavior authentBehavior = new ZalviRoAuthentBehavior(dvUser, cnxId);
 
                 m_pipeFactory.Endpoint.Behaviors.Add(authentBehavior);
+                m_authBehavior = authentBehavior;
                                
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
             }
@@ -147,6 +152,12 @@ namespace ZalviRo.Driver.Interop.Secure
             }
 
             m_bConnected = true;
+        }
+
+        private bool IsChannelFaulted()
+        {
+            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+            return channel != null && channel.State == CommunicationState.Faulted;
         }
 
         #region RSS Feed Methods
@@ -160,8 +171,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
 
-                    // The channel is created only when the flag is false.
-                    if (!m_bConnected)
+                    // The channel is created when the flag is false or the channel has faulted.
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     List<ZalviroRSSFeed> rlist = new List<ZalviroRSSFeed>();
@@ -196,7 +207,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.RestoreDBRSSFeed(rssFeed, pubDate, link, title, description, imageUrl, category, company, groups);
@@ -252,7 +263,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     List<ZalviroRSSFeed> rlist = new List<ZalviroRSSFeed>();
@@ -285,7 +296,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     // Returns the value the service gives back for the new item.
@@ -304,7 +315,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.DeleteRSSFeed(rssID);
@@ -322,7 +333,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.UpdateRSSFeed(rssID,pubdate,title,description,link,imageurl,category,groups);
@@ -344,7 +355,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.HideRssFeed(rssID,user);
@@ -361,7 +372,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.RestoreRssFeed(rssID, user);
@@ -382,7 +393,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.BrowseRssFeed(rssID, user);
@@ -400,7 +411,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.HideRssNew(rssID, user);
@@ -418,7 +429,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.RestoreRssNew(rssID, user);
@@ -436,7 +447,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.BrowseRssNew(rssID, user);
@@ -457,7 +468,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.PurgeRssFeeds(before);
@@ -475,7 +486,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     return m_pipeProxy.IsRssNewHidden(rssID, user);
@@ -493,7 +504,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     return m_pipeProxy.IsRssNewBrowsed(rssID, user);
@@ -514,7 +525,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    if (!m_bConnected)
+                    if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
                     m_pipeProxy.PurgeRssNewStatus(rssIDs);
