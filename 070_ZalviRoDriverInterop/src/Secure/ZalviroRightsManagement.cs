@@ -31,10 +31,12 @@ namespace ZalviRo.Driver.Interop.Secure
         private IRights m_pipeProxy = null;
 
         /// <summary>
-        /// This stays false until a connection method completes. Every operation checks it and
-        /// connects lazily when it is false.
+        /// This stays false until a connection method completes, and turns false when the channel
+        /// faults. Every operation checks it and connects lazily when it is false.
         /// </summary>
         protected Boolean m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         /// <summary>
         /// This is the public form of the connection setup. It builds a channel with no
@@ -45,6 +47,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // This is cleared first so that any throw below leaves the object marked unconnected,
             // and the next operation tries to connect again.
             this.m_bConnected = false;
+            m_authBehavior = null;
             // An existing proxy is torn down through Dispose, which closes the factory and nulls
             // both fields before new ones are built. Dispose also runs the base class disposal.
             if (m_pipeProxy != null)
@@ -76,6 +79,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // shows up on the first operation, not here, and m_bConnected is set to true
                 // anyway.
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -112,8 +116,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? intPortZalviRo = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress endpointAddr = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Rights", intPortZalviRo.Value));
                 m_pipeFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -128,7 +134,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// Connects with the caller's identity. The dvUser and cnxId values go into a
         /// ZalviRoAuthentBehavior on the endpoint. Call this before any operation: operations
         /// reconnect on their own only while m_bConnected is false, and that path builds the
-        /// unauthenticated channel.
+        /// channel with this behavior.
         /// </summary>
         public void InitConnection(string dvUser, string cnxId)
         {
@@ -155,8 +161,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 // The behavior must be on the endpoint before CreateChannel opens the factory. It
                 // adds the identity headers to calls made through the proxy built below.
                 this.m_pipeFactory.Endpoint.Behaviors.Add(auth);
+                m_authBehavior = auth;
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -179,9 +187,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     // When m_bConnected is false this runs the parameterless CheckConnection,
-                    // which builds a channel with no authentication behavior. So if InitConnection
-                    // was never called, or it failed, operations run without the caller's identity
-                    // headers.
+                    // which builds a channel with InitConnection's authentication behavior. So if
+                    // InitConnection was never called, operations run without the caller's
+                    // identity headers.
                     if (!m_bConnected)
                         CheckConnection();
 

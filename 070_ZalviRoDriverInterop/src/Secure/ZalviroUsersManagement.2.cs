@@ -162,6 +162,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 List<ZalviRoUser> listUsers = new List<ZalviRoUser>();
                 // Each item returned by the service is copied into a COM-visible user object, so
                 // callers never receive the service contract type.
+                RenewChannelIfFaulted();
                 var user_wcfs = m_pipeProxy.GetUsers(company);
                 foreach (var user_wcf in user_wcfs)
                     listUsers.Add(new ZalviRoUser(user_wcf.UserName, user_wcf.UserCompany, user_wcf.UserLastName, user_wcf.UserPwd, user_wcf.IsActive, user_wcf.IsCal,user_wcf.IsWebBuilderUser));
@@ -191,6 +192,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 var user_wcf = m_pipeProxy.GetUser(company, user);
                 
                 return new ZalviRoUser(user_wcf.UserName, user_wcf.UserCompany, user_wcf.UserLastName, user_wcf.UserPwd, user_wcf.IsActive, user_wcf.IsCal, user_wcf.IsWebBuilderUser);
@@ -214,6 +216,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.UserExists(company, user);
 			}
 			catch (System.Exception ex)
@@ -235,6 +238,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.IsUserAdmin(company, user);
 			}
 			catch (System.Exception ex)
@@ -260,6 +264,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 m_pipeProxy.AddNewUser(company, user, lastName, password, bActive, bCal, bWebBuilder);
             }
             catch (System.Exception ex)
@@ -286,6 +291,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 m_pipeProxy.RestoreUser(company, user, lastName, password, bActive, bCal, bWebBuilder);
             }
 			catch (System.Exception ex)
@@ -318,6 +324,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 zalviroUserWcf.IsActive = zalviroUser.IsActive;
                 zalviroUserWcf.IsCal = zalviroUser.IsCal;
                 zalviroUserWcf.IsWebBuilderUser = zalviroUser.IsWebBuilderUser;
+                RenewChannelIfFaulted();
 
                 m_pipeProxy.UpdateUser(company, user, zalviroUserWcf);
             }
@@ -357,6 +364,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 zalviroUserWcf.IsActive = bActive;
                 zalviroUserWcf.IsCal = bCal;
                 zalviroUserWcf.IsWebBuilderUser = bWebBuilder;
+                RenewChannelIfFaulted();
 
                 m_pipeProxy.UpdateUser(company, user, zalviroUserWcf);
             }
@@ -379,6 +387,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.RemoveUser(company, user);
             }
             catch (System.Exception ex)
@@ -406,6 +415,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 m_pipeProxy.SetUserLoginDataSource(company, user, datasource, dsLogin, dsPwd);
 			}
             catch (System.Exception ex)
@@ -429,6 +439,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 m_pipeProxy.RestoreUserLoginDataSource(company, user, datasource, dsLogin, dsPwd);
 			}
             catch (System.Exception ex)
@@ -452,6 +463,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 ICnDDSLogin[] usersDSLogins;
                 List<CnDDSLogin> listDSLogins = new List<CnDDSLogin>();
+                RenewChannelIfFaulted();
                 var dsLogin_wcfs = m_pipeProxy.GetUserDataSourceLogins(company, user);
 
                 foreach (var dsLogin_wcf in dsLogin_wcfs)
@@ -481,6 +493,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 ICnDDSLogin[] usersDSLogins;
                 List<CnDDSLogin> listDSLogins = new List<CnDDSLogin>();
+                RenewChannelIfFaulted();
                 var dsLogin_wcfs = m_pipeProxy.GetUsersDataSourceLogins(company);
 
                 foreach (var dsLogin_wcf in dsLogin_wcfs)
@@ -510,6 +523,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.UserDataSourceLoginExists(company, user, datasource);
             }
             catch (System.Exception ex)
@@ -532,6 +546,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 var dsLogin_wcf = m_pipeProxy.GetUserDataSourceLogin(company, user, datasource);
 
                 return new CnDDSLogin(company, user, dsLogin_wcf.Datasource, dsLogin_wcf.DSLogin, dsLogin_wcf.DSPassword);
@@ -556,6 +571,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.RemoveUserLoginDataSource(company, user, datasource);
             }
             catch (System.Exception ex)
@@ -595,6 +611,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     listDSLogins_wcf.Add(dsLogin_wcf);
                 }
 
+                RenewChannelIfFaulted();
                 m_pipeProxy.SetUserLogins(company, user, listDSLogins_wcf.ToArray());
             }
             catch (System.Exception ex)
@@ -620,6 +637,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.GetWindowsUserGroups(company, user);
             }
             catch (System.Exception ex)
@@ -641,6 +659,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.GetWindowsUserSecureGroups(company, user);
             }
             catch (System.Exception ex)
@@ -661,6 +680,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			{
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.GetNumberOfDeclaredConnectUsers(company);
             }
 			catch (System.Exception ex)
@@ -681,6 +701,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.GetUsersWithNoPassForReachableDataSource(company);
             }
             catch (System.Exception ex)
@@ -701,6 +722,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.GetUsersNotInGroup(company);
             }
             catch (System.Exception ex)
@@ -721,6 +743,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
 
+                RenewChannelIfFaulted();
                 return m_pipeProxy.ListUserAndGroup(company);
             }
             catch (System.Exception ex)
@@ -732,6 +755,18 @@ namespace ZalviRo.Driver.Interop.Secure
         }
 
         #endregion
+
+        /// <summary>
+        /// Replaces a faulted channel so that the next operation can reach the service again
+        /// </summary>
+        private void RenewChannelIfFaulted()
+        {
+            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+            if (channel == null || channel.State != CommunicationState.Faulted) return;
+            channel.Abort();
+            if (m_pipeFactory != null && m_pipeFactory.State == CommunicationState.Opened) m_pipeProxy = m_pipeFactory.CreateChannel();
+            else CheckConnection();
+        }
 
         /// <summary>
         /// Dispose method to the ZalviRoDriver

@@ -39,6 +39,8 @@ namespace ZalviRo.Driver.Interop.Secure
         /// Set true only after a channel exists. Each operation checks it and connects on demand.
         /// </summary>
         protected bool m_bConnected = false;
+        // the user InitConnection connected as, kept when a faulted channel is made again
+        ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
         #endregion
 
         #region WCF specifications
@@ -51,6 +53,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // Cleared first, so a failure anywhere below leaves the object "not connected" and the
             // next call tries again.
             m_bConnected = false;
+            m_authBehavior = null;
             // Any earlier factory is torn down before a new one is built, so only one factory and
             // proxy are live at a time.
             if (m_pipeProxy != null)
@@ -70,6 +73,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress edAddress = new EndpointAddress("net.tcp://127.0.0.1:" + nPort + "/ZalviRoDriverService/Secure/Users");
                 m_pipeFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -83,9 +87,9 @@ namespace ZalviRo.Driver.Interop.Secure
         }
 
         /// <summary>
-        /// Lazy connect used by every operation when m_bConnected is false. It attaches no
-        /// ZalviRoAuthentBehavior, so a reconnect made here carries no user or connection id even
-        /// if InitConnection was used before.
+        /// Lazy connect used by every operation when m_bConnected is false. It attaches the
+        /// ZalviRoAuthentBehavior of an earlier InitConnection only, so a reconnect made here
+        /// keeps its user and connection id.
         /// </summary>
         protected void CheckConnection()
         {
@@ -105,7 +109,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 int nPort = WCF.UserManagementService.ReadZalviRoLogPort(true).Value;
                 EndpointAddress edAddress = new EndpointAddress(string.Format(@"net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Users", nPort));
                 m_pipeFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
+                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -139,7 +145,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Must come before CreateChannel. Behaviours are applied when the factory opens
                 // for the first channel, so one added later does not reach this proxy.
                 m_pipeFactory.Endpoint.Behaviors.Add(newInspector);
+                m_authBehavior = newInspector;
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
