@@ -290,6 +290,7 @@ namespace ZalviRo.Driver.Service
         private Driver.WCF.MyAuthHelper.protocol protocol;
         private string cnxID;
         private bool isRequestValid = false;
+        private readonly object syncRoot = new object();
 
         public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
         {
@@ -299,7 +300,9 @@ namespace ZalviRo.Driver.Service
             {
                 requestCnxId = request.Headers.GetHeader<string>(headerPos);
             }
-            if (!this.isRequestValid || requestCnxId != this.cnxID)
+            lock (syncRoot)
+            {
+            if (!this.isRequestValid || requestCnxId == null || requestCnxId != this.cnxID)
             {
                 headerPos = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
                 if (headerPos >= 0)
@@ -338,6 +341,7 @@ namespace ZalviRo.Driver.Service
             OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
             // with its serializer, a null cnxid is written as nil (Mono's CreateHeader can't type a null value)
             OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID, new System.Runtime.Serialization.DataContractSerializer(typeof(string))));
+            }
             return null;
         }
 

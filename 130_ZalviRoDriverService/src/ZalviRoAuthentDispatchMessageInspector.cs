@@ -13,6 +13,7 @@ namespace ZalviRo.Driver.Service
         private Driver.WCF.MyAuthHelper.protocol protocol;
         private string cnxID;
         private bool isRequestValid;
+        private readonly object syncRoot = new object();
 
         public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
         {
@@ -22,7 +23,9 @@ namespace ZalviRo.Driver.Service
             if (idx >= 0)
                 new_cnxID = request.Headers.GetHeader<string>(idx);
 
-            if (!isRequestValid || new_cnxID != cnxID)
+            lock (syncRoot)
+            {
+            if (!isRequestValid || new_cnxID == null || new_cnxID != cnxID)
             {
                 idx = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
                 if (idx >= 0)
@@ -64,6 +67,7 @@ namespace ZalviRo.Driver.Service
                 MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
             OperationContext.Current.OutgoingMessageHeaders.Add(
                 MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID));
+            }
 
             return null;
         }

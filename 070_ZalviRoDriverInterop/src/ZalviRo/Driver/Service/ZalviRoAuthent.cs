@@ -37,13 +37,15 @@ namespace ZalviRo.Driver.Service {
 		string company;
 		MyAuthHelper.protocol protocol;
 		string cnxID;
+		readonly object syncRoot = new object();
 
 		public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext) {
 			string _cnxID = null;
 			int idxHeader = request.Headers.FindHeader("cnxid", "zalviro.dal.service");
 			if (idxHeader >= 0)
 				_cnxID = request.Headers.GetHeader<string>(idxHeader);
-			if (!isRequestValid || (_cnxID != cnxID)) {
+			lock (syncRoot) {
+			if (!isRequestValid || _cnxID == null || (_cnxID != cnxID)) {
 				idxHeader = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
 				if (idxHeader >= 0) {
 					string header = request.Headers.GetHeader<string>(idxHeader);
@@ -75,6 +77,7 @@ namespace ZalviRo.Driver.Service {
 			}
 			OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
 			OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID));
+			}
 			return (null);
 		}
 

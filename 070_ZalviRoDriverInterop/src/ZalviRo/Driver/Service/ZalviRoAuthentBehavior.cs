@@ -25,6 +25,8 @@ namespace ZalviRo.Driver.Service
 	
 		bool isRequestValid;
 
+		readonly object syncRoot = new object();
+
 		public object AfterReceiveRequest( ref System.ServiceModel.Channels.Message request, System.ServiceModel.IClientChannel channel, System.ServiceModel.InstanceContext instanceContext )
 		{
 			string incomingCnxID = null;
@@ -34,7 +36,9 @@ namespace ZalviRo.Driver.Service
 				incomingCnxID = request.Headers.GetHeader<String>( icnxid );
 			}
 			
-			if( !isRequestValid || incomingCnxID != cnxID )
+			lock( syncRoot )
+			{
+			if( !isRequestValid || incomingCnxID == null || incomingCnxID != cnxID )
 			{
 				
 				int index = request.Headers.FindHeader( "dvuser", "zalviro.dal.service" );
@@ -73,6 +77,7 @@ namespace ZalviRo.Driver.Service
 			}
 			System.ServiceModel.OperationContext.Current.OutgoingMessageHeaders.Add( MessageHeader.CreateHeader( "user", "zalviro.dal.service", user ) );
 			System.ServiceModel.OperationContext.Current.OutgoingMessageHeaders.Add( MessageHeader.CreateHeader( "cnxid", "zalviro.dal.service", cnxID ) );
+			}
 			return null;
 		}
 
