@@ -50,6 +50,30 @@ namespace Backend.Tests
             File.Delete(file);
         }
 
+        [Fact]
+        public void CommaSeparatedFilesJoinPastAnEmptyOne()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "nsi-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(dir);
+            var files = new[] { Path.Combine(dir, "a.csv"), Path.Combine(dir, "b.csv"), Path.Combine(dir, "c.csv") };
+            File.WriteAllText(files[0], "1,Ada\r\n");
+            File.WriteAllText(files[1], "");
+            File.WriteAllText(files[2], "2,Bob\r\n");
+            var description = ZalviRo.Google.BigQuery.Client.Upload.NameAndSqlDbTypeList.FromFieldNamesAndDescription(new[] { "id", "name" }, new[] { SqlDbType.BigInt, SqlDbType.NVarChar });
+            var read = new MemoryStream();
+            using (var stream = ZalviRo.Google.BigQuery.Client.Upload.QUAVEVIO.QUAVEVIOCsvToBQCsvStream.CreateStream(files, description))
+            {
+                // read a byte at a time, so the end of a file is met by a read of its own
+                var buffer = new byte[1];
+                while (stream.Read(buffer, 0, 1) > 0)
+                    read.WriteByte(buffer[0]);
+            }
+            Directory.Delete(dir, true);
+            string text = System.Text.Encoding.UTF8.GetString(read.ToArray());
+            Assert.Contains("1\tAda\r\n", text);
+            Assert.Contains("2\tBob\r\n", text);
+        }
+
         class NoEvents : IUploadEvents
         {
             public void OnServerEvent(UploadEventsArgs args) { }
@@ -269,6 +293,21 @@ namespace Backend.Tests
         }
         /// <summary>Held while a test changes the BigQuery driver's INI (ddibigquery.ini): its dialog's test changes it too.</summary>
         internal static readonly object DriverIni = new object();
+
+        [Fact]
+        public void SchemaNumbersTheColumnsOfARecordInTableOrderAndTypesATimestampReadAsText()
+        {
+            var fields = new List<Google.Apis.Bigquery.v2.Data.TableFieldSchema> { new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "id", Type = "INTEGER" },
+                new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "addr", Type = "RECORD", Fields = new List<Google.Apis.Bigquery.v2.Data.TableFieldSchema> {
+                    new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "city", Type = "STRING" }, new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "zip", Type = "STRING" } } },
+                new Google.Apis.Bigquery.v2.Data.TableFieldSchema { Name = "at", Type = "TIMESTAMP" } };
+            DataTable schema = ZalviRo.Google.BigQuery.Schema.Misc.BuildSchema(fields, new ZalviRo.Google.BigQuery.InfraStructure.IdsHelper(), true);
+            var ordinals = new List<int>();
+            foreach (DataRow row in schema.Rows)
+                ordinals.Add(Convert.ToInt32(row[System.Data.Common.SchemaTableColumn.ColumnOrdinal]));
+            Assert.Equal(new[] { 0, 1, 2, 3 }, ordinals);
+            Assert.Equal(typeof(string), schema.Rows[3][System.Data.Common.SchemaTableColumn.DataType]);
+        }
 
         [Fact]
         public void DriverListsAnUploadedTableAndQueriesItsRows()

@@ -56,6 +56,17 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ExceptionMessageListsNoMoreLevelsThanAsked()
+        {
+            var ex = new Exception("first", new Exception("second", new Exception("third", new Exception("fourth"))));
+            string msg = ZalviRo.Core.ExceptionBase.GetMessage(false, ex, 2);
+            Assert.Contains("first", msg);
+            Assert.Contains("second", msg);
+            Assert.DoesNotContain("third", msg);
+            Assert.Contains("fourth", ZalviRo.Core.ExceptionBase.GetMessage(false, ex, 4));
+        }
+
+        [Fact]
         public void NonClosingStreamLeavesTheInnerStreamOpen()
         {
             var inner = new MemoryStream();

@@ -4,6 +4,7 @@ using System.Data.SQLite;
 using System.Linq;
 using Xunit;
 using ZalviRo.Data;
+using ZalviRo.Data.DataColumnExtendedProperties;
 using ZalviRo.Data.Sql;
 
 namespace Backend.Tests
@@ -65,11 +66,42 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void EmptyDateIsExportedAsNull()
+        {
+            var dt = new DataTable("src");
+            IUpdateDataColumnDefaultImpl.SetExtraInfo(dt.Columns.Add("Day", typeof(string)), new IDataColumnExtraInfoDefaultImpl { TreatStringAs = TreatStringAsEnum.Date });
+            dt.Rows.Add("2021-03-04");
+            dt.Rows.Add(System.DBNull.Value);
+
+            using (var cnx = new SQLiteConnection("Data Source=:memory:"))
+            {
+                cnx.Open();
+                new ExportToSql(cnx).Export(new IExportToSqlHelperImplWithDataTable(dt), "exported", ExportToSqlOptions.DropExistingTable);
+
+                using (var cmd = new SQLiteCommand("select count(*), count(Day) from exported", cnx))
+                using (var reader = cmd.ExecuteReader())
+                {
+                    reader.Read();
+                    Assert.Equal(new[] { 2L, 1L }, new[] { reader.GetInt64(0), reader.GetInt64(1) });
+                }
+            }
+        }
+
+        [Fact]
         public void UpdateIsNotReadOnly()
         {
             ICheckStmtIsReadOnly check = new CheckStmtIsReadOnly();
             Assert.False(check.IsProbablyReadOnly("UPDATE orders SET qty = 0 WHERE id = 1"));
             Assert.True(check.IsProbablyReadOnly("SELECT qty FROM orders WHERE id = 1"));
+        }
+
+        [Fact]
+        public void BatchWithAWriteIsNotReadOnly()
+        {
+            ICheckStmtIsReadOnly check = new CheckStmtIsReadOnly();
+            Assert.False(check.IsProbablyReadOnly("SELECT qty FROM orders WHERE id = 1; DELETE FROM orders WHERE id = 1"));
+            Assert.False(check.IsProbablyReadOnly("SELECT '--' AS dash FROM orders\nUPDATE orders SET note = 'x'"));
+            Assert.True(check.IsProbablyReadOnly("SELECT 'a;b' AS c, qty FROM orders -- DELETE\nWHERE id = 1"));
         }
     }
 }

@@ -388,6 +388,16 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void OleDbConnectionStringParserReplacesAnEmptyUserAndPasswordWithoutTakingTheNextKey()
+        {
+            var parser = new ZalviRo.Data.Ddi.IDdi.OleDb.ConnectionStringParser("Provider=SQLOLEDB;User ID=;Password=;Data Source=db1");
+            Assert.Equal(string.Empty, parser.CurrentUser);
+            parser.CurrentUser = "bob";
+            parser.CurrentPassword = "secret";
+            Assert.Equal("Provider=SQLOLEDB;User ID=bob;Password=secret;Data Source=db1", parser.CurrentConnectionString);
+        }
+
+        [Fact]
         public void AdoNetProviderReadsRowsThroughTheConnectionCacheServer()
         {
             string[] names = InOwnDomain(staging => staging.AdoNetNames("alias=" + typeof(BuilderDdi.DdiX).FullName + ":" + _name, "SELECT * FROM \"SALES\".\"Customers\""));

@@ -211,12 +211,34 @@ namespace Backend.Tests
         }
 
         /// <summary>
+        /// A client disposed and used again connects again as the user of its InitConnection.
+        /// </summary>
+        [Fact]
+        public void ClientUsedAfterDisposeConnectsAgainAsItsUser()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var feeds = new ZalviroRSSFeedsManagement())
+                {
+                    companies.InitConnection(User, "t8");
+                    feeds.InitConnection(User, "t8");
+                    companies.AddNewCompany("Again", true);
+                    feeds.AddRSSFeed("Again", DateTime.Now, "Q4 figures", "the figures", "http://127.0.0.1/q4", "", "reports", "Sales");
+
+                    feeds.Dispose();
+                    Assert.Equal(new[] { "Q4 figures" }, feeds.GetRSSFeeds("Again").Select(data => data.Title));
+                }
+            });
+        }
+
+        /// <summary>
         /// 070's file, menu-builder, log and OAuth2 clients send no dvuser header (the service takes
         /// the caller's Windows account, which Mono's net.tcp does not carry): these calls go over the
         /// same endpoints with 070's dvuser behaviour. The channel is closed when disposed: one left open
         /// keeps one of the service's sessions (Mono's service serves 10 at once) until this process ends.
         /// </summary>
-        internal static ServiceChannel<T> Open<T>(string path, string dvUser = User, string cnxID = "t6", int seconds = 20)
+        internal static ServiceChannel<T> Open<T>(string path, string dvUser = User, string cnxID = "t6", int seconds = 20, System.ServiceModel.Description.IEndpointBehavior extra = null)
         {
             var binding = new NetTcpBinding { MaxReceivedMessageSize = int.MaxValue, SendTimeout = TimeSpan.FromSeconds(seconds) };
             var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/{1}", UserManagementService.ReadZalviRoLogPort(), path));
@@ -224,6 +246,7 @@ namespace Backend.Tests
             // 070's behaviour (the service's program holds a class of the same name, hence by its assembly)
             var behavior = typeof(ZalviroDDIsManagement).Assembly.GetType("ZalviRo.Driver.Service.ZalviRoAuthentBehavior");
             factory.Endpoint.Behaviors.Add((System.ServiceModel.Description.IEndpointBehavior)Activator.CreateInstance(behavior, dvUser, cnxID));
+            if (extra != null) factory.Endpoint.Behaviors.Add(extra);
             return new ServiceChannel<T>(factory);
         }
 
@@ -257,6 +280,35 @@ namespace Backend.Tests
                 using (var companies = Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", User, null))
                     Assert.NotNull(companies.Service.GetCompanies());
             });
+        }
+
+        /// <summary>
+        /// Two users calling without a connection id: the service names each caller in its reply's user header.
+        /// </summary>
+        [Fact]
+        public void EachCallerWithoutConnectionIdIsIdentified()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                foreach (string user in new[] { User, "jdoe" })
+                {
+                    var reply = new ReplyUserHeader();
+                    using (var companies = Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", user, null, 20, reply))
+                        companies.Service.GetCompanies();
+                    Assert.Equal(user, reply.User);
+                }
+            });
+        }
+
+        private sealed class ReplyUserHeader : System.ServiceModel.Description.IEndpointBehavior, System.ServiceModel.Dispatcher.IClientMessageInspector
+        {
+            public string User;
+            public void AddBindingParameters(System.ServiceModel.Description.ServiceEndpoint endpoint, System.ServiceModel.Channels.BindingParameterCollection parameters) { }
+            public void ApplyClientBehavior(System.ServiceModel.Description.ServiceEndpoint endpoint, System.ServiceModel.Dispatcher.ClientRuntime runtime) { runtime.MessageInspectors.Add(this); }
+            public void ApplyDispatchBehavior(System.ServiceModel.Description.ServiceEndpoint endpoint, System.ServiceModel.Dispatcher.EndpointDispatcher dispatcher) { }
+            public void Validate(System.ServiceModel.Description.ServiceEndpoint endpoint) { }
+            public object BeforeSendRequest(ref System.ServiceModel.Channels.Message request, IClientChannel channel) { return null; }
+            public void AfterReceiveReply(ref System.ServiceModel.Channels.Message reply, object state) { User = reply.Headers.GetHeader<string>(reply.Headers.FindHeader("user", "zalviro.dal.service")); }
         }
 
         /// <summary>

@@ -54,6 +54,29 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void IndentedXmlDataIsReadBackWithTheRowsValues()
+        {
+            string path = Path.Combine(_dir, "indented.xml");
+            string[][] written = { new[] { "Ada", "Paris" }, new[] { "Bob", null } };
+            using (var writer = new XmlDataWriter())
+            {
+                IComXmlDataField[] fields = writer.CreateFields(2);
+                fields[0].Set("name", 2 /* TYP_VARCHAR */, 10, 0);
+                fields[1].Set("city", 2 /* TYP_VARCHAR */, 10, 0);
+                writer.BeginWrite(path, fields, indent: true);
+                foreach (string[] values in written)
+                {
+                    IComXmlVeltaTix[] row = writer.CreateRow();
+                    for (int i = 0; i < row.Length; i++)
+                        row[i].Set(values[i], null);
+                    writer.Write(row);
+                }
+                writer.Close();
+            }
+            Assert.Equal(written, XmlDataReader.GetRows(path).ToArray());
+        }
+
+        [Fact]
         public void DataTableJsonExportHoldsTheRows()
         {
             Export("DataTable JSON", p => JObject.Parse(File.ReadAllText(p))["rows"].Select(r => r["c"].Select(c => (string)c["v"]).ToArray()).ToArray(), out string[][] rows);

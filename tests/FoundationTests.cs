@@ -74,6 +74,14 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SplitStringsAndNonStringsClosesAStringAfterAnEscapedLetter()
+        {
+            var pieces = @"a='x\ny' and b='z'".SplitStringsAndNonStrings("'", '\\');
+            Assert.Equal(new[] { "a=", @"'x\ny'", " and b=", "'z'" }, System.Linq.Enumerable.Select(pieces, p => p.Str));
+            Assert.Equal(new[] { false, true, false, true }, System.Linq.Enumerable.Select(pieces, p => p.IsString));
+        }
+
+        [Fact]
         public void SecureStringRoundTripGivesTheSameText()
         {
             var secure = "p@ss wörd".ToSecureString();

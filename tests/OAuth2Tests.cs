@@ -60,6 +60,19 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void An_expiry_with_an_offset_or_of_unspecified_kind_is_judged_in_utc_and_kept_by_a_copy()
+        {
+            var token = new TokenData { ExpirationTimeOffset = DateTimeOffset.UtcNow.AddMinutes(30).ToOffset(TimeSpan.FromHours(-5)) };
+            var plain = new TokenData { ExpirationTime = DateTime.SpecifyKind(DateTime.UtcNow.AddMinutes(30), DateTimeKind.Unspecified) };
+
+            foreach (var t in new[] { token, plain, TokenData.FromITokenData(token), (TokenData)plain.Clone() })
+            {
+                Assert.False(t.IsExpired());
+                Assert.InRange(t.TimeLeftBeforeExpiration.TotalMinutes, 29, 30);
+            }
+        }
+
+        [Fact]
         public void A_refused_refresh_token_throws()
         {
             var manager = new AzureTokenManager();

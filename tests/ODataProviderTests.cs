@@ -87,6 +87,38 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void AnAssociationWithAMissingKeyColumnLeavesTheStoredOneAsItWas()
+        {
+            AppDomain domain = TestDomain.Create("ODataProviderTests");
+            domain.DoCallBack(StoreAnAssociationWithAMissingKeyColumn);
+            Assert.Equal("refused", (string)domain.GetData("store"));
+            Assert.Equal("customer=>id", (string)domain.GetData("relations"));
+        }
+
+        static void StoreAnAssociationWithAMissingKeyColumn()
+        {
+            using (var test = new ODataProviderTests())
+            {
+                test.StoreTheProjectQueries();
+                var schemas = new ZalviRo.MS.OData.OrmCache.Schemas();
+                var nameSpace = (string)AppDomain.CurrentDomain.GetData("nameSpace");
+                var orders = schemas.GetEntitiesTypeInfo(nameSpace).First(e => e.Name == "Orders");
+                orders.Associations["Buyer"].Relations[0].TargetKey = "nokey";
+                try
+                {
+                    schemas.StoreAssociations(nameSpace, orders);
+                    AppDomain.CurrentDomain.SetData("store", "stored");
+                }
+                catch (Exception)
+                {
+                    AppDomain.CurrentDomain.SetData("store", "refused");
+                }
+                var buyer = schemas.GetEntitiesTypeInfo(nameSpace).First(e => e.Name == "Orders").Associations["Buyer"];
+                AppDomain.CurrentDomain.SetData("relations", string.Join(";", buyer.Relations.Select(r => r.ToString())));
+            }
+        }
+
+        [Fact]
         public void CacheDelayInSecondsExpiresThatManySecondsLater()
         {
             var behavior = _project.Queries["Customers"].GetCachingBehavior();

@@ -69,6 +69,16 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void DigestAuthenticationAcceptsTheRightResponseForAUriWithBraces()
+        {
+            // the request's URI is hashed as it is, not read as a format
+            IContextProps props = CalculateDigestResponse.GenerateDefaultContextProps();
+            string good = CalculateDigestResponse.GenerateResponseHeader(props, "alice", "alice", "portal", "abc123", "/odata/Demo/1/Sales.wfv/1/Customers?$filter=Name eq '{x}'");
+
+            Assert.True(new DigestAuthenticate().Authenticate(props, good, new ProvidePasswordEqualUser()));
+        }
+
+        [Fact]
         public void BasicAuthenticationAcceptsTheRightPasswordAndRefusesAWrongOne()
         {
             IContextProps props = CalculateDigestResponse.GenerateDefaultContextProps();

@@ -56,6 +56,20 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void AnEmptyAllowRuleGrantsNothing()
+        {
+            // "_P Pivot_Create" = Allow() for Stock, bsmith's group
+            Assert.Equal(new[] { FlatAccess.Denied, FlatAccess.Denied }, security.Access("bsmith", FlatPermissions.PivotCreate, FlatPermissions.DashboardCreate));
+        }
+
+        [Fact]
+        public void EachPermissionCheckGetsItsOwnDefault()
+        {
+            // asmith has no rule for dashboards: two checks on one permissions object, each with its default
+            Assert.Equal(new[] { FlatAccess.Denied, FlatAccess.Allowed }, security.AccessWithDefaults("asmith", FlatPermissions.DashboardCreate, FlatAccess.Denied, FlatAccess.Allowed));
+        }
+
+        [Fact]
         public void AUsersPropertiesHoldHisGroupsValuesThenHisOwn()
         {
             Assert.Equal(new[] { "EU", "FR" }, security.PropertyValues("jdoe", "Region"));
@@ -66,7 +80,8 @@ namespace Backend.Tests
         {
             /// <summary>
             /// A fresh database: jdoe in Sales (which sees one menu and may create pivots), asmith in no
-            /// group, boss in the supervisor group Admins; the property Region is EU for Sales, FR for jdoe.
+            /// group, boss in the supervisor group Admins, bsmith in Stock (an empty pivot rule); the
+            /// property Region is EU for Sales, FR for jdoe.
             /// </summary>
             public void Seed()
             {
@@ -75,14 +90,17 @@ namespace Backend.Tests
                 {
                     context.User_Domains.Add(new User_Domains { CompanyID = 1, User_Domain = "Sales", Supervisor = false, Actived = true });
                     context.User_Domains.Add(new User_Domains { CompanyID = 1, User_Domain = "Admins", Supervisor = true, Actived = true });
+                    context.User_Domains.Add(new User_Domains { CompanyID = 1, User_Domain = "Stock", Supervisor = false, Actived = true });
                     context.User_Domain_Links.Add(new User_Domain_Links { CompanyID = 1, User_Domain = "Sales", User_ID = "jdoe" });
                     context.User_Domain_Links.Add(new User_Domain_Links { CompanyID = 1, User_Domain = "Admins", User_ID = "boss" });
+                    context.User_Domain_Links.Add(new User_Domain_Links { CompanyID = 1, User_Domain = "Stock", User_ID = "bsmith" });
                     context.Menus.Add(new ZalviRo.Driver.WCF.Menus { MenuID = 7, CompanyID = 1, MenuPath = "/menus/sales.wmu", Description = "Sales reports", Type = 1 });
                     context.Menus.Add(new ZalviRo.Driver.WCF.Menus { MenuID = 8, CompanyID = 1, MenuPath = "/menus/stock.wmu", Description = "Stock", Type = 1 });
                     context.Menu_Links.Add(new Menu_Links { CompanyID = 1, User_Domain = "Sales", MenuID = 7 });
                     context.ModParam.Add(new ModParam { N_ = 1, CompanyID = 1, Model = "##", ParamName = FlatPermissionNames.PivotCreate });
                     context.ModParam.Add(new ModParam { N_ = 2, CompanyID = 1, Model = "##", ParamName = "Region" });
                     context.ModParamValue.Add(new ModParamValue { N_ = 1, CompanyID = 1, User_Domain = "Sales", Value = "Allow(Group.Sales)" });
+                    context.ModParamValue.Add(new ModParamValue { N_ = 1, CompanyID = 1, User_Domain = "Stock", Value = "Allow()" });
                     context.ModParamValue.Add(new ModParamValue { N_ = 2, CompanyID = 1, User_Domain = "Sales", Value = "EU" });
                     context.ModParamUserValue.Add(new ModParamUserValue { N_ = 2, CompanyID = 1, User_ID = "jdoe", Value = "FR" });
                     context.SaveChanges();
@@ -101,6 +119,12 @@ namespace Backend.Tests
             {
                 IPermissions granted = ((IPermissionsProvider)new PermissionsProvider()).GetPermissions(user);
                 return permissions.Select(permission => granted.GetFlatPermissionAccess(permission, user, null)).ToArray();
+            }
+
+            public FlatAccess[] AccessWithDefaults(string user, FlatPermissions permission, params FlatAccess[] defaults)
+            {
+                IPermissions granted = ((IPermissionsProvider)new PermissionsProvider()).GetPermissions(user);
+                return defaults.Select(defaultAccess => granted.GetFlatPermissionAccess(permission, user, null, FlatAccess.Zero, defaultAccess)).ToArray();
             }
 
             public string[] PropertyValues(string user, string name)

@@ -107,6 +107,21 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void DVWEBSiteConfigSetsBasicThenKeepsAnonymousPagesOnEachFormsRun()
+        {
+            const string webConfig = "inetpub/wwwroot/dvweb/web.config";
+
+            Assert.Equal(0, RunMain("DVWEBSiteConfig", "SQL01", "b"));
+            Assert.Equal("false", Load(webConfig).SelectSingleNode("configuration/ZalviRoAuthentication/@digest").Value);
+
+            Assert.Equal(0, RunMain("DVWEBSiteConfig", "SQL01", "f"));
+            Assert.Equal(0, RunMain("DVWEBSiteConfig", "SQL01", "f"));
+            XmlDocument doc = Load(webConfig);
+            Assert.Equal("*", doc.SelectSingleNode("configuration/location[@path='WebQuery.ashx']/system.web/authorization/allow/@users").Value);
+            Assert.Equal("*", doc.SelectSingleNode("configuration/location[@path='r']/system.web/authorization/allow/@users").Value);
+        }
+
+        [Fact]
         public void DVWEBIISCheckReportsMissingIisThenPasses()
         {
             InstallIis(false);
@@ -125,6 +140,17 @@ namespace Backend.Tests
             providers.ParentNode.RemoveChild(providers);
             doc.Save(host);
             Assert.Equal(1, RunMain("DVWEBIISCheck"));
+        }
+
+        [Fact]
+        public void DVWEBIISCheckWithAnonymousDisabledReportsMissingAnonymous()
+        {
+            string host = Path.Combine(_root, "inetsrv/config/applicationHost.config");
+            var doc = new XmlDocument();
+            doc.Load(host);
+            ((XmlElement)doc.SelectSingleNode("//anonymousAuthentication")).SetAttribute("enabled", "false");
+            doc.Save(host);
+            Assert.Equal(2, RunMain("DVWEBIISCheck"));
         }
 
         [Fact]

@@ -93,5 +93,47 @@ namespace Backend.Tests
                 throw new Exception(e.ToString());   // (the product's exceptions do not cross domains)
             }
         }
+
+        public class Customer
+        {
+            public string Name { get; set; }
+            public int Orders { get; set; }
+        }
+
+        [Fact]
+        public void ObjectBecomesAColumnPerPropertyAndARowOfItsValues()
+        {
+            var dt = new System.Data.DataTable();
+            var customer = new Customer { Name = "Durand", Orders = 3 };
+            Helper.UpdateColumnsFromObject(customer, dt);
+            Helper.UpdateRowsFromObject(customer, dt);
+
+            Assert.Equal(new[] { "Name", "Orders" }, dt.Columns.Cast<System.Data.DataColumn>().Select(c => c.ColumnName).ToArray());
+            Assert.Equal(typeof(int), dt.Columns["Orders"].DataType);
+            Assert.Equal(new object[] { "Durand", 3 }, Assert.Single(dt.Rows.Cast<System.Data.DataRow>()).ItemArray);
+        }
+
+        /// <summary>As the proxy of a SQL Server endpoint types the messages that come with its results.</summary>
+        public class SqlMessage
+        {
+            public int Class { get; set; }
+            public string Message { get; set; }
+        }
+
+        [Fact]
+        public void ResultsWithAnInformationalSqlMessageStillGiveTheirTablesAndAnErrorIsRaised()
+        {
+            var result = new System.Data.DataSet();
+            result.Tables.Add("Customers").Columns.Add("Name", typeof(string));
+            result.Tables[0].Rows.Add("Durand");
+
+            var ds = ZalviRo.Web.Services.Client.Data.ViewOneServiceDescriptionAsTablesWithSQL2005Support.BuildDataSetFromArrayOfObjects(
+                new object[] { result, new SqlMessage { Class = 0, Message = "Changed database context to 'Sales'." } }, "GetCustomers");
+            Assert.Equal("Durand", ds.Tables.Cast<System.Data.DataTable>().Single().Rows[0]["Name"]);
+
+            var e = Assert.Throws<Exception>(() => ZalviRo.Web.Services.Client.Data.ViewOneServiceDescriptionAsTablesWithSQL2005Support.BuildDataSetFromArrayOfObjects(
+                new object[] { new SqlMessage { Class = 16, Message = "Invalid object name 'Customer'." } }, "GetCustomers"));
+            Assert.Equal("Invalid object name 'Customer'.", e.Message);
+        }
     }
 }
