@@ -150,6 +150,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // CreateChannel does not contact the service. The connection opens on the first
                 // operation call, so an unreachable service shows up there, not here.
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {
@@ -188,6 +189,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
                 if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {
@@ -236,6 +238,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 m_authBehavior = objAuthentCtx;
 
                 m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {
@@ -246,16 +249,6 @@ namespace ZalviRo.Driver.Interop.Secure
             // From here on, the lazy check in each operation keeps this authenticated channel
             // instead of building an anonymous one.
             m_bConnected = true;
-        }
-
-        /// <summary>
-        /// Connects again (as the same user) when the channel has faulted or closed.
-        /// </summary>
-        private void RenewFaultedChannel()
-        {
-            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
-            if (channel != null && (channel.State == CommunicationState.Faulted || channel.State == CommunicationState.Closed))
-                CheckConnection();
         }
 
         /// <summary>
@@ -276,8 +269,6 @@ namespace ZalviRo.Driver.Interop.Secure
                     // CheckConnection(string) has already succeeded.
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     List<ZalviRoMenu> list = new List<ZalviRoMenu>();
                     // Each WCF record is copied into ZalviRoMenu so COM clients never receive the
@@ -318,8 +309,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     List<ZalviRoMenu> list = new List<ZalviRoMenu>();
                     // groups is passed as given. How an empty array is treated is up to the
@@ -357,8 +346,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                    return m_pipeProxy.MenuExists(company, menuID);
                 }
@@ -386,8 +373,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu = m_pipeProxy.GetMenu(company, menuID);
                     // The fields are copied into the COM-visible type so the client never holds
@@ -418,8 +403,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     // groups is forwarded along with the alias, and the service applies it to the
                     // lookup.
@@ -452,8 +435,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     // The ID comes from the service as is. This method does not check it.
                     return m_pipeProxy.AddNewMenu(company, menuAlias, menuPath, menuType);
@@ -482,8 +463,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     return m_pipeProxy.RemoveMenu(company, menuID);
                 }
@@ -512,8 +491,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     m_pipeProxy.UpdateMenu(company, menuID, newMenuAlias, newMenuPath);
                 }
@@ -541,8 +518,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     m_pipeProxy.SetMenuDescription(company, menuID, menuAlias);
                 }
@@ -570,8 +545,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     m_pipeProxy.SetMenuPath(company, menuID, menuPath);
                 }
@@ -601,8 +574,6 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    else
-                        RenewFaultedChannel();
 
                     m_pipeProxy.RestoreMenu(company, menuID, menuAlias, menuPath, menuType);
                 }
