@@ -36,6 +36,7 @@ namespace ZalviRo.Driver.Interop
                 m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.IFileManager>(binding, ep);
 
                 m_pipeProxy = m_pipeFactory.CreateChannel();
+                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
