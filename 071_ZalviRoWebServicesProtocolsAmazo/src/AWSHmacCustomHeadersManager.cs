@@ -49,7 +49,7 @@ namespace ZalviRo.Web.Services.Protocols.Amazon
 
             // Format gives whole seconds with a literal Z, so the value is UTC only because ts
             // comes from UtcNow; a local time here would still carry the Z.
-            string timestampEncoded = ts.ToString("yyyy-MM-ddTHH:mm:ssZ");
+            string timestampEncoded = ts.ToString("yyyy-MM-ddTHH:mm:ssZ", System.Globalization.CultureInfo.InvariantCulture);
 
             // The signed text is the operation name followed directly by the timestamp with no
             // separator, e.g. "ItemSearch2024-01-02T03:04:05Z"; Timestamp must carry this exact
