@@ -211,6 +211,15 @@ namespace ZalviRo.OAuth2.Dal
             }
         }
 
+        protected override void Dispose(bool disposing)
+        {
+            base.Dispose(disposing);
+            if (disposing)
+            {
+                _impersonatedUser = _impersonatedUser.DisposeIfDisposable();
+            }
+        }
+
         public static CnDOAuth2Entities GetContext(string connectionString = null, ImpersonateUserParameters impersonateUserParameters = null)
         {
             if (connectionString == null && ConfigurationManager.ConnectionStrings["CnDOAuth2Entities"] != null)
@@ -229,7 +238,7 @@ namespace ZalviRo.OAuth2.Dal
 
             lock (_lockObj)
             {
-                context = new CnDOAuth2Entities(connectionString);
+                context = new CnDOAuth2Entities(connectionString, impersonateUserParameters);
             }
 
             var userId = GetUserId();
