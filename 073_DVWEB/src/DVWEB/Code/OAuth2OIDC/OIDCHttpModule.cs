@@ -115,6 +115,7 @@ namespace DVWEB.Code.OAuth2OIDC
             {
                 response.ContentType = "text/plain";
                 response.Write("faute");
+                context.ApplicationInstance.CompleteRequest();
             }
         }
 
