@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace DVWEB
 {
@@ -15,6 +16,7 @@ namespace DVWEB
 			if (ContainsKey(key))
 			{
 				Remove(key);
+				orderedKeys = new Queue<TKey>(orderedKeys.Where(k => !Comparer.Equals(k, key)));
 			}
 
 			orderedKeys.Enqueue(key);
