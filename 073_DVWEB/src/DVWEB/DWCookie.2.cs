@@ -22,7 +22,7 @@ namespace DVWEB
             if (crypted == CryptoMode.Session)
             {
                 aes = new AESProvider();
-                aes.Initialize(HttpContext.Current.Session.SessionID.ToString(), "un peu de sel");
+                aes.Initialize(HttpContext.Current.Session.SessionID.ToString(), Convert.ToBase64String((byte[])HttpContext.Current.Application["RMKey"]));
             }
             else if (crypted == CryptoMode.Application)
             {
