@@ -20,7 +20,7 @@ namespace DVWEB
             if (crypted == CryptoMode.Session)
             {
                 cryptoProvider = new AESProvider();
-                cryptoProvider.Initialize(HttpContext.Current.Session.SessionID.ToString(), "un peu de sel");
+                cryptoProvider.Initialize(HttpContext.Current.Session.SessionID.ToString() + Convert.ToBase64String((byte[])HttpContext.Current.Application["RMKey"]), "un peu de sel");
             }
             else if (crypted == CryptoMode.Application)
             {
