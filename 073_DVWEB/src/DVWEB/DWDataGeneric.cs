@@ -94,7 +94,7 @@ namespace DVWEB
             context.Response.Write("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\n");
             context.Response.Write("<html>\n<head>\n<script type=\"text/javascript\">\n");
             context.Response.Write("window.location.replace(");
-            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl));
+            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl, new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml }));
             context.Response.Write(");\n");
             context.Response.Write("</script>\n</head>\n<body></body>\n</html>");
         }
@@ -105,7 +105,7 @@ namespace DVWEB
             context.Response.Write("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\n");
             context.Response.Write("<html>\n<head>\n<script type=\"text/javascript\">\n");
             context.Response.Write("window.location.replace(");
-            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl));
+            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl, new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml }));
             context.Response.Write(");\n");
             context.Response.Write("</script>\n</head>\n<body></body>\n</html>");
         }
