@@ -29,7 +29,7 @@ namespace DVWEB
             XmlNode n = xmlDoc.SelectSingleNode("/hh:html/hh:head", nsmgr);
 
             XmlElement xbase = (XmlElement)xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base", nsmgr);
-            XmlNode xbasehref = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@hh:href", nsmgr);
+            XmlNode xbasehref = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@href", nsmgr);
             if (xbase == null)
             {
                 xbase = xmlDoc.CreateElement("base", "http://www.w3.org/1999/xhtml");
