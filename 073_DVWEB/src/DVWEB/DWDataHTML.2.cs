@@ -120,7 +120,7 @@ public class DWDataHTML : DWDataGeneric {
         if (instruction == null) {
             instruction = xmlDoc.CreateProcessingInstruction("xml-stylesheet", data);
 
-            xmlDoc.InsertAfter(instruction, xmlDoc.DocumentElement.FirstChild);
+            xmlDoc.InsertBefore(instruction, xmlDoc.DocumentElement);
         }
         else {
             instruction.Data = data;
@@ -156,7 +156,7 @@ public class DWDataHTML : DWDataGeneric {
 
         XmlElement elementBase = (XmlElement)xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base", xmlnsmgr);
 
-        XmlNode nodeHRef = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@hh:href", xmlnsmgr);
+        XmlNode nodeHRef = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@href", xmlnsmgr);
 
         if (elementBase == null) {
             elementBase = xmlDoc.CreateElement("hh", "base", "");
@@ -321,7 +321,7 @@ public class DWDataCube : DWDataGeneric {
         XmlElement elementBase = (XmlElement)xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base", xmlnsmgr);
 
         //Try to Load the Base Reference Attribute href to Node
-        XmlNode nodeHRef = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@hh:href", xmlnsmgr);
+        XmlNode nodeHRef = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@href", xmlnsmgr);
 
         //Create the Node if does not exists
         if (elementBase == null) {
