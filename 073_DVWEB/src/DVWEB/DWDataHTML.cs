@@ -22,7 +22,7 @@ namespace DVWEB
             if (xpi == null)
             {
                 xpi = xmlDoc.CreateProcessingInstruction("xml-stylesheet", data);
-                xmlDoc.InsertAfter(xpi, xmlDoc.DocumentElement.FirstChild);
+                xmlDoc.InsertBefore(xpi, xmlDoc.DocumentElement);
             }
             else
             {
@@ -54,7 +54,7 @@ namespace DVWEB
             XmlNode n = xmlDoc.SelectSingleNode("/hh:html/hh:head", nsmgr);
 
             XmlElement xbase = (XmlElement)xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base", nsmgr);
-            XmlNode xbasehref = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@hh:href", nsmgr);
+            XmlNode xbasehref = xmlDoc.SelectSingleNode("/hh:html/hh:head/hh:base/@href", nsmgr);
             if (xbase == null)
             {
                 xbase = xmlDoc.CreateElement("hh", "base", "");
