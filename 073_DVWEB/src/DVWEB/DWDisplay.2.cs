@@ -166,7 +166,9 @@ namespace DVWEB {
 
             BuildURLShortcutBase(dvMenu, dvMenuItem, dvFileItem, mode, ref urlBase, ref queryString);
 
-            urlBase = URLSchemeDomainAnPort + VirtualPathUtility.ToAbsolute(urlBase);
+            Uri absoluteUrlBase;
+            if (!Uri.TryCreate(urlBase, UriKind.Absolute, out absoluteUrlBase))
+                urlBase = URLSchemeDomainAnPort + VirtualPathUtility.ToAbsolute(urlBase);
 
             if (dvMenuExeItem != null) {
 
