@@ -172,7 +172,7 @@ namespace DVWEB
             }
 
             BuildURLShortcutBase(dvMenu, dvMenuItem, dvFileItem, mode, ref urlBase, ref queryString);
-            urlBase = URLSchemeDomainAnPort + VirtualPathUtility.ToAbsolute(urlBase);
+            urlBase = Uri.IsWellFormedUriString(urlBase, UriKind.Absolute) ? urlBase : URLSchemeDomainAnPort + VirtualPathUtility.ToAbsolute(urlBase);
 
             if (dvMenuExeItem != null)
             {
