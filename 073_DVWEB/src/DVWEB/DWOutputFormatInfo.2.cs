@@ -156,6 +156,11 @@ namespace DVWEB
         _others.Add(item);
       }
 
+      if (DWOutputFormat.Others == Format && null == FormatName)
+      {
+        Format = DWOutputFormat.None;
+      }
+
       InitializeDefaultFormat();
     }
 
@@ -265,7 +270,7 @@ namespace DVWEB
           case "HTML4":
             if (cubisable)
             {
-              if (dvMenuExeItem.OWCCub)
+              if (dvMenuExeItem.OWCCub && owcCubeEnabled)
               {
                 result.Format = DWOutputFormat.HTML;
               }
