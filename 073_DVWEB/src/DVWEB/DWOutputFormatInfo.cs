@@ -134,6 +134,8 @@ namespace DVWEB
                 _others.Add(other);
             }
 			
+			if (DWOutputFormat.Others == this.Format && this.FormatName == null)
+				this.Format = DWOutputFormat.None;
 			InitializeDefaultFormat();
         }
 
@@ -242,7 +244,7 @@ namespace DVWEB
 					case "PDF":       if (dvMenuExeItem.PDF)              formatInfo.Format = DWOutputFormat.PDF;             break;
 					
 					case "HTML":
-					case "HTML4":	 if (isCubeReport)	{ if (dvMenuExeItem.OWCCub) formatInfo.Format = DWOutputFormat.HTML; }
+					case "HTML4":	 if (isCubeReport)	{ if (dvMenuExeItem.OWCCub && isOWCCubeEnabled) formatInfo.Format = DWOutputFormat.HTML; }
 							         else if (dvMenuExeItem.HTML)			{ formatInfo.Format = DWOutputFormat.HTML; }
 									 break;
                     
