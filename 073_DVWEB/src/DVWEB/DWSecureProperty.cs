@@ -582,7 +582,7 @@ namespace DVWEB
             DateTime val;
             if (DateTime.TryParse(str, out val))
             {
-                return val.ToString(@"{\d \'yyyy-MM-dd\'}");
+                return val.ToString(@"{\d \'yyyy-MM-dd\'}", CultureInfo.InvariantCulture);
             }
 
             return null;
@@ -620,7 +620,7 @@ namespace DVWEB
             DateTime val;
             if (DateTime.TryParse(str, out val))
             {
-                return val.ToString(@"{\t\s \'yyyy-MM-dd HH:mm:ss\'}");
+                return val.ToString(@"{\t\s \'yyyy-MM-dd HH:mm:ss\'}", CultureInfo.InvariantCulture);
             }
 
             return null;
