@@ -82,6 +82,7 @@ namespace DVWEB
 
 			SizeF ss = g.MeasureString(codeWithSpaces, font);
 			g.DrawString(codeWithSpaces, font, brush, 0, 0);
+			g.Dispose();
 
 			double distortionBaseX = 0;
 			double distortionBaseY = 5;
@@ -94,7 +95,7 @@ namespace DVWEB
 			int height = (int)(ss.Height + distortionBaseY * 2 + 2);
 
 			Bitmap b = new Bitmap(width, height);
-			Graphics.FromImage(b).Clear(Color.White);
+			using (Graphics gb = Graphics.FromImage(b)) gb.Clear(Color.White);
 
 			for (double dx = 0; dx < ss.Width; dx++)
 			{
@@ -109,9 +110,12 @@ namespace DVWEB
 				}
 			}
 
+			b1.Dispose();
+
 			// OUTPUT
 			MemoryStream ms = new MemoryStream();
 			b.Save(ms, ImageFormat.Jpeg);
+			b.Dispose();
 
 			Response.Clear();
 			Response.ContentType = "image/jpg";
