@@ -578,8 +578,7 @@ namespace DVWEB
                     DVActionType rights = (DVActionType)(Int32)task.TaskRights;
                     item.CanEdit = DVActionType.Edit == (rights & DVActionType.Edit);
                     item.CanDelete = DVActionType.Delete == (rights & DVActionType.Delete);
-                    // CanRun is taken from the Edit bit here, not from a Run bit as for schedules.
-                    item.CanRun = DVActionType.Edit == (rights & DVActionType.Edit);
+                    item.CanRun = DVActionType.Run == (rights & DVActionType.Run);
                     item.LastError = task.RunError;
 
                     retVal.Add(item);

@@ -772,7 +772,7 @@ namespace DVWEB
                     // TaskRights is read as DVActionType bit flags.
                     task.CanEdit = (task_rights & DVActionType.Edit) == DVActionType.Edit;
                     task.CanDelete = (task_rights & DVActionType.Delete) == DVActionType.Delete;
-                    task.CanRun = (task_rights & DVActionType.Edit) == DVActionType.Edit;
+                    task.CanRun = (task_rights & DVActionType.Run) == DVActionType.Run;
                     task.LastError = temp.RunError;
 
                     list.Add(task);
