@@ -461,12 +461,14 @@ namespace DVWEB
                 }
 
                 // save XLSX archive file
-                if (hXLSX > 0 && CloseXLSXArchive(hXLSX) > 0)
+                long closeRes = hXLSX > 0 ? CloseXLSXArchive(hXLSX) : 0;
+                hXLSX = 0;
+                if (closeRes > 0)
                     throw new Exception("Error when saving XLSX file");
             }
             catch (Exception ex)
             {
-                // The handle is closed before the exception is rethrown, so the native file is not
+                // The handle, if still open, is closed before the exception is rethrown, so the native file is not
                 // left open. The partial file stays on disk.
                 if (hXLSX > 0)
                     CloseXLSXArchive(hXLSX);

@@ -485,14 +485,16 @@ namespace DVWEB
 
                 // Closing the archive is what writes the file to disk; a result above 0 means the
                 // save failed.
-                if (handleXLSX > 0 && CloseXLSXArchive(handleXLSX) > 0)
+                long closeRes = handleXLSX > 0 ? CloseXLSXArchive(handleXLSX) : 0;
+                handleXLSX = 0;
+                if (closeRes > 0)
                 {
                     throw new Exception("Error when saving XLSX file");
                 }
             }
             catch (Exception e)
             {
-                // The handle is closed on any error before rethrowing. The close result is
+                // The handle, if still open, is closed on any error before rethrowing. The close result is
                 // ignored, and the new exception keeps only the original message.
                 if (handleXLSX > 0)
                 {
