@@ -169,10 +169,10 @@ public class DataSourceLoginItemControl : System.Web.UI.UserControl
             divGenerateRefreshToken.Style["display"] = "normal";
 
             divButtonGetProjects.Style["display"] = "normal";
-            // DataSource is non-null here only when ButtonGetProjects_Click bound the list in this
-            // request. Otherwise an already known project ID is shown as the only entry, so the
-            // combo has a selection.
-            if (null == DropDownListBQProjectsId.DataSource && !string.IsNullOrWhiteSpace(UserID))
+            // While the list is empty (no projects fetched yet; a fetched list is kept in view
+            // state), an already known project ID is shown as the only entry, so the combo has a
+            // selection.
+            if (DropDownListBQProjectsId.Items.Count == 0 && !string.IsNullOrWhiteSpace(UserID))
             {
                 DropDownListBQProjectsId.DataSource = new List<string> { UserID };
                 DropDownListBQProjectsId.DataBind();

@@ -137,7 +137,7 @@ namespace DVWEB
                 divGenerateRefreshToken.Style["display"] = "normal";
                 divButtonGetProjects.Style["display"] = "normal";
                 // only if ProjectId list is empty
-                if (DropDownListBQProjectsId.DataSource == null && !string.IsNullOrWhiteSpace(UserID))
+                if (DropDownListBQProjectsId.Items.Count == 0 && !string.IsNullOrWhiteSpace(UserID))
                 {
                     DropDownListBQProjectsId.DataSource = new List<string>() { UserID };
                     DropDownListBQProjectsId.DataBind();
