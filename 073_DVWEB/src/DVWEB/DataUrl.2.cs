@@ -14,7 +14,7 @@ namespace DVWEB
         /// The mediatype group is greedy, so with several ";attr=val" pairs only the last pair is
         /// captured as attr/val while MediaType keeps the full text before ";base64".
         /// </summary>
-        static Regex _dataurlre = new Regex(@"data:(?<mediatype>(?<type>.+)/(?<subtype>.+)(?:;(?<attr>[^=;]+)=(?<val>[^=;]*))?)(?:;(?<base64>base64))?,(?<data>.+)", RegexOptions.Compiled);
+        static Regex _dataurlre = new Regex(@"data:(?<mediatype>(?<type>.+)/(?<subtype>.+?)(?:;(?<attr>[^=;]+)=(?<val>[^=;]*))?)(?:;(?<base64>base64))?,(?<data>.+)", RegexOptions.Compiled);
         public string Type { get; private set; }
         public string SubType { get; private set; }
         public string MimeType { get { return Type + "/" + SubType; } }

@@ -102,7 +102,7 @@ namespace DVWEB
     /// so that pair survives a round trip.
     /// </summary>
     private static Regex _dataurlre = new Regex(
-        @"data:(?<mediatype>(?<type>.+)/(?<subtype>.+)(?:;(?<attr>[^=;]+)=(?<val>[^=;]*))?)(?:;(?<base64>base64))?,(?<data>.+)",
+        @"data:(?<mediatype>(?<type>.+)/(?<subtype>.+?)(?:;(?<attr>[^=;]+)=(?<val>[^=;]*))?)(?:;(?<base64>base64))?,(?<data>.+)",
         RegexOptions.Compiled);
 
     private void CloseStream()
