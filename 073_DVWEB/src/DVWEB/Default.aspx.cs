@@ -63,11 +63,11 @@ public partial class DVWEB_Home : System.Web.UI.Page
         foreach (DVMenuItem dvMenuItem in dvMenuFolder.MenuItems)
 		{
 			if (!(dvMenuItem is DVMenuSharedFolderItem))
-				break;
+				continue;
 			DVMenuSharedFolderItem dvMenuSharedFolder = (DVMenuSharedFolderItem)dvMenuItem;
 			dvMenuSharedFolder.LoadSharedFolderContent(dvUser, false);
 			if (!dvMenuSharedFolder.IsGroupSharedFolder)
-				break;
+				continue;
 			CheckHomePage(dvUser, dvMenu, dvMenuSharedFolder, name);
 		}
 	}
