@@ -182,6 +182,8 @@ namespace DVWEB
         [WebMethod]
         public static int AddRSSItem(JSRSSItem rssItem)
         {
+            if (!DWState.DVUser.CanManageFlows)
+                throw new HttpException(403, Resources.Resources.PageForbidden);
             rssItem.pubdate = DateTime.Parse(rssItem.pubdate, new System.Globalization.CultureInfo(DWCookie.LanguageFormats)).ToString("yyyy-MM-dd HH:mm");
             var rssID = DWRSSItems.InsertRSS(rssItem);
             return rssID;
@@ -190,6 +192,8 @@ namespace DVWEB
         [WebMethod]
         public static void UpdateRSSItem(int rssid, JSRSSItem rssItem)
         {
+            if (!DWState.DVUser.CanManageFlows)
+                throw new HttpException(403, Resources.Resources.PageForbidden);
             rssItem.pubdate = DateTime.Parse(rssItem.pubdate, new System.Globalization.CultureInfo(DWCookie.LanguageFormats))
                               .ToString("yyyy-MM-dd HH:mm");
             DWRSSItems.UpdateRSSItem(rssid, rssItem);
@@ -198,12 +202,16 @@ namespace DVWEB
         [WebMethod]
         public static void DeleteRSSItem(int rssID)
         {
+            if (!DWState.DVUser.CanManageFlows)
+                throw new HttpException(403, Resources.Resources.PageForbidden);
             DWRSSItems.DeleteRSSItem(rssID);
         }
         
         [WebMethod]
         public static void PurgeRSSFeeds(int keepLastDays)
         {
+            if (!DWState.DVUser.CanManageFlows)
+                throw new HttpException(403, Resources.Resources.PageForbidden);
             DWCookie.PurgeDBKeepLast = keepLastDays.ToString();
             DateTime DateOlder = DateTime.Now.AddDays(-keepLastDays);
             DWRSSItems.PurgeRSSItems(DateOlder);
