@@ -322,17 +322,18 @@ namespace DVWEB
 
         if (path != null)
         {
+          path = Path.GetFullPath(path);
           // Paths outside every working folder, compared without case after env expansion, fall
           // back to the root listing.
-          if (!workingfolders.Any(x => path.StartsWith(Environment.ExpandEnvironmentVariables(x), StringComparison.InvariantCultureIgnoreCase)))
+          if (!workingfolders.Any(x => (path.TrimEnd('\\') + '\\').StartsWith(Environment.ExpandEnvironmentVariables(x).TrimEnd('\\') + '\\', StringComparison.InvariantCultureIgnoreCase)))
           {
             result.FolderPath = path = null;
           }
           else
           {
             List<string> pathsPaths = new List<string>();
-            pathsPaths.Add(workingfolders.First(x => path.StartsWith(Environment.ExpandEnvironmentVariables(x), StringComparison.InvariantCultureIgnoreCase)));
-            pathsPaths.Concat(MakeRelativePath(Environment.ExpandEnvironmentVariables(pathsPaths.Last()).TrimEnd('\\') + '\\', path).Split('\\'));
+            pathsPaths.Add(workingfolders.First(x => (path.TrimEnd('\\') + '\\').StartsWith(Environment.ExpandEnvironmentVariables(x).TrimEnd('\\') + '\\', StringComparison.InvariantCultureIgnoreCase)));
+            pathsPaths.AddRange(MakeRelativePath(Environment.ExpandEnvironmentVariables(pathsPaths.Last()).TrimEnd('\\') + '\\', path).Split('\\'));
             result.PathPaths = pathsPaths.ToArray();
           }
         }
