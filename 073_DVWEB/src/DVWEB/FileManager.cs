@@ -368,14 +368,15 @@ namespace DVWEB
 
                 if (path != null)
                 {
-                    if (!folders.Any(x => path.StartsWith(Environment.ExpandEnvironmentVariables(x), StringComparison.InvariantCultureIgnoreCase)))
+                    path = Path.GetFullPath(path);
+                    if (!folders.Any(x => IsUnderRoot(path, x)))
                     {
                         path = ret.FolderPath = null;
                     }
                     else
                     {
                         var list = new List<string>();
-                        var prefix = folders.First(x => path.StartsWith(Environment.ExpandEnvironmentVariables(x), StringComparison.InvariantCultureIgnoreCase));
+                        var prefix = folders.First(x => IsUnderRoot(path, x));
                         list.Add(prefix);
                         // A trailing backslash is forced onto the root so it is treated as a
                         // directory. Example: root "C:\data" and path "C:\data\a\b" give PathPaths
@@ -423,6 +424,13 @@ namespace DVWEB
             ret.Files = files;
 
             return ret;
+        }
+
+        private static bool IsUnderRoot(string path, string root)
+        {
+            var r = Path.GetFullPath(Environment.ExpandEnvironmentVariables(root)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var p = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            return p.StartsWith(r, StringComparison.InvariantCultureIgnoreCase);
         }
 
         public static string[] GetUserFMTsFiles()
