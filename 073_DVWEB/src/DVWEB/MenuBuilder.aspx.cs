@@ -130,9 +130,18 @@ namespace DVWEB
             }
             return customIcoPath;
         }
+        private static void CheckAdministrator()
+        {
+            // Only administrators may use the web menu builder
+            if (!(DWState.DVUser.IsAdministrator))
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+        }
         [WebMethod(EnableSession = true)]
         public static string[] GetAvailableCustomIcos()
         {
+            CheckAdministrator();
             try
             {
                 string[] ext_img = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tiff", ".svg" };
@@ -150,12 +159,18 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static void UploadCustomIco(string data, string filename)
         {
+            CheckAdministrator();
             try
             {
                 string regex_base64 = "data:image/(?<type>.+?),(?<data>.+)";
                 string bContent64 = System.Text.RegularExpressions.Regex.Match(data, regex_base64).Groups["data"].Value;
                 byte[] bContent = Convert.FromBase64String(bContent64);
                 string filepath = Path.Combine(GetCustomIcosPath(), Path.GetFileName(filename));
+                string[] ext_img = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tiff", ".svg" };
+                if (!ext_img.Contains(Path.GetExtension(filepath), StringComparer.InvariantCultureIgnoreCase))
+                {
+                    throw new Exception("The file type is not allowed.");
+                }
                 if (File.Exists(filepath))
                 {
                     System.Globalization.CultureInfo ci = new System.Globalization.CultureInfo(DWCookie.Language);
@@ -175,6 +190,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static ZalviRoMenu LoadWebMenu(string wmuFile)
         {
+            CheckAdministrator();
             try
             {
                 if (!DVWEB.Global.IsFilePathValid(wmuFile))
@@ -195,6 +211,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static string SaveWebMenu(ZalviRoMenu zalviroMenu, string wmuFile)
         {
+            CheckAdministrator();
             try
             {
                 if (!DVWEB.Global.IsFilePathValid(wmuFile))
@@ -228,6 +245,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static void SetWebMenuLock(string wmuFilepath, bool bOpen)
         {
+            CheckAdministrator();
             try
             {
                 if (!TryLockWebMenu(wmuFilepath, out string lockedByUser))
@@ -256,6 +274,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static void UpdateWebMenuLock(string wmuFilepath, bool bOpen)
         {
+            CheckAdministrator();
             try
             {
                 // If a user can take back control over a non-updated file he is editing
@@ -273,6 +292,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static bool RemoveLockWebMenu(string wmuFilepath)
         {
+            CheckAdministrator();
             try
             {
                 if (string.IsNullOrEmpty(wmuFilepath))
@@ -290,6 +310,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static string[] GetSecuredDatasources()
         {
+            CheckAdministrator();
             try
             {
                 return DWSecure.GetAllSecuredDatasources(DWState.DVUser.Company).ToArray();
@@ -303,6 +324,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static ZalviRoOutputFormat[] GetExportOutputFormats()
         {
+            CheckAdministrator();
             try
             {
                 return DVMenuBuilder.GetExportOutputFormats(DWState.DVUser);
@@ -316,6 +338,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static ZalviRoFolderContent GetFolderContent(string path, string extension, bool bOnlyFolders)
         {
+            CheckAdministrator();
             try
             {
                 return FileManager.GetFolderContent(path, extension, bOnlyFolders);
@@ -329,6 +352,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static string[] GetQueriesNames(string wfvPath)
         {
+            CheckAdministrator();
             try
             {
                 return DVMenuBuilder.GetQueriesNames(wfvPath);
@@ -342,6 +366,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static string[] GetReportsNames(string wfvPath)
         {
+            CheckAdministrator();
             try
             {
                 return DVMenuBuilder.GetReportsNames(wfvPath);
@@ -355,6 +380,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static string[] GetCubesNames(string wfvPath)
         {
+            CheckAdministrator();
             try
             {
                 return DVMenuBuilder.GetCubesNames(wfvPath);
@@ -368,6 +394,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static List<string> GetAllMimeTypes()
         {
+            CheckAdministrator();
             try
             {
                 return DVWEB.Global.GetListMimeTypes();
@@ -381,6 +408,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static Dictionary<string, string> GetMapMimeTypeByExt()
         {
+            CheckAdministrator();
             try
             {
                 return DVWEB.Global.GetMapMimeTypeByExt();
@@ -394,6 +422,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static bool FileExists(string filepath)
         {
+            CheckAdministrator();
             try
             {
                 if (!Path.HasExtension(filepath))
@@ -411,6 +440,7 @@ namespace DVWEB
         [WebMethod(EnableSession = true)]
         public static void SetShowIDs(bool bShow)
         {
+            CheckAdministrator();
             try
             {
                 DWCookie.SetWebMenuShowIDs(HttpContext.Current, bShow);
