@@ -99,7 +99,11 @@ using ControlDV = Zalviro.Web.UI.Controls.ImpStyleSheet;
             uniqueReportPath = sharepointUniqueIDPath + Utf16PrivateUserAreaFirstChar + localPbixPath;
             uniqueReportPath = BitConverter.ToString(Sha512(uniqueReportPath, false));
 
-            string reportName = Path.GetFileNameWithoutExtension(localPbixPath);
+            string reportName;
+            using (var md5 = MD5.Create())
+            {
+                reportName = Path.GetFileNameWithoutExtension(localPbixPath) + "_" + new Guid(md5.ComputeHash(Encoding.Unicode.GetBytes(uniqueReportPath))).ToString("N");
+            }
             fileHash = FileContentSha512(localPbixPath);
             var needToReupload = false;
             IPBIReport report = RestClient.LookupReport(reportName, null);

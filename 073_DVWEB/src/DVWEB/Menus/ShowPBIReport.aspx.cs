@@ -115,7 +115,13 @@ namespace DVWEB.Menus
                 // The key is a second SHA-512, formatted by BitConverter as dash-separated hex: 64
                 // bytes give 64*2 + 63 = 191 characters. The same key also names the upload mutex.
                 key = BitConverter.ToString(Sha512(key, false));
-                string reportName = Path.GetFileNameWithoutExtension(pathToPbixFile);
+                // The key (tenant and full path) is added to the name, so two files of the same name
+                // in different folders are two reports.
+                string reportName;
+                using (var md5 = MD5.Create())
+                {
+                    reportName = Path.GetFileNameWithoutExtension(pathToPbixFile) + "_" + new Guid(md5.ComputeHash(Encoding.Unicode.GetBytes(key))).ToString("N");
+                }
                 // From here on, hash holds the file content digest, which is the value stored in
                 // Map.
                 hash = FileContentSha512(pathToPbixFile);
