@@ -182,7 +182,7 @@ namespace DVWEB.Menus
                     {
                         if (report == null)
                         {
-                            report = client.LookupReport(reportName, null);
+                            report = client.LookupReport(reportName, groupId);
                         }
                         if (report != null)
                         {
