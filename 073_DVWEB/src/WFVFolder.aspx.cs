@@ -79,9 +79,8 @@ public partial class DVWEB_Menus_WFVFolder :
         path = path.Union(from itm in this.MenuItemPath
                           let lnk = DWMenuItems.GetMenuItemLink(dvMenu, itm, String.Empty)
                           select new { lnk.Text, lnk.URL, lnk.target });
-        // MenuFileItemPath returns null when the item is not a shared folder, and Union throws on
-        // a null sequence, so this page expects a shared folder item.
-        path = path.Union(from fileItem in this.MenuFileItemPath
+        // MenuFileItemPath returns null when the item is not a shared folder: no file levels then.
+        path = path.Union(from fileItem in this.MenuFileItemPath ?? new List<DVBLL.DVFileItem>()
                           let lnk = DWMenuItems.GetMenuFileItemLink(dvMenu, dvMenuItem, fileItem, String.Empty)
                           select new { lnk.Text, lnk.URL, lnk.target });
 

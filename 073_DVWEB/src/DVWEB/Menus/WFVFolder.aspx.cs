@@ -62,7 +62,7 @@ namespace DVWEB.Menus
                   .Select(lnk => new { lnk.Text, lnk.URL, lnk.target })
                   .Union(MenuItemPath.Select(itm => new { Item = itm, Link = DWMenuItems.GetMenuItemLink(ss_Menu, itm) })
                                      .Select(a => new { a.Item.Text, a.Link.URL, a.Link.target }))
-                  .Union(MenuFileItemPath.Select(fileItem => new { Item = fileItem, Link = DWMenuItems.GetMenuFileItemLink(ss_Menu, uiMenuFolder, fileItem) })
+                  .Union((MenuFileItemPath ?? Enumerable.Empty<DVFileItem>()).Select(fileItem => new { Item = fileItem, Link = DWMenuItems.GetMenuFileItemLink(ss_Menu, uiMenuFolder, fileItem) })
                                          .Select(a => new { a.Item.Text, a.Link.URL, a.Link.target }));
       ctrlNavBar.DataSource = pLinks;
       ctrlNavBar.DataBind();
