@@ -155,7 +155,8 @@ namespace DVWEB.oauth2.Client
         private bool IsPowerBILoginDefined(HttpSessionState session)
         {
             DVUser dvUser = Helper.GetDVUserFromSession(session);
-            return dvUser != null && !string.IsNullOrWhiteSpace(dvUser.User);
+            return dvUser != null && !string.IsNullOrWhiteSpace(dvUser.User)
+                && DVSecurity.GetPowerBILogin(dvUser.User) != null;
         }
     }
 }
