@@ -53,7 +53,11 @@ namespace DVWEB.oauth2.Client
 
             string state = Request.QueryString["state"];
 
-            if (!string.IsNullOrWhiteSpace(state))
+            if (string.IsNullOrWhiteSpace(state))
+            {
+                throw new Exception("The authorization server returned no state");
+            }
+            else
             {
                 // Validate state
                 object stateobject = Global.PowerBITokenManager.StateManager.GetState(state);
