@@ -28,7 +28,7 @@ namespace DVWEB.oauth2.Client
                 IPBIDataset[] datasets = GetDatasets(accessToken);
                 foreach (IPBIDataset pbiDataset in datasets)
                 {
-                    Response.Write(pbiDataset.name + "\t" + pbiDataset.ToString());
+                    Response.Write(Server.HtmlEncode(pbiDataset.name + "\t" + pbiDataset.ToString()));
                     Response.Write("<br />");
                 }
 
@@ -55,7 +55,7 @@ namespace DVWEB.oauth2.Client
                 datasets = GetDatasets(accessToken);
                 foreach (IPBIDataset pbiDataset in datasets)
                 {
-                    Response.Write(pbiDataset.name + "\t" + pbiDataset.ToString());
+                    Response.Write(Server.HtmlEncode(pbiDataset.name + "\t" + pbiDataset.ToString()));
                     Response.Write("<br />");
                 }
 
