@@ -75,7 +75,7 @@ namespace DVWEB.OAuth2
 
             UriBuilder final = new UriBuilder(redirect_uri_obj.ToString());
             object auth_query_str_obj = session["oauth2:self_service_dashboard_auth_query_string"];
-            string auth_query_str = auth_query_str_obj == null ? null : auth_query_str_obj.ToString();
+            string auth_query_str = auth_query_str_obj == null ? string.Empty : auth_query_str_obj.ToString();
             NameValueCollection incoming_qs = HttpUtility.ParseQueryString(auth_query_str);
 
             // ParseQueryString(string.Empty) yields a collection whose ToString produces an
