@@ -32,6 +32,7 @@ namespace DVWEB.oauth2.WebServices
     {
         private static StaticSechlpSXZalviRoUserPasswordCallbackWS _instance;
         private static ConcurrentDictionary<string, GetPwdRequestData> _knownReqIds;
+        private static ConcurrentDictionary<string, bool> _validatedReqIds = new ConcurrentDictionary<string, bool>();
 
         /// <summary>
         /// Initializes all the static fields
@@ -64,6 +65,10 @@ namespace DVWEB.oauth2.WebServices
             }
 
             bool accepted = secret == getPwdRequestData.Secret;
+            if (accepted)
+            {
+                _validatedReqIds[reqId] = true;
+            }
             if (!accepted)
             {
                 getPwdRequestData.NotAcceptedEvent.Set();
@@ -75,6 +80,11 @@ namespace DVWEB.oauth2.WebServices
         internal static void GivePassword(string reqId, string password)
         {
             GetPwdRequestData getPwdRequestData;
+            bool validated;
+            if (!_validatedReqIds.TryRemove(reqId, out validated))
+            {
+                return;
+            }
             bool ret = _knownReqIds.TryGetValue(reqId, out getPwdRequestData);
             if (ret)
             {
