@@ -59,28 +59,27 @@ public partial class RSSFeedsControl : System.Web.UI.UserControl
 
   protected void Page_Load(object sender, EventArgs e)
   {
+    if (!this.Page.ClientScript.IsStartupScriptRegistered("CnDRSSFeedControlJS"))
+    {
+      StringBuilder xml = new StringBuilder();
+      xml.Append("<script type=\"text/javascript\">\n");
+      xml.Append("_pageSize = ");
+      // Parsing makes the page size a plain number in the script; a setting that is not an
+      // integer throws here.
+      xml.Append(int.Parse(Global.RSSFeedsPageSize));
+      xml.Append(";\n");
+      xml.Append("_minimizeTooltip = \"");
+      xml.Append(Resources.Flows.RSS_Minimize);
+      xml.Append("\";\n");
+      xml.Append("_maximizeTooltip = \"");
+      xml.Append(Resources.Flows.RSS_Maximize);
+      xml.Append("\";\n</script>");
+      this.Page.ClientScript.RegisterStartupScript(this.Page.GetType(), "CnDRSSFeedControlJS", xml.ToString());
+    }
+
     if (!this.IsPostBack)
     {
       // Page initialization here
-
-      if (!this.Page.ClientScript.IsStartupScriptRegistered("CnDRSSFeedControlJS"))
-      {
-        StringBuilder xml = new StringBuilder();
-        xml.Append("<script type=\"text/javascript\">\n");
-        xml.Append("_pageSize = ");
-        // Parsing makes the page size a plain number in the script; a setting that is not an
-        // integer throws here.
-        xml.Append(int.Parse(Global.RSSFeedsPageSize));
-        xml.Append(";\n");
-        xml.Append("_minimizeTooltip = \"");
-        xml.Append(Resources.Flows.RSS_Minimize);
-        xml.Append("\";\n");
-        xml.Append("_maximizeTooltip = \"");
-        xml.Append(Resources.Flows.RSS_Maximize);
-        xml.Append("\";\n</script>");
-        this.Page.ClientScript.RegisterStartupScript(this.Page.GetType(), "CnDRSSFeedControlJS", xml.ToString());
-      }
-
       Minimized = DWCookie.RSSFeedsMinimized;
 
       rptRSSFeeds.DataSource = DWRSSItems.GetRSSFeeds();

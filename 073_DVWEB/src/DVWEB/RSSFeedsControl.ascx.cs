@@ -57,7 +57,7 @@ namespace DVWEB
 		{
 			// The registration key keeps the script to one copy per page even with several
 			// instances of the control.
-			if (!IsPostBack && !this.Page.ClientScript.IsStartupScriptRegistered("CnDRSSFeedControlJS"))
+			if (!this.Page.ClientScript.IsStartupScriptRegistered("CnDRSSFeedControlJS"))
 			{
 				StringBuilder init = new StringBuilder(200);
 				init.Append("<script type=\"text/javascript\">\n");
