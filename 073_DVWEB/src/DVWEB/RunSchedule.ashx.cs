@@ -59,7 +59,7 @@ namespace DVWEB
 
             if (strStatus.Length > 0)
             {
-                context.Response.Write("{ \"ZalviRo\" : { \"Status\" : \"" + strStatus + "\" } }" );
+                context.Response.Write("{ \"ZalviRo\" : { \"Status\" : \"" + HttpUtility.JavaScriptStringEncode(strStatus) + "\" } }" );
             }
             else
             {
