@@ -23,7 +23,7 @@ namespace DVWEB
 
                 if (longUrl == null)
                 {
-                    string html = string.Format(Resources.Menus.Share_TempShortUrlNotFound, shortUrl);
+                    string html = string.Format(Resources.Menus.Share_TempShortUrlNotFound, HttpUtility.HtmlEncode(shortUrl));
                     response.ContentType = "text/html; charset=utf-8";
                     response.StatusCode = (int)HttpStatusCode.BadRequest;
                     response.Write(html);                    
