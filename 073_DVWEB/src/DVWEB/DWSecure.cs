@@ -55,9 +55,8 @@ namespace DVWEB
         {
             string[] winGroups = DVBLL.DVSecure.GetWindowsUserGroups(DWState.DVUser, company, user);
             if (winGroups == null) return new List<string>();
-            // The group list is read for the session user's company, not the company argument, so
-            // groups defined only in another company are dropped.
-            List<SecureGroup> secGroupList = GetSecureGroupItems(DWState.DVUser.Company);
+            // The group list is read for the company argument.
+            List<SecureGroup> secGroupList = GetSecureGroupItems(company);
 
             // Matching ignores case by lowering both sides: "Sales" and "SALES" match. Names keep
             // the spelling returned by Windows.

@@ -47,10 +47,10 @@ namespace DVWEB
             }
 
             // Only return those windows groups that exist in DV
-            var secGroupList = GetSecureGroupItems(DWState.DVUser.Company);
+            var secGroupList = GetSecureGroupItems(company);
             // Both sides are lowered before comparing, so the match ignores case. A Windows group
             // with no DV group of the same ID is left out. The DV list comes from
-            // DWState.DVUser.Company, not from the company argument.
+            // the company argument.
             return grouplist.Where(wg => secGroupList.Any(g => g.GroupID.ToLower() == wg.ToLower())).ToList();
         }
 
