@@ -207,8 +207,11 @@ public class DWAsyncProcessCache
                 }
                 foreach (string userKey in userKeys)
                 {
-                    dict = _cache[userKey];
-                    cs = _csUser[userKey];
+                    lock (_cache)
+                    {
+                        if (!_cache.TryGetValue(userKey, out dict)) continue;
+                        cs = _csUser[userKey];
+                    }
                     lock (cs)
                     {
                         remove = new List<string>();

@@ -197,8 +197,14 @@ public class DWAsyncProcessCache
 
 					foreach (string userKey in userKeys)
 					{
-						var processesByUser = _cache[userKey];
-						lock(_csUser[userKey])
+						Dictionary<string, DVAsyncProcessResult> processesByUser;
+						object csUser;
+						lock(_cache)
+						{
+							if (!_cache.TryGetValue(userKey, out processesByUser)) continue;
+							csUser = _csUser[userKey];
+						}
+						lock(csUser)
 						{
 							var processesToRemove = new List<string>();
 							foreach (string processKey in processesByUser.Keys)
