@@ -156,5 +156,13 @@ public sealed class DWSecurity
         // Encoded as JPEG above, but labeled image/jpg.
         Response.ContentType = "image/jpg";
         ms.WriteTo(Response.OutputStream);
+
+        ms.Dispose();
+        destGraph.Dispose();
+        dest.Dispose();
+        graph.Dispose();
+        bmp.Dispose();
+        brush.Dispose();
+        format.Dispose();
     }
 }
