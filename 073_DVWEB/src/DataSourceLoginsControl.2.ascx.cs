@@ -95,7 +95,7 @@ public class DataSourceLoginsControl : System.Web.UI.UserControl
                         throw new Exception("An authorization code is required.");
                     refreshToken = DataSourceLoginItemControl.GenerateBigQueryRefreshToken(dataSource, DataSourceLoginItemControl1.Password);
                 }
-                labError.Text = DVWEB.DWDataSourceLoginItems.InsertDataSourceLogin(DataSourceLoginItemControl1.DataSource, DataSourceLoginItemControl1.UserID, refreshToken);
+                labError.Text = System.Web.HttpUtility.HtmlEncode(DVWEB.DWDataSourceLoginItems.InsertDataSourceLogin(DataSourceLoginItemControl1.DataSource, DataSourceLoginItemControl1.UserID, refreshToken));
             }
             else
             {
@@ -193,17 +193,26 @@ public class DataSourceLoginsControl : System.Web.UI.UserControl
             e.Cancel = true;
             return;
         }
-        // Same token rule as Add_Click. A missing authorization code throws here, before any
-        // update is attempted.
+        // Same token rule as Add_Click. A missing authorization code cancels the update here,
+        // before any update is attempted, and its message is shown in labError.
         if (DVBLL.BigQuery.Helpers.IsBigQueryDataSourceUsingUserIdAndPasswordAsProjectIdAndRefreshToken(dataSource))
         {
 
             var refreshToken = control.LastRefreshToken;
-            if (String.IsNullOrWhiteSpace(refreshToken))
+            try
             {
-                if (String.IsNullOrWhiteSpace(control.Password))
-                    throw new Exception(GetGlobalResourceObject("Resources", "BigQuery_AuthCodeRequired").ToString());
-                refreshToken = DataSourceLoginItemControl.GenerateBigQueryRefreshToken(dataSource, control.Password);
+                if (String.IsNullOrWhiteSpace(refreshToken))
+                {
+                    if (String.IsNullOrWhiteSpace(control.Password))
+                        throw new Exception(GetGlobalResourceObject("Resources", "BigQuery_AuthCodeRequired").ToString());
+                    refreshToken = DataSourceLoginItemControl.GenerateBigQueryRefreshToken(dataSource, control.Password);
+                }
+            }
+            catch (Exception exception)
+            {
+                labError.Text = System.Web.HttpUtility.HtmlEncode(exception.Message);
+                e.Cancel = true;
+                return;
             }
             e.NewValues["Password2"] = refreshToken;
         }

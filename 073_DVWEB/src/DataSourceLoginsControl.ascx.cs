@@ -208,7 +208,7 @@ public partial class DataSourceLoginsControl : System.Web.UI.UserControl
 	/// <summary>
 	/// Copies the edit control's values into NewValues under DataSource2, UserID2 and Password2,
 	/// and cancels the update if any is null. Password2 follows the same token rule as Add_Click; a
-	/// missing code throws the localized message.
+	/// missing code cancels the update and shows the localized message.
 	/// </summary>
 	protected void gridDataSourceLogins_RowUpdating(object sender, GridViewUpdateEventArgs e)
 	{
@@ -231,12 +231,21 @@ public partial class DataSourceLoginsControl : System.Web.UI.UserControl
 		if (DVBLL.BigQuery.Helpers.IsBigQueryDataSourceUsingUserIdAndPasswordAsProjectIdAndRefreshToken(dataSource))
         {
             string refreshToken = dataSourceLoginItemControl.LastRefreshToken;
-            if (String.IsNullOrWhiteSpace(refreshToken))
+            try
             {
-                if (String.IsNullOrWhiteSpace(dataSourceLoginItemControl.Password))
-                    throw new Exception(this.GetGlobalResourceObject("Resources", "BigQuery_AuthCodeRequired").ToString());
+                if (String.IsNullOrWhiteSpace(refreshToken))
+                {
+                    if (String.IsNullOrWhiteSpace(dataSourceLoginItemControl.Password))
+                        throw new Exception(this.GetGlobalResourceObject("Resources", "BigQuery_AuthCodeRequired").ToString());
 
-                refreshToken = DataSourceLoginItemControl.GenerateBigQueryRefreshToken(dataSource, dataSourceLoginItemControl.Password);
+                    refreshToken = DataSourceLoginItemControl.GenerateBigQueryRefreshToken(dataSource, dataSourceLoginItemControl.Password);
+                }
+            }
+            catch (Exception ex)
+            {
+                this.labError.Text = HttpUtility.HtmlEncode(ex.Message);
+                e.Cancel = true;
+                return;
             }
             e.NewValues["Password2"] = refreshToken;
         }
