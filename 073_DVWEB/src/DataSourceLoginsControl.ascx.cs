@@ -107,7 +107,7 @@ public partial class DataSourceLoginsControl : System.Web.UI.UserControl
                     refreshToken = DataSourceLoginItemControl.GenerateBigQueryRefreshToken(dataSource, DataSourceLoginItemControl1.Password);
                 }
 
-                this.labError.Text = DWDataSourceLoginItems.InsertDataSourceLogin(this.DataSourceLoginItemControl1.DataSource, this.DataSourceLoginItemControl1.UserID, refreshToken);
+                this.labError.Text = HttpUtility.HtmlEncode(DWDataSourceLoginItems.InsertDataSourceLogin(this.DataSourceLoginItemControl1.DataSource, this.DataSourceLoginItemControl1.UserID, refreshToken));
             }
             else
             {
