@@ -205,6 +205,7 @@ public partial class DVWEB_Publish_EditRSS : Page
     [WebMethod]
     public static Int32 AddRSSItem(JSRSSItem rssItem)
     {
+        if (!DWState.DVUser.CanManageFlows) throw new HttpException(403, Resources.Resources.PageForbidden);
         rssItem.pubdate = DateTime.Parse(
             rssItem.pubdate, 
             new System.Globalization.CultureInfo(DWCookie.LanguageFormats)).ToString("yyyy-MM-dd HH:mm");
@@ -215,6 +216,7 @@ public partial class DVWEB_Publish_EditRSS : Page
     [WebMethod]
     public static void UpdateRSSItem(int rssid, JSRSSItem rssItem)
     {
+        if (!DWState.DVUser.CanManageFlows) throw new HttpException(403, Resources.Resources.PageForbidden);
         rssItem.pubdate = DateTime.Parse(rssItem.pubdate,
             new System.Globalization.CultureInfo(DWCookie.LanguageFormats)).ToString("yyyy-MM-dd HH:mm");
         DWRSSItems.UpdateRSSItem(rssid, rssItem);
@@ -223,12 +225,14 @@ public partial class DVWEB_Publish_EditRSS : Page
     [WebMethod]
     public static void DeleteRSSItem(Int32 rssID)
     {
+        if (!DWState.DVUser.CanManageFlows) throw new HttpException(403, Resources.Resources.PageForbidden);
         DWRSSItems.DeleteRSSItem(rssID);
     }
 
     [WebMethod]
     public static void PurgeRSSFeeds(int keepLastDays)
     {
+        if (!DWState.DVUser.CanManageFlows) throw new HttpException(403, Resources.Resources.PageForbidden);
         DWCookie.PurgeDBKeepLast = keepLastDays.ToString();
         DWRSSItems.PurgeRSSItems(DateTime.Now.AddDays(-keepLastDays));
     }
