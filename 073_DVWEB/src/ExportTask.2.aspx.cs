@@ -1656,12 +1656,12 @@ public partial class DVWEB_Tasks_ExportTask : System.Web.UI.Page
 
   protected string ZalviRoPath2DisplayPath(string zalviroPath)
   {
-    string wpPath = string.Empty;
+    string wpPath = null;
 
     string[] splin = zalviroPath.Split(new char[] { '/' });
     int filecomponents = splin.Length;
     // More than 3 parts are needed: an empty part before the leading '/', then alias, id and at
-    // least one path part. Shorter input returns an empty string, not null.
+    // least one path part. Shorter or unresolved input returns null.
     if (filecomponents > 3)
     {
       DVMenu m = DWState.DVUser.GetMenu(splin[1]);
@@ -1828,11 +1828,10 @@ public partial class DVWEB_Tasks_ExportTask : System.Web.UI.Page
       string fileDest = string.Empty;
       while (removedByGetSharedFolderFromPath < splin.Length)
       {
-        // The comparison below is always true, so every part, the file name included, gets a
-        // trailing '/' and fileDest stays empty.
-        outRelPath += splin[removedByGetSharedFolderFromPath];
-        if (removedByGetSharedFolderFromPath < splin.Length)
+        // Every part but the last gets a trailing '/'; the last part is the file name.
+        if (removedByGetSharedFolderFromPath < splin.Length - 1)
         {
+          outRelPath += splin[removedByGetSharedFolderFromPath];
           outRelPath += Path.AltDirectorySeparatorChar;
         }
         else
