@@ -937,11 +937,11 @@ public partial class DVWEB_Tasks_ExportTask : System.Web.UI.Page
             writemode = defaultWriteMode;
           }
         }
-        if (txtSheet.Visible && sheet != String.Empty)
+        if (txtSheet.Visible && sheet != String.Empty && (!IsPostBack || txtSheet.Text == String.Empty))
         {
           txtSheet.Text = sheet;
         }
-        if (txtCell.Visible && cell != String.Empty)
+        if (txtCell.Visible && cell != String.Empty && (!IsPostBack || txtCell.Text == String.Empty))
         {
           txtCell.Text = cell;
         }

@@ -437,11 +437,11 @@ public partial class DVWEB_Tasks_ExportTask : Page
                     if (defaultWriteMode == string.Empty) defaultWriteMode = writeMode;
                 }
 
-                if (txtSheet.Visible && defaultSheet != string.Empty)
+                if (txtSheet.Visible && defaultSheet != string.Empty && (!IsPostBack || txtSheet.Text == string.Empty))
                 {
                     txtSheet.Text = defaultSheet;
                 }
-                if (txtCell.Visible && defaultCell != string.Empty)
+                if (txtCell.Visible && defaultCell != string.Empty && (!IsPostBack || txtCell.Text == string.Empty))
                 {
                     txtCell.Text = defaultCell;
                 }
