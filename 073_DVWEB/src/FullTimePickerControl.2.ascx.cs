@@ -79,7 +79,7 @@ public class FullTimePickerControl : System.Web.UI.UserControl
             butLoadTimePicker.Visible = false;
 
             tpDateTime.Visible = true;
-            tpDateTime.Initialize(D.Value, DVParamDataType.DateTime);
+            tpDateTime.Initialize(D ?? DateTime.Now, DVParamDataType.DateTime);
         }
         if (D.HasValue)
         {

@@ -52,7 +52,7 @@ public partial class FullTimePickerControl : System.Web.UI.UserControl
                 this.txtDateTime.Visible = false;
                 this.butLoadTimePicker.Visible = false;
                 this.tpDateTime.Visible = true;
-                this.tpDateTime.Initialize(this.D.Value, DVParamDataType.DateTimeExac);
+                this.tpDateTime.Initialize(this.D ?? DateTime.Now, DVParamDataType.DateTimeExac);
                 break;
         }
 
