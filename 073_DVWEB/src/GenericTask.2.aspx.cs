@@ -92,6 +92,7 @@ public partial class DVWEB_Tasks_GenericTask : System.Web.UI.Page
             // Null here means create mode; the same value later decides between new and edit when
             // saving.
             DWState.DVTaskName = DVBLL.DVQS.GetTaskName(Request.QueryString);
+            WorkingState["TaskName"] = DWState.DVTaskName;
 
             List<MenuLink> lm = new List<MenuLink>();
             lm.Add(DWState.GetHomeRootLink(""));
@@ -158,6 +159,7 @@ public partial class DVWEB_Tasks_GenericTask : System.Web.UI.Page
         }
 
         DVTaskManager taskmanager = DWTasks.TaskManager;
+        DWState.DVTaskName = (string)WorkingState["TaskName"];
 
         DVTaskItem ti = null;
 
