@@ -51,11 +51,11 @@ public partial class DVWEB_Home : System.Web.UI.Page
     {
         foreach (DVMenuItem dvMenuItem in dvMenuFolder.MenuItems)
         {
-            if (!(dvMenuItem is DVMenuSharedFolderItem)) break;
+            if (!(dvMenuItem is DVMenuSharedFolderItem)) continue;
             DVMenuSharedFolderItem dvMenuSharedFolderItem = (DVMenuSharedFolderItem)dvMenuItem;
 
             dvMenuSharedFolderItem.LoadSharedFolderContent(dvUser, false);
-            if (!dvMenuSharedFolderItem.IsGroupSharedFolder) break;
+            if (!dvMenuSharedFolderItem.IsGroupSharedFolder) continue;
 
             CheckHomePage(dvUser, dvMenu, dvMenuSharedFolderItem, name);
         }
