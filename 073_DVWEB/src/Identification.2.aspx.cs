@@ -130,8 +130,7 @@ public partial class Parameters_Identification : System.Web.UI.Page
 	protected void ApplyPowerBILogin_Click(object sender, System.EventArgs e)
 	{
 		DVUser dvUser = DWState.DVUser;
-		// A non-empty user name adds or updates the login depending on whether one existed when
-		// the page loaded.
+		// A non-empty user name adds or updates the login depending on whether one is defined.
 		if (this.txtPBIXUser.Text != string.Empty)
 		{
 			if (IsPowerBILoginDefined)
@@ -141,6 +140,7 @@ public partial class Parameters_Identification : System.Web.UI.Page
 			else
 			{
 				DVSecurity.AddDataSourceLogin("Default Power BI", dvUser.User, txtPBIXUser.Text, txtPBIXPassword.Text);
+				IsPowerBILoginDefined = true;
 			}
 		}
 		else
@@ -149,6 +149,7 @@ public partial class Parameters_Identification : System.Web.UI.Page
 			if (txtPBIXPassword.Text == string.Empty && IsPowerBILoginDefined)
 			{
 				DVSecurity.DeleteDataSourceLogin("Default Power BI", dvUser.User);
+				IsPowerBILoginDefined = false;
 			}
 		}
 	}

@@ -167,11 +167,13 @@ public partial class Parameters_Identification : Page
                     dvUser.User,
                     txtPBIXUser.Text,
                     txtPBIXPassword.Text);
+                IsPowerBILoginDefined = true;
             }
         }
         else if(txtPBIXPassword.Text== String.Empty && IsPowerBILoginDefined)
         {
             DVSecurity.DeleteDataSourceLogin("Default Power BI", dvUser.User);
+            IsPowerBILoginDefined = false;
         }
     }
 
