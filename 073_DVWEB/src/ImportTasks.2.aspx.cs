@@ -83,6 +83,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
             throw new HttpException(403, Resources.Resources.PageForbidden);
         }
         this.Page.Theme = DWCookie.Theme;
+        this.Page.ViewStateEncryptionMode = ViewStateEncryptionMode.Always;
     }
 
     protected override void OnPreRender(EventArgs e)
@@ -282,9 +283,21 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
                     // remove preamble
                     strXMLFile = strXMLFile.Substring(1);
                 }
+                else if (XMLFileUpload.FileBytes.Length >= 3 && XMLFileUpload.FileBytes[0] == 0xEF
+                    && XMLFileUpload.FileBytes[1] == 0xBB && XMLFileUpload.FileBytes[2] == 0xBF)
+                {
+                    strXMLFile = System.Text.Encoding.UTF8.GetString(XMLFileUpload.FileBytes, 3, XMLFileUpload.FileBytes.Length - 3);
+                }
                 else
                 {
-                    strXMLFile = System.Text.Encoding.Default.GetString(XMLFileUpload.FileBytes);
+                    try
+                    {
+                        strXMLFile = new UTF8Encoding(false, true).GetString(XMLFileUpload.FileBytes);
+                    }
+                    catch (ArgumentException)
+                    {
+                        strXMLFile = System.Text.Encoding.Default.GetString(XMLFileUpload.FileBytes);
+                    }
                 }
 
                 xmlSchedulerDocument.LoadXml(strXMLFile);
@@ -377,7 +390,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
                 {
                     DWAuthMode = DVSecurity.AuthMode.ZALVIRO;    
                 }
-                else if(userNode.SelectSingleNode("wauthgroups")!=null)
+                else if(exportNode.SelectSingleNode("wauthgroups")!=null)
                 {
                     DWAuthMode = DVSecurity.AuthMode.Windows;
                 }

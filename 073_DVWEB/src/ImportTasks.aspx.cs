@@ -54,6 +54,7 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
 			throw new HttpException(403, Resources.Resources.PageForbidden);
 
 		Page.Theme = DWCookie.Theme;
+		Page.ViewStateEncryptionMode = System.Web.UI.ViewStateEncryptionMode.Always;
 	}
 
 	protected override void OnPreRender(EventArgs e)
@@ -159,18 +160,31 @@ public partial class DVWEB_Tasks_ImportTasks : System.Web.UI.Page
 				try
 				{
 					// A leading 0xFF 0xFE is the UTF-16 little-endian byte order mark. The decoded
-					// text then starts with U+FEFF, which Substring(1) drops before LoadXml. Any
-					// other file is decoded with the system default code page. A one-byte file
-					// throws here and gets the no-XML message.
+					// text then starts with U+FEFF, which Substring(1) drops before LoadXml. A
+					// UTF-8 file, with or without its mark, is read as UTF-8; any other file is
+					// decoded with the system default code page. A one-byte file throws here and
+					// gets the no-XML message.
 					if (XMLFileUpload.FileBytes[0] == 0xFF &&
 						XMLFileUpload.FileBytes[1] == 0xFE)
 					{
 						xmlString = Encoding.Unicode.GetString(XMLFileUpload.FileBytes);
 						xmlString = xmlString.Substring(1);
 					}
+					else if (XMLFileUpload.FileBytes.Length >= 3 && XMLFileUpload.FileBytes[0] == 0xEF &&
+						XMLFileUpload.FileBytes[1] == 0xBB && XMLFileUpload.FileBytes[2] == 0xBF)
+					{
+						xmlString = Encoding.UTF8.GetString(XMLFileUpload.FileBytes, 3, XMLFileUpload.FileBytes.Length - 3);
+					}
 					else
 					{
-						xmlString = Encoding.Default.GetString(XMLFileUpload.FileBytes);
+						try
+						{
+							xmlString = new UTF8Encoding(false, true).GetString(XMLFileUpload.FileBytes);
+						}
+						catch (ArgumentException)
+						{
+							xmlString = Encoding.Default.GetString(XMLFileUpload.FileBytes);
+						}
 					}
 					xmlDoc.LoadXml(xmlString);
 				}
