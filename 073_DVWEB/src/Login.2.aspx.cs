@@ -16,7 +16,7 @@ public partial class Login : System.Web.UI.Page
     {
         String toUrl = String.Empty;
         String url = DVQS.GetReturnUrl(Request.QueryString);
-        if ((url == null) || (url.ToUpper().Contains("LOGIN.ASPX") || url.ToUpper().Contains("SESSIONTIMEOUT.ASPX")))
+        if ((url == null) || !IsLocalUrl(url) || (url.ToUpper().Contains("LOGIN.ASPX") || url.ToUpper().Contains("SESSIONTIMEOUT.ASPX")))
         {
             toUrl = "Default.aspx";
         } 
@@ -26,6 +26,19 @@ public partial class Login : System.Web.UI.Page
         }
 
         return toUrl;
+    }
+
+    private Boolean IsLocalUrl(String url)
+    {
+        Uri vUri;
+        if (Uri.TryCreate(url, UriKind.Absolute, out vUri))
+            return (vUri.Scheme == Uri.UriSchemeHttp || vUri.Scheme == Uri.UriSchemeHttps)
+                && (String.Equals(vUri.Host, Request.Url.Host, StringComparison.OrdinalIgnoreCase)
+                    || (Global.EnableReverseProxySupport && String.Equals(vUri.Host, ZalviroUri.RebuildOriginalUri(Request, Request.Url).Host, StringComparison.OrdinalIgnoreCase)));
+        return Uri.TryCreate(url, UriKind.Relative, out vUri)
+            && !url.StartsWith("//", StringComparison.Ordinal)
+            && !url.StartsWith("/\\", StringComparison.Ordinal)
+            && !url.StartsWith("\\", StringComparison.Ordinal);
     }
 
     #region Page events
