@@ -71,7 +71,7 @@ public partial class DVWEB_MasterPageView : System.Web.UI.MasterPage
 
 public partial class DVWEB_MasterPageViewIgnoreUAL : System.Web.UI.MasterPage
 {
-    protected void Page_Load(object sender, System.EventArgs e)
+    protected void Page_Init(object sender, System.EventArgs e)
     {
         string pageType = this.ContentPlaceHolder1.Page.GetType().FullName;
 

@@ -2,7 +2,7 @@ using System;
 
 public partial class DVWEB_MasterPageViewIgnoreUAL : System.Web.UI.MasterPage
 {
-    protected void Page_Load(object sender, EventArgs e)
+    protected void Page_Init(object sender, EventArgs e)
     {
         String vTest = ContentPlaceHolder1.Page.GetType().FullName;
 
