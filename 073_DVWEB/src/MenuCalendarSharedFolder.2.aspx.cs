@@ -309,9 +309,12 @@ public partial class DVWEB_Menus_MenuCalendarSharedFolder : System.Web.UI.Page
         }
         else
         {
-            // Same as above; an empty file path throws here.
-            DVFileItem lastFile = MenuFileItemPath.Last();
-            items.Add(DWMenuItems.GetMenuFileItemLink(menu1, menuitem, lastFile, string.Empty, Request));
+            // An empty file path, such as a group name alone, falls back to the menu item link.
+            DVFileItem lastFile = MenuFileItemPath.LastOrDefault();
+            if (lastFile == null)
+                items.Add(DWMenuItems.GetMenuItemLink(menu1, MenuItemPath.Last(), string.Empty, Request));
+            else
+                items.Add(DWMenuItems.GetMenuFileItemLink(menu1, menuitem, lastFile, string.Empty, Request));
         }
 
         var result = from lnk in items
