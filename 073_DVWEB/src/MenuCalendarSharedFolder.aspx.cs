@@ -235,8 +235,15 @@ public partial class DVWEB_Menus_MenuCalendarSharedFolder : System.Web.UI.Page
             else
             {
                 // File item
-                DVFileItem oCurFileItem = MenuFileItemPath.Last();
-                links.Add(DWMenuItems.GetMenuFileItemLink(oDVMenu, itm, oCurFileItem, "", Request));
+                DVFileItem oCurFileItem = MenuFileItemPath.LastOrDefault();
+                if (oCurFileItem != null)
+                {
+                    links.Add(DWMenuItems.GetMenuFileItemLink(oDVMenu, itm, oCurFileItem, "", Request));
+                }
+                else
+                {
+                    links.Add(DWMenuItems.GetMenuItemLink(oDVMenu, MenuItemPath.Last(), "", Request));
+                }
             }
         }
 
