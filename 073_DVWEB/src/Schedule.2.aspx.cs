@@ -130,6 +130,10 @@ public partial class DVWEB_Tasks_Schedule : Page
 
             // Get schedule from WCF task manager
             DVScheduleItem schedItem = tskManager.GetScheduleItem(DVWEB.DWState.DVScheduleName);
+            if (schedItem == null)
+            {
+                throw (new HttpException(404, "The schedule cannot be found !"));
+            }
 
             // Fill Run tasks list box.
             foreach (DVTaskItem job in schedItem.TaskItems)

@@ -252,6 +252,7 @@ public class DVWEB_Tasks_Schedule : System.Web.UI.Page
             txtScheduleName.Text = DWState.DVScheduleName;
 
             DVScheduleItem o = tm.GetScheduleItem(DWState.DVScheduleName);
+            if (o == null) throw new HttpException(404, "The schedule cannot be found !");
 
             // Load the running tasks
             foreach (DVTaskItem t in o.TaskItems)
