@@ -421,14 +421,19 @@ public partial class DVWEB_Tasks_Schedule : Page
 
         // Indices are processed in ascending order, so a block of adjacent selected items moves up
         // together. An item already at index 0 stays where it is.
+        int top = 0;
         for (int i = 0; i < items.GetLength(0); i++)
         {
             int iPos = items[i];
-            if (iPos > 0)
+            if (iPos > top)
             {
                 ListItem item = lbRunTasks.Items[iPos];
                 lbRunTasks.Items.Remove(item);
                 lbRunTasks.Items.Insert(iPos - 1, item);
+            }
+            else
+            {
+                top = iPos + 1;
             }
         }
     }
@@ -440,14 +445,19 @@ public partial class DVWEB_Tasks_Schedule : Page
 
         // Indices are processed in descending order so that moving one item down does not shift
         // the items still waiting to move. The last item does not move.
+        int bottom = lbRunTasks.Items.Count - 1;
         for (int i = items.GetLength(0) - 1; i >= 0; i--)
         {
             int iPos = items[i];
-            if ((iPos + 1) < lbRunTasks.Items.Count)
+            if (iPos < bottom)
             {
                 ListItem item = lbRunTasks.Items[iPos];
                 lbRunTasks.Items.Remove(item);
                 lbRunTasks.Items.Insert(iPos + 1, item);
+            }
+            else
+            {
+                bottom = iPos - 1;
             }
         }
     }

@@ -547,15 +547,20 @@ public class DVWEB_Tasks_Schedule : System.Web.UI.Page
         // The indices come in ascending order, so a block of adjacent selected items moves up
         // together. An item already at the top stays there.
         var a = lbRunTasks.GetSelectedIndices();
+        int top = 0;
         for (int i = 0; i < a.GetLength(0); i++)
         {
             var x = a[i];
-            if (x > 0)
+            if (x > top)
             {
                 // swap item with the one above it
                 var item = lbRunTasks.Items[x];
                 lbRunTasks.Items.Remove(item);
                 lbRunTasks.Items.Insert(x - 1, item);
+            }
+            else
+            {
+                top = x + 1;
             }
         }
     }
@@ -563,16 +568,21 @@ public class DVWEB_Tasks_Schedule : System.Web.UI.Page
     protected void DownClick(object sender, EventArgs e)
     {
         var a = lbRunTasks.GetSelectedIndices();
-        for (int i = 0; i < a.GetLength(0); i++)
+        int bottom = lbRunTasks.Items.Count - 1;
+        for (int i = a.GetLength(0) - 1; i >= 0; i--)
         {
             var x = a[i];
             // The last item cannot move further down.
-            if (x + 1 < lbRunTasks.Items.Count)
+            if (x < bottom)
             {
                 // swap item with the one below it
                 var item = lbRunTasks.Items[x];
                 lbRunTasks.Items.Remove(item);
                 lbRunTasks.Items.Insert(x + 1, item);
+            }
+            else
+            {
+                bottom = x - 1;
             }
         }
     }
