@@ -183,7 +183,7 @@ namespace Backend.Tests
         [Fact]
         public void TheSecurityPagesWebMethodsCreateAUser()
         {
-            DVUser admin = SignIn("Secure24", "secboss", "s3c-pwd");
+            DVUser admin = SignIn("Secure24", "secboss", "s3c-pwd", true);
             string shown = null;
             DriverServiceCollection.WithinSeconds(60, () => shown = Request("Secure/Secure.aspx", admin, context =>
             {

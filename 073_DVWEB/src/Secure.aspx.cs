@@ -249,6 +249,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             return DVWEB.DWSecure.DeleteUser(company, username);
         }
         catch (System.Exception ex)
@@ -262,6 +267,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             DVWEB.DWSecure.UpdateUserInfos(company, username, userInfos, bNewUser, bCloneUser);
         }
         catch (System.Exception ex)
@@ -366,6 +376,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             DVWEB.DWSecure.UpdateGroupInfos(company, groupname, groupInfos, bNewGroup);
         }
         catch (System.Exception ex)
@@ -406,6 +421,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             return DVWEB.DWSecure.DeleteGroup(company, groupname);
         }
         catch (System.Exception ex)
@@ -432,6 +452,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             return DVWEB.DWSecureProperty.DeleteProperty(company, propName);
         }
         catch (System.Exception ex)
@@ -446,6 +471,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             DWSecureProperty.UpdatePropertyInfos(company, propName, propInfos, bNewProp);
         }
         catch (System.Exception ex)
@@ -522,6 +552,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             menuID = DVWEB.DWSecure.UpdateMenuInfos(company, menuID, menuName, menuPath, bNewMenu);
             return menuID;
         }
@@ -549,6 +584,11 @@ public partial class DVWEB_Secure_Secure : System.Web.UI.Page
     {
         try
         {
+            if (!DWState.DVUser.IsAdministrator)
+            {
+                throw new HttpException(403, Resources.Resources.PageForbidden);
+            }
+
             DWSecure.DeleteMenu(company, menuID);
         }
         catch (System.Exception ex)
