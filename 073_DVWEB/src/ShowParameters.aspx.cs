@@ -474,7 +474,11 @@ public partial class DVWEB_Menus_ShowParameters : Page
             // Records the current shortcut choice in the first request's cached bag.
             // GenerateShortUrlWebMethod reads it from there, since the web method cannot see this
             // request's ViewState.
-            GetViewState(LabelPageGUID.Text)[DdlShortcutValueKey] = DdlShortcut?.SelectedValue;
+            var cachedViewState = GetViewState(LabelPageGUID.Text);
+            if (cachedViewState != null)
+            {
+                cachedViewState[DdlShortcutValueKey] = DdlShortcut?.SelectedValue;
+            }
 
             if (!IsPostBack)
             {
