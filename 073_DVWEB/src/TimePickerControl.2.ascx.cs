@@ -18,6 +18,8 @@ public partial class TimePickerControl : System.Web.UI.UserControl
 
     protected void Page_Load(object sender, EventArgs e)
     {
+        if (ViewState["_D_" + ID] != null)
+            _D = D;
     }
 
     protected bool IsModernBrowser(HttpBrowserCapabilities browser)
@@ -60,7 +62,7 @@ public partial class TimePickerControl : System.Web.UI.UserControl
             butLast.Visible = butFirst.Visible;
         }
 
-        _D = d;
+        _D = D = d;
     }
 
     protected override void OnPreRender(EventArgs e)
@@ -199,7 +201,7 @@ public partial class TimePickerControl : System.Web.UI.UserControl
             return;
         }
 
-        _D = dt;
+        _D = D = dt;
     }
 
     protected void calDate_VisibleMonthChanged(object sender, MonthChangedEventArgs e)
@@ -217,12 +219,12 @@ public partial class TimePickerControl : System.Web.UI.UserControl
             return;
         }
 
-        _D = dt;
+        _D = D = dt;
     }
 
     private DateTime GetDateTime()
     {
-        if (calDate.Visible == true)
+        if (IsModernBrowser(Request.Browser) == false)
         {
             DateTime dt = (calDate.SelectedDate != DateTime.MinValue) ? calDate.SelectedDate : _D;
             return new DateTime(dt.Year, dt.Month, dt.Day, GetValue(txtHourPicker, ddlAMPM), GetValue(txtMinPicker, null), GetValue(txtSecPicker, null));

@@ -28,6 +28,8 @@ public partial class TimePickerControl : System.Web.UI.UserControl
 
     protected void Page_Load(object sender, EventArgs e) 
     {
+        if (ViewState["_D_" + ID] != null)
+            this._D = this.D;
     } //Page_Load
 
     #endregion Page events handlers
@@ -67,7 +69,7 @@ public partial class TimePickerControl : System.Web.UI.UserControl
             this.butLast.Visible = this.butFirst.Visible;
         }
 
-        this._D = d;
+        this._D = this.D = d;
     } //Initialize
     
     #endregion Public interface
@@ -247,7 +249,7 @@ public partial class TimePickerControl : System.Web.UI.UserControl
             return;
         }
 
-        this._D = d;
+        this._D = this.D = d;
     } //calDate_SelectionChanged
 
     protected void calDate_VisibleMonthChanged(object sender, MonthChangedEventArgs e)
@@ -267,12 +269,12 @@ public partial class TimePickerControl : System.Web.UI.UserControl
             return;
         }
 
-        this._D = d;
+        this._D = this.D = d;
     } //calDate_VisibleMonthChanged
 
     private DateTime GetDateTime()
     {
-        if (this.calDate.Visible)
+        if (this.IsModernBrowser(this.Request.Browser) == false)
         {
             DateTime d;
 
