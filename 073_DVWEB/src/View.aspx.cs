@@ -134,7 +134,7 @@ public partial class DVWEB_Parameters_View : Page
         }
         else
         {
-            Response.Redirect(HttpContext.Current.Request.Url.AbsoluteUri + DVQS.BuildQS(nvc), true);
+            Response.Redirect(HttpContext.Current.Request.Url.GetLeftPart(UriPartial.Path) + DVQS.BuildQS(nvc), true);
         }
     }
     #endregion
