@@ -212,12 +212,8 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.UI.Config
                     }
                     catch (Exception ex)
                     {
-                        // The fallback reparses the same string and reads the current builder, so
-                        // a failed first parse here throws again.
-                        UriBuilder tempBuilder = new UriBuilder(inStr);
-                        inProgressBuilder = new UriBuilder(_currentProxyUriBuilder.Uri);
-                        inProgressBuilder.Host = tempBuilder.Host;
-                        inProgressBuilder.Scheme = tempBuilder.Scheme;
+                        // An address the parser rejects leaves the current proxy as it was.
+                        return;
                     }
                                        
                     _currentProxyUriBuilder = inProgressBuilder;
