@@ -677,6 +677,12 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                 case 4:
                     credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Obsalia;
                     break;
+                case 5:
+                    credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.Login;
+                    break;
+                case 6:
+                    credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.M3;
+                    break;
                 case 7:
                     credentialsType = ZalviRo.Web.Services.Client.CredentialsTypeEnum.wsse_UsernameTokenPasswordText;
                     break;
@@ -742,9 +748,9 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             this.serviceDescriptions = null;
             try
             {
-                // This reads the model URL, not the text box. The model gets the new text only in
+                // This reads the text box, not the model URL. The model gets the new text only in
                 // textBoxURL_Validating.
-                string text = this.getCurrentSAPURLWithoutServices();
+                string text = getURLWithoutServices(this.textBoxURL.Text);
                 if (this.urlForWhichTheCurrentKnownGoodCredentialInfoIs != text)
                 {
                     this.lastKnownGoodCredentialInfo = null;
@@ -916,7 +922,6 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                 {
                     return this.serviceDescriptions;
                 }
-                this.serviceDescriptions = new List<ZalviRo.Web.Services.Client.OneServiceDescription>();
 
                 ZalviRo.Web.Services.Client.CredentialsInfo credentialsInfo = null;
                 switch (this.model.CredentialsType)
@@ -1000,6 +1005,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                 }
                 sapSoapExtensionsConfig = new ZalviRo.Web.Services.Client.SoapExtensionsConfig(sapSoapExtensionsConfigEnum);
 
+                this.serviceDescriptions = new List<ZalviRo.Web.Services.Client.OneServiceDescription>();
                 string[] urlsMultiple = urls.Split(new char[] { '|' });
                 foreach (var urlM in urlsMultiple)
                 {
@@ -1073,6 +1079,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                             // dropped. The next call then prompts again.
                             lastKnownGoodCredentialInfo = null;
                             credentialsInfo = null;
+                            this.serviceDescriptions = null;
                             throw;
                         }
                     }
@@ -1244,6 +1251,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                     if (this.oldMethodName != null)
                     {
                         this.controller.RemoveCachingPolicy(this.oldMethodName.ToString());
+                        this.oldMethodName = null;
                     }
                     this.controller.SetMethodCachingPolicy(appliesToPlusOneMethodCachingPolicy.AppliesTo, oneMethodCachingPolicy);
                 }
@@ -1667,25 +1675,21 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
         /// </summary>
         private string getCurrentSAPURLWithoutServices()
         {
-            Uri uRL = new Uri(this.model.URL);
+            return getURLWithoutServices(this.model.URL);
+        }
+        
+        private static string getURLWithoutServices(string url)
+        {
+            Uri uRL = new Uri(url);
             if (!uRL.Scheme.StartsWith("http"))
             {
                 throw new Exception("can't list RFC with this protocol [" + uRL.Scheme + "] for the service URL");
             }
             NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(uRL.Query);
             nameValueCollection.Remove("services");
-            Uri uri = new Uri(string.Concat(new string[]
-            {
-                uRL.Scheme,
-                "://",
-                uRL.Authority,
-                uRL.AbsolutePath,
-                "?",
-                nameValueCollection.ToString()
-            }));
-            return uri.ToString();
+            return new Uri(uRL.Scheme + "://" + uRL.Authority + uRL.AbsolutePath + "?" + nameValueCollection.ToString()).ToString();
         }
-        
+
         /// <summary>
         /// The URL is replaced only when the large view returns different text and the user
         /// confirms. The default answer is No.
