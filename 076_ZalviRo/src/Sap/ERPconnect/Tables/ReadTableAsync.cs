@@ -80,12 +80,15 @@ namespace ZalviRo.Sap.ERPconnect.Tables
                 }
                 where = newWhere;
             }
-            ReadTableAsync reader = new ReadTableAsync(cnx, name, fields == null ? null : fields.ToArray(), where == null ? null : where.ToArray(), maxRows, packageSize, autoStart);
-            // Runs after the constructor, which may already have started the read when autoStart
-            // is true.
-            reader.RetrieveAllFieldsOfTable();
+            ReadTableAsync reader = new ReadTableAsync(cnx, name, fields == null ? null : fields.ToArray(), where == null ? null : where.ToArray(), maxRows, packageSize, false);
+            // Runs after the constructor and before the read is started below, only when no field
+            // selection was given.
+            if (null == fields)
+                reader.RetrieveAllFieldsOfTable();
             if (null != options)
                 reader.Options = options;
+            if (autoStart)
+                reader.Start();
             return reader;
         }
 
