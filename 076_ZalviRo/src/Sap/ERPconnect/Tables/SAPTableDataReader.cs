@@ -102,8 +102,14 @@ namespace ZalviRo.Sap.ERPconnect.Tables
 
             if (null == schemaTable)
             {
-                // Blocks until the first package exists; if none arrives it waits forever.
-                this.AtLeastOneDTReceived.WaitOne();
+                // Blocks until the first package exists or the worker has finished.
+                WaitHandle.WaitAny(new WaitHandle[] { this.AtLeastOneDTReceived, this.FinishedEvent });
+                if (null == this.dataReaderForGetSchema)
+                {
+                    if (null != this.LastException)
+                        throw this.LastException;
+                    return null;
+                }
                 this.schemaTable = this.dataReaderForGetSchema.GetSchemaTable();
             }
 
