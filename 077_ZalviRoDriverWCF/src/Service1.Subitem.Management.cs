@@ -237,6 +237,10 @@ namespace ZalviRo.Driver.WCF
                     else throw new FaultException("User not found!", new FaultCode("UserNotFound"));
                 }
             }
+            catch (FaultException)
+            {
+                throw;
+            }
             catch (Exception ex)
             {
                 throw new FaultException(
@@ -428,10 +432,10 @@ namespace ZalviRo.Driver.WCF
             {
                 using (CnDBAIEntities model = new CnDBAIEntities())
                 {
-                    GetCompanyID(model, company);
+                    int companyID = GetCompanyID(model, company);
                     IQueryable<string> stringsSharedTeam = from u in model.Users
-                                                            where model.User_Domain_Links.Count(
-                                                                udl => u.User_ID.Equals(
+                                                            where u.CompanyID == companyID && model.User_Domain_Links.Count(
+                                                                udl => udl.CompanyID == companyID && u.User_ID.Equals(
                                                                     udl.User_ID, StringComparison.CurrentCultureIgnoreCase)) == 0
                                                             select u.User_ID;
                     List<string> strings = new List<string>();
