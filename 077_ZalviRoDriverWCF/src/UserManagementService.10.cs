@@ -386,14 +386,14 @@ namespace ZalviRo.Driver.WCF
             {
                 using (CnDBAIEntities context = new CnDBAIEntities())
                 {
-                    GetCompanyID(context, company);
+                    int companyId = GetCompanyID(context, company);
 
-                    // A group is listed when no Data_Domain_Paths row carries its name, compared
+                    // A group is listed when no Data_Domain_Paths row of its company carries its name, compared
                     // ignoring case. The query is run by the loop below.
                     IQueryable<string> groupsWithNoDataAccess =
                         from d in context.User_Domains
-                        where context.Data_Domain_Paths
-                            .Where(ddp => d.User_Domain.Equals(ddp.User_Domain, StringComparison.CurrentCultureIgnoreCase))
+                        where d.CompanyID == companyId && context.Data_Domain_Paths
+                            .Where(ddp => ddp.CompanyID == d.CompanyID && d.User_Domain.Equals(ddp.User_Domain, StringComparison.CurrentCultureIgnoreCase))
                             .Count() == 0
                         select d.User_Domain;
 
@@ -428,14 +428,14 @@ namespace ZalviRo.Driver.WCF
             {
                 using (CnDBAIEntities context = new CnDBAIEntities())
                 {
-                    GetCompanyID(context, company);
+                    int companyId = GetCompanyID(context, company);
 
-                    // A group is listed when no User_Domain_Links row carries its name, compared
+                    // A group is listed when no User_Domain_Links row of its company carries its name, compared
                     // ignoring case.
                     IQueryable<string> groupsWithNoUser =
                         from d in context.User_Domains
-                        where context.User_Domain_Links
-                            .Where(udl => d.User_Domain.Equals(udl.User_Domain, StringComparison.CurrentCultureIgnoreCase))
+                        where d.CompanyID == companyId && context.User_Domain_Links
+                            .Where(udl => udl.CompanyID == d.CompanyID && d.User_Domain.Equals(udl.User_Domain, StringComparison.CurrentCultureIgnoreCase))
                             .Count() == 0
                         select d.User_Domain;
 
