@@ -334,6 +334,7 @@ namespace ZalviRo.Driver.WCF
             try
             {
                 using (CnDBAIEntities context = new CnDBAIEntities())
+                using (var transaction = context.Database.BeginTransaction())
                 {
                     int companyID = this.GetCompanyID(context, company);
 
@@ -388,8 +389,8 @@ namespace ZalviRo.Driver.WCF
                         context.Data_Domain_Paths.RemoveRange(ddiPathsLnks);
                     }
 
-                    // This commit removes the old links on its own. If adding the new links then
-                    // fails, the group is left with none of its previous paths.
+                    // This save removes the old links inside the transaction. If adding the new
+                    // links then fails, nothing is committed and the previous paths remain.
                     context.SaveChanges();
 
                     // Add each of the new links
@@ -407,6 +408,7 @@ namespace ZalviRo.Driver.WCF
                     }
 
                     context.SaveChanges();
+                    transaction.Commit();
                 }
             }
             catch (Exception exc)
@@ -558,6 +560,7 @@ namespace ZalviRo.Driver.WCF
             try
             {
                 using (CnDBAIEntities context = new CnDBAIEntities())
+                using (var transaction = context.Database.BeginTransaction())
                 {
                     companyID = this.GetCompanyID(context, company);
                     this.CheckGroupExists(context, companyID, groupName);
@@ -597,8 +600,8 @@ namespace ZalviRo.Driver.WCF
                         context.Menu_Links.RemoveRange(menusLnks);
                     }
 
-                    // This commit removes the old menu links on its own. If resolving or adding
-                    // the new menus then fails, the group is left with no menu links.
+                    // This save removes the old menu links inside the transaction. If resolving or
+                    // adding the new menus then fails, nothing is committed and the old links remain.
                     context.SaveChanges();
 
                     // Add each of the new links
@@ -613,6 +616,7 @@ namespace ZalviRo.Driver.WCF
                     }
 
                     context.SaveChanges();
+                    transaction.Commit();
                 }
             }
             catch (Exception exc)
