@@ -570,6 +570,10 @@ namespace ZalviRo.Driver.WCF
                     childNode.InnerText = zalviroMenuItem.bExcel2007PT ? "1" : "0";
                     itemNode.AppendChild(childNode);
 
+                    childNode = doc.CreateElement("bexcelroambi");
+                    childNode.InnerText = zalviroMenuItem.bExcelRoambi ? "1" : "0";
+                    itemNode.AppendChild(childNode);
+
                     childNode = doc.CreateElement("bowc");
                     childNode.InnerText = zalviroMenuItem.bOWC ? "1" : "0";
                     itemNode.AppendChild(childNode);
