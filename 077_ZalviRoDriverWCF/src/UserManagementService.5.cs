@@ -70,7 +70,7 @@ using System.Linq.Expressions;
 							csvWriter.WriteRecords(ddis);
 							break;
 						case _DBSecureTable.Passwords:
-							var passwords = dbUserMgtContext.Passwords.Select(data => new
+							var passwords = dbUserMgtContext.Passwords.AsEnumerable().Select(data => new
 							{
 								CompanyID = data.CompanyID,
 								User_ID = data.User_ID,
