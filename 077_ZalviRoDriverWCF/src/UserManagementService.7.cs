@@ -338,6 +338,7 @@ namespace ZalviRo.Driver.WCF
             ModParam newMPT = new ModParam
             {
                 CompanyID = companyID,
+                Model = propModel,
                 ParamName = propName,
                 Description = propDesc + '\x0001' + propType.ToString()
             };
