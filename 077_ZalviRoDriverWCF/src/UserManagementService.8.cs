@@ -588,6 +588,10 @@ namespace ZalviRo.Driver.WCF
                 propValueData.User_ID = user;
                 context.ModParamUserValue.Add(propValueData);
             }
+            else if (context.Entry(propValueData).State == System.Data.Entity.EntityState.Deleted)
+            {
+                context.Entry(propValueData).State = System.Data.Entity.EntityState.Modified;
+            }
             propValueData.Value = propValue;
         }
 

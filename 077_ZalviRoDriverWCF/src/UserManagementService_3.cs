@@ -249,6 +249,10 @@ namespace ZalviRo.Driver.WCF
                 modValue.User_Domain = groupName;
                 context.ModParamValue.Add(modValue);
             }
+            else if (context.Entry(modValue).State == System.Data.Entity.EntityState.Deleted)
+            {
+                context.Entry(modValue).State = System.Data.Entity.EntityState.Modified;
+            }
             modValue.Value = propValue;
         }
 
