@@ -430,6 +430,8 @@ namespace ZalviRo.Driver.WCF
                             hp.Target = target;
                             hp.PageType = pagetype;
                             hp.Position = homePage.Position;
+                            hp.Display = homePage.Display;
+                            hp.Thumbnail = homePage.Thumbnail;
                             context.HomePages.Add(hp);
                         }
                         else
