@@ -529,7 +529,7 @@ namespace ZalviRo.Driver.WCF
                 {
                     int companyID = GetCompanyID(context, company);
 
-                    ModParam propData = GetPropertyData(context, companyID, propModel, propName);
+                    ModParam propData = context.ModParam.Where(data => data.CompanyID == companyID && data.ParamName.Equals(propName, StringComparison.CurrentCultureIgnoreCase)).FirstOrDefault();
 
                     // When the definition is not found, nothing is changed and no event is sent.
                     if (propData != null)
@@ -538,7 +538,7 @@ namespace ZalviRo.Driver.WCF
                         {
                             SendLeoSecureEvent(DateTime.UtcNow, SecureLeoXmlEvent.SecureAction.Update, SecureLeoXmlEvent.SecureItemType.Property, propName, "Model");
                         }
-                        propData.Description = propModel;
+                        propData.Model = propModel;
                         context.SaveChanges();
                     }
                 }
