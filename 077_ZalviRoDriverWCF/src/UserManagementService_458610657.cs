@@ -71,12 +71,13 @@ namespace ZalviRo.Driver.WCF
 			{
                 using (CnDBAIEntities context = new CnDBAIEntities())
                 {
-                    GetCompanyID(context,company);
+                    int companyID = GetCompanyID(context,company);
                     // Inner join on lowered user ids, so users without any link are left out and a
                     // user in several groups appears once per group. Each entry has the form
                     // "group\tuserId\tlastName", ordered by group.
                     return (from u in context.Users
                             join udl in context.User_Domain_Links on u.User_ID.ToLower() equals udl.User_ID.ToLower()
+                            where udl.CompanyID == companyID && u.CompanyID == companyID
                             orderby udl.User_Domain
                             select new 
                             {
