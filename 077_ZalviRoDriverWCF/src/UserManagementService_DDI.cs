@@ -461,11 +461,11 @@ namespace ZalviRo.Driver.WCF
                     int companyID = GetCompanyID(d, company);
                     CheckGroupExists(d, companyID, groupName);
 
-                    var lstRights = d.ModParamValue.Where(data => data.CompanyID == companyID && data.User_Domain == groupName);
+                    var lstRights = d.UserDomainRights.Where(data => data.CompanyID == companyID && data.UserDomain == groupName);
 
                     foreach (var modParam in lstRights)
                     {
-                        d.ModParamValue.Remove(modParam);
+                        d.UserDomainRights.Remove(modParam);
                     }
 
                     d.SaveChanges();
