@@ -468,6 +468,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi
 
         void IDisposable.Dispose()
         {
+            m.Dispose();
         }
         /// <summary>
         /// May reconnect before returning. Before the first connect it returns whatever m.conn
