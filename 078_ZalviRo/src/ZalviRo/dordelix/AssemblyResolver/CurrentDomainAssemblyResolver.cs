@@ -107,8 +107,7 @@ namespace ZalviRo.dordelix.AssemblyResolver
                             catch (FileNotFoundException)
                             {
                                 // Unless this is ignored, the exception leaves the resolve
-                                // handler. A missing search folder also throws from
-                                // Directory.GetFiles and is passed on.
+                                // handler.
                                 if (!IgnoreFileNotFoundExceptions)
                                 {
                                     throw;
@@ -117,9 +116,11 @@ namespace ZalviRo.dordelix.AssemblyResolver
                         }
                     }
                 }
-                catch (Exception)
+                catch (DirectoryNotFoundException)
                 {
-                    throw;
+                }
+                catch (UnauthorizedAccessException)
+                {
                 }
             }
             if (this.TraceSearchedAssemblies && this.TraceDetails)
@@ -174,6 +175,8 @@ namespace ZalviRo.dordelix.AssemblyResolver
                 if (resolverAdded)
                 {
                     AppDomain.CurrentDomain.AssemblyResolve -= new ResolveEventHandler(CurrentDomain_AssemblyResolve);
+                    resolverAdded = false;
+                    setInitialized(false);
                 }
             }
             catch (Exception)
