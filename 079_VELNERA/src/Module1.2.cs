@@ -401,8 +401,8 @@ internal partial class Module1
         {
             for (int index = 0; index < size; index = index + 1)
             {
-                sbyte value = *(sbyte*)address;
-                *(sbyte*)address = value;
+                sbyte value = *((sbyte*)address + index);
+                *((sbyte*)address + index) = value;
                 written = written + 1;
             }
             result = written;
