@@ -1349,7 +1349,7 @@ internal partial class Module1
 
 	/// <summary>
 	/// Throws through AfxThrowInvalidArgException when either pointer is null. Otherwise returns 1
-	/// when the strings differ according to StringNotEqualsChars and 0 when they are equal.
+	/// when the strings are equal according to StringEqualsChars and 0 when they differ.
 	/// </summary>
 	internal unsafe static int CompareStringPtrs(StringView* pElement1, char** pElement2)
 	{
@@ -1368,7 +1368,7 @@ internal partial class Module1
 			Module1.AfxThrowInvalidArgException();
 		}
 		// pElement2 is dereferenced here, so the null check above must stay ahead of this line.
-		if (Module1.StringNotEqualsChars(pElement1, *pElement2))
+		if (Module1.StringEqualsChars(pElement1, *pElement2))
 		{
 			isMatch = 1;
 		}
