@@ -96,7 +96,7 @@ namespace VELNERA
                         {
                             if ((null != csex) && !_alreadySeenExceptions.Contains(csex.InnerException))
                             {
-                                resultList.AddRange(GetExceptions(csex, maxLevelsToGet, manageAggregateException));
+                                resultList.AddRange(GetExceptionsInternal(csex, maxLevelsToGet, manageAggregateException));
                                 _alreadySeenExceptions.Add(csex);
                             } // if ((null != csex) && !_alreadySeenExceptions.Contains(csex.InnerException))
                         } // foreach (Exception csex in a.InnerExceptions)
@@ -105,9 +105,9 @@ namespace VELNERA
                     {
                         resultList.Add(ex);
                         _alreadySeenExceptions.Add(ex);
-                        if (null != ex.InnerException)
+                        if ((null != ex.InnerException) && (1 < maxLevelsToGet))
                         {
-                            resultList.AddRange(GetExceptions(ex.InnerException, maxLevelsToGet, manageAggregateException));
+                            resultList.AddRange(GetExceptionsInternal(ex.InnerException, maxLevelsToGet - 1, manageAggregateException));
                             _alreadySeenExceptions.Add(ex.InnerException);
                         } // if (null != ex.InnerException)
                     } // else [if(manageAggregateException && Helper.IsAggregateException(ex))]
