@@ -451,21 +451,21 @@ public static class Helper {
         case DdiConnectionInfos.DdiIds.MI_DDI_ID_SQL:
             // SQL Server only gets an N'' literal when forced or when the text would not survive
             // code page 1252; otherwise it drops through to the plain literal below.
-            if (always || Helper.NeedsUNICODEString(data))
+            if (always || (data != null && Helper.NeedsUNICODEString(data)))
                 return Helper.MakeSqlServerUnicodeString(data);
             break;
         case DdiConnectionInfos.DdiIds.MI_DDI_ID_AP4:
         case DdiConnectionInfos.DdiIds.MI_DDI_ID_IP4:
             // AP4 and IP4 use the ux'' hex form under the same condition.
-            if (always || Helper.NeedsUNICODEString(data))
+            if (always || (data != null && Helper.NeedsUNICODEString(data)))
                 return Helper.MakeAS400UnicodeLiteralString(data);
             break;
         default:
             break;
         }
 
-        // This null check comes after the switch, so NeedsUNICODEString above is reached with null
-        // for SQL, AP4 and IP4 ids.
+        // This null check comes after the switch; NeedsUNICODEString above is skipped for null
+        // data, which then reaches here.
         if (data == null)
             return "NULL";
 
