@@ -209,7 +209,7 @@ public class SetInfoParameter<type> : IAskShowInfoParameter
     public void Show(object value, IntPtr hwnd, string title, object extra)
     {
         // SetInfoInfo has to be assigned before Show is called, because it supplies the caption.
-        System.Windows.Forms.MessageBox.Show(value.ToString(), SetInfoInfo.Info.ToString());
+        System.Windows.Forms.MessageBox.Show(Convert.ToString(value), SetInfoInfo.Info.ToString());
     }
 }
 /// <summary>
@@ -248,7 +248,7 @@ public class GetInfoParameter<type> : IAskShowInfoParameter
     public void Show(object value, IntPtr hwnd, string title, object extra)
     {
         // GetInfoInfo has to be assigned before Show is called, because it supplies the caption.
-        System.Windows.Forms.MessageBox.Show(value.ToString(), GetInfoInfo.Info.ToString());
+        System.Windows.Forms.MessageBox.Show(Convert.ToString(value), GetInfoInfo.Info.ToString());
     }
 }
 /// <summary>
