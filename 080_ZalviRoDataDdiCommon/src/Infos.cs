@@ -314,12 +314,13 @@ namespace ZalviRo.Data.Ddi.Common
 			// Looks up the catalog entry for the option, then creates an instance of its value
 			// type through the public parameterless constructor. If the option has no entry, the
 			// dictionary indexer throws KeyNotFoundException. If the type has no public
-			// parameterless constructor, GetConstructor returns null and the Invoke call throws
-			// NullReferenceException. If the created object does not implement
+			// parameterless constructor, GetConstructor returns null and no editor is created, so
+			// null is returned. If the created object does not implement
 			// IAskShowInfoParameter, the "as" cast gives null. So only value types written as
 			// editor classes can produce an editor; for entries such as typeof(bool) or
-			// typeof(int), the result is either an exception or null.
-			return mapSetInfosInfos[info].Type.GetConstructor(System.Type.EmptyTypes).Invoke(null) as IAskShowInfoParameter;
+			// typeof(int), the result is null.
+			System.Reflection.ConstructorInfo constructor = mapSetInfosInfos[info].Type.GetConstructor(System.Type.EmptyTypes);
+			return constructor == null ? null : constructor.Invoke(null) as IAskShowInfoParameter;
 		}
 
 		/// <summary>
