@@ -176,6 +176,10 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool.Export
 
         public void Dispose()
         {
+            lock (this)
+            {
+                releaseSubscribersPoolAccess();
+            }
         }
 
         #endregion

@@ -171,6 +171,10 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool.Export
 
         public void Dispose()
         {
+            lock (this)
+            {
+                releaseSubscribersPoolAccess();
+            }
         }
     }
 }
