@@ -40,13 +40,12 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool
 		private MapExportId2SubscriberPoolAccessAndExportIdHolder _mapExportId2SubscriberPoolAccessAndExportIdInfo = new MapExportId2SubscriberPoolAccessAndExportIdHolder();
 
 		/// <summary>
-		/// The throwIfNotFound argument is ignored, and false is always passed, so a missing id
-		/// follows the map's non-throwing path from either overload.
+		/// A missing id throws when throwIfNotFound is set, and gives null otherwise.
 		/// </summary>
 		public SubscriberPoolAccessAndExportIdHolder GetSubscriberPoolAccessAndExportIdInfo(int exportId, bool throwIfNotFound)
 		{
 			return _mapExportId2SubscriberPoolAccessAndExportIdInfo.GetSubscriberPoolAccessAndExportIdInfo(exportId,
-			                                                                                               false);
+			                                                                                               throwIfNotFound);
 		}
 
 		public SubscriberPoolAccessAndExportIdHolder GetSubscriberPoolAccessAndExportIdInfo(int exportId)

@@ -26,7 +26,7 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool {
         }
         public SubscriberPoolAccessAndExportIdHolder GetSubscriberPoolAccessAndExportIdInfo(int exportId, bool throwIfNotFound) {
             // lock should not be necessary - contiainer object _mapExportId2SubscriberPoolAccessAndExportIdInfo checks this
-            return this._mapExportId2SubscriberPoolAccessAndExportIdInfo.GetSubscriberPoolAccessAndExportIdInfo(exportId, false);
+            return this._mapExportId2SubscriberPoolAccessAndExportIdInfo.GetSubscriberPoolAccessAndExportIdInfo(exportId, throwIfNotFound);
         }
         public SubscriberPoolAccessAndExportIdHolder GetSubscriberPoolAccessAndExportIdInfo(int exportId) {
             // lock should not be necessary - contiainer object _mapExportId2SubscriberPoolAccessAndExportIdInfo checks this
