@@ -270,7 +270,11 @@ namespace ZalviRo.Core.Forms.FormFont
                                 break;
                               case Keys.Divide:
                                 RestoreOriginalFont(formActive, null);
-                                foreach (var ctrl in mapFormsToOriginalFont[formActive].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
+                                if (!mapFormsToOriginalFont.TryGetValue(formActive, out var originalFonts))
+                                {
+                                  break;
+                                }
+                                foreach (var ctrl in originalFonts.MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
                                 {
                                   bool manageFont = true;
                                   if (formActive is IFormFontModifierBehavior rhs)
@@ -390,15 +394,19 @@ namespace ZalviRo.Core.Forms.FormFont
       var C = (ctrl == null) ? (Control)f : ctrl;
       var prevFont = C.Font;
       Font font;
+      // Nothing is restored if the form was never painted while active, since the
+      // original map is filled only on WM_PAINT.
+      if (!mapFormsToOriginalFont.TryGetValue(f, out var original))
+      {
+        return;
+      }
       if (ctrl == null)
       {
-        font = mapFormsToOriginalFont[f].DefaultOrOriginalFont;
+        font = original.DefaultOrOriginalFont;
       }
-      else
+      else if (!original.MapControlsWithDifferentFontFromParentToDefaultFont.TryGetValue(ctrl, out font))
       {
-        // Throws KeyNotFoundException if the form was never painted while active, since the
-        // original map is filled only on WM_PAINT.
-        font = mapFormsToOriginalFont[f].MapControlsWithDifferentFontFromParentToDefaultFont[ctrl];
+        return;
       }
       C.Font = font;
       if (OnFontChanged != null)
