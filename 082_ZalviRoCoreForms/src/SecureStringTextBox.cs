@@ -321,6 +321,9 @@ namespace ZalviRo.Core.Forms
             #region Internal members
 
             internal SecureStringTextBox SecureStringControl { get; set; }
+
+            private const int WM_CUT = 0x0300;
+            private const int WM_CLEAR = 0x0303;
             #endregion Internal members
             #region Event Handlers
 
@@ -345,6 +348,22 @@ namespace ZalviRo.Core.Forms
                     {
                         // The plain clipboard copy is wiped even if an insert throws.
                         clipboardText.Wipe();
+                    }
+
+                    return;
+                }
+
+                // Cut is swallowed like Ctrl+X; clear removes the selection from the secure store.
+                if (m.Msg == WM_CUT)
+                {
+                    return;
+                }
+
+                if (m.Msg == WM_CLEAR)
+                {
+                    if (this.SelectionLength > 0)
+                    {
+                        this.SecureStringControl.ProcessDelete();
                     }
 
                     return;
