@@ -18,7 +18,7 @@ namespace ZalviRo.Core.Forms
         /// </summary>
         public static string GetNativeWindowText(IntPtr hwnd)
         {
-            StringBuilder sb = new StringBuilder();
+            StringBuilder sb = new StringBuilder(32000);
             NativeMethods.GetWindowText(hwnd, sb, 32000);
             return sb.ToString();
         }
