@@ -69,9 +69,9 @@ namespace ZalviRo.MS.OData.Data.Serialization
         }
 
         /// <summary>
-        /// Builds a table with one typed column per field, but fills every cell with the raw string
-        /// or DBNull; converting a string into a DateTime, double, int or short column is left to
-        /// the DataTable.
+        /// Builds a table with one typed column per field; date cells are parsed from the DDI format,
+        /// other cells get the raw string or DBNull, and converting a string into a double, int or
+        /// short column is left to the DataTable.
         /// </summary>
         public DataTable ToDataTable(IRowsProvider rowsProvider)
         {
@@ -140,7 +140,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
                         dr[i] = DBNull.Value;
                     else
                     {
-                        dr[i] = currentValueAsString;
+                        dr[i] = dt.Columns[i].DataType == typeof(DateTime) ? ToDateTime(currentValueAsString) : currentValueAsString;
                     }
                 }
                 dt.Rows.Add(dr);
@@ -329,10 +329,9 @@ namespace ZalviRo.MS.OData.Data.Serialization
                 var property = properties[i];
                 if (property is IEdmStructuralProperty)
                 {
-                    // The type is taken at index d, not i, so if non-primitive properties come
-                    // before primitive ones, a converter may be picked from a different property's
-                    // type.
-                    var propertyType = properties[d].Type;
+                    // The type is taken from the property at index i, while the converter is
+                    // stored at index d, counting only primitive properties.
+                    var propertyType = properties[i].Type;
                     var propertyPromitiveType = propertyType as IEdmPrimitiveTypeReference;
                     if (propertyPromitiveType != null)
                     {
