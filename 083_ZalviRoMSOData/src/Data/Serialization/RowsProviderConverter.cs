@@ -114,8 +114,9 @@ namespace ZalviRo.MS.OData.Data.Serialization
                 dt.Columns.Add(fi.Name, type);
             }
 
-            // Each row needs at least _fields.Length cells; extra cells are ignored. The DataTable
-            // itself converts each string to its column type and throws when it cannot.
+            // Each row needs at least _fields.Length cells; extra cells are ignored. Date columns are
+            // parsed from the DDI format; the DataTable itself converts other strings to their
+            // column type and throws when it cannot.
             foreach (string[] row in rowsProvider.AsEnumerable())
             {
                 DataRow dtRow = dt.NewRow();
@@ -130,7 +131,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
                         dtRow[i] = DBNull.Value;
                     else
                     {
-                        dtRow[i] = s;
+                        dtRow[i] = dt.Columns[i].DataType == typeof(DateTime) ? ToDateTime(s) : s;
                     }
                 }
 
@@ -336,7 +337,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
                     continue;
                 }
 
-                var propertyType = properties[pos].Type as IEdmPrimitiveTypeReference;
+                var propertyType = properties[i].Type as IEdmPrimitiveTypeReference;
 
                 if (propertyType == null)
                 {
