@@ -9,6 +9,7 @@ using Microsoft.Data.OData.Query;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 
 namespace ZalviRo.MS.OData.Filter.Browse
 {
@@ -48,8 +49,8 @@ namespace ZalviRo.MS.OData.Filter.Browse
         {
             var node = expression as ConstantNode;
             // A null constant becomes the keyword null. Strings become quoted literals. Temporal
-            // values become a FromFileTime call on their file time. Everything else uses ToString,
-            // which follows the current culture.
+            // values become a FromFileTime call on their file time. Everything else uses ToString
+            // in the invariant culture.
             object value;
             if (node.Value == null)
                 value = "null";
@@ -57,14 +58,13 @@ namespace ZalviRo.MS.OData.Filter.Browse
                 value = new CSharpString(node.Value.ToString());
             else if (node.TypeReference is IEdmTemporalTypeReference)
             {
-                // The Value call throws if the temporal constant is not a DateTime, for example a
-                // DateTimeOffset.
-                var date = node.Value as DateTime?;
+                // A DateTimeOffset is taken as its UTC instant.
+                var date = node.Value is DateTimeOffset ? ((DateTimeOffset)node.Value).UtcDateTime : node.Value as DateTime?;
                 var benchmarkDate = date.Value.ToFileTime();
                 value = $"DateTime.FromFileTime({benchmarkDate})";
             }
             else
-                value = node.Value.ToString();
+                value = Convert.ToString(node.Value, CultureInfo.InvariantCulture);
 
             return value;
         }

@@ -6,6 +6,7 @@ using Microsoft.Data.OData.Query.SemanticAst;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using System.Globalization;
 using ZalviRo.MS.OData.Metadata;
 using ZalviRo.MS.OData.Common;
 using ZalviRo.MS.OData.Common.DynamicLinq;
@@ -43,13 +44,13 @@ namespace ZalviRo.MS.OData.Filter.Browse
             }
             else if (con.TypeReference is IEdmTemporalTypeReference)
             {
-                var dt = con.Value as DateTime?;
+                var dt = con.Value is DateTimeOffset ? ((DateTimeOffset)con.Value).UtcDateTime : con.Value as DateTime?;
                 var time = dt.Value.ToFileTime();
                 val = string.Format("DateTime.FromFileTime({0})", time);
             }
             else
             {
-                val = con.Value.ToString();
+                val = Convert.ToString(con.Value, CultureInfo.InvariantCulture);
             }
 
             return val;
