@@ -167,7 +167,7 @@ namespace ZalviRo.MS.OData.Metadata
 
         public virtual object Clone()
         {
-            return new FieldInfo() { Name = this.Name, DdiType = this.DdiType, Scale = this.Scale, Nullable = this.Nullable };
+            return new FieldInfo() { Name = this.Name, DdiType = this.DdiType, Length = this.Length, Scale = this.Scale, Nullable = this.Nullable };
         }
 
         // Encoding related
