@@ -25,7 +25,7 @@ namespace ZalviRo.MS.OData.Metadata
 
         public override object Clone()
         {
-            return new KeyFieldInfo() { Name = this.Name, DdiType = this.DdiType, Scale = this.Scale, Nullable = this.Nullable };
+            return new KeyFieldInfo() { Name = this.Name, DdiType = this.DdiType, Length = this.Length, Scale = this.Scale, Nullable = this.Nullable };
         }
     }
 }
