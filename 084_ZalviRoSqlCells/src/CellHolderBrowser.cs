@@ -137,7 +137,7 @@ namespace ZalviRo.SqlCells
                         // already holding every change made so far.
                         if ( (needSetSubCellsAtEachSubCell) || (stopBrowsing) )
                         {
-                            cell.SetSubCells(subCells);
+                            newcell.SetSubCells(subCells);
                         }
                         if (stopBrowsing)
                         {
@@ -151,7 +151,7 @@ namespace ZalviRo.SqlCells
                 // Default path: one write-back after the loop instead of one per subcell.
                 if ( !needSetSubCellsAtEachSubCell )
                 {
-                    cell.SetSubCells(subCells);
+                    newcell.SetSubCells(subCells);
                 }
 
             }
