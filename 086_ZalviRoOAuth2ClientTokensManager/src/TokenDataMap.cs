@@ -96,7 +96,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
 
         public static TokenDataMap FromJson(string json)
         {
-            return json.FromJson<TokenDataMap>();
+            return new TokenDataMap { MapKeyToTokenData = json.FromJson<ConcurrentDictionary<string, TokenData>>() };
         }
 
         /// <summary>
