@@ -256,17 +256,16 @@ namespace ZalviRo.OAuth2.Client.TokensManager
             if (tokenDataInMap != null)
             {
                 // A cached token made for another provider, client, secret, tenant or narrower
-                // scope set must not be served. Instead of being discarded, it is marked expired
-                // so that its refresh token can still be tried below.
+                // scope set must not be served. It is discarded, so that a fresh sign-in is made
+                // with the requested client and scopes below.
                 if (tokenDataInMap.OAuth2ProviderType != GetOAuth2ProviderType()
                     || tokenDataInMap.ClientSecret != clientSecret
                     || tokenDataInMap.ClientId != clientId
                     || tokenDataInMap.TenantId != tenantId
                     || !AreRequestedScopesContainedByTokenScopes(scopes, tokenDataInMap.Scopes))
                 {
-                    // One minute in the past, so IsExpired is true whatever small tolerance it may
-                    // apply.
-                    tokenDataInMap.ExpirationTime = DateTime.UtcNow.AddMinutes(-1);
+                    // Its refresh token belongs to the other client and scopes, so it is not used.
+                    tokenDataInMap = null;
                 }
             }
 
@@ -298,8 +297,8 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                 // is not yet expired.
                 if (IsNullOrWhiteSpace(tokenDataInMap.AccessToken) || tokenDataInMap.IsExpired())
                 {
-                    // The refresh is sent with the cached entry's client and tenant, not with the
-                    // arguments, even when a mismatch above triggered it.
+                    // The refresh is sent with the cached entry's client and tenant, which match
+                    // the arguments here.
                     _tokenData = await GetNewAccessTokenFromRefreshToken(tokenDataInMap, proxyAddress);
 
                     if (tokenDataKeyInTokenDataMap != null)
