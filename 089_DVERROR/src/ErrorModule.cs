@@ -70,6 +70,7 @@ namespace DVERROR
 
             System.Exception ex = objctx.Server.GetLastError();
             if (ex == null) { return; }
+            objctx.Server.ClearError();
 
 
             string fileName = null;
@@ -151,6 +152,12 @@ namespace DVERROR
                 string oldUrl = objctx.Request.Url.ToString();
                 if (oldUrl == null) { return; }
 
+                // errors not handled at page level are logged and shown here
+                if (oldUrl.Contains("ErrorXXX.aspx") == false)
+                {
+                    this.app_ErrorFullAndPartialPostBack(sender, e);
+                }
+
                 // lets quit the error
                 objctx.Server.ClearError();
 
@@ -158,7 +165,7 @@ namespace DVERROR
                 if (oldUrl.Contains("ErrorXXX.aspx") == true)
                 {
                     // Only URLs containing ErrorXXX.aspx are transferred. All other errors are
-                    // cleared silently here.
+                    // logged and redirected above.
                     HttpContext.Current.Server.Transfer("~/Error.aspx", true);
                 }                
             }
