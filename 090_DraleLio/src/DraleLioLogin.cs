@@ -374,14 +374,19 @@ namespace DraleLio
 				// The header is appended to the shared request factory, so it would also go out
 				// with every later request if it were not removed.
 				requestFactory.CustomHeaders.Add("If-Match: " + entryToUpdate.Etag);
-				service.RequestFactory = requestFactory;
+				try
+				{
+					service.RequestFactory = requestFactory;
 
-				// The title is taken from the existing entry, so a replacement keeps its name on
-				// the server.
-				updatedEntry = service.Update(new Uri(entryToUpdate.MediaUri.ToString()), fileStream, content_type, entryToUpdate.Title.Text) as DocumentEntry;
-
-				// remove unwanted header
-				requestFactory.CustomHeaders.RemoveAt(requestFactory.CustomHeaders.Count - 1);
+					// The title is taken from the existing entry, so a replacement keeps its name on
+					// the server.
+					updatedEntry = service.Update(new Uri(entryToUpdate.MediaUri.ToString()), fileStream, content_type, entryToUpdate.Title.Text) as DocumentEntry;
+				}
+				finally
+				{
+					// remove unwanted header
+					requestFactory.CustomHeaders.RemoveAt(requestFactory.CustomHeaders.Count - 1);
+				}
 			}
 			finally
 			{
