@@ -706,13 +706,12 @@ namespace MMCCNDNSI
                     }
                 }
 
-                // When the target is already selected, selection first moves to the node at
-                // SZ_MMC_GALBEZO_ROOT_NAME if one exists. The later selection of the same path is
-                // then a real change of selection.
+                // When the target is already selected, selection first moves to the root node.
+                // The later selection of the same path is then a real change of selection.
                 if (CurrentScopePaneItem != null && CurrentScopePaneItem.aPath == mmcPath)
                 {
 
-                    NavigateToNode(SZ_MMC_GALBEZO_ROOT_NAME, "#");
+                    this.CurrentView.SelectScopeNode(RootNode);
                 }
 
                 // Relative
@@ -810,6 +809,8 @@ namespace MMCCNDNSI
                 else
                 {
                     _MMCSnapInHTMLLinkXO.SetLastError(theConcentrator.GetBlablaForConnectionStatus(), ConnectStatus);
+                    CloseWaitDialog();
+                    return;
                 }
                 // Reset Modified Flag
                 theConcentrator.Subscribers[KeyXMLCE].modified = false;
@@ -890,12 +891,12 @@ namespace MMCCNDNSI
                 {
                     return;
                 }
-                // The old entry and its registry key are removed before the new info is parsed.
+                XmlCSInfo xmlcsinfo = new XmlCSInfo();
+                xmlcsinfo.ReadFromXmlString(XMLInfos);
+                // The old entry and its registry key are removed after the new info is parsed.
                 // This lets a renamed server be re-added under its new name.
                 this._Concentrators.Remove(KeyXMLCS);
                 this.DoRegDeleteOneConcentrator(KeyXMLCS);
-                XmlCSInfo xmlcsinfo = new XmlCSInfo();
-                xmlcsinfo.ReadFromXmlString(XMLInfos);
                 string Name = xmlcsinfo.Name;
                 string IP = xmlcsinfo.IP;
                 int Port = xmlcsinfo.Port;
@@ -1774,7 +1775,7 @@ namespace MMCCNDNSI
 
                 // Step 1: Build list of new Concentrator
                 XmlNode newConcentratorNode = newGeneralTreeNode.SelectSingleNode("node");
-                SkipComments(newConcentratorNode);
+                newConcentratorNode = SkipComments(newConcentratorNode);
                 string dispName = "";
                 while (newConcentratorNode != null)
                 {
@@ -1783,12 +1784,12 @@ namespace MMCCNDNSI
                     // and the update stops.
                     topNodes.Add(dispName, newConcentratorNode);
                     newConcentratorNode = newConcentratorNode.NextSibling;
-                    SkipComments(newConcentratorNode);
+                    newConcentratorNode = SkipComments(newConcentratorNode);
                 }
 
                 // Step 2: Run through all Concentrators
                 XmlNode oldConcentratorNode = oldGeneralTreeNode.SelectSingleNode("node");
-                SkipComments(oldConcentratorNode);
+                oldConcentratorNode = SkipComments(oldConcentratorNode);
                 string curPath;
                 string sPath;
                 while (oldConcentratorNode != null)
@@ -1808,6 +1809,7 @@ namespace MMCCNDNSI
                         RemoveScopeItemAtPath(curPath);
                     }
                     oldConcentratorNode = oldConcentratorNode.NextSibling;
+                    oldConcentratorNode = SkipComments(oldConcentratorNode);
                 }
 
                 // Step 3: What remains are nodes to add
@@ -1823,7 +1825,7 @@ namespace MMCCNDNSI
                     string myName = "";
 
                     oNode = aConcentratorNode.NextSibling;
-                    SkipComments(oNode);
+                    oNode = SkipComments(oNode);
                     while (oNode != null)
                     {
                         myName = oNode.Attributes.GetNamedItem("displayname").InnerText;
@@ -1833,7 +1835,7 @@ namespace MMCCNDNSI
                             break;
                         }
                         oNode = oNode.NextSibling;
-                        SkipComments(oNode);
+                        oNode = SkipComments(oNode);
                     }
 
                     if (oNode != null)
@@ -1869,7 +1871,7 @@ namespace MMCCNDNSI
             }
         }
 
-        private void SkipComments(XmlNode aNode)
+        private XmlNode SkipComments(XmlNode aNode)
         {
             bool bAgain = true;
             while ((aNode != null) & bAgain)
@@ -1877,6 +1879,7 @@ namespace MMCCNDNSI
                 bAgain = (aNode.NodeType == XmlNodeType.Comment) || (aNode.LocalName != "node");
                 if (bAgain) aNode = aNode.NextSibling;
             }
+            return aNode;
         }
 
         /// <summary>
@@ -2099,6 +2102,8 @@ namespace MMCCNDNSI
                         case "{4DE5CE87-F8D7-4BF1-95AD-5B453106E7EE}": //snmp (wlk)
                             strXPath = "backup/snmp/document";
                             break;
+                        default:
+                            continue;
                     }
 
                     xmlPart = xmlRestoreInfos.SelectSingleNode(strXPath);
@@ -2710,13 +2715,13 @@ namespace MMCCNDNSI
             string newAssociatedUrl = theAssociatedUrl;
             string str_Provider_Name;
             int iBegin = 0;
-            int iEnd = theAssociatedUrl.IndexOf("%", 2);
+            int iEnd = theAssociatedUrl.IndexOf("%", Math.Min(2, theAssociatedUrl.Length));
             if (iEnd == -1)
             {
                 // A URL with no "%" and no file or http scheme prefix is resolved relative to the
                 // NRURLBASE provider.
-                if (theAssociatedUrl.Substring(0, 7) != "file://" &&
-                    theAssociatedUrl.Substring(0, 7) != "http://")
+                if (!theAssociatedUrl.StartsWith("file://", StringComparison.Ordinal) &&
+                    !theAssociatedUrl.StartsWith("http://", StringComparison.Ordinal))
                 {
                     thisProvider = m_HTMLProviders["NRURLBASE"];
                     newAssociatedUrl = (new System.Uri(new System.Uri(thisProvider.Value),
