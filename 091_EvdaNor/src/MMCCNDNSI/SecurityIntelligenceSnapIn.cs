@@ -1028,7 +1028,7 @@ public void RestoreBackup(string KeyXMLCS, string BackupName) {
         foreach (KeyValuePair<string, EvdaNor.AgentInfo> SubscriberInfoItem in oConcentratorInfo.Subscribers) {
             EvdaNor.AgentInfo AgentInfoItem = SubscriberInfoItem.Value;
             strSubscriber = AgentInfoItem.ID;
-            // For an ID not listed here, strPath keeps the previous agent's value. The
+            // An ID not listed here is skipped, so it gets no backup document. The
             // "{4DE5CE87-F8D7-4BF1-95AD-5B453106E7EE}" case maps to "snmp", which has no entry in
             // CeidToBackupName or CeidToAgentName.
             switch (strSubscriber) {
@@ -1092,6 +1092,8 @@ public void RestoreBackup(string KeyXMLCS, string BackupName) {
                         strPath = "backup/snmp/document";
                         break;
                     }
+                default:
+                    continue;
             }
             XmlNode curNode = strTmp2.SelectSingleNode(strPath);
             if (curNode != null) {
@@ -1583,10 +1585,9 @@ private string ReplaceURLBaseIfNeeded(string theAssociatedUrl) {
     iOpenPos = 0;
     // The search starts at index 2 so that the opening "%" at index 0 is not taken as the closing
     // one. The text before the closing "%" is the provider name.
-    iClosePos = theAssociatedUrl.IndexOf("%", 2);
+    iClosePos = theAssociatedUrl.IndexOf("%", Math.Min(2, theAssociatedUrl.Length));
     if (iClosePos == -1) {
-        // A URL shorter than 7 characters makes Substring throw here.
-        if (theAssociatedUrl.Substring(0, 7) != "file://" && theAssociatedUrl.Substring(0, 7) != "http://") {
+        if (!theAssociatedUrl.StartsWith("file://", StringComparison.Ordinal) && !theAssociatedUrl.StartsWith("http://", StringComparison.Ordinal)) {
             aProvider = (EvdaNor.HTMLProvider)m_HTMLProviders["NRURLBASE"];
             System.Uri urlBase = new System.Uri(aProvider.Value);
             System.Uri url2 = new System.Uri(urlBase, theAssociatedUrl);
@@ -2294,7 +2295,7 @@ private void MMCSnapInHTMLLinkXO_Navigate(string mmcPath, string anchor, int bAb
             // When the target is the node already selected, the root is selected first, so that
             // the selection really changes and the view loads again.
             if (CurrentScopePaneItem.aPath==mmcPath) {
-                NavigateToNode(SZ_MMC_GALBEZO_ROOT_NAME,"#");
+                CurrentView.SelectScopeNode(RootNode);
             }
         }
         string mmcPath2 = mmcPath;
@@ -2347,7 +2348,7 @@ private void MMCSnapInHTMLLinkXO_UpdateLocalCopyOfXMLCE(string KeyXMLCS, string 
 }
 /// <summary>
 /// Sends the agent's XML to the server and clears its modified mark. When the connection fails, the
-/// error goes to the HTML link object, yet the mark is still cleared.
+/// error goes to the HTML link object, and the mark is kept.
 /// </summary>
 private void MMCSnapInHTMLLinkXO_UpdateXMLCE(string KeyXMLCS, string KeyXMLCE, string XMLDataForUpdate) {
     try {
@@ -2363,6 +2364,8 @@ private void MMCSnapInHTMLLinkXO_UpdateXMLCE(string KeyXMLCS, string KeyXMLCE, s
         }
         else {
             _MMCSnapInHTMLLinkXO.SetLastError(oConcentratorInfo.GetBlablaForConnectionStatus(),connectStatus);
+            CloseWaitDialog();
+            return;
         }
         EvdaNor.AgentInfo oAgent = oConcentratorInfo.Subscribers[KeyXMLCE];
         oAgent.modified=false;
@@ -2423,10 +2426,10 @@ private void MMCSnapInHTMLLinkXO_UpdateXMLCSInfos(string KeyXMLCS, string XMLInf
     try {
         XmlDocument originalMMCTree = new XmlDocument();
         if (GetXMLCS(ref KeyXMLCS) != null) {
-            _Concentrators.Remove(KeyXMLCS);
-            DoRegDeleteOneConcentrator(KeyXMLCS);
             XmlCSInfo mysubcriber=new XmlCSInfo();
             mysubcriber.ReadFromXmlString(XMLInfos);
+            _Concentrators.Remove(KeyXMLCS);
+            DoRegDeleteOneConcentrator(KeyXMLCS);
             string strName = mysubcriber.Name;
             string strIP = mysubcriber.IP;
             int nPort = mysubcriber.Port;
