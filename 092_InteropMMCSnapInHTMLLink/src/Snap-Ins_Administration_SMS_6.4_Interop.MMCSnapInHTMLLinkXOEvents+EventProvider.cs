@@ -1571,7 +1571,24 @@ namespace Interop.MMCSnapInHTMLLink
 
 		public void Dispose()
 		{
-			Finalize();
+			Monitor.Enter(this);
+			try
+			{
+				if (m_ConnectionPoint != null)
+				{
+					for (int i = 0; i < m_aEventSinkHelpers.Count; i++)
+					{
+						m_ConnectionPoint.Unadvise(((_IMMCSnapInHTMLLinkXOEvents_SinkHelper)m_aEventSinkHelpers[i]).m_dwCookie);
+					}
+					Marshal.ReleaseComObject(m_ConnectionPoint);
+					m_ConnectionPoint = null;
+					m_aEventSinkHelpers = null;
+				}
+			}
+			finally
+			{
+				Monitor.Exit(this);
+			}
 			GC.SuppressFinalize(this);
 		}
 	}

@@ -1695,7 +1695,28 @@ namespace Interop.MMCSnapInHTMLLink
 
         public void Dispose()
         {
-            typeof(object).GetMethod("Finalize", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
+            bool lockTaken = false;
+            try
+            {
+                System.Threading.Monitor.Enter(this, ref lockTaken);
+                if ((m_ConnectionPoint != null))
+                {
+                    for (int index = 0; (index < m_aEventSinkHelpers.Count); index = (index + 1))
+                    {
+                        m_ConnectionPoint.Unadvise(((_IMMCSnapInHTMLLinkXOEvents_SinkHelper)(m_aEventSinkHelpers[index])).m_dwCookie);
+                    }
+                    System.Runtime.InteropServices.Marshal.ReleaseComObject(m_ConnectionPoint);
+                    m_ConnectionPoint = null;
+                    m_aEventSinkHelpers = null;
+                }
+            }
+            finally
+            {
+                if (lockTaken)
+                {
+                    System.Threading.Monitor.Exit(this);
+                }
+            }
             // Tells the runtime not to run a finalizer for this instance, since Dispose has
             // already run.
             System.GC.SuppressFinalize(this);
