@@ -19,8 +19,8 @@ namespace ZalviRo.Core.Threading.Impersonation
         {
             return MapDomainUserToImpersonatedThread.GetOrAdd(identity.Name, (key) =>
             {
-                var res = new ImpersonatedThread(identity, "S-1-1-0");
-                // NOTE: "S-1-1-0" means "Everyone"
+                var res = new ImpersonatedThread(identity, identity.User.Value);
+                // NOTE: access is granted only to the impersonated user's SID
 
                 res.Start();
 
