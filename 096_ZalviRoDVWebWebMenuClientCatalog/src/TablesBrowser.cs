@@ -279,7 +279,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
 
                 if (comp != string.Empty && !hasWildcard)
                 {
-                    retval += "[text='" + comp + "']";
+                    retval += "[text=" + xpathLiteral(comp) + "]";
                     // When the last component names the parent exactly, its id picks that one
                     // folder among siblings with the same text.
                     if (itemSearchedIsTheLastComponent && parentDefinition != null)
@@ -296,6 +296,18 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
                 retval += "[count(descendant::data/*[@classname='xmlCOneMenuQueryItemData'])>0]";
 
             return retval;
+        }
+
+        /// <summary>
+        /// Returns s as an XPath 1.0 string literal, using concat() when s holds both quote kinds.
+        /// </summary>
+        private static string xpathLiteral(string s)
+        {
+            if (!s.Contains('\''))
+                return "'" + s + "'";
+            if (!s.Contains('"'))
+                return "\"" + s + "\"";
+            return "concat('" + s.Replace("'", "',\"'\",'") + "')";
         }
 
         /// <summary>
