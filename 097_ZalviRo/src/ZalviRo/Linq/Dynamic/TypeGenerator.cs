@@ -148,7 +148,7 @@ const string codePart5 =
 // # index #
 const string codePart6 =
 @"
-				ret[#index#] = #FieldName#;
+				ret[#index#] = this.#FieldName#;
 ";
 
 const string codePart7 =
@@ -163,7 +163,7 @@ const string codePart7 =
 const string codePart8 =
 @"
 				//#FieldName# = data[#index#] as #FieldType#;
-				#FieldName# = (#FieldType#) Convert(data[#index#] ,typeof(#FieldType#));
+				this.#FieldName# = (#FieldType#) Convert(data[#index#] ,typeof(#FieldType#));
 ";
 
 		// end the code after the field definition
