@@ -42,9 +42,14 @@ namespace ZalviRo.dordelix.Collections
             return (this as IComparable<T>).CompareTo(casted.Data);
         }
 
+        /// <summary>
+        /// Elements route through the non-generic CompareTo; data values are compared directly.
+        /// </summary>
         int IComparable<object>.CompareTo(object obj)
         {
-            return ((IComparable)this).CompareTo(obj);
+            if (obj is IIntervalElement<T>)
+                return ((IComparable)this).CompareTo(obj);
+            return CompareTo((T)obj);
         }
     }
 }

@@ -69,9 +69,10 @@ namespace ZalviRo.Core.Collections.Generic
 
 		int IComparable<object>.CompareTo(object obj)
 		{
-			// Routes through the non-generic CompareTo so both comparison paths give the same
-			// result.
-			return ((IComparable)this).CompareTo(obj);
+			// Elements route through the non-generic CompareTo; data values are compared directly.
+			if (obj is IIntervalElement<T>)
+				return ((IComparable)this).CompareTo(obj);
+			return CompareTo((T)obj);
 		}
 		#endregion
 
