@@ -14,7 +14,7 @@ namespace ZalviRo.Core.Collections.Specialized
             // A null lookup result means the key is absent, so Add is used to create it.
             string val = nvc[ key ];
             if ( val == null )
-                nvc.Add( key, value.ToString() );
+                nvc.Add( key, value == null ? null : value.ToString() );
             else
                 nvc[ key ] = value == null ? null : value.ToString();
         }
