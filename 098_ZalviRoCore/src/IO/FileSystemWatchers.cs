@@ -125,8 +125,8 @@ namespace ZalviRo.Core.IO
 		{
 			watcher.NotifyFilter	= _notifyFilter;
 			watcher.Changed			+= watcher_OnChanged;
-			watcher.Created			+= watcher_OnChanged;
-			watcher.Deleted			+= watcher_OnChanged;
+			watcher.Created			+= watcher_OnCreated;
+			watcher.Deleted			+= watcher_OnDeleted;
 			watcher.Renamed			+= watcher_OnRenamed;
 			watcher.Error			+= watcher_OnError;
 
@@ -209,6 +209,26 @@ namespace ZalviRo.Core.IO
 
 			if (Changed != null)
 				Changed(sender, e);
+		}
+
+		// --------------------------------------------------
+		private void watcher_OnCreated(object sender, FileSystemEventArgs e)
+		{
+			if (_excludedPaths.Contains(e.FullPath.ToLowerInvariant()))
+				return;
+
+			if (Created != null)
+				Created(sender, e);
+		}
+
+		// --------------------------------------------------
+		private void watcher_OnDeleted(object sender, FileSystemEventArgs e)
+		{
+			if (_excludedPaths.Contains(e.FullPath.ToLowerInvariant()))
+				return;
+
+			if (Deleted != null)
+				Deleted(sender, e);
 		}
 
 		// --------------------------------------------------
