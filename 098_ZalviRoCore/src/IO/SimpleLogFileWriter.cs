@@ -70,7 +70,17 @@ namespace ZalviRo.Core.IO
 		{
 			// Releases a lock held through LockFile so other processes are not blocked after
 			// disposal.
-			UnlockFile();
+			if (disposing)
+			{
+				try
+				{
+					UnlockFile();
+				}
+				catch (ApplicationException)
+				{
+					_hasLock = false;
+				}
+			}
 			if (_mutex != null)
 			{
 				_mutex.Dispose();
@@ -112,7 +122,15 @@ namespace ZalviRo.Core.IO
 		public virtual void LockFile()
 		{
 			if(_mutex != null)
-				_mutex.WaitOne();
+			{
+				try
+				{
+					_mutex.WaitOne();
+				}
+				catch (AbandonedMutexException)
+				{
+				}
+			}
 			// Marks the lock as held even if there is no mutex; UnlockFile relies on this flag.
 			_hasLock = true;
 		}
@@ -157,7 +175,13 @@ namespace ZalviRo.Core.IO
 		{
 			// Waits on the mutex for every write, even if LockFile already holds it; Mutex is
 			// re-entrant for the owning thread.
-			_mutex.WaitOne();
+			try
+			{
+				_mutex.WaitOne();
+			}
+			catch (AbandonedMutexException)
+			{
+			}
 			try
 			{
 				// Creates the target folder if needed; a bare file name gives a null directory,
