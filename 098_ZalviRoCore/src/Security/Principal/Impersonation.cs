@@ -302,10 +302,13 @@ namespace ZalviRo.Core.Security.Principal
 
         private IEncryptDecryptPassword GetEncryptEncryptPassword()
         {
-            if (_encryptEncryptPassword == null)
+            if (_encryptEncryptPassword == null ||
+                !string.Equals(_encryptEncryptPassword.GetType().FullName, EncryptEncryptPasswordClass, StringComparison.OrdinalIgnoreCase))
             {
                 Assembly assembly = Assembly.LoadFrom(EncryptEncryptPasswordAssemblyPath);
                 _encryptEncryptPassword = assembly.CreateInstance(EncryptEncryptPasswordClass, true) as IEncryptDecryptPassword;
+                if (_encryptEncryptPassword != null && _encryptEncryptPasswordExtra != null)
+                    _encryptEncryptPassword.Extra = _encryptEncryptPasswordExtra;
             }
             return _encryptEncryptPassword;
         }
@@ -497,6 +500,12 @@ namespace ZalviRo.Core.Security.Principal
                 return (ImpersonateUserParameters)x.Deserialize(stringReader);
             }
             catch (XmlException ex)
+            {
+                if (throwOnError)
+                    throw new ImpersonateUserParametersException("Can't serialize the provided xml string to a new ImpersonateUserParameters: Invalid XML", ex, ImpersonateUserParametersExceptionEnum.InvalidXml);
+                return null;
+            }
+            catch (InvalidOperationException ex)
             {
                 if (throwOnError)
                     throw new ImpersonateUserParametersException("Can't serialize the provided xml string to a new ImpersonateUserParameters: Invalid XML", ex, ImpersonateUserParametersExceptionEnum.InvalidXml);
