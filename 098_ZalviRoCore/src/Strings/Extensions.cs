@@ -235,9 +235,14 @@ namespace ZalviRo.Core.Strings
                     nextChar = '\0';
 
                 // Test for quote character                  
-                if (currChar == textQualifier && (prevChar == '\0' || prevChar == separator) && !inString)
+                if (currChar == textQualifier && (prevChar == '\0' || prevChar == separator || string.IsNullOrWhiteSpace(token.ToString())) && !inString)
                 {
                     inString = true;
+                }
+                else if (currChar == textQualifier && nextChar == textQualifier && inString)
+                {
+                    token = token.Append(currChar);
+                    i++;
                 }
                 else if (currChar == textQualifier && (nextChar == '\0' || nextChar == separator) && inString)
                 {
@@ -611,8 +616,10 @@ namespace ZalviRo.Core.Strings
         {
             // A RichTextBox is a Windows Forms control, so this needs a UI-capable thread and
             // creates a control on every call.
-            var tmp = new RichTextBox() { Rtf = rtfText };
-            return tmp.Text;
+            using (var tmp = new RichTextBox() { Rtf = rtfText })
+            {
+                return tmp.Text;
+            }
 
         }
 
@@ -1073,6 +1080,10 @@ namespace ZalviRo.Core.Strings
                 if (sToBeWiped != null)
                 {
                     sToBeWiped.Wipe();
+                }
+                if (wipe)
+                {
+                    s.Wipe();
                 }
             }
         }
