@@ -107,8 +107,7 @@ namespace ZalviRo.Core.Threading
 
 			if (parameters.ActionPerformedEvent == null)
 			{
-				if (this.ActionPerformedEvent == null)
-					this.ActionPerformedEvent = new AutoResetEvent(false);
+				this.ActionPerformedEvent = new AutoResetEvent(false);
 				parameters.ActionPerformedEvent = this.ActionPerformedEvent;
 			}
 			if (parameters.WorkerThread == null)
