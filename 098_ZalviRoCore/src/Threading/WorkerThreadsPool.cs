@@ -194,7 +194,8 @@ namespace ZalviRo.Core.Threading
 				// disposed instead of kept idle.
 				if (workerThread.Stopped || (threadsList.GetKnownThreadsCount() > this.MaxThreads))
 				{
-					workerThread.Dispose();
+					threadsList.InsertFirst(workerThread);
+					threadsList.GetAndForgetFirst().Dispose();
 				}
 				else
 					threadsList.InsertFirst(workerThread);
@@ -250,9 +251,9 @@ namespace ZalviRo.Core.Threading
 						}
 						else
 						{
-							// With no delay this waits indefinitely while holding the pool lock,
-							// so ReleaseThread cannot run to free a slot.
-							t = threadsSem.WaitOne();
+							// With no delay only a free slot is taken, since ReleaseThread cannot
+							// run to free a slot while the pool lock is held.
+							t = threadsSem.WaitOne(0);
 						}
 
 						if (t == false)
