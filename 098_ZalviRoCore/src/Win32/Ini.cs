@@ -181,7 +181,7 @@ namespace ZalviRo.Core.Win32 {
             // Missing or blank values are returned as is, never decrypted.
             if( string.IsNullOrWhiteSpace( s)) return s;
 
-            return Uncrypt( s, scope, additionalEntropy);
+            return Uncrypt( s, scope, additionalEntropy) ?? def;
         }
         public virtual void WriteCryptedProfileString( string section, string entry, string val, string ini,
                                                        System.Security.Cryptography.DataProtectionScope scope = System.Security.Cryptography.DataProtectionScope.LocalMachine,
@@ -215,9 +215,9 @@ namespace ZalviRo.Core.Win32 {
                 else
                     return s;
             } catch( Exception e) {
-                // A failure comes back as the exception type and message in place of the value, so
-                // callers get text instead of an exception.
-                return e.GetType().ToString() + ": " + e.Message;
+                // A failure comes back as null in place of the value, so callers get no text and
+                // no exception.
+                return null;
             }
         }
         private string Encrypt( string s, System.Security.Cryptography.DataProtectionScope scope = System.Security.Cryptography.DataProtectionScope.LocalMachine,
