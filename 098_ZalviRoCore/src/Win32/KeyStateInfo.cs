@@ -12,7 +12,7 @@ namespace ZalviRo.Core.Win32
 		public static KeyStateInfo GetKeyState(System.Windows.Forms.Keys key)
 		{
 			byte[] state = BitConverter.GetBytes(Kernel.GetKeyState((int)key));
-			bool isPressed = (state[0] > 0);
+			bool isPressed = ((state[0] & 1) != 0);
 			bool isToggled = (state[1] > 0);
 			// Arguments are passed as (toggled, pressed) against the constructor's (pressed,
 			// toggled) order, so the two flags end up swapped relative to the byte tests.

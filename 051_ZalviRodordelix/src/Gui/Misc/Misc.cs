@@ -216,7 +216,7 @@ namespace ZalviRo.dordelix.Gui.Misc
       // Retrieve the key state.
       byte[] state = BitConverter.GetBytes(GetKeyState((int)key));
 
-      bool ispressed = state[0] > 0;
+      bool ispressed = (state[0] & 1) != 0;
 
       bool istoggled = state[1] > 0;
 
