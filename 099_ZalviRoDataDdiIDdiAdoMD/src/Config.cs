@@ -122,7 +122,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
             ini.WriteProfileInt(configurationName, "TreatObjectasFloat", TreatObjectDataAsFloat ? 1 : 0);
             ini.WriteProfileString(configurationName, "MdxQueryExecutionMode", MdxQueryExecutionMode.ToString());
 
-            ini.WriteProfileString(configurationName, "TenantId", TenantId.ToString());
+            ini.WriteProfileString(configurationName, "TenantId", TenantId);
             ini.WriteProfileString(configurationName, "ClientId", ClientId);
             ini.WriteCryptedProfileString(configurationName, "ClientSecret", ClientSecret);
         }
