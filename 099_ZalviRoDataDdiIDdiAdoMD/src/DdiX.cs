@@ -409,19 +409,20 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
                     if (providerType != DBNull.Value && columnSize != DBNull.Value)
                     {
                         // Only the reader path is affected; object-typed columns are reported as
-                        // 15-wide floats before the type is converted below.
+                        // 15-wide floats and skip the type conversion below.
                         if (!bUseCellSet && (providerType == typeof(object) && m.config.TreatObjectDataAsFloat))
                         {
                             row["ProviderType"] = SqlDbType.Float;
                             row["ColumnSize"] = 15;
+                            continue;
                         }
                         // Types with no SQL equivalent fall back to VarChar.
                         SqlDbType sqlDbType = Converter.SqlTypeToSqlDbType(Converter.SystemTypeToSqlType((Type)providerType, typeof(System.Data.SqlTypes.SqlString)), SqlDbType.VarChar);
 
                         row["ProviderType"] = sqlDbType;
-                        // 250 is the default width; each case below overrides it with a fixed
-                        // size, or with a fallback when the provider gave no size.
-                        row["ColumnSize"] = 250;
+                        // The provider's size is kept, or 250 when it gave none; each case below
+                        // overrides it with a fixed size, or with a fallback when the provider gave no size.
+                        row["ColumnSize"] = actualColumnSize != 0 ? actualColumnSize : 250;
                         switch (sqlDbType)
                         {
                             case SqlDbType.Image:
