@@ -92,6 +92,10 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
                 {
                     RenameSheet(e, sourceFileName, sourceDirectory);
                 }
+                else if (sourceDirectory.EndsWith(@"\xl\worksheets\_rels") && sourceFileName.EndsWith(".rels"))
+                {
+                    RenameSheetRelationships(e, sourceFileName, sourceDirectory);
+                }
                 else if (sourceFileName == "workbook.xml.rels" && sourceDirectory.EndsWith(@"\xl\_rels"))
                 {
                     ManageWorkbookRelationships(e);
@@ -151,6 +155,25 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
 
                 e.SourceFilePath = newFilePath;
                 e.TargetFilePath = Path.Combine(Path.GetDirectoryName(e.TargetFilePath), targetFileName);
+            }
+        }
+
+        /// <summary>
+        /// Renames a worksheet relationship part so it follows its renamed worksheet, e.g.
+        /// "sheet7.xml.rels" -&gt; "sheet2.xml.rels".
+        /// </summary>
+        void RenameSheetRelationships(ExcelXLSXNormalizerEventsArgs e, string sourceFileName, string sourceDirectory)
+        {
+            string sheetFileName = sourceFileName.Substring(0, sourceFileName.Length - ".rels".Length);
+            string targetFileName;
+            if (_excelNormalizerData.MapForRenaming.TryGetValue(sheetFileName, out targetFileName))
+            {
+                string newFileName = targetFileName + ".rels";
+                string newFilePath = Path.Combine(sourceDirectory, newFileName);
+                File.Move(e.SourceFilePath, newFilePath);
+
+                e.SourceFilePath = newFilePath;
+                e.TargetFilePath = Path.Combine(Path.GetDirectoryName(e.TargetFilePath), newFileName);
             }
         }
 
