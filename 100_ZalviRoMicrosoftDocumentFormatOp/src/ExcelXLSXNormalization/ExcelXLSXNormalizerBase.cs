@@ -77,8 +77,8 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
             using (inputDir)
             using (outputDir)
             {
-                // Every file of the unpacked package, not only XML, passes through the handlers
-                // and the XmlReader below. A part that is not XML makes the run throw.
+                // Every file of the unpacked package, not only XML, passes through the handlers.
+                // Only .xml and .rels parts go through the XmlReader below; other parts are copied as they are.
                 ZipArchiveX.StaticUnzipArchive(xlsxFilePath, inputDir.TempDirectoryPath, true, false);
 
                 foreach (string path in Directory.GetFiles(inputDir.TempDirectoryPath, "*.*", SearchOption.AllDirectories))
@@ -118,7 +118,11 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
                         file = args.TargetFilePath;
                     }
 
-                    FastRemoveXPrefix(workPath, file);
+                    string ext = Path.GetExtension(workPath);
+                    if (string.Equals(ext, ".xml", StringComparison.OrdinalIgnoreCase) || string.Equals(ext, ".rels", StringComparison.OrdinalIgnoreCase))
+                        FastRemoveXPrefix(workPath, file);
+                    else
+                        File.Copy(workPath, file, true);
 
                     if (me.OnAfterNormalize != null)
                         me.OnAfterNormalize(me, new ExcelXLSXNormalizerEventsArgs()
