@@ -237,9 +237,17 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
                 return stylesheet;
             }
 
-            // Starts from an empty stylesheet, so the later helpers create numbering formats and
-            // cell formats as needed.
-            workbookStylesPart.Stylesheet = new Stylesheet();
+            // Starts from a minimal stylesheet with the default font, fills, border and cell
+            // format at index 0, so the later helpers create numbering formats and further cell
+            // formats as needed.
+            workbookStylesPart.Stylesheet = new Stylesheet(
+                new Fonts(new Font()) { Count = 1U },
+                new Fills(
+                    new Fill(new PatternFill() { PatternType = PatternValues.None }),
+                    new Fill(new PatternFill() { PatternType = PatternValues.Gray125 })) { Count = 2U },
+                new Borders(new Border()) { Count = 1U },
+                new CellStyleFormats(new CellFormat() { NumberFormatId = 0U, FontId = 0U, FillId = 0U, BorderId = 0U }) { Count = 1U },
+                new CellFormats(new CellFormat() { NumberFormatId = 0U, FontId = 0U, FillId = 0U, BorderId = 0U, FormatId = 0U }) { Count = 1U });
 
             return workbookStylesPart.Stylesheet;
         }
