@@ -201,6 +201,16 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
         {
             try
             {
+                // Pending rows are handed to a worker and that worker ends before the base
+                // disposes the writer.
+                flush();
+                wait();
+            }
+            catch (System.Exception) // ignore
+            {
+            }
+            try
+            {
                 base.Dispose();
             }
             catch (System.Exception) // ignore
