@@ -334,7 +334,9 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
 
 		void recalcFormulas()
 		{
-			// This throws if the workbook has no calculation properties element.
+			// A calculation properties element is added if the workbook has none.
+			if (workbookPart.Workbook.CalculationProperties == null)
+				workbookPart.Workbook.CalculationProperties = new CalculationProperties();
 			workbookPart.Workbook.CalculationProperties.ForceFullCalculation = true;
 			workbookPart.Workbook.CalculationProperties.FullCalculationOnLoad = true;
 		}
@@ -542,10 +544,11 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
 		/// With true, copies everything up to and including the SheetData start tag and then stops,
 		/// so rows can follow. With false, copies the rest. Row, Cell, CellValue, Column and
 		/// Columns elements from the source are always dropped, so the old data and column settings
-		/// are not kept. Other children of cells, such as formulas, are still copied.
+		/// are not kept. Everything inside the source rows, such as formulas, is dropped as well.
 		/// </summary>
 		void readAndRewrite(bool findFirstSheetData)
 		{
+			bool insideRow=false;
 			while (reader.Read())
 			{
 				if (reader.ElementType == typeof(SheetData))
@@ -560,11 +563,21 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
 							break;
 						}
 					}
+					else if (!findFirstSheetData)
+					{
+						writer.WriteEndElement();
+					}
 				}
 				else
 				{
 
 					if (reader.ElementType == typeof(Row))
+					{
+						insideRow = reader.IsStartElement;
+						continue;
+					}
+
+					if (insideRow)
 					{
 						continue;
 					}
@@ -593,6 +606,9 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
 					if (reader.IsStartElement)
 					{
 						writer.WriteStartElement(reader);
+						string text = reader.GetText();
+						if (!string.IsNullOrEmpty(text))
+							writer.WriteString(text);
 					}
 					else if (reader.IsEndElement)
 					{
