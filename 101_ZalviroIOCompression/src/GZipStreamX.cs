@@ -32,9 +32,11 @@ namespace Zalviro.IO.Compression
         ///  TRUE indicates for compression  FALSE indicates for decompression </param>
         public void OpenFile(String filename, bool bCompressMode)
         {
-            // OpenOrCreate neither truncates an existing file nor seeks to its end, so compressing
-            // over a longer file leaves stale trailing bytes after the new gzip data.
+            // OpenOrCreate does not truncate an existing file, so compress mode empties it first
+            // to keep stale trailing bytes from following the new gzip data.
             FileStream fs = File.Open(filename, FileMode.OpenOrCreate);
+            if (bCompressMode == true)
+                fs.SetLength(0);
             // The mode is fixed for the life of the stream; reading a compress-mode stream or
             // writing a decompress-mode one throws from GZipStream.
             if (bCompressMode == true)
