@@ -64,7 +64,7 @@ namespace Zalviro.IO.Compression
                         archive.CreateEntryFromFile(filePath, Path.GetFileName(filePath));
                     else
                     {
-                        // rootDir must be absolute for new Uri to accept it and should end with a
+                        // rootDir is resolved to a full path and should end with a
                         // separator; for example "C:\\data\\" and "C:\\data\\a\\b.txt" give
                         // "a\\b.txt", while "C:\\data" gives "data\\a\\b.txt".
                         String relativePath = MakeRelativePath(rootDir, filePath);
@@ -139,7 +139,10 @@ namespace Zalviro.IO.Compression
                         throw new IOException("Extracting Zip entry would have resulted in a file outside the specified destination directory.");
 
                     // Directory-only entries, whose names end in a separator, have no file to
-                    // extract here and make ExtractToFile fail.
+                    // extract here and only have their directory created.
+                    Directory.CreateDirectory(Path.GetDirectoryName(fullDestFile));
+                    if (String.IsNullOrEmpty(entry.Name))
+                        continue;
                     entry.ExtractToFile(destFile, bOverwrite);
 
                     // The result is a '|' joined list of extracted paths; the trailing separator
@@ -195,8 +198,8 @@ namespace Zalviro.IO.Compression
             if (String.IsNullOrEmpty(toPath))
                 throw new ArgumentNullException("toPath");
 
-            Uri fromUri = new Uri(fromPath);
-            Uri toUri = new Uri(toPath);
+            Uri fromUri = new Uri(Path.GetFullPath(fromPath));
+            Uri toUri = new Uri(Path.GetFullPath(toPath));
 
             // Relative paths come back percent-escaped and with '/' separators, so they are
             // unescaped and converted below.
