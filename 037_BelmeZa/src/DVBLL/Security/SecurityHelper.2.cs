@@ -36,7 +36,7 @@ namespace DVBLL.Security
                 WindowsIdentity windowsIdentity = identity as WindowsIdentity;
                 if (windowsIdentity != null)
                 {
-                    GrantAccessOnCurrentProcessAndThreadToRequiredUsers();
+                    GrantAccessOnCurrentProcessAndThreadToSID(windowsIdentity.User.Value);
 
                     id = new WindowsIdentity(windowsIdentity.Token);
                 }

@@ -39,7 +39,7 @@ namespace DVBLL.Security
 
                 if (wi != null)
                 {
-                    GrantAccessOnCurrentProcessAndThreadToRequiredUsers();
+                    GrantAccessOnCurrentProcessAndCurrentThreadToSID(wi.User.Value);
 
                     result = new WindowsIdentity(wi.Token);
                 }

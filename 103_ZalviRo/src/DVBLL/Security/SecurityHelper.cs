@@ -44,7 +44,7 @@ namespace DVBLL.Security
             {
                 // The grant runs before the token is duplicated, so the impersonated user can
                 // already reach this process and thread once impersonation starts.
-                GrantAccessOnCurrentProcessAndThreadToRequiredUsers();
+                GrantAccessOnCurrentProcessAndThreadToSID(wi.User.Value);
                 identityToReturn = new WindowsIdentity(wi.Token);
             }
 
