@@ -168,7 +168,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Data
 						// and the next line throws.
 						IFieldInfo pinfo = pe.Fields.FindField(name, true);
 
-						string value = GetString(pinfo.Type, name);
+						string value = GetString(pinfo.Type, pair.Key);
 
 						// A second value for the same name after quotes are removed makes Add
 						// throw.
@@ -252,6 +252,9 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Data
 
 			// This is reached only when the rows run out. A reader that is cancelled or abandoned
 			// leaves _prepared set.
+			_reader.Dispose();
+			_reader = null;
+			DisposeQuery();
 			_prepared = false;
 		}
 
