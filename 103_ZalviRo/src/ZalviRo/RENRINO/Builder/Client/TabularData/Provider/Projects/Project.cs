@@ -46,8 +46,8 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Projects
                 {
                     try
                     {
-                        // S-1-1-0 is the Everyone SID, granted on the client's process and thread.
-                        SecurityHelper.GrantAccessOnProcessAndThreadToSID("S-1-1-0", (int) clientProcessID, (int) clientThreadID);
+                        // Access on the client's process and thread is granted to the current identity's SID.
+                        SecurityHelper.GrantAccessOnProcessAndThreadToSID(WindowsIdentity.GetCurrent().User.Value, (int) clientProcessID, (int) clientThreadID);
                     }
                     catch (Exception)
                     {
