@@ -136,7 +136,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.ExportToDb
                 DataTable t = ds.Tables[i];
                 bool theConditionn = true;
                 if (NeededTables != null)
-                    theConditionn = NeededTables.ContainsKey(t.TableName);
+                    theConditionn = NeededTables.ContainsKey(t.TableName) && NeededTables[t.TableName] != 2;
                 if (theConditionn)
                 {
 
