@@ -138,9 +138,11 @@ namespace ZalviRo.dordelix.AssemblyResolver
             }
 
          }
-         catch (Exception)
+         catch (DirectoryNotFoundException)
          {
-            throw;
+         }
+         catch (UnauthorizedAccessException)
+         {
          }
          }
          // Returning null lets the runtime report the usual load failure.

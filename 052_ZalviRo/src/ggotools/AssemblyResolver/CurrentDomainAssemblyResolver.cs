@@ -123,9 +123,11 @@ namespace ZalviRo.ggotools.AssemblyResolver //17_09_06
                         }
                     }
                 }
-                catch (Exception)
+                catch (DirectoryNotFoundException)
                 {
-                    throw;
+                }
+                catch (UnauthorizedAccessException)
+                {
                 }
             }
 

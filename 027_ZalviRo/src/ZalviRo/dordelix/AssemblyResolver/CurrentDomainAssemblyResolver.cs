@@ -40,7 +40,21 @@ namespace ZalviRo.dordelix.AssemblyResolver
 
             foreach (SearchInfos searchInfo in getSearchInfos())
             {
-                foreach (string file in Directory.GetFiles(searchInfo.Path, searchInfo.Mask))
+                string[] files;
+                try
+                {
+                    files = Directory.GetFiles(searchInfo.Path, searchInfo.Mask);
+                }
+                catch (DirectoryNotFoundException)
+                {
+                    // A missing or unreadable folder is skipped, and the next one is searched.
+                    continue;
+                }
+                catch (UnauthorizedAccessException)
+                {
+                    continue;
+                }
+                foreach (string file in files)
                 {
                     string fileName = Path.GetFileName(file);
                     // File names pass through the same prefix test as assembly names.

@@ -126,9 +126,11 @@ namespace ZalviRo.dordelix.AssemblyResolver
                         }
                     }
                 }
-                catch (System.Exception)
+                catch (System.IO.DirectoryNotFoundException)
                 {
-                    throw;
+                }
+                catch (System.UnauthorizedAccessException)
+                {
                 }
 
             }

@@ -121,9 +121,11 @@ namespace ZalviRo.dordelix.AssemblyResolver
                         }
                     }
                 }
-                catch (Exception)
+                catch (DirectoryNotFoundException)
                 {
-                    throw;
+                }
+                catch (UnauthorizedAccessException)
+                {
                 }
             }
 

@@ -91,7 +91,7 @@ namespace ZalviRo.dordelix.AssemblyResolver
                             continue;
                         }
                         // Parsing args.Name fails with an exception on a malformed name; that
-                        // escapes through the rethrow below.
+                        // escapes the handler.
                         AssemblyName assemblyName = new AssemblyName(args.Name);
                         string askedForFileName = assemblyName.Name;
 
@@ -131,11 +131,12 @@ namespace ZalviRo.dordelix.AssemblyResolver
                         }
                     }
                 }
-                catch (Exception except)
+                catch (DirectoryNotFoundException)
                 {
-                    // Rethrown unchanged so a missing folder or bad mask surfaces to the caller
-                    // that triggered the resolve.
-                    throw;
+                    // A missing or unreadable folder is skipped, and the next one is searched.
+                }
+                catch (UnauthorizedAccessException)
+                {
                 }
             }
 

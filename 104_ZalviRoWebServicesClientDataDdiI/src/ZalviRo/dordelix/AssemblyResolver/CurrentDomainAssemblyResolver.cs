@@ -119,7 +119,8 @@ namespace ZalviRo.dordelix.AssemblyResolver
                         // bad file, try another one or fail
                     } // no one of the files had the suitable extension
                 } // bad directory, try others
-                catch (Exception) { throw; }
+                catch (DirectoryNotFoundException) { }
+                catch (UnauthorizedAccessException) { }
             } // out of searched directories
 
             if (TraceSearchedAssemblies && TraceDetails)
