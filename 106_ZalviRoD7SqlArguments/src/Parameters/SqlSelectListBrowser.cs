@@ -24,7 +24,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
             if (cell.IsKindOf("clSQLSelectElementWithAlias"))
             {
                 string alias = cell.clSQLSelectElementWithAlias_GetAlias();
-                lastAlias = alias;
+                lastAlias = ContainsPath(cell) ? alias : null;
             }
             else if (
                 cell.IsKindOf("clSQLSelectElement") ||
@@ -101,6 +101,17 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
                 // Nothing to do just let process subcells
             }
             return cell;
+        }
+
+        private static bool ContainsPath(CellHolder cell)
+        {
+            if (cell.IsKindOf("clSQLPathElementList")) return true;
+            SubCellsHolder subCells = cell.GetSubCells();
+            for (int i = 0; i < subCells.Count; i++)
+            {
+                if (ContainsPath(subCells[i])) return true;
+            }
+            return false;
         }
     }
 }

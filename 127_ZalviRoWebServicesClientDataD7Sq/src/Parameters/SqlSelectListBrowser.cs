@@ -28,8 +28,12 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
                 //Sauvegarde de l'alias en cours
                 lastAlias = oldCell.clSQLSelectElementWithAlias_GetAlias();
             }
+            else if (oldCell.IsKindOf("clSQLSelectElement"))
+            {
+                // An element without an alias drops one that no column path took.
+                lastAlias = null;
+            }
             else if (
-                oldCell.IsKindOf("clSQLSelectElement") ||
                 oldCell.IsKindOf("clSQLColumnPath")
                 )
             {
