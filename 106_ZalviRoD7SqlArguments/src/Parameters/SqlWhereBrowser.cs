@@ -643,8 +643,9 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
                         {
                             throw new Exception("can't mix argument and non argument criterias in OR");
                         }
+                        encounteredOneNonArgument = true;
                     }
-                    else { encounteredOneNonArgument = true; }
+                    else { encounteredOneArgument = true; }
                 }
             }
             else if (cell.IsKindOf("clSQLPathElementList")) { }
@@ -692,7 +693,9 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
                         // Bounds written in reverse order are swapped, so "BETWEEN 10 AND 1" is
                         // stored as Low=1, High=10. A null low bound is not IComparable and is
                         // left as written.
-                        if (valueLow is IComparable && ((IComparable)valueLow).CompareTo(valueHigh) > 0)
+                        object cmpLow = (valueLow is int && valueHigh is double) ? (object)Convert.ToDouble(valueLow) : valueLow;
+                        object cmpHigh = (valueHigh is int && valueLow is double) ? (object)Convert.ToDouble(valueHigh) : valueHigh;
+                        if (cmpLow is IComparable && ((IComparable)cmpLow).CompareTo(cmpHigh) > 0)
                         {
                             ZalviRo.dordelix.Misc.Helper.Swap<object>(ref valueLow, ref valueHigh);
                         }
