@@ -29,8 +29,9 @@ namespace ZalviRo.D7Sql.Arguments.Parameters.Where.Extract______________________
                 string alias = cell.clSQLSelectElementWithAlias_GetAlias();
                 lastAlias = alias;
             }
-            else if (cell.IsKindOf("clSQLSelectElement")
-                || cell.IsKindOf("clSQLColumnPath")
+            else if (cell.IsKindOf("clSQLSelectElement"))
+                lastAlias = null;
+            else if (cell.IsKindOf("clSQLColumnPath")
                 )
                 ;
             else if (cell.IsKindOf("clSQLPathElementList"))    // ex: <clSQLPathElementList><id SqlColumnName="ser_u_ext__external_reference" /><id SqlColumnName="brn_dat_res_id" /></clSQLPathElementList>
@@ -99,8 +100,8 @@ namespace ZalviRo.D7Sql.Arguments.Parameters.Where.Extract______________________
         }
 
         /// <summary>
-        /// This state is kept per browser instance, so an alias that no column path takes would
-        /// pass to the next one this browser meets.
+        /// This state is kept per browser instance, so an alias that no column path takes is
+        /// cleared when the next select element without an alias starts.
         /// </summary>
         string lastAlias;
     }
