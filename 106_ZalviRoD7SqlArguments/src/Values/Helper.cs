@@ -54,8 +54,29 @@ namespace ZalviRo.D7Sql.Arguments.Values
                             case ArgumentTypeEnum.SinglesList: rslt = ArgumentTypeEnum.Complex; break;
                         }
                     }
-                    // There is no case for a Complex or RangesList first argument, so those pairs
-                    // always throw.
+                    break;
+                case ArgumentTypeEnum.RangesList:
+                    {
+                        switch (type2)
+                        {
+                            case ArgumentTypeEnum.Single:
+                            case ArgumentTypeEnum.Range:
+                            case ArgumentTypeEnum.RangesList: rslt = ArgumentTypeEnum.RangesList; break;
+                            case ArgumentTypeEnum.SinglesList: rslt = ArgumentTypeEnum.Complex; break;
+                        }
+                    }
+                    break;
+                case ArgumentTypeEnum.Complex:
+                    {
+                        switch (type2)
+                        {
+                            case ArgumentTypeEnum.Single:
+                            case ArgumentTypeEnum.Range:
+                            case ArgumentTypeEnum.SinglesList:
+                            case ArgumentTypeEnum.RangesList:
+                            case ArgumentTypeEnum.Complex: rslt = ArgumentTypeEnum.Complex; break;
+                        }
+                    }
                     break;
             }
 
@@ -257,9 +278,9 @@ namespace ZalviRo.D7Sql.Arguments.Values
                     {
                         rslt = new SingleValueList();
 
-                        // This list can be the first value's own list, for instance when value1 is
-                        // already a SinglesList, so value1 is changed in place.
-                        IList<object> vals1 = (IList<object>)((SingleValueList)submerge1).Data;
+                        // The first value's members are copied into a new list, so value1 is not
+                        // changed.
+                        IList<object> vals1 = new List<object>((IList<object>)((SingleValueList)submerge1).Data);
                         IList<object> vals2 = (IList<object>)((SingleValueList)submerge2).Data;
                         foreach (object obj in vals2)
                         {
@@ -272,7 +293,7 @@ namespace ZalviRo.D7Sql.Arguments.Values
                     {
                         rslt = new ValueRangeList();
 
-                        IList<OneValueRange> vals1 = (IList<OneValueRange>)((ValueRangeList)submerge1).Data;
+                        IList<OneValueRange> vals1 = new List<OneValueRange>((IList<OneValueRange>)((ValueRangeList)submerge1).Data);
                         IList<OneValueRange> vals2 = (IList<OneValueRange>)((ValueRangeList)submerge2).Data;
                         foreach (OneValueRange obj in vals2)
                         {
@@ -285,8 +306,9 @@ namespace ZalviRo.D7Sql.Arguments.Values
                     {
                         rslt = new ComplexValue();
 
-                        // When value1 is already Complex, its own list receives value2's members.
-                        IList<IValue> vals1 = (IList<IValue>)((ComplexValue)submerge1).Data;
+                        // When value1 is already Complex, its members are copied into a new list
+                        // that receives value2's members.
+                        IList<IValue> vals1 = new List<IValue>((IList<IValue>)((ComplexValue)submerge1).Data);
                         IList<IValue> vals2 = (IList<IValue>)((ComplexValue)submerge2).Data;
                         foreach (IValue obj in vals2)
                         {
