@@ -188,9 +188,9 @@ namespace ZalviRo.Server.Metrics
             }
             else
             {
-                // double.Parse uses the current culture, so the decimal separator depends on
-                // machine settings.
-                return double.Parse(node.InnerText);
+                // double.Parse uses the invariant culture, so the decimal separator is a dot
+                // whatever the machine settings.
+                return double.Parse(node.InnerText, System.Globalization.CultureInfo.InvariantCulture);
             }
         }
 
