@@ -117,7 +117,7 @@ namespace ZalviRo.Server.Metrics
                             warning = GetMeasureAsString(d.UnserializedWarningValue, "50");
                             critical = GetMeasureAsString(d.UnserializedCriticalValue, "95");
                             minimum = GetMeasureAsString(d.UnserializedMinimumValue, "0");
-                            maximum = GetMeasureAsString(d.MaximumValue, "100");
+                            maximum = GetMeasureAsString(d.UnserializedMaximumValue, "100");
                         }
                         else
                         {
