@@ -309,11 +309,14 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
 
     protected override void disconnect() {
       if(m.conn != null) {
-        // Only connections built through the GUI are cached, keyed by the configured project and
-        // client credentials. The key is not m.projectId, so a connection whose project came from
-        // the user name is stored under the configured project id.
-        if(m.connObtainedWithGUIEnabled && !m.config.DisableConnectionCache)
-          bqServiceCache.Add(m.config.ProjectId, m.config.ClientId, m.config.ClientSecret, m.conn);
+        // Only connections built through the GUI are cached, keyed by the same project and client
+        // credentials that connect uses for the lookup.
+        if(m.connObtainedWithGUIEnabled && !m.config.DisableConnectionCache) {
+          bool useUserAndPassword = UseUserAndPasswordForProjectIdAndRefreshToken(m.user, m.pass);
+          string clientId = String.IsNullOrEmpty(m.user) || useUserAndPassword ? m.config.ClientId : m.user;
+          SecureString clientSecret = (m.pass == null) || useUserAndPassword ? m.config.ClientSecret : m.pass;
+          bqServiceCache.Add(m.projectId, clientId, clientSecret, m.conn);
+        }
         // Dispose is still called on a service that was just cached.
         m.conn.Dispose();
         m.conn = null;
@@ -503,7 +506,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
         return getColumnOrTableData(Index);
       // The framework index is 1-based, while the reader index is 0-based.
       object obj = m.adr[Index - 1];
-      if(obj == null)
+      if(ZalviRo.Data.Helper.IsNullOrDBNull(obj))
         return ZalviRo.Data.Ddi.Common.Helper.NullString;
       else
         return obj.ToString();
