@@ -132,6 +132,8 @@ namespace ZalviRo.Google.Drive
         {
             this.ClientId = clientId;
             _clientSecret = clientSecret.ToSecureString(false);
+            _cachesPath = Path.Combine(((ISettingProperty)new Settings()).GetProperty("zalviro.google.drive.tokens.folder"), ValidNTFSFileNameHelper.Encode(this.ClientId));
+            Directory.CreateDirectory(_cachesPath);
         }
 
         public void SetTokenData(ITokenData tokenData)
@@ -359,16 +361,17 @@ namespace ZalviRo.Google.Drive
 
                 var srvc = NativeClientGoogleServiceProvider.GetService<PlusService>(this.ClientId, this._clientSecret, _scopes, refTP, NativeClientGoogleServiceProvider.RefreshTokenBehavior.Zero, this.GetUseDefaultBrowser(), null);
 
+                string userId = "email";
                 try
                 {
-                    string userId = srvc.People.Get("me").Execute().Emails[0].Value;
+                    userId = srvc.People.Get("me").Execute().Emails[0].Value;
                 }
                 catch (Exception)
                 {
                 }
 
                 TokenFilePasswordHelperGui tfphg = new TokenFilePasswordHelperGui();
-                tfphg.UserId = "email";
+                tfphg.UserId = userId;
 
                 tfphg.ShowPasswordConfirmation = true;
 
@@ -669,14 +672,14 @@ namespace ZalviRo.Google.Drive
 
         /// <summary>
         /// With NoCache a new service is built on every call; otherwise one is cached per user id
-        /// and rebuilt when the user changes.
+        /// and rebuilt when the user changes or the token has expired.
         /// </summary>
         private PlusService GetPlusService()
         {
             if (NoCache)
                 return GetService<PlusService>(refreshTokenBehavior: NativeClientGoogleServiceProvider.RefreshTokenBehavior.Required);
 
-            if (PasswordHelper.UserId != this._lastUserId)
+            if (PasswordHelper.UserId != this._lastUserId || _tokenData == null || _tokenData.IsExpired())
             {
                 ClearServiceCache();
             }
@@ -700,7 +703,7 @@ namespace ZalviRo.Google.Drive
             if (NoCache || PasswordHelper == null)
                 return GetService<DriveService>(refreshTokenBehavior: NativeClientGoogleServiceProvider.RefreshTokenBehavior.Required);
 
-            if (PasswordHelper.UserId != this._lastUserId)
+            if (PasswordHelper.UserId != this._lastUserId || _tokenData == null || _tokenData.IsExpired())
             {
                 ClearServiceCache();
             }
