@@ -241,13 +241,12 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
                 r3Connection.LogDir = LogDir;
             }
 
-            // Logon group, message server and SID are always sent empty here, even though the
-            // configuration holds values for them.
-            r3Connection.LogonGroup = string.Empty;
-            r3Connection.MessageServer = string.Empty;
+            // Logon group, message server and SID are taken from the configuration.
+            r3Connection.LogonGroup = LogonGroup ?? string.Empty;
+            r3Connection.MessageServer = MessageServer ?? string.Empty;
             r3Connection.Password = pass;
 
-            r3Connection.SID = string.Empty;
+            r3Connection.SID = Sid ?? string.Empty;
             r3Connection.UseGui = false;
             r3Connection.UserName = user;
 
