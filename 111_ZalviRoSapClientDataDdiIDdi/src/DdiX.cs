@@ -1066,7 +1066,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 				}
 			}
 
-			public bool connected = true;
+			public bool connected;
 
 			public System.Data.Common.DbConnection cnxForExportAndCleanup;
 
