@@ -138,6 +138,7 @@ namespace ZalviRo.MS.OneDrive
         public void SetPasswordHelper(ITokenFilePasswordHelper hlp)
         {
             PasswordHelper = hlp;
+            _tokenData = null;
         }
 
         #endregion
