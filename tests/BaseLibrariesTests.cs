@@ -82,6 +82,49 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void GZipWrittenOverALongerFileIsReadBackUnchanged()
+        {
+            string file = Path.GetTempFileName();
+            File.WriteAllBytes(file, Enumerable.Range(0, 20000).Select(i => (byte)(i * 7)).ToArray());
+            byte[] data = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("gzip me ", 500)));
+            var gz = new GZipStreamX();
+            gz.OpenFile(file, true);
+            gz.WriteInFile(data);
+            gz.CloseFile();
+            Assert.True(new FileInfo(file).Length < data.Length);
+
+            gz.OpenFile(file, false);
+            var read = new MemoryStream();
+            var buffer = new byte[1000];
+            int n;
+            while ((n = gz.ReadInFile(ref buffer, buffer.Length)) > 0)
+                read.Write(buffer, 0, n);
+            gz.CloseFile();
+            File.Delete(file);
+            Assert.Equal(data, read.ToArray());
+        }
+
+        [Fact]
+        public void ZippedFolderWithASubFolderExtractsThroughUnzipArchiveEx()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string src = Path.Combine(root, "src");
+            Directory.CreateDirectory(Path.Combine(src, "sub"));
+            File.WriteAllText(Path.Combine(src, "a.txt"), "first");
+            File.WriteAllText(Path.Combine(src, "sub", "b.txt"), "second");
+            string zip = Path.Combine(root, "out.zip");
+
+            var archive = new ZipArchiveX();
+            archive.CreateFromDirectory(zip, src);
+            string files = archive.UnzipArchiveEx(zip, Path.Combine(root, "dest"), true);
+
+            Assert.Equal(2, files.Split('|').Length);
+            Assert.Equal("first", File.ReadAllText(Path.Combine(root, "dest", "a.txt")));
+            Assert.Equal("second", File.ReadAllText(Path.Combine(root, "dest", "sub", "b.txt")));
+            Directory.Delete(root, true);
+        }
+
+        [Fact]
         public void JsonToXmlAndBackGivesTheSameJson()
         {
             string json = "{\"name\":\"x\",\"count\":2,\"ok\":true,\"1st\":null,\"items\":[1.5,\"b\"],\"inner\":{\"k\":\"v\"}}";
@@ -108,6 +151,21 @@ namespace Backend.Tests
 
             var rows = info.AsEnumerable(new[] { new object[] { "Bob", null } }).Cast<IGetSetData>().ToList();
             Assert.Equal(new object[] { "Bob", 0 }, rows.Single().GetData());
+        }
+
+        [Fact]
+        public void GeneratedRowTypeWithFieldsNamedLikeItsLocalsKeepsTheirValues()
+        {
+            var fields = new List<IFieldDefinition>
+            {
+                new FieldDefinition { FieldName = "ret", FieldType = typeof(string) },
+                new FieldDefinition { FieldName = "data", FieldType = typeof(int) },
+            };
+            ITypeInformation info = TypeGenerator.GenerateType("Rows", "Result", fields);
+
+            var row = (IGetSetData)Activator.CreateInstance(info.Type);
+            row.SetData(new object[] { "ok", 7 });
+            Assert.Equal(new object[] { "ok", 7 }, row.GetData());
         }
 
         [Fact]

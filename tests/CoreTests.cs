@@ -67,6 +67,19 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void WalkedExceptionsKeepTheLevelLimitAndListEachExceptionOnce()
+        {
+            var chain = new Exception("first", new Exception("second", new Exception("third")));
+            var walk = new VELNERA.WalkExceptions();
+            Assert.Equal(new[] { "first" }, walk.GetExceptions(chain, 1, true).Select(e => e.Message));
+
+            var a = new Exception("a", new Exception("a inner"));
+            var b = new Exception("b");
+            var all = walk.GetExceptions(new AggregateException(a, b), 5, true).Select(e => e.Message).ToList();
+            Assert.Equal(new[] { "a", "a inner", "b" }, all);
+        }
+
+        [Fact]
         public void NonClosingStreamLeavesTheInnerStreamOpen()
         {
             var inner = new MemoryStream();

@@ -211,6 +211,76 @@ namespace Backend.Tests
         }
 
         /// <summary>
+        /// The users in no group are those of the company asked for: another company's user, and a link of
+        /// another company, count for nothing.
+        /// </summary>
+        [Fact]
+        public void UsersNotInGroupAreThoseOfTheCompany()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var users = new ZalviroUsersManagement())
+                using (var groups = new ZalviroGroupsManagement())
+                using (var links = new ZalviroUsersGroupsManagement())
+                {
+                    companies.InitConnection(User, "t9");
+                    users.InitConnection(User, "t9");
+                    groups.InitConnection(User, "t9");
+                    links.InitConnection(User, "t9");
+                    companies.AddNewCompany("North", true);
+                    companies.AddNewCompany("South", true);
+                    users.AddNewUser("North", "nora", "Nora", "secret", true, false, false);
+                    users.AddNewUser("North", "ned", "Ned", "secret", true, false, false);
+                    users.AddNewUser("South", "sam", "Sam", "secret", true, false, false);
+                    users.AddNewUser("South", "nora", "Nora", "secret", true, false, false);
+                    groups.AddNewGroup("North", "Sales", true, false, "");
+                    groups.AddNewGroup("South", "Sales", true, false, "");
+                    links.AddUserToGroup("North", "Sales", "ned");
+                    links.AddUserToGroup("South", "Sales", "nora");
+
+                    Assert.Equal(new[] { "nora" }, users.GetUsersNotInGroup("North").OrderBy(data => data));
+                }
+            });
+        }
+
+        /// <summary>
+        /// Editing a directory-linked property with new user and group values keeps those values (the edit
+        /// first removes the values the property had).
+        /// </summary>
+        [Fact]
+        public void DirectoryPropertyEditKeepsItsNewValues()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var users = new ZalviroUsersManagement())
+                using (var groups = new ZalviroGroupsManagement())
+                using (var properties = new ZalviroPropertiesManagement())
+                {
+                    companies.InitConnection(User, "t10");
+                    users.InitConnection(User, "t10");
+                    groups.InitConnection(User, "t10");
+                    properties.InitConnection(User, "t10");
+                    companies.AddNewCompany("Offices", true);
+                    users.AddNewUser("Offices", "ann", "Ann", "secret", true, false, false);
+                    groups.AddNewGroup("Offices", "Staff", true, false, "");
+
+                    int id = properties.AddNewADProperty("Offices", "Office", "", "office", 6, "physicalDeliveryOfficeName");
+                    properties.SetUserPropertyByIDValue("Offices", "ann", id, "Paris");
+                    properties.SetGroupPropertyByIDValue("Offices", "Staff", id, "Paris");
+                    IZalviRoProperty office = properties.GetPropertyInfosByID("Offices", id);
+                    properties.UpdatePropertyInfos("Offices", "Office", "", office,
+                        new IZalviRoPropertyValue[] { new ZalviRoPropertyValue { ItemID = "ann", PropertyValue = "Lyon" } },
+                        new IZalviRoPropertyValue[] { new ZalviRoPropertyValue { ItemID = "Staff", PropertyValue = "Nice" } });
+
+                    Assert.Equal("Lyon", properties.GetUserPropertyByIDValue("Offices", "ann", id).PropertyValue);
+                    Assert.Equal("Nice", properties.GetGroupPropertyByIDValue("Offices", "Staff", id).PropertyValue);
+                }
+            });
+        }
+
+        /// <summary>
         /// A client disposed and used again connects again as the user of its InitConnection.
         /// </summary>
         [Fact]

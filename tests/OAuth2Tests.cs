@@ -60,6 +60,18 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void A_token_map_read_back_from_its_json_keeps_its_tokens()
+        {
+            var map = new TokenDataMap();
+            map.SetTokenData("ann", new TokenData(OAuth2ProviderType.Azure) { AccessToken = "at1", RefreshToken = "rt1" });
+
+            var read = TokenDataMap.FromJson(map.ToJson());
+
+            Assert.Equal("at1", read.GetTokenData("ann").AccessToken);
+            Assert.Equal("rt1", read.GetTokenData("ann").RefreshToken);
+        }
+
+        [Fact]
         public void An_expiry_with_an_offset_or_of_unspecified_kind_is_judged_in_utc_and_kept_by_a_copy()
         {
             var token = new TokenData { ExpirationTimeOffset = DateTimeOffset.UtcNow.AddMinutes(30).ToOffset(TimeSpan.FromHours(-5)) };

@@ -94,6 +94,22 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void RowsWithDatesBecomeADataTable()
+        {
+            var orders = Entity("Orders", "<field><name>id</name><type>integer</type><len>4</len></field><field><name>placed</name><type>timestamp</type></field><field><name>due</name><type>date</type></field>");
+            var fields = orders.Fields.Cast<FieldInfo>().ToList();
+            var dt = new DataTable();
+            dt.Columns.Add("id"); dt.Columns.Add("placed"); dt.Columns.Add("due");
+            dt.Rows.Add("1", "{ts '2021-03-04 10:20:30.5'}", "{d '2021-04-01'}");
+
+            var table = new RowsProviderConverter(orders.Fields).ToDataTable(new DataTableRowsProvider(dt, fields));
+
+            Assert.Equal(new DateTime(2021, 3, 4, 10, 20, 30, 500), table.Rows[0]["placed"]);
+            Assert.Equal(new DateTime(2021, 4, 1), table.Rows[0]["due"]);
+            Assert.Equal(1, table.Rows[0]["id"]);
+        }
+
+        [Fact]
         public void StoredRowsReadBackFromDisk()
         {
             DiskDataWriter.BasePath = Path.Combine(Path.GetTempPath(), "odata-store");

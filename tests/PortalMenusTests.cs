@@ -327,6 +327,27 @@ namespace Backend.Tests
             Assert.Equal("Default|de-DE,en-GB,en-US,es-ES,fr-FR,it-IT|en-US,fr-FR|fr-FR|http://127.0.0.1/Parameters/View.aspx?refresh=parent", view);
         }
 
+        [Fact]
+        public void TheViewPageReachedThroughItsRefreshGoesBackToTheSameAddressWhenTheFormatChanges()
+        {
+            DVUser user = null;
+            DriverServiceCollection.WithinSeconds(60, () => user = PortalSignIn.SignIn("__defaultZalviRoCompany", "viewer41", "pw"));
+            // the page as the previous change's refresh left it, then the formats' list set to French
+            string location = Request("Parameters/View.aspx", "refresh=parent", null, null, user, context =>
+            {
+                var page = PortalSite.Page<DVWEB_Parameters_View>(context);
+                var formats = PortalSite.Control<DropDownList>(page, "ddlLanguageFormats");
+                formats.Items.Add("en-US");
+                formats.Items.Add("fr-FR");
+                formats.SelectedValue = "fr-FR";
+                PortalSite.Call(page, "ddlLanguageFormats_SelectedIndexChanged", page, EventArgs.Empty);
+                string redirected = context.Response.RedirectLocation;
+                context.Response.Clear();
+                context.Response.Write(redirected);
+            });
+            Assert.Equal("http://127.0.0.1/Parameters/View.aspx?refresh=parent", location);
+        }
+
         [Fact(Skip = "Mono: FileManager (the upload) calls the Driver service as the site's own account (no dvuser header), which the service takes from the Windows identity of the call; under Mono net.tcp carries none and the call only ends at the client's timeout")]
         public void AFileUploadedThroughTheUploadHandlerIsWrittenInTheFolder()
         {

@@ -146,6 +146,53 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TwoReportFilesOfTheSameNameInTwoMenusShowTheirOwnReports()
+        {
+            var menuPaths = new[] { "A", "B" }.Select(m => Path.Combine(Path.GetTempPath(), "PbiMenu" + m + Guid.NewGuid().ToString("N"))).ToArray();
+            foreach (string menuPath in menuPaths)
+            {
+                Directory.CreateDirectory(Path.Combine(menuPath, "Reports"));
+                File.Copy(Pbix, Path.Combine(menuPath, "Reports", "Sales.pbix"));
+            }
+            try
+            {
+                DriverServiceCollection.WithinSeconds(60, () =>
+                {
+                    using (var groups = new ZalviroGroupsManagement())
+                    using (var links = new ZalviroUsersGroupsManagement())
+                    using (var menus = new ZalviroMenusManagement())
+                    {
+                        groups.InitConnection("admin", "p3");
+                        links.InitConnection("admin", "p3");
+                        menus.InitConnection("admin", "p3");
+                        groups.AddNewGroup(_company, "Viewers" + _user, true, false, "Viewers");
+                        links.AddUserToGroup(_company, "Viewers" + _user, _user);
+                        for (int i = 0; i < menuPaths.Length; i++)
+                        {
+                            menus.AddNewMenu(_company, "Reports" + i + _user, menuPaths[i], 0);
+                            groups.AddMenuToGroup(_company, "Viewers" + _user, "Reports" + i + _user);
+                        }
+                    }
+                });
+                // the first menu's report, the second's, then the first's again
+                var results = PortalOAuth2Tests.Site<SiteHost, Dictionary<string, string>[]>(Settings(), host =>
+                {
+                    Assert.Equal("success", DeviceSignIn(host));
+                    return new[] { 0, 1, 0 }.Select(i => host.ShowPBIReport("Reports" + i + _user, "Sales.pbix")).ToArray();
+                }, Database());
+                Assert.All(results, result => Assert.Null(result["error"]));
+                Assert.NotEqual(results[0]["ReportId"], results[1]["ReportId"]);
+                Assert.Equal(results[0]["ReportId"], results[2]["ReportId"]);
+                Assert.Equal(2, _service.Uploads.Count);
+            }
+            finally
+            {
+                foreach (string menuPath in menuPaths)
+                    Directory.Delete(menuPath, true);
+            }
+        }
+
+        [Fact]
         public void TheCodeSignInStoresTheRefreshTokenAndARefusedSignInIsAnError()
         {
             var result = PortalOAuth2Tests.Site<SiteHost, string[]>(Settings(), host =>

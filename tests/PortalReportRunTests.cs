@@ -279,6 +279,32 @@ namespace Backend.Tests
             }
         }
 
+        /// <summary>A report's XML output that holds no style sheet instruction yet, shown as Display.ashx shows it.</summary>
+        static void ShowReportWithoutStyleSheet(HttpContext context)
+        {
+            Directory.CreateDirectory(Global.TempFolder);
+            string path = Path.Combine(Global.TempFolder, "report" + Guid.NewGuid().ToString("N") + ".xml");
+            File.WriteAllText(path, "<?xml version=\"1.0\" encoding=\"utf-8\"?>\n<report><general /><row><name>Ada</name></row></report>");
+            try
+            {
+                new DWDataHTML().SuccessDisplay(context, path);
+            }
+            finally
+            {
+                File.Delete(path);
+            }
+        }
+
+        [Fact]
+        public void AReportOutputWithoutAStyleSheetIsShownWithThePortalsStyleSheet()
+        {
+            string shown = PortalSite.Request("Menus/Display.ashx", "", null, PortalSite.Calling(typeof(PortalReportRunTests), nameof(ShowReportWithoutStyleSheet)));
+            Assert.DoesNotContain(PortalSite.Failed, shown);
+            int styleSheet = shown.IndexOf("<?xml-stylesheet type=\"text/xsl\" href=\"/dvtools/xsl/d7vision.xsl\"?>");
+            Assert.True(styleSheet >= 0 && styleSheet < shown.IndexOf("<report>"), shown);
+            Assert.Contains("<name>Ada</name>", shown);
+        }
+
         [Fact]
         public void TheShortUrlOfTheParameterPageRedirectsToThePage()
         {

@@ -366,6 +366,24 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TheTasksPageOffersTheRunOfATaskAsItsRunRightSaysAndNotAsItsEditRight()
+        {
+            InSite("Tasks/Tasks.aspx", "", nameof(RunRightShown), _user.User, _id);
+        }
+
+        static void RunRightShown(HttpContext context, string owner, string id)
+        {
+            DWTasks.TaskManager.SaveTask(SqlTask(owner, "Nightly " + id, "SELECT 1"), null);
+            // the user's task manager as the site keeps it, its task's rights Edit and Delete without Run
+            DVTaskManager manager = DVTaskManager.ReloadTaskManager(DWState.DVUser);
+            manager.GetTaskItem("Nightly " + id).TaskRights = (int)(DVActionType.Edit | DVActionType.Delete);
+            context.Cache["dvTaskManager"] = new Dictionary<string, DVTaskManager> { { DWState.DVUser.User, manager } };
+            TaskItem task = DWTasks.GetGridTaskItems(id).Single();
+            Assert.True(task.CanEdit);
+            Assert.False(task.CanRun);
+        }
+
+        [Fact]
         public void ImportOfTasksFromAFileBringsThemBack()
         {
             DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);
@@ -420,6 +438,30 @@ namespace Backend.Tests
             Call(page, "SaveSchedule");
 
             Assert.Equal(string.Format(Resources.Tasks.ErrorSavingSchedule, "The schedule has no name."), Control<ZalviRo.Web.UI.Controls.HighlightLabel>(page, "labScheduleError").Text);
+        }
+
+        [Fact]
+        public void TheScheduleArrowsMoveTheSelectedRunTasksTogether()
+        {
+            Assert.Equal("A,B,C,D|A,B,C,D|A,D,B,C", InSite("Tasks/Schedule.aspx", "", nameof(RunTasksMoved)));
+        }
+
+        /// <summary>The run-task list's up arrow with the first two tasks selected, then its down arrow with the last two, then with the middle two.</summary>
+        static void RunTasksMoved(HttpContext context)
+        {
+            var page = PageWithControls<DVWEB_Tasks_Schedule>();
+            var tasks = Control<ListBox>(page, "lbRunTasks");
+            tasks.SelectionMode = ListSelectionMode.Multiple;
+            Func<string, string> move = (string selected) =>
+            {
+                foreach (ListItem item in tasks.Items)
+                    item.Selected = selected.Contains(item.Text);
+                Call(page, selected == "AB" ? "UpClick" : "DownClick", null, EventArgs.Empty);
+                return string.Join(",", tasks.Items.Cast<ListItem>().Select(i => i.Text));
+            };
+            foreach (string task in new[] { "A", "B", "C", "D" })
+                tasks.Items.Add(task);
+            context.Response.Write(move("AB") + "|" + move("CD") + "|" + move("BC"));
         }
 
         [Fact]

@@ -113,6 +113,31 @@ namespace Backend.Tests
                 }
             }
         }
+
+        [Fact]
+        public void SapDriverWithLoadBalancingLogsOnThroughTheMessageServer()
+        {
+            File.WriteAllText("selnenor.ini", "[General]\r\ndisableCheckCurrentAssemblyIsSmartAssemblied=1\r\n");
+            // no application server host: with load balancing the configured message server is the way in
+            var config = new ZalviRo.Sap.Client.Data.Ddi.IDdi.Config { Host = "", MessageServer = "127.0.0.1", LogonGroup = "PUBLIC", Sid = "QAS",
+                UseLoadBalancing = true, SystemNumber = 42, Mandt = "800", ShowCubes = false };
+            config.RFCList.Add("Z_COMPANY_LIST");
+            config.WriteConfig("SAPTEST42");
+            using (startSystem(42))
+            {
+                DDIXLib.IDdi ddi = new ZalviRo.Sap.Client.Data.Ddi.IDdi.DdiX();
+                ddi.SetQuietMode(true);
+                ddi.Connect("SAPTEST42", "DEMO", "demo");
+                try
+                {
+                    Assert.Equal(2, ddi.FirstTable(string.Empty));
+                }
+                finally
+                {
+                    ((DDIXLib.IDdiEx)ddi).Disconnect();
+                }
+            }
+        }
     }
 
     /// <summary>DradaVia as its user runs it: its window, Start over the system of DradaVia.xml beside it.</summary>

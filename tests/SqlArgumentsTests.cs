@@ -54,6 +54,28 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void BetweenOrEqualOnOneArgumentGivesBothRanges()
+        {
+            var extractor = new ParametersExtractor(new IArgumentsHelperImpl());
+            extractor.Browse(parse("SELECT t.x FROM db.tab t, db.tab.parameters p WHERE p.b BETWEEN 1 AND 3 OR p.b = 7"));
+
+            IValue value = extractor.MapLevel2FieldsAndCriterias["1,1"].Data.MapTablePathToOneTableData["db.tab"].RightFieldEqualPredicat.Single();
+            Assert.Equal(ArgumentTypeEnum.RangesList, value.ArgumentType);
+            Assert.Equal(new object[] { 1, 3, "7", "7" }, ((IList<OneValueRange>)value.Data).SelectMany(r => new[] { r.Low, r.High }).ToArray());
+        }
+
+        [Fact]
+        public void AliasOfAConstantIsNotGivenToTheNextColumn()
+        {
+            var extractor = new ParametersExtractor(new IArgumentsHelperImpl());
+            extractor.Browse(parse("SELECT 1 AS k, t.x, t.y AS z FROM db.tab t, db.tab.parameters p WHERE p.a = 5"));
+
+            var level = extractor.MapLevel2FieldsAndCriterias["1,1"];
+            Assert.Equal(new[] { "x", "y" }, level.SelectedFields);
+            Assert.Equal(new[] { "x", "z" }, level.SelectedFieldsAliases);
+        }
+
+        [Fact]
         public void TablePathsAreRewrittenAndParametersTablesDropped()
         {
             var maps = new MapLevelTree2PathMaps();

@@ -45,6 +45,39 @@ namespace Backend.Tests
             Assert.Equal("SELECT t.x, y AS z FROM tab t WHERE t.x > 'a'", result.ToString());
         }
 
+        /// <summary>
+        /// Works on a copy of the statement, leaving the given one as it was, and drops the "arg" predicates in it.
+        /// </summary>
+        private class RewriteACopy : DropArgumentPredicates
+        {
+            private bool copied;
+
+            protected override CellHolder ManageCell(CellHolderBrowserEnv env, OneCellHolderData data, CellHolder cell)
+            {
+                if (!copied)
+                {
+                    copied = true;
+                    return cell.CreateCopy();
+                }
+                return base.ManageCell(env, data, cell);
+            }
+        }
+
+        [Fact]
+        public void ACellReplacedByTheCallbackGetsItsRewrittenSubCells()
+        {
+            CellHolder select;
+            using (var parser = new Parser())
+            {
+                select = parser.GetFirstSelect("SELECT t.x FROM tab t WHERE t.arg = 5 AND t.x > 'a';");
+            }
+            string before = select.ToString();
+            CellHolder result = new RewriteACopy().Browse(select, new CellHolderBrowserEnv());
+
+            Assert.Equal("SELECT t.x FROM tab t WHERE t.x > 'a'", result.ToString());
+            Assert.Equal(before, select.ToString());
+        }
+
         [Fact]
         public void SyntaxErrorIsReported()
         {

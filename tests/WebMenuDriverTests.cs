@@ -53,5 +53,13 @@ namespace Backend.Tests
             Assert.Equal(1, ddi.FirstColumn("\"Sales\".\"Europe\".\"France\""));
             Assert.Equal(1, ddi.FirstColumn("\"Sales\".\"All\""));
         }
+
+        [Fact]
+        public void FolderWhoseNameHoldsAQuoteListsItsQueries()
+        {
+            var ddi = connect("folder Ann's reports\n  query All customers = sales.prj | Customers\n");
+            Assert.Equal(1, ddi.FirstTable("\"Ann's reports\""));
+            Assert.Equal("\"Ann's reports\".\"All customers\"", ddi.GetData(1));
+        }
     }
 }
