@@ -215,7 +215,11 @@ namespace ZalviRo.TabularData.Ddi.IDdi
             abortIntegration();
 
             DisposeORMGarbageCollector();
+            DisposeProviders();
+        }
 
+        private void DisposeProviders()
+        {
             if (_dbConnectionProvider != null)
             {
                 _dbConnectionProvider.Dispose();
@@ -844,16 +848,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
                 _configurationName = ConfigurationName;
                 IConfiguration tabularDataProviderConfiguration = GetTabularDataProviderConfiguration(ConfigurationName);
                 abortIntegration();
-                if (_dbConnectionProvider != null)
-                {
-                    _dbConnectionProvider.Dispose();
-                    _dbConnectionProvider = null;
-                }
-                if (_tabularDataProvider != null)
-                {
-                    _tabularDataProvider.Dispose();
-                    _tabularDataProvider = null;
-                }
+                DisposeProviders();
 
                 _dbConnectionProvider = new DbConnectionProvider(this);
                 // When the user is "\x01", connect skips the database connection and table listing

@@ -235,7 +235,11 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 			abortIntegration();
 
 			DisposeORMGarbageCollector();
+			DisposeProviders();
+		}
 
+		private void DisposeProviders()
+		{
 			if (_dbConnectionProvider != null)
 			{
 				_dbConnectionProvider.Dispose();
@@ -821,16 +825,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 
 				ZalviRo.TabularData.Config.IConfiguration tabularDataProviderConfiguration = GetTabularDataProviderConfiguration(ConfigurationName);
 				abortIntegration();
-				if (_dbConnectionProvider != null)
-				{
-					_dbConnectionProvider.Dispose();
-					_dbConnectionProvider = null;
-				}
-				if (_tabularDataProvider != null)
-				{
-					_tabularDataProvider.Dispose();
-					_tabularDataProvider = null;
-				}
+				DisposeProviders();
 				_dbConnectionProvider = new DbConnectionProvider(this);
 				// User "\x0001" marks a connection that reuses the previous configuration. It
 				// skips the staging connection check here and returns before the table listing and

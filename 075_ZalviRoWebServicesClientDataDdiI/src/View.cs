@@ -1677,7 +1677,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
         {
             return getURLWithoutServices(this.model.URL);
         }
-        
+
         private static string getURLWithoutServices(string url)
         {
             Uri uRL = new Uri(url);
@@ -1687,9 +1687,18 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             }
             NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(uRL.Query);
             nameValueCollection.Remove("services");
-            return new Uri(uRL.Scheme + "://" + uRL.Authority + uRL.AbsolutePath + "?" + nameValueCollection.ToString()).ToString();
+            Uri uri = new Uri(string.Concat(new string[]
+            {
+                uRL.Scheme,
+                "://",
+                uRL.Authority,
+                uRL.AbsolutePath,
+                "?",
+                nameValueCollection.ToString()
+            }));
+            return uri.ToString();
         }
-
+        
         /// <summary>
         /// The URL is replaced only when the large view returns different text and the user
         /// confirms. The default answer is No.

@@ -11,6 +11,10 @@ namespace DVWEB
     {
         #region Public/Protected Methods
 
+        // The request's address is written into a script: characters that would end the script
+        // are escaped.
+        private static readonly Newtonsoft.Json.JsonSerializerSettings HtmlSafeJson = new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml };
+
         public static string GetPagePath(string infFile, int page)
         {
             XmlDocument docxml = new XmlDocument();
@@ -107,7 +111,7 @@ namespace DVWEB
             context.Response.Write("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\n");
             context.Response.Write("<html>\n<head>\n<script type=\"text/javascript\">\n");
             context.Response.Write("window.location.replace(");
-            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl, new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml }));
+            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl, HtmlSafeJson));
             context.Response.Write(");\n");
             context.Response.Write("</script>\n</head>\n<body></body>\n</html>");
         }
@@ -118,7 +122,7 @@ namespace DVWEB
             context.Response.Write("<!DOCTYPE html PUBLIC \"-//W3C//DTD XHTML 1.0 Transitional//EN\" \"http://www.w3.org/TR/xhtml1/DTD/xhtml1-transitional.dtd\">\n");
             context.Response.Write("<html>\n<head>\n<script type=\"text/javascript\">\n");
             context.Response.Write("window.location.replace(");
-            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl, new Newtonsoft.Json.JsonSerializerSettings { StringEscapeHandling = Newtonsoft.Json.StringEscapeHandling.EscapeHtml }));
+            context.Response.Write(Newtonsoft.Json.JsonConvert.SerializeObject(context.Request.RawUrl, HtmlSafeJson));
             context.Response.Write(");\n");
             context.Response.Write("</script>\n</head>\n<body></body>\n</html>");
         }

@@ -426,10 +426,11 @@ namespace DVWEB
             return ret;
         }
 
+        // path is a full path; root may hold environment variables.
         private static bool IsUnderRoot(string path, string root)
         {
             var r = Path.GetFullPath(Environment.ExpandEnvironmentVariables(root)).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
-            var p = Path.GetFullPath(path).TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
+            var p = path.TrimEnd(Path.DirectorySeparatorChar) + Path.DirectorySeparatorChar;
             return p.StartsWith(r, StringComparison.InvariantCultureIgnoreCase);
         }
 

@@ -130,6 +130,8 @@ namespace DVWEB
             }
             return customIcoPath;
         }
+        // Extensions of the image files that custom icons may be
+        private static readonly string[] CustomIcoExtensions = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tiff", ".svg" };
         private static void CheckAdministrator()
         {
             // Only administrators may use the web menu builder
@@ -144,10 +146,9 @@ namespace DVWEB
             CheckAdministrator();
             try
             {
-                string[] ext_img = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tiff", ".svg" };
                 string customIcoPath = GetCustomIcosPath();
                 DirectoryInfo dirIcos = new DirectoryInfo(customIcoPath);
-                var icos = dirIcos.GetFiles("*.*").Where(f => ext_img.Contains(f.Extension, StringComparer.InvariantCultureIgnoreCase)).Select(f => f.Name).OrderBy(f => f).ToArray();
+                var icos = dirIcos.GetFiles("*.*").Where(f => CustomIcoExtensions.Contains(f.Extension, StringComparer.InvariantCultureIgnoreCase)).Select(f => f.Name).OrderBy(f => f).ToArray();
                 return icos;
             }
             catch (Exception ex)
@@ -166,8 +167,7 @@ namespace DVWEB
                 string bContent64 = System.Text.RegularExpressions.Regex.Match(data, regex_base64).Groups["data"].Value;
                 byte[] bContent = Convert.FromBase64String(bContent64);
                 string filepath = Path.Combine(GetCustomIcosPath(), Path.GetFileName(filename));
-                string[] ext_img = { ".jpg", ".jpeg", ".png", ".bmp", ".gif", ".tiff", ".svg" };
-                if (!ext_img.Contains(Path.GetExtension(filepath), StringComparer.InvariantCultureIgnoreCase))
+                if (!CustomIcoExtensions.Contains(Path.GetExtension(filepath), StringComparer.InvariantCultureIgnoreCase))
                 {
                     throw new Exception("The file type is not allowed.");
                 }

@@ -119,18 +119,24 @@ namespace ZalviRo.Core.IO
 		}
 
 		// --------------------------------------------------
+		// A writer that ended while holding the mutex leaves it abandoned: this thread owns it then,
+		// as after a normal wait.
+		private void WaitMutex()
+		{
+			try
+			{
+				_mutex.WaitOne();
+			}
+			catch (AbandonedMutexException)
+			{
+			}
+		}
+
+		// --------------------------------------------------
 		public virtual void LockFile()
 		{
 			if(_mutex != null)
-			{
-				try
-				{
-					_mutex.WaitOne();
-				}
-				catch (AbandonedMutexException)
-				{
-				}
-			}
+				WaitMutex();
 			// Marks the lock as held even if there is no mutex; UnlockFile relies on this flag.
 			_hasLock = true;
 		}
@@ -175,13 +181,7 @@ namespace ZalviRo.Core.IO
 		{
 			// Waits on the mutex for every write, even if LockFile already holds it; Mutex is
 			// re-entrant for the owning thread.
-			try
-			{
-				_mutex.WaitOne();
-			}
-			catch (AbandonedMutexException)
-			{
-			}
+			WaitMutex();
 			try
 			{
 				// Creates the target folder if needed; a bare file name gives a null directory,

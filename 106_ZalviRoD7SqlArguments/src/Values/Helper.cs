@@ -45,16 +45,6 @@ namespace ZalviRo.D7Sql.Arguments.Values
                 // A single counts as a range whose low and high bounds are equal, so it fits into
                 // a list of ranges.
                 case ArgumentTypeEnum.Range:
-                    {
-                        switch (type2)
-                        {
-                            case ArgumentTypeEnum.Single:
-                            case ArgumentTypeEnum.Range:
-                            case ArgumentTypeEnum.RangesList: rslt = ArgumentTypeEnum.RangesList; break;
-                            case ArgumentTypeEnum.SinglesList: rslt = ArgumentTypeEnum.Complex; break;
-                        }
-                    }
-                    break;
                 case ArgumentTypeEnum.RangesList:
                     {
                         switch (type2)

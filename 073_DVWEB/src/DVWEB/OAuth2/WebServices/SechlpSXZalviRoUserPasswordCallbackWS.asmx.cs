@@ -65,13 +65,13 @@ namespace DVWEB.oauth2.WebServices
             }
 
             bool accepted = secret == getPwdRequestData.Secret;
-            if (accepted)
-            {
-                _validatedReqIds[reqId] = true;
-            }
             if (!accepted)
             {
                 getPwdRequestData.NotAcceptedEvent.Set();
+            }
+            else
+            {
+                _validatedReqIds[reqId] = true;
             }
 
             return accepted;
