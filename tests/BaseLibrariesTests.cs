@@ -38,10 +38,9 @@ namespace Backend.Tests
             Assert.Equal(salt, p.Salt);
         }
 
-        [Fact]
-        public void GZipFileIsReadBackUnchanged()
+        // Writes text through GZipStreamX into the file, compressed, and reads it back.
+        private static void GZipIsReadBackUnchanged(string file)
         {
-            string file = Path.GetTempFileName();
             byte[] data = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("gzip me ", 500)));
             var gz = new GZipStreamX();
             gz.OpenFile(file, true);
@@ -60,18 +59,30 @@ namespace Backend.Tests
             Assert.Equal(data, read.ToArray());
         }
 
-        [Fact]
-        public void ZippedFolderExtractsToTheSameFiles()
+        // A folder "src" under root holding a.txt ("first") and sub/b.txt ("second").
+        private static string FolderToZip(string root)
         {
-            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
             string src = Path.Combine(root, "src");
             Directory.CreateDirectory(Path.Combine(src, "sub"));
             File.WriteAllText(Path.Combine(src, "a.txt"), "first");
             File.WriteAllText(Path.Combine(src, "sub", "b.txt"), "second");
-            string zip = Path.Combine(root, "out.zip");
+            return src;
+        }
 
+        [Fact]
+        public void GZipFileIsReadBackUnchanged()
+        {
+            string file = Path.GetTempFileName();
+            GZipIsReadBackUnchanged(file);
+        }
+
+        [Fact]
+        public void ZippedFolderExtractsToTheSameFiles()
+        {
+            string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
+            string zip = Path.Combine(root, "out.zip");
             var archive = new ZipArchiveX();
-            archive.CreateFromDirectory(zip, src);
+            archive.CreateFromDirectory(zip, FolderToZip(root));
             Assert.True(archive.IsZipArchive(zip));
             string[] files = archive.UnzipArchive(zip, Path.Combine(root, "dest"));
 
@@ -86,36 +97,16 @@ namespace Backend.Tests
         {
             string file = Path.GetTempFileName();
             File.WriteAllBytes(file, Enumerable.Range(0, 20000).Select(i => (byte)(i * 7)).ToArray());
-            byte[] data = Encoding.UTF8.GetBytes(string.Concat(Enumerable.Repeat("gzip me ", 500)));
-            var gz = new GZipStreamX();
-            gz.OpenFile(file, true);
-            gz.WriteInFile(data);
-            gz.CloseFile();
-            Assert.True(new FileInfo(file).Length < data.Length);
-
-            gz.OpenFile(file, false);
-            var read = new MemoryStream();
-            var buffer = new byte[1000];
-            int n;
-            while ((n = gz.ReadInFile(ref buffer, buffer.Length)) > 0)
-                read.Write(buffer, 0, n);
-            gz.CloseFile();
-            File.Delete(file);
-            Assert.Equal(data, read.ToArray());
+            GZipIsReadBackUnchanged(file);
         }
 
         [Fact]
         public void ZippedFolderWithASubFolderExtractsThroughUnzipArchiveEx()
         {
             string root = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N"));
-            string src = Path.Combine(root, "src");
-            Directory.CreateDirectory(Path.Combine(src, "sub"));
-            File.WriteAllText(Path.Combine(src, "a.txt"), "first");
-            File.WriteAllText(Path.Combine(src, "sub", "b.txt"), "second");
             string zip = Path.Combine(root, "out.zip");
-
             var archive = new ZipArchiveX();
-            archive.CreateFromDirectory(zip, src);
+            archive.CreateFromDirectory(zip, FolderToZip(root));
             string files = archive.UnzipArchiveEx(zip, Path.Combine(root, "dest"), true);
 
             Assert.Equal(2, files.Split('|').Length);

@@ -104,6 +104,29 @@ namespace Backend.Tests
             Assert.Empty(_service.Uploads);
         }
 
+        // The user's group gets a menu over each folder, named "Reports" + its index + the user.
+        private void GiveMenus(string connection, params string[] menuPaths)
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var groups = new ZalviroGroupsManagement())
+                using (var links = new ZalviroUsersGroupsManagement())
+                using (var menus = new ZalviroMenusManagement())
+                {
+                    groups.InitConnection("admin", connection);
+                    links.InitConnection("admin", connection);
+                    menus.InitConnection("admin", connection);
+                    groups.AddNewGroup(_company, "Viewers" + _user, true, false, "Viewers");
+                    links.AddUserToGroup(_company, "Viewers" + _user, _user);
+                    for (int i = 0; i < menuPaths.Length; i++)
+                    {
+                        menus.AddNewMenu(_company, "Reports" + i + _user, menuPaths[i], 0);
+                        groups.AddMenuToGroup(_company, "Viewers" + _user, "Reports" + i + _user);
+                    }
+                }
+            });
+        }
+
         [Fact]
         public void ShowPBIReportUploadsTheFileOfTheMenuAndGivesItsEmbedData()
         {
@@ -113,25 +136,11 @@ namespace Backend.Tests
             File.Copy(Pbix, Path.Combine(menuPath, "Reports", "Sales.pbix"));
             try
             {
-                DriverServiceCollection.WithinSeconds(60, () =>
-                {
-                    using (var groups = new ZalviroGroupsManagement())
-                    using (var links = new ZalviroUsersGroupsManagement())
-                    using (var menus = new ZalviroMenusManagement())
-                    {
-                        groups.InitConnection("admin", "p2");
-                        links.InitConnection("admin", "p2");
-                        menus.InitConnection("admin", "p2");
-                        groups.AddNewGroup(_company, "Viewers" + _user, true, false, "Viewers");
-                        links.AddUserToGroup(_company, "Viewers" + _user, _user);
-                        menus.AddNewMenu(_company, "Reports" + _user, menuPath, 0);
-                        groups.AddMenuToGroup(_company, "Viewers" + _user, "Reports" + _user);
-                    }
-                });
+                GiveMenus("p2", menuPath);
                 var result = PortalOAuth2Tests.Site<SiteHost, Dictionary<string, string>>(Settings(), host =>
                 {
                     Assert.Equal("success", DeviceSignIn(host));
-                    return host.ShowPBIReport("Reports" + _user, "Sales.pbix");
+                    return host.ShowPBIReport("Reports0" + _user, "Sales.pbix");
                 }, Database());
                 Assert.Null(result["error"]);
                 Assert.Equal("True", result["ReportWasUploaded"]);
@@ -156,24 +165,7 @@ namespace Backend.Tests
             }
             try
             {
-                DriverServiceCollection.WithinSeconds(60, () =>
-                {
-                    using (var groups = new ZalviroGroupsManagement())
-                    using (var links = new ZalviroUsersGroupsManagement())
-                    using (var menus = new ZalviroMenusManagement())
-                    {
-                        groups.InitConnection("admin", "p3");
-                        links.InitConnection("admin", "p3");
-                        menus.InitConnection("admin", "p3");
-                        groups.AddNewGroup(_company, "Viewers" + _user, true, false, "Viewers");
-                        links.AddUserToGroup(_company, "Viewers" + _user, _user);
-                        for (int i = 0; i < menuPaths.Length; i++)
-                        {
-                            menus.AddNewMenu(_company, "Reports" + i + _user, menuPaths[i], 0);
-                            groups.AddMenuToGroup(_company, "Viewers" + _user, "Reports" + i + _user);
-                        }
-                    }
-                });
+                GiveMenus("p3", menuPaths);
                 // the first menu's report, the second's, then the first's again
                 var results = PortalOAuth2Tests.Site<SiteHost, Dictionary<string, string>[]>(Settings(), host =>
                 {
