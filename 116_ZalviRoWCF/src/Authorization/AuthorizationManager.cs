@@ -104,7 +104,6 @@ public abstract class AuthorizationManager : ServiceAuthorizationManager
             {
                 access = true;
             }
-            else
             //cache authorisation
             if (!DisableCache)
             {
