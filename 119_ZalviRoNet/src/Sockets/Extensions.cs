@@ -49,7 +49,7 @@ namespace ZalviRo.Net.Sockets
                     len -= received;
                 }
 
-                if (len > 0 && delayInMS <= 0) {
+                if (orgDelayInMs > 0 && len > 0 && delayInMS <= 0) {
                     throw new TimeoutException($"Delay of {orgDelayInMs}ms expired in Socket.ReceiveBytes()");
                 }
             }
@@ -102,7 +102,7 @@ namespace ZalviRo.Net.Sockets
             int len = ReceiveInt32(socket, delayInMS);
 
             if (len < 0) throw new Exception($"Invalid string length received: {len}");
-            if (len > maxLengthInBytes) throw new Exception($"string length was too long: {len}; the maximum length allowed was {maxLengthInBytes} (bytes)");
+            if (maxLengthInBytes > 0 && len > maxLengthInBytes) throw new Exception($"string length was too long: {len}; the maximum length allowed was {maxLengthInBytes} (bytes)");
 
             byte[] bytes = new byte[len];
             ReceiveBytes(socket, bytes, len, delayInMS);
