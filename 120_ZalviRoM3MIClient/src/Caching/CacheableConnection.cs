@@ -36,7 +36,7 @@ namespace ZalviRo.M3.MI.Client.Caching
     public CacheableConnection(int ttlInMinutes)
     {
       this.TTLInMinutes = ttlInMinutes;
-      // The clock starts at construction, and the first Dispose resets it.
+      // The clock starts at construction, and each Dispose that releases the connection resets it.
       ExpirationTime = System.DateTime.Now.AddMinutes(ttlInMinutes);
     }
 
@@ -123,11 +123,11 @@ namespace ZalviRo.M3.MI.Client.Caching
         }
       }
 
-      // _disposed is never reset. Only the first Dispose refreshes the TTL and detaches handlers,
-      // and later calls only clear InUse.
+      // _disposed stays false while the connection is cached, so every release back to the cache
+      // refreshes the TTL and detaches handlers. Otherwise only the first Dispose does so.
       if (!_disposed)
       {
-        _disposed = true;
+        _disposed = !Cached || destructor;
 
         // Update time to live
         ExpirationTime = System.DateTime.Now.AddMinutes(TTLInMinutes);
