@@ -14,12 +14,15 @@ namespace ZalviRo.M3.MI.Client.Caching
 
     bool _disposed = false;
 
+    ICache<IConnectionParameters, ConnectionCacheValue<TConnection>> _cache;
+
     public ConnectionCacheValue(ICache<IConnectionParameters, ConnectionCacheValue<TConnection>> cache, TConnection connection)
     {
       // These handlers subscribe to events for the whole cache, so each one acts only when
       // args.Value is this entry.
       cache.OnValueAdded += cache_OnValueAdded;
       cache.OnValueRemoved += cache_OnValueRemoved;
+      _cache = cache;
       this.Connection = connection;
     }
 
@@ -34,6 +37,18 @@ namespace ZalviRo.M3.MI.Client.Caching
       {
         TConnection connection = args.Value.Connection;
         connection.Cached = false;
+        Unsubscribe();
+      }
+    }
+
+    private void Unsubscribe()
+    {
+      var cache = _cache;
+      _cache = null;
+      if (cache != null)
+      {
+        cache.OnValueAdded -= cache_OnValueAdded;
+        cache.OnValueRemoved -= cache_OnValueRemoved;
       }
     }
 
@@ -81,6 +96,8 @@ namespace ZalviRo.M3.MI.Client.Caching
       if (!_disposed)
       {
         _disposed = true;
+
+        Unsubscribe();
 
         if (Connection != null)
         {
