@@ -185,7 +185,7 @@ namespace ZalviRo.M3.MI.Client
                 // of being connected.
                 _currentMI = mi;
 
-                SetLstMaxRec(0);  //always do this after connect to set "MAXRECS" to 0 (ie, unlimited records)
+                SetLstMaxRec(false, 0, true);  //always do this after connect to set "MAXRECS" to 0 (ie, unlimited records)
 
                 if (StaticOnConnectionEstablished != null)
                     StaticOnConnectionEstablished(this, new ConnectionEventArgs { Connection = this });
@@ -198,6 +198,8 @@ namespace ZalviRo.M3.MI.Client
                 // it is.
                 if (wipePassword)
                     pwd.Wipe();
+                try { InternalDisconnect(false); }
+                catch (Exception) { }
                 _currentMI = null;
                 throw;
             }
@@ -246,6 +248,8 @@ namespace ZalviRo.M3.MI.Client
                     // Cleared after the close events fire, so handlers still see the connection as
                     // connected.
                     _currentMI = null;
+                    _busy = BusyKind.Zero;
+                    _currentTransaction = string.Empty;
                     if (checkRc)
                     {
                         CheckRC(rc);
