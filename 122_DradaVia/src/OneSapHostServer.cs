@@ -227,13 +227,9 @@ namespace DradaVia
                 // the host.
                 if (!this.server.ServerStopping)
                 {
-                    // The lock is re-entrant, so the nested calls that lock again proceed on this
-                    // thread.
-                    lock (this)
-                    {
-                        this.StopServer();
-                        this.StartServer();
-                    }
+                    // The restart runs on a pool thread, because stopping from this callback
+                    // thread would block.
+                    ThreadPool.QueueUserWorkItem(state => this.StartServer(true));
                 }
             }
             catch (Exception _ex)
