@@ -86,7 +86,17 @@ namespace DradaVia
 
             if (restart)
             {
-                this.Stop();
+                // Stop on pool threads as in Stop(), but wait for every host to finish stopping before restarting.
+                this.ServerStopping = true;
+                using (CountdownEvent stopped = new CountdownEvent(this.servers.Count))
+                {
+                    foreach (KeyValuePair<string, OneSapHostServer> _sapHostServer in this.servers)
+                    {
+                        OneSapHostServer host = _sapHostServer.Value;
+                        ThreadPool.QueueUserWorkItem(state => { try { host.StopServerWaitCallback(null); } finally { stopped.Signal(); } });
+                    }
+                    stopped.Wait();
+                }
             }
 
             // create all servers if needed
