@@ -268,7 +268,7 @@ namespace ZalviRo.RENRINO.Vem.Client
             ID7Cookie cookie = office.CreateObject("D7CookieX.D7CookieX.1") as ID7Cookie;
             //EXTUSER holds the user together with its authentication mode.
             //NtAuthenticated is only set for windows authenticated users.
-            UserAndAuthenticationMode userAndMode = new UserAndAuthenticationMode() { AuthenticationMode = UserAndAuthenticationMode.AuthMode.External, User = user };
+            UserAndAuthenticationMode userAndMode = new UserAndAuthenticationMode() { AuthenticationMode = this.WindowsIdentity != null ? UserAndAuthenticationMode.AuthMode.NT : UserAndAuthenticationMode.AuthMode.External, User = user };
             string extUser = userAndMode.ToString();
             cookie.SetStringAt("USER", user);
             cookie.SetStringAt("EXTUSER", extUser);
