@@ -447,6 +447,8 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
                             // The same argument field may not be restricted on both sides of one
                             // AND, e.g. "x = 1 AND x = 2" is rejected.
                             throwIfSameFieldsInMapsEncounteredFieldsForAND(leftBrowser.mapEncounteredFieldsForAND, rightBrowser.mapEncounteredFieldsForAND);
+                            MergeDictionaries.Merge(mapEncounteredFieldsForAND, leftBrowser.mapEncounteredFieldsForAND);
+                            MergeDictionaries.Merge(mapEncounteredFieldsForAND, rightBrowser.mapEncounteredFieldsForAND);
 
                             subCells[0] = eLeft;
                             subCells[2] = eRight;

@@ -299,9 +299,11 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
 
 
                     currentFieldToleratedForOR = smartBrowserRight.currentFieldToleratedForOR;
-                    // This compares only the children's maps; this browser's own map is not
-                    // updated from them.
+                    // This compares the children's maps, then merges them into this browser's own
+                    // map.
                     throwIfSameFieldsInMapsEncounteredFieldsForAND(smartBrowserLeft.mapEncounteredFieldsForAND, smartBrowserRight.mapEncounteredFieldsForAND);
+                    foreach (var entry in smartBrowserLeft.mapEncounteredFieldsForAND) mapEncounteredFieldsForAND[entry.Key] = entry.Value;
+                    foreach (var entry in smartBrowserRight.mapEncounteredFieldsForAND) mapEncounteredFieldsForAND[entry.Key] = entry.Value;
 
                     cellSubCells[0] = leftExpr;
                     cellSubCells[2] = rightExpr;
@@ -330,11 +332,10 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
                 leftExpr = leftCellHolder;
                 leftExpr = manageArtificialArrayColumnPath(leftExpr);
 
-                // The caller assumes the resolved column is non-null here, unlike the bare column
-                // case below.
+                // The resolved column may be null here, as in the bare column case below.
                 var tableAndColumn = env.FindTableOwningColumn(leftExpr);
                 // Argument tables are detected by testing the table name with a trailing dot.
-                if (Helper.IsArgument(tableAndColumn.Name + "."))
+                if (tableAndColumn != null && Helper.IsArgument(tableAndColumn.Name + "."))
                 {
                     if (rootIsORSearchCondition)
                     {
@@ -457,7 +458,7 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
                             leftExpr = modifiedLeftExpr;
                         }
                         var tableAndColumn = env.FindTableOwningColumn(leftExpr);
-                        if (Helper.IsArgument(tableAndColumn.Name + "."))
+                        if (tableAndColumn != null && Helper.IsArgument(tableAndColumn.Name + "."))
                         {
                             if (rootIsORSearchCondition)
                             {
@@ -530,12 +531,13 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
                             throw new Exception("can't mix argument and non argument criterias in OR");
                         }
                     }
+                    this.encounteredOneNonArgument = true;
                 }
                 else
                 {
-                    // This branch runs for argument columns yet sets the non-argument flag. Any
-                    // argument column reached here is therefore counted as a non-argument.
-                    this.encounteredOneNonArgument = true;
+                    // This branch runs for argument columns. Any argument column reached here is
+                    // counted as an argument.
+                    this.encounteredOneArgument = true;
                 }
             }
 
