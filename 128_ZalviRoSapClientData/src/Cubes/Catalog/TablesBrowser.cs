@@ -438,10 +438,12 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Catalog {
 
           RFCFunction fn = RSCRMBW_CUBELIST_GET;
 
-          // A literal cube narrows the call. With a wildcard, I_CATALOG keeps whatever value it
-          // was last given, because the function object is reused.
+          // A literal cube narrows the call. With a wildcard, I_CATALOG is cleared, because the
+          // function object is reused.
           if ((!components[0].Contains('*')) && (!components[0].Contains('?'))) {
             fn.Exports["I_CATALOG"].ParamValue = components[0];
+          } else {
+            fn.Exports["I_CATALOG"].ParamValue = string.Empty;
           }
 
           fn.Execute();
