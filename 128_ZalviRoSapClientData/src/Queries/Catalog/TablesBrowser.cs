@@ -100,7 +100,7 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 							query = "*";
 
 						queryNameMask = query;
-						lastSegmentMask = users + '/' + query;
+						lastSegmentMask = users;
 
 						parts[1] = string.Empty;
 						nbParts = 1;
@@ -148,6 +148,7 @@ namespace ZalviRo.Sap.Client.Data.Queries.Catalog
 					else
 						RSAQ_REMOTE_QUERY_CALL_CATALOG.Exports["WORKSPACE"].ParamValue = " ";
 					RSAQ_REMOTE_QUERY_CALL_CATALOG.Exports["GENERIC_USERGROUP"].ParamValue = (lastSegmentMask == string.Empty) ? mask : lastSegmentMask;
+					RSAQ_REMOTE_QUERY_CALL_CATALOG.Exports["GENERIC_QUERYNAME"].ParamValue = queryNameMask;
 					RSAQ_REMOTE_QUERY_CALL_CATALOG.Execute();
 					var NUM_QUERY = from data in new ZalviRo.Sap.ERPconnect.Enumerators.RFCStructureCollection.IEnumerableImpl(RSAQ_REMOTE_QUERY_CALL_CATALOG.Tables["QUERYCATALOG"].Rows)
 									select new { NUM = data["NUM"], QUERY = data["QUERY"] };
