@@ -133,7 +133,7 @@ namespace ZalviRo.Sap.Client.Data.Rfc.Extract
                             table = (ERPConnect.RFCTable)changedParam.ParamValue;
                         }
                         else {
-                            table = (ERPConnect.RFCTable)rfcFunction.Function.Exports[levelTwo].ParamValue;
+                            table = (ERPConnect.RFCTable)rfcFunction.Function.Imports[levelTwo].ParamValue;
                         }
                         result = buildTableResultDT_V2(rfcFunction, oneTableData, table, out idOrdinal);
                     }
