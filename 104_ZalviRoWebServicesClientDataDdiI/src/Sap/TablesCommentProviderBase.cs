@@ -121,6 +121,11 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap {
                             // The table level decides which sap call gives the comment; sapName
                             // and name are filled here for the switch below.
                             CommentProviderHelperLevelEnum type = iCommentsProvidersHelper.GetTableLevel(tableName, out sapName, out name);
+                            // Levels other than BAPI and Table have no comment of their own: the
+                            // row is left as it is, nothing is stored or cached for it, and the
+                            // next rows go on.
+                            if (type != CommentProviderHelperLevelEnum.BAPI && type != CommentProviderHelperLevelEnum.Table)
+                                continue;
 
                             // be ready to retry in case of failure
                             int nTries = getDefaultnTries();
@@ -171,13 +176,6 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap {
                                                     comment = comment + ", " + inter.DEFAULT;
                                             }
                                             break;
-
-                                        // other levels: stop updating comments
-                                        default:
-                                            // Leaves the whole method, so the remaining rows are
-                                            // not updated and this row's comment is neither stored
-                                            // nor cached.
-                                            return;
                                     }
 
                                     // success

@@ -8,7 +8,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
     public enum CommentProviderHelperLevelEnum
     {
         /// <summary>
-        /// Zero is the level for which the table comment provider returns without filling anything.
+        /// Zero is a level for which the table comment provider leaves the row without filling anything.
         /// </summary>
         Zero,
         BAPI = 1,

@@ -104,6 +104,11 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
                             // The raw path is split into a function name and a table parameter
                             // name, and the level decides how the text is found.
                             CommentProviderHelperLevelEnum level = iCommentsProvidersHelper.GetTableLevel ( path, out rfcname, out table );
+                            // Levels other than BAPI and Table have no comment of their own: the
+                            // row is left as it is, nothing is stored or cached for it, and the
+                            // next rows go on.
+                            if ( level != CommentProviderHelperLevelEnum.BAPI && level != CommentProviderHelperLevelEnum.Table )
+                                continue;
                             // With the default of 1 try, the loop runs exactly once.
                             int nTries = getDefaultnTries ();
 
@@ -155,12 +160,6 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
                                              }
                                              break;
                                          }
-
-                                     default:
-                                         // Any other level leaves the whole method. The remaining
-                                         // rows keep their old values, and nothing is stored or
-                                         // cached for this path.
-                                         return;
                                 }
 
                                     // Success ends the retry loop.
