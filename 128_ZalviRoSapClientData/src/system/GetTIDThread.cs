@@ -51,6 +51,7 @@ public class GetTIDThreadQueueItem : IDisposable
         bool closeAdminConnectionAfterJobIsDone)
     {
         r3ConnectionProvider = r3connectionProviderADMIN;
+        this.closeAdminConnectionAfterJobIsDone = closeAdminConnectionAfterJobIsDone;
         // Client, user name and conversation id are captured now, from the user connection, for
         // matching later.
         var r3ConnectionUser = r3connectionProviderUser.GetR3connection();
@@ -96,11 +97,11 @@ public class GetTIDThreadQueueItem : IDisposable
         finally
         {
             // The event is set whether or not the lookup succeeded, so waiters are always
-            // released; then the admin connection is closed.
+            // released; then the admin connection is closed if that was requested.
             Event.Set();
             try
             {
-                if (null != r3ConnectionAdmin)
+                if (closeAdminConnectionAfterJobIsDone && null != r3ConnectionAdmin)
                     r3ConnectionAdmin.Close();
             }
             catch (Exception e)
