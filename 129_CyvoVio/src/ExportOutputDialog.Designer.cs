@@ -1196,7 +1196,7 @@ namespace CyvoVio
 				oAliasKey = Registry.LocalMachine.OpenSubKey("Software\\DataSet\\Output\\Alias", false);
 			}
 			
-			foreach (string strKey in oAliasKey.GetValueNames())
+			foreach (string strKey in oAliasKey?.GetValueNames() ?? new string[0])
 			{
 				if (strKey.Length > 0)
 				{
