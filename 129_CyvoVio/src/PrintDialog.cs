@@ -1294,7 +1294,15 @@ namespace CyvoVio
 
                 // Print
                 object argoPrjItem = m_oPrjItem;
-                NewLateBinding.LateCall(m_oProject, null, "d7Print", new object[] { argoPrjItem, oPrintInfos }, null, null, new bool[] { true, true }, true);
+                object[] printArgs = new object[] { argoPrjItem, oPrintInfos };
+                NewLateBinding.LateCall(m_oProject, null, "d7Print", printArgs, null, null, new bool[] { true, true }, true);
+                oPrintInfos = printArgs[1];
+                if (oPrintInfos is null || Conversions.ToInteger(NewLateBinding.LateGet(oPrintInfos, null, "ReturnCode", new object[] { }, null, null, null)) < 0)
+                {
+                    Interaction.MsgBox("Process Failed!", MsgBoxStyle.Information, null);
+                    return;
+                }
+
                 Interaction.MsgBox("Print terminated!", MsgBoxStyle.Information, null);
             }
             else
