@@ -285,24 +285,20 @@ namespace ZalviRo.Driver.Service
 
     internal class ZalviRoAuthentDispatchMessageInspector : IDispatchMessageInspector
     {
-        private string user;
-        private string company;
-        private Driver.WCF.MyAuthHelper.protocol protocol;
-        private string cnxID;
-        private bool isRequestValid = false;
-        private readonly object syncRoot = new object();
-
         public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
         {
             string requestCnxId = null;
+            string user = null;
+            string company = null;
+            Driver.WCF.MyAuthHelper.protocol protocol;
+            string cnxID = null;
+            bool isRequestValid = false;
             var headerPos = request.Headers.FindHeader("cnxid", "zalviro.dal.service");
             if (headerPos >= 0)
             {
                 requestCnxId = request.Headers.GetHeader<string>(headerPos);
             }
-            lock (syncRoot)
-            {
-            if (!this.isRequestValid || requestCnxId == null || requestCnxId != this.cnxID)
+            if (!isRequestValid || requestCnxId == null || requestCnxId != cnxID)
             {
                 headerPos = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
                 if (headerPos >= 0)
@@ -314,15 +310,15 @@ namespace ZalviRo.Driver.Service
                     {
                         '@'
                     });
-                        this.user = array[0];
+                        user = array[0];
                         if (array.GetLength(0) > 1)
                         {
-                            this.company = array[1];
+                            company = array[1];
                         }
                     }
                     else
                     {
-                        this.user = dvuser;
+                        user = dvuser;
                     }
                 }
                 else
@@ -341,7 +337,6 @@ namespace ZalviRo.Driver.Service
             OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
             // with its serializer, a null cnxid is written as nil (Mono's CreateHeader can't type a null value)
             OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID, new System.Runtime.Serialization.DataContractSerializer(typeof(string))));
-            }
             return null;
         }
 

@@ -8,23 +8,19 @@ namespace ZalviRo.Driver.Service
 {
     internal class ZalviRoAuthentDispatchMessageInspector : IDispatchMessageInspector
     {
-        private string user;
-        private string company;
-        private Driver.WCF.MyAuthHelper.protocol protocol;
-        private string cnxID;
-        private bool isRequestValid;
-        private readonly object syncRoot = new object();
-
         public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext)
         {
             string new_cnxID = null;
+            string user = null;
+            string company = null;
+            Driver.WCF.MyAuthHelper.protocol protocol;
+            string cnxID = null;
+            bool isRequestValid = false;
 
             int idx = request.Headers.FindHeader("cnxid", "zalviro.dal.service");
             if (idx >= 0)
                 new_cnxID = request.Headers.GetHeader<string>(idx);
 
-            lock (syncRoot)
-            {
             if (!isRequestValid || new_cnxID == null || new_cnxID != cnxID)
             {
                 idx = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
@@ -67,7 +63,6 @@ namespace ZalviRo.Driver.Service
                 MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
             OperationContext.Current.OutgoingMessageHeaders.Add(
                 MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID));
-            }
 
             return null;
         }

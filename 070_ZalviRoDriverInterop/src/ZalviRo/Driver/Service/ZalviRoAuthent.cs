@@ -32,19 +32,16 @@ namespace ZalviRo.Driver.Service {
 
 #pragma warning disable S2933 // Fields that are only assigned in the constructor should be "readonly"
 	class ZalviRoAuthentDispatchMessageInspector : IDispatchMessageInspector {
-		bool isRequestValid = false;
-		string user;
-		string company;
-		MyAuthHelper.protocol protocol;
-		string cnxID;
-		readonly object syncRoot = new object();
-
 		public object AfterReceiveRequest(ref Message request, IClientChannel channel, InstanceContext instanceContext) {
 			string _cnxID = null;
+			string user = null;
+			string company = null;
+			MyAuthHelper.protocol protocol;
+			string cnxID = null;
+			bool isRequestValid = false;
 			int idxHeader = request.Headers.FindHeader("cnxid", "zalviro.dal.service");
 			if (idxHeader >= 0)
 				_cnxID = request.Headers.GetHeader<string>(idxHeader);
-			lock (syncRoot) {
 			if (!isRequestValid || _cnxID == null || (_cnxID != cnxID)) {
 				idxHeader = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
 				if (idxHeader >= 0) {
@@ -77,7 +74,6 @@ namespace ZalviRo.Driver.Service {
 			}
 			OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
 			OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID));
-			}
 			return (null);
 		}
 

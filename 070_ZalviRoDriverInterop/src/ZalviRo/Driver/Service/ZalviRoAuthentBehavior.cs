@@ -17,27 +17,20 @@ namespace ZalviRo.Driver.Service
 
 	class ZalviRoAuthentDispatchMessageInspector : IDispatchMessageInspector
 	{
-		string user;
-		string company;
-		ZalviRo.Driver.WCF.MyAuthHelper.protocol protocol;
-	
-		string cnxID;
-	
-		bool isRequestValid;
-
-		readonly object syncRoot = new object();
-
 		public object AfterReceiveRequest( ref System.ServiceModel.Channels.Message request, System.ServiceModel.IClientChannel channel, System.ServiceModel.InstanceContext instanceContext )
 		{
 			string incomingCnxID = null;
+			string user = null;
+			string company = null;
+			ZalviRo.Driver.WCF.MyAuthHelper.protocol protocol;
+			string cnxID = null;
+			bool isRequestValid = false;
 			int icnxid = request.Headers.FindHeader( "cnxid", "zalviro.dal.service" );
 			if( icnxid >= 0 )
 			{
 				incomingCnxID = request.Headers.GetHeader<String>( icnxid );
 			}
 			
-			lock( syncRoot )
-			{
 			if( !isRequestValid || incomingCnxID == null || incomingCnxID != cnxID )
 			{
 				
@@ -77,7 +70,6 @@ namespace ZalviRo.Driver.Service
 			}
 			System.ServiceModel.OperationContext.Current.OutgoingMessageHeaders.Add( MessageHeader.CreateHeader( "user", "zalviro.dal.service", user ) );
 			System.ServiceModel.OperationContext.Current.OutgoingMessageHeaders.Add( MessageHeader.CreateHeader( "cnxid", "zalviro.dal.service", cnxID ) );
-			}
 			return null;
 		}
 
