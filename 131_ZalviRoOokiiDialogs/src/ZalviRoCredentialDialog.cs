@@ -61,7 +61,7 @@ namespace ZalviRo.Ookii.Dialogs
 
         public IZalviRoCredentialDialogResult GetCredential(string entry, string baseTarget = "ZalviRo/RENRINO/Login/", IWin32Window owner = null, string forcedUserName = null)
         {
-            var res = PasswordsHelper.GetPassword(entry, baseTarget, owner);
+            var res = PasswordsHelper.GetPassword(entry, baseTarget, forcedUserName, owner);
 
             var result = ZalviRoCredentialDialogResult.FromPasswordsHelperResult(res);
 
