@@ -262,6 +262,7 @@ namespace ZalviRo.TabularData.OrmCache
                         // as candidates.
                         TryCleanupKey(context, mainKey, 1);
                         waitForDataOnly = true;
+                        retry = false;
                         IList<CacheCatalog> candidates = GetCandidates(context, mainKey, globalKey);
                         CacheCatalog first = candidates.Where(data => data.State == (int)CacheCatalogState.Valid || data.State == (int)CacheCatalogState.InitInProgress).FirstOrDefault();
                         if (first != null)
