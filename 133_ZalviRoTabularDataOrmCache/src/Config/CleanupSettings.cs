@@ -24,12 +24,13 @@ namespace ZalviRo.TabularData.OrmCache.Config
             {
                 int i = (int)this["CleanupLockRetry"];
 
-                // When the value is 0, the getter writes 0 back through the setter and returns 1,
+                // When the value is 0, the getter stores 1 through the setter if the element is writable and returns 1,
                 // so callers never see a retry count of 0.
                 if (i == 0) // 0 is not accepted from the ConfigurationProperty stand point
                 {
-                    this.CleanupLockRetry = i;
                     i = 1;
+                    if (!this.IsReadOnly())
+                        this.CleanupLockRetry = i;
                 }
 
                 return i;

@@ -50,12 +50,13 @@ namespace ZalviRo.TabularData.OrmCache.Config
             { 
                 int i = (int)this["LookupEntryLockRetry"];
 
-                // When the value is 0, the getter writes 0 back and returns 10, so 10 is the
-                // effective default.
+                // When the value is 0, the getter stores 10 through the setter if the element is
+                // writable and returns 10, so 10 is the effective default.
                 if (i == 0) // 0 is not accepted from the ConfigurationProperty stand point
                 {
-                    this.LookupEntryLockRetry = i;
                     i = 10;
+                    if (!this.IsReadOnly())
+                        this.LookupEntryLockRetry = i;
                 }
 
                 return i;
