@@ -41,6 +41,7 @@ namespace ZalviRo.TabularData.OrmCache.Indexes
             this.Unique = unique;
             this.Name = name;
             this.Fields = fields;
+            this.IncludedFields = new List<string>();
         }
 
         /// <summary>
