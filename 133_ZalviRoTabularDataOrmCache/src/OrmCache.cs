@@ -166,9 +166,6 @@ namespace ZalviRo.TabularData.OrmCache
                                     if (Log != null)
                                         Log.InfoFormat("Tabular Data ORM Cache Cleanup: {0} {1} expired.", expired, expired > 1 ? "entries have" : "entry has");
                                 }
-
-                                if (nextLaunch != null)
-                                    this.ScheduleCleanup(nextLaunch.Value, false);
                             }
                             catch (Exception ex)
                             {
@@ -178,6 +175,9 @@ namespace ZalviRo.TabularData.OrmCache
                         }
                         finally
                         {
+                            if (nextLaunch != null)
+                                this.ScheduleCleanup(nextLaunch.Value, false);
+
                             if (Log != null)
                                 Log.Info("Tabular Data ORM Cache Cleanup ended at: [" + DateTime.Now.ToString("yyyy-MM-dd hh:mm:ss.fff") + "].");
                         }
@@ -192,9 +192,9 @@ namespace ZalviRo.TabularData.OrmCache
         }
 
         /// <summary>
-        /// Returns false when no thread is running. It also returns false when a future time lies
+        /// Returns false when no thread is running. It also returns false when a future user time lies
         /// within 20 s of an already scheduled one, e.g. 10:00:15 against 10:00:00. Times not in
-        /// the future skip this check.
+        /// the future and periodic times skip this check.
         /// </summary>
         internal bool ScheduleCleanup(DateTime when, bool userDefined)
         {
@@ -209,7 +209,7 @@ namespace ZalviRo.TabularData.OrmCache
 
             lock (_schedules)
             {
-                if (when > now)
+                if (when > now && userDefined)
                 {
                     double min = double.MaxValue;
 
