@@ -263,5 +263,27 @@ namespace Backend.Tests
                 HttpContext.Current = null;
             }
         }
+
+        /// <summary>119's length-prefixed string, its bytes sent in two parts, read with the default delay and maximum length.</summary>
+        [Fact]
+        public void StringSentInTwoPartsIsReceivedWhole()
+        {
+            var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            listener.Start();
+            using (var sender = new System.Net.Sockets.Socket(System.Net.Sockets.AddressFamily.InterNetwork, System.Net.Sockets.SocketType.Stream, System.Net.Sockets.ProtocolType.Tcp))
+            {
+                sender.Connect(listener.LocalEndpoint);
+                using (var receiver = listener.AcceptSocket())
+                {
+                    listener.Stop();
+                    ZalviRo.Net.Sockets.Extensions.Send(sender, 10);
+                    sender.Send(Encoding.UTF8.GetBytes("hello"));
+                    var later = new Thread(() => { Thread.Sleep(300); sender.Send(Encoding.UTF8.GetBytes("world")); });
+                    later.Start();
+                    Assert.Equal("helloworld", ZalviRo.Net.Sockets.Extensions.ReceiveString(receiver));
+                    later.Join();
+                }
+            }
+        }
     }
 }

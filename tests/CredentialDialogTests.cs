@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Xunit;
 using ZalviRo.Ookii.Dialogs;
 
@@ -18,6 +19,24 @@ namespace Backend.Tests
             Assert.Equal(string.Empty, result.UserName);
             Assert.Equal(0, result.SecurePassword.Length);
             Assert.Throws<KeyNotFoundException>(() => PasswordsHelper.GetPasswordWithoutGUI(entry, "ZalviRo/RENRINO/Login/", true));
+        }
+
+        [Fact]
+        public void TheForcedUserNameIsTheOneTheDialogGives()
+        {
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToArray())
+                        ((System.Windows.Forms.Button)form.AcceptButton).PerformClick();
+                };
+                timer.Start();
+
+                var result = new ZalviRoCredentialDialog().GetCredential("/forced-" + Guid.NewGuid().ToString("N"), "ZalviRo/RENRINO/Login/", null, "jdoe");
+
+                Assert.Equal("jdoe", result.UserName);
+            }
         }
     }
 }

@@ -57,6 +57,17 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ExportOutputDialogOpensWhenNoOutputAliasIsRegistered()
+        {
+            IZalviRoProject project = OpenProject();
+            using (var dlg = new ExportOutputDialog { m_oProject = project, m_oPrjItem = project.Queries["Customers"] })
+            {
+                dlg.Show();
+                Assert.Equal("Sheet1", dlg.edSheet.Text); // set after the aliases are listed
+            }
+        }
+
+        [Fact]
         public void ChangingTheScriptModeTurnsMailOff()
         {
             var infos = new CScriptInfos();

@@ -370,6 +370,24 @@ namespace Backend.Tests
             });
         }
 
+        /// <summary>
+        /// Two users calling with the same connection id: the service names each caller in its reply's user header.
+        /// </summary>
+        [Fact]
+        public void EachCallerWithTheSameConnectionIdIsIdentified()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                foreach (string user in new[] { User, "jdoe" })
+                {
+                    var reply = new ReplyUserHeader();
+                    using (var companies = Open<ZalviRo.Driver.WCF.Secure.ICompanies>("Secure/Companies", user, "t11", 20, reply))
+                        companies.Service.GetCompanies();
+                    Assert.Equal(user, reply.User);
+                }
+            });
+        }
+
         private sealed class ReplyUserHeader : System.ServiceModel.Description.IEndpointBehavior, System.ServiceModel.Dispatcher.IClientMessageInspector
         {
             public string User;

@@ -108,5 +108,38 @@ namespace Backend.Tests
                 Assert.False(connection.Connected);
             }
         }
+
+        [Fact]
+        public void ConnectionConnectsAgainAfterDisconnectingWithAListStillPending()
+        {
+            using (var connection = new Connection())
+            {
+                connection.Connect("127.0.0.1", _server.Server.Port, "user", "pwd", "CRS610MI", null, false);
+                connection.Access("LstByNumber");
+                connection.Disconnect();
+                connection.Connect("127.0.0.1", _server.Server.Port, "user", "pwd", "CRS610MI", null, false);
+                Assert.False(connection.IsBusy);
+                connection.Access(true, "GetBasicData", new System.Collections.Generic.Dictionary<string, string> { { "CUNO", "C1001" } });
+                Assert.Equal("Blue Harbour Supply", connection.GetField("CUNM"));
+            }
+        }
+
+        [Fact]
+        public void ACachedConnectionHandedOutAgainNoLongerFiresThePreviousCallersHandlers()
+        {
+            using (var provider = new ConnectionProvider<CacheableConnection>("127.0.0.1", _server.Server.Port, "user", "pwd", wipePassword: false))
+            {
+                provider.GetConnection("MMS200MI").Dispose();
+                int closed = 0;
+                var second = provider.GetConnection("MMS200MI");
+                second.OnConnectionClosed += (sender, e) => closed++;
+                second.Dispose();
+                var third = provider.GetConnection("MMS200MI");
+                Assert.Same(second, third);
+                third.Disconnect();
+                Assert.Equal(0, closed);
+                third.Dispose();
+            }
+        }
     }
 }

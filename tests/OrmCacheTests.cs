@@ -4,6 +4,7 @@ using System.Data;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
+using System.Threading;
 using Xunit;
 using ZalviRo.TabularData.OrmCache;
 using ZalviRo.TabularData.OrmCache.Config;
@@ -63,6 +64,24 @@ namespace Backend.Tests
             Assert.Equal(new[] { "1 Ada", "2 Bob" }, Rows(cache.LookupEntityData(entity, null, null)));
             Assert.Equal(new[] { "1 Ada", "2 Bob" }, Rows(cache.LookupEntityData(entity, null, null)));
             Assert.Equal(1, entity.Reads);
+        }
+
+        [Fact]
+        public void PeriodicCleanupGoesOnAfterAFailedRunBesideAUserOne()
+        {
+            // The cache's Windows account can't be logged on here, so each cleanup fails (before the database).
+            var config = new OrmCacheConfig { Cleanup = new CleanupSettings { IntervalInMinutes = 1 }, Connection = new ConnectionSettings { Catalog = "main", WindowsUserID = "nobody" } };
+            using (var gc = new GarbageCollectorInternal())
+            {
+                DateTime started = DateTime.Now;
+                gc.Start(config);
+                var schedules = (SortedList<DateTime, bool>)typeof(GarbageCollectorInternal).GetField("_schedules", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(gc);
+                // The worker puts its first run, due at once, in the list without the list's lock: the user's run comes after it.
+                Assert.True(SpinWait.SpinUntil(() => { lock (schedules) return schedules.Count > 0; }, 30000));
+                Assert.True(gc.ScheduleCleanup(started.AddSeconds(50), true)); // a user's run, some 10 s before the next periodic one
+                // The first periodic run fails; the next one, a minute later, is scheduled all the same.
+                Assert.True(SpinWait.SpinUntil(() => { lock (schedules) return System.Linq.Enumerable.Any(schedules, s => !s.Value && s.Key > started.AddSeconds(30)); }, 30000));
+            }
         }
     }
 }

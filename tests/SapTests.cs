@@ -13,8 +13,8 @@ namespace Backend.Tests
     public class SapTests
     {
         // A small SAP system: one user, one table, one function module reading it, and what it sends
-        // to the registered program CNDNSINOTIFY.
-        internal static SapSystem startSystem(int sysnr)
+        // to the registered program CNDNSINOTIFY, then the elements given (queries, ...).
+        internal static SapSystem startSystem(int sysnr, params XElement[] more)
         {
             string file = Path.GetTempFileName();
             new XElement("sap", new XAttribute("sysnr", sysnr.ToString("00")),
@@ -24,7 +24,7 @@ namespace Backend.Tests
                 XElement.Parse(@"<function name='Z_COMPANY_LIST'><import n='LAND1' t='C' l='3'/><table n='COMPANIES' source='T001'/></function>"),
                 XElement.Parse(@"<outbound program='CNDNSINOTIFY'>
                     <call function='ZZ_ZALVIRO_QUAVEVIO_NOTIFY'><import n='I_EVENTID'>42</import><import n='I_DATA'>order released</import></call>
-                    <idoc type='ORDERS05' message='ORDERS'><segment name='E1EDK01'><field name='BELNR'>4711</field></segment></idoc></outbound>"))
+                    <idoc type='ORDERS05' message='ORDERS'><segment name='E1EDK01'><field name='BELNR'>4711</field></segment></idoc></outbound>"), more)
                 .Save(file);
             var system = new SapSystem(file);
             system.Start();
@@ -106,6 +106,29 @@ namespace Backend.Tests
                     for (int i = 1; i < n && ddi.NextData(); i++)
                         names.Add(ddi.GetData(1));
                     Assert.Contains("\"RFC\".\"Z_COMPANY_LIST\".\"COMPANIES\"", names);
+                }
+                finally
+                {
+                    ((DDIXLib.IDdiEx)ddi).Disconnect();
+                }
+            }
+        }
+
+        [Fact]
+        public void SapDriverListsTheQueriesOfAGroupThatMatchAQueryMask()
+        {
+            File.WriteAllText("selnenor.ini", "[General]\r\ndisableCheckCurrentAssemblyIsSmartAssemblied=1\r\n");
+            var config = new ZalviRo.Sap.Client.Data.Ddi.IDdi.Config { Host = "127.0.0.1", SystemNumber = 47, Mandt = "800", ShowCubes = false, GlobalArea = false };
+            config.WriteConfig("SAPTEST47");
+            using (startSystem(47, XElement.Parse("<query n='SALESQ' group='SALES'/>"), XElement.Parse("<query n='STOCKQ' group='SALES'/>")))
+            {
+                DDIXLib.IDdi ddi = new ZalviRo.Sap.Client.Data.Ddi.IDdi.DdiX();
+                ddi.SetQuietMode(true);
+                ddi.Connect("SAPTEST47", "DEMO", "demo");
+                try
+                {
+                    Assert.Equal(1, ddi.FirstTable("\"Queries\".\"SALES\".\"SA*\""));
+                    Assert.Equal("\"Queries\".\"SALES\".\"SALESQ\"", ddi.GetData(1));
                 }
                 finally
                 {

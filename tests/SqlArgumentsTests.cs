@@ -15,6 +15,7 @@ using ZalviRo.D7Sql.Wrapper;
 using ZalviRo.Data.Reader.Reusable;
 using ZalviRo.SqlCells.Wrapper;
 using ExportExecutor = ZalviRo.D7Sql.Arguments.Execute.Export.Executor;
+using WsParameters = ZalviRo.Web.Services.Client.Data.D7Sql.Parameters;
 
 namespace Backend.Tests
 {
@@ -146,6 +147,31 @@ namespace Backend.Tests
                 }
                 Assert.Equal(new long[] { 1, 2, 3 }, read.OrderBy(v => v));
             }
+        }
+
+        [Fact]
+        public void SameArgumentInANestedAndIsRefused()
+        {
+            var extractor = new ParametersExtractor(new IArgumentsHelperImpl());
+            var e = Assert.ThrowsAny<System.Exception>(() => extractor.Browse(parse("SELECT t.x FROM db.tab t, db.tab.parameters p WHERE p.a = 1 AND p.b = 2 AND p.a = 3")));
+            Assert.Contains("Applying AND to same argument", e.Message);
+        }
+
+        [Fact]
+        public void WebServicePredicatesOnAColumnNoTableOwnsStayInTheQuery()
+        {
+            var extractor = new WsParameters.ParametersExtractor();
+            CellHolder cleaned = extractor.Browse(parse("SELECT * FROM GetCustomers WHERE country = 'FR' AND region IN ('N', 'S')"));
+
+            Assert.Equal("SELECT * FROM GetCustomers WHERE country = 'FR' AND region IN ('N', 'S')", cleaned.ToString());
+        }
+
+        [Fact]
+        public void WebServiceOrOfAColumnAndAnArgumentIsRefused()
+        {
+            var extractor = new WsParameters.ParametersExtractor();
+            var e = Assert.ThrowsAny<System.Exception>(() => extractor.Browse(parse("SELECT c.Name FROM GetCustomers c, GetCustomers.parameters p WHERE c.Country = 'FR' OR p.country = 'DE'")));
+            Assert.Contains("can't mix argument and non argument criterias in OR", e.Message);
         }
     }
 }
