@@ -291,52 +291,45 @@ namespace ZalviRo.Driver.Service
             string user = null;
             string company = null;
             Driver.WCF.MyAuthHelper.protocol protocol;
-            string cnxID = null;
-            bool isRequestValid = false;
             var headerPos = request.Headers.FindHeader("cnxid", "zalviro.dal.service");
             if (headerPos >= 0)
             {
                 requestCnxId = request.Headers.GetHeader<string>(headerPos);
             }
-            if (!isRequestValid || requestCnxId == null || requestCnxId != cnxID)
+            headerPos = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
+            if (headerPos >= 0)
             {
-                headerPos = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
-                if (headerPos >= 0)
+                var dvuser = request.Headers.GetHeader<string>(headerPos);
+                if (Driver.WCF.MyAuthHelper.CrackParameter(dvuser, out protocol, out user))
                 {
-                    var dvuser = request.Headers.GetHeader<string>(headerPos);
-                    if (Driver.WCF.MyAuthHelper.CrackParameter(dvuser, out protocol, out user))
+                    string[] array = user.Split(new char[]
+                {
+                    '@'
+                });
+                    user = array[0];
+                    if (array.GetLength(0) > 1)
                     {
-                        string[] array = user.Split(new char[]
-                    {
-                        '@'
-                    });
-                        user = array[0];
-                        if (array.GetLength(0) > 1)
-                        {
-                            company = array[1];
-                        }
-                    }
-                    else
-                    {
-                        user = dvuser;
+                        company = array[1];
                     }
                 }
                 else
                 {
-                    protocol = Driver.WCF.MyAuthHelper.protocol.NT;
-                    user = ServiceSecurityContext.Current.WindowsIdentity.Name;
-                    string[] array2 = user.Split(new char[] { '\\' });
-                    if (array2.GetLength(0) > 1)
-                    {
-                        user = array2[1];
-                    }
+                    user = dvuser;
                 }
-                cnxID = requestCnxId;
-                isRequestValid = true;
+            }
+            else
+            {
+                protocol = Driver.WCF.MyAuthHelper.protocol.NT;
+                user = ServiceSecurityContext.Current.WindowsIdentity.Name;
+                string[] array2 = user.Split(new char[] { '\\' });
+                if (array2.GetLength(0) > 1)
+                {
+                    user = array2[1];
+                }
             }
             OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
             // with its serializer, a null cnxid is written as nil (Mono's CreateHeader can't type a null value)
-            OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID, new System.Runtime.Serialization.DataContractSerializer(typeof(string))));
+            OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", requestCnxId, new System.Runtime.Serialization.DataContractSerializer(typeof(string))));
             return null;
         }
 

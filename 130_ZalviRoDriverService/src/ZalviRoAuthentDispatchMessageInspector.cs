@@ -14,55 +14,47 @@ namespace ZalviRo.Driver.Service
             string user = null;
             string company = null;
             Driver.WCF.MyAuthHelper.protocol protocol;
-            string cnxID = null;
-            bool isRequestValid = false;
 
             int idx = request.Headers.FindHeader("cnxid", "zalviro.dal.service");
             if (idx >= 0)
                 new_cnxID = request.Headers.GetHeader<string>(idx);
 
-            if (!isRequestValid || new_cnxID == null || new_cnxID != cnxID)
+            idx = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
+            if (idx >= 0)
             {
-                idx = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
-                if (idx >= 0)
+                string dvuser = request.Headers.GetHeader<string>(idx);
+                string value;
+                if (WCF.MyAuthHelper.CrackParameter(dvuser, out protocol, out value))
                 {
-                    string dvuser = request.Headers.GetHeader<string>(idx);
-                    string value;
-                    if (WCF.MyAuthHelper.CrackParameter(dvuser, out protocol, out value))
-                    {
-                        string[] valueArray = value.Split('@');
+                    string[] valueArray = value.Split('@');
 
-                        user = valueArray[0];
+                    user = valueArray[0];
 
-                        if (valueArray.GetLength(0) > 1)
-                        {
-                            company = valueArray[1];
-                        }
-                    }
-                    else
+                    if (valueArray.GetLength(0) > 1)
                     {
-                        user = dvuser;
+                        company = valueArray[1];
                     }
                 }
                 else
                 {
-                    protocol = WCF.MyAuthHelper.protocol.windows;
-                    user = ServiceSecurityContext.Current.WindowsIdentity.Name;
-                    string[] serverNameValues = user.Split('\\');
-                    if (serverNameValues.GetLength(0) > 1)
-                    {
-                        user = serverNameValues[1];
-                    }
+                    user = dvuser;
                 }
-
-                cnxID = new_cnxID;
-                isRequestValid = true;
+            }
+            else
+            {
+                protocol = WCF.MyAuthHelper.protocol.windows;
+                user = ServiceSecurityContext.Current.WindowsIdentity.Name;
+                string[] serverNameValues = user.Split('\\');
+                if (serverNameValues.GetLength(0) > 1)
+                {
+                    user = serverNameValues[1];
+                }
             }
 
             OperationContext.Current.OutgoingMessageHeaders.Add(
                 MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
             OperationContext.Current.OutgoingMessageHeaders.Add(
-                MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID));
+                MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", new_cnxID));
 
             return null;
         }

@@ -37,43 +37,37 @@ namespace ZalviRo.Driver.Service {
 			string user = null;
 			string company = null;
 			MyAuthHelper.protocol protocol;
-			string cnxID = null;
-			bool isRequestValid = false;
 			int idxHeader = request.Headers.FindHeader("cnxid", "zalviro.dal.service");
 			if (idxHeader >= 0)
 				_cnxID = request.Headers.GetHeader<string>(idxHeader);
-			if (!isRequestValid || _cnxID == null || (_cnxID != cnxID)) {
-				idxHeader = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
-				if (idxHeader >= 0) {
-					string header = request.Headers.GetHeader<string>(idxHeader);
-					string dvUser;
-					if (MyAuthHelper.CrackParameter(header, out protocol, out dvUser)) { 
-						// header is in protocol@user[@company] format
-						String[] tmp = dvUser.Split('@');
-						user = tmp[0];
-						if (tmp.GetLength(0) > 1)
-							company = tmp[1];
-					}
-					else {
-						// header is in user_name[`CompanyAba`] format (backward compatibility)
-								user = header;
-					}
+			idxHeader = request.Headers.FindHeader("dvuser", "zalviro.dal.service");
+			if (idxHeader >= 0) {
+				string header = request.Headers.GetHeader<string>(idxHeader);
+				string dvUser;
+				if (MyAuthHelper.CrackParameter(header, out protocol, out dvUser)) { 
+					// header is in protocol@user[@company] format
+					String[] tmp = dvUser.Split('@');
+					user = tmp[0];
+					if (tmp.GetLength(0) > 1)
+						company = tmp[1];
 				}
 				else {
-					// take it from the Anonymous Impersonate object
-					protocol = MyAuthHelper.protocol.Windows;
-					user = System.ServiceModel.ServiceSecurityContext.Current.WindowsIdentity.Name;
-					// Strip off the domain part from the username
-					// do it here so the business tier will have the same format when the request for local servicesls
-					String[] tmp = user.Split('\\');
-					if (tmp.GetLength(0) > 1)
-						user = tmp[1];
+					// header is in user_name[`CompanyAba`] format (backward compatibility)
+							user = header;
 				}
-				cnxID = _cnxID;
-				isRequestValid = true;
+			}
+			else {
+				// take it from the Anonymous Impersonate object
+				protocol = MyAuthHelper.protocol.Windows;
+				user = System.ServiceModel.ServiceSecurityContext.Current.WindowsIdentity.Name;
+				// Strip off the domain part from the username
+				// do it here so the business tier will have the same format when the request for local servicesls
+				String[] tmp = user.Split('\\');
+				if (tmp.GetLength(0) > 1)
+					user = tmp[1];
 			}
 			OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
-			OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", cnxID));
+			OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("cnxid", "zalviro.dal.service", _cnxID));
 			return (null);
 		}
 

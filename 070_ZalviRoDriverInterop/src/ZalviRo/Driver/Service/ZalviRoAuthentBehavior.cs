@@ -23,53 +23,44 @@ namespace ZalviRo.Driver.Service
 			string user = null;
 			string company = null;
 			ZalviRo.Driver.WCF.MyAuthHelper.protocol protocol;
-			string cnxID = null;
-			bool isRequestValid = false;
 			int icnxid = request.Headers.FindHeader( "cnxid", "zalviro.dal.service" );
 			if( icnxid >= 0 )
 			{
 				incomingCnxID = request.Headers.GetHeader<String>( icnxid );
 			}
 			
-			if( !isRequestValid || incomingCnxID == null || incomingCnxID != cnxID )
+			int index = request.Headers.FindHeader( "dvuser", "zalviro.dal.service" );
+			if( index >= 0 )
 			{
-				
-				int index = request.Headers.FindHeader( "dvuser", "zalviro.dal.service" );
-				if( index >= 0 )
+				string val = request.Headers.GetHeader<String>( index );
+				string cracked;
+				if( ZalviRo.Driver.WCF.MyAuthHelper.CrackParameter( val, out protocol, out cracked ) )
 				{
-					string val = request.Headers.GetHeader<String>( index );
-					string cracked;
-					if( ZalviRo.Driver.WCF.MyAuthHelper.CrackParameter( val, out protocol, out cracked ) )
+					string[] tab = cracked.Split( '@' );
+					user = tab[0];
+					if( tab.GetLength( 0 ) > 1 )
 					{
-						string[] tab = cracked.Split( '@' );
-						user = tab[0];
-						if( tab.GetLength( 0 ) > 1 )
-						{
-							company = tab[1];
-						}
-					}
-					else
-					{
-						user = val;
+						company = tab[1];
 					}
 				}
 				else
 				{
-					
-					protocol = WCF.MyAuthHelper.protocol.NT;
-					user = ServiceSecurityContext.Current.WindowsIdentity.Name;
-					string[] tab = user.Split( '\\' );
-					if( tab.GetLength( 0 ) > 1 )
-					{
-						user = tab[1];
-					}
+					user = val;
 				}
-				cnxID = incomingCnxID;
-				isRequestValid = true;
+			}
+			else
+			{
 				
+				protocol = WCF.MyAuthHelper.protocol.NT;
+				user = ServiceSecurityContext.Current.WindowsIdentity.Name;
+				string[] tab = user.Split( '\\' );
+				if( tab.GetLength( 0 ) > 1 )
+				{
+					user = tab[1];
+				}
 			}
 			System.ServiceModel.OperationContext.Current.OutgoingMessageHeaders.Add( MessageHeader.CreateHeader( "user", "zalviro.dal.service", user ) );
-			System.ServiceModel.OperationContext.Current.OutgoingMessageHeaders.Add( MessageHeader.CreateHeader( "cnxid", "zalviro.dal.service", cnxID ) );
+			System.ServiceModel.OperationContext.Current.OutgoingMessageHeaders.Add( MessageHeader.CreateHeader( "cnxid", "zalviro.dal.service", incomingCnxID ) );
 			return null;
 		}
 
