@@ -1,4 +1,5 @@
 using ZalviRo.D7Sql;
+using ZalviRo.dordelix.Collections;
 using ZalviRo.dordelix.Globalization;
 using ZalviRo.SqlCells;
 using ZalviRo.SqlCells.Wrapper;
@@ -302,8 +303,8 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
                     // This compares the children's maps, then merges them into this browser's own
                     // map.
                     throwIfSameFieldsInMapsEncounteredFieldsForAND(smartBrowserLeft.mapEncounteredFieldsForAND, smartBrowserRight.mapEncounteredFieldsForAND);
-                    foreach (var entry in smartBrowserLeft.mapEncounteredFieldsForAND) mapEncounteredFieldsForAND[entry.Key] = entry.Value;
-                    foreach (var entry in smartBrowserRight.mapEncounteredFieldsForAND) mapEncounteredFieldsForAND[entry.Key] = entry.Value;
+                    MergeDictionaries.Merge(mapEncounteredFieldsForAND, smartBrowserLeft.mapEncounteredFieldsForAND);
+                    MergeDictionaries.Merge(mapEncounteredFieldsForAND, smartBrowserRight.mapEncounteredFieldsForAND);
 
                     cellSubCells[0] = leftExpr;
                     cellSubCells[2] = rightExpr;
