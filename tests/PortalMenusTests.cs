@@ -12,7 +12,7 @@ using ZalviRo.Driver.Interop.Secure;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The portal's menus (issue 22): a project's queries in a shared folder, found as the client tree's
+    /// The portal's menus: a project's queries in a shared folder, found as the client tree's
     /// service asks DWDisplay for them, for a user signed in through the Driver service; the short URLs.
     /// </summary>
     [Collection("Driver service")]

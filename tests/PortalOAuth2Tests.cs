@@ -19,7 +19,7 @@ using ZalviRo.Driver.WCF.OAuth2;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The portal's OAuth2 pieces (issue 25) as the site joins them (web.config modules, the .ashx/.aspx
+    /// The portal's OAuth2 pieces as the site joins them (web.config modules, the .ashx/.aspx
     /// classes), each run in an AppDomain of its own: System.Web keeps the site's virtual path (/dvweb) and
     /// the site's settings (oauth2_*) for the whole domain.
     /// </summary>

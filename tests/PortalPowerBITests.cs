@@ -17,7 +17,7 @@ using ZalviRo.Driver.Interop.Secure;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The portal's Power BI pages (issue 25), in the site's own domain (PortalOAuth2Tests.Site), against the Power BI
+    /// The portal's Power BI pages, in the site's own domain (PortalOAuth2Tests.Site), against the Power BI
     /// and Azure sign-in stand-ins: a portal user signs in to Power BI with a device code, then the pages use his token.
     /// </summary>
     [Collection("Driver service")]

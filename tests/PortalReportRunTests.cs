@@ -17,7 +17,7 @@ using ZalviRo.Web.Google.Visualization.DataSource;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The portal's report run (issue 22): a query of a project in a shared folder of the user's menu runs with the
+    /// The portal's report run: a query of a project in a shared folder of the user's menu runs with the
     /// request's parameter values and is answered as Query.ashx and Download.ashx answer it (DWAsyncProcess.Send /
     /// Download). The run starts behind the web-player licence check of DWAsyncProcess.Begin (the licence stand-in
     /// refuses), as Begin starts it once the check has passed.

@@ -16,7 +16,7 @@ using ZalviRo.Driver.Interop.Secure;
 namespace Backend.Tests
 {
     /// <summary>
-    /// The portal's tasks and schedules (issue 23): the pages' classes, DWTasks and the task manager they call,
+    /// The portal's tasks and schedules: the pages' classes, DWTasks and the task manager they call,
     /// signed in through the Driver service (130), with a menu whose shared folder holds a project of the engine
     /// stand-in. The licence check of the pages' PreInit is not passed: the tests enter behind it. The System.Web
     /// work runs in an application domain of the site's own (Mono switches the configuration system of the domain

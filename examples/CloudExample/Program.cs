@@ -1,4 +1,4 @@
-// README example of issue 14: starts the stand-ins (cloud storage with its sign-in endpoints, SMTP,
+// README example: starts the stand-ins (cloud storage with its sign-in endpoints, SMTP,
 // the shop/subscription site) on 127.0.0.1, points the clients at them, and runs each job once.
 using System;
 using System.Collections.Specialized;

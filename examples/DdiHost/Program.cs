@@ -1,4 +1,4 @@
-// Example host of the data drivers (issue 6): does what the report engine does with a driver and no
+// Example host of the data drivers: does what the report engine does with a driver and no
 // more. It creates the driver class by name (full type name or ProgId), connects it with a
 // configuration, lists the tables and the columns of each (and the tables under a level that has
 // none), runs a query and prints the rows; or first writes rows into a destination table, as the

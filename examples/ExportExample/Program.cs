@@ -1,4 +1,4 @@
-// README example of issue 18: a project query exported through the VEM client (124) to XML data,
+// README example: a project query exported through the VEM client (124) to XML data,
 // DataTable JSON and .xlsx, each file read back; then the subscribers pool (081) with two real
 // subscribers taking three exports at once. The export service is the stand-in of stubs/D7VEMLib.
 using System;

@@ -1,4 +1,4 @@
-// README example of issue 17: opens the parameters dialog of 129 (CyvoVio.ParametersDialog) on the
+// README example: opens the parameters dialog of 129 (CyvoVio.ParametersDialog) on the
 // parameters of a query of a project opened by the engine stand-in (stubs/d7vnrtEXLib), then
 // prints the values the dialog left in the project and saves it. Each argument name=value is typed
 // into the dialog (row selected, value entered, field left) and the dialog closed; with no
