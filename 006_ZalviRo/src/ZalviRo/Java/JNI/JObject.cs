@@ -62,8 +62,7 @@ public partial class JObject : NativeTIDHolder
             }
             public JClass GetClass()
             {
-                JClass ret = m_cls;
-                return ret;
+                return m_cls;
             }
             /// <summary>
             /// Enables a break in the destructor, for locating where an object is released.

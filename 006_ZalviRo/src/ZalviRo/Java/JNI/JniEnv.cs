@@ -12,8 +12,7 @@ public partial class JniEnv : NativeTIDHolder, IDisposable
 
     #region Public interface
         public JavaVM GetJvm(){
-            JavaVM ret = m_jvm;
-            return ret;
+            return m_jvm;
         }
 	#endregion
      #region IDisposable

@@ -15,8 +15,7 @@ public partial class NativeTIDHolder : IDisposable
         /// thread.
         /// </summary>
         public uint GetTID(){
-            uint ret = m_TID;
-            return ret;
+            return m_TID;
         }
 
     #endregion
