@@ -52,8 +52,7 @@ namespace ZalviRo.Google.BigQuery.DVWeb
         {
             var authcode = new AuthorizationHelper(refreshToken);
             var bqservice = BQServiceProvider.GetBQService(null, clientId, secret, null, authcode, null);
-            var projects = bqservice.GetProjects(int.MaxValue);
-            return projects;
+            return bqservice.GetProjects(int.MaxValue);
         }
     }
 }
