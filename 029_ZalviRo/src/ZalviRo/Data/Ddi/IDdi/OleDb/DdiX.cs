@@ -353,7 +353,7 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
         {
             var ddiSmallConfigType = Type.GetTypeFromProgID("ZalviRo.Data.Ddi.IDdi.OleDb.UI.DdiConfigurationX");
 
-            if ((Type)null == ddiSmallConfigType)
+            if (null == ddiSmallConfigType)
             {
                 throw new System.Runtime.InteropServices.COMException("Progid not found: ZalviRo.Data.Ddi.IDdi.OleDb.UI.DdiConfigurationX");
             }
