@@ -262,8 +262,7 @@ namespace ZalviRo.Web.Services.Client
             Byte[] input = encoding.GetBytes(sInput);
             MD5CryptoServiceProvider md5 = new MD5CryptoServiceProvider();
             Byte[] result = md5.ComputeHash(input);
-            String sResult = BitConverter.ToString(result);
-            return sResult;
+            return BitConverter.ToString(result);
         }
 
         public static Object GetValueFromJson(string s, Type objType)

@@ -694,7 +694,7 @@ namespace ZalviRo.Web.Services.Client
 								nodeType = NodeType.Container;
 							}
 						}
-						PropertyNodeXO newNode = new PropertyNodeXO(parentNode, nodeType, pi.Name, pi, pe.OMI, (object)obj);
+						PropertyNodeXO newNode = new PropertyNodeXO(parentNode, nodeType, pi.Name, pi, pe.OMI, obj);
 
                         parentNode.Children.Add(newNode);
 
@@ -1160,7 +1160,7 @@ namespace ZalviRo.Web.Services.Client
 
 		OneMethodInfoXO IOneMethodInfo.GetOneMethodInfoXO()
 		{
-			return (OneMethodInfoXO)(object)this;
+			return (OneMethodInfoXO)this;
 		}
 
         
@@ -1168,7 +1168,7 @@ namespace ZalviRo.Web.Services.Client
 		{
 			get
 			{
-				return (OneServiceDescription)(object)this.sd;
+				return (OneServiceDescription)this.sd;
 			}
 		}
 

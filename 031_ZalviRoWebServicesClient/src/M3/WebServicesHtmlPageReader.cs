@@ -39,8 +39,7 @@ namespace ZalviRo.Web.Services.Client.M3
 			string html1 = html.Replace
 				("<!DOCTYPE HTML PUBLIC \"-//W3C//DTD HTML 4.01//EN\" \"http://www.w3.org/TR/html4/strict.dtd\">", String.Empty);
 			List<WebService> l = this.Get(html1);
-			Data data = new Data() { WsdlsListUri = uri, WebServices = l.AsReadOnly() };
-			return data;
+			return new Data() { WsdlsListUri = uri, WebServices = l.AsReadOnly() };
 		}
 
 		private List<WebService> Get(Stream stream)

@@ -391,8 +391,7 @@ namespace ZalviRo.Web.Services.Client.Sap
 		{
 			// Matching characters are held back and only written if the match fails, so a found
 			// end tag is replaced by its prefixed form instead of being written twice.
-			bool found = findString4(responseEndToFindString, false);
-			if (found)
+			if (findString4(responseEndToFindString, false))
 			{
 				writeString("</rfc:" + responseElementName + ">");
 			}

@@ -35,8 +35,7 @@ namespace ZalviRo.Web.Services.Client.Schema
                     sb.Append("[]");
                 }
             }
-            string result = sb.ToString();
-            return result;
+            return sb.ToString();
         }
 
         /// <summary>
