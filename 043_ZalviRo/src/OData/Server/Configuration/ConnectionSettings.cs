@@ -346,8 +346,7 @@ namespace ZalviRo.OData.Server.Configuration
 		public string GetSqlServerConnectionString(string appName = null)
 		{
 			var svr = GetSqlServerServerFromDdiConfig(this.DdiDsn);
-			var connStr = GetSqlServerConnectionStringFromServerName(svr, appName);
-			return connStr;
+			return GetSqlServerConnectionStringFromServerName(svr, appName);
 		}
 
 		/// <summary>
