@@ -159,8 +159,7 @@ namespace ZalviRo.DVWeb.Java
         {
             var assembly = typeof(IHelper).Assembly; // 087 is built into this library
             var type = assembly.GetType("ZalviRo.DVWeb.Google.Visualization.DataSource.Query.Helper");
-            var instance = (IHelper)Activator.CreateInstance(type);
-            return instance;
+            return (IHelper)Activator.CreateInstance(type);
         }
     }
 }
