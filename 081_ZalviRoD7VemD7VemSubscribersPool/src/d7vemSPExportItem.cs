@@ -359,8 +359,7 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool {
                     IVEMExportItem d7VemExportItem = this.getIVEMExportItem();
                     autoReleaseComObjects.Insert(0, d7VemExportItem);
 
-                    int ret = d7VemExportItem.State;
-                    return ret;
+                    return d7VemExportItem.State;
                 }
             }
         }
