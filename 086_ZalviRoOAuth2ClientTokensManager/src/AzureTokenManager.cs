@@ -29,8 +29,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
 
         private static IDictionary<string, dynamic> DeserializeResponseContent(string responseContent)
         {
-            var data = JsonConvert.DeserializeObject<Dictionary<string, dynamic>>(responseContent);
-            return data;
+            return JsonConvert.DeserializeObject<Dictionary<string, dynamic>>(responseContent);
         }
 
         /// <summary>
@@ -83,14 +82,12 @@ namespace ZalviRo.OAuth2.Client.TokensManager
 
         public override string BuildDeviceAuthorizeEndpoint(string tenantId)
         {
-            string authorizeEndpoint = string.Format(GetDeviceAuthorizeEndpoint(), string.IsNullOrWhiteSpace(tenantId) ? "common" : tenantId);
-            return authorizeEndpoint;
+            return string.Format(GetDeviceAuthorizeEndpoint(), string.IsNullOrWhiteSpace(tenantId) ? "common" : tenantId);
         }
 
         public override string BuildTokenEndpoint(string tenantId)
         {
-            string tokenEndpoint = string.Format(GetTokenEndpoint(), string.IsNullOrWhiteSpace(tenantId) ? "common" : tenantId);
-            return tokenEndpoint;
+            return string.Format(GetTokenEndpoint(), string.IsNullOrWhiteSpace(tenantId) ? "common" : tenantId);
         }
 
         public override string GetMailScopes()

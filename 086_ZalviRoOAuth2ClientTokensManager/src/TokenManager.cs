@@ -817,8 +817,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
             var port = GetRandomUnusedPort();
             // HttpListener prefixes must end with "/". The same string is sent as redirect_uri in
             // both the authorize and the token request.
-            string redirectUri = $"http://localhost:{port}/";
-            return redirectUri;
+            return $"http://localhost:{port}/";
         }
 
         /// <summary>
