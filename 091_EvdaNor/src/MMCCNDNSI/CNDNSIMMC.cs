@@ -1166,8 +1166,7 @@ namespace MMCCNDNSI
 
         private string GenerateExportXML()
         {
-            string strBaseXML = "<?xml version=\"1.0\"?><nrexport><filters/><parsers/><tasks/><consumers/></nrexport>";
-            return strBaseXML;
+            return "<?xml version=\"1.0\"?><nrexport><filters/><parsers/><tasks/><consumers/></nrexport>";
         }
 
         /// <summary>
