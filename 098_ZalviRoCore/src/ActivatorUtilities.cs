@@ -8,7 +8,7 @@ namespace ZalviRo.Core {
 
             // GetTypeFromProgID returns null for an unregistered ProgID; this turns that into a
             // COMException naming the ProgID.
-            if( (Type)null == t)
+            if( null == t)
                 throw new COMException( "Progid not found: " + progId);
 
             return Activator.CreateInstance( t);

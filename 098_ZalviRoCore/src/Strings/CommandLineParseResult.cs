@@ -62,8 +62,7 @@ namespace ZalviRo.Core.Strings
         public bool ContainsOption(string optionName)
         {
             int numberOfValuesForOption = -1;
-            bool ret = ContainsOption(optionName, out numberOfValuesForOption);
-            return ret;
+            return ContainsOption(optionName, out numberOfValuesForOption);
         }
 
         /// <summary>

@@ -1145,7 +1145,7 @@ namespace ZalviRo.Core.Strings
                 TEnumToParse temp;
                 // When parsing fails and throwOnInvalidOption is false, defaultValue is returned.
                 if (Enum.TryParse(s, true, out temp))
-                    ret = (TEnum)Enum.ToObject(typeof(TEnum), (object)temp);
+                    ret = (TEnum)Enum.ToObject(typeof(TEnum), temp);
                 else if (throwOnInvalidOption)
                     throw new Exception("Unknown value [" + s + "] for enum of type [" + typeof(TEnum).FullName + "]");
             }

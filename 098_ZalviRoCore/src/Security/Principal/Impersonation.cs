@@ -82,8 +82,7 @@ namespace ZalviRo.Core.Security.Principal
                     throw new Win32Exception(error);
                 }
                 WindowsIdentity windowsIdentity = new WindowsIdentity(token);	// Create new access token from duplicated token
-                WindowsImpersonationContext winImpersonationContext = windowsIdentity.Impersonate();
-                return winImpersonationContext;
+                return windowsIdentity.Impersonate();
             }
             catch (Exception ex)
             {

@@ -23,7 +23,7 @@ namespace ZalviRo.Core.Xml.Serialization {
 
             if( UseTypeGetTypeFirst) {
                 t = Type.GetType( typeName);
-                if( (Type)null != t)
+                if( null != t)
                     return t;
             }
 
@@ -32,18 +32,18 @@ namespace ZalviRo.Core.Xml.Serialization {
             if( !_mapTypeNameToType.TryGetValue( typeName, out t)) { // if not already mapped, find by reflection
                 foreach( Assembly a in _assembliesToSearch) {
                     t = a.GetType( typeName);
-                    if( (Type)null != t) {
+                    if( null != t) {
                         _mapTypeNameToType[ typeName] = t;
                         break;
                     }
                 }
 
                 // Type.GetType is tried last only when it was not already tried first.
-                if( (Type)null == t && !UseTypeGetTypeFirst) {
+                if( null == t && !UseTypeGetTypeFirst) {
                     t = Type.GetType( typeName);
                 }
 
-                if( (Type)null == t) {
+                if( null == t) {
                     throw new TypeAccessException( "Unable to find type: [" + typeName + "]");
                 }
             }
