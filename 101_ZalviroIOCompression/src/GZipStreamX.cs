@@ -105,8 +105,7 @@ namespace Zalviro.IO.Compression
 
                 // ToArray still works after the GZipStream has closed ms, which is why it sits
                 // outside the using block.
-                byte[] bytes = ms.ToArray();
-                return bytes;
+                return ms.ToArray();
             }
             finally
             {
