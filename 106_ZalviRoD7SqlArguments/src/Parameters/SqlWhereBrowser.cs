@@ -675,8 +675,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
 
                 leftPart = manageArtificialArrayColumnPath(leftPart); // let's handle unusual situation... a path with [] at the end which is weird (not supposed to be there; but a common mistake to put it).
                 ZalviRo.D7Sql.SqlBrowserEnv.OneTableAndOneAlias table = env.FindTableOwningColumn(leftPart, true);
-                bool isArgument = env.ArgumentHlp.IsArgument(table.Name + ".");
-                if (isArgument)
+                if (env.ArgumentHlp.IsArgument(table.Name + "."))
                 {
                     if (rootIsORSearchCondition && encounteredOneNonArgument)
                     {

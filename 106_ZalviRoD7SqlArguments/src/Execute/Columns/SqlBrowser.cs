@@ -119,8 +119,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Columns
       /// </summary>
       protected override ZalviRo.D7Sql.SqlBrowser createNewBrowser(LevelTreeNode levelTreeNode, ZalviRo.D7Sql.SqlBrowserEnv env)
       {
-         ZalviRo.D7Sql.SqlBrowser browser = new SqlBrowser(((SqlBrowserEnv) env).MapLevelToMapAlias2MapSelectedFieldToActualFieldName);
-         return browser;
+         return new SqlBrowser(((SqlBrowserEnv) env).MapLevelToMapAlias2MapSelectedFieldToActualFieldName);
       }
 
       protected override ZalviRo.D7Sql.SqlBrowserEnv createNewEnv(LevelTreeNode levelTreeNode, ZalviRo.D7Sql.SqlBrowserEnv browserEnv)
