@@ -100,8 +100,7 @@ namespace ZalviRo.Google.Drive
             Type[] types = new Type[] { typeof(BaseClientService.Initializer) };
             // Non-public constructors are included in the search; a missing constructor yields
             // null here and fails only when GetService invokes it.
-            ConstructorInfo ci = tServ.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(BaseClientService.Initializer) }, null);
-            return ci;
+            return tServ.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new Type[] { typeof(BaseClientService.Initializer) }, null);
         }
 
         /// <summary>
@@ -416,8 +415,7 @@ namespace ZalviRo.Google.Drive
             TokenFilePasswordHelper hlp = new TokenFilePasswordHelper { UserId = userId };
 
             var rt = CreateRefreshTokenProvider(this.ClientId, hlp);
-            var fileName = rt.BuildFilePath(userId);
-            return fileName;
+            return rt.BuildFilePath(userId);
         }
 
         public void DeleteTokenCacheUser(string userId)
@@ -619,8 +617,7 @@ namespace ZalviRo.Google.Drive
             if (hlp == null)
                 hlp = this.PasswordHelper;
 
-            RefreshTokenFileProvider refTP = new RefreshTokenFileProvider(clientId, hlp, "zalviro.google.drive.tokens.folder");
-            return refTP;
+            return new RefreshTokenFileProvider(clientId, hlp, "zalviro.google.drive.tokens.folder");
         }
 
         /// <summary>
