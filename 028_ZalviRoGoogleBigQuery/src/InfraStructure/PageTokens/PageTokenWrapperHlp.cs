@@ -20,9 +20,9 @@ namespace ZalviRo.Google.BigQuery.InfraStructure.PageTokens
         public IEnumerable<TData> AsEnumerable()
         {
             int count = 0;
-            foreach (IResponse<TData> item in this.iRequest.AsEnumerable())
+            foreach (IResponse<TData> page in this.iRequest.AsEnumerable())
             {
-                foreach (var item2 in item.AsEnumerable())
+                foreach (var row in page.AsEnumerable())
                 {
                     // Counting before the check means maxRows 0 yields nothing, while still
                     // fetching the first page.
@@ -30,7 +30,7 @@ namespace ZalviRo.Google.BigQuery.InfraStructure.PageTokens
                     {
                         yield break;
                     }
-                    yield return item2;
+                    yield return row;
                 }
 
             }
