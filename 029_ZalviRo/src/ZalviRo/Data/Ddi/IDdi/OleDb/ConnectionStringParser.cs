@@ -175,15 +175,15 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
 
             // variables to store the found values.
             int index = -1;
-            string s1 = null;
+            string currentValue = null;
             switch (what)
             {
                 case replaceElementEnum.User:
-                    s1 = this.currentUser;
+                    currentValue = this.currentUser;
                     index = this.indexUser;
                     break;
                 case replaceElementEnum.Pass:
-                    s1 = this.currentPassword;
+                    currentValue = this.currentPassword;
                     index = this.indexPass;
                     break;
                 default:
@@ -196,7 +196,7 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
                 s = string.Empty;
             }
 
-            if (s1 == null)
+            if (currentValue == null)
             {
                 // user or pass not present. Add it with an dummy value.
                 if (!addIfNotPresent)
@@ -208,26 +208,26 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
                     // The placeholder "X" is inserted, and the string is parsed again to get a
                     // real index. The splice below then swaps the one-character value for s, like
                     // any existing value.
-                    s1 = "X";
+                    currentValue = "X";
                     switch (what)
                     {
                         case replaceElementEnum.User:
                             // Prepending shifts any Password index, but the setter parses both
                             // keys again, so indexPass stays right.
-                            this.CurrentConnectionString = "User ID=" + s1 + "; " + this.currentConnectionString;
+                            this.CurrentConnectionString = "User ID=" + currentValue + "; " + this.currentConnectionString;
                             index = this.indexUser;
                             break;
                         case replaceElementEnum.Pass:
-                            this.CurrentConnectionString = "Password=" + s1 + "; " + this.currentConnectionString;
+                            this.CurrentConnectionString = "Password=" + currentValue + "; " + this.currentConnectionString;
                             index = this.indexPass;
                             break;
                     }
                 }
             }
 
-            // Splices by position. Example: "User ID=bob; Data Source=x" has index 8 and s1 "bob";
+            // Splices by position. Example: "User ID=bob; Data Source=x" has index 8 and currentValue "bob";
             // with s "alice" it gives "User ID=alice; Data Source=x".
-            return this.currentConnectionString.Substring(0, index) + s + this.currentConnectionString.Substring(index + s1.Length);
+            return this.currentConnectionString.Substring(0, index) + s + this.currentConnectionString.Substring(index + currentValue.Length);
         }
 
         /// <summary>
