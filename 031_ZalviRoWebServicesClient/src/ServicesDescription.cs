@@ -360,11 +360,11 @@ namespace ZalviRo.Web.Services.Client {
 
 			Assembly a;
 			if (cr.Errors.HasErrors) {
-				string s2 = "";
+				string errors = "";
 				foreach (object obj in cr.Errors) {
-					s2 += obj.ToString()+ "\r\n";
+					errors += obj.ToString()+ "\r\n";
 				}
-				throw new Exception(s2);
+				throw new Exception(errors);
 			}
 
 			a = cr.CompiledAssembly;
