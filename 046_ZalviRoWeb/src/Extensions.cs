@@ -120,7 +120,7 @@ namespace ZalviRo.Web
       {
         return string.Empty;
       }
-      var array = new List<string>();
+      var pairs = new List<string>();
       // Keys with several values emit one "key=value" pair each, e.g. a=1&a=2; keys whose values
       // are null are skipped.
       foreach (string key in nvc)
@@ -132,11 +132,11 @@ namespace ZalviRo.Web
           foreach (var value in values)
           {
             var encodedVal = HttpUtility.UrlEncode(value);
-            array.Add(encodedKey + "=" + encodedVal);
+            pairs.Add(encodedKey + "=" + encodedVal);
           }
         }
       }
-      return string.Join("&", array);
+      return string.Join("&", pairs);
     }
   }
 }
