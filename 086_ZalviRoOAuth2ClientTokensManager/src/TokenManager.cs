@@ -840,12 +840,12 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                 // The HTTP status is not checked. On an error body, the casts of the missing
                 // fields throw a KeyNotFoundException.
                 string res = await (await httpClient.PostAsync(BuildDeviceAuthorizeEndpoint(tenantId), content)).Content.ReadAsStringAsync();
-                var obj = new JavaScriptSerializer().Deserialize<dynamic>(res);
+                var deviceCodeResponse = new JavaScriptSerializer().Deserialize<dynamic>(res);
                 var loginFlowData = new DeviceLoginFlowData()
                 {
-                    DeviceCode = (string)obj["device_code"],
-                    UserCode = (string)obj["user_code"],
-                    VerificationUrl = (string)obj["verification_uri"]
+                    DeviceCode = (string)deviceCodeResponse["device_code"],
+                    UserCode = (string)deviceCodeResponse["user_code"],
+                    VerificationUrl = (string)deviceCodeResponse["verification_uri"]
                 };
                 return loginFlowData;
             }
