@@ -18,8 +18,8 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets
     {
       this.cs = cs;
 
-      var num = cs.Axes.Count;
-      tabPositions = new Position[num];
+      var axisCount = cs.Axes.Count;
+      tabPositions = new Position[axisCount];
     }
 
     private IEnumerable<Position> buildPositions(Axis axis)
@@ -77,12 +77,12 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD.Cellsets
     /// <returns>Enumerable</returns>
     public IEnumerable<OneCell> AsEnumerable()
     {
-      var num = cs.Axes.Count;
-      tabPositions = new Position[num];
+      var axisCount = cs.Axes.Count;
+      tabPositions = new Position[axisCount];
       members = new List<Member>();
 
-      // With no axes at all, num - 1 is -1 and a single empty cell is produced.
-      return buildPositions(num, num - 1);
+      // With no axes at all, axisCount - 1 is -1 and a single empty cell is produced.
+      return buildPositions(axisCount, axisCount - 1);
     }
 
 
