@@ -158,7 +158,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Data
 				_previousLstMaxRec = _connection.LstMaxRec;
 				_connection.SetLstMaxRec(_maxRec);
 
-				var m3Fields = Entity.Fields.Select(data => ((Metadata.FieldInfo)data as Metadata.FieldInfo).ToM3IField()).ToArray();
+				var m3Fields = Entity.Fields.Select(data => ((Metadata.FieldInfo)data).ToM3IField()).ToArray();
 
 				// A single virtual output field means the caller wants a status, not data: the
 				// reader is drained and replaced by one "Result" row.

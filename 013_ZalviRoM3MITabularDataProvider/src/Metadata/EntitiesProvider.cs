@@ -38,7 +38,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Metadata
             if (string.IsNullOrWhiteSpace(path))
             {
                 Client.Data.Metadata.ProgramsDataTable programs = this.Provider.MetadataCache.GetPrograms();
-                foreach (System.Data.DataRow programRow in (programs as System.Data.DataTable).Rows)
+                foreach (System.Data.DataRow programRow in programs.Rows)
                 {
                     ZalviRo.TabularData.Metadata.IEntity entity = Entity.FromProgramsDataTableRow(this.Provider, programRow);
                     yield return entity;
@@ -60,7 +60,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Metadata
                     if (parentEntity is ProgramEntity)
                     {
                         Client.Data.Metadata.TransactionsDataTable transactions = this.Provider.MetadataCache.GetTransactions(pathComponents[0]);
-                        foreach (System.Data.DataRow transactionRow in (transactions as System.Data.DataTable).Rows)
+                        foreach (System.Data.DataRow transactionRow in transactions.Rows)
                         {
                             ZalviRo.TabularData.Metadata.IEntity entity = Entity.FromTransationDataTableRow(this.Provider, transactionRow);
                             yield return entity;

@@ -200,7 +200,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Metadata
                 // fields.
                 data_metadata.FieldsDataTable fields = this.Provider.MetadataCache.GetFields(pathComponents[0], pathComponents[1], false);
 
-                if ((fields as System.Data.DataTable).Rows.Count == 0)
+                if (fields.Rows.Count == 0)
                 {
                     // A transaction without output fields exposes only the virtual Result field,
                     // carrying OK or NOK with the message.
@@ -208,7 +208,7 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Metadata
                 }
                 else
                 {
-                    FieldInfo[] fields_ = (fields as System.Data.DataTable).AsEnumerable().Select(data => FieldInfo.FromFieldsDataTableRow(entity, data)).ToArray();
+                    FieldInfo[] fields_ = fields.AsEnumerable().Select(data => FieldInfo.FromFieldsDataTableRow(entity, data)).ToArray();
 
                     result = fields_;
                 }
@@ -217,9 +217,9 @@ namespace ZalviRo.M3.MI.TabularData.Provider.Metadata
             {
                 string[] pathComponents = entity.Path.SplitPath('.', '"').RemoveDelimiter();
                 data_metadata.FieldsDataTable fields = this.Provider.MetadataCache.GetFields(pathComponents[0], pathComponents[1], true);
-                List<FieldInfo> fields_parameters = (fields as System.Data.DataTable).AsEnumerable().Select(data => FieldInfo.FromFieldsDataTableRow(entity, data)).ToList();
+                List<FieldInfo> fields_parameters = fields.AsEnumerable().Select(data => FieldInfo.FromFieldsDataTableRow(entity, data)).ToList();
                 data_metadata.FieldsDataTable fields_firstoutput = this.Provider.MetadataCache.GetFields(pathComponents[0], pathComponents[1], false);
-                if ((fields_firstoutput as System.Data.DataTable).Rows.Count == 0) // Without output fields the <throw> field is offered as input instead of <maxrec>.
+                if (fields_firstoutput.Rows.Count == 0) // Without output fields the <throw> field is offered as input instead of <maxrec>.
                 {
                     fields_parameters.Insert(0, FieldInfo.GetThrowOnErrorField(entity));
                 }
