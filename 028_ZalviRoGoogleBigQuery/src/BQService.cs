@@ -279,7 +279,7 @@ namespace ZalviRo.Google.BigQuery
             // job.
             using (MultipleStreamsReaderStream inOne_transform_byTask_read2stream_data_out2byte_send_Way = new MultipleStreamsReaderStream(streamProviders.ToArray()))
             {
-                return this.Upload(settings, (Stream)inOne_transform_byTask_read2stream_data_out2byte_send_Way, fields, jobId, projectId);
+                return this.Upload(settings, inOne_transform_byTask_read2stream_data_out2byte_send_Way, fields, jobId, projectId);
             }
         }
         //
