@@ -129,13 +129,13 @@ namespace ZalviRo.Data.Ddi.IDdi.OleDb
             }
 
             // Any non-zero integer counts as true; a missing key gives false.
-            this.RememberPassword = rwc.GetProfileInt(configurationName, "RememberPassword", (int)0) != 0;
+            this.RememberPassword = rwc.GetProfileInt(configurationName, "RememberPassword", 0) != 0;
 
             // The default of 1 keeps Variant measures as doubles when the key is absent.
-            this.TreatObjectDataAsFloat = rwc.GetProfileInt(configurationName, "TreatObjectasFloat", (int)1) != 0;
-            this.ImpersonateUser = rwc.GetProfileInt(configurationName, "ImpersonateUser", (int)0) != 0;
-            this.IgnoreQuietMode = rwc.GetProfileInt(configurationName, "IgnoreQuietMode", (int)0) != 0;
-            this.TraceMDX = rwc.GetProfileInt(configurationName, "TraceMDX", (int)0) != 0;
+            this.TreatObjectDataAsFloat = rwc.GetProfileInt(configurationName, "TreatObjectasFloat", 1) != 0;
+            this.ImpersonateUser = rwc.GetProfileInt(configurationName, "ImpersonateUser", 0) != 0;
+            this.IgnoreQuietMode = rwc.GetProfileInt(configurationName, "IgnoreQuietMode", 0) != 0;
+            this.TraceMDX = rwc.GetProfileInt(configurationName, "TraceMDX", 0) != 0;
         }
 
         /// <summary>
