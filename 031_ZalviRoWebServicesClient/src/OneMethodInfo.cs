@@ -59,7 +59,7 @@ namespace ZalviRo.Web.Services.Client
                     AlreadyParsedObjects = (NonWritableObjectDictionary)this.AlreadyParsedObjects.Clone()
                 };
 
-                return (Object)peclone;
+                return peclone;
 
             }
         }

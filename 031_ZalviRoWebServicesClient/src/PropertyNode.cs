@@ -1372,7 +1372,7 @@ namespace ZalviRo.Web.Services.Client
 			List<PropertyNodeXO> newChildren=new List<PropertyNodeXO>();
 			foreach (PropertyNodeXO child in this.children)
 			{
-				ICloneable c=(ICloneable)child;
+				ICloneable c=child;
 				PropertyNodeXO newChild=(PropertyNodeXO)c.Clone();
 				PropertyNodeBrowserUpdateNodeParents pnBrowserUP=
 					new PropertyNodeBrowserUpdateNodeParents();

@@ -391,20 +391,20 @@ namespace ZalviRo.Web.Services.Client {
 
 		public static ServicesDescriptionXO LoadServiceDescription(string uri, bool bLoadMethodsInfo, 
 				string soapHttpClientProtocolTypeName = "ZalviRo.Web.Services.Protocols.SoapHttpClientProtocol") {
-			return LoadServiceDescription(uri, "Soap", bLoadMethodsInfo, (CredentialsInfo)null, soapHttpClientProtocolTypeName);
+			return LoadServiceDescription(uri, "Soap", bLoadMethodsInfo, null, soapHttpClientProtocolTypeName);
 		}
 
 		public static ServicesDescriptionXO LoadServiceDescription(string uri, string protocolName, 
 				bool bLoadMethodsInfo, CredentialsInfo credentialsInfo,
 				string soapHttpClientProtocolTypeName = "ZalviRo.Web.Services.Protocols.SoapHttpClientProtocol") {
 			return LoadServiceDescription(uri, protocolName, bLoadMethodsInfo, credentialsInfo, 
-				(SoapExtensionsConfig)null, (IGetDefaultArraySize)null, soapHttpClientProtocolTypeName);
+				null, null, soapHttpClientProtocolTypeName);
 		}
 
 		public static ServicesDescriptionXO LoadServiceDescription(string uri, bool bLoadMethodsInfo, CredentialsInfo credentialsInfo,
 				SoapExtensionsConfig soapExtensionsConfig, string soapHttpClientProtocolTypeName = "ZalviRo.Web.Services.Protocols.SoapHttpClientProtocol") {
 			return LoadServiceDescription(uri, "Soap", bLoadMethodsInfo, credentialsInfo, soapExtensionsConfig, 
-				(IGetDefaultArraySize)null, soapHttpClientProtocolTypeName);
+				null, soapHttpClientProtocolTypeName);
 		}
 
 		public string Url {

@@ -105,7 +105,7 @@ namespace ZalviRo.Web.Services.Client
             }
             if (null != ElementInformation)
             {
-                ICloneable ti = (ICloneable)ElementInformation;
+                ICloneable ti = ElementInformation;
                 target.ElementInformation = (TypeInformationXO)ti.Clone();
             }
             else

@@ -430,7 +430,7 @@ namespace ZalviRo.Web.Services.Client.Data.DataColumnExtendedProperties
             extraInfo.TotalDigits   = node.TotalDigits;
             extraInfo.FractionDigits= node.FractionDigits;
             // TreatStringAs is boxed as an Enum to fit the extra info's property type.
-            extraInfo.TreatStringAs = (Enum)node.TreatStringAs;
+            extraInfo.TreatStringAs = node.TreatStringAs;
             extraInfo[IUpdateDataColumnImpl.PatternKey]  = node.Pattern;
 
             IUpdateDataColumnDefaultImpl.SetExtraInfo(dc, extraInfo);

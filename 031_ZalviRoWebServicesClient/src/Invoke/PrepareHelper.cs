@@ -223,7 +223,7 @@ namespace ZalviRo.Web.Services.Client.Invoke
                         if (ZalviRo.dordelix.Misc.Helper.GetUnderlyingType(node.ValueType) == typeof(DateTime) && crit.Value != null
                             && crit.Value.GetType() == typeof(string))
                         {
-                            string _s = (string)crit.Value;
+                            string _s = crit.Value;
                             if (_s.Length > 0 && _s[0] == '{')
                             {
                                 DateTime _dt = ZalviRo.Data.Ddi.Common.Helper.DdiStandardFormatToDateTime(_s);
@@ -239,7 +239,7 @@ namespace ZalviRo.Web.Services.Client.Invoke
                                 {
                                     if (crit.Value.GetType() == typeof(string))
                                     {
-                                        string _s = (string)crit.Value;
+                                        string _s = crit.Value;
                                         if (_s.Length > 0 && _s[0] == '{')
                                         {
                                             DateTime _dt = ZalviRo.Data.Ddi.Common.Helper.DdiStandardFormatToDateTime(_s);

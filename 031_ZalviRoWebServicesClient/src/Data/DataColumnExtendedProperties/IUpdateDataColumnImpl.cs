@@ -124,7 +124,7 @@ namespace ZalviRo.Web.Services.Client.Data.DataColumnExtendedProperties
     {
       if (null == schemaTypeName)
         return;
-      XmlQualifiedName qn = schemaTypeName as XmlQualifiedName;
+      XmlQualifiedName qn = schemaTypeName;
       string s = qn.Name;
       Match m = regexForBCD.Match(s);
       if (null != m)
