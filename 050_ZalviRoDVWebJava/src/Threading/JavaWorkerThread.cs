@@ -26,7 +26,7 @@ namespace ZalviRo.DVWeb.Java.Threading
                 {
                     try
                     {
-                        ((IDisposable)helper).Dispose();
+                        helper.Dispose();
                     }
                     catch (Exception) { }
                     helper = null;
