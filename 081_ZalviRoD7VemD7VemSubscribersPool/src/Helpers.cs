@@ -54,7 +54,7 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool
 
             IVEMOffice office;
             if (useService && !ForceInProcess)
-                office = new VEMOfficeServiceClass() as IVEMOffice;
+                office = new VEMOfficeServiceClass();
             else
                 office = new VEMOfficeClass();
             (office as IVEMOfficeInternal).SetInternalFlags((int)d7vemEnums.EnumInternalFlags.IF_SetBypassInConstruction, null);
