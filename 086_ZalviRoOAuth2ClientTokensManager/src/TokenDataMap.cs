@@ -110,7 +110,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
             {
                 tokenDataMapStr = MapKeyToTokenData.ToJson(true);
             }
-            var tokenDataMapEncrypted = ((IEncryptDecryptPassword2)new EncryptDecryptPassword()).EncryptToBase64
+            var tokenDataMapEncrypted = new EncryptDecryptPassword().EncryptToBase64
                 (
                     tokenDataMapStr, 
                     additionalEntropy,
@@ -188,7 +188,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
             var tokenDataMap = new TokenDataMap();
             if (tokenDataMapBase64 != null)
             {
-                var tokenDataMapStr = ((IEncryptDecryptPassword2)new EncryptDecryptPassword(encryptForLocalMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser)).DecryptFromBase64
+                var tokenDataMapStr = new EncryptDecryptPassword(encryptForLocalMachine ? DataProtectionScope.LocalMachine : DataProtectionScope.CurrentUser).DecryptFromBase64
                     (
                         tokenDataMapBase64,
                         additionalEntropy,

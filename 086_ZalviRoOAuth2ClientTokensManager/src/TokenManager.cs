@@ -526,7 +526,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
         /// </summary>
         private static bool IsWebView2Disabled()
         {
-            string ZALVIRO_DEFAULT_USE_INI_ALIASES = ((ISettingProperty)new Settings()).GetProperty("zalviro.data.ddi.aliases.ini");
+            string ZALVIRO_DEFAULT_USE_INI_ALIASES = new Settings().GetProperty("zalviro.data.ddi.aliases.ini");
             return new ZalviRo.Configuration.Common.Ini().GetProfileBoolean("General", "OAUTH2_DisableWebView2", false, ZALVIRO_DEFAULT_USE_INI_ALIASES);
         }
 
@@ -612,7 +612,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                 // Open the system default browser and navigate to the URL
                 CnDOAuthClientWinFormsEvents zalviroOAuthClientWinFormsEvents = new CnDOAuthClientWinFormsEvents();
                 bool zalviroOAuthClientWinFormsShown = false;
-                string ZALVIRO_DEFAULT_USE_INI_ALIASES = ((ISettingProperty)new Settings()).GetProperty("zalviro.data.ddi.aliases.ini");
+                string ZALVIRO_DEFAULT_USE_INI_ALIASES = new Settings().GetProperty("zalviro.data.ddi.aliases.ini");
                 bool OAUTH2_DisableWebView2 = new ZalviRo.Configuration.Common.Ini().GetProfileBoolean("General", "OAUTH2_DisableWebView2", false, ZALVIRO_DEFAULT_USE_INI_ALIASES);
                 // The ini setting is read again here, so the check applies even if the earlier
                 // override is bypassed.
@@ -709,11 +709,11 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                     formAuthenticating.GotOAuth2AuthorizationResponse = true;
                     // Close must run on the form's UI thread; closing the form ends
                     // Application.Run and the form thread with it.
-                    formAuthenticating.InvokeIfRequired( (Action)(() =>
+                    formAuthenticating.InvokeIfRequired( () =>
                     {
                         formAuthenticating.Close();
                         formAuthenticating.ClosedEvent.Set();
-                    }));
+                    });
                 }
 
                 // Get the response from the redirect
