@@ -47,7 +47,7 @@ namespace testNET2012new {
             s2 = ut.Tag( "P400", "JAHR") + " = someField";
             string sTmp = "";
             for( int i = 0; i < s2.Length; i++) {
-                ushort e = (ushort)s2[ i];
+                ushort e = s2[ i];
                 sTmp += String.Format( "{0:x4} ", e);
 
                 if( (i + 1) % 8 == 0)
@@ -126,13 +126,13 @@ namespace testNET2012new {
                 throw new Exception( "Valid values for the 'c' parameter to be 'tagged' are in the range [0x00..0x7F]");
 
             // Example with First 0xE000: '/' (0x2F) becomes 0xE02F.
-            return First + (uint)c;
+            return First + c;
         }
 
         public uint Untag( char c) {
             // Unsigned subtraction wraps below First, so any char under First gives a huge value
             // and lands in the range check instead of going negative.
-            uint uc = (uint)c - First;
+            uint uc = c - First;
             if( uc < 0 || uc > 127)
                 throw new Exception( "Invalid tagged character.");
 

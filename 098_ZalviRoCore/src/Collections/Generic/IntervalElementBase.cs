@@ -36,7 +36,7 @@ namespace ZalviRo.Core.Collections.Generic
 		{
 			// This element follows previous only if it compares equal to the successor that
 			// GetNext computes for previous.
-			return CompareTo((T)GetNext(previous)) == 0;
+			return CompareTo(GetNext(previous)) == 0;
 		}
 		bool IIntervalElementBase<object>.IsNext(object previous)
 		{

@@ -15,7 +15,7 @@ namespace ZalviRo.Core.Xml.Serialization {
         // two nice-to-have time savers
         public static implicit operator GenericSerializer<T>( T p) {
             // A null value converts to a null wrapper, not to a wrapper holding null.
-            if( (object)p != null)
+            if( p != null)
                 return new GenericSerializer<T>( p);
             return null;
         }
