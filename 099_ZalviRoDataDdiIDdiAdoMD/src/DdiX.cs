@@ -151,7 +151,7 @@ namespace ZalviRo.Data.Ddi.IDdi.AdoMD
                         var alwaysRetryWithTheClientSecret = m.config.AlwaysRetryWithTheClientSecret;
                         var proxy = m.config.WebProxyEnabled ? m.config.WebProxy : null;
 
-                        pbiTokenData = TasksUtilities.RunTaskFromSynchronousMethod(pbiTokenData, proxy, alwaysRetryWithTheClientSecret, (td, prx, retry) => tokenManager.GetNewAccessTokenFromRefreshToken((ITokenData)td, proxy, alwaysRetryWithTheClientSecret));
+                        pbiTokenData = TasksUtilities.RunTaskFromSynchronousMethod(pbiTokenData, proxy, alwaysRetryWithTheClientSecret, (td, prx, retry) => tokenManager.GetNewAccessTokenFromRefreshToken(td, proxy, alwaysRetryWithTheClientSecret));
 
                         m.tokenData = pbiTokenData;
                     }
