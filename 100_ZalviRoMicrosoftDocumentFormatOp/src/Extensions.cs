@@ -96,7 +96,7 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
             if (numberFormats == null)
             {
                 // Count starts at zero and is kept in step by hand each time a format is appended.
-                numberFormats = new global::DocumentFormat.OpenXml.Spreadsheet.NumberingFormats() { Count = (uint)0 };
+                numberFormats = new global::DocumentFormat.OpenXml.Spreadsheet.NumberingFormats() { Count = 0 };
 
                 // The new element goes in as the first child of the stylesheet, ahead of any
                 // existing element, and is appended only when the stylesheet is empty.
@@ -208,7 +208,7 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
             global::DocumentFormat.OpenXml.Spreadsheet.CellFormats cellFormats = stylesheetPart.CellFormats;
             if (cellFormats == null)
             {
-                cellFormats = new global::DocumentFormat.OpenXml.Spreadsheet.CellFormats() { Count = (uint)0 };
+                cellFormats = new global::DocumentFormat.OpenXml.Spreadsheet.CellFormats() { Count = 0 };
                 // Appended at the end of the stylesheet, unlike numbering formats, which are
                 // inserted first.
                 stylesheetPart.Append(cellFormats);

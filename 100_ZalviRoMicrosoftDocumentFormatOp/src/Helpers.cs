@@ -22,7 +22,7 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
                 // Subtracting mod before dividing carries the shifted digit: 27 becomes (27 - 0) /
                 // 26 = 1, which adds a leading A to give "AA". Zero or negative input returns an
                 // empty string.
-                dividend = (int)((dividend - mod) / 26);
+                dividend = (dividend - mod) / 26;
             }
 
             return columnName;

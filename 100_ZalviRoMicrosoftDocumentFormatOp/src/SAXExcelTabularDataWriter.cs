@@ -457,7 +457,7 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
 			}
 			
 			{
-				cellInstance4 = new Cell() { DataType=(global::DocumentFormat.OpenXml.Spreadsheet.CellValues)CellValues.String };
+				cellInstance4 = new Cell() { DataType=CellValues.String };
 				cellValue4 = new CellValue();
 
 				cellValue4.Text      = "obberex";
@@ -678,7 +678,7 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml
 
 			workbookPart.Workbook.Sheets.Append(sheet3);
 
-			((Worksheet)worksheetPart3.Worksheet).Save();
+			worksheetPart3.Worksheet.Save();
 
 			return sheet3;
 
