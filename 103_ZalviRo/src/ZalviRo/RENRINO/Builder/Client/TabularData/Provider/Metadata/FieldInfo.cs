@@ -56,7 +56,7 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
             {
                 Name = Helper.AddDelimiter(existingFieldName),
                 Length = column.Length,
-                Scale = (int)column.Decimal,
+                Scale = column.Decimal,
                 Comment = description,
                 ZalviRoDataType = column.Type
             };
