@@ -36,11 +36,11 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         {
             get
             {
-                return ((ZalviRo.M3.MI.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Host;
+                return _config.ProviderConfiguration.Host;
             }
             set
             {
-                ((ZalviRo.M3.MI.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Host = value;
+                _config.ProviderConfiguration.Host = value;
 
                 // The handler is checked because no listener may be attached.
                 if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.HostChanged)); }
@@ -51,11 +51,11 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         {
             get
             {
-                return ((ZalviRo.M3.MI.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Port;
+                return _config.ProviderConfiguration.Port;
             }
             set
             {
-                ((ZalviRo.M3.MI.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Port = value;
+                _config.ProviderConfiguration.Port = value;
 
                 if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.PortChanged)); }
             }
@@ -65,11 +65,11 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         {
             get
             {
-                return ((ZalviRo.M3.MI.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Key;
+                return _config.ProviderConfiguration.Key;
             }
             set
             {
-                ((ZalviRo.M3.MI.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Key = value;
+                _config.ProviderConfiguration.Key = value;
 
                 if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.KeyChanged)); }
             }
@@ -115,17 +115,17 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         {
             get
             {
-                return ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures.HasFlag(CachingFeatures.Indexes);
+                return this._config.CachingFeatures.HasFlag(CachingFeatures.Indexes);
             }
             set
             {
                 if (value)
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures |= CachingFeatures.Indexes;
+                    this._config.CachingFeatures |= CachingFeatures.Indexes;
                 }
                 else
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures &= ~CachingFeatures.Indexes;
+                    this._config.CachingFeatures &= ~CachingFeatures.Indexes;
                 }
 
                 if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.EnableIndexingSupportChanged)); }
@@ -140,17 +140,17 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         {
             get
             {
-                return ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures.HasFlag(CachingFeatures.Synonyms);
+                return this._config.CachingFeatures.HasFlag(CachingFeatures.Synonyms);
             }
             set
             {
                 if (value)
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures |= CachingFeatures.Synonyms;
+                    this._config.CachingFeatures |= CachingFeatures.Synonyms;
                 }
                 else
                 {
-                    ((ZalviRo.TabularData.Ddi.IDdi.Config)this._config).CachingFeatures &= ~CachingFeatures.Synonyms;
+                    this._config.CachingFeatures &= ~CachingFeatures.Synonyms;
                 }
 
                 if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.EnableSynonymsSupportChanged)); }
@@ -163,7 +163,7 @@ namespace ZalviRo.M3.MI.Client.Data.Ddi.IDdi.UI.Config
         /// </summary>
         public void SaveConfig()
         {
-            ((ZalviRo.Data.Ddi.IDdi.Config<ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni>)this._config).WriteConfig(this._configurationName);
+            this._config.WriteConfig(this._configurationName);
 
             if (ModelEventsHandler != null) { ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.ConfigSaved)); }
         }
