@@ -736,7 +736,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters
         }
         public static SqlBrowserEnv CreateNewEnv(LevelTreeNode levelTreeNode, SqlBrowserEnv browserEnv)
         {
-            SqlBrowserEnv env = (SqlBrowserEnv)browserEnv;
+            SqlBrowserEnv env = browserEnv;
             SqlBrowserEnv ret = new SqlBrowserEnv(env.ArgumentHlp)
             {
                 MapLevel2FieldsAndCriterias = env.MapLevel2FieldsAndCriterias

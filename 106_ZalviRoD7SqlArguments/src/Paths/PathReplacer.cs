@@ -75,7 +75,7 @@ namespace ZalviRo.D7Sql.Arguments.Paths
                     string name = cell.clSQLTablePathBase_GetAliasAsString();
 
                     SubCellsHolder subcells = cell.GetSubCells();
-                    string initName = ((CellHolder)subcells[0]).ToString();
+                    string initName = subcells[0].ToString();
                     initName = ZalviRo.Data.Helper.RemoveDelimitersFromPath(initName, '.', '\"');
                     string newName;
                     // An entry in the full-path map wins; otherwise the database name is looked
@@ -119,7 +119,7 @@ namespace ZalviRo.D7Sql.Arguments.Paths
                 if (pathMaps != null)
                 {
                     SubCellsHolder subcellFirst = cell.GetSubCells();
-                    SubCellsHolder subcells = ((CellHolder)subcellFirst[0]).GetSubCells();
+                    SubCellsHolder subcells = subcellFirst[0].GetSubCells();
                     // Only qualified columns such as t.col are rewritten; a bare column name has
                     // no table part to replace.
                     if (subcells.Count > 1)
@@ -177,7 +177,7 @@ namespace ZalviRo.D7Sql.Arguments.Paths
                     {
                         throw new Exception("Unsupported cell type " + oneFrom.GetClassName() + " in FROM.");
                     }
-                    string s1 = ((CellHolder)oneFrom.GetSubCells()[0]).ToString();
+                    string s1 = oneFrom.GetSubCells()[0].ToString();
                     // Parameters tables hold arguments, not real data, so they are dropped and
                     // every other entry is kept in order.
                     if (!env.ArgumentHlp.IsArgumentTable(s1))

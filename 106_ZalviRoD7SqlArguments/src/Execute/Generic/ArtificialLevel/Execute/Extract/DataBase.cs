@@ -103,7 +103,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.Execute.Extrac
 			{
 			if (levelsDefinitions != null)
 				{
-				return (ILevelsDefinitions)((ILevelsDefinitions<ZalviRo.Data.Catalog.Generic.ArtificialLevel.ILevelDefinition>)levelsDefinitions).Parent;
+				return ((ILevelsDefinitions<ZalviRo.Data.Catalog.Generic.ArtificialLevel.ILevelDefinition>)levelsDefinitions).Parent;
 				}
 			else
 				{
