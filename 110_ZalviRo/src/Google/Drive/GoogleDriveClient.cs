@@ -131,7 +131,7 @@ namespace ZalviRo.Google.Drive
         {
             this.ClientId = clientId;
             _clientSecret = clientSecret.ToSecureString(false);
-            _cachesPath = Path.Combine(((ISettingProperty)new Settings()).GetProperty("zalviro.google.drive.tokens.folder"), ValidNTFSFileNameHelper.Encode(this.ClientId));
+            _cachesPath = Path.Combine(new Settings().GetProperty("zalviro.google.drive.tokens.folder"), ValidNTFSFileNameHelper.Encode(this.ClientId));
             Directory.CreateDirectory(_cachesPath);
         }
 
@@ -155,7 +155,7 @@ namespace ZalviRo.Google.Drive
             if (clientId == null)
                 clientId = string.Empty;
 
-            string path = Path.Combine(((ISettingProperty)new Settings()).GetProperty("zalviro.google.drive.tokens.folder"), ValidNTFSFileNameHelper.Encode(clientId));
+            string path = Path.Combine(new Settings().GetProperty("zalviro.google.drive.tokens.folder"), ValidNTFSFileNameHelper.Encode(clientId));
 
             if (clientId != null && !string.IsNullOrWhiteSpace(clientId))
             {
@@ -355,7 +355,7 @@ namespace ZalviRo.Google.Drive
         {
             try
             {
-                RefreshTokenProvider refTP = new RefreshTokenProvider((SecureString)null, true);
+                RefreshTokenProvider refTP = new RefreshTokenProvider(null, true);
                 refTP.DontThrowOnSave = true;
 
                 var srvc = NativeClientGoogleServiceProvider.GetService<PlusService>(this.ClientId, this._clientSecret, _scopes, refTP, NativeClientGoogleServiceProvider.RefreshTokenBehavior.Zero, this.GetUseDefaultBrowser(), null);
