@@ -330,10 +330,9 @@ namespace AssemblyResolver
 		protected override SearchInfos[] getSearchInfos()
 		{
 //			string thisAssemblyPath = System.IO.Path.GetDirectoryName(System.Reflection.Assembly.GetAssembly(typeof(DdiX)).Location);
-			SearchInfos[] ret = new SearchInfos[] { 
+			return new SearchInfos[] { 
 				new SearchInfos() { Path = this.path, Mask = this.mask },
 			};
-			return ret;
 		}
 		#endregion
 	}
