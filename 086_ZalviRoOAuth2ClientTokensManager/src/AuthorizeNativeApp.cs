@@ -116,7 +116,7 @@ namespace ZalviRo.OAuth2.Client.TokensManager
 
         public ITokenData LoadTokenData(string filePath, byte[] additionalEntropy, bool encryptForLocalMachine = false, int maxTries = 5, bool throwOnError = false)
         {
-            var tokenData = ZalviRo.OAuth2.Client.Common.TokenData.LoadTokenData
+            return ZalviRo.OAuth2.Client.Common.TokenData.LoadTokenData
                 (
                     filePath,
                     additionalEntropy, 
@@ -124,7 +124,6 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                     maxTries,
                     throwOnError
                 );
-            return tokenData;
         }
 
         #endregion

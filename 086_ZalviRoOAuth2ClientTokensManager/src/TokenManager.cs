@@ -841,13 +841,12 @@ namespace ZalviRo.OAuth2.Client.TokensManager
                 // fields throw a KeyNotFoundException.
                 string res = await (await httpClient.PostAsync(BuildDeviceAuthorizeEndpoint(tenantId), content)).Content.ReadAsStringAsync();
                 var deviceCodeResponse = new JavaScriptSerializer().Deserialize<dynamic>(res);
-                var loginFlowData = new DeviceLoginFlowData()
+                return new DeviceLoginFlowData()
                 {
                     DeviceCode = (string)deviceCodeResponse["device_code"],
                     UserCode = (string)deviceCodeResponse["user_code"],
                     VerificationUrl = (string)deviceCodeResponse["verification_uri"]
                 };
-                return loginFlowData;
             }
         }
 
