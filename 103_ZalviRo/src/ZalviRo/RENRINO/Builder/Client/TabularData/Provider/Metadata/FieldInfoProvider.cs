@@ -27,9 +27,8 @@ namespace ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Metadata
         /// </summary>
         public IEnumerable<IFieldInfo> GetFields(string path)
         {
-            var result = Entity.FromPath(provider: Provider,
+            return Entity.FromPath(provider: Provider,
                                                      path: path).Fields;
-            return result;
         }
 
         public IFieldInfo[] InternalGetFields(IEntity entity)
