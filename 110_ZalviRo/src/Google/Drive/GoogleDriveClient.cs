@@ -644,9 +644,8 @@ namespace ZalviRo.Google.Drive
             {
                 IRefreshTokenProvider prov = CreateRefreshTokenProvider(this.ClientId);
 
-                TService svr = NativeClientGoogleServiceProvider.GetService<TService>
+                return NativeClientGoogleServiceProvider.GetService<TService>
                                    (this.ClientId, this._clientSecret, _scopes, prov, refreshTokenBehavior, false, null);
-                return svr;
             }
         }
 
