@@ -13,20 +13,16 @@ public partial class JavaOptions : List<String>, IDisposable
         /// second argument, then defines the maximum heap.
         /// </summary>
         public int DefineMaxMemoryInMBByPercentage(int percentOfPhysicalMemory){
-            int ret;
             int MBmaxmem = prPercentToMB(percentOfPhysicalMemory, 4294967296UL);
-            ret = DefineMaxMemoryInMB(MBmaxmem);
-            return ret;
+            return DefineMaxMemoryInMB(MBmaxmem);
         }
         /// <summary>
         /// Same conversion as above; maxmem is passed on so the minimum can be related to the
         /// chosen maximum.
         /// </summary>
         public int DefineMinMemoryInMBByPercentage(int percentOfPhysicalMemory, int maxmem){
-            int ret;
             int MBmaxmem = prPercentToMB(percentOfPhysicalMemory, 4294967296UL);
-            ret = DefineMinMemoryInMB(MBmaxmem, maxmem);
-            return ret;
+            return DefineMinMemoryInMB(MBmaxmem, maxmem);
         }
 
         public void UseG1GC(){
