@@ -953,12 +953,10 @@ namespace MMCCNDNSI
         string Read_Files(string afile)
         {
             StreamReader reader;
-            string content;
             try
             {
                 reader = File.OpenText(afile);
-                content = reader.ReadToEnd();
-                return content;
+                return reader.ReadToEnd();
             }
             catch (Exception e)
             {
@@ -1987,7 +1985,6 @@ namespace MMCCNDNSI
         /// </summary>
         public DialogResult ConsoleMsgBox(string msg, MessageBoxButtons buttons, MessageBoxIcon icons, string title)
         {
-            DialogResult result;
             MessageBoxParameters dlg = new MessageBoxParameters();
 
             dlg.Buttons = buttons;
@@ -1995,8 +1992,7 @@ namespace MMCCNDNSI
             dlg.Caption = title;
             dlg.Text = msg;
 
-            result = this.Console.ShowDialog(dlg);
-            return result;
+            return this.Console.ShowDialog(dlg);
         }
 
         private void SetMouseCursor(System.Windows.Forms.Cursor mousecursor)
@@ -3215,14 +3211,12 @@ namespace MMCCNDNSI
         /// </summary>
         private string AskForExportedFilePath()
         {
-            string strPath = "";
             System.Windows.Forms.SaveFileDialog saveFile = new System.Windows.Forms.SaveFileDialog();
             saveFile.Title = "Save As";
             saveFile.Filter = "XML Files (*.xml)|*.xml|Text Files (*.txt)|*.txt|All Files (*.*)|*.*";
             saveFile.DefaultExt = "*.xml";
             if (this.Console.ShowDialog(saveFile) != System.Windows.Forms.DialogResult.OK) return "";
-            strPath = saveFile.FileName;
-            return strPath;
+            return saveFile.FileName;
         }
 
         /// <summary>
@@ -3230,16 +3224,12 @@ namespace MMCCNDNSI
         /// </summary>
         private string AskForImportedFilePath()
         {
-            string strPath = "";
-
             System.Windows.Forms.OpenFileDialog openFile = new System.Windows.Forms.OpenFileDialog();
             openFile.Title = "Save As";
             openFile.Filter = "XML Files (*.xml)|*.xml|Text Files (*.txt)|*.txt|All Files (*.*)|*.*";
             openFile.DefaultExt = "*.xml";
             if (this.Console.ShowDialog(openFile) != System.Windows.Forms.DialogResult.OK) return "";
-            strPath = openFile.FileName;
-
-            return strPath;
+            return openFile.FileName;
         }
 
         //**************************

@@ -217,12 +217,10 @@ namespace MMCCNDNSI
         /// </summary>
         public string GetXpathFromKey()
         {
-            string GetXpathFromKey;
             XmlDocument oxmldoc1;
             oxmldoc1 = new XmlDocument();
             oxmldoc1.LoadXml(this.mvaraKey);
-            GetXpathFromKey = oxmldoc1.SelectSingleNode("/key/xpath").InnerText;
-            return GetXpathFromKey;
+            return oxmldoc1.SelectSingleNode("/key/xpath").InnerText;
         }
         // ************************************************************
         //    List View with Selection Code
