@@ -314,7 +314,6 @@ namespace ZalviRo.Core.Strings
         /// </summary>
         private static bool like(string Chn, string Mask, Char Star, Char QuestionMark)
         {
-            bool functionReturnValue = false;
             bool Ok = true;
             int ChainPos = 0;
             int MaskPos = 0;
@@ -400,8 +399,7 @@ namespace ZalviRo.Core.Strings
                     Ok = false;
                 }
             }
-            functionReturnValue = Ok;
-            return functionReturnValue;
+            return Ok;
         }
 
 
