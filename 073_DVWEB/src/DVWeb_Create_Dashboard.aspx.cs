@@ -37,13 +37,12 @@ public partial class DVWEB_Create_Dashboard : System.Web.UI.Page
 
     private DWMenuItems.MenuLink GetCurrentPageLink()
     {
-        var o = new DWMenuItems.MenuLink
+        return new DWMenuItems.MenuLink
         {
             URL = Request.Url.AbsolutePath,
             Text = Resources.Resources.CREATE_Dashboard,
             target = "_self"
         };
-        return o;
     }
 
     protected void Page_Load(object sender, EventArgs e)

@@ -221,8 +221,7 @@ public class DataSourceLoginItemControl : System.Web.UI.UserControl
 
         var bigQueryHelpers = new DVBLL.BigQuery.Helpers();
         // Callers store the returned value as the refresh token.
-        var accessToken = bigQueryHelpers.GenerateRefreshToken(authCode, dsn);
-        return accessToken;
+        return bigQueryHelpers.GenerateRefreshToken(authCode, dsn);
     }
 
     /// <summary>

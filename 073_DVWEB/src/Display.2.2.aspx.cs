@@ -267,8 +267,7 @@ public partial class DVWEB_Menus_Display : System.Web.UI.Page
     {
         get
         {
-            string sMenuID = DVQS.GetMenuAlias(Request.QueryString);
-            return sMenuID;
+            return DVQS.GetMenuAlias(Request.QueryString);
         }
     }
 
@@ -276,8 +275,7 @@ public partial class DVWEB_Menus_Display : System.Web.UI.Page
     {
         get
         {
-            string sMenuItemID = DVQS.GetMenuItemId(Request.QueryString);
-            return sMenuItemID;
+            return DVQS.GetMenuItemId(Request.QueryString);
         }
     }
 
@@ -285,8 +283,7 @@ public partial class DVWEB_Menus_Display : System.Web.UI.Page
     {
         get
         {
-            string sMenuItemType = DVQS.GetItemType(Request.QueryString);
-            return sMenuItemType;
+            return DVQS.GetItemType(Request.QueryString);
         }
     }
 
@@ -294,8 +291,7 @@ public partial class DVWEB_Menus_Display : System.Web.UI.Page
     {
         get
         {
-            string sMenuItemName = DVQS.GetItemName(Request.QueryString);
-            return sMenuItemName;
+            return DVQS.GetItemName(Request.QueryString);
         }
     }
 
@@ -303,8 +299,7 @@ public partial class DVWEB_Menus_Display : System.Web.UI.Page
     {
         get
         {
-            string sFileItemID = DVQS.GetRelativePath(Request.QueryString);
-            return sFileItemID;
+            return DVQS.GetRelativePath(Request.QueryString);
         }
     }
 
@@ -312,8 +307,7 @@ public partial class DVWEB_Menus_Display : System.Web.UI.Page
     {
         get
         {
-            string sFileItemType = DVQS.GetType(Request.QueryString);
-            return sFileItemType;
+            return DVQS.GetType(Request.QueryString);
         }
     }
 

@@ -350,8 +350,7 @@ public partial class DVWEB_Menus_MenuItemFileFolder : System.Web.UI.Page
 	{
 		get
 		{
-			string menuAlias = DVQS.GetMenuAlias(this.Request.QueryString);
-			return menuAlias;
+			return DVQS.GetMenuAlias(this.Request.QueryString);
 		}
 	}
 
@@ -359,9 +358,7 @@ public partial class DVWEB_Menus_MenuItemFileFolder : System.Web.UI.Page
 	{
 		get
 		{
-			string miid = DVQS.GetMenuItemId(this.Request.QueryString);
-
-			return miid;
+			return DVQS.GetMenuItemId(this.Request.QueryString);
 		}
 	}
 
@@ -369,9 +366,7 @@ public partial class DVWEB_Menus_MenuItemFileFolder : System.Web.UI.Page
 	{
 		get
 		{
-			string relPath = DVQS.GetRelativePath(this.Request.QueryString);
-
-			return relPath;
+			return DVQS.GetRelativePath(this.Request.QueryString);
 		}
 	}
 

@@ -146,8 +146,7 @@ public partial class DVWEB_Menus_MenuItemFolder : System.Web.UI.Page
 		   string _miid = this.MenuItemID;
 		   long itemId = Int64.Parse(_miid);
 		   DVBLL.DVMenu _menu = DVWEB.DWState.DVUser.GetMenu(menuId);
-		   DVBLL.DVMenuFolderItem menuItem = (DVMenuFolderItem)_menu.GetMenuItem(itemId);
-		   return menuItem;
+		   return (DVMenuFolderItem)_menu.GetMenuItem(itemId);
 	   }
    }
    
@@ -155,8 +154,7 @@ public partial class DVWEB_Menus_MenuItemFolder : System.Web.UI.Page
 	{
 		get
 		{
-			string menuAlias = DVQS.GetMenuAlias(this.Request.QueryString);
-			return menuAlias;
+			return DVQS.GetMenuAlias(this.Request.QueryString);
 		}
 	}
 
@@ -164,9 +162,7 @@ public partial class DVWEB_Menus_MenuItemFolder : System.Web.UI.Page
 	{
 		get
 		{
-			string miid = DVQS.GetMenuItemId(this.Request.QueryString);
-
-			return miid;
+			return DVQS.GetMenuItemId(this.Request.QueryString);
 		}
 	}
 

@@ -233,8 +233,7 @@ public partial class DVWEB_Menus_MenuShareFolder : System.Web.UI.Page
 			// Throws when the item id in the query string is missing or not numeric.
 			long dvMenuItemId = long.Parse(sMenuItemId);
 			DVMenu dvMenu = DWState.DVUser.GetMenu(sMenuId);
-			DVMenuFolderItem folder = (DVMenuFolderItem)dvMenu.GetMenuItem(dvMenuItemId);
-			return folder;
+			return (DVMenuFolderItem)dvMenu.GetMenuItem(dvMenuItemId);
 		}
 	}
 	#endregion	
@@ -242,15 +241,13 @@ public partial class DVWEB_Menus_MenuShareFolder : System.Web.UI.Page
 	protected string MenuID
 	{
 		get {
-			string menuId = DVQS.GetMenuAlias(Request.QueryString);
-			return menuId;
+			return DVQS.GetMenuAlias(Request.QueryString);
 		}
 	}
 	protected string MenuItemID
 	{
 		get {
-			string menuItemId = DVQS.GetMenuItemId(Request.QueryString);
-			return menuItemId;
+			return DVQS.GetMenuItemId(Request.QueryString);
 		}
 	}
 	protected string RelativePath

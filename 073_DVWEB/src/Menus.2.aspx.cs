@@ -86,8 +86,7 @@ public partial class DVWEB_Menus_Menus : System.Web.UI.Page
 	{
 		get {
 			DVUser user = DWState.DVUser;
-			DVMenuList menus = user.DVMenus;
-			return menus;
+			return user.DVMenus;
 		}
 	}
 

@@ -268,9 +268,7 @@ public partial class DVWEB_Tasks_Schedules : System.Web.UI.Page
 
           DWTasks.GetScheduleInfos(scheduleName, out strSchedStatus, out strSchedLastRun, out strSchedNextRun, out strSchedLastRunResult, out strSchedLastRunError);
 
-          ScheduleInfos infos = new ScheduleInfos(scheduleName, strSchedStatus, strSchedLastRun, strSchedNextRun, strSchedLastRunResult, strSchedLastRunError);
-
-          return infos;
+          return new ScheduleInfos(scheduleName, strSchedStatus, strSchedLastRun, strSchedNextRun, strSchedLastRunResult, strSchedLastRunError);
       }
       catch (Exception ex)
       {

@@ -222,8 +222,7 @@ public partial class DVWEB_Tasks_Tasks : System.Web.UI.Page
   [System.Web.Services.WebMethod(EnableSession = true)]
   public static RunTaskInfos GetJobRunInfos(string jobname)
   {
-      RunTaskInfos res = DWTasks.GetJobRunInfos(jobname);
-      return res;
+      return DWTasks.GetJobRunInfos(jobname);
   }
 
     /// <summary>

@@ -197,8 +197,7 @@ public partial class DVWEB_Menus_WFVFolder :
             DVBLL.DVMenu dvMenu = DWState.DVUser.GetMenu(strMenuID);
             // The direct cast throws InvalidCastException when the item is not a folder item,
             // unlike MenuSharedFolderItem which returns null.
-            DVBLL.DVMenuFolderItem menuItem = (DVBLL.DVMenuFolderItem)dvMenu.GetMenuItem(itemID, this.FileItemID);
-            return menuItem;
+            return (DVBLL.DVMenuFolderItem)dvMenu.GetMenuItem(itemID, this.FileItemID);
         }
     }
 
@@ -206,8 +205,7 @@ public partial class DVWEB_Menus_WFVFolder :
     {
         get
         {
-            string menuID = DVQS.GetMenuAlias(this.Request.QueryString);
-            return menuID;
+            return DVQS.GetMenuAlias(this.Request.QueryString);
         }
     }
 
@@ -215,8 +213,7 @@ public partial class DVWEB_Menus_WFVFolder :
     {
         get
         {
-            string menuItemID = DVQS.GetMenuItemId(this.Request.QueryString);
-            return menuItemID;
+            return DVQS.GetMenuItemId(this.Request.QueryString);
         }
     }
 
@@ -224,8 +221,7 @@ public partial class DVWEB_Menus_WFVFolder :
     {
         get
         {
-            string menuItemType = DVQS.GetItemType(this.Request.QueryString);
-            return menuItemType;
+            return DVQS.GetItemType(this.Request.QueryString);
         }
     }
 
@@ -233,8 +229,7 @@ public partial class DVWEB_Menus_WFVFolder :
     {
         get
         {
-            string menuName = DVQS.GetItemName(this.Request.QueryString);
-            return menuName;
+            return DVQS.GetItemName(this.Request.QueryString);
         }
     }
 
@@ -250,8 +245,7 @@ public partial class DVWEB_Menus_WFVFolder :
     {
         get
         {
-            string fileType = DVQS.GetType(this.Request.QueryString);
-            return fileType;
+            return DVQS.GetType(this.Request.QueryString);
         }
     }
 
@@ -292,8 +286,7 @@ public partial class DVWEB_Menus_WFVFolder :
         try
         {
             // Autosize the grid detail view visible rows with the client browser resolution
-            bool autoResizeGridPageSize = Global.AutoResizeGridPageSize;
-            if (autoResizeGridPageSize)
+            if (Global.AutoResizeGridPageSize)
             {
                 int nGridViewHiddenFieldValue;
                 // A missing or non-numeric value is ignored and the current page size is kept.

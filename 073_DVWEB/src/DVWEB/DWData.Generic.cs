@@ -30,9 +30,7 @@ namespace DVWEB
                 }
                 string filemask = nodeFileMask.InnerText;
                 string pathBase = Path.GetDirectoryName(infFile);
-                string path = Path.Combine(pathBase, filemask);
-
-                return path;
+                return Path.Combine(pathBase, filemask);
             }
             return null;
         }

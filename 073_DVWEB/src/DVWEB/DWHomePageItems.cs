@@ -88,7 +88,7 @@ namespace DVWEB
       // A new favourite has no position, targets "_self", starts with Display false and has no
       // thumbnail.
       new DVHomePage().AddHomePage("__defaultZalviRoCompany", DWState.DVUser.User, Title, URL,
-        new int?(), "_self", false, (string)null);
+        null, "_self", false, null);
     }
 
     public static void DeleteHomePageItem(string Title)

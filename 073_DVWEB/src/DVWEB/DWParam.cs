@@ -95,8 +95,7 @@ namespace DVWEB
         finals[iList] = ZalviRoParameters.BuildValues(finalpairs);
       }
 
-      string results = ZalviRoParameters.BuildList(finals);
-      return results;
+      return ZalviRoParameters.BuildList(finals);
     }
 
     public static bool IsDisplaySpecial(string ToCheck)
@@ -174,8 +173,7 @@ namespace DVWEB
         finals[iList] = ZalviRoParameters.BuildValues(finalpairs);
       }
 
-      string results = ZalviRoParameters.BuildList(finals);
-      return results;
+      return ZalviRoParameters.BuildList(finals);
     }
 
     /// <summary>

@@ -105,8 +105,7 @@ namespace DVWEB
 			DVBLL.DVRSSFeed DVRSSFeed = new DVBLL.DVRSSFeed();
 			// DateTime.Parse uses the current culture and throws on a malformed pubdate before
 			// anything is stored.
-			int newsId = DVRSSFeed.AddRSSFeed("__defaultZalviRoCompany", DateTime.Parse(rssItem.pubdate), rssItem.title, rssItem.description, rssItem.link, rssItem.imageurl, rssItem.category, rssItem.groups);
-			return newsId;
+			return DVRSSFeed.AddRSSFeed("__defaultZalviRoCompany", DateTime.Parse(rssItem.pubdate), rssItem.title, rssItem.description, rssItem.link, rssItem.imageurl, rssItem.category, rssItem.groups);
 		}
 
 		/// <summary>

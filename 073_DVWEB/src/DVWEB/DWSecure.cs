@@ -60,8 +60,7 @@ namespace DVWEB
 
             // Matching ignores case by lowering both sides: "Sales" and "SALES" match. Names keep
             // the spelling returned by Windows.
-            List<string> winGroupList = winGroups.Where(wg => secGroupList.Any(g => g.GroupID.ToLower() == wg.ToLower())).ToList();
-            return winGroupList;
+            return winGroups.Where(wg => secGroupList.Any(g => g.GroupID.ToLower() == wg.ToLower())).ToList();
         }
 
         /// <summary>
@@ -203,8 +202,7 @@ namespace DVWEB
         public static SecureUser GetUserDisplayInfos(string company, string user)
         {
             IZalviRoUser zalviroUser = DVBLL.DVSecure.GetSecureUser(DWState.DVUser, company, user);
-            SecureUser userInfos = new SecureUser(zalviroUser);
-            return userInfos;
+            return new SecureUser(zalviroUser);
         }
 
         /// <summary>
@@ -350,14 +348,12 @@ namespace DVWEB
 
         public static List<IZalviRoMenu> GetSecureGroupsMenus(string company, List<string> groups)
         {
-            List<IZalviRoMenu> menuList = DVBLL.DVSecure.GetSecureGroupsMenus(DWState.DVUser, company, groups.ToArray()).OrderBy(x => x.MenuAlias).ToList();
-            return menuList;
+            return DVBLL.DVSecure.GetSecureGroupsMenus(DWState.DVUser, company, groups.ToArray()).OrderBy(x => x.MenuAlias).ToList();
         }
 
         public static List<string> GetGroupUsers(string company, string group)
         {
-            List<string> userlist = DVBLL.DVSecure.GetSecureGroupUsers(DWState.DVUser, company, group).ToList();
-            return userlist;
+            return DVBLL.DVSecure.GetSecureGroupUsers(DWState.DVUser, company, group).ToList();
         }
 
         /// <summary>
@@ -395,8 +391,7 @@ namespace DVWEB
 
         public static List<string> GetGroupMenus(string company, string group)
         {
-            List<string> ddiList = DVBLL.DVSecure.GetSecureGroupMenus(DWState.DVUser, company, group).OrderBy(x => x).ToList();
-            return ddiList;
+            return DVBLL.DVSecure.GetSecureGroupMenus(DWState.DVUser, company, group).OrderBy(x => x).ToList();
 
         }
 
@@ -471,8 +466,7 @@ namespace DVWEB
         public static SecureGroup GetGroupDisplayInfos(string company, string groupname)
         {
             IZalviRoGroup zalviroGroup = DVBLL.DVSecure.GetSecureGroup(DWState.DVUser, company, groupname);
-            SecureGroup groupInfos = new SecureGroup(zalviroGroup);
-            return groupInfos;
+            return new SecureGroup(zalviroGroup);
         }
 
         public static bool DeleteGroup(string company, string groupname)

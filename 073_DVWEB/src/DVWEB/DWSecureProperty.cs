@@ -851,9 +851,7 @@ namespace DVWEB
         {
             IZalviRoProperty propInfos = DVSecure.GetSecurePropInfos(DWState.DVUser, company, propName);
 
-            SecureProperty secProperty = new SecureProperty(propInfos);
-
-            return secProperty;
+            return new SecureProperty(propInfos);
         }
 
         /// <summary>

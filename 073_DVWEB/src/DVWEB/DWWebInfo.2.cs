@@ -77,8 +77,7 @@ namespace DVWEB
         /// <returns>Returns a string with the full path of CultureInfoList.xml.</returns>
         private static string GetCultureInfoPath(HttpContext httpContext)
         {
-            string sCultureInfoPath = httpContext.Server.MapPath("~/App_Data/CultureInfoList.xml");
-            return sCultureInfoPath;
+            return httpContext.Server.MapPath("~/App_Data/CultureInfoList.xml");
         }
 
 		/// <summary>Initializes controls's attributes like ListView's DataSource or ListBox Items.Add() located in the page header or footer.</summary>

@@ -87,9 +87,7 @@ namespace DVWEB
         internal static string GetSystemPath(string queryString, DVActionType action)
         {
             var qs = HttpUtility.ParseQueryString(queryString);
-            string systemPath = GetSystemFilePath(qs, action).systemPath;
-
-            return systemPath;
+            return GetSystemFilePath(qs, action).systemPath;
         }
 
         internal static structFileItem GetStructFileItem(NameValueCollection queryString, DVActionType action)

@@ -33,8 +33,7 @@ namespace DVWEB
         #region WEB EVENTS
         MenuLink GetCurrentPageLink()
         {
-            MenuLink link = new MenuLink() { URL = Request.Url.AbsolutePath, Text = Resources.MenuBuilder.MenuBuilderSectionTitle, target = "_self" };
-            return link;
+            return new MenuLink() { URL = Request.Url.AbsolutePath, Text = Resources.MenuBuilder.MenuBuilderSectionTitle, target = "_self" };
         }
         protected override void OnPreInit(EventArgs e)
         {
@@ -148,8 +147,7 @@ namespace DVWEB
             {
                 string customIcoPath = GetCustomIcosPath();
                 DirectoryInfo dirIcos = new DirectoryInfo(customIcoPath);
-                var icos = dirIcos.GetFiles("*.*").Where(f => CustomIcoExtensions.Contains(f.Extension, StringComparer.InvariantCultureIgnoreCase)).Select(f => f.Name).OrderBy(f => f).ToArray();
-                return icos;
+                return dirIcos.GetFiles("*.*").Where(f => CustomIcoExtensions.Contains(f.Extension, StringComparer.InvariantCultureIgnoreCase)).Select(f => f.Name).OrderBy(f => f).ToArray();
             }
             catch (Exception ex)
             {
@@ -199,8 +197,7 @@ namespace DVWEB
                 }
                 string htmlImgsPath = HttpContext.Current.Server.MapPath($"~/App_Themes/{DWCookie.Theme}/Images/");
                 string customIcosPath = GetCustomIcosPath();
-                ZalviRoMenu menu = DVMenuBuilder.LoadWebMenu(DWState.DVUser, wmuFile, htmlImgsPath, customIcosPath);
-                return menu;
+                return DVMenuBuilder.LoadWebMenu(DWState.DVUser, wmuFile, htmlImgsPath, customIcosPath);
             }
             catch (Exception ex)
             {

@@ -108,8 +108,7 @@ namespace DVWEB.oauth2.Client
 
         public static string GetPbiDsn(Page page)
         {
-            string pbiDsn = Helper.GetDataSourceToUseForPowerBIReportsSupport(GetUser(page));
-            return pbiDsn;
+            return Helper.GetDataSourceToUseForPowerBIReportsSupport(GetUser(page));
         }
 
         internal static string GetPowerBIClientId(Page page)
@@ -117,8 +116,7 @@ namespace DVWEB.oauth2.Client
             string dsn = GetPbiDsn(page);
 
             string pbiIni = new Settings().GetProperty("zalviro.data.ddi.ddipowerbi.ini");
-            string clientId = new Ini().GetProfileString(dsn, "ClientId", null, pbiIni).TrimIgnoreNull();
-            return clientId;
+            return new Ini().GetProfileString(dsn, "ClientId", null, pbiIni).TrimIgnoreNull();
         }
 
         internal static string GetPowerBITenantId(Page page)
@@ -140,16 +138,13 @@ namespace DVWEB.oauth2.Client
             string dsn = GetPbiDsn(page);
 
             string pbiIni = new Settings().GetProperty("zalviro.data.ddi.ddipowerbi.ini");
-            string clientSecret = new Ini().GetCryptedProfileString(dsn, "ClientSecret", null, pbiIni,
+            return new Ini().GetCryptedProfileString(dsn, "ClientSecret", null, pbiIni,
                 DataProtectionScope.LocalMachine);
-
-            return clientSecret;
         }
 
         public static string GetPowerBIProxy(Page page)
         {
-            string proxyUrl = Helper.GetPowerBIProxy(GetUser(page), out bool isCustomProxy);
-            return proxyUrl;
+            return Helper.GetPowerBIProxy(GetUser(page), out bool isCustomProxy);
         }
 
         /// <summary>
@@ -186,8 +181,7 @@ namespace DVWEB.oauth2.Client
                 Host = builder.Host,
                 Port = builder.Port
             };
-            string newAuthorizeUrl = changedUri.ToString();
-            return newAuthorizeUrl;
+            return changedUri.ToString();
         }
     }
 }

@@ -90,8 +90,7 @@ namespace DVWEB.oauth2.Client
             session["DeviceLoginFlowData"] = null;
             var data = TasksUtilities.RunTaskFromSynchronousMethod(session, (s) => GetDeviceCode(s));
             var tmp = new {data.UserCode, data.VerificationUrl};
-            string ret = new JavaScriptSerializer().Serialize(tmp);
-            return ret;
+            return new JavaScriptSerializer().Serialize(tmp);
         }
 
         [WebMethod(EnableSession = true)]
@@ -105,8 +104,7 @@ namespace DVWEB.oauth2.Client
             string status = data != null && data.AccessToken != null ? ("success") : ("failure");
 
             var tmp = new {Status = status};
-            string ret = new JavaScriptSerializer().Serialize(tmp);
-            return ret;
+            return new JavaScriptSerializer().Serialize(tmp);
         }
 
         private static async Task<DeviceLoginFlowData> GetDeviceCode(HttpSessionState session)

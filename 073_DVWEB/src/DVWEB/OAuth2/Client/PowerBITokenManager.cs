@@ -21,20 +21,17 @@ namespace DVWEB.oauth2.Client
 
         public TokenData GetTokenDataFromSession(System.Web.UI.Page page)
         {
-            var ret = Helper.GetPowerBITokenDataFromSession(page);
-            return ret;
+            return Helper.GetPowerBITokenDataFromSession(page);
         }
 
         public static string GetKeyFromSession(System.Web.UI.Page page)
         {
-            string ret = Helper.GetPowerBIKeyFromSession(page);
-            return ret;
+            return Helper.GetPowerBIKeyFromSession(page);
         }
 
         public static string GetKeyFromSession(HttpSessionState session)
         {
-            string ret = Helper.GetPowerBIKeyFromSession(session);
-            return ret;
+            return Helper.GetPowerBIKeyFromSession(session);
         }
 
         protected override bool DoSerialize<TContext>(TContext context, bool throwOnException = false)

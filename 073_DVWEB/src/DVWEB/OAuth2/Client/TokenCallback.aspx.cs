@@ -69,7 +69,7 @@ namespace DVWEB.oauth2.Client
 
             try
             {
-                string codeVerifier = Session["codeVerifier"] == null ? null : (string) Session["codeVerifier"].ToString();
+                string codeVerifier = Session["codeVerifier"] == null ? null : Session["codeVerifier"].ToString();
 
                 string tokenDataKeyInTokenDataMap =
                     PowerBITokenManager.GetKeyFromSession((System.Web.UI.Page)this);

@@ -17,9 +17,7 @@ namespace DVWEB.oauth2.WebServices
         [WebMethod]
         public OIDCInformation GetOIDCInfo(int flags, string extra)
         {
-            OIDCInformation ret = new OIDCInformation();
-
-            return ret;
+            return new OIDCInformation();
         }
 
         [WebMethod]

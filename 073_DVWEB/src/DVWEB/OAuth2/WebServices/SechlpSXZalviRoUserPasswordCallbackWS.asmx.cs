@@ -13,8 +13,7 @@ namespace DVWEB.oauth2.WebServices
         [WebMethod]
         public bool ValidateSecret(string reqId, string secret)
         {
-            bool res = StaticSechlpSXZalviRoUserPasswordCallbackWS.ValidateSecret(reqId, secret);
-            return res;
+            return StaticSechlpSXZalviRoUserPasswordCallbackWS.ValidateSecret(reqId, secret);
         }
 
         [WebMethod]
@@ -85,8 +84,7 @@ namespace DVWEB.oauth2.WebServices
             {
                 return;
             }
-            bool ret = _knownReqIds.TryGetValue(reqId, out getPwdRequestData);
-            if (ret)
+            if (_knownReqIds.TryGetValue(reqId, out getPwdRequestData))
             {
                 getPwdRequestData.Password = password;
                 getPwdRequestData.AcceptedEvent.Set();
