@@ -111,8 +111,8 @@ public partial class DVWEB_Menus_Menu : System.Web.UI.Page
     {
         if (e.Row.RowType == DataControlRowType.DataRow)
         {
-            WebControl control1 = (WebControl)e.Row.FindControl("MenuItemLink");
-            if (control1 != null)
+            WebControl menuItemLink = (WebControl)e.Row.FindControl("MenuItemLink");
+            if (menuItemLink != null)
             {
                 DWMenuItems.MenuLink menuItem = (DWMenuItems.MenuLink)e.Row.DataItem;
 
@@ -120,13 +120,13 @@ public partial class DVWEB_Menus_Menu : System.Web.UI.Page
                 {
                     // The value is written as-is, so ImageUrl must already be a complete CSS
                     // background-image value.
-                    control1.Style.Add("background-image", menuItem.ImageUrl);
+                    menuItemLink.Style.Add("background-image", menuItem.ImageUrl);
                 }
 
                 // Setting a target needs the control to be a HyperLink, or the cast throws.
                 if (!string.IsNullOrEmpty(menuItem.target))
                 {
-                    ((HyperLink)control1).Target = menuItem.target;
+                    ((HyperLink)menuItemLink).Target = menuItem.target;
                 }
             }
         }

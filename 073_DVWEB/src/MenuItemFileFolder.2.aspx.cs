@@ -51,11 +51,11 @@ public partial class DVWEB_Menus_MenuItemFileFolder : System.Web.UI.Page
 		// the named files into the stored list instead of reloading the folder.
 		if (Request.Form[System.Web.UI.Page.postEventSourceID] == gridMenuItems.ClientID)
 		{
-			var par2 = Request[System.Web.UI.Page.postEventArgumentID].Split('|');
+			var argumentParts = Request[System.Web.UI.Page.postEventArgumentID].Split('|');
 			// A bare "fileupload" with no file names is ignored.
-			if (par2.Length > 1 && par2[0] == "fileupload")
+			if (argumentParts.Length > 1 && argumentParts[0] == "fileupload")
 			{
-				this.LoadUploadedFiles(par2.Skip(1).ToArray());
+				this.LoadUploadedFiles(argumentParts.Skip(1).ToArray());
 			}
 		}
 

@@ -578,7 +578,7 @@ public class DWDataPTD : DWDataGeneric {
         string strUrl = DWDisplay.GetHttpUrl(context, outputPath);
 
         string relpath = DVQS.GetRelativePath(context.Request.QueryString);
-        string strUrl2 = "";
+        string pivotTableUrl = "";
         // A pivot table URL is built only when the relative path ends in .xpt. Otherwise
         // g_pivottable_url is written as an empty string.
         if (!string.IsNullOrEmpty(relpath) && ".xpt" == Path.GetExtension(relpath).ToLower()) {
@@ -587,7 +587,7 @@ public class DWDataPTD : DWDataGeneric {
             // parameters are passed on to Query.ashx.
             DVQS.RemoveExec(qsDict);
             DVQS.RemoveFormat(qsDict);
-            strUrl2 = VirtualPathUtility.ToAbsolute("~/Menus/Query.ashx") + DVQS.BuildQS(qsDict);
+            pivotTableUrl = VirtualPathUtility.ToAbsolute("~/Menus/Query.ashx") + DVQS.BuildQS(qsDict);
         }
 
         XmlDocument xmlTpl = new XmlDocument();
@@ -602,7 +602,7 @@ public class DWDataPTD : DWDataGeneric {
 
         XmlNodeList nodesScript = xmlTpl.SelectNodes("/ns:html/ns:head/ns:script[not(@src)]", nmg);
         if (nodesScript.Count > 0) {
-            string sJs = string.Format("\r\nvar g_datasource_url = \"{0}\";\r\nvar g_pivottable_url = \"{1}\";\r\n//", strUrl, strUrl2);
+            string sJs = string.Format("\r\nvar g_datasource_url = \"{0}\";\r\nvar g_pivottable_url = \"{1}\";\r\n//", strUrl, pivotTableUrl);
             nodesScript[0].InnerText = "\r\n//";
             nodesScript[0].AppendChild(xmlTpl.CreateCDataSection(sJs));
         }

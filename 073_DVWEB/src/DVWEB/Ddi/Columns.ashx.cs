@@ -40,10 +40,10 @@ namespace DVWEB.Ddi
 
                     using (var rdr = cmd.ExecuteReader())
                     {
-                        var d3 = ((System.Data.IDataReader)rdr).ToJson(false);   // the rows, not the reader object
+                        var rowsJson = ((System.Data.IDataReader)rdr).ToJson(false);   // the rows, not the reader object
 
                         context.Response.ContentType = "application/json";
-                        context.Response.Write(d3);
+                        context.Response.Write(rowsJson);
                     }
                 }
             }

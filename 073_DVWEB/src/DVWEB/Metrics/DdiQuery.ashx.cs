@@ -33,10 +33,10 @@ namespace DVWEB.Metrics
             var apiMetrics = _cache.GetOrUpdate("ddiquery", () => new ConnectionCacheDdiMetrics(format, "Query", take), 3).ToDictionary();
             var sortedApiMetrics = apiMetrics.MapKeyToValue.ToList();
             sortedApiMetrics = sortedApiMetrics.OrderByDescending(data => OrderByValue(data.Value)).ThenBy(data => data.Key).ToList();
-            var data1 = MetricsCommon.Format(apiMetrics, sortedApiMetrics, format, unmaskWithCnDDBA);
+            var formattedMetrics = MetricsCommon.Format(apiMetrics, sortedApiMetrics, format, unmaskWithCnDDBA);
 
             context.Response.ContentType = format.GetContentType();
-            context.Response.Write(data1);
+            context.Response.Write(formattedMetrics);
         }
 
         internal static double OrderByValue(ExpandoObject obj)
