@@ -21,9 +21,9 @@ namespace DVWEB
 
             // The OEM flag picks which of the two licence texts is shown; exactly one panel is
             // visible.
-            bool b = Global.IsVelrabexOEM;
-            panVelrabexLicenseAgreement.Visible = b;
-            panZalviRoLicenseAgreement.Visible = !b;
+            bool isOEM = Global.IsVelrabexOEM;
+            panVelrabexLicenseAgreement.Visible = isOEM;
+            panZalviRoLicenseAgreement.Visible = !isOEM;
 
             // Manage the new navigation menu
             // ==============================
