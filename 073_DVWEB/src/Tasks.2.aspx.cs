@@ -149,7 +149,7 @@ public partial class DVWEB_Tasks_Tasks : System.Web.UI.Page
                     }
                     catch (Exception ex)
                     {
-                        if (ex.HResult == (int)-701)
+                        if (ex.HResult == -701)
                         {
                             labTaskError.Text = Resources.Tasks.Task_UsedJobError2;
                             labTaskError.Visible = true;

@@ -234,7 +234,7 @@ public class DWDataHTML : DWDataGeneric {
             context.Response.ContentEncoding = Encoding.UTF8;
 
             using (ZalviroXhtmlTextWriter tw = new ZalviroXhtmlTextWriter(context.Response.Output)) {
-                xsltHtml.Transform(xmlDoc, (XsltArgumentList)null, tw);
+                xsltHtml.Transform(xmlDoc, null, tw);
             }
         }
         else {

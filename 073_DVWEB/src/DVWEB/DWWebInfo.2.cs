@@ -108,7 +108,7 @@ namespace DVWEB
             // node without "id" or "value" throws here and is not caught.
             foreach (XmlNode o in xd.SelectNodes("root/CultureInfo").Cast<XmlNode>().OrderBy(o => o.Attributes["value"].Value))
             {
-                XmlNode xmlNode = (XmlNode)o;
+                XmlNode xmlNode = o;
                 string sLanguageID = xmlNode.Attributes["id"].Value;
 
                 string sFormats = string.Empty;
@@ -257,7 +257,7 @@ namespace DVWEB
             // user can choose.
             foreach (XmlNode o in xd.SelectNodes("root/CultureInfo").Cast<XmlNode>().OrderBy(o => o.Attributes["value"].Value))
             {
-                XmlNode xmlNode = (XmlNode)o;
+                XmlNode xmlNode = o;
                 string sLanguageID = xmlNode.Attributes["id"].Value;
 
                 string sFormats = string.Empty;

@@ -113,7 +113,7 @@ namespace DVWEB
             {
                 int q = val / 26;
                 int m = val % 26;
-                resultCol = ((char)((byte)0x41 + m)).ToString() + resultCol;
+                resultCol = ((char)(0x41 + m)).ToString() + resultCol;
                 val = q - 1;
             }
             return (string.Format("{0}{1}", resultCol, row.ToString()));
@@ -199,7 +199,7 @@ namespace DVWEB
                 //enumeration
                 else if (cells.Type == JTokenType.Array)
                 {
-                    resultRefsList = GetColumnCellsEnum(row, ((IEnumerable<JToken>)cells).Select(i => (int)i + 1).ToArray());
+                    resultRefsList = GetColumnCellsEnum(row, cells.Select(i => (int)i + 1).ToArray());
                 }
             }
             //Row -based
@@ -214,7 +214,7 @@ namespace DVWEB
                 //enumeration
                 else if (rows.Type == JTokenType.Array)
                 {
-                    resultRefsList = GetRowCellsEnum(col, ((IEnumerable<JToken>)rows).Select(i => (int)i + 1).ToArray());
+                    resultRefsList = GetRowCellsEnum(col, rows.Select(i => (int)i + 1).ToArray());
                 }
             }
             return string.Format("SUM({0})", resultRefsList);

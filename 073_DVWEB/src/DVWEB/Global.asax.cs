@@ -239,7 +239,7 @@ namespace DVWEB
                 key.SetValue("dvweb_w3wp", System.Diagnostics.Process.GetCurrentProcess().Id);
             }
 
-            DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper = EnableReverseProxySupport ? (IReverseProxyHelper)new ReverseProxyHelper() : new FakeReverseProxyHelper();
+            DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper = EnableReverseProxySupport ? new ReverseProxyHelper() : new FakeReverseProxyHelper();
 
             // key of the cookies DWCookie encrypts (UID/PWD), new at each start
             using (var aes = Aes.Create())

@@ -171,7 +171,7 @@ namespace DVWEB
                             GetBrowseItemType(fileItem.Type, false),
                             className,
                             fileItem.DisplayName,
-                            dvSharedFolderItem.IsGroupSharedFolder ? ((DVMenuItem)dvSharedFolderItem).Alias : null,
+                            dvSharedFolderItem.IsGroupSharedFolder ? dvSharedFolderItem.Alias : null,
                             fileItem.RelPath));
                 }
             }
@@ -207,7 +207,7 @@ namespace DVWEB
                 if (GetBrowseItemType(dvMenuItem.SECHLPSXItemType) == ZalviroMenuItemType.SharedFolder)
                 {
                     DVMenuSharedFolderItem dvmsItem = (DVMenuSharedFolderItem)dvMenuItem;
-                    groupSharedFolder = dvmsItem.IsGroupSharedFolder ? ((DVMenuItem)dvmsItem).Alias : null;
+                    groupSharedFolder = dvmsItem.IsGroupSharedFolder ? dvmsItem.Alias : null;
 
                     // saveMode, check earlier if user has sharedfolder write access
                     if (options.mode == BrowseMode.save && !dvmsItem.CanWrite)
@@ -217,7 +217,7 @@ namespace DVWEB
                         continue;
                 }
 
-                ZalviRoMenuItem item = new ZalviRoMenuItem(zalviroMenuItem.MenuID, dvMenuItem.Text, ((DVMenuItem)dvMenuItem).Id.ToString(), GetBrowseItemType(dvMenuItem.SECHLPSXItemType), DWMenuItems.GetMenuItemCSSClass(dvMenuItem));
+                ZalviRoMenuItem item = new ZalviRoMenuItem(zalviroMenuItem.MenuID, dvMenuItem.Text, dvMenuItem.Id.ToString(), GetBrowseItemType(dvMenuItem.SECHLPSXItemType), DWMenuItems.GetMenuItemCSSClass(dvMenuItem));
                 item.GroupSharedFolder = groupSharedFolder;
 
                 if (item.ItemType == ZalviroMenuItemType.MenuFolder)
@@ -331,11 +331,11 @@ namespace DVWEB
                         new ZalviRoMenuItem(
                             dvMenu.Alias,
                             fileItem.FileName,
-                            ((DVMenuItem)dvSharedFolderItem).Id.ToString(),
+                            dvSharedFolderItem.Id.ToString(),
                             GetBrowseItemType(fileItem.Type, bAllowFiles),
                             className,
                             newItemName,
-                            dvSharedFolderItem.IsGroupSharedFolder ? ((DVMenuItem)dvSharedFolderItem).Alias : null,
+                            dvSharedFolderItem.IsGroupSharedFolder ? dvSharedFolderItem.Alias : null,
                             fileItem.RelPath));
                 }
             }
@@ -391,7 +391,7 @@ namespace DVWEB
                   else
                       dvFileItem.RelPath = relPath;
                   dvFileItem.FileName = Path.GetFileName(relPath);
-                  dvFileItem.ItemPath = ((DVMenuItem)dvSharedFolderItem).ItemPath + Path.AltDirectorySeparatorChar + dvFileItem.RelPath;
+                  dvFileItem.ItemPath = dvSharedFolderItem.ItemPath + Path.AltDirectorySeparatorChar + dvFileItem.RelPath;
                 }
             }
 
@@ -680,11 +680,11 @@ namespace DVWEB
                     for (i = i + 1; i < itemPath.Count(); i++)
                     {
                         if (lastBrowseInfosItem.ItemType == ZalviroMenuItemType.WFVFolder)
-                            items = GetWFVFolderContent(dvMenu.Alias, ((DVMenuItem)dvSharedFolderItem).Id.ToString(), relativePath, null, options);
+                            items = GetWFVFolderContent(dvMenu.Alias, dvSharedFolderItem.Id.ToString(), relativePath, null, options);
                         else if (lastBrowseInfosItem.ItemType == ZalviroMenuItemType.QueriesFolder)
-                            items = GetWFVFolderContent(dvMenu.Alias, ((DVMenuItem)dvSharedFolderItem).Id.ToString(), relativePath, ((int)DVFileItemType.fitQueriesFolder).ToString(), options);
+                            items = GetWFVFolderContent(dvMenu.Alias, dvSharedFolderItem.Id.ToString(), relativePath, ((int)DVFileItemType.fitQueriesFolder).ToString(), options);
                         else if (lastBrowseInfosItem.ItemType == ZalviroMenuItemType.ReportsFolder)
-                            items = GetWFVFolderContent(dvMenu.Alias, ((DVMenuItem)dvSharedFolderItem).Id.ToString(), relativePath, ((int)DVFileItemType.fitReportsFolder).ToString(), options);
+                            items = GetWFVFolderContent(dvMenu.Alias, dvSharedFolderItem.Id.ToString(), relativePath, ((int)DVFileItemType.fitReportsFolder).ToString(), options);
                         else
                             items = GetFolderContent(dvMenu, dvSharedFolderItem, relativePath, options);
 
@@ -723,11 +723,11 @@ namespace DVWEB
                     browseInfos.currItemname = browseInfos.currItemname.Replace(Path.DirectorySeparatorChar, Path.AltDirectorySeparatorChar);
 
                     if (lastBrowseInfosItem.ItemType == ZalviroMenuItemType.WFVFolder)
-                        browseInfos.currItems = GetWFVFolderContent(dvMenu.Alias, ((DVMenuItem)dvSharedFolderItem).Id.ToString(), relativePath, null, options);
+                        browseInfos.currItems = GetWFVFolderContent(dvMenu.Alias, dvSharedFolderItem.Id.ToString(), relativePath, null, options);
                     else if (lastBrowseInfosItem.ItemType == ZalviroMenuItemType.QueriesFolder)
-                        browseInfos.currItems = GetWFVFolderContent(dvMenu.Alias, ((DVMenuItem)dvSharedFolderItem).Id.ToString(), relativePath, ((int)DVFileItemType.fitQueriesFolder).ToString(), options);
+                        browseInfos.currItems = GetWFVFolderContent(dvMenu.Alias, dvSharedFolderItem.Id.ToString(), relativePath, ((int)DVFileItemType.fitQueriesFolder).ToString(), options);
                     else if (lastBrowseInfosItem.ItemType == ZalviroMenuItemType.ReportsFolder)
-                        browseInfos.currItems = GetWFVFolderContent(dvMenu.Alias, ((DVMenuItem)dvSharedFolderItem).Id.ToString(), relativePath, ((int)DVFileItemType.fitReportsFolder).ToString(), options);
+                        browseInfos.currItems = GetWFVFolderContent(dvMenu.Alias, dvSharedFolderItem.Id.ToString(), relativePath, ((int)DVFileItemType.fitReportsFolder).ToString(), options);
                     else
                         browseInfos.currItems = GetFolderContent(dvMenu, dvSharedFolderItem, relativePath, options);
 

@@ -434,7 +434,7 @@ namespace DVWEB.Menus
                     {
                         if (_instance == null)
                         {
-                            string filePath = ((S.ISettingProperty)new S.Settings()).GetProperty("zalviro.webportal.pbi.reports.map.filepath");
+                            string filePath = new S.Settings().GetProperty("zalviro.webportal.pbi.reports.map.filepath");
                             if (File.Exists(filePath))
                             {   
                                 V.SerializableDictionary<string, byte[]> deserDict;

@@ -67,7 +67,7 @@ namespace DVWEB.oauth2.Client
                 {
                     throw new Exception("dontuseRT == 1");
                 }
-                await ((PowerBITokenManager) Global.PowerBITokenManager).GetAccessToken(Session, powerBITenantId,
+                await Global.PowerBITokenManager.GetAccessToken(Session, powerBITenantId,
                     Global.AzureTokenEndpoint, clientId, clientSecret, sessionID, GetPowerBIProxy(this));
                 // redirect to debug dv web specific page
                 Response.Redirect("~/oauth2/Client/UsePBIApi.aspx", false);

@@ -116,7 +116,7 @@ namespace DVWEB.oauth2.Client
 
             string proxyUrl = Helper.GetPowerBIProxy(user, out bool isCustomProxy);
 
-            var ret = await ((PowerBITokenManager) Global.PowerBITokenManager).GetDeviceCode(
+            var ret = await Global.PowerBITokenManager.GetDeviceCode(
                 null,
                 string.Format(Global.AzureDeviceAuthorizeEndpoint, powerBITenantId),
                 downstreamClientId,
@@ -150,7 +150,7 @@ namespace DVWEB.oauth2.Client
 
                     try
                     {
-                        powerBITokenData = await ((PowerBITokenManager) Global.PowerBITokenManager).GetAccessToken(
+                        powerBITokenData = await Global.PowerBITokenManager.GetAccessToken(
                             tenantId,
                             Global.AzureTokenEndpoint,
                             downstreamClientId,

@@ -72,9 +72,9 @@ namespace DVWEB.oauth2.Client
                 string codeVerifier = Session["codeVerifier"] == null ? null : Session["codeVerifier"].ToString();
 
                 string tokenDataKeyInTokenDataMap =
-                    PowerBITokenManager.GetKeyFromSession((System.Web.UI.Page)this);
+                    PowerBITokenManager.GetKeyFromSession(this);
 
-                TokenData tokenData = await ((PowerBITokenManager)Global.PowerBITokenManager).ExchangeCodeForTokens(
+                TokenData tokenData = await Global.PowerBITokenManager.ExchangeCodeForTokens(
                     tenantId,
                     tokenDataKeyInTokenDataMap,
                     Global.AzureTokenEndpoint,
@@ -89,12 +89,12 @@ namespace DVWEB.oauth2.Client
                 string refreshToken = tokenData.RefreshToken;
                 if (refreshToken != null)
                 {
-                    TokenData powerBITokenData = ((PowerBITokenManager)Global.PowerBITokenManager).TokenDataMap[
+                    TokenData powerBITokenData = Global.PowerBITokenManager.TokenDataMap[
                         tokenDataKeyInTokenDataMap];
-                    if (((PowerBITokenManager)Global.PowerBITokenManager).Serialize(Session))
+                    if (Global.PowerBITokenManager.Serialize(Session))
                     {
                         Response.Write("Authentication successful. Refresh token stored.<br/>");
-                        ((PowerBITokenManager)Global.PowerBITokenManager).Deserialize(Session);
+                        Global.PowerBITokenManager.Deserialize(Session);
                         var rtToBeUsed = powerBITokenData.RefreshToken;
                     }
                     else
