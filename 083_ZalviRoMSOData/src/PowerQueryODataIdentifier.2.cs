@@ -63,8 +63,7 @@ namespace ZalviRo.MS.OData
                         continue;
                     Match match = obj as Match;
                     GroupCollection groups = match.Groups;
-                    int count = groups.Count;
-                    if (count <= 0)
+                    if (groups.Count <= 0)
                         continue;
                     Group group = groups[0];
                     stringBuilder.Append(encodedIdentifier.Substring(num, group.Index - num));
@@ -150,8 +149,7 @@ namespace ZalviRo.MS.OData
                 if (!IsIdentifierPartCharacter(oneChar))
                 {
                     stringBuilder.Append(identifier.Substring(num, index - num));
-                    string str = EncodeChar(oneChar);
-                    stringBuilder.Append(str);
+                    stringBuilder.Append(EncodeChar(oneChar));
                     num = index + 1;
                 }
             }

@@ -21,8 +21,7 @@ namespace ZalviRo.MS.OData.Data
         {
             get
             {
-                IFieldInfo[] fields = _fields;
-                return fields;
+                return _fields;
             }
         }
 

@@ -174,8 +174,7 @@ namespace ZalviRo.MS.OData.Metadata
         {
             XmlDocument doc = new XmlDocument();
             doc.LoadXml(_fakeXmlData);
-            EntityTypeInfo o = FromXMLData(entityName, doc);
-            return o;
+            return FromXMLData(entityName, doc);
         }
         public override string ToString()
         {

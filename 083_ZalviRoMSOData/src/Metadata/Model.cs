@@ -105,20 +105,17 @@ namespace ZalviRo.MS.OData.Metadata
         /// </summary>
         public Model CreateCopyWithNS(string nameSpace)
         {
-            Model model2 = new Model(nameSpace, _entitiesTypeInfo);
-            return model2;
+            return new Model(nameSpace, _entitiesTypeInfo);
         }
 
         public static Model FromEntityTypeInfo(string nameSpace, IEntityTypeInfo entityTypeInfo)
         {
-            Model model = new Model(nameSpace, new IEntityTypeInfo[] { entityTypeInfo });
-            return model;
+            return new Model(nameSpace, new IEntityTypeInfo[] { entityTypeInfo });
         }
 
         public static Model FromEntitiesTypeInfo(string nameSpace, IList<IEntityTypeInfo> entitiesTypeInfo)
         {
-            Model model = new Model(nameSpace, entitiesTypeInfo);
-            return model;
+            return new Model(nameSpace, entitiesTypeInfo);
         }
 
 
@@ -165,8 +162,7 @@ namespace ZalviRo.MS.OData.Metadata
                 workspaceNode.AppendChild(collectionElement);
             }
 
-            string s = document.InnerXml;
-            return s;
+            return document.InnerXml;
         }
 
 

@@ -99,8 +99,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
             // An empty root or empty first child leaves Fields null.
             if (_reader.IsEmptyElement)
                 return;
-            var b = _reader.Read();
-            if (!b)
+            if (!_reader.Read())
                 return;
             _reader.MoveToContent();
             if (_reader.IsEmptyElement)

@@ -31,8 +31,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
             reader.MoveToContent();
             if (reader.IsEmptyElement)
                 return;
-            var b = reader.Read();
-            if (!b)
+            if (!reader.Read())
                 return;
             reader.MoveToContent();
             if (reader.IsEmptyElement)
