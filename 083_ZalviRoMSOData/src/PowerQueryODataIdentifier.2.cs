@@ -55,7 +55,7 @@ namespace ZalviRo.MS.OData
             {
                 // Cursor into the input: text between the previous match and this one is copied
                 // verbatim before the decoded char.
-                int num = 0;
+                int copiedUpTo = 0;
                 StringBuilder stringBuilder = new StringBuilder();
                 foreach (object obj in allMatches)
                 {
@@ -66,13 +66,13 @@ namespace ZalviRo.MS.OData
                     if (groups.Count <= 0)
                         continue;
                     Group group = groups[0];
-                    stringBuilder.Append(encodedIdentifier.Substring(num, group.Index - num));
+                    stringBuilder.Append(encodedIdentifier.Substring(copiedUpTo, group.Index - copiedUpTo));
                     stringBuilder.Append(DecodeChar(encodedIdentifier.Substring(group.Index, group.Length)));
-                    num = group.Index + group.Length;
+                    copiedUpTo = group.Index + group.Length;
                 }
                 // Copies the tail after the last match, e.g. "A_x0020_B" becomes "A", " ", then
                 // "B".
-                stringBuilder.Append(encodedIdentifier.Substring(num, encodedIdentifier.Length - num));
+                stringBuilder.Append(encodedIdentifier.Substring(copiedUpTo, encodedIdentifier.Length - copiedUpTo));
                 return stringBuilder.ToString();
             }
             return encodedIdentifier;
@@ -142,20 +142,20 @@ namespace ZalviRo.MS.OData
         private string Encode(string identifier)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            int num = 0;
+            int copiedUpTo = 0;
             for (int index = 0; index < identifier.Length; ++index)
             {
                 var oneChar = identifier[index];
                 if (!IsIdentifierPartCharacter(oneChar))
                 {
-                    stringBuilder.Append(identifier.Substring(num, index - num));
+                    stringBuilder.Append(identifier.Substring(copiedUpTo, index - copiedUpTo));
                     stringBuilder.Append(EncodeChar(oneChar));
-                    num = index + 1;
+                    copiedUpTo = index + 1;
                 }
             }
             // Appends whatever follows the last escaped char, or the whole string when nothing was
             // escaped.
-            stringBuilder.Append(identifier.Substring(num, identifier.Length - num));
+            stringBuilder.Append(identifier.Substring(copiedUpTo, identifier.Length - copiedUpTo));
             return stringBuilder.ToString();
         }
 
