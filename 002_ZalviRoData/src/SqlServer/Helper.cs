@@ -447,29 +447,29 @@ namespace ZalviRo.Data.SqlServer
 			string[] tableArray = Data.Helper.SplitPath(synonymPath);
 			if (1 > tableArray.Length || tableArray.Length > 3)
 				throw new ArgumentException("Invalid synonym path: " + synonymPath, "tablePath");
-			string[] array2 = Data.Helper.RemoveDelimiter(tableArray);
-			array2 = Data.Helper.RemoveDelimiter(array2, new[] { '[', ']' });
+			string[] undelimitedParts = Data.Helper.RemoveDelimiter(tableArray);
+			undelimitedParts = Data.Helper.RemoveDelimiter(undelimitedParts, new[] { '[', ']' });
 
 			string schemaName;
 			string objectName;
 			string bracketedFullName;
 			if (3 == tableArray.Length)
 			{
-				cmd.Connection.ChangeDatabase(array2[0]);
-				schemaName = array2[1];
-				objectName = array2[2];
+				cmd.Connection.ChangeDatabase(undelimitedParts[0]);
+				schemaName = undelimitedParts[1];
+				objectName = undelimitedParts[2];
 				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else if (2 == tableArray.Length)
 			{
-				schemaName = array2[0];
-				objectName = array2[1];
+				schemaName = undelimitedParts[0];
+				objectName = undelimitedParts[1];
 				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else
 			{
 				schemaName = null;
-				objectName = array2[0];
+				objectName = undelimitedParts[0];
 				bracketedFullName = Data.Helper.BuildPath(true, new[] { objectName });
 			}
 
@@ -502,29 +502,29 @@ namespace ZalviRo.Data.SqlServer
 			string[] tableArray = Data.Helper.SplitPath(synonymPath);
 			if (1 > tableArray.Length || tableArray.Length > 3)
 				throw new ArgumentException("Invalid synonym path: " + synonymPath, "tablePath");
-			string[] array2 = Data.Helper.RemoveDelimiter(tableArray);
-			array2 = Data.Helper.RemoveDelimiter(array2, new[] { '[', ']' });
+			string[] undelimitedParts = Data.Helper.RemoveDelimiter(tableArray);
+			undelimitedParts = Data.Helper.RemoveDelimiter(undelimitedParts, new[] { '[', ']' });
 
 			string schemaName;
 			string objectName;
 			string bracketedFullName;
 			if (3 == tableArray.Length)
 			{
-				cmd.Connection.ChangeDatabase(array2[0]);
-				schemaName = array2[1];
-				objectName = array2[2];
+				cmd.Connection.ChangeDatabase(undelimitedParts[0]);
+				schemaName = undelimitedParts[1];
+				objectName = undelimitedParts[2];
 				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else if (2 == tableArray.Length)
 			{
-				schemaName = array2[0];
-				objectName = array2[1];
+				schemaName = undelimitedParts[0];
+				objectName = undelimitedParts[1];
 				bracketedFullName = Data.Helper.BuildPath(true, new[] { schemaName, objectName });
 			}
 			else
 			{
 				schemaName = null;
-				objectName = array2[0];
+				objectName = undelimitedParts[0];
 				bracketedFullName = Data.Helper.BuildPath(true, new[] { objectName });
 			}
 
