@@ -119,7 +119,7 @@ namespace ZalviRo.Data.SqlServer
 				cmd.CommandText = "SELECT ServerProperty('EngineEdition')";
 				// ServerProperty returns a sql_variant, so it is parsed from its text form before
 				// the enum cast.
-				int engineEditionAsInt=(int)Int32.Parse( cmd.ExecuteScalar().ToString() );
+				int engineEditionAsInt=Int32.Parse( cmd.ExecuteScalar().ToString() );
                 return (EngineEdition)engineEditionAsInt;
                 }
             }
