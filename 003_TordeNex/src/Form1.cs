@@ -783,7 +783,7 @@ namespace TordeNex
                 var entityFlags = schemaItem.Entity["EntityFlags"];
                 if ((DBNull.Value == entityFlags) || (entityFlags == null))
                 {
-                    entityFlags = (int)(0);
+                    entityFlags = 0;
                 }
                 // The unboxing cast succeeds only when the boxed value has the enum's underlying
                 // type; the null case boxes an int for the same reason.
