@@ -585,7 +585,7 @@ namespace ZalviRo.dordelix.Misc {
                 if (dval < (double)Decimal.MaxValue && dval > (double)Decimal.MinValue) {
                     ret = new SqlDecimal((decimal)Convert.ChangeType(o, typeof(decimal)));
                 } else {
-                    ret = new SqlDecimal((double)dval);
+                    ret = new SqlDecimal(dval);
                 }
                 return ret;
             } else if (targetType == typeof(SqlDouble)) {

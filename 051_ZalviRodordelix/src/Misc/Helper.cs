@@ -340,8 +340,8 @@ namespace ZalviRo.dordelix.Misc
         /// </summary>
         public static void TryDispose(object obj)
         {
-            object obj1 = obj;
-            Helper.TryDispose<object>(ref obj1);
+            object localCopy = obj;
+            Helper.TryDispose<object>(ref localCopy);
         }
 
         public static void Swap<T>(ref T a, ref T b)
