@@ -1271,8 +1271,7 @@ namespace CyvoVio
 		
 		private bool IsOutputAliasExportCubeToExcel()
 		{
-			bool result = Operators.CompareString(cbxOutputAlias.Text, "EXCEL\\PIVOTEXCEL", false) == 0 | Operators.CompareString(cbxOutputAlias.Text, "EXCEL\\ROAMBIFORMAT", false) == 0;
-			return result;
+			return Operators.CompareString(cbxOutputAlias.Text, "EXCEL\\PIVOTEXCEL", false) == 0 | Operators.CompareString(cbxOutputAlias.Text, "EXCEL\\ROAMBIFORMAT", false) == 0;
 		}
 		
 		private bool IsCurAliasExcel()
