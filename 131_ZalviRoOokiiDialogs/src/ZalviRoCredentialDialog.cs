@@ -234,12 +234,12 @@ namespace ZalviRo.Ookii.Dialogs
                 else if (config.Owner is int) {
                     // int and long handles are wrapped directly in Win32Window and are not looked
                     // up through NativeWindow.FromHandle.
-                    var _handle = new IntPtr((int)(Object) config.Owner);
+                    var _handle = new IntPtr((int)config.Owner);
                     owner = new Win32Window(_handle);
                 }
                 else if (config.Owner is long)
                 {
-                    var _handle = new IntPtr((long)(Object) config.Owner);
+                    var _handle = new IntPtr((long)config.Owner);
                     owner = new Win32Window(_handle);
                 }
 
