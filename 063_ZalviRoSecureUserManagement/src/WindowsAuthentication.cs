@@ -76,7 +76,7 @@ namespace ZalviRo.Secure.UserManagement
     public static string[] GetAllGroups(int DirType)
     {
       StringCollection collection = new StringCollection();
-      if (DirType == 1)    // DirectoryType.LDAP
+      if (DirType == (int)DirectoryType.LDAP)
       {
         Trace.WriteLine("Getting all groups --- DirType = LDAP");
 
@@ -119,7 +119,7 @@ namespace ZalviRo.Secure.UserManagement
         }
 
       }
-      else if (DirType == 2)    // DirectoryType.WinNT
+      else if (DirType == (int)DirectoryType.WinNT)
       {
         try
         {
@@ -154,7 +154,7 @@ namespace ZalviRo.Secure.UserManagement
       string[] ss = User.Split('\\');
       User = ss.Length == 1 ? ss[0] : ss[1];
 
-      if (DirType == 1)    // DirectoryType.LDAP
+      if (DirType == (int)DirectoryType.LDAP)
       {
         DirectoryEntry rootDSE = null;
         DirectoryEntry rootPath = null;
@@ -195,7 +195,7 @@ namespace ZalviRo.Secure.UserManagement
           if (rootPath != null) rootPath.Close();
         }
       }
-      else if (DirType == 2)    // DirectoryType.WinNT
+      else if (DirType == (int)DirectoryType.WinNT)
       {
         try
         {
