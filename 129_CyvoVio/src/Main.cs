@@ -16,13 +16,13 @@ namespace CyvoVio
         {
             switch (nType)
             {
-                case 1: return "Query";
-                case 2: return "Report";
-                case 3: return "Pivot";
-                case 4: return "Cube";
-                case 5: return "DDI SQL";
-                case 6: return "Reportbook";
-                case 7: return "Cube connect";
+                case (int)d7vnrtEXLib.tagZalviRoProjectItemType.ZalviRoPrjItemQuery: return "Query";
+                case (int)d7vnrtEXLib.tagZalviRoProjectItemType.ZalviRoPrjItemReport: return "Report";
+                case (int)d7vnrtEXLib.tagZalviRoProjectItemType.ZalviRoPrjItemPivot: return "Pivot";
+                case (int)d7vnrtEXLib.tagZalviRoProjectItemType.ZalviRoPrjItemCube: return "Cube";
+                case (int)d7vnrtEXLib.tagZalviRoProjectItemType.ZalviRoPrjItemDDISql: return "DDI SQL";
+                case (int)d7vnrtEXLib.tagZalviRoProjectItemType.ZalviRoPrjItemReportbook: return "Reportbook";
+                case (int)d7vnrtEXLib.tagZalviRoProjectItemType.ZalviRoPrjItemCubeConnect: return "Cube connect";
                 default: return "Item";
             }
         }
