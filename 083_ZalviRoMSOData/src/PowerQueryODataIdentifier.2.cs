@@ -99,8 +99,7 @@ namespace ZalviRo.MS.OData
             string v = s.Substring(2, 4);
             // Four hex digits give at most 0xFFFF, so the cast to char never loses bits.
             Int32 intValue = Int32.Parse(v, NumberStyles.HexNumber);
-            char result = (char) intValue;
-            return result;
+            return (char) intValue;
         }
 
         /// <summary>
