@@ -261,8 +261,7 @@ namespace ZalviRo.dordelix.Gui.AutoComplete {
                         var valueAsString = key.GetValue(entry).ToString();
                         var xmlSerializer = new XmlSerializer(typeof(System.Windows.Forms.AutoCompleteStringCollection));
                         TextReader tr = new StringReader(valueAsString);
-                        var t = (System.Windows.Forms.AutoCompleteStringCollection)xmlSerializer.Deserialize(tr);
-                        return t;
+                        return (System.Windows.Forms.AutoCompleteStringCollection)xmlSerializer.Deserialize(tr);
                     } catch (Exception) {
                         try {
                             key.DeleteValue(entry);

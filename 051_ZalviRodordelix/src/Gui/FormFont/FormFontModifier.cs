@@ -431,15 +431,13 @@ namespace ZalviRo.dordelix.Gui.FormFont {
             xmlSerializer.Serialize(ms, obj);
             // Rewinds so the stream is read from the start.
             ms.Seek(0, SeekOrigin.Begin);
-            var s = Streams.GetStringFromStream(ms);
-            return s;
+            return Streams.GetStringFromStream(ms);
         }
         static Font GetFontFromXml(string s) {
             var xmlSerializer = new XmlSerializer(typeof(XmlSerializableFont));
             TextReader sr = new StringReader(s);
             var obj = (XmlSerializableFont)xmlSerializer.Deserialize(sr);
-            var font = obj.ToFont();
-            return font;
+            return obj.ToFont();
         }
 
     }
