@@ -29,8 +29,7 @@ namespace ZalviRo.Data.Microsoft.EntityDataReader
                 // The argument order follows the constructor: exposeNullableTypes,
                 // flattenRelatedObjects, prefixRelatedObjectColumns,
                 // recreateForeignKeysForEntityFrameworkEntities.
-                EntityDataReaderOptions res = new EntityDataReaderOptions(true, false, true, false);
-                return res;
+                return new EntityDataReaderOptions(true, false, true, false);
             }
         }
 
