@@ -164,7 +164,7 @@ namespace DVBLL
         public static string GetScheduleName(NameValueCollection qs) { return Get(qs, ScheduleNameKey); }
         public static void SetTaskName(NameValueCollection qs, string value) { Set(qs, TaskNameKey, value); }
         public static void SetScheduleName(NameValueCollection qs, string value) { Set(qs, ScheduleNameKey, value); }
-        // the readers of the menu and folder pages (issue 22)
+        // the readers of the menu and folder pages
         public static string GetDateItem(NameValueCollection qs) { return Get(qs, DateItemKey); }
         public static string GetFromViewType(NameValueCollection qs) { return Get(qs, FromViewTypeKey); }
         public static string GetVemExportId(NameValueCollection qs) { return Get(qs, VemExportIdKey); }
