@@ -14,10 +14,10 @@ namespace ZalviRo.Core.Cpp.Loggers
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // Both dispose paths end in ReleaseUnmanaged, which holds nothing to free.
-            if (A_0)
+            if (disposing)
             {
                 this.ReleaseManaged();
             }

@@ -22,9 +22,9 @@ namespace ZalviRo.Core.Cpp.Loggers
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 this.ReleaseManaged();
             }
@@ -53,10 +53,10 @@ namespace ZalviRo.Core.Cpp.Loggers
             // happens.
             if (null != this.m_CSimpleLogFileWriterHolder)
             {
-                NativeLogWriterHandle m_csimpleLogFileWriterHolder = this.m_CSimpleLogFileWriterHolder;
-                if (m_csimpleLogFileWriterHolder != null)
+                NativeLogWriterHandle holder = this.m_CSimpleLogFileWriterHolder;
+                if (holder != null)
                 {
-                    m_csimpleLogFileWriterHolder.Dispose();
+                    holder.Dispose();
                 }
                 // Clearing the field prevents the native writer from being disposed twice.
                 this.m_CSimpleLogFileWriterHolder = null;
@@ -84,11 +84,11 @@ namespace ZalviRo.MfcInterop
             return this.m_obj;
         }
 
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
             // Only explicit disposal calls Clear; Dispose(false) leaves the native object
             // untouched.
-            if (A_0)
+            if (disposing)
             {
                 this.Clear();
             }

@@ -29,9 +29,9 @@ namespace ZalviRo.Core.Cpp.Security
         }
 
         [HandleProcessCorruptedStateExceptions]
-        protected virtual void Dispose(bool A_0)
+        protected virtual void Dispose(bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 this.ReleaseManaged();
             }
