@@ -12,9 +12,9 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         /// Disposal runs the cleanup routine declared in another part of this partial class, and
         /// only when called with true.
         /// </summary>
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 this.__no_seh_scalar_destructor();
             }

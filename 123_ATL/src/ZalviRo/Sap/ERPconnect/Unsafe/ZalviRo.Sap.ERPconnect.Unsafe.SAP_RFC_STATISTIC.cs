@@ -79,8 +79,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_statistic;
-                return result;
+                return this.m_statistic;
             }
             set
             {
@@ -92,8 +91,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_data_rcv;
-                return result;
+                return this.m_data_rcv;
             }
             set
             {
@@ -105,8 +103,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_dsum_rcv;
-                return result;
+                return this.m_dsum_rcv;
             }
             set
             {
@@ -118,8 +115,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_sum_rcv;
-                return result;
+                return this.m_sum_rcv;
             }
             set
             {
@@ -131,8 +127,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_data_snd;
-                return result;
+                return this.m_data_snd;
             }
             set
             {
@@ -144,8 +139,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_sum_snd;
-                return result;
+                return this.m_sum_snd;
             }
             set
             {
@@ -157,8 +151,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_dsum_snd;
-                return result;
+                return this.m_dsum_snd;
             }
             set
             {
@@ -170,8 +163,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_sum_rexe;
-                return result;
+                return this.m_sum_rexe;
             }
             set
             {
@@ -183,8 +175,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_sum_exe;
-                return result;
+                return this.m_sum_exe;
             }
             set
             {
@@ -196,8 +187,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_sum_call;
-                return result;
+                return this.m_sum_call;
             }
             set
             {
@@ -209,8 +199,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_dsum_call;
-                return result;
+                return this.m_dsum_call;
             }
             set
             {
@@ -222,8 +211,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_sum_wtime;
-                return result;
+                return this.m_sum_wtime;
             }
             set
             {
@@ -235,8 +223,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_dsum_wtime;
-                return result;
+                return this.m_dsum_wtime;
             }
             set
             {
@@ -248,8 +235,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_sum_rtime;
-                return result;
+                return this.m_sum_rtime;
             }
             set
             {
@@ -261,8 +247,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_dsum_rtime;
-                return result;
+                return this.m_dsum_rtime;
             }
             set
             {
@@ -274,8 +259,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_calls;
-                return result;
+                return this.m_calls;
             }
             set
             {
@@ -287,8 +271,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_ip;
-                return result;
+                return this.m_ip;
             }
             set
             {
@@ -300,8 +283,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_rip;
-                return result;
+                return this.m_rip;
             }
             set
             {
@@ -313,8 +295,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_dest;
-                return result;
+                return this.m_dest;
             }
             set
             {
@@ -326,8 +307,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_rdest;
-                return result;
+                return this.m_rdest;
             }
             set
             {
@@ -339,8 +319,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_progname;
-                return result;
+                return this.m_progname;
             }
             set
             {
@@ -352,8 +331,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_funcname;
-                return result;
+                return this.m_funcname;
             }
             set
             {
@@ -365,8 +343,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_userid;
-                return result;
+                return this.m_userid;
             }
             set
             {
@@ -378,8 +355,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_rfc_caller;
-                return result;
+                return this.m_rfc_caller;
             }
             set
             {
@@ -391,8 +367,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_rfc_cclient;
-                return result;
+                return this.m_rfc_cclient;
             }
             set
             {
@@ -404,8 +379,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_start;
-                return result;
+                return this.m_start;
             }
             set
             {
@@ -417,8 +391,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_rfc_tid;
-                return result;
+                return this.m_rfc_tid;
             }
             set
             {
@@ -434,8 +407,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             get
             {
-                var result = this.m_conversation_id;
-                return result;
+                return this.m_conversation_id;
             }
             set
             {
@@ -466,9 +438,9 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
         }
 
-        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool A_0)
+        protected virtual void Dispose([MarshalAs(UnmanagedType.U1)] bool disposing)
         {
-            if (A_0)
+            if (disposing)
             {
                 this.__no_seh_scalar_destructor();
             }
