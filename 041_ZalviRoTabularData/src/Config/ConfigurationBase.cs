@@ -211,8 +211,7 @@ namespace ZalviRo.TabularData.Config
                 stringBuilder.Append(Environment.NewLine);
             }
 
-            string text = stringBuilder.ToString();
-            return text;
+            return stringBuilder.ToString();
         }
 
 

@@ -29,8 +29,7 @@ namespace ZalviRo.TabularData.Data
         public byte[] GetUniqueIdentifier()
         {
             string str = ToString();
-            byte[] ret = SHA1(str);
-            return ret;
+            return SHA1(str);
         }
 
         public override string ToString()
@@ -63,8 +62,7 @@ namespace ZalviRo.TabularData.Data
                     strBuilder.Append((kvp.Value ?? "<null>").ToString());
                 strBuilder.Append(Environment.NewLine);
             }
-            string ret = strBuilder.ToString();
-            return ret;
+            return strBuilder.ToString();
         }
 
         private static byte[] SHA1(String s)
@@ -89,8 +87,7 @@ namespace ZalviRo.TabularData.Data
             foreach (var kvp in this.Values)
                 d[kvp.Key] = kvp.Value;
 
-            var ret = new ParametersEntityValues(d);
-            return ret;
+            return new ParametersEntityValues(d);
         }
     }
 }

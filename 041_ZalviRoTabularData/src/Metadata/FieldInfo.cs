@@ -96,8 +96,7 @@ namespace ZalviRo.TabularData.Metadata
         public override string ToString()
         {
             // Throws when Type is null, unlike the IsNumeric and TypeName properties.
-            string str = this.Name + "/" + this.Type.ToString() + "(" + this.Length.ToString() + "," + this.Scale.ToString() + ")";
-            return str;
+            return this.Name + "/" + this.Type.ToString() + "(" + this.Length.ToString() + "," + this.Scale.ToString() + ")";
         }
 
 

@@ -45,8 +45,7 @@ namespace ZalviRo.TabularData.Caching.Data
             DataCacheValue iw = Lookup(key);
             if (iw != null)
             {
-                IEnumerable<DataRow> dt = iw.DataRowLocator.GetRows();
-                return dt;
+                return iw.DataRowLocator.GetRows();
             }
             else return null;
         }
@@ -126,8 +125,7 @@ namespace ZalviRo.TabularData.Caching.Data
                     this[key] = new DataCacheValue(entity.Path, dataRowLocator, ttl);
                 }
             }
-            IRowsProvider dsp2 = new RowsProviderWithEnumerable(entity, parametersValues, dtWrapper);
-            return dsp2;
+            return new RowsProviderWithEnumerable(entity, parametersValues, dtWrapper);
         }
 
         protected override bool LimitsExceeded()

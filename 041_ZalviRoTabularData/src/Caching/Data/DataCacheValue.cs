@@ -21,8 +21,7 @@ namespace ZalviRo.TabularData.Caching.Data
 
         public override string ToString()
         {
-            string result = $"{_entityPath}: {(DataRowLocator.Length/ 1024d)} KB";
-            return result;
+            return $"{_entityPath}: {(DataRowLocator.Length/ 1024d)} KB";
         }
 
         public int CompareTo(DataCacheValue other)

@@ -72,8 +72,7 @@ namespace ZalviRo.TabularData.Data.Infrastructure
             if (TabularDataThreadLocalData.GetCancelFlag())
                 throw new OperationCanceledException();
 
-            bool ret = _enumerator.MoveNext();
-            return ret;
+            return _enumerator.MoveNext();
         }
         bool _disposed = false;
         public override void Close()
