@@ -209,8 +209,7 @@ namespace ZalviRo.SqlCells
         /// </summary>
         protected virtual OneCellHolderData newOneCellHolderData()
         {
-            OneCellHolderData r = new OneCellHolderData();
-            return r;
+            return new OneCellHolderData();
         }
     }
 }

@@ -115,8 +115,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Catalog
             var id = table.Extra["ID"].ToString();
             XmlDocument xdoc = cnx.XmlDoc;
             string xpath = "//right[@classname='xmlArrayOfCOneMenuItemData']/data/*[id='" + id + "']";
-            var elm = xdoc.SelectSingleNode(xpath);
-            return elm;
+            return xdoc.SelectSingleNode(xpath);
         }
     }
 }

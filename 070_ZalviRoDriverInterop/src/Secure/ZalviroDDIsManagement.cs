@@ -181,8 +181,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         // ICnDDDI interface rather than the WCF data type.
                         DVDDIList.Add(new CnDDDI(wcfDDI.DDICompany, wcfDDI.DDIAlias, wcfDDI.AllowDA, wcfDDI.Locked, wcfDDI.NbMaxUser, wcfDDI.UserID, wcfDDI.Pwd, wcfDDI.UseUniqueIDPwd, wcfDDI.PreventUsrChgID, wcfDDI.ALWAYSUSEDDP, wcfDDI.DDIID, wcfDDI.bSecured, wcfDDI.RunInServerProcess, wcfDDI.UseWindowsProcess, wcfDDI.bInternal));
                     }
-                    ICnDDDI[] retVal = DVDDIList.ToArray();
-                    return retVal;
+                    return DVDDIList.ToArray();
                 }
             }
             catch (Exception exp)
@@ -359,8 +358,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     {
                         DVDDIPathList.Add(new CnDDDIPath(wcfDDIPath.Company, wcfDDIPath.GroupName, wcfDDIPath.DDIAlias, wcfDDIPath.DDIPath));
                     }
-                    ICnDDDIPath[] retVal = DVDDIPathList.ToArray();
-                    return retVal;
+                    return DVDDIPathList.ToArray();
 				}
 			}
 			catch (Exception exp)

@@ -122,8 +122,7 @@ namespace ZalviRo.TabularData.OrmCache.Config
         {
             get
             {
-                string clearPassword = ((string)(this["ClearPassword"]));
-                return clearPassword;
+                return ((string)(this["ClearPassword"]));
             }
             set { this["ClearPassword"] = value; }
         }
@@ -239,8 +238,7 @@ namespace ZalviRo.TabularData.OrmCache.Config
         {
             get
             {
-                string clearPassword = ((string)(this["WindowsClearPassword"]));
-                return clearPassword;
+                return ((string)(this["WindowsClearPassword"]));
             }
             set { this["WindowsClearPassword"] = value; }
         }
