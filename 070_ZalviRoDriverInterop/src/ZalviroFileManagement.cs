@@ -25,11 +25,11 @@ namespace ZalviRo.Driver.Interop
         #region Private members
 
         /// <summary>
-        /// The factory owns the channel behind m_pipeProxy. Dispose closes the factory, which also
+        /// The factory owns the channel behind m_proxy. Dispose closes the factory, which also
         /// closes the channels it created, and then clears both fields.
         /// </summary>
-        private ChannelFactory<ZalviRo.Driver.WCF.IFileManager> m_pipeFactory  = null;
-        private IFileManager m_pipeProxy = null;
+        private ChannelFactory<ZalviRo.Driver.WCF.IFileManager> m_channelFactory  = null;
+        private IFileManager m_proxy = null;
  
         #endregion
 
@@ -51,7 +51,7 @@ namespace ZalviRo.Driver.Interop
             // Cleared before the attempt so that a failure below leaves the object marked
             // unconnected and the next call tries again.
             m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
  
             try
@@ -65,12 +65,12 @@ namespace ZalviRo.Driver.Interop
                 binding.SendTimeout = Common.ReadNetworkTimeout();
                 var logPort = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/FileManagement", logPort.Value));
-                m_pipeFactory = new ChannelFactory<IFileManager>(binding, address);
+                m_channelFactory = new ChannelFactory<IFileManager>(binding, address);
                 // CreateChannel does not contact the service. The channel opens on its first call,
                 // so an unreachable service shows up as an exception in the calling method, not in
                 // this try block.
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -111,7 +111,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.FileExists(path);
+                    return m_proxy.FileExists(path);
 
                     #region Log out
 
@@ -143,7 +143,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.DirectoryExists(path);
+                    return m_proxy.DirectoryExists(path);
 
                     #region Log out
 
@@ -177,7 +177,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.Move(srcPath, dstPath, bAddExtension);
+                    m_proxy.Move(srcPath, dstPath, bAddExtension);
 
                     #region Log out
 
@@ -207,7 +207,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.DeleteFile(path);
+                    m_proxy.DeleteFile(path);
 
                     #region Log out
 
@@ -241,7 +241,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.DeleteDirectory(path, bRecursive);
+                    m_proxy.DeleteDirectory(path, bRecursive);
 
                     #region Log out
 
@@ -271,7 +271,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.CreateDirectory(path);
+                    m_proxy.CreateDirectory(path);
 
                     #region Log out
 
@@ -305,7 +305,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SaveFileJSON(filePath, content);
+                    m_proxy.SaveFileJSON(filePath, content);
 
                     #region Log out
 
@@ -339,7 +339,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SaveFileWFV(filePath, content);
+                    m_proxy.SaveFileWFV(filePath, content);
 
                     #region Log out
 
@@ -369,7 +369,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SaveFileText(filePath, content);
+                    m_proxy.SaveFileText(filePath, content);
 
                     #region Log out
 
@@ -399,7 +399,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SaveFilePNG(filePath, content);
+                    m_proxy.SaveFilePNG(filePath, content);
 
                     #region Log out
 
@@ -429,7 +429,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SaveFile(filePath, content);
+                    m_proxy.SaveFile(filePath, content);
 
                     #region Log out
 
@@ -462,7 +462,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.GetFolderContent(path, extension);
+                    return m_proxy.GetFolderContent(path, extension);
 
                     #region Log out
 
@@ -492,7 +492,7 @@ namespace ZalviRo.Driver.Interop
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.GetUserFMTFiles(user);
+                    return m_proxy.GetUserFMTFiles(user);
 
                     #region Log out
 
@@ -525,27 +525,27 @@ namespace ZalviRo.Driver.Interop
 
                 #endregion
 
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         // Cleared after Close or Abort so that a repeated Dispose skips this
                         // block.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
                 // Called on every path, including when no proxy was ever created.
                 m_bConnected = false;

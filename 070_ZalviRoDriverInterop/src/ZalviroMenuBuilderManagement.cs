@@ -18,8 +18,8 @@ namespace ZalviRo.Driver.Interop
     [Guid("1C7E9030-C9F7-4EA8-89D2-3CEC949C93D0")]
     public class ZalviroMenuBuilderManagement : ZalviRoDriverInteropDisposableBase, IMenuBuilderManagement
     {
-        private ChannelFactory<IMenuBuilderManager> m_pipeFactory = null;
-        private IMenuBuilderManager m_pipeProxy = null;
+        private ChannelFactory<IMenuBuilderManager> m_channelFactory = null;
+        private IMenuBuilderManager m_proxy = null;
         protected bool m_bConnected = false;
 
         /// <summary>
@@ -30,7 +30,7 @@ namespace ZalviRo.Driver.Interop
             // Cleared first, so a failed attempt leaves the object unconnected and the next call
             // retries.
             m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             // MaxReceivedMessageSize is int.MaxValue, so large replies are not rejected by size.
@@ -43,9 +43,9 @@ namespace ZalviRo.Driver.Interop
                 // selects MenuBuilderManagement.
                 var port = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/MenuBuilderManagement", port.Value));
-                m_pipeFactory = new ChannelFactory<IMenuBuilderManager>(binding, endpointAddress);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_channelFactory = new ChannelFactory<IMenuBuilderManager>(binding, endpointAddress);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {
@@ -76,7 +76,7 @@ namespace ZalviRo.Driver.Interop
 
                     
                     // Both paths go to the service unchanged. This class does not check them.
-                    m_pipeProxy.InitMigrationSettings(_oldCustomIcoPath, _customIcoPath);
+                    m_proxy.InitMigrationSettings(_oldCustomIcoPath, _customIcoPath);
                 }
             }
             catch (Exception e)
@@ -104,7 +104,7 @@ namespace ZalviRo.Driver.Interop
                     
                     // Returning inside the using disposes the trace scope after the service
                     // replies, so a trace covers the round trip.
-                    return m_pipeProxy.LoadWebMenu(path);
+                    return m_proxy.LoadWebMenu(path);
                 }
             }
             catch (Exception e)
@@ -129,7 +129,7 @@ namespace ZalviRo.Driver.Interop
 
                     
                     // The menu is serialized and sent whole. The file path is not checked here.
-                    m_pipeProxy.SaveWebMenu(zalviroMenu, filepath);
+                    m_proxy.SaveWebMenu(zalviroMenu, filepath);
                 }
             }
             catch (Exception e)
@@ -154,7 +154,7 @@ namespace ZalviRo.Driver.Interop
 
                     
                     // The array is returned exactly as the service sends it.
-                    return m_pipeProxy.GetExportOutputFormats();
+                    return m_proxy.GetExportOutputFormats();
                 }
             }
             catch (Exception e)
@@ -179,7 +179,7 @@ namespace ZalviRo.Driver.Interop
                     
                     // The .wfv path is sent unchanged. The same holds for the report and cube
                     // lookups below.
-                    return m_pipeProxy.GetQueriesNames(wfvFilePath);
+                    return m_proxy.GetQueriesNames(wfvFilePath);
                 }
             }
             catch (Exception e)
@@ -203,7 +203,7 @@ namespace ZalviRo.Driver.Interop
 
                     
                     // Same pattern as GetQueriesNames; only the service operation differs.
-                    return m_pipeProxy.GetReportsNames(wfvFilePath);
+                    return m_proxy.GetReportsNames(wfvFilePath);
                 }
             }
             catch (Exception e)
@@ -226,7 +226,7 @@ namespace ZalviRo.Driver.Interop
                         CheckConnection();
 
                     
-                    return m_pipeProxy.GetCubesNames(wfvFilePath);
+                    return m_proxy.GetCubesNames(wfvFilePath);
                 }
             }
             catch (Exception e)
@@ -250,7 +250,7 @@ namespace ZalviRo.Driver.Interop
                     
                     // The dictionary is deserialized from the reply, so changes made to it do not
                     // reach the service.
-                    return m_pipeProxy.GetAllMimeTypes();
+                    return m_proxy.GetAllMimeTypes();
                 }
             }
             catch (Exception e)
@@ -269,29 +269,29 @@ namespace ZalviRo.Driver.Interop
         {
             using (Common.TraceCallMode == TraceCallMode.Zero ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
                             // If Close fails or times out, Abort follows. Other exceptions
                             // propagate.
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
                     // A null proxy is what CheckConnection tests to decide whether to dispose
                     // first.
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
                 m_bConnected = false;
                 base.Dispose();

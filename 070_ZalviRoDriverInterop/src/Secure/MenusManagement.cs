@@ -87,11 +87,11 @@ namespace ZalviRo.Driver.Interop.Secure
     {
         #region Fields
 
-        private ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus> m_pipeFactory = null;
-        private ZalviRo.Driver.WCF.Secure.IMenus m_pipeProxy = null;
+        private ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus> m_channelFactory = null;
+        private ZalviRo.Driver.WCF.Secure.IMenus m_proxy = null;
         /// <summary>
         /// Set only at the end of a successful connect. Every operation tests it before touching
-        /// m_pipeProxy.
+        /// m_proxy.
         /// </summary>
         protected bool m_bConnected = false;
         // the user InitConnection connected as, kept when a faulted channel is made again
@@ -122,7 +122,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // The previous channel and factory are released first so a reconnect does not leave
             // the old factory open. This also runs base.Dispose on every reconnect, not only at
             // final release.
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             //Build binding
@@ -146,11 +146,11 @@ namespace ZalviRo.Driver.Interop.Secure
                     );
                 // The address is loopback only, so the service must run on the same machine as
                 // this bridge.
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
                 // CreateChannel does not contact the service. The connection opens on the first
                 // operation call, so an unreachable service shows up there, not here.
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {
@@ -170,7 +170,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
 
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             //Build binding
@@ -186,10 +186,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format(
                     "net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Menus", portNumber.Value)
                     );
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {
@@ -212,7 +212,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // Setup authentication behavior
             m_bConnected = false;
 
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             //Build binding
@@ -228,17 +228,17 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format(
                     "net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Menus", portNumber.Value)
                     );
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IMenus>(binding, endpointAddress);
 
                 // Add our custom behaviors
                 ZalviRoAuthentBehavior objAuthentCtx = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 // Behaviors must be on the endpoint before CreateChannel opens the factory. Added
                 // afterwards, they would not apply to this channel.
-                m_pipeFactory.Endpoint.Behaviors.Add(objAuthentCtx);
+                m_channelFactory.Endpoint.Behaviors.Add(objAuthentCtx);
                 m_authBehavior = objAuthentCtx;
 
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception e)
             {
@@ -273,7 +273,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoMenu> list = new List<ZalviRoMenu>();
                     // Each WCF record is copied into ZalviRoMenu so COM clients never receive the
                     // data-contract type. An empty array from the service gives an empty result.
-                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf[] menus = m_pipeProxy.GetMenus(company); 
+                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf[] menus = m_proxy.GetMenus(company); 
                     foreach (ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu in menus)
                     {
                         list.Add(
@@ -313,7 +313,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoMenu> list = new List<ZalviRoMenu>();
                     // groups is passed as given. How an empty array is treated is up to the
                     // service.
-                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf[] menus = m_pipeProxy.GetGroupsMenus(company, groups); 
+                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf[] menus = m_proxy.GetGroupsMenus(company, groups); 
                     foreach (ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu in menus)
                     {
                         list.Add(
@@ -347,7 +347,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                   return m_pipeProxy.MenuExists(company, menuID);
+                   return m_proxy.MenuExists(company, menuID);
                 }
             }
             catch (Exception ex)
@@ -374,7 +374,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu = m_pipeProxy.GetMenu(company, menuID);
+                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu = m_proxy.GetMenu(company, menuID);
                     // The fields are copied into the COM-visible type so the client never holds
                     // the WCF record.
                     return new ZalviRoMenu(menu.Company, menu.MenuID, menu.MenuAlias, menu.MenuPath, menu.MenuType);
@@ -406,7 +406,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // groups is forwarded along with the alias, and the service applies it to the
                     // lookup.
-                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu = m_pipeProxy.GetMenuByAlias(company, menuAlias, groups);
+                    ZalviRo.Driver.WCF.Secure.ZalviRoMenu_wcf menu = m_proxy.GetMenuByAlias(company, menuAlias, groups);
                     return new ZalviRoMenu(menu.Company, menu.MenuID, menu.MenuAlias, menu.MenuPath, menu.MenuType);
                 }
             }
@@ -437,7 +437,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // The ID comes from the service as is. This method does not check it.
-                    return m_pipeProxy.AddNewMenu(company, menuAlias, menuPath, menuType);
+                    return m_proxy.AddNewMenu(company, menuAlias, menuPath, menuType);
                 }
             }
             catch (Exception ex)
@@ -464,7 +464,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.RemoveMenu(company, menuID);
+                    return m_proxy.RemoveMenu(company, menuID);
                 }
             }
             catch (Exception ex)
@@ -492,7 +492,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.UpdateMenu(company, menuID, newMenuAlias, newMenuPath);
+                    m_proxy.UpdateMenu(company, menuID, newMenuAlias, newMenuPath);
                 }
             }
             catch (Exception ex)
@@ -519,7 +519,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SetMenuDescription(company, menuID, menuAlias);
+                    m_proxy.SetMenuDescription(company, menuID, menuAlias);
                 }
             }
             catch (Exception ex)
@@ -546,7 +546,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SetMenuPath(company, menuID, menuPath);
+                    m_proxy.SetMenuPath(company, menuID, menuPath);
                 }
             }
             catch (Exception ex)
@@ -575,7 +575,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.RestoreMenu(company, menuID, menuAlias, menuPath, menuType);
+                    m_proxy.RestoreMenu(company, menuID, menuAlias, menuPath, menuType);
                 }
             }
             catch (Exception ex)
@@ -595,30 +595,30 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)) : null)
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         // Close waits for an orderly shutdown and throws on a faulted or stalled
                         // factory. Abort then tears it down at once. Any other exception type from
                         // Close propagates out of Dispose.
                         try
                         {
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
 
                         // Cleared even after Abort, so a second Dispose skips the close step.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
 
                 // This class releases its own channel before the base class cleanup runs.

@@ -24,14 +24,14 @@ namespace ZalviRo.Driver.Interop.Secure
         #region [=== Members ===]
         /// <summary>
         /// Owns the channel. Closing it in Dispose also closes every channel it created, including
-        /// m_pipeProxy.
+        /// m_proxy.
         /// </summary>
-        private ChannelFactory<ISecure> m_pipeFactory = null;
+        private ChannelFactory<ISecure> m_channelFactory = null;
         /// <summary>
-        /// Created from m_pipeFactory. The connect methods and Dispose set and clear both
+        /// Created from m_channelFactory. The connect methods and Dispose set and clear both
         /// references together.
         /// </summary>
-        private ISecure m_pipeProxy = null;
+        private ISecure m_proxy = null;
 
         /// <summary>
         /// Set only after a channel was created. Every operation checks it and connects through
@@ -57,28 +57,28 @@ namespace ZalviRo.Driver.Interop.Secure
             m_authBehavior = null;
             // Tears down any previous factory so that reconnecting never leaves an old channel
             // open.
-            if (m_pipeProxy != null) Dispose();
+            if (m_proxy != null) Dispose();
 
             try
             {
-                NetTcpBinding pipeBinding = new NetTcpBinding();
+                NetTcpBinding binding = new NetTcpBinding();
                 // The WCF default of 65536 bytes would reject large replies, such as a whole table
                 // returned by GetCSVTableContent.
-                pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 // Bounds how long each call waits before it fails with a TimeoutException.
-                pipeBinding.SendTimeout = Common.ReadNetworkTimeout();
+                binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 // If this returns null, reading .Value below throws InvalidOperationException,
                 // which the catch wraps.
                 int? logPort = UserManagementService.ReadZalviRoLogPort(true);
 
                 // Add IP address for localhost and port for communication with service
-                EndpointAddress endpointAddressPipe = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
-                m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
+                EndpointAddress endpointAddress = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
+                m_channelFactory = new ChannelFactory<ISecure>(binding, endpointAddress);
 
                 // Create the channel
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception exSrvc)
             {
@@ -101,24 +101,24 @@ namespace ZalviRo.Driver.Interop.Secure
         protected void CheckConnection()
         {
             m_bConnected = false;
-            if (m_pipeProxy != null) Dispose();
+            if (m_proxy != null) Dispose();
 
             try
             {
-                NetTcpBinding pipeBinding = new NetTcpBinding();
-                pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
-                pipeBinding.SendTimeout = Common.ReadNetworkTimeout();
+                NetTcpBinding binding = new NetTcpBinding();
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
+                binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? logPort = UserManagementService.ReadZalviRoLogPort(true);
 
                 // Add IP address for localhost and port for communication with service
-                EndpointAddress endpointAddressPipe = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
-                m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                EndpointAddress endpointAddress = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
+                m_channelFactory = new ChannelFactory<ISecure>(binding, endpointAddress);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
 
                 // Create the channel
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception exSrvc)
             {
@@ -136,30 +136,30 @@ namespace ZalviRo.Driver.Interop.Secure
         public void InitConnection(string dvUser, string cnxId)
         {
             m_bConnected = false;
-            if (m_pipeProxy != null) Dispose();
+            if (m_proxy != null) Dispose();
 
             try
             {
-                NetTcpBinding pipeBinding = new NetTcpBinding();
-                pipeBinding.MaxReceivedMessageSize = Int32.MaxValue;
-                pipeBinding.SendTimeout = Common.ReadNetworkTimeout();
+                NetTcpBinding binding = new NetTcpBinding();
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
+                binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? logPort = UserManagementService.ReadZalviRoLogPort(true);
 
                 // Add IP address for localhost and port for communication with service
-                EndpointAddress endpointAddressPipe = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
-                m_pipeFactory = new ChannelFactory<ISecure>(pipeBinding, endpointAddressPipe);
+                EndpointAddress endpointAddress = new EndpointAddress("net.tcp://127.0.0.1:" + logPort.Value + "/ZalviRoDriverService/Secure");
+                m_channelFactory = new ChannelFactory<ISecure>(binding, endpointAddress);
 
-                // Add User and Conn IDs for pipe service
+                // Add User and Conn IDs for the service
                 ZalviRoAuthentBehavior endPointBehavior = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 // The behavior must be on the endpoint before CreateChannel, which opens the
                 // factory and applies the endpoint behaviors at that point.
-                m_pipeFactory.Endpoint.Behaviors.Add(endPointBehavior);
+                m_channelFactory.Endpoint.Behaviors.Add(endPointBehavior);
                 m_authBehavior = endPointBehavior;
 
                 // Create the channel
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception exSrvc)
             {
@@ -183,7 +183,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // This connects through the protected overload, so a connection made here
                     // carries the user and connection IDs of an earlier InitConnection only.
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.ApplySecurity();
+                    m_proxy.ApplySecurity();
                 }
             }
             catch (Exception e)
@@ -202,7 +202,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.UpdateSecureDatFiles(flags);
+                    m_proxy.UpdateSecureDatFiles(flags);
                 }
             }
             catch (Exception e)
@@ -219,7 +219,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.CleanCnDBAIDatabase(company);
+                    m_proxy.CleanCnDBAIDatabase(company);
                 }
             }
             catch (Exception e)
@@ -236,7 +236,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.GetCSVTableDesc((ZalviRo.Driver.WCF.Secure._DBSecureTable)tableType);
+                    return m_proxy.GetCSVTableDesc((ZalviRo.Driver.WCF.Secure._DBSecureTable)tableType);
                 }
             }
             catch (Exception e)
@@ -253,7 +253,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.GetCSVTableContent((ZalviRo.Driver.WCF.Secure._DBSecureTable)tableType);
+                    return m_proxy.GetCSVTableContent((ZalviRo.Driver.WCF.Secure._DBSecureTable)tableType);
                 }
             }
             catch (Exception e)
@@ -274,7 +274,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 if (!m_bConnected) CheckConnection();
                 // Returns the service's answer unchanged.
-                return m_pipeProxy.LockApp(user, "secure", "*");
+                return m_proxy.LockApp(user, "secure", "*");
             }
             catch (Exception exception)
             {
@@ -290,7 +290,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.UnlockApp(user, "secure", "*");
+                    return m_proxy.UnlockApp(user, "secure", "*");
                 }
             }
             catch (Exception exception)
@@ -307,7 +307,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.RemoveLockApp(user, "secure", "*");
+                    return m_proxy.RemoveLockApp(user, "secure", "*");
                 }
             }
             catch (Exception exception)
@@ -325,7 +325,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 if (!m_bConnected) CheckConnection();
-                return m_pipeProxy.GetAppCurrentUserLocking("secure", "*");
+                return m_proxy.GetAppCurrentUserLocking("secure", "*");
             }
             catch (Exception exception)
             {
@@ -341,7 +341,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.IsAppLockedByUser(user, "secure", "*");
+                    return m_proxy.IsAppLockedByUser(user, "secure", "*");
                 }
             }
             catch (Exception exception)
@@ -366,7 +366,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // "C:\ProgramData\menu.wmu" reach the service as the same string. Unknown
                     // variables are left as written. A null path throws ArgumentNullException,
                     // which the catch wraps.
-                    return m_pipeProxy.LockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                    return m_proxy.LockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
                 }
             }
             catch (Exception exception)
@@ -383,7 +383,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.UnlockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                    return m_proxy.UnlockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
                 }
             }
             catch (Exception exception)
@@ -400,7 +400,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.RemoveLockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                    return m_proxy.RemoveLockApp(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
                 }
             }
             catch (Exception exception)
@@ -417,7 +417,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.GetAppCurrentUserLocking("buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                    return m_proxy.GetAppCurrentUserLocking("buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
                 }
             }
             catch (Exception exception)
@@ -434,7 +434,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    return m_pipeProxy.IsAppLockedByUser(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
+                    return m_proxy.IsAppLockedByUser(user, "buildmnu", Environment.ExpandEnvironmentVariables(wmuFilepath));
                 }
             }
             catch (Exception exception)
@@ -451,7 +451,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.RemoveAllLocksForUser(user);
+                    m_proxy.RemoveAllLocksForUser(user);
                 }
             }
             catch (Exception exception)
@@ -468,7 +468,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.EnableLogging(bEnable);
+                    m_proxy.EnableLogging(bEnable);
                 }
             }
             catch (Exception exception)
@@ -485,7 +485,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.SendLeoEventApplySecurity();
+                    m_proxy.SendLeoEventApplySecurity();
                 }
             }
             catch (Exception exception)
@@ -502,7 +502,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.SendLeoEventRestoreBackup();
+                    m_proxy.SendLeoEventRestoreBackup();
                 }
             }
             catch (Exception exception)
@@ -519,7 +519,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected) CheckConnection();
-                    m_pipeProxy.SendLeoEventSaveBackup();
+                    m_proxy.SendLeoEventSaveBackup();
                 }
             }
             catch (Exception exception)
@@ -538,9 +538,9 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             using (TraceCurrentMethod tcm = Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         // CnMsgId=13314: This workaround prevents the exception
                         // "The format of the XML data is not valid."
@@ -551,26 +551,26 @@ namespace ZalviRo.Driver.Interop.Secure
                             // Close shuts down gracefully and can throw. A faulted factory throws
                             // CommunicationObjectFaultedException, which is a
                             // CommunicationException, so it falls through to Abort.
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
                             // The channel could not be closed cleanly, so abort it
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
                             // See comment in the preceeding catch block
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
 
                         // Cleared after Close or Abort so that a later Dispose or reconnect does
                         // not touch the closed factory.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
                     // A non-null proxy is what the connect methods test to decide whether to
                     // dispose first.
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
                 m_bConnected = false;
                 base.Dispose();

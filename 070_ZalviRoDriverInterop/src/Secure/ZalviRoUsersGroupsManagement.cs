@@ -24,11 +24,11 @@ namespace ZalviRo.Driver.Interop.Secure
     public class ZalviroUsersGroupsManagement : ZalviRoDriverInteropDisposableBase, IUsersGroupsManagement 
     {
         /// <summary>
-        /// The factory owns the channel in m_pipeProxy. Closing or aborting the factory also ends
+        /// The factory owns the channel in m_proxy. Closing or aborting the factory also ends
         /// that channel, so the two are always reset together in Dispose.
         /// </summary>
-        private ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups> m_pipeFactory = null;
-        private ZalviRo.Driver.WCF.Secure.IUsersGroups m_pipeProxy = null;
+        private ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups> m_channelFactory = null;
+        private ZalviRo.Driver.WCF.Secure.IUsersGroups m_proxy = null;
         protected bool m_bConnected = false;
         // the user InitConnection connected as, kept when a faulted channel is made again
         ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
@@ -48,7 +48,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
             // Releases the previous factory before a new one replaces it, so reconnecting does not
             // leave the old one open.
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -64,10 +64,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 // below wraps it like any other connection failure.
                 int? port = UserManagementService.ReadZalviRoLogPort(true);                 
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/UsersGroups", port.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
                 // CreateChannel does not contact the service. An unreachable service only shows up
                 // on the first operation call, not here.
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception e)
             {
@@ -89,7 +89,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
 
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -101,9 +101,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 };
                 int? port = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/UsersGroups", port.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception e)
             {
@@ -123,7 +123,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
 
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -135,13 +135,13 @@ namespace ZalviRo.Driver.Interop.Secure
                 };
                 int? port = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/UsersGroups", port.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IUsersGroups>(netTcpBinding, address);
                 ZalviRoAuthentBehavior authent = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 // Endpoint behaviours are applied when the factory opens, so this must happen
                 // before CreateChannel.
-                m_pipeFactory.Endpoint.Behaviors.Add(authent);
+                m_channelFactory.Endpoint.Behaviors.Add(authent);
                 m_authBehavior = authent;
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception e)
             {
@@ -163,10 +163,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     // Without an earlier InitConnection, this connects with no authentication
                     // behaviour.
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
-                    return m_pipeProxy.GetUserGroups(company, userName);
+                    return m_proxy.GetUserGroups(company, userName);
                 }
             }
             catch (Exception e)
@@ -184,10 +184,10 @@ namespace ZalviRo.Driver.Interop.Secure
             {                
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
-                    return m_pipeProxy.GetGroupUsers(company, groupName);
+                    return m_proxy.GetGroupUsers(company, groupName);
                 }
             }
             catch (Exception e)
@@ -203,13 +203,13 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     // The service's transfer objects are copied into COM-visible link objects so
                     // COM callers can use them.
                     List<ZalviRo.Driver.Interop.Secure.ZalviRoUserGroupLnk> links = new List<ZalviRo.Driver.Interop.Secure.ZalviRoUserGroupLnk>();
-                    ZalviRoUserGroupLnk_wcf[] linksAsArray = m_pipeProxy.GetAllUserGroupLinks(company);
+                    ZalviRoUserGroupLnk_wcf[] linksAsArray = m_proxy.GetAllUserGroupLinks(company);
 
                     // If the service returns null, foreach throws NullReferenceException, which is
                     // wrapped like any other failure.
@@ -238,11 +238,11 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     List<ZalviRo.Driver.Interop.Secure.ZalviRoUserGroupLnk> links = new List<ZalviRo.Driver.Interop.Secure.ZalviRoUserGroupLnk>();
-                    ZalviRoUserGroupLnk_wcf[] linksAsArray = m_pipeProxy.GetAllUserGroupLinks(company);
+                    ZalviRoUserGroupLnk_wcf[] linksAsArray = m_proxy.GetAllUserGroupLinks(company);
 
                     foreach (ZalviRo.Driver.WCF.Secure.ZalviRoUserGroupLnk_wcf link in linksAsArray)
                     {
@@ -267,10 +267,10 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
-                    m_pipeProxy.AddUserToGroup(company, groupName, userName);
+                    m_proxy.AddUserToGroup(company, groupName, userName);
                 }
             }
             catch (Exception e)
@@ -286,11 +286,11 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     // The service's result is returned unchanged.
-                    return m_pipeProxy.RemoveUserFromGroup(company, groupName, userName);
+                    return m_proxy.RemoveUserFromGroup(company, groupName, userName);
                 }
             }
             catch (Exception e)
@@ -306,11 +306,11 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
                     // The groups array is passed through as given, including null or empty.
-                    m_pipeProxy.SetUserGroups(company, userName, groups);
+                    m_proxy.SetUserGroups(company, userName, groups);
                 }
             }
             catch (Exception e)
@@ -326,10 +326,10 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    if (!m_bConnected || ((ICommunicationObject)m_pipeProxy).State == CommunicationState.Faulted)
+                    if (!m_bConnected || ((ICommunicationObject)m_proxy).State == CommunicationState.Faulted)
                         CheckConnection();
 
-                    m_pipeProxy.SetGroupUsers(company, groupName, users);
+                    m_proxy.SetGroupUsers(company, groupName, users);
                 }
             }
             catch (Exception e)
@@ -352,31 +352,31 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
                             // Close can throw if the channel has faulted or the service does not
                             // answer in time.
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
                             // Abort tears the factory down without waiting and does not throw.
                             // Exceptions of other types still propagate out of Dispose.
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (System.TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
 
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
 
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
 
                 // Runs even when no proxy was ever created.

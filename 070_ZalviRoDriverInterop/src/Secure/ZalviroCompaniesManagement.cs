@@ -20,8 +20,8 @@ namespace ZalviRo.Driver.Interop.Secure
 
         #region Private members
 
-        private ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies> m_pipeFactory  = null;
-        private ZalviRo.Driver.WCF.Secure.ICompanies m_pipeProxy  = null;
+        private ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies> m_channelFactory  = null;
+        private ZalviRo.Driver.WCF.Secure.ICompanies m_proxy  = null;
  
         #endregion
 
@@ -39,7 +39,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
             m_authBehavior = null;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -49,10 +49,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 binding.SendTimeout = Common.ReadNetworkTimeout();
                 var logPort = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies",logPort.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
 
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -67,7 +67,7 @@ namespace ZalviRo.Driver.Interop.Secure
         protected void CheckConnection()
         {
             m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -77,11 +77,11 @@ namespace ZalviRo.Driver.Interop.Secure
                 binding.SendTimeout = Common.ReadNetworkTimeout();
                 var logPort = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies", logPort.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
 
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -100,7 +100,7 @@ namespace ZalviRo.Driver.Interop.Secure
         public void InitConnection(string dvUser, String cnxId)
         {
             m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -110,16 +110,16 @@ namespace ZalviRo.Driver.Interop.Secure
                 binding.SendTimeout = Common.ReadNetworkTimeout();
                 var logPort = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies", logPort.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.ICompanies>(binding, address);
 
                 ZalviRo.Driver.Service.ZalviRoAuthentBehavior behavior = new ZalviRo.Driver.Service.ZalviRoAuthentBehavior(dvUser, cnxId);
                 // Must be added before CreateChannel. CreateChannel opens the factory, and
                 // behaviors cannot be changed once the factory is open.
-                m_pipeFactory.Endpoint.Behaviors.Add(behavior);
+                m_channelFactory.Endpoint.Behaviors.Add(behavior);
                 m_authBehavior = behavior;
 
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -157,7 +157,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // Each service result is copied into this assembly's COM-visible
                     // ZalviRoCompany. An empty result gives an empty array.
                     var lc = new List<ZalviRoCompany>();
-                    var apiResults = m_pipeProxy.GetCompanies();
+                    var apiResults = m_proxy.GetCompanies();
                     foreach(var apiRes in apiResults)
                         lc.Add(new ZalviRoCompany(apiRes.CompanyName, apiRes.IsActive));
                                         
@@ -197,7 +197,7 @@ namespace ZalviRo.Driver.Interop.Secure
 					if (!m_bConnected)
 						CheckConnection();
 
-					m_pipeProxy.AddNewCompany(companyName, bActive);
+					m_proxy.AddNewCompany(companyName, bActive);
 
 					#region Log out
 
@@ -229,7 +229,7 @@ namespace ZalviRo.Driver.Interop.Secure
 						CheckConnection();
 
 					// Returns the service's bool unchanged.
-					return m_pipeProxy.RemoveCompany(companyName);
+					return m_proxy.RemoveCompany(companyName);
 
 					#region Log out
 
@@ -260,7 +260,7 @@ namespace ZalviRo.Driver.Interop.Secure
 					if (!m_bConnected)
 						CheckConnection();
 
-					m_pipeProxy.RenameCompany(oldCompanyName, newCompanyName);
+					m_proxy.RenameCompany(oldCompanyName, newCompanyName);
 
 					#region Log out
 
@@ -291,7 +291,7 @@ namespace ZalviRo.Driver.Interop.Secure
 					if (!m_bConnected)
 						CheckConnection();
 
-					m_pipeProxy.SetCompanyIsActive(company, bActive);
+					m_proxy.SetCompanyIsActive(company, bActive);
 
 					#region Log out
 
@@ -327,25 +327,25 @@ namespace ZalviRo.Driver.Interop.Secure
 
 				#endregion
 
-				if (m_pipeProxy != null)
+				if (m_proxy != null)
 				{
-					if (m_pipeFactory != null)
+					if (m_channelFactory != null)
 					{
 						try
 						{
-							m_pipeFactory.Close();
+							m_channelFactory.Close();
 						}
 						catch (CommunicationException)
 						{
-							m_pipeFactory.Abort();
+							m_channelFactory.Abort();
 						}
 						catch (TimeoutException)
 						{
-							m_pipeFactory.Abort();
+							m_channelFactory.Abort();
 						}
-						m_pipeFactory = null;
+						m_channelFactory = null;
 					}
-					m_pipeProxy = null;
+					m_proxy = null;
 				}
 				m_bConnected = false;
 				base.Dispose();

@@ -20,8 +20,8 @@ namespace ZalviRo.Driver.Interop.Secure
     [Guid("FABE4FDB-47D2-4D29-B34B-573571C37657")]
     public class ZalviroDDIsManagement : ZalviRoDriverInteropDisposableBase, IDDIsManagement
     {
-		private ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs> m_pipeFactory = null;
-		private ZalviRo.Driver.WCF.Secure.IDDIs m_pipeProxy = null;
+		private ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs> m_channelFactory = null;
+		private ZalviRo.Driver.WCF.Secure.IDDIs m_proxy = null;
         protected bool m_bConnected = false;
         // the user InitConnection connected as, kept when a faulted channel is made again
         ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
@@ -36,7 +36,7 @@ namespace ZalviRo.Driver.Interop.Secure
             m_bConnected = false;
             m_authBehavior = null;
             //User change, we close the connection and reestablish it
-            if (m_pipeProxy != null) Dispose();
+            if (m_proxy != null) Dispose();
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
@@ -50,8 +50,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? port = Driver.WCF.UserManagementService.ReadZalviRoLogPort();
                 // Loopback address only, so the service must run on the same machine.
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/DDIs", port.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception e)
             {
@@ -72,7 +72,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
             //User change, we close the connection and reestablish it
-            if (m_pipeProxy != null) Dispose();
+            if (m_proxy != null) Dispose();
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
@@ -81,9 +81,9 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 int? port = Driver.WCF.UserManagementService.ReadZalviRoLogPort();
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/DDIs", port.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception e)
             {
@@ -101,7 +101,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
             //User change, we close the connection and reestablish it
-            if (m_pipeProxy != null) Dispose();
+            if (m_proxy != null) Dispose();
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
@@ -110,16 +110,16 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 int? port = Driver.WCF.UserManagementService.ReadZalviRoLogPort();
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/DDIs", port.Value));
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IDDIs>(binding, endpoint);
 
                 // Ajout du ZalviRoAuthentBehavior pour récupérer NomWindows et NomMachine
                 ZalviRo.Driver.Service.ZalviRoAuthentBehavior myBehavior = new ZalviRo.Driver.Service.ZalviRoAuthentBehavior(dvUser, cnxId);
                 // Must be added before CreateChannel, because creating the channel opens the
                 // factory and its endpoint description can no longer change.
-                m_pipeFactory.Endpoint.Behaviors.Add(myBehavior);
+                m_channelFactory.Endpoint.Behaviors.Add(myBehavior);
                 m_authBehavior = myBehavior;
 
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception e)
             {
@@ -131,7 +131,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
         private bool IsProxyFaulted()
         {
-            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+            ICommunicationObject channel = m_proxy as ICommunicationObject;
             return channel != null && channel.State == CommunicationState.Faulted;
         }
 
@@ -149,7 +149,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // Connects when not yet connected or when the channel has faulted after
                     // connecting.
                     if (!m_bConnected || IsProxyFaulted()) CheckConnection();
-					return m_pipeProxy.GetAllDDIAliases(company, bIncludeInternalDDIs);
+					return m_proxy.GetAllDDIAliases(company, bIncludeInternalDDIs);
 				}
 			}
 			catch (Exception exp)
@@ -173,7 +173,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // A null array from the service makes the foreach throw
                     // NullReferenceException, which the catch wraps; an empty array yields an
                     // empty result.
-                    ZalviRo.Driver.WCF.Secure.CnDDDI_wcf[] DDIList = m_pipeProxy.GetAllDDIs(company);
+                    ZalviRo.Driver.WCF.Secure.CnDDDI_wcf[] DDIList = m_proxy.GetAllDDIs(company);
                     List<CnDDDI> DVDDIList = new List<CnDDDI>();
                     foreach (ZalviRo.Driver.WCF.Secure.CnDDDI_wcf wcfDDI in DDIList)
                     {
@@ -199,7 +199,7 @@ namespace ZalviRo.Driver.Interop.Secure
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected || IsProxyFaulted()) CheckConnection();
-                    return m_pipeProxy.GetSecuredDDIAliases(company, bIncludeInternalDDIs);
+                    return m_proxy.GetSecuredDDIAliases(company, bIncludeInternalDDIs);
 				}
 			}
 			catch (Exception exp)
@@ -217,7 +217,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     List<CnDDDIInfos> lIsm = new List<CnDDDIInfos>();
-                    ZalviRo.Driver.WCF.Secure.CnDDDIInfos_wcf[] lOutput = m_pipeProxy.GetSecuredDDIs(company);
+                    ZalviRo.Driver.WCF.Secure.CnDDDIInfos_wcf[] lOutput = m_proxy.GetSecuredDDIs(company);
                     foreach (ZalviRo.Driver.WCF.Secure.CnDDDIInfos_wcf lItem in lOutput)
                         lIsm.Add(new CnDDDIInfos(lItem.DDIAlias, lItem.bSecured, lItem.DDIID, lItem.Provider, lItem.bInternal));
                     return lIsm.ToArray();
@@ -238,7 +238,7 @@ namespace ZalviRo.Driver.Interop.Secure
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected || IsProxyFaulted()) CheckConnection();
-                    m_pipeProxy.AddNewDDI(company, ddiAlias, allowDA, locked, nbMaxUser, userID, pwd, useUniqueIDPwd, preventUsrChgID, alwaysUseDDP, ddiid, isSecured, runInServerProcess, useWindowsProcess);
+                    m_proxy.AddNewDDI(company, ddiAlias, allowDA, locked, nbMaxUser, userID, pwd, useUniqueIDPwd, preventUsrChgID, alwaysUseDDP, ddiid, isSecured, runInServerProcess, useWindowsProcess);
 				}
 			}
 			catch (Exception exp)
@@ -275,7 +275,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     newDDI.bSecured = isSecured;
                     newDDI.RunInServerProcess = runInServerProcess;
                     newDDI.UseWindowsProcess = useWindowsProcess;
-                    m_pipeProxy.UpdateDDI(company, ddiAlias, newDDI);
+                    m_proxy.UpdateDDI(company, ddiAlias, newDDI);
 				}
 			}
 			catch (Exception exp)
@@ -293,7 +293,7 @@ namespace ZalviRo.Driver.Interop.Secure
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected || IsProxyFaulted()) CheckConnection();
-                    return m_pipeProxy.RemoveDDI(company, AliasDDI);
+                    return m_proxy.RemoveDDI(company, AliasDDI);
 				}
 			}
 			catch (Exception exp)
@@ -313,7 +313,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsProxyFaulted()) CheckConnection();
                     // A null reply from the service makes the field reads below throw
                     // NullReferenceException, which the catch wraps.
-                    ZalviRo.Driver.WCF.Secure.CnDDDI_wcf wcfDDI = m_pipeProxy.GetDDI(company, AliasDDI);
+                    ZalviRo.Driver.WCF.Secure.CnDDDI_wcf wcfDDI = m_proxy.GetDDI(company, AliasDDI);
                     return new CnDDDI(wcfDDI.DDICompany, wcfDDI.DDIAlias, wcfDDI.AllowDA, wcfDDI.Locked, wcfDDI.NbMaxUser, wcfDDI.UserID, wcfDDI.Pwd, wcfDDI.UseUniqueIDPwd, wcfDDI.PreventUsrChgID, wcfDDI.ALWAYSUSEDDP, wcfDDI.DDIID, wcfDDI.bSecured, wcfDDI.RunInServerProcess, wcfDDI.UseWindowsProcess, wcfDDI.bInternal);
                 }
             }
@@ -332,7 +332,7 @@ namespace ZalviRo.Driver.Interop.Secure
 				using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
 				{
                     if (!m_bConnected || IsProxyFaulted()) CheckConnection();
-                    return m_pipeProxy.DDIExists(company, AliasDDI);
+                    return m_proxy.DDIExists(company, AliasDDI);
 				}
 			}
 			catch (Exception exp)
@@ -353,7 +353,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<CnDDDIPath> DVDDIPathList = new List<CnDDDIPath>();
                     // A null array from the service throws in the foreach and is wrapped; an empty
                     // array returns an empty result.
-                    ZalviRo.Driver.WCF.Secure.CnDDDIPath_wcf[] DDIPathList = m_pipeProxy.GetDDIPaths(company, AliasDDI);
+                    ZalviRo.Driver.WCF.Secure.CnDDDIPath_wcf[] DDIPathList = m_proxy.GetDDIPaths(company, AliasDDI);
                     foreach (ZalviRo.Driver.WCF.Secure.CnDDDIPath_wcf wcfDDIPath in DDIPathList)
                     {
                         DVDDIPathList.Add(new CnDDDIPath(wcfDDIPath.Company, wcfDDIPath.GroupName, wcfDDIPath.DDIAlias, wcfDDIPath.DDIPath));
@@ -379,30 +379,30 @@ namespace ZalviRo.Driver.Interop.Secure
             using (TraceCurrentMethod traceCall = (Common.TraceCallMode == TraceCallMode.None) ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
             {
                 // The factory is closed only when a proxy was created.
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
                             // Close throws these when the channel is faulted or too slow; Abort
                             // then tears it down without the graceful handshake. Any other
                             // exception escapes and leaves the fields set.
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         // Nulling both fields makes a second Dispose skip the channel teardown and
                         // only call base.Dispose.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
 
                 m_bConnected = false;

@@ -39,8 +39,8 @@ namespace ZalviRo.Driver.Interop.Secure
 		/// The factory and proxy are created together and cleared together in Dispose. A non-null
 		/// proxy is what the connect methods treat as an existing channel.
 		/// </summary>
-		private System.ServiceModel.ChannelFactory<WCF.Secure.IGroups> m_pipeFactory = null;
-        private WCF.Secure.IGroups m_pipeProxy = null;
+		private System.ServiceModel.ChannelFactory<WCF.Secure.IGroups> m_channelFactory = null;
+        private WCF.Secure.IGroups m_proxy = null;
 	    /// <summary>
 	    /// True only after a channel was created without error. A faulted channel resets it.
 	    /// </summary>
@@ -61,7 +61,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			m_bConnected = false;
 			m_authBehavior = null;
 
-			if(m_pipeProxy != null)
+			if(m_proxy != null)
 			{
 				// Tears down any earlier channel before a new one is built. This also runs the
 				// base class Dispose, not only the channel teardown.
@@ -84,11 +84,11 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Groups", zalviroPort.Value));
 
-				m_pipeFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
+				m_channelFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
 				// CreateChannel does not contact the service. An unreachable service shows up on
 				// the first operation, not here.
-				m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-				((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+				m_proxy = Common.OpenChannel(ref m_channelFactory);
+				((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
 			}
 			catch(Exception excp)
 			{
@@ -114,7 +114,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
 
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
             {
                 Dispose();
             }
@@ -129,10 +129,10 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Groups", zalviroPort.Value));
 
-                m_pipeFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_channelFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
@@ -154,7 +154,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		{
 			m_bConnected = false;
 
-			if(m_pipeProxy != null)
+			if(m_proxy != null)
 			{
 				this.Dispose();
 			}
@@ -169,14 +169,14 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 EndpointAddress endpointAddress = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Groups", zalviroPort.Value));
 
-				m_pipeFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
+				m_channelFactory = new ChannelFactory<WCF.Secure.IGroups>(binding, endpointAddress);
                 var zalviRoAuthentBehavior = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 // The behavior must be added before CreateChannel, which opens the factory.
                 // Changes to the endpoint after that are not applied to the channel.
-                m_pipeFactory.Endpoint.Behaviors.Add(zalviRoAuthentBehavior);
+                m_channelFactory.Endpoint.Behaviors.Add(zalviRoAuthentBehavior);
                 m_authBehavior = zalviRoAuthentBehavior;
-				m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-				((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+				m_proxy = Common.OpenChannel(ref m_channelFactory);
+				((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
 			}
 			catch(Exception excp)
 			{
@@ -209,7 +209,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // A null reply from the service throws here and is reported through the catch.
                     // An empty reply gives an empty array.
-                    foreach (WCF.Secure.ZalviRoGroup_wcf zalviroWCFGroup in m_pipeProxy.GetGroups(company))
+                    foreach (WCF.Secure.ZalviRoGroup_wcf zalviroWCFGroup in m_proxy.GetGroups(company))
                         groupList.Add(new ZalviRoGroup(zalviroWCFGroup.GroupCompany, zalviroWCFGroup.GroupName,
                                                    zalviroWCFGroup.GroupDescription
                                                    , zalviroWCFGroup.IsSuperAdmin, zalviroWCFGroup.IsActive));
@@ -237,7 +237,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.GetActiveGroups(company);
+                    return m_proxy.GetActiveGroups(company);
                 }
             }
             catch (Exception excp)
@@ -262,7 +262,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // A null reply throws when its fields are read, so callers get an exception
                     // rather than null.
-                    WCF.Secure.ZalviRoGroup_wcf zalviroWCFGroup = m_pipeProxy.GetGroup(company, groupName);
+                    WCF.Secure.ZalviRoGroup_wcf zalviroWCFGroup = m_proxy.GetGroup(company, groupName);
 
                     return new ZalviRoGroup(zalviroWCFGroup.GroupCompany, zalviroWCFGroup.GroupName, zalviroWCFGroup.GroupDescription
                         , zalviroWCFGroup.IsSuperAdmin, zalviroWCFGroup.IsActive);
@@ -288,7 +288,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.GroupExists(company, groupName);
+                    return m_proxy.GroupExists(company, groupName);
                 }
             }
             catch (Exception excp)
@@ -311,7 +311,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    m_pipeProxy.AddNewGroup(company, groupName, bActive, bAdmin, description);
+                    m_proxy.AddNewGroup(company, groupName, bActive, bAdmin, description);
                 }
             }
             catch (Exception excp)
@@ -345,7 +345,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     newWCFGroup.IsSuperAdmin = zalviroGroup.IsSuperAdmin;
                     newWCFGroup.IsActive = zalviroGroup.IsActive;
 
-                    m_pipeProxy.UpdateGroup(company, groupname, newWCFGroup);
+                    m_proxy.UpdateGroup(company, groupname, newWCFGroup);
                 }
             }
             catch (Exception excp)
@@ -377,7 +377,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     newWCFGroup.IsSuperAdmin = IsAdmin;
                     newWCFGroup.IsActive = IsActive;
 
-                    m_pipeProxy.UpdateGroup(company, groupname, newWCFGroup);
+                    m_proxy.UpdateGroup(company, groupname, newWCFGroup);
                 }
             }
             catch (Exception excp)
@@ -398,7 +398,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.RemoveGroup(company, groupName);
+                    return m_proxy.RemoveGroup(company, groupName);
                 }
             }
             catch (Exception excp)
@@ -423,7 +423,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     List<CnDDDIPath> zalviroInternalPaths = new List<CnDDDIPath>();
 
-                    foreach (WCF.Secure.CnDDDIPath_wcf zalviroPath in m_pipeProxy.GetGroupDDIPaths(company, groupName))
+                    foreach (WCF.Secure.CnDDDIPath_wcf zalviroPath in m_proxy.GetGroupDDIPaths(company, groupName))
                         zalviroInternalPaths.Add(new CnDDDIPath(zalviroPath.Company, zalviroPath.GroupName, zalviroPath.DDIAlias, zalviroPath.DDIPath));
 
                     return zalviroInternalPaths.ToArray();
@@ -450,7 +450,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     
                     // Each service path becomes a link whose GroupID holds the service's
                     // GroupName. bIncludeInternalDDIs is passed through unchanged.
-                    foreach( WCF.Secure.CnDDDIPath_wcf ddiPath in m_pipeProxy.GetAllGroupDDIPathLnks(company, bIncludeInternalDDIs))
+                    foreach( WCF.Secure.CnDDDIPath_wcf ddiPath in m_proxy.GetAllGroupDDIPathLnks(company, bIncludeInternalDDIs))
                         zalviroGroupDDIPathLnks.Add(new ZalviRoGroupDDIPathLnk(ddiPath.Company, ddiPath.GroupName, ddiPath.DDIAlias, ddiPath.DDIPath));
 
                     return zalviroGroupDDIPathLnks.ToArray();
@@ -474,7 +474,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    m_pipeProxy.AddDDIPathToGroup(company, groupName, DDIAlias, DDIPath);
+                    m_proxy.AddDDIPathToGroup(company, groupName, DDIAlias, DDIPath);
                 }
             }
             catch (Exception excp)
@@ -495,7 +495,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.RemoveDDIPathFromGroup(company, groupName, DDIAlias, DDIPath);
+                    return m_proxy.RemoveDDIPathFromGroup(company, groupName, DDIAlias, DDIPath);
                 }
             }
             catch (Exception excp)
@@ -534,7 +534,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         wcfPaths.Add(newPath);
                     }
 
-                    m_pipeProxy.SetGroupDDIPaths(company, groupName, wcfPaths.ToArray());
+                    m_proxy.SetGroupDDIPaths(company, groupName, wcfPaths.ToArray());
                 }
             }
             catch (Exception excp)
@@ -559,7 +559,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.GetGroupMenus(company, groupName);
+                    return m_proxy.GetGroupMenus(company, groupName);
                 }
             }
             catch (Exception excp)
@@ -581,7 +581,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.GetMenuGroups(company, menuID);
+                    return m_proxy.GetMenuGroups(company, menuID);
                 }
             }
             catch (Exception excp)
@@ -604,7 +604,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     List<ZalviRoGroupMenuLnk> zalviroMenuLnks = new List<ZalviRoGroupMenuLnk>();
 
-                    foreach (WCF.Secure.ZalviRoGroupMenuLnk_wcf zalviroMenuLnk in m_pipeProxy.GetAllGroupMenuLnks(company))
+                    foreach (WCF.Secure.ZalviRoGroupMenuLnk_wcf zalviroMenuLnk in m_proxy.GetAllGroupMenuLnks(company))
                         zalviroMenuLnks.Add(new ZalviRoGroupMenuLnk(zalviroMenuLnk.Company, zalviroMenuLnk.GroupName, zalviroMenuLnk.MenuID));
 
                     return zalviroMenuLnks.ToArray();
@@ -628,7 +628,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    m_pipeProxy.SetGroupMenus(company, groupName, groups);
+                    m_proxy.SetGroupMenus(company, groupName, groups);
                 }
             }
             catch (Exception excp)
@@ -649,7 +649,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    m_pipeProxy.AddMenuToGroup(company, groupName, menuName);
+                    m_proxy.AddMenuToGroup(company, groupName, menuName);
                 }
             }
             catch (Exception excp)
@@ -670,7 +670,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    m_pipeProxy.AddMenuByIDToGroup(company, groupName, menuID);
+                    m_proxy.AddMenuByIDToGroup(company, groupName, menuID);
                 }
             }
             catch (Exception excp)
@@ -690,7 +690,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     {
                         CheckConnection();
                     }
-                    m_pipeProxy.RestoreMenuLink(company, groupID, menuID);
+                    m_proxy.RestoreMenuLink(company, groupID, menuID);
                 }
             }
             catch (Exception excp)
@@ -712,7 +712,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.RemoveMenuFromGroup(company, groupName, menuName);
+                    return m_proxy.RemoveMenuFromGroup(company, groupName, menuName);
                 }
             }
             catch (Exception excp)
@@ -733,7 +733,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.RemoveMenuByIDFromGroup(company, groupName, menuID);
+                    return m_proxy.RemoveMenuByIDFromGroup(company, groupName, menuID);
                 }
             }
             catch (Exception excp)
@@ -754,7 +754,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.GetGroupsWithNoDataAccess(company);
+                    return m_proxy.GetGroupsWithNoDataAccess(company);
                 }
             }
             catch (Exception excp)
@@ -775,7 +775,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.GetGroupsWithNoUser(company);
+                    return m_proxy.GetGroupsWithNoUser(company);
                 }
             }
             catch (Exception excp)
@@ -796,7 +796,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     }
 
-                    return m_pipeProxy.GetGroupsAliases(company, groups);
+                    return m_proxy.GetGroupsAliases(company, groups);
                 }
             }
             catch (Exception excp)
@@ -817,33 +817,33 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
                             // Closing the factory also closes the channels it created.
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
                             // Close throws these when the channel is faulted or the service does
                             // not answer in time. Abort then drops the connection without waiting.
                             // Other exception types propagate.
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         // Cleared so a later connect builds a fresh factory rather than reusing a
                         // closed one.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
 
                     // A null proxy is what the connect methods check before tearing down.
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
                 m_bConnected = false;
                 base.Dispose();

@@ -25,8 +25,8 @@ namespace ZalviRo.Driver.Interop.Secure
         : ZalviRo.Driver.Interop.ZalviRoDriverInteropDisposableBase
         , IHomePagesManagement, IDisposable
     {
-        private ChannelFactory<IHomePage> m_pipeFactory = null;
-        private IHomePage m_pipeProxy = null;
+        private ChannelFactory<IHomePage> m_channelFactory = null;
+        private IHomePage m_proxy = null;
 
         protected bool m_bConnected = false;
         // the user InitConnection connected as, kept when a faulted channel is made again
@@ -43,7 +43,7 @@ namespace ZalviRo.Driver.Interop.Secure
             m_authBehavior = null;
 
             // Deinitialise
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             // Initialise connection
@@ -64,11 +64,11 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Homepages", port.Value));
                 
                 // Create Channel factory
-                m_pipeFactory = new ChannelFactory<IHomePage>(binding, address);           
+                m_channelFactory = new ChannelFactory<IHomePage>(binding, address);           
                 
                 // Create channel proxy
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -86,7 +86,7 @@ namespace ZalviRo.Driver.Interop.Secure
             m_bConnected = false;
 
             // Deinitialise
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             // Initialise connection
@@ -100,12 +100,12 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Homepages", port.Value));
                 
                 // Create Channel factory
-                m_pipeFactory = new ChannelFactory<IHomePage>(binding, address);           
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_channelFactory = new ChannelFactory<IHomePage>(binding, address);           
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
                 
                 // Create channel proxy
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -126,7 +126,7 @@ namespace ZalviRo.Driver.Interop.Secure
             m_bConnected = false;
 
             // Deinitialise
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             // Initialise connection
@@ -140,17 +140,17 @@ namespace ZalviRo.Driver.Interop.Secure
                 EndpointAddress address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Homepages", port.Value));
                 
                 // Create Channel factory
-                m_pipeFactory = new ChannelFactory<IHomePage>(binding, address);
+                m_channelFactory = new ChannelFactory<IHomePage>(binding, address);
                 ZalviRoAuthentBehavior authent = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 // The behaviour has to be added before CreateChannel, because creating the channel
                 // opens the factory and WCF rejects endpoint behaviour changes after that. This is
                 // the only connect method that attaches ZalviRoAuthentBehavior.
-                m_pipeFactory.Endpoint.Behaviors.Add(authent);
+                m_channelFactory.Endpoint.Behaviors.Add(authent);
                 m_authBehavior = authent;
                 
                 // Create channel proxy
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -184,7 +184,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // An empty service result gives an empty array, while a null result throws on
                     // the foreach and is reported through the catch below.
-                    ZalviRoHomePage_wcf[] retvalue = m_pipeProxy.GetHomePages(company);
+                    ZalviRoHomePage_wcf[] retvalue = m_proxy.GetHomePages(company);
                     foreach (ZalviRoHomePage_wcf zalviro in retvalue)
                     {
                         // Each wire record is copied field by field into a COM-visible
@@ -225,7 +225,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.RestoreHomePage(company, userID, title, url, position, target, display, thumbnail);
+                    m_proxy.RestoreHomePage(company, userID, title, url, position, target, display, thumbnail);
                 }
             }
             catch (Exception ex)
@@ -250,7 +250,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // Dynamic List to Array converter
                     List<ZalviroHomePage> homepages = new List<ZalviroHomePage>();
 
-                    ZalviRoHomePage_wcf[] retvalue = m_pipeProxy.GetUserHomePages(company, userID);
+                    ZalviRoHomePage_wcf[] retvalue = m_proxy.GetUserHomePages(company, userID);
                     foreach (ZalviRoHomePage_wcf zalviro in retvalue)
                     {
                         homepages.Add(new ZalviroHomePage(zalviro.Company,
@@ -287,7 +287,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.AddHomePage(company, userID, title, url, position, target, display, thumbnail);
+                    m_proxy.AddHomePage(company, userID, title, url, position, target, display, thumbnail);
                 }
             }
             catch (Exception ex)
@@ -309,7 +309,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.RemoveHomePage(company, user, title);
+                    m_proxy.RemoveHomePage(company, user, title);
                 }
             }
             catch (Exception ex)
@@ -347,7 +347,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     }
 
                     // The whole list goes to the service in one call.
-                    m_pipeProxy.UpdateHomePages(company, userID, homePages.ToArray());
+                    m_proxy.UpdateHomePages(company, userID, homePages.ToArray());
                 }
             }
             catch (Exception ex)
@@ -369,20 +369,20 @@ namespace ZalviRo.Driver.Interop.Secure
                 // Close can fail with a CommunicationException or a TimeoutException on a faulted
                 // or slow channel. Abort then drops it without waiting. Any other exception type
                 // propagates.
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
                     // Unbind - Default class termination
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         // Dispose objects
-                        try { m_pipeFactory.Close(); }
-                        catch (CommunicationException) { m_pipeFactory.Abort(); }
-                        catch (TimeoutException) { m_pipeFactory.Abort(); }
+                        try { m_channelFactory.Close(); }
+                        catch (CommunicationException) { m_channelFactory.Abort(); }
+                        catch (TimeoutException) { m_channelFactory.Abort(); }
 
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
 
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
 
                 // The fields are nulled above, so a second Dispose skips the teardown and only

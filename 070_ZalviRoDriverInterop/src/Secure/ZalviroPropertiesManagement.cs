@@ -33,13 +33,13 @@ namespace ZalviRo.Driver.Interop.Secure
         private const int EncryptedADGroupPropertyType = 7;
 
         /// <summary>
-        /// The m_pipe factory
+        /// The channel factory
         /// </summary>
-        private ChannelFactory<IProperties> m_pipeFactory = null;
+        private ChannelFactory<IProperties> m_channelFactory = null;
         /// <summary>
-        /// The m_pipe proxy
+        /// The proxy
         /// </summary>
-        private IProperties m_pipeProxy = null;
+        private IProperties m_proxy = null;
         /// <summary>
         /// The m_b connected
         /// </summary>
@@ -61,7 +61,7 @@ namespace ZalviRo.Driver.Interop.Secure
             m_authBehavior = null;
             // Dispose closes the factory, nulls both fields and also runs the base class Dispose.
             // It is skipped when no proxy exists yet, so a first connection does no teardown.
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -80,12 +80,12 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? serverPort = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress l_endPoint = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Properties", serverPort.Value));
 
-                m_pipeFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
+                m_channelFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
                 // CreateChannel does not contact the service. The channel opens on its first call,
                 // so a service that is down is reported by the first property method, not here. A
                 // true flag therefore only means that a proxy was built.
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
@@ -98,7 +98,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
 
             // Reached only when no exception was thrown, so the flag is true exactly when
-            // m_pipeProxy holds a proxy built by this method.
+            // m_proxy holds a proxy built by this method.
             m_bConnected = true;
         }
         /// <summary>
@@ -109,7 +109,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // Same steps as the overload taking a user name. Every property method calls this one
             // whenever the flag is false.
             m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -121,10 +121,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? serverPort = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress l_endPoint = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Properties", serverPort.Value));
 
-                m_pipeFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_channelFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
@@ -151,7 +151,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // InitConnection is the only path that attaches an authentication behaviour. Once it
             // succeeds the flag is true, so the property methods reuse this channel instead of
             // building a new one through CheckConnection, which has no such behaviour.
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -163,16 +163,16 @@ namespace ZalviRo.Driver.Interop.Secure
                 int? serverPort = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress l_endPoint = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Properties", serverPort.Value));
 
-                m_pipeFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
+                m_channelFactory = new ChannelFactory<IProperties>(l_binding, l_endPoint);
                 // The behaviour must be added before CreateChannel, because creating the channel
                 // opens the factory, and an opened factory's endpoint description can no longer be
                 // changed. Whatever ZalviRoAuthentBehavior does with dvUser and cnxId then
                 // applies to every call made through this proxy.
                 ZalviRoAuthentBehavior l_authentBehav = new ZalviRoAuthentBehavior(dvUser, cnxId);
-                m_pipeFactory.Endpoint.Behaviors.Add(l_authentBehav);
+                m_channelFactory.Endpoint.Behaviors.Add(l_authentBehav);
                 m_authBehavior = l_authentBehav;
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception excp)
             {
@@ -209,7 +209,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoProperty> zalviroLines = new List<ZalviRoProperty>();
                     // A null reply makes GetLength throw a NullReferenceException, which the catch
                     // below wraps. An empty array gives an empty result.
-                    ZalviRoProperty_wcf[] zalviroProperties = m_pipeProxy.GetAllProperties(company, bModel);
+                    ZalviRoProperty_wcf[] zalviroProperties = m_proxy.GetAllProperties(company, bModel);
                     ZalviRoProperty_wcf zalviroProp;
                     ZalviRoProperty line;
 
@@ -259,7 +259,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoProperty> zalviroLines = new List<ZalviRoProperty>();
                     // Same conversion as GetAllProperties. The model argument narrows the list on
                     // the service side to properties without a model or with this one.
-                    ZalviRoProperty_wcf[] zalviroProperties = m_pipeProxy.GetPropertiesInfos(company, model);
+                    ZalviRoProperty_wcf[] zalviroProperties = m_proxy.GetPropertiesInfos(company, model);
                     ZalviRoProperty_wcf zalviroProp;
                     ZalviRoProperty line;
 
@@ -300,7 +300,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // Returned as the service sent it, with no copy. A null reply reaches the
                     // caller as null rather than as an exception, unlike the methods that build
                     // lists.
-                    return m_pipeProxy.GetPropertiesNames(company, propModel);
+                    return m_proxy.GetPropertiesNames(company, propModel);
                 }
             }
             catch (Exception e)
@@ -326,7 +326,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The new name comes from the service. Nothing on this side checks or changes
                     // it.
-                    return m_pipeProxy.MigrateModelPropToSecureProp(company, propName, propModel);
+                    return m_proxy.MigrateModelPropToSecureProp(company, propName, propModel);
                 }
             }
             catch (Exception e)
@@ -353,7 +353,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // A null reply fails on the first field access below and is wrapped by the
                     // catch. A missing property therefore surfaces as an exception unless the
                     // service itself throws first.
-                    ZalviRoProperty_wcf zalviroProp = m_pipeProxy.GetPropertyInfos(company, propName, propModel);
+                    ZalviRoProperty_wcf zalviroProp = m_proxy.GetPropertyInfos(company, propName, propModel);
                     ZalviRoProperty ret = new ZalviRoProperty(zalviroProp.PropertyID, zalviroProp.PropertyCompany, zalviroProp.PropertyName, zalviroProp.PropertyType, zalviroProp.PropertyDesc, zalviroProp.PropertyValue, zalviroProp.PropertyModel);
                     // Same type rule as the list methods: only types 6 and 7 keep their directory
                     // attribute.
@@ -386,7 +386,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The service's answer is returned as it is. A connection or call failure
                     // throws instead of returning false.
-                    return m_pipeProxy.PropertyExists(company, propName, propModel);
+                    return m_proxy.PropertyExists(company, propName, propModel);
                 }
             }
             catch (Exception e)
@@ -413,7 +413,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoProperty> zalviroLines = new List<ZalviRoProperty>();
                     // Same conversion and same handling of null and empty replies as
                     // GetAllProperties, with the result limited to the given user.
-                    ZalviRoProperty_wcf[] zalviroProperties = m_pipeProxy.GetUserProperties(company, user, bModel);
+                    ZalviRoProperty_wcf[] zalviroProperties = m_proxy.GetUserProperties(company, user, bModel);
                     ZalviRoProperty_wcf zalviroProp;
                     ZalviRoProperty line;
 
@@ -453,7 +453,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // False comes only from the service. Connection and call failures throw
                     // instead.
-                    return m_pipeProxy.PropertyByIDHasUserValue(company, user, propID);
+                    return m_proxy.PropertyByIDHasUserValue(company, user, propID);
                 }
             }
             catch (Exception e)
@@ -479,7 +479,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // Only the four fields the ZalviRoPropertyValue constructor takes are carried
                     // over. A null reply fails here and is wrapped below.
-                    ZalviRoPropertyValue_wcf zalviroPropVal = m_pipeProxy.GetUserPropertyByIDValue(company, user, propID);
+                    ZalviRoPropertyValue_wcf zalviroPropVal = m_proxy.GetUserPropertyByIDValue(company, user, propID);
                     return new ZalviRoPropertyValue(zalviroPropVal.PropertyID, zalviroPropVal.Company, zalviroPropVal.ItemID, zalviroPropVal.PropertyValue);
                 }
             }
@@ -507,7 +507,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The result is the service's own answer. Any failure to reach the service
                     // throws rather than returning false.
-                    return m_pipeProxy.RemoveUserProperty(company, user, propName, propModel);
+                    return m_proxy.RemoveUserProperty(company, user, propName, propModel);
                 }
             }
             catch (Exception e)
@@ -533,7 +533,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The result is the service's own answer. Any failure to reach the service
                     // throws rather than returning false.
-                    return m_pipeProxy.RemoveUserPropertyByID(company, user, propID);
+                    return m_proxy.RemoveUserPropertyByID(company, user, propID);
                 }
             }
             catch (Exception e)
@@ -560,7 +560,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     
                     // The call returns nothing, so the only sign of failure is an exception.
-                    m_pipeProxy.SetUserPropertyValue(company, user, propName, propModel, propValue);
+                    m_proxy.SetUserPropertyValue(company, user, propName, propModel, propValue);
                 }
             }
             catch (Exception e)
@@ -586,7 +586,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     
                     // The call returns nothing, so the only sign of failure is an exception.
-                    m_pipeProxy.SetUserPropertyByIDValue(company, user, propID, propValue);
+                    m_proxy.SetUserPropertyByIDValue(company, user, propID, propValue);
                 }
             }
             catch (Exception e)
@@ -634,7 +634,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     }
                     // The whole list goes in one call, so a null entry that fails conversion means
                     // no value for this user is sent.
-                    m_pipeProxy.SetUserProperties(company, user, props.ToArray());
+                    m_proxy.SetUserProperties(company, user, props.ToArray());
                 }
             }
             catch (Exception e)
@@ -659,7 +659,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoPropertyValue> zalviroLines = new List<ZalviRoPropertyValue>();
                     // A null reply throws at GetLength below and is wrapped. An empty reply gives
                     // an empty array.
-                    ZalviRoPropertyValue_wcf[] properties = m_pipeProxy.GetAllUsersProperties(company);
+                    ZalviRoPropertyValue_wcf[] properties = m_proxy.GetAllUsersProperties(company);
                     ZalviRoPropertyValue_wcf zalviroProp;
 
                     foreach (int i in Enumerable.Range(0, properties.GetLength(0)))
@@ -697,7 +697,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoProperty> zalviroLines = new List<ZalviRoProperty>();
                     // Same conversion and same null and empty handling as GetAllProperties,
                     // limited to the given group.
-                    ZalviRoProperty_wcf[] zalviroProperties = m_pipeProxy.GetGroupProperties(company, groupName, bModel);
+                    ZalviRoProperty_wcf[] zalviroProperties = m_proxy.GetGroupProperties(company, groupName, bModel);
                     ZalviRoProperty_wcf zalviroProp;
                     ZalviRoProperty line;
 
@@ -757,7 +757,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     }
                     // Sent in one call, so a failed conversion means no value for this group is
                     // sent.
-                    m_pipeProxy.SetGroupProperties(company, groupname, props.ToArray());
+                    m_proxy.SetGroupProperties(company, groupname, props.ToArray());
                 }
             }
             catch (Exception e)
@@ -783,7 +783,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The service's answer is returned as it is. Failures throw rather than
                     // returning false.
-                    return m_pipeProxy.PropertyByIDHasGroupValue(company, groupName, propID);
+                    return m_proxy.PropertyByIDHasGroupValue(company, groupName, propID);
                 }
             }
             catch (Exception e)
@@ -808,7 +808,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // A null reply fails at the field access and is wrapped by the catch.
-                    ZalviRoPropertyValue_wcf zalviroPropVal = m_pipeProxy.GetGroupPropertyByIDValue(company, groupName, propID);
+                    ZalviRoPropertyValue_wcf zalviroPropVal = m_proxy.GetGroupPropertyByIDValue(company, groupName, propID);
                     return new ZalviRoPropertyValue(zalviroPropVal.PropertyID, zalviroPropVal.Company, zalviroPropVal.ItemID, zalviroPropVal.PropertyValue);
                 }
             }
@@ -836,7 +836,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The result comes from the service. Failures throw rather than returning
                     // false.
-                    return m_pipeProxy.RemoveGroupProperty(company, groupName, propName, propModel);
+                    return m_proxy.RemoveGroupProperty(company, groupName, propName, propModel);
                 }
             }
             catch (Exception e)
@@ -862,7 +862,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The result comes from the service. Failures throw rather than returning
                     // false.
-                    return m_pipeProxy.RemoveGroupPropertyByID(company, groupName, propID);
+                    return m_proxy.RemoveGroupPropertyByID(company, groupName, propID);
                 }
             }
             catch (Exception e)
@@ -888,7 +888,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
                     
-                    m_pipeProxy.SetGroupPropertyValue(company, groupName, propName, propModel, propValue);
+                    m_proxy.SetGroupPropertyValue(company, groupName, propName, propModel, propValue);
                 }
             }
             catch (Exception e)
@@ -914,7 +914,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     
                     // The call returns nothing, so the only sign of failure is an exception.
-                    m_pipeProxy.SetGroupPropertyByIDValue(company, groupName, propID, propValue);
+                    m_proxy.SetGroupPropertyByIDValue(company, groupName, propID, propValue);
                 }
             }
             catch (Exception e)
@@ -939,7 +939,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviRoPropertyValue> zalviroLines = new List<ZalviRoPropertyValue>();
                     // Same handling as GetAllUsersProperties: a null reply throws, and an empty
                     // reply gives an empty array.
-                    ZalviRoPropertyValue_wcf[] properties = m_pipeProxy.GetAllGroupsProperties(company);
+                    ZalviRoPropertyValue_wcf[] properties = m_proxy.GetAllGroupsProperties(company);
                     ZalviRoPropertyValue_wcf zalviroProp;
 
                     foreach (int i in Enumerable.Range(0, properties.GetLength(0)))
@@ -974,7 +974,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The result comes from the service. Failures throw rather than returning
                     // false.
-                    return m_pipeProxy.RemoveProperty(company, propName, propModel);
+                    return m_proxy.RemoveProperty(company, propName, propModel);
                 }
             }
             catch (Exception e)
@@ -1000,7 +1000,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The result comes from the service. Failures throw rather than returning
                     // false.
-                    return m_pipeProxy.RemovePropertyByID(company, propID);
+                    return m_proxy.RemovePropertyByID(company, propID);
                 }
             }
             catch (Exception e)
@@ -1025,7 +1025,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SetPropertyModel(company, propName, propModel);
+                    m_proxy.SetPropertyModel(company, propName, propModel);
                 }
             }
             catch (Exception e)
@@ -1095,7 +1095,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // Nothing is sent until both lists are built. A null entry in either array
                     // throws during conversion, so no part of the update reaches the service.
-                    m_pipeProxy.UpdatePropertyInfos(company, propName, propModel, zalviroProperty, zalviroUsersValues.ToArray(), zalviroGroupsValues.ToArray());
+                    m_proxy.UpdatePropertyInfos(company, propName, propModel, zalviroProperty, zalviroUsersValues.ToArray(), zalviroGroupsValues.ToArray());
                 }
             }
             catch (Exception e)
@@ -1161,7 +1161,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The returned id is the one the service assigned. Nothing on this side checks
                     // it.
-                    return m_pipeProxy.AddNewProperty(company, propName, propModel, propDesc, propType, propADAttr, zalviroUsersValues.ToArray(), zalviroGroupsValues.ToArray());
+                    return m_proxy.AddNewProperty(company, propName, propModel, propDesc, propType, propADAttr, zalviroUsersValues.ToArray(), zalviroGroupsValues.ToArray());
                 }
             }
             catch (Exception e)
@@ -1216,7 +1216,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // A null reply fails on the first field access below and is wrapped by the
                     // catch.
-                    ZalviRoProperty_wcf zalviroProp = m_pipeProxy.GetPropertyInfosByID(company, propID);
+                    ZalviRoProperty_wcf zalviroProp = m_proxy.GetPropertyInfosByID(company, propID);
                     // Fields are set one by one instead of through the seven-argument constructor.
                     // As a result PropertyValue is left unset here, and PropertyADAttr is copied
                     // whatever the type, unlike GetPropertyInfos.
@@ -1258,7 +1258,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.UpdatePropertyInfosByID(company, propID, propName, propModel, propDesc, propType, propADAttr);
+                    m_proxy.UpdatePropertyInfosByID(company, propID, propName, propModel, propDesc, propType, propADAttr);
                 }
             }
             catch (Exception e)
@@ -1283,7 +1283,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The service's answer is returned as it is. Failures throw rather than
                     // returning false.
-                    return m_pipeProxy.PropertyByIDExists(company, propID);
+                    return m_proxy.PropertyByIDExists(company, propID);
                 }
             }
             catch (Exception e)
@@ -1306,7 +1306,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.DeleteModelProperties(company, propModel);
+                    m_proxy.DeleteModelProperties(company, propModel);
                 }
             }
             catch (Exception e)
@@ -1330,7 +1330,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.UpdatePropertiesModel(company, oldModel, newModel);
+                    m_proxy.UpdatePropertiesModel(company, oldModel, newModel);
                 }
             }
             catch (Exception e)
@@ -1357,7 +1357,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.RestoreProperty(company, propertyID, propertyName, propertyType, propertyDesc, propertyModel);
+                    m_proxy.RestoreProperty(company, propertyID, propertyName, propertyType, propertyDesc, propertyModel);
                 }
             }
             catch (Exception e)
@@ -1379,7 +1379,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // Returned as the service sent it. A null reply reaches the caller as null.
-                    return m_pipeProxy.GetADUserAttrList();
+                    return m_proxy.GetADUserAttrList();
                 }
             }
             catch (Exception e)
@@ -1401,7 +1401,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // Returned as the service sent it. A null reply reaches the caller as null.
-                    return m_pipeProxy.GetADGroupAttrList();
+                    return m_proxy.GetADGroupAttrList();
                 }
             }
             catch (Exception e)
@@ -1426,7 +1426,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
                     // The service's answer is returned as it is. Failures throw rather than
                     // returning false.
-                    return m_pipeProxy.IsADUserProperty(company, propID);
+                    return m_proxy.IsADUserProperty(company, propID);
                 }
             }
             catch (Exception e)
@@ -1450,7 +1450,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.IsADGroupProperty(company, propID);
+                    return m_proxy.IsADGroupProperty(company, propID);
                 }
             }
             catch (Exception e)
@@ -1475,7 +1475,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // The string is passed on exactly as the service returned it, including null.
-                    return m_pipeProxy.GetADUserPropertyValue(company, propID, user);
+                    return m_proxy.GetADUserPropertyValue(company, propID, user);
                 }
             }
             catch (Exception e)
@@ -1500,7 +1500,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // The string is passed on exactly as the service returned it, including null.
-                    return m_pipeProxy.GetADGroupPropertyValue(company, propID, group);
+                    return m_proxy.GetADGroupPropertyValue(company, propID, group);
                 }
             }
             catch (Exception e)
@@ -1517,9 +1517,9 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
@@ -1527,22 +1527,22 @@ namespace ZalviRo.Driver.Interop.Secure
                             // in those cases Abort tears the factory down at once. Any other
                             // exception type leaves Dispose at this point, skipping the nulling
                             // below and the base Dispose.
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         // Nulling both fields lets the connect methods and later Dispose calls see
                         // that there is nothing left to close. A second Dispose skips the close
                         // and only runs the base Dispose again.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
                 // Runs whether or not there was a proxy. It is also reached from each connect
                 // method, because every one of them calls Dispose before building a new channel.

@@ -26,11 +26,11 @@ namespace ZalviRo.Driver.Interop.Secure
     public class ZalviroRSSFeedsManagement : ZalviRoDriverInteropDisposableBase, IRSSFeedsManagement
     {
         /// <summary>
-        /// The factory owns the channel in m_pipeProxy. Both are set together when connecting and
+        /// The factory owns the channel in m_proxy. Both are set together when connecting and
         /// cleared together in Dispose.
         /// </summary>
-        private ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds> m_pipeFactory = null;
-        private ZalviRo.Driver.WCF.Secure.IRSSFeeds m_pipeProxy = null;
+        private ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds> m_channelFactory = null;
+        private ZalviRo.Driver.WCF.Secure.IRSSFeeds m_proxy = null;
 
         /// <summary>
         /// Becomes true only after a channel has been created. Every connect method clears it
@@ -51,7 +51,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
             // Dispose also runs base.Dispose, so each reconnect tears down the base class state as
             // well as the old channel.
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -67,10 +67,10 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/RSSFeeds", port.Value));
 
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
                 // The channel opens on its first call. An unreachable service therefore fails in
                 // that call, not here, and the flag is still set to true.
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception ex)
             {
@@ -90,7 +90,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
 
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -102,9 +102,9 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/RSSFeeds", port.Value));
                 
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception ex)
             {
@@ -121,7 +121,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             m_bConnected = false;
 
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
 
             try
@@ -134,16 +134,16 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 var endpoint = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/RSSFeeds", port.Value));
                 
-                m_pipeFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
+                m_channelFactory = new ChannelFactory<ZalviRo.Driver.WCF.Secure.IRSSFeeds>(tcpBinding, endpoint);
               
                 // The behavior must be added before CreateChannel. Opening the factory makes the
                 // endpoint behaviors read-only, so adding it afterwards throws.
                 ZalviRoAuthentBehavior authentBehavior = new ZalviRoAuthentBehavior(dvUser, cnxId);
 
-                m_pipeFactory.Endpoint.Behaviors.Add(authentBehavior);
+                m_channelFactory.Endpoint.Behaviors.Add(authentBehavior);
                 m_authBehavior = authentBehavior;
                                
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
             }
             catch (Exception ex)
             {
@@ -156,7 +156,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
         private bool IsChannelFaulted()
         {
-            ICommunicationObject channel = m_pipeProxy as ICommunicationObject;
+            ICommunicationObject channel = m_proxy as ICommunicationObject;
             return channel != null && channel.State == CommunicationState.Faulted;
         }
 
@@ -178,7 +178,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviroRSSFeed> rlist = new List<ZalviroRSSFeed>();
                     // If the service returns null, the loop throws NullReferenceException, which
                     // the catch below wraps.
-                    CnDRSSFeed_wcf[] rsslist = m_pipeProxy.GetRSSFeeds(company);
+                    CnDRSSFeed_wcf[] rsslist = m_proxy.GetRSSFeeds(company);
                     foreach (var rss in rsslist)
                     {
                         // Browsed and Hidden keep their defaults here. Only GetUserRSSFeeds copies
@@ -210,7 +210,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.RestoreDBRSSFeed(rssFeed, pubDate, link, title, description, imageUrl, category, company, groups);
+                    m_proxy.RestoreDBRSSFeed(rssFeed, pubDate, link, title, description, imageUrl, category, company, groups);
                 }
             }
             catch (Exception e)
@@ -227,30 +227,30 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
                             // Close shuts down gracefully. On a faulted or timed-out factory it
                             // throws, and Abort then releases it without the handshake. Other
                             // exception types propagate.
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         // Nulling both fields makes a second Dispose skip the channel teardown,
                         // but base.Dispose still runs every time.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
                 m_bConnected = false;
                 base.Dispose();
@@ -269,7 +269,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     List<ZalviroRSSFeed> rlist = new List<ZalviroRSSFeed>();
                     // topN and groups are passed through unchanged. Any handling of zero, negative
                     // or null values is left to the service.
-                    CnDRSSFeed_wcf[] rsslist = m_pipeProxy.GetUserRSSFeeds(company, userID, groups, topN);
+                    CnDRSSFeed_wcf[] rsslist = m_proxy.GetUserRSSFeeds(company, userID, groups, topN);
                     foreach (var rss in rsslist)
                     {
                         var r = new ZalviroRSSFeed(rss.RSSID, rss.PubDate, rss.Link, rss.Title, rss.Description, rss.ImageURL, rss.Category, rss.Company, rss.Groups);
@@ -300,7 +300,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // Returns the value the service gives back for the new item.
-                    return m_pipeProxy.AddRSSFeed(company, pubDate, title, description, link, imageUrl, category, groups);
+                    return m_proxy.AddRSSFeed(company, pubDate, title, description, link, imageUrl, category, groups);
                 }
             }
             catch (Exception e)
@@ -318,7 +318,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.DeleteRSSFeed(rssID);
+                    m_proxy.DeleteRSSFeed(rssID);
                 }
             }
             catch (Exception e)
@@ -336,7 +336,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.UpdateRSSFeed(rssID,pubdate,title,description,link,imageurl,category,groups);
+                    m_proxy.UpdateRSSFeed(rssID,pubdate,title,description,link,imageurl,category,groups);
                 }
             }
             catch (Exception e)
@@ -358,7 +358,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.HideRssFeed(rssID,user);
+                    m_proxy.HideRssFeed(rssID,user);
                 }
             }
             catch (Exception e)
@@ -375,7 +375,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.RestoreRssFeed(rssID, user);
+                    m_proxy.RestoreRssFeed(rssID, user);
                 }
             }
             catch (Exception e)
@@ -396,7 +396,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.BrowseRssFeed(rssID, user);
+                    m_proxy.BrowseRssFeed(rssID, user);
                 }
             }
             catch (Exception e)
@@ -414,7 +414,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.HideRssNew(rssID, user);
+                    m_proxy.HideRssNew(rssID, user);
                 }
             }
             catch (Exception e)
@@ -432,7 +432,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.RestoreRssNew(rssID, user);
+                    m_proxy.RestoreRssNew(rssID, user);
                 }
             }
             catch (Exception e)
@@ -450,7 +450,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.BrowseRssNew(rssID, user);
+                    m_proxy.BrowseRssNew(rssID, user);
                 }
             }
             catch (Exception e)
@@ -471,7 +471,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.PurgeRssFeeds(before);
+                    m_proxy.PurgeRssFeeds(before);
                 }
             }
             catch (Exception e)
@@ -489,7 +489,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    return m_pipeProxy.IsRssNewHidden(rssID, user);
+                    return m_proxy.IsRssNewHidden(rssID, user);
                 }
             }
             catch (Exception e)
@@ -507,7 +507,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    return m_pipeProxy.IsRssNewBrowsed(rssID, user);
+                    return m_proxy.IsRssNewBrowsed(rssID, user);
                 }
             }
             catch (Exception e)
@@ -528,7 +528,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
 
-                    m_pipeProxy.PurgeRssNewStatus(rssIDs);
+                    m_proxy.PurgeRssNewStatus(rssIDs);
                 }
             }
             catch (Exception e)

@@ -27,8 +27,8 @@ namespace ZalviRo.Driver.Interop.Secure
         /// The proxy is assigned only after the factory has been created from the same binding and
         /// address. Dispose closes the factory and then drops the proxy.
         /// </summary>
-        private ChannelFactory<IRights> m_pipeFactory = null;
-        private IRights m_pipeProxy = null;
+        private ChannelFactory<IRights> m_channelFactory = null;
+        private IRights m_proxy = null;
 
         /// <summary>
         /// This stays false until a connection method completes, and turns false when the channel
@@ -50,7 +50,7 @@ namespace ZalviRo.Driver.Interop.Secure
             m_authBehavior = null;
             // An existing proxy is torn down through Dispose, which closes the factory and nulls
             // both fields before new ones are built. Dispose also runs the base class disposal.
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 this.Dispose();
 
             try
@@ -73,13 +73,13 @@ namespace ZalviRo.Driver.Interop.Secure
                 // The address is loopback only. The service must run on this machine, on the port
                 // read above, under the Secure/Rights path.
                 EndpointAddress endpointAddr = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Rights", intPortZalviRo.Value));
-                m_pipeFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
+                m_channelFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
 
                 // CreateChannel does not contact the service. A wrong port or a stopped service
                 // shows up on the first operation, not here, and m_bConnected is set to true
                 // anyway.
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -101,7 +101,7 @@ namespace ZalviRo.Driver.Interop.Secure
         protected void CheckConnection()
         {
             this.m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 this.Dispose();
 
             try
@@ -115,11 +115,11 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 int? intPortZalviRo = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress endpointAddr = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Rights", intPortZalviRo.Value));
-                m_pipeFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_channelFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
 
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -140,7 +140,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
 
             this.m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 this.Dispose();
 
             try
@@ -154,17 +154,17 @@ namespace ZalviRo.Driver.Interop.Secure
 
                 int? intPortZalviRo = UserManagementService.ReadZalviRoLogPort(true);
                 EndpointAddress endpointAddr = new EndpointAddress(String.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Rights", intPortZalviRo.Value));
-                m_pipeFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
+                m_channelFactory = new ChannelFactory<IRights>(tcpBinding, endpointAddr);
 
                 // Add authent behavior to add authent headers
                 ZalviRo.Driver.Service.ZalviRoAuthentBehavior auth = new ZalviRo.Driver.Service.ZalviRoAuthentBehavior(dvUser, cnxId);
                 // The behavior must be on the endpoint before CreateChannel opens the factory. It
                 // adds the identity headers to calls made through the proxy built below.
-                this.m_pipeFactory.Endpoint.Behaviors.Add(auth);
+                this.m_channelFactory.Endpoint.Behaviors.Add(auth);
                 m_authBehavior = auth;
 
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -194,7 +194,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     List<ZalviRoRightInfos> rightsLst = new List<ZalviRoRightInfos>();
-                    ZalviRoRightInfos_wcf[] arrRights = m_pipeProxy.GetAllRights(company);
+                    ZalviRoRightInfos_wcf[] arrRights = m_proxy.GetAllRights(company);
 
                     ZalviRoRightInfos_wcf m;
                     // A null array from the service throws here and reaches the catch wrapped. An
@@ -230,7 +230,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    ZalviRoRightInfos_wcf right = m_pipeProxy.GetRightInfos( company,  rightName);
+                    ZalviRoRightInfos_wcf right = m_proxy.GetRightInfos( company,  rightName);
 
                     // A null result from the service throws NullReferenceException here, and the
                     // catch wraps it like any other failure.
@@ -253,7 +253,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     // The Boolean from the service is passed back unchanged.
-                    return m_pipeProxy.RightIDExists(company, rightID);
+                    return m_proxy.RightIDExists(company, rightID);
                
                 }
             }
@@ -272,7 +272,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    ZalviRoRightInfos_wcf right = m_pipeProxy.GetRightInfosByID(company, rightID);
+                    ZalviRoRightInfos_wcf right = m_proxy.GetRightInfosByID(company, rightID);
 
                     return new ZalviRoRightInfos(right.RightID, right.RightName, right.Description, right.ResourcesType, right.ResourcesTypeStr);
                 }
@@ -296,7 +296,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.AddNewRight(company, rightName, action, resources);
+                    m_proxy.AddNewRight(company, rightName, action, resources);
                 }
             }
             catch (Exception ex)
@@ -318,7 +318,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.RestoreRight(company, rightID, rightName, rightDesc, rightResType);
+                    m_proxy.RestoreRight(company, rightID, rightName, rightDesc, rightResType);
                 }
             }
             catch (Exception ex)
@@ -341,7 +341,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     // This is the same mapping as in GetAllRights, but into ZalviRoRight with
                     // company, item and resources fields. A null array throws and is wrapped; an
                     // empty array gives an empty result.
-                    ZalviRoRight_wcf[] arrRights = m_pipeProxy.GetAllUsersRights(company);
+                    ZalviRoRight_wcf[] arrRights = m_proxy.GetAllUsersRights(company);
 
                     ZalviRoRight_wcf m;
                     int size = arrRights.GetLength(0);
@@ -371,7 +371,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     List<ZalviRoRight> rightsLst = new List<ZalviRoRight>();
-                    ZalviRoRight_wcf[] arrRights = m_pipeProxy.GetUserAllRights(company, user);
+                    ZalviRoRight_wcf[] arrRights = m_proxy.GetUserAllRights(company, user);
 
                     ZalviRoRight_wcf m;
                     int size = arrRights.GetLength(0);
@@ -401,7 +401,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.UserRightByIDIsDefined(company, user, rightID);
+                    return m_proxy.UserRightByIDIsDefined(company, user, rightID);
             
                 }
             }
@@ -419,7 +419,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    ZalviRoRight_wcf right = m_pipeProxy.GetUserRightByID(company, user, rightID);
+                    ZalviRoRight_wcf right = m_proxy.GetUserRightByID(company, user, rightID);
 
                     return new ZalviRoRight(right.RightID, right.RightName, right.Company, right.ItemID, right.Action, right.Resources, right.ResourcesStr);
                 }
@@ -438,7 +438,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    ZalviRoRight_wcf right = m_pipeProxy.GetUserRight(company, user, rightName);
+                    ZalviRoRight_wcf right = m_proxy.GetUserRight(company, user, rightName);
 
                     return new ZalviRoRight(right.RightID, right.RightName, right.Company, right.ItemID, right.Action, right.Resources, right.ResourcesStr);
                 }
@@ -457,7 +457,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SetUserRight(company, user, rightName, rightAction, rightRessources);
+                    m_proxy.SetUserRight(company, user, rightName, rightAction, rightRessources);
                 }
             }
             catch (Exception ex)
@@ -474,7 +474,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SetUserRightByID(company, user, rightID, rightAction, rightRessources);
+                    m_proxy.SetUserRightByID(company, user, rightID, rightAction, rightRessources);
                 }
             }
             catch (Exception ex)
@@ -514,7 +514,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
 
                     // The whole list goes to the service in a single call.
-                    m_pipeProxy.SetUserRights(company, user, rightsLst.ToArray());
+                    m_proxy.SetUserRights(company, user, rightsLst.ToArray());
                 }
             }
             catch (Exception ex)
@@ -531,7 +531,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.RemoveUserRight(company, user, rightName);
+                    return m_proxy.RemoveUserRight(company, user, rightName);
                
                 }
             }
@@ -549,7 +549,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.RemoveUserRightByID(company, user, rightID);
+                    return m_proxy.RemoveUserRightByID(company, user, rightID);
                
                 }
             }
@@ -568,7 +568,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.ResetUserRights(company, user);
+                    m_proxy.ResetUserRights(company, user);
                 }
             }
             catch (Exception ex)
@@ -587,7 +587,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     List<ZalviRoRight> rightsLst = new List<ZalviRoRight>();
-                    ZalviRoRight_wcf[] arrRights = m_pipeProxy.GetAllGroupsRights(company);
+                    ZalviRoRight_wcf[] arrRights = m_proxy.GetAllGroupsRights(company);
 
                     ZalviRoRight_wcf m;
                     int size = arrRights.GetLength(0);
@@ -617,7 +617,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
 
                     List<ZalviRoRight> rightsLst = new List<ZalviRoRight>();
-                    ZalviRoRight_wcf[] arrRights = m_pipeProxy.GetGroupAllRights(company, groupName);
+                    ZalviRoRight_wcf[] arrRights = m_proxy.GetGroupAllRights(company, groupName);
 
                     ZalviRoRight_wcf m;
                     int size = arrRights.GetLength(0);
@@ -646,7 +646,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    ZalviRoRight_wcf right = m_pipeProxy.GetGroupRight(company, groupName, rightName);
+                    ZalviRoRight_wcf right = m_proxy.GetGroupRight(company, groupName, rightName);
 
                     return new ZalviRoRight(right.RightID, right.RightName, right.Company, right.ItemID, right.Action, right.Resources, right.ResourcesStr);
                 }
@@ -666,7 +666,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.GroupRightByIDIsDefined(company, groupName, rightID);
+                    return m_proxy.GroupRightByIDIsDefined(company, groupName, rightID);
                
                 }
             }
@@ -684,7 +684,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    ZalviRoRight_wcf right = m_pipeProxy.GetGroupRightByID(company, groupName, rightID);
+                    ZalviRoRight_wcf right = m_proxy.GetGroupRightByID(company, groupName, rightID);
 
                     return new ZalviRoRight(right.RightID, right.RightName, right.Company, right.ItemID, right.Action, right.Resources, right.ResourcesStr);
                 }
@@ -703,7 +703,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SetGroupRight(company, groupName, rightName, rightAction, rightResources);
+                    m_proxy.SetGroupRight(company, groupName, rightName, rightAction, rightResources);
                 }
             }
             catch (Exception ex)
@@ -720,7 +720,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.SetGroupRightByID(company, groupName, rightID, rightAction, rightResources);
+                    m_proxy.SetGroupRightByID(company, groupName, rightID, rightAction, rightResources);
                 }
             }
             catch (Exception ex)
@@ -759,7 +759,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     }
 
 
-                    m_pipeProxy.SetGroupRights(company, groupName, rightsLst.ToArray());
+                    m_proxy.SetGroupRights(company, groupName, rightsLst.ToArray());
                 }
             }
             catch (Exception ex)
@@ -776,7 +776,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.RemoveGroupRight(company, groupName, rightName);
+                    return m_proxy.RemoveGroupRight(company, groupName, rightName);
                
                 }
             }
@@ -794,7 +794,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    return m_pipeProxy.RemoveGroupRightByID(company, groupName, rightID);
+                    return m_proxy.RemoveGroupRightByID(company, groupName, rightID);
                 }
             }
             catch (Exception ex)
@@ -812,7 +812,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
 
-                    m_pipeProxy.ResetGroupRights(company, groupName);
+                    m_proxy.ResetGroupRights(company, groupName);
                 }
             }
             catch (Exception ex)
@@ -828,34 +828,34 @@ namespace ZalviRo.Driver.Interop.Secure
             using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name)))
             {
                 // Clean Proxy
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
                     // Cleanup runs only while a proxy exists. Closing the factory also closes the
                     // channels it created.
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
-                        // Gestion libération VIA pipeFactory
+                        // Gestion libération VIA m_channelFactory
                         try
                         {
                             // Close shuts the factory down gracefully. It can throw
                             // CommunicationException when the factory has faulted, or
                             // TimeoutException. In either case Abort tears it down at once. Any
                             // other exception type leaves this method uncaught.
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (System.ServiceModel.CommunicationException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (System.TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         // The factory is nulled after Close or Abort, so a second Dispose skips
                         // this block.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
 
                 // Base disposal runs on every call, including the calls that CheckConnection and

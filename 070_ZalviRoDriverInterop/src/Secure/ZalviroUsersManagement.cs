@@ -30,8 +30,8 @@ namespace ZalviRo.Driver.Interop.Secure
         /// Owns the proxy below. Closing the factory in Dispose also closes the channel it created,
         /// so the proxy is never closed separately.
         /// </summary>
-        ChannelFactory<wSecure.IUsers> m_pipeFactory = null;
-        wSecure.IUsers m_pipeProxy = null;
+        ChannelFactory<wSecure.IUsers> m_channelFactory = null;
+        wSecure.IUsers m_proxy = null;
         #endregion
 
         #region Protected field
@@ -56,7 +56,7 @@ namespace ZalviRo.Driver.Interop.Secure
             m_authBehavior = null;
             // Any earlier factory is torn down before a new one is built, so only one factory and
             // proxy are live at a time.
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
             try
             {
@@ -71,9 +71,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 tcpBinding.SendTimeout = Common.ReadNetworkTimeout();
                 //Endpoint
                 EndpointAddress edAddress = new EndpointAddress("net.tcp://127.0.0.1:" + nPort + "/ZalviRoDriverService/Secure/Users");
-                m_pipeFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_channelFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -96,7 +96,7 @@ namespace ZalviRo.Driver.Interop.Secure
             // Cleared before teardown for the same reason as in the public overload: a failed
             // attempt stays retryable.
             m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
             try
             {
@@ -108,10 +108,10 @@ namespace ZalviRo.Driver.Interop.Secure
                 //Endpoint
                 int nPort = WCF.UserManagementService.ReadZalviRoLogPort(true).Value;
                 EndpointAddress edAddress = new EndpointAddress(string.Format(@"net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Users", nPort));
-                m_pipeFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
-                if (m_authBehavior != null) m_pipeFactory.Endpoint.Behaviors.Add(m_authBehavior);
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_channelFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
+                if (m_authBehavior != null) m_channelFactory.Endpoint.Behaviors.Add(m_authBehavior);
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -129,7 +129,7 @@ namespace ZalviRo.Driver.Interop.Secure
         public void InitConnection(string dvUser, string cnxId)
         {
             m_bConnected = false;
-            if (m_pipeProxy != null)
+            if (m_proxy != null)
                 Dispose();
             try
             {
@@ -140,14 +140,14 @@ namespace ZalviRo.Driver.Interop.Secure
                 //Endpoint
                 int nPort = WCF.UserManagementService.ReadZalviRoLogPort(true).Value;
                 EndpointAddress edAddress = new EndpointAddress(@"net.tcp://127.0.0.1:" + nPort + @"/ZalviRoDriverService/Secure/Users");
-                m_pipeFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
+                m_channelFactory = new ChannelFactory<wSecure.IUsers>(tcpBinding, edAddress);
                 ZalviRoAuthentBehavior newInspector = new ZalviRoAuthentBehavior(dvUser, cnxId);
                 // Must come before CreateChannel. Behaviours are applied when the factory opens
                 // for the first channel, so one added later does not reach this proxy.
-                m_pipeFactory.Endpoint.Behaviors.Add(newInspector);
+                m_channelFactory.Endpoint.Behaviors.Add(newInspector);
                 m_authBehavior = newInspector;
-                m_pipeProxy = Common.OpenChannel(ref m_pipeFactory);
-                ((ICommunicationObject)m_pipeProxy).Faulted += delegate { m_bConnected = false; };
+                m_proxy = Common.OpenChannel(ref m_channelFactory);
+                ((ICommunicationObject)m_proxy).Faulted += delegate { m_bConnected = false; };
             }
             catch (Exception ex)
             {
@@ -175,7 +175,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     List<ZalviRoUser> luser = new List<ZalviRoUser>();
                     // An empty array from the service gives an empty result, not null.
-                    wSecure.ZalviRoUser_wcf[] rUsers = m_pipeProxy.GetUsers(company);
+                    wSecure.ZalviRoUser_wcf[] rUsers = m_proxy.GetUsers(company);
                     foreach (wSecure.ZalviRoUser_wcf user in rUsers)
                         luser.Add(new ZalviRoUser(user.UserName, user.UserCompany, user.UserLastName, user.UserPwd, user.IsActive, user.IsCal, user.IsWebBuilderUser));
                     return luser.ToArray();
@@ -200,7 +200,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         CheckConnection();
                     // The reply is turned into a ZalviRoUser field by field. The interop object
                     // holds no reference to the wire record.
-                    wSecure.ZalviRoUser_wcf rUser = m_pipeProxy.GetUser(company, user);
+                    wSecure.ZalviRoUser_wcf rUser = m_proxy.GetUser(company, user);
                     return new ZalviRoUser(rUser.UserName, rUser.UserCompany, rUser.UserLastName, rUser.UserPwd, rUser.IsActive, rUser.IsCal, rUser.IsWebBuilderUser);
                 }
             }
@@ -219,7 +219,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.UserExists(company, user);
+                    return m_proxy.UserExists(company, user);
                 }
             }
             catch (Exception ex)
@@ -237,7 +237,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.IsUserAdmin(company, user);
+                    return m_proxy.IsUserAdmin(company, user);
                 }
             }
             catch (Exception ex)
@@ -255,7 +255,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    m_pipeProxy.AddNewUser(company, user, lastName, password, bActive, bCal, bWebBuilder);
+                    m_proxy.AddNewUser(company, user, lastName, password, bActive, bCal, bWebBuilder);
                 }
             }
             catch (Exception ex)
@@ -273,7 +273,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    m_pipeProxy.RestoreUser(company, user, lastName, password, bActive, bCal, bWebBuilder);
+                    m_proxy.RestoreUser(company, user, lastName, password, bActive, bCal, bWebBuilder);
                 }
             }
             catch (Exception ex)
@@ -305,7 +305,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     zalviro_user.IsActive = zalviroUser.IsActive;
                     zalviro_user.IsCal = zalviroUser.IsCal;
                     zalviro_user.IsWebBuilderUser = zalviroUser.IsWebBuilderUser;
-                    m_pipeProxy.UpdateUser(company, user, zalviro_user);
+                    m_proxy.UpdateUser(company, user, zalviro_user);
                 }
             }
             catch (Exception ex)
@@ -336,7 +336,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     zalviro_user.IsActive = bActive;
                     zalviro_user.IsCal = bCal;
                     zalviro_user.IsWebBuilderUser = bWebBuilder;
-                    m_pipeProxy.UpdateUser(company, user, zalviro_user);
+                    m_proxy.UpdateUser(company, user, zalviro_user);
                 }
             }
             catch (Exception ex)
@@ -355,7 +355,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
                     // The service's boolean is passed back unchanged.
-                    return m_pipeProxy.RemoveUser(company, user);
+                    return m_proxy.RemoveUser(company, user);
                 }
             }
             catch (Exception ex)
@@ -373,7 +373,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    m_pipeProxy.SetUserLoginDataSource(company, user, datasource, dsLogin, dsPwd);
+                    m_proxy.SetUserLoginDataSource(company, user, datasource, dsLogin, dsPwd);
                 }
             }
             catch (Exception ex)
@@ -391,7 +391,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    m_pipeProxy.RestoreUserLoginDataSource(company, user, datasource, dsLogin, dsPwd);
+                    m_proxy.RestoreUserLoginDataSource(company, user, datasource, dsLogin, dsPwd);
                 }
             }
             catch (Exception ex)
@@ -414,7 +414,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
                     List<CnDDSLogin> lDsLogin = new List<CnDDSLogin>();
-                    wSecure.CnDDSLogin_wcf[] rDSLogins = m_pipeProxy.GetUserDataSourceLogins(company, user);
+                    wSecure.CnDDSLogin_wcf[] rDSLogins = m_proxy.GetUserDataSourceLogins(company, user);
                     foreach (wSecure.CnDDSLogin_wcf dsLogin in rDSLogins)
                         lDsLogin.Add(new CnDDSLogin(company, user, dsLogin.Datasource, dsLogin.DSLogin, dsLogin.DSPassword));
                     return lDsLogin.ToArray();
@@ -440,7 +440,7 @@ namespace ZalviRo.Driver.Interop.Secure
                     if (!m_bConnected)
                         CheckConnection();
                     List<CnDDSLogin> lDsLogin = new List<CnDDSLogin>();
-                    wSecure.CnDDSLogin_wcf[] rDSLogins = m_pipeProxy.GetUsersDataSourceLogins(company);
+                    wSecure.CnDDSLogin_wcf[] rDSLogins = m_proxy.GetUsersDataSourceLogins(company);
                     foreach (wSecure.CnDDSLogin_wcf dsLogin in rDSLogins)
                         lDsLogin.Add(new CnDDSLogin(dsLogin.Company, dsLogin.UserID, dsLogin.Datasource, dsLogin.DSLogin, dsLogin.DSPassword));
                     return lDsLogin.ToArray();
@@ -461,7 +461,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.UserDataSourceLoginExists(company, user, datasource);
+                    return m_proxy.UserDataSourceLoginExists(company, user, datasource);
                 }
             }
             catch (Exception ex)
@@ -479,7 +479,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    wSecure.CnDDSLogin_wcf rDSLogin = m_pipeProxy.GetUserDataSourceLogin(company, user, datasource);
+                    wSecure.CnDDSLogin_wcf rDSLogin = m_proxy.GetUserDataSourceLogin(company, user, datasource);
                     // Company and user come from the arguments, as in GetUserDataSourceLogins.
                     return new CnDDSLogin(company, user, rDSLogin.Datasource, rDSLogin.DSLogin, rDSLogin.DSPassword);
                 }
@@ -499,7 +499,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.RemoveUserLoginDataSource(company, user, datasource);
+                    return m_proxy.RemoveUserLoginDataSource(company, user, datasource);
                 }
             }
             catch (Exception ex)
@@ -534,7 +534,7 @@ namespace ZalviRo.Driver.Interop.Secure
                         newDS.DSPassword = dsLogin.DSPassword;
                         lDS.Add(newDS);
                     }
-                    m_pipeProxy.SetUserLogins(company, user, lDS.ToArray());
+                    m_proxy.SetUserLogins(company, user, lDS.ToArray());
                 }
             }
             catch (Exception ex)
@@ -552,7 +552,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.GetWindowsUserGroups(company, user);
+                    return m_proxy.GetWindowsUserGroups(company, user);
                 }
             }
             catch (Exception ex)
@@ -570,7 +570,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.GetWindowsUserSecureGroups(company, user);
+                    return m_proxy.GetWindowsUserSecureGroups(company, user);
                 }
             }
             catch (Exception ex)
@@ -588,7 +588,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.GetNumberOfDeclaredConnectUsers(company);
+                    return m_proxy.GetNumberOfDeclaredConnectUsers(company);
                 }
             }
             catch (Exception ex)
@@ -606,7 +606,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.GetUsersWithNoPassForReachableDataSource(company);
+                    return m_proxy.GetUsersWithNoPassForReachableDataSource(company);
                 }
             }
             catch (Exception ex)
@@ -624,7 +624,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.GetUsersNotInGroup(company);
+                    return m_proxy.GetUsersNotInGroup(company);
                 }
             }
             catch (Exception ex)
@@ -642,7 +642,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 {
                     if (!m_bConnected)
                         CheckConnection();
-                    return m_pipeProxy.ListUserAndGroup(company);
+                    return m_proxy.ListUserAndGroup(company);
                 }
             }
             catch (Exception ex)
@@ -662,29 +662,29 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
             {
-                if (m_pipeProxy != null)
+                if (m_proxy != null)
                 {
-                    if (m_pipeFactory != null)
+                    if (m_channelFactory != null)
                     {
                         try
                         {
-                            m_pipeFactory.Close();
+                            m_channelFactory.Close();
                         }
                         catch (CommunicationException)
                         {
                             // Abort releases the channel without the closing handshake, which a
                             // faulted channel cannot complete.
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         catch (TimeoutException)
                         {
-                            m_pipeFactory.Abort();
+                            m_channelFactory.Abort();
                         }
                         // Both fields are nulled so that a later connect sees no proxy and builds
                         // a fresh one instead of disposing again.
-                        m_pipeFactory = null;
+                        m_channelFactory = null;
                     }
-                    m_pipeProxy = null;
+                    m_proxy = null;
                 }
                 // Runs whether or not a proxy existed, so the base clean-up always happens.
                 m_bConnected = false;
