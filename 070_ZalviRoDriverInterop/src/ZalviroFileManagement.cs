@@ -59,7 +59,7 @@ namespace ZalviRo.Driver.Interop
                 NetTcpBinding binding = new NetTcpBinding();
                 // 2147483647 is Int32.MaxValue, the largest value allowed. The WCF default of
                 // 65536 bytes would reject large file contents or listings.
-                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 // Bounds how long each outgoing call may take before WCF throws a
                 // TimeoutException.
                 binding.SendTimeout = Common.ReadNetworkTimeout();

@@ -45,7 +45,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
-                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.SendTimeout = Common.ReadNetworkTimeout();
                 var logPort = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies",logPort.Value));
@@ -73,7 +73,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
-                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.SendTimeout = Common.ReadNetworkTimeout();
                 var logPort = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies", logPort.Value));
@@ -106,7 +106,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
-                binding.MaxReceivedMessageSize = 2147483647;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.SendTimeout = Common.ReadNetworkTimeout();
                 var logPort = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
                 var address = new EndpointAddress(string.Format("net.tcp://127.0.0.1:{0}/ZalviRoDriverService/Secure/Companies", logPort.Value));

@@ -54,7 +54,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 NetTcpBinding binding = new NetTcpBinding();
                 // 0x7fffffff is Int32.MaxValue (2,147,483,647 bytes). This lifts the WCF default
                 // limit of 65,536 bytes, so a large home page list is not rejected on receipt.
-                binding.MaxReceivedMessageSize = 0x7fffffff;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 // If no port is configured, port.Value throws InvalidOperationException. The catch
@@ -93,7 +93,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
-                binding.MaxReceivedMessageSize = 0x7fffffff;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? port = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
@@ -133,7 +133,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding binding = new NetTcpBinding();
-                binding.MaxReceivedMessageSize = 0x7fffffff;
+                binding.MaxReceivedMessageSize = Int32.MaxValue;
                 binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? port = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);

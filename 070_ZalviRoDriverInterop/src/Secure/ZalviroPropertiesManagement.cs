@@ -70,7 +70,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 // The default limit for a received message is 65,536 bytes. Raising it to
                 // Int32.MaxValue (2,147,483,647) lets large property arrays come back in one
                 // reply. The cast is needed because the property is a long.
-                l_binding.MaxReceivedMessageSize = (long)Int32.MaxValue;
+                l_binding.MaxReceivedMessageSize = Int32.MaxValue;
                 // Only the send timeout is set from configuration; every other timeout keeps the
                 // binding's defaults.
                 l_binding.SendTimeout = Common.ReadNetworkTimeout();
@@ -115,7 +115,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding l_binding = new NetTcpBinding();
-                l_binding.MaxReceivedMessageSize = (long)Int32.MaxValue;
+                l_binding.MaxReceivedMessageSize = Int32.MaxValue;
                 l_binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? serverPort = UserManagementService.ReadZalviRoLogPort(true);
@@ -157,7 +157,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding l_binding = new NetTcpBinding();
-                l_binding.MaxReceivedMessageSize = (long)Int32.MaxValue;
+                l_binding.MaxReceivedMessageSize = Int32.MaxValue;
                 l_binding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? serverPort = UserManagementService.ReadZalviRoLogPort(true);

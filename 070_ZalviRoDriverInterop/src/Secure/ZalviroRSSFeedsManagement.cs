@@ -59,7 +59,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 NetTcpBinding tcpBinding = new NetTcpBinding();
                 // This is int.MaxValue. Without it, WCF's default cap of 65536 bytes would reject
                 // large feed lists.
-                tcpBinding.MaxReceivedMessageSize = 2147483647;
+                tcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
                 tcpBinding.SendTimeout = Common.ReadNetworkTimeout(); 
                 // If no port is read, port.Value below throws InvalidOperationException. The catch
                 // turns that into a ZalviRoDriverException.
@@ -96,7 +96,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding tcpBinding = new NetTcpBinding();
-                tcpBinding.MaxReceivedMessageSize = 2147483647;
+                tcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
                 tcpBinding.SendTimeout = Common.ReadNetworkTimeout();
                 int? port = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
 
@@ -127,7 +127,7 @@ namespace ZalviRo.Driver.Interop.Secure
             try
             {
                 NetTcpBinding tcpBinding = new NetTcpBinding();
-                tcpBinding.MaxReceivedMessageSize = 2147483647;
+                tcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
                 tcpBinding.SendTimeout = Common.ReadNetworkTimeout(); 
                 int? port = ZalviRo.Driver.WCF.UserManagementService.ReadZalviRoLogPort(true);
              

@@ -61,7 +61,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
 
                 // Set the maximum message size to the largest allowed value
-                tcpBinding.MaxReceivedMessageSize = 2147483647L;
+                tcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
                 // This send timeout applies to every call made through the proxy built from this
                 // binding.
                 tcpBinding.SendTimeout = Common.ReadNetworkTimeout();
@@ -110,7 +110,7 @@ namespace ZalviRo.Driver.Interop.Secure
                 
 
                 // Set the maximum message size to the largest allowed value
-                tcpBinding.MaxReceivedMessageSize = 2147483647L;
+                tcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
                 tcpBinding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? intPortZalviRo = UserManagementService.ReadZalviRoLogPort(true);
@@ -149,7 +149,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
 
                 // Set the maximum message size to the largest allowed value
-                tcpBinding.MaxReceivedMessageSize = 2147483647L;
+                tcpBinding.MaxReceivedMessageSize = Int32.MaxValue;
                 tcpBinding.SendTimeout = Common.ReadNetworkTimeout();
 
                 int? intPortZalviRo = UserManagementService.ReadZalviRoLogPort(true);
