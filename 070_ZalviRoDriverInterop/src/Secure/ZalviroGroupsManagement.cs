@@ -196,7 +196,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 // using accepts null, so with TraceCallMode 0 no tracer is created and nothing is
                 // disposed. Otherwise the tracer spans the whole call.
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     // Lazy connect. If InitConnection already succeeded, its authenticated channel
                     // is kept and reused.
@@ -230,7 +230,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -253,7 +253,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -281,7 +281,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -304,7 +304,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -330,7 +330,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -363,7 +363,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -391,7 +391,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -414,7 +414,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -440,7 +440,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -467,7 +467,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -488,7 +488,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -514,7 +514,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -552,7 +552,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -574,7 +574,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -595,7 +595,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -621,7 +621,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -642,7 +642,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -663,7 +663,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -684,7 +684,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -705,7 +705,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -726,7 +726,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -747,7 +747,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -768,7 +768,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -789,7 +789,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+                using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
                 {
                     if (!m_bConnected)
                     {
@@ -815,7 +815,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// </summary>
         public override void Dispose()
         {
-            using (Common.TraceCallMode == 0 ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
+            using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)))
             {
                 if (m_proxy != null)
                 {

@@ -168,7 +168,7 @@ namespace ZalviRo.Driver.Interop.Secure
             {
                 // A using block on null is legal, so when tracing is off nothing is created or
                 // disposed.
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
 
                     // The channel is created when the flag is false or the channel has faulted.
@@ -205,7 +205,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -225,7 +225,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// </summary>
         public override void Dispose()
         {
-            using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+            using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
             {
                 if (m_proxy != null)
                 {
@@ -261,7 +261,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -294,7 +294,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -313,7 +313,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -331,7 +331,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -353,7 +353,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -370,7 +370,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -391,7 +391,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -409,7 +409,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -427,7 +427,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -445,7 +445,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -466,7 +466,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -484,7 +484,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -502,7 +502,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
@@ -523,7 +523,7 @@ namespace ZalviRo.Driver.Interop.Secure
         {
             try
             {
-                using (Common.TraceCallMode != 0 ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
+                using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
                     if (!m_bConnected || IsChannelFaulted())
                         CheckConnection();
