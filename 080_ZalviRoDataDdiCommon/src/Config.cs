@@ -93,7 +93,7 @@ namespace ZalviRo.Data.Ddi.Common
                 string alias = this.ini.GetProfileString(SourcesAlias, i.ToString(), string.Empty);
                 if (alias == string.Empty)
                     break;
-                configs[alias] = (IOneSourceConfiguration)OneSourceConfiguration.LoadConfig(ini, alias);
+                configs[alias] = OneSourceConfiguration.LoadConfig(ini, alias);
                 i += 1;
             }
         }

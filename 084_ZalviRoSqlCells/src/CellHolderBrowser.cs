@@ -34,7 +34,7 @@ namespace ZalviRo.SqlCells
         {
             // The value is never read; only the key matters, and adding the same index twice
             // leaves one entry.
-            mapSubCellsToIgnore[index] = (int) 1;
+            mapSubCellsToIgnore[index] = 1;
         }
     }
 

@@ -53,7 +53,7 @@ namespace ZalviRo.TabularData.Metadata
         {
             get
             {
-                if ((Type)null == Type)
+                if (null == Type)
                     return false;
                 else
                     return IsNumericType(Type);
@@ -78,7 +78,7 @@ namespace ZalviRo.TabularData.Metadata
         {
             get
             {
-                if ((Type)null == Type)
+                if (null == Type)
                     return null;
                 else
                     return Type.FullName;

@@ -155,7 +155,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi
 
             ExtraProjectsIds = GetExtraProjectIds(ini, configurationName);
 
-            var v = ini.GetProfileString(configurationName, "NetReportDb", (string)null);
+            var v = ini.GetProfileString(configurationName, "NetReportDb", null);
             if (!string.IsNullOrEmpty(v))
             {
                 MapAliasesToRealProjectID[NetReportDbAlias] = v;

@@ -332,7 +332,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi
             }
             if (base.hasColumnsOrTableDataReader())
             {
-                result = base.getColumnOrTableData((int)Index);
+                result = base.getColumnOrTableData(Index);
             }
             // A value of "\x01" from the column or table reader is returned as null.
             if (result == "\x01")
@@ -354,7 +354,7 @@ namespace ZalviRo.DVWeb.WebMenu.Client.Data.Ddi.IDdi
         {
             if (m.firstDataRunning)
             {
-                return (Int16)1;
+                return 1;
             }
             else
             {
