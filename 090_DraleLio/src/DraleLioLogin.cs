@@ -129,7 +129,7 @@ namespace DraleLio
 			CheckLoggedIn();
 
 			var query = new FolderQuery("root");
-			var docs = service.Query((DocumentsListQuery)query);
+			var docs = service.Query(query);
 
 			return docs;
 		}

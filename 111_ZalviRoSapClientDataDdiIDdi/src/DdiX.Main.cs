@@ -346,9 +346,9 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi
 				out IList<ZalviRo.Data.TempTablesHolderAndCleaner> tempTablesHolderAndCleanerList
 		)
 		{
-			var iExtractData = ((ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.ISubLevelExtractDataFactory)new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.SubLevelExtractDataFactory(
+			var iExtractData = new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.SubLevelExtractDataFactory(
 					m.levelsDefinitions
-				)).GetIExtractData();
+				).GetIExtractData();
 
 			var executor = new Extract.Executor(
 				m.levelsDefinitions,

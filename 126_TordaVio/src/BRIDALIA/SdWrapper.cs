@@ -175,7 +175,7 @@ namespace TordaVio.BRIDALIA
             #region get_uacl
             // This first pass only finds out whether the user already has an ACE. InitNewDACL then
             // reserves room for one more ACE only when needed.
-            for (int i = 0; i < (int)Dacl.AceCount; i++)
+            for (int i = 0; i < Dacl.AceCount; i++)
             {
                 IntPtr AceOffset;
 
@@ -253,7 +253,7 @@ namespace TordaVio.BRIDALIA
             IntPtr ptrNewSD = InitNewSD(AppID, ptrSD, ptrSID, LengthNewDacl, out LengthNewSD);
 
             // Second pass: copies the old ACEs, widening the user's mask on the way.
-            for (int i = 0; i < (int)Dacl.AceCount; i++)
+            for (int i = 0; i < Dacl.AceCount; i++)
             {
                 IntPtr ptrAce;
                 Win32Sec.GetAce(ptrDacl, (uint)i, out ptrAce);

@@ -388,11 +388,11 @@ namespace ZalviRo.Web.Services.Client.Data.D7Sql.Parameters
                                 }
                                 else if (someValue.IsKindOf("clSQLConstInteger"))
                                 {
-                                    values.Add((int)int.Parse(value));
+                                    values.Add(int.Parse(value));
                                 }
                                 else if (someValue.IsKindOf("clSQLConstNumeric"))
                                 {
-                                    values.Add((double)double.Parse(value));
+                                    values.Add(double.Parse(value));
                                 }
                                 else if (someValue.IsKindOf("clSQLConstTimeStamp"))
                                 {
