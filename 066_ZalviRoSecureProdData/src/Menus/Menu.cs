@@ -37,7 +37,7 @@ namespace ZalviRo.Secure.ProdData.Menus
             MenuItemType type = (MenuItemType)item.Type;
             // Item holds an object array and only its first element is read; an empty array throws
             // IndexOutOfRangeException.
-            dynamic tmp = ((object[])item.Item)[0];
+            dynamic rawComObject = ((object[])item.Item)[0];
 
             string alias = default(string);
 
@@ -45,7 +45,7 @@ namespace ZalviRo.Secure.ProdData.Menus
             // field at its default.
             try
             {
-                alias = tmp.Alias;
+                alias = rawComObject.Alias;
             }
             catch (Exception)
             {
@@ -55,7 +55,7 @@ namespace ZalviRo.Secure.ProdData.Menus
 
             try
             {
-                text = tmp.Text;
+                text = rawComObject.Text;
             }
             catch (Exception)
             {
@@ -67,13 +67,13 @@ namespace ZalviRo.Secure.ProdData.Menus
             {
                 // If Id cannot be read, the item keeps a null Id and FindMenuItem can never match
                 // it.
-                id = tmp.Id;
+                id = rawComObject.Id;
             }
             catch (Exception)
             {
             }
 
-            return new MenuItemInfo { Level = level, Type = type, Id = id, RawComObject = tmp, Alias = alias, Text = text };
+            return new MenuItemInfo { Level = level, Type = type, Id = id, RawComObject = rawComObject, Alias = alias, Text = text };
         }
 
         private IEnumerable<MenuItemInfo> AsEnumerable(ID7SecureUserMenuItemsDatas[] items, int level)
