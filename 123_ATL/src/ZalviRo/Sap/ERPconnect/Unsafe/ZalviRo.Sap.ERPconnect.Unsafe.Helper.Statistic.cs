@@ -19,7 +19,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
             return new SAP_RFC_STATISTIC(&native);
         }
 
-        private void __no_seh_scalar_destructor()
+        private void ReleaseManaged()
         {
         }
     }

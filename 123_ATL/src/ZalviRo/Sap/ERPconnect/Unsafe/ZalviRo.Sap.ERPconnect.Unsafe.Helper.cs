@@ -16,7 +16,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             if (disposing)
             {
-                this.__no_seh_scalar_destructor();
+                this.ReleaseManaged();
             }
         }
 

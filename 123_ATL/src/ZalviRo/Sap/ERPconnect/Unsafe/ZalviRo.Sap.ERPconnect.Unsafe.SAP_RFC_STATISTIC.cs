@@ -434,7 +434,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         /// Empty, so disposing releases nothing; the type implements IDisposable only for a uniform
         /// lifetime pattern.
         /// </summary>
-        private void __no_seh_scalar_destructor()
+        private void ReleaseManaged()
         {
         }
 
@@ -442,7 +442,7 @@ namespace ZalviRo.Sap.ERPconnect.Unsafe
         {
             if (disposing)
             {
-                this.__no_seh_scalar_destructor();
+                this.ReleaseManaged();
             }
         }
 
