@@ -231,14 +231,14 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             // Takes a copy of every tab page while all of them are still attached. The show/hide
             // methods remove pages and later add back these same instances, so the list must be
             // filled before any of them runs.
-            int num = this.tabControl1.TabPages.Count;
-            for (int i = 0; i < num; i++)
+            int pageCount = this.tabControl1.TabPages.Count;
+            for (int i = 0; i < pageCount; i++)
             {
                 TabPage tabPage = tabControl1.TabPages[i];
                 tabControl1tabs.Add(tabPage);
             }
-            num = this.tabControl2.TabPages.Count;
-            for (int i = 0; i < num; i++)
+            pageCount = this.tabControl2.TabPages.Count;
+            for (int i = 0; i < pageCount; i++)
             {
                 TabPage tabPage = tabControl2.TabPages[i];
                 tabControl2tabs.Add(tabPage);
@@ -412,8 +412,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                 case ModelEventArgs.EventTypeEnum.SapClientIdChanged:
                     try
                     {
-                        List<string> list = ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Config.GetSAPBapisFromURL(this.model.URL);
-                        this.rebuildSAPURL(list);
+                        this.rebuildSAPURL(ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Config.GetSAPBapisFromURL(this.model.URL));
                         break;
                     }
                     catch (Exception)
@@ -750,8 +749,8 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             {
                 // This reads the text box, not the model URL. The model gets the new text only in
                 // textBoxURL_Validating.
-                string text = getURLWithoutServices(this.textBoxURL.Text);
-                if (this.urlForWhichTheCurrentKnownGoodCredentialInfoIs != text)
+                string urlWithoutServices = getURLWithoutServices(this.textBoxURL.Text);
+                if (this.urlForWhichTheCurrentKnownGoodCredentialInfoIs != urlWithoutServices)
                 {
                     this.lastKnownGoodCredentialInfo = null;
                     this.urlForWhichTheCurrentKnownGoodCredentialInfoIs = string.Empty;
@@ -1159,22 +1158,22 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             System.Windows.Forms.TextBox valuesTextBox = (System.Windows.Forms.TextBox)sender;
             try
             {
-                string text = this.textBoxURL.Text;
+                string url = this.textBoxURL.Text;
                 if (model.SapMode)
                 {
-                    if (!text.Contains("/") && !text.Contains(@"\"))
+                    if (!url.Contains("/") && !url.Contains(@"\"))
                     {
-                        if (!text.Contains(":"))
+                        if (!url.Contains(":"))
                         {
-                            text += ":8000";
+                            url += ":8000";
                         }
-                        text = "http://" + text + @"/sap/bc/soap/wsdl11?sap-client=800&services=BAPI_SALESORDER_GETLIST";
-                        this.textBoxURL.Text = text;
+                        url = "http://" + url + @"/sap/bc/soap/wsdl11?sap-client=800&services=BAPI_SALESORDER_GETLIST";
+                        this.textBoxURL.Text = url;
                     }
                 }
                 // If the controller rejects the URL, the validation is cancelled and focus stays
                 // in the box.
-                this.controller.SetURL(text);
+                this.controller.SetURL(url);
                 // Runs after SetURL because it reads the client id from the model URL, not from
                 // the text box.
                 this.updateSapClientId();
@@ -1455,30 +1454,30 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
         private void rebuildSAPURL(List<string> SelectedBAPIs)
         {
             StringBuilder stringBuilder = new StringBuilder();
-            bool flag = true;
-            foreach (string text in SelectedBAPIs)
+            bool first = true;
+            foreach (string bapi in SelectedBAPIs)
             {
-                string text2 = text.Trim();
-                if (string.Empty != text2)
+                string trimmedBapi = bapi.Trim();
+                if (string.Empty != trimmedBapi)
                 {
-                    if (!flag)
+                    if (!first)
                     {
                         stringBuilder.Append(",");
                     }
                     else
                     {
-                        flag = false;
+                        first = false;
                     }
-                    stringBuilder.Append(text2);
+                    stringBuilder.Append(trimmedBapi);
                 }
             }
             string functions = stringBuilder.ToString();
-            Uri uRL = new Uri(this.model.URL);
-            if (!uRL.Scheme.StartsWith("http"))
+            Uri serviceUri = new Uri(this.model.URL);
+            if (!serviceUri.Scheme.StartsWith("http"))
             {
-                throw new Exception("can't list RFC with this protocol [" + uRL.Scheme + "] for the service URL");
+                throw new Exception("can't list RFC with this protocol [" + serviceUri.Scheme + "] for the service URL");
             }
-            NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(uRL.Query);
+            NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(serviceUri.Query);
             // Removing before adding keeps one value per key. Add alone would append a second
             // value.
             nameValueCollection.Remove("sap-client");
@@ -1487,10 +1486,10 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             nameValueCollection.Add("services", functions);
             Uri uri = new Uri(string.Concat(new string[]
             {
-                uRL.Scheme,
+                serviceUri.Scheme,
                 "://",
-                uRL.Authority,
-                uRL.AbsolutePath,
+                serviceUri.Authority,
+                serviceUri.AbsolutePath,
                 "?",
                 nameValueCollection.ToString()
             }));
@@ -1680,19 +1679,19 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
 
         private static string getURLWithoutServices(string url)
         {
-            Uri uRL = new Uri(url);
-            if (!uRL.Scheme.StartsWith("http"))
+            Uri serviceUri = new Uri(url);
+            if (!serviceUri.Scheme.StartsWith("http"))
             {
-                throw new Exception("can't list RFC with this protocol [" + uRL.Scheme + "] for the service URL");
+                throw new Exception("can't list RFC with this protocol [" + serviceUri.Scheme + "] for the service URL");
             }
-            NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(uRL.Query);
+            NameValueCollection nameValueCollection = HttpUtility.ParseQueryString(serviceUri.Query);
             nameValueCollection.Remove("services");
             Uri uri = new Uri(string.Concat(new string[]
             {
-                uRL.Scheme,
+                serviceUri.Scheme,
                 "://",
-                uRL.Authority,
-                uRL.AbsolutePath,
+                serviceUri.Authority,
+                serviceUri.AbsolutePath,
                 "?",
                 nameValueCollection.ToString()
             }));
@@ -1781,17 +1780,17 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
             System.Windows.Forms.TextBox valuesTextBox = (System.Windows.Forms.TextBox)sender;
             try
             {
-                string text = this.textBoxLastM3WSHtmlPage.Text;
+                string url = this.textBoxLastM3WSHtmlPage.Text;
                 if (model.M3Mode)
                 {
-                    if (!text.Contains("/") && !text.Contains(@"\"))
+                    if (!url.Contains("/") && !url.Contains(@"\"))
                     {
-                        if (!text.Contains(":"))
+                        if (!url.Contains(":"))
                         {
-                            text += ":21005";
+                            url += ":21005";
                         }
-                        text = "http://" + text + @"/lws-ws/";
-                        this.textBoxLastM3WSHtmlPage.Text = text;
+                        url = "http://" + url + @"/lws-ws/";
+                        this.textBoxLastM3WSHtmlPage.Text = url;
                     }
                 }
             }
