@@ -157,55 +157,55 @@ namespace ZalviRo.Driver.Service
                 { 
                                new Uri(string.Format("{0}:{1}/{2}", "net.tcp://127.0.0.1", theZalviRoLogPort, "ZalviRoDriverService"))
                 });
-                int num = 0;
+                int endpointIndex = 0;
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.ICompanies), this.GetNewNetTcpBinding(), "Secure/Companies");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IGroups), this.GetNewNetTcpBinding(), "Secure/Groups");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IUsers), this.GetNewNetTcpBinding(), "Secure/Users");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IUsersGroups), this.GetNewNetTcpBinding(), "Secure/UsersGroups");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IDDIs), this.GetNewNetTcpBinding(), "Secure/DDIs");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IMenus), this.GetNewNetTcpBinding(), "Secure/Menus");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IProperties), this.GetNewNetTcpBinding(), "Secure/Properties");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IRights), this.GetNewNetTcpBinding(), "Secure/Rights");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.ISecure), this.GetNewNetTcpBinding(), "Secure");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IRSSFeeds), this.GetNewNetTcpBinding(), "Secure/RSSFeeds");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.IHomePage), this.GetNewNetTcpBinding(), "Secure/Homepages");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(Driver.WCF.Secure.ILastExports), this.GetNewNetTcpBinding(), "Secure/LastExports");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(IFileManager), this.GetNewNetTcpBinding(), "FileManagement");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(WCF.MenuBuilder.IMenuBuilderManager), this.GetNewNetTcpBinding(), "MenuBuilderManagement");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(WCF.OAuth2.IOAuth2Module), this.GetNewNetTcpBinding(), "OAuth2Management");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 this.zalviroDALTcpServiceHost.AddServiceEndpoint(typeof(WCF.IZalviRoLogManager), this.GetNewNetTcpBinding(), "ZalviRoLog");
-                this.zalviroDALTcpServiceHost.Description.Endpoints[num++].Behaviors.Add(new ZalviRoAuthentBehavior());
+                this.zalviroDALTcpServiceHost.Description.Endpoints[endpointIndex++].Behaviors.Add(new ZalviRoAuthentBehavior());
 
                 // Mono's net.tcp opens one socket per listen address: the endpoints share the base
                 // address and one binding, and each call still reaches its contract by its own address.
@@ -302,14 +302,14 @@ namespace ZalviRo.Driver.Service
                 var dvuser = request.Headers.GetHeader<string>(headerPos);
                 if (Driver.WCF.MyAuthHelper.CrackParameter(dvuser, out protocol, out user))
                 {
-                    string[] array = user.Split(new char[]
+                    string[] userAndCompany = user.Split(new char[]
                 {
                     '@'
                 });
-                    user = array[0];
-                    if (array.GetLength(0) > 1)
+                    user = userAndCompany[0];
+                    if (userAndCompany.GetLength(0) > 1)
                     {
-                        company = array[1];
+                        company = userAndCompany[1];
                     }
                 }
                 else
@@ -321,10 +321,10 @@ namespace ZalviRo.Driver.Service
             {
                 protocol = Driver.WCF.MyAuthHelper.protocol.NT;
                 user = ServiceSecurityContext.Current.WindowsIdentity.Name;
-                string[] array2 = user.Split(new char[] { '\\' });
-                if (array2.GetLength(0) > 1)
+                string[] domainAndUser = user.Split(new char[] { '\\' });
+                if (domainAndUser.GetLength(0) > 1)
                 {
-                    user = array2[1];
+                    user = domainAndUser[1];
                 }
             }
             OperationContext.Current.OutgoingMessageHeaders.Add(MessageHeader.CreateHeader("user", "zalviro.dal.service", user));
