@@ -91,8 +91,7 @@ namespace ZalviRo.SqlCells.Wrapper
 			[return: MarshalAs(UnmanagedType.U1)]
 			get
 			{
-				bool b = m_autoDelete;
-				return b;
+				return m_autoDelete;
 			}
 		}
 

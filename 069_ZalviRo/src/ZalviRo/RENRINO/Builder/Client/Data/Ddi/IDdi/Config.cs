@@ -296,8 +296,7 @@ namespace ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi
 				_config = GetConfiguration(configurationName);
 			} // if
 
-			ProviderConfiguration providerConfiguration = this._config.ProviderConfiguration;
-			return providerConfiguration;
+			return this._config.ProviderConfiguration;
 		}
 
 		protected override  DdiConnectionInfos.DdiIds GetDdiID()
