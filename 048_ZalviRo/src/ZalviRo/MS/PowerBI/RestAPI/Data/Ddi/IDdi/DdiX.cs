@@ -167,10 +167,10 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 				{
 					// Host column indexes are 1-based while the reader is 0-based, so index 1
 					// reads column 0.
-					object obj = _currentReader[Index - 1];
-					if (obj == null)
+					object cellValue = _currentReader[Index - 1];
+					if (cellValue == null)
 						return null;
-					return obj.ToString();
+					return cellValue.ToString();
 				}
 				else
 					throw BuildNoDataReaderException();
