@@ -62,21 +62,21 @@ namespace ZalviRo.Server.Metrics
 
         public MapKeyToExpandoObjectBase ToDictionary()
         {
-            var list = new MapSortedKeyToExpandoObject();
+            var map = new MapSortedKeyToExpandoObject();
             foreach (var item in this)
             {
-                dynamic obj = new System.Dynamic.ExpandoObject();
-                obj.LastTime = item.LastTimeMeasure;
-                obj.Count = item.CountMeasure;
-                obj.MaxTime = item.MaxTimeMeasure;
-                obj.MinTime = item.MinTimeMeasure;
-                obj.MedianTime = item.MedianTimeMeasure;
-                obj.AvgTime = item.AvgTimeMeasure;
-                obj.HarMeanSpeed = item.HarMeanSpeed;
+                dynamic metrics = new System.Dynamic.ExpandoObject();
+                metrics.LastTime = item.LastTimeMeasure;
+                metrics.Count = item.CountMeasure;
+                metrics.MaxTime = item.MaxTimeMeasure;
+                metrics.MinTime = item.MinTimeMeasure;
+                metrics.MedianTime = item.MedianTimeMeasure;
+                metrics.AvgTime = item.AvgTimeMeasure;
+                metrics.HarMeanSpeed = item.HarMeanSpeed;
 
-                list.MapKeyToValue[item.Alias] = obj;
+                map.MapKeyToValue[item.Alias] = metrics;
             }
-            return list;
+            return map;
         }
     }
 }

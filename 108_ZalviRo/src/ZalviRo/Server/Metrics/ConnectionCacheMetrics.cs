@@ -54,17 +54,17 @@ namespace ZalviRo.Server.Metrics
 
         public MapKeyToExpandoObjectBase ToDictionary()
         {
-            var list = new MapSortedKeyToExpandoObject();
+            var map = new MapSortedKeyToExpandoObject();
             foreach (var item in this)
             {
-                dynamic obj = new System.Dynamic.ExpandoObject();
-                obj.Cached = item.CachedMeasure;
-                obj.Active = item.ActiveMeasure;
+                dynamic metrics = new System.Dynamic.ExpandoObject();
+                metrics.Cached = item.CachedMeasure;
+                metrics.Active = item.ActiveMeasure;
 
                 // Keyed by alias, so a repeated alias replaces the earlier entry.
-                list.MapKeyToValue[item.Alias] = obj;
+                map.MapKeyToValue[item.Alias] = metrics;
             }
-            return list;
+            return map;
         }
     }
 }
