@@ -35,12 +35,12 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.Tokens
         {
             // Works on a clone so encrypting its token strings leaves this instance's tokens
             // readable.
-            var obj = Clone() as AccessTokenResult;
+            var encrypted = Clone() as AccessTokenResult;
             var crypt = new EncryptDecryptPassword();
-            obj.access_token = crypt.Encrypt(obj.AccessToken);
-            obj.refresh_token = crypt.Encrypt(obj.RefreshToken);
+            encrypted.access_token = crypt.Encrypt(encrypted.AccessToken);
+            encrypted.refresh_token = crypt.Encrypt(encrypted.RefreshToken);
             // Compact JSON keeps the stored value on one line, as an INI entry needs.
-            return obj.ToJson(Formatting.None);
+            return encrypted.ToJson(Formatting.None);
         }
 
         /// <inheritdoc />
@@ -55,13 +55,13 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.Tokens
 
         public static Token FromEncryptedJson(string s)
         {
-            AccessTokenResult obj = JsonConvert.DeserializeObject<AccessTokenResult>(s);
+            AccessTokenResult tokenResult = JsonConvert.DeserializeObject<AccessTokenResult>(s);
             var crypt = new EncryptDecryptPassword();
             // Decrypted values replace the encrypted strings before the result is cloned into a
             // Token.
-            obj.AccessToken = crypt.Decrypt(obj.access_token);
-            obj.RefreshToken = crypt.Decrypt(obj.refresh_token);
-            return Token.FromAccessTokenResult(obj);
+            tokenResult.AccessToken = crypt.Decrypt(tokenResult.access_token);
+            tokenResult.RefreshToken = crypt.Decrypt(tokenResult.refresh_token);
+            return Token.FromAccessTokenResult(tokenResult);
         }
     }
 }
