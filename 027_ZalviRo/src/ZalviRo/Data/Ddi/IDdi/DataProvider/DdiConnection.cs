@@ -138,7 +138,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                 if (I == null)
                     NextNextResult = false;
                 else
-                    NextNextResult = (bool)I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_MORE_ROWS, (uint)0);
+                    NextNextResult = (bool)I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_MORE_ROWS, 0);
             }
             catch (NullReferenceException)
             {
@@ -242,27 +242,27 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                     }
                 }
 
-                object objectListener = (int)1;
+                object objectListener = 1;
                 I.SetInfo((short)DDIXLib.DDI_InfoTypes.INFO_XML_SUPPORT,
                            objectListener);
 
                 // Formats are read once per Open and kept both in DDI form and as .NET format
                 // strings.
                 nativeDateFormat = I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_DATE_FORMAT,
-                    (uint)0).ToString();
+                    0).ToString();
 
                 nativeTimeFormat = I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_TIME_FORMAT,
-                    (uint)0).ToString();
+                    0).ToString();
 
                 nativeDateTimeFormat = I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_TSTAMP_FORMAT,
-                    (uint)0).ToString();
+                    0).ToString();
 
                 nativeDateFormatForDateTime = ZalviRo.Data.Ddi.Common.Helper.DdiDateTimeFormatToDotNetDateTimeFormat(nativeDateFormat);
                 nativeTimeFormatForDateTime = ZalviRo.Data.Ddi.Common.Helper.DdiDateTimeFormatToDotNetDateTimeFormat(nativeTimeFormat);
                 nativeDateTimeFormatForDateTime = ZalviRo.Data.Ddi.Common.Helper.DdiDateTimeFormatToDotNetDateTimeFormat(nativeDateTimeFormat);
 
                 object o = I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_DDICONNECTIONINFORMATIONS,
-                                         (uint)0);
+                                         0);
 
                 DdiConnectionInfos = Unsafe.Helpers.BuildDdiConnectionInfoFromVariant(o);
 
@@ -271,7 +271,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                     // The unboxing requires GetInfo to return a boxed Int16. Any failure leaves
                     // ddiId at its previous value.
                     int ddiId = (short)I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_DDI_ID,
-                                         (uint)0);
+                                         0);
 
                     this.ddiId = (DdiConnectionInfos.DdiIds) ddiId;
                 }
@@ -282,7 +282,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                 try
                 {
                     int ddiId = (short)I.GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_REMOTE_DDI_ID,
-                                         (uint)0);
+                                         0);
 
                     // This falls back to the local id, so the local id must be read first.
                     this.remoteDdiId = (DdiConnectionInfos.DdiIds)ddiId;

@@ -140,7 +140,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                                 if (UseServiceNotd7dccSXD)
                                     cacheServer = ZalviRo.Core.ActivatorUtilities.CreateInstance<D7DCCXLib.ID7ConnectionCacheServer>("D7ConnectionCacheServerSX.D7ConnectionCacheServerSX.1");
                                 else
-                                    cacheServer = (D7DCCXLib.ID7ConnectionCacheServer)((D7DCCSXDLib.D7ConnectionCacheServerSXD)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("EBD2415E-ABBE-11D3-888B-0000B45E9E36"))));
+                                    cacheServer = ((D7DCCSXDLib.D7ConnectionCacheServerSXD)Activator.CreateInstance(System.Runtime.InteropServices.Marshal.GetTypeFromCLSID(new Guid("EBD2415E-ABBE-11D3-888B-0000B45E9E36"))));
                             }
                         }
                         else
