@@ -40,7 +40,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog
                 // The cubes level always uses the default definition types, not the type
                 // parameters, because the cube browser factory is written against those types.
                 lst.Add(
-                        new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition((Enum)TableTypeEnum.CubesArtificialLevel, parent_CAST_TO_ILevelsDecription)
+                        new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition(TableTypeEnum.CubesArtificialLevel, parent_CAST_TO_ILevelsDecription)
                         {
                             Name = "Cubes",
                             Description = "Sap Cubes and Cube Queries (BEx)",
@@ -53,7 +53,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog
 
             // Queries and RFC levels are always added, whatever the options.
             lst.Add(
-                    new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition((Enum)TableTypeEnum.QueryArtificialLevel, parent_CAST_TO_ILevelsDecription)
+                    new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition(TableTypeEnum.QueryArtificialLevel, parent_CAST_TO_ILevelsDecription)
                     {
                         Name = "Queries",
                         Description = "SAP Queries (SQ01)",
@@ -66,7 +66,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog
             // A second queries level with the same type but the name "Queries!" and Hidden set; it
             // is not listed but can still be reached by that name.
             lst.Add(
-                    new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition((Enum)TableTypeEnum.QueryArtificialLevel, parent_CAST_TO_ILevelsDecription)
+                    new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition(TableTypeEnum.QueryArtificialLevel, parent_CAST_TO_ILevelsDecription)
                     {
                         Name = "Queries!",
                         Description = "SAP Queries (SQ01)",
@@ -80,7 +80,7 @@ namespace ZalviRo.Sap.Client.Data.Catalog
 
             // Only the RFC level gets rfcList, which its tables browser uses.
             lst.Add(
-                    new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition((Enum)TableTypeEnum.RfcArtificialLevel, parent_CAST_TO_ILevelsDecription)
+                    new ZalviRo.D7Sql.Arguments.Execute.Generic.ArtificialLevel.LevelDefinition(TableTypeEnum.RfcArtificialLevel, parent_CAST_TO_ILevelsDecription)
                     {
                         Name = "RFC",
                         Description = "RFC and BAPI",

@@ -87,11 +87,11 @@ namespace ZalviRo.Sap.Client.Data.Extract
             switch (path[0])
             {
                 case "Cubes":
-                    return ((ZalviRo.D7Sql.Arguments.Execute.IExtractData)new ZalviRo.Sap.Client.Data.Cubes.Extract.Data(levelsDefinitions, cnxProvider, options)).Execute(oneTableData);
+                    return new ZalviRo.Sap.Client.Data.Cubes.Extract.Data(levelsDefinitions, cnxProvider, options).Execute(oneTableData);
                 case "Queries":
-                    return ((ZalviRo.D7Sql.Arguments.Execute.IExtractData)new ZalviRo.Sap.Client.Data.Queries.Extract.Data(levelsDefinitions, cnxProvider, iDataEnv.QueriesIDataEnv)).Execute(oneTableData);
+                    return new ZalviRo.Sap.Client.Data.Queries.Extract.Data(levelsDefinitions, cnxProvider, iDataEnv.QueriesIDataEnv).Execute(oneTableData);
                 case "RFC":
-                    return ((ZalviRo.D7Sql.Arguments.Execute.IExtractData)new ZalviRo.Sap.Client.Data.Rfc.Extract.Data(levelsDefinitions, cnxProvider, iDataEnv.RfcsIDataEnv)).Execute(oneTableData);
+                    return new ZalviRo.Sap.Client.Data.Rfc.Extract.Data(levelsDefinitions, cnxProvider, iDataEnv.RfcsIDataEnv).Execute(oneTableData);
                 default:
                     // Any other first component cannot be read here and raises
                     // UnsupportedNodeType.

@@ -76,7 +76,7 @@ namespace ZalviRo.Sap.Client.Data.Queries
             Clear();
             try
             {
-                var reader = new ReadTable((ERPConnect.R3Connection)cnx);
+                var reader = new ReadTable(cnx);
                 reader.AddField(USERSGROUPColumnString);
                 reader.AddField(COMMENTColumnString);
 

@@ -190,10 +190,10 @@ namespace ZalviRo.Sap.Client.Data.Catalog.Caching
             if (null != iCacheManager)
             {
                 // Storing null removes the entry, so null can never be cached as a value.
-                if (null == (Object)data)
+                if (null == data)
                     iCacheManager.Remove(catalogCache.BuildKeyString(key));
                 else
-                    iCacheManager.Add(catalogCache.BuildKeyString(key), (Object)data);
+                    iCacheManager.Add(catalogCache.BuildKeyString(key), data);
             }
         }
 
