@@ -66,7 +66,7 @@ namespace ZenteRex.Infrastrcture
             // Active limits go past the cache size. With 25, warning is 37 (from 37.5), critical
             // is 50 and maximum is 62 (from 62.5).
             newCmd.ActiveMeasure.UnserializedWarningValue = (long)(connectionCache * 1.5);
-            newCmd.ActiveMeasure.UnserializedCriticalValue = (long)(connectionCache * 2);
+            newCmd.ActiveMeasure.UnserializedCriticalValue = connectionCache * 2;
             newCmd.ActiveMeasure.UnserializedMinimumValue = 0;
             newCmd.ActiveMeasure.UnserializedMaximumValue = (long)(connectionCache * 2.5);
 

@@ -240,7 +240,7 @@ namespace ZalviRo.Server.Metrics
                 take = 0;
             }
 
-            return take <= 0 ? (Int32?)null : (Int32?)take;
+            return take <= 0 ? null : take;
         }
 
         /// <summary>

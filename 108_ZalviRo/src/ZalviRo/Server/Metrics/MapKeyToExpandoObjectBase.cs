@@ -93,7 +93,7 @@ namespace ZalviRo.Server.Metrics
                     // The label joins the group key and the counter name, then turns spaces into
                     // underscores: "Disk C" and "Free Space" give "Disk_C_Free_Space".
                     sb.Append((key + "_" + commitedLog).Replace(" ", "_") + "=");
-                    var value = (object) counterDictionary[commitedLog];
+                    var value = counterDictionary[commitedLog];
                     if (value is Measure)
                     {
                         sb.Append(((Measure)value).ToString(NagiosUnitsText.Instance));
@@ -145,7 +145,7 @@ namespace ZalviRo.Server.Metrics
         private static string GetMeasureAsString(dynamic measure, string defaultValue)
         {
             // Null gives the caller's default; otherwise the value's Data is rendered as text.
-            return measure == null ? defaultValue : (string) ((dynamic)measure).Data.ToString();
+            return measure == null ? defaultValue : (string) measure.Data.ToString();
         }
 
         public string ToNagiosFormat()
@@ -206,7 +206,7 @@ namespace ZalviRo.Server.Metrics
                         builder.Append(",");
                     }
                     builder.Append("(");
-                    var value = (object) counterDictionary[commitedLog];
+                    var value = counterDictionary[commitedLog];
                     builder.Append(time.QuoteString("'")).Append(",");
                     builder.Append((key + "_" + commitedLog).Replace(" ", "_").QuoteString("'")).Append(",");
                     // A null value is written as SQL NULL; other values go in as their plain text,
