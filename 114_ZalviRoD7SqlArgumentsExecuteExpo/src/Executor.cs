@@ -145,7 +145,7 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Export
         public override ZalviRo.D7Sql.Arguments.Execute.TablesFieldsAndCriterias GetTablesFieldsAndCriterias(string levelInSQl, ZalviRo.D7Sql.Arguments.Parameters.TablesFieldsAndCriterias tablesFieldsAndCriterias)
         {
             if (!ContainsKey(levelInSQl))
-                this[levelInSQl] = (new TablesFieldsAndCriterias(tablesFieldsAndCriterias)) as ZalviRo.D7Sql.Arguments.Execute.TablesFieldsAndCriterias;
+                this[levelInSQl] = new TablesFieldsAndCriterias(tablesFieldsAndCriterias);
             return this[levelInSQl];
         }
     }
@@ -258,9 +258,9 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Export
         {
             ExportIDataReaderSetToSql r2s;
             if (dontUseBulkCopy)
-                r2s = new ExportIDataReaderSetToSql((IDbConnection)cnx);
+                r2s = new ExportIDataReaderSetToSql(cnx);
             else 
-                r2s=new ExportIDataReaderSetToSqlServer((IDbConnection)cnx);
+                r2s=new ExportIDataReaderSetToSqlServer(cnx);
             lock (this)
             {
                 currentExporter = r2s;
@@ -314,9 +314,9 @@ namespace ZalviRo.D7Sql.Arguments.Execute.Export
                     export=NeededTables.ContainsKey(dt.TableName);
                 if (export)
                 {
-                    if ((dt is IAlreadyExportedInSqlServer) && (StagingDatabaseIsSameAsExistingTableDatabase((IAlreadyExportedInSqlServer)dt as IAlreadyExportedInSqlServer)))
+                    if ((dt is IAlreadyExportedInSqlServer) && (StagingDatabaseIsSameAsExistingTableDatabase((IAlreadyExportedInSqlServer)dt)))
                     {
-                        IAlreadyExportedInSqlServer alreadyExportedInSqlServer = (IAlreadyExportedInSqlServer)dt as IAlreadyExportedInSqlServer;
+                        IAlreadyExportedInSqlServer alreadyExportedInSqlServer = (IAlreadyExportedInSqlServer)dt;
                         String tableNameInSourceDatabase = dt.TableName;
                         String tablePath = alreadyExportedInSqlServer.TablePath;
                         string[] tablePathTokens = ZalviRo.Data.Helper.SplitPath(tablePath, '.', '"');
