@@ -67,7 +67,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
             {
                 // Each element is cloned as a NameAndSqlDbType, so the cast fails for any other
                 // INameAndSqlDbType in the list.
-                clone.Add((INameAndSqlDbType)(NameAndSqlDbType)f.Clone());
+                clone.Add((NameAndSqlDbType)f.Clone());
             }
             return clone;
         }

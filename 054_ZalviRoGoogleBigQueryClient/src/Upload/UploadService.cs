@@ -451,7 +451,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
                      // twice.
                      foreach (var data in streamProviders)
                      {
-                        ((IDisposable)data).Dispose();
+                        data.Dispose();
                      }
                      // Si llego acá, la operación ha sido exitosa.
                      // Removemos de la lista cuando ya fue subido, se lleva esa result.
@@ -530,7 +530,7 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
                      }
                      foreach (var data in streamProviders)
                      {
-                        ((IDisposable)data).Dispose();
+                        data.Dispose();
                      }
                      foreach (var data in notCompatibleFiles)
                      {

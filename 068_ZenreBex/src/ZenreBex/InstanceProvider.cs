@@ -62,7 +62,7 @@ namespace ZenreBex
                 {
                     if (uploadService != null)
                     {
-                        ((IDisposable)uploadService).Dispose();
+                        uploadService.Dispose();
                     }
                     // Cleared even when the cast or Dispose throws, so a later GetInstance returns
                     // null rather than a half-disposed service.

@@ -100,7 +100,7 @@ namespace ZenreBex
                         {
                         };
 
-                        var enhancedPaymentAuthManager = (System.ServiceModel.Description.ServiceAuthorizationBehavior)paymentHost.Description.Behaviors.Find<System.ServiceModel.Description.ServiceAuthorizationBehavior>();
+                        var enhancedPaymentAuthManager = paymentHost.Description.Behaviors.Find<System.ServiceModel.Description.ServiceAuthorizationBehavior>();
                         enhancedPaymentAuthManager.ServiceAuthorizationManager = paymentAuthManager;
                         // Lets the authorization manager test the caller against Windows group
                         // membership.
