@@ -514,7 +514,7 @@ namespace ZalviRo.Web.Protocol.Http
                         findType(conf.IDigestAuthenticate), new object[] { iValidateDigestNonce });
                 da.AuthRequired = Configuration.Auth;
 
-                this.iAuthenticate = (IAuthenticate)da;
+                this.iAuthenticate = da;
 
 
 

@@ -1305,7 +1305,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
         /// </summary>
         private void setCacheModeColumnsComboDataSource()
         {
-            DataGridView dataGridView = (DataGridView)this.dataGridViewCachePolicies;
+            DataGridView dataGridView = this.dataGridViewCachePolicies;
             DataGridViewComboBoxColumn dataGridViewComboBoxColumn = (DataGridViewComboBoxColumn)dataGridView.Columns[1];
             // Clears the list before replacing it, so existing cells are not matched against the
             // old list during the change.

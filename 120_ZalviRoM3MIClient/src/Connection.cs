@@ -50,7 +50,7 @@ namespace ZalviRo.M3.MI.Client
         private static long GetNextConnectionNumber()
         {
             // Interlocked keeps numbers unique when connections are created on several threads.
-            return (long)Interlocked.Increment(ref _lastConnectionNumber);
+            return Interlocked.Increment(ref _lastConnectionNumber);
         }
 
         public static event NewConnectionHandler StaticOnNewConnection;

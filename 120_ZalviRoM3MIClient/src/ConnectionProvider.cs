@@ -138,7 +138,7 @@ namespace ZalviRo.M3.MI.Client
                 }
 
             }
-            return (IConnection)connection;
+            return connection;
         }
 
         public IReadOnlyConnectionParameters ConnectionParameters { get { return _connectionParametersProvider.GetConnectionParameters(); } }

@@ -33,12 +33,12 @@ namespace ZalviRo.RENRINO.Builder.Client.Data.Ddi.IDdi.UI.Config
             {
                 // Assumes the provider configuration is a Configuration; any other type throws
                 // InvalidCastException.
-                return ((ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Projects;
+                return _config.ProviderConfiguration.Projects;
             }
 
             set
             {
-                ((ZalviRo.RENRINO.Builder.Client.TabularData.Provider.Config.Configuration)_config.ProviderConfiguration).Projects = value;
+                _config.ProviderConfiguration.Projects = value;
 
                 if (ModelEventsHandler != null)
                     ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.ProjectsChanged));

@@ -312,7 +312,7 @@ namespace ZalviRo.RENRINO.Vem.Client
             //add extra information that is used by custom data plugins
             impInfo.extra = extra;
 
-            info.UserID = (string)""; //don't specify DB credentials! (they are env variables)
+            info.UserID = ""; //don't specify DB credentials! (they are env variables)
             info.Password = "";
             info.ExternallyAuthenticatedString = "";
             info.ExternallyAuthenticatedString = cookie.GetStringAt("EXTUSER");

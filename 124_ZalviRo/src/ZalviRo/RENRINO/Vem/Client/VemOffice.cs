@@ -95,7 +95,7 @@ namespace ZalviRo.RENRINO.Vem.Client
         {
             // Activated by class id (the coclass of VEMOfficeServiceProvider is CLSID
             // C0A0CD88-6ED6-402C-B895-9284FA324BB4), then used through the provider interface.
-            D7VEMLib.IVEMOfficeProvider provider = new D7VEMSERVICELib.VEMOfficeServiceProvider() as D7VEMLib.IVEMOfficeProvider;
+            D7VEMLib.IVEMOfficeProvider provider = new D7VEMSERVICELib.VEMOfficeServiceProvider();
             return provider.GetVEMOffice(1, null);
         }
     }

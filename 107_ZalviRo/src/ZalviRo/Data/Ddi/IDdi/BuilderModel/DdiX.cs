@@ -209,7 +209,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
             
             // Each new inner connection is a fresh COM object; it is cached only after every setup
             // step succeeded.
-            DDIXLib.IDdi ddi = (DDIXLib.IDdi)new DDIXLib.BothDdiXClass();
+            DDIXLib.IDdi ddi = new DDIXLib.BothDdiXClass();
 
             string _modelPwdSS = string.Empty;
             if (_modelPwd != null)
