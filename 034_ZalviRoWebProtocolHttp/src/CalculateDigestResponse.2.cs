@@ -79,9 +79,7 @@ namespace ZalviRo.Web.Protocol.Http
 
             string HA2 = CalculateHA2(iContextProps, hashFlagsHA2, uri);
 
-            string ret = CalculateResponse(hashFlagsResponse, HA1, HA2, nonce, qop, nc, cnonce);
-
-            return ret;
+            return CalculateResponse(hashFlagsResponse, HA1, HA2, nonce, qop, nc, cnonce);
         }
 
         public static void DetermineHashFlags(IContextProps iContextProps, IProvidePassword iProvidePassword, ref string username, string charset, out AuthenticateToolsHashFlagsEnum hashFlagsHA1, out AuthenticateToolsHashFlagsEnum hashFlagsHA2, out AuthenticateToolsHashFlagsEnum hashFlagsResponse)
@@ -128,9 +126,7 @@ namespace ZalviRo.Web.Protocol.Http
         {
             string httpMethod = iContextProps.GetProp((int)ContextPropsKeysEnum.HttpMethod).ToString();
 
-            var ret = CalculateHA2(hashFlags, uri, httpMethod);
-
-            return ret;
+            return CalculateHA2(hashFlags, uri, httpMethod);
         }
         public static string CalculateHA2(AuthenticateToolsHashFlagsEnum hashFlags, string uri, string httpMethod)
         {
@@ -142,8 +138,7 @@ namespace ZalviRo.Web.Protocol.Http
         public static string CalculateResponse(IContextProps iContextProps, AuthenticateToolsHashFlagsEnum hashFlagsHA2, AuthenticateToolsHashFlagsEnum hashFlags, string HA1, string uri, string nonce, string qop, string nc, string cnonce)
         {
             string HA2 = CalculateHA2(iContextProps, hashFlagsHA2, uri);
-            var ret = CalculateResponse(hashFlags, HA1, HA2, nonce, qop, nc, cnonce);
-            return ret;
+            return CalculateResponse(hashFlags, HA1, HA2, nonce, qop, nc, cnonce);
         }
 
         public static string CalculateResponse(AuthenticateToolsHashFlagsEnum hashFlags, string HA1, string HA2, string nonce, string qop, string nc, string cnonce)

@@ -71,8 +71,7 @@ namespace ZalviRo.Web.Protocol.Http
         /// </summary>
         public bool CheckValidNonce(string nonce, string nc, out NonceData data, bool dontRememberNCWasUsed)
         {
-            bool res = CheckValidNonce(nonce, nc, this.TimeoutInMinutes, out data, dontRememberNCWasUsed);
-            return res;
+            return CheckValidNonce(nonce, nc, this.TimeoutInMinutes, out data, dontRememberNCWasUsed);
         }
 
         /// <summary>
@@ -147,8 +146,7 @@ namespace ZalviRo.Web.Protocol.Http
 
         public static int StringNC2IntNC(string nc)
         {
-            int res = Int32.Parse(nc, NumberStyles.AllowHexSpecifier);
-            return res;
+            return Int32.Parse(nc, NumberStyles.AllowHexSpecifier);
         }
 
         /// <summary>
