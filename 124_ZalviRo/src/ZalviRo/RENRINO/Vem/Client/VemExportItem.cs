@@ -33,8 +33,7 @@ namespace ZalviRo.RENRINO.Vem.Client
             // not typed here.
             for(int i = 0; i < parameters.Count; i++)
             {
-                object obj = parameters[i];
-                yield return obj;
+                yield return parameters[i];
             }
         }
 

@@ -440,9 +440,7 @@ namespace ZalviRo.Data.Ddi.IDdi.DataProvider
                 collectionName = "Schema";
             }
 
-            DataTable newDataTable = null;
-
-            return newDataTable;
+            return null;
         }
     }
 }
