@@ -1199,22 +1199,22 @@ namespace ZalviRo.Sap.Client.Data.Cubes.Extract
                 var indexesInOriginalDTForTargetDT = new int[nbVars];
                 for (int i = 0; i < nbVars; i++)
                 {
-                    var var = listSelected[i];
-                    var var2 = (Dimension)var;
-                    switch (var2.Type)
+                    var selected = listSelected[i];
+                    var dimension = (Dimension)selected;
+                    switch (dimension.Type)
                     {
                         case DimensionType.Normal:
                         case DimensionType.Time:
-                            if (var is DimensionKey)
-                                indexesInOriginalDTForTargetDT[i] = mapDimToIndexInOriginalDT[var2] + indexInOriginalMeaReturned / 2;
+                            if (selected is DimensionKey)
+                                indexesInOriginalDTForTargetDT[i] = mapDimToIndexInOriginalDT[dimension] + indexInOriginalMeaReturned / 2;
                             else
-                                indexesInOriginalDTForTargetDT[i] = mapDimToIndexInOriginalDT[var];
+                                indexesInOriginalDTForTargetDT[i] = mapDimToIndexInOriginalDT[selected];
                             continue;
                         case DimensionType.KeyFigure:
-                            indexesInOriginalDTForTargetDT[i] = indexInOriginalMeaReturned + mapMeaToIndexInOriginalDT[var];
+                            indexesInOriginalDTForTargetDT[i] = indexInOriginalMeaReturned + mapMeaToIndexInOriginalDT[selected];
                             continue;
                         default:
-                            throwUnexpectedDimensionOrMeasure((Dimension)var);
+                            throwUnexpectedDimensionOrMeasure((Dimension)selected);
                             break;
                     }
                 }

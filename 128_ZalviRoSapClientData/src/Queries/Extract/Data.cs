@@ -399,10 +399,10 @@ namespace ZalviRo.Sap.Client.Data.Queries.Extract
         foreach (DataColumn column in result.Columns)
         {
           string columnName = column.ColumnName;
-          object eise = inputDR[columnName];
+          object cellValue = inputDR[columnName];
           // Each cell is converted to the target column type, so a date column holds DateTime
           // values rather than raw text.
-          resultDR[columnName] = Helper.SAPData2NetData(eise, column.DataType);
+          resultDR[columnName] = Helper.SAPData2NetData(cellValue, column.DataType);
         } // foreach (DataColumn column in result.Columns)
         result.Rows.Add(resultDR);
       } // foreach (DataRow inputDR in dt.Rows)
