@@ -311,8 +311,8 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Config
                         // index is selected. The default branch of
                         // comboBoxAuthenticationMode_SelectedIndexChanged turns that text back
                         // into the enum.
-                        int soustractor = this.comboBoxAuthenticationMode.Items.Add(model.CredentialsType.ToString());
-                        this.comboBoxAuthenticationMode.SelectedIndex = soustractor;
+                        int addedIndex = this.comboBoxAuthenticationMode.Items.Add(model.CredentialsType.ToString());
+                        this.comboBoxAuthenticationMode.SelectedIndex = addedIndex;
                         break;
                     }
             }

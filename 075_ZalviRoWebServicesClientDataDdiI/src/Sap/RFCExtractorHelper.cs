@@ -64,10 +64,10 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.UI.Sap.MethodsViewer
 		{
 			var functions = new RFCFUNC[0];
 			getClt().RFC_FUNCTION_SEARCH(funcNameMask, ref functions, groupNameMask, searchedLanguage);
-			var text = new Regex(Regex.Escape(functionTextMask ?? string.Empty).Replace(@"\*", ".*"), RegexOptions.IgnoreCase);
+			var functionTextRegex = new Regex(Regex.Escape(functionTextMask ?? string.Empty).Replace(@"\*", ".*"), RegexOptions.IgnoreCase);
 			foreach (var function in functions ?? new RFCFUNC[0])
 			{
-				if (text.IsMatch(function.STEXT ?? string.Empty))
+				if (functionTextRegex.IsMatch(function.STEXT ?? string.Empty))
 					dt.Rows.Add(new object[] { function.FUNCNAME, function.GROUPNAME, function.STEXT });
 			}
 		}
