@@ -439,13 +439,13 @@ namespace ZalviRo.Newtonsoft.Json
                 case SqlDbType.SmallDateTime:
                 case SqlDbType.DateTime2:
                     DateTime date1 = (DateTime)value;
-                    string str1 = string.Format("Date({0},{1},{2},{3},{4},{5})", date1.Year, date1.Month - 1, date1.Day, date1.Hour, date1.Minute, date1.Second);
-                    _writer.WriteValue(str1);
+                    string dateText = string.Format("Date({0},{1},{2},{3},{4},{5})", date1.Year, date1.Month - 1, date1.Day, date1.Hour, date1.Minute, date1.Second);
+                    _writer.WriteValue(dateText);
                     break;
                 case SqlDbType.DateTimeOffset:
                     DateTimeOffset dateOffset = (DateTimeOffset)value;
-                    string str2 = string.Format("Date({0},{1},{2},{3},{4},{5})", dateOffset.Year, dateOffset.Month - 1, dateOffset.Day, dateOffset.Hour, dateOffset.Minute, dateOffset.Second);
-                    _writer.WriteValue(str2);
+                    string dateOffsetText = string.Format("Date({0},{1},{2},{3},{4},{5})", dateOffset.Year, dateOffset.Month - 1, dateOffset.Day, dateOffset.Hour, dateOffset.Minute, dateOffset.Second);
+                    _writer.WriteValue(dateOffsetText);
                     break;
                 case SqlDbType.Time:
                     TimeSpan time = (TimeSpan)value;

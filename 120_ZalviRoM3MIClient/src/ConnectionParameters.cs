@@ -153,10 +153,10 @@ namespace ZalviRo.M3.MI.Client
                 return nullSHA1;
             }
 
-            var array = enc.GetBytes(s);
+            var bytes = enc.GetBytes(s);
             using (var sha1 = new SHA1CryptoServiceProvider())
             {
-                return sha1.ComputeHash(array);
+                return sha1.ComputeHash(bytes);
             }
         }
 
