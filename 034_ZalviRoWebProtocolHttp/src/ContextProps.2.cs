@@ -15,9 +15,9 @@ namespace ZalviRo.Web.Protocol.Http
 		{
 			switch( key )
 			{
-				case 1:
+				case (int)ContextPropsKeysEnum.Browser:
 					return context.Request.Browser.Browser;
-				case 2:
+				case (int)ContextPropsKeysEnum.HttpMethod:
 					return context.Request.HttpMethod;
 				default:
 					return null;
