@@ -1,7 +1,0 @@
-namespace ZalviRo.DataFormat.Converters {
-    public enum DataFormatType {
-        Xml,
-        Json,
-        Resx
-    }
-}
