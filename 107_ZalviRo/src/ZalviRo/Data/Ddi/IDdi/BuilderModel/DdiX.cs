@@ -271,7 +271,7 @@ namespace ZalviRo.Data.Ddi.IDdi.BuilderModel
                 {
                     // Capabilities are read once from the inner data source and cached for the
                     // connection's lifetime.
-                    DdiConnectionInfos ddiInfos = Helpers.BuildDdiConnectionInfoFromVariant(GetModelDdiConnection().GetInfo(30000, 0));
+                    DdiConnectionInfos ddiInfos = Helpers.BuildDdiConnectionInfoFromVariant(GetModelDdiConnection().GetInfo((short)DDIXLib.DDI_InfoTypes.INFO_DDICONNECTIONINFORMATIONS, 0));
                     _modelDdiCap = ddiInfos.Capabilities;
                 }
             }
