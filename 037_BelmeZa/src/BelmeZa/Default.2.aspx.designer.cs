@@ -1,7 +1,0 @@
-namespace BelmeZa
-{
-    public partial class Default
-    {
-        protected global::System.Web.UI.HtmlControls.HtmlForm form1;
-    }
-}

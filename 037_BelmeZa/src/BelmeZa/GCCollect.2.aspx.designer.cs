@@ -1,7 +1,0 @@
-namespace BelmeZa
-{
-	public partial class GCCollect
-	{
-		protected global::System.Web.UI.HtmlControls.HtmlForm form1;
-	}
-}
