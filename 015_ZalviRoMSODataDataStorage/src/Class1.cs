@@ -18,8 +18,7 @@ namespace ZalviRo.MS.OData.Data.Storage
             System.Security.Cryptography.SHA1Managed hasher = new System.Security.Cryptography.SHA1Managed();
             System.Text.UnicodeEncoding encoding = new System.Text.UnicodeEncoding();
             byte[] bytes = encoding.GetBytes(s);            
-            byte[] sha1Hash = hasher.ComputeHash(bytes);
-            return sha1Hash;
+            return hasher.ComputeHash(bytes);
         }
 
         /// <summary>
@@ -36,8 +35,7 @@ namespace ZalviRo.MS.OData.Data.Storage
             // A null parameter set hashes like an empty string, so all parameterless queries share
             // one folder.
             string s = entityParametersValues == null ? string.Empty : entityParametersValues.ToString();
-            byte[] sha1 = SHA1(s);
-            return sha1;
+            return SHA1(s);
         }
 
     }

@@ -150,8 +150,7 @@ namespace ZalviRo.MS.OData.Data.Storage.Xml
                 if (!File.Exists(filePath))
                     return null;
 
-                RowsProviderFromSerializedXml result = RowsProviderFromSerializedXml.CreateFromGzipFile(filePath);
-                return result;
+                return RowsProviderFromSerializedXml.CreateFromGzipFile(filePath);
             }
         }
     }

@@ -55,9 +55,7 @@ namespace ZalviRo.MS.OData.Data.Storage.Xml
 
         public static string BuildTargetFilePath(string basePath, string nameSpace, string entityName, string fileName, IEntityParametersValues entityParametersValues, out byte[] parametersSha1, bool createDirectory = true)
         {
-            string result = BuildTargetFilePath(BuildNameSpacePath(basePath, nameSpace), BuildEntityRelativePath(entityName, entityParametersValues, out parametersSha1), fileName);
-
-            return result;
+            return BuildTargetFilePath(BuildNameSpacePath(basePath, nameSpace), BuildEntityRelativePath(entityName, entityParametersValues, out parametersSha1), fileName);
         }
 
         public static string StringToNTFSCompatibleString(string s)
@@ -84,9 +82,7 @@ namespace ZalviRo.MS.OData.Data.Storage.Xml
 
             // Not passed through CombineWithinBase here; BuildTargetFilePath checks the result
             // later.
-            string result = Path.Combine (StringToNTFSCompatibleString(entityName), StringToNTFSCompatibleString(strParamSha1));
-
-            return result;
+            return Path.Combine (StringToNTFSCompatibleString(entityName), StringToNTFSCompatibleString(strParamSha1));
         }
 
         public static string BuildNameSpacePath(string basePath, string nameSpace)
