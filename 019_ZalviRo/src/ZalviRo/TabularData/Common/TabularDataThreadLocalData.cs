@@ -155,14 +155,14 @@ namespace ZalviRo.TabularData.Common
         {
             Thread t = new Thread(new ParameterizedThreadStart(ThreadProc));
 
-            bool flag = GetCancelFlag();
+            bool cancelFlag = GetCancelFlag();
 
             var cache = GetCurrentThreadGuidCacheValue();
             t.Start(cache);
 
             t.Join();
 
-            flag = GetCancelFlag();
+            cancelFlag = GetCancelFlag();
         }
 
         private void ThreadProc(object param)
@@ -171,11 +171,11 @@ namespace ZalviRo.TabularData.Common
 
             Guid currentGuid = GetCurrentThreadGuidCacheValue().ThreadGuid;
 
-            bool flag = GetCancelFlag();
+            bool cancelFlag = GetCancelFlag();
             SetCancelFlag(true, cache.ThreadGuid);
-            flag = GetCancelFlag();
+            cancelFlag = GetCancelFlag();
 
-            flag = GetCancelFlag();
+            cancelFlag = GetCancelFlag();
         }
     }
 }

@@ -53,7 +53,7 @@ namespace sqlX.Wrappers.Client
 
             int hr = 0;
             IMoniker moniker = null;
-            object obj = null;
+            object runningObject = null;
 
             try
             {
@@ -62,11 +62,11 @@ namespace sqlX.Wrappers.Client
                 string szMoniker = $"!:{serverName}";
                 hr = CreateFileMoniker(szMoniker, out moniker);
                 if (hr != 0) throw GetExceptionForHR(hr);
-                hr = m_pROT.GetObject(moniker, out obj);
+                hr = m_pROT.GetObject(moniker, out runningObject);
                 if (hr != 0) throw GetExceptionForHR(hr);
                 // An object that is found but does not expose ID7Data is reported as
                 // E_NOINTERFACE, and the out value stays null.
-                ppDataObject = obj as ID7Data;
+                ppDataObject = runningObject as ID7Data;
                 if (ppDataObject == null) throw GetExceptionForHR(unchecked((int)0x80004002));
                 return 0;
             }
