@@ -378,8 +378,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 
 				// The invariant culture keeps numbers and dates independent of the host's regional
 				// settings.
-				string data = System.Convert.ToString(value, CultureInfo.InvariantCulture);
-				return data;
+				return System.Convert.ToString(value, CultureInfo.InvariantCulture);
 			}
 			catch (Exception ex)
 			{

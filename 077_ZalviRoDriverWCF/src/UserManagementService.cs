@@ -604,8 +604,7 @@ namespace ZalviRo.Driver.WCF
             try
             {
                 path = System.Environment.ExpandEnvironmentVariables(path);
-                var ret = File.Exists(path);
-                return ret;
+                return File.Exists(path);
             }
             catch (Exception ex)
             {
@@ -619,8 +618,7 @@ namespace ZalviRo.Driver.WCF
             try
             {
                 path = System.Environment.ExpandEnvironmentVariables(path);
-                var ret = Directory.Exists(path);
-                return ret;
+                return Directory.Exists(path);
             }
             catch (Exception ex)
             {

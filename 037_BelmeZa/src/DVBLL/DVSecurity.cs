@@ -24,9 +24,7 @@ namespace DVBLL
 
         public static UserAndAuthenticationMode.AuthMode ToUserManagementAuthMode(this AuthMode authMode)
         {
-            UserAndAuthenticationMode.AuthMode ret = (UserAndAuthenticationMode.AuthMode)authMode;
-
-            return ret;
+            return (UserAndAuthenticationMode.AuthMode)authMode;
         }
 
     
@@ -158,8 +156,7 @@ namespace DVBLL
             if (loginEntries == null)
                 return null;
 
-            string Rec = loginEntries.Where(x => x.Split('\t')[0] == PowerBI.Helper.DdiForPowerBIReportsDefaultDSN).FirstOrDefault();
-            return Rec;
+            return loginEntries.Where(x => x.Split('\t')[0] == PowerBI.Helper.DdiForPowerBIReportsDefaultDSN).FirstOrDefault();
         }
     }
 

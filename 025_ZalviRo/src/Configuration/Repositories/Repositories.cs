@@ -291,8 +291,7 @@ namespace ZalviRo.Configuration.Repositories
         private string readConnectParametersString(string repositoryName)
         {
             Ini ini = new Ini();
-            string s = ini.GetProfileString(RepositoriesSection, buildReposityEntry(repositoryName), string.Empty, RepositoriesIniFile);
-            return s;
+            return ini.GetProfileString(RepositoriesSection, buildReposityEntry(repositoryName), string.Empty, RepositoriesIniFile);
         }
         private void deleteConnectParametersString(string repositoryName)
         {

@@ -29,8 +29,7 @@ namespace DVBLL.PowerBI
             ZalviRo.Configuration.Common.Ini ini = new ZalviRo.Configuration.Common.Ini();
 
 
-            string ret = ini.GetProfileString("Web", DdiForPowerBIReportsBaseKey, DdiForPowerBIReportsDefaultDSN, aliaseFilename);
-            return ret;
+            return ini.GetProfileString("Web", DdiForPowerBIReportsBaseKey, DdiForPowerBIReportsDefaultDSN, aliaseFilename);
         }
         private static string GetDataSourceToUseForPowerBIReportsSupportFromProperties(string userName)
         {

@@ -348,8 +348,7 @@ namespace ZalviRo.SechlpSX.OData
         {
             Uri baseUri = this.BuildODataURI(false, scheme, host, port, root, itemType);
             // The item name is appended without escaping, so it has to be valid in a URI path.
-            Uri result = new Uri(baseUri.ToString() + "/" + itemName);
-            return result;
+            return new Uri(baseUri.ToString() + "/" + itemName);
         }
 
         public void Dispose()

@@ -26,8 +26,7 @@ namespace BelmeZa.ODataRequestHandler.Actions.InfraStructure.PendingExecutions
         public bool HasExpired()
         {
             // A zero timeout tests the event without blocking.
-            bool result = this.FinishedEvent.WaitOne(0);
-            return result;
+            return this.FinishedEvent.WaitOne(0);
         }
 
         private bool _disposed = false;
