@@ -990,8 +990,8 @@ namespace ZalviRo.Data.Ddi.IDdi
                 {
                     case DDI_DataTypes.TYP_DATE:
                         format_already_done = true;
-                        Nullable<DateTime> x = this.getDataAsDateTime(index);
-                        if (!x.HasValue)
+                        Nullable<DateTime> date = this.getDataAsDateTime(index);
+                        if (!date.HasValue)
                         {
                             // A null date is returned as the single character U+0001, which the
                             // host reads as null in lookup mode.
@@ -1004,13 +1004,13 @@ namespace ZalviRo.Data.Ddi.IDdi
                         {
                             // Produces an ODBC date escape. Example: 2021-03-04 becomes {d
                             // '2021-03-04'}.
-                            getDataResult = "{" + x.Value.ToString("\"\\d\" \\'yyyy-MM-dd\\'\\}");
+                            getDataResult = "{" + date.Value.ToString("\"\\d\" \\'yyyy-MM-dd\\'\\}");
                         }
                         break;
                     case DDI_DataTypes.TYP_TIME:
                         format_already_done = true;
-                        Nullable<DateTime> x2 = this.getDataAsDateTime(index);
-                        if (!x2.HasValue)
+                        Nullable<DateTime> time = this.getDataAsDateTime(index);
+                        if (!time.HasValue)
                         {
                             getDataResult = "\x0001";// Peculiarity of the DDiX (this is not part of .NET functionality) when in TABLE Lookup Mode, 
                                                         // the last value displayed (if the cancel button is pressed) is Ctrl+A (a bit like Ctrl+Z in a text editor CPE).
@@ -1020,13 +1020,13 @@ namespace ZalviRo.Data.Ddi.IDdi
                         else
                         {
                             // Example: 14:05:09 becomes {t '14:05:09'}.
-                            getDataResult = "{" + x2.Value.ToString("\\t \\'HH:mm:ss\\'\\}");
+                            getDataResult = "{" + time.Value.ToString("\\t \\'HH:mm:ss\\'\\}");
                         }
                         break;
                     case DDI_DataTypes.TYP_TIMESTAMP:
                         format_already_done = true;
-                        Nullable<DateTime> x3 = this.getDataAsDateTime(index);
-                        if (!x3.HasValue)
+                        Nullable<DateTime> timestamp = this.getDataAsDateTime(index);
+                        if (!timestamp.HasValue)
                         {
                             getDataResult = "\x0001";// Peculiarity of the DDiX (this is not part of .NET functionality) when in TABLE Lookup Mode, 
                                                         // the last value displayed (if the cancel button is pressed) is Ctrl+A (a bit like Ctrl+Z in a text editor CPE).
@@ -1037,7 +1037,7 @@ namespace ZalviRo.Data.Ddi.IDdi
                         {
                             // Example: {ts '2021-03-04 14:05:09.123'}, with milliseconds always
                             // given as three digits.
-                            getDataResult = "{" + x3.Value.ToString("\\t\\s \\'yyyy-MM-dd HH:mm:ss.fff\\'\\}");
+                            getDataResult = "{" + timestamp.Value.ToString("\\t\\s \\'yyyy-MM-dd HH:mm:ss.fff\\'\\}");
                         }
                         break;
                 }
