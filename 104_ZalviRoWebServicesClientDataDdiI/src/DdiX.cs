@@ -502,8 +502,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			string str = getData((short)index);
 			if(str==null)
 				return null;
-			DateTime res = ZalviRo.Data.Ddi.Common.Helper.DdiStandardFormatToDateTime(str);
-			return res;
+			return ZalviRo.Data.Ddi.Common.Helper.DdiStandardFormatToDateTime(str);
 		}
 
 		protected override short getFieldCount() {
@@ -1235,8 +1234,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 		private DDIXLib.IDdi getIDdiForFinalSelectExecution() {
 			if(null==m.iDdiForFinalSelectExecution) {
 				System.Type type = System.Type.GetTypeFromProgID("DdiX.DdiX.1");
-				object obj = System.Activator.CreateInstance(type);
-				DDIXLib.IDdi iddi = (DDIXLib.IDdi)obj;
+				DDIXLib.IDdi iddi = (DDIXLib.IDdi)System.Activator.CreateInstance(type);
 				iddi.Connect(m.config.SqlServerDDI, "", "");
 				iddi.SetQuietMode(true);
 				m.iDdiForFinalSelectExecution = iddi;
@@ -1256,8 +1254,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 					return iddi;
 				}
 				System.Type type = System.Type.GetTypeFromProgID("DdiX.DdiX.1");
-				object obj = System.Activator.CreateInstance(type);
-				DDIXLib.IDdi iddi2 = (DDIXLib.IDdi)obj;
+				DDIXLib.IDdi iddi2 = (DDIXLib.IDdi)System.Activator.CreateInstance(type);
 				iddi2.Connect(m.config.SqlServerDDI, "", "");
 				iddi2.SetQuietMode(true);
 				m.iDdiForFinalSelectExecution = iddi2;
@@ -1282,8 +1279,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 				}
 				else if(ret.GetType()==typeof(object[])) {
 					object[] returnValueArray = (object[])ret;
-					DataSet _ret = ViewOneServiceDescriptionAsTablesWithSQL2005Support.BuildDataSetFromArrayOfObjects(returnValueArray, omi.Name);
-					return _ret;
+					return ViewOneServiceDescriptionAsTablesWithSQL2005Support.BuildDataSetFromArrayOfObjects(returnValueArray, omi.Name);
 				}
 			}
 			return null;
