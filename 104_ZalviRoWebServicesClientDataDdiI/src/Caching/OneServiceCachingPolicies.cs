@@ -80,8 +80,8 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Caching
             var methods = keys.Where(e => e.ToLower().StartsWith("caching/")).Select(e => e.Split('/')[1]);
             foreach (string s in methods)
             {
-                string s2 = ini.GetProfileString(configurationName, "caching/" + s, "");
-                var op = OneMethodCachingPolicy.FromString(s2);
+                string policyText = ini.GetProfileString(configurationName, "caching/" + s, "");
+                var op = OneMethodCachingPolicy.FromString(policyText);
                 // A later key for the same method name replaces the earlier one.
                 this[s] = op;
             }

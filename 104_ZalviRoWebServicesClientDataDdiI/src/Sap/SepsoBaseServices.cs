@@ -28,30 +28,30 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi.Sap
             int cnt = lst.Count();
             rfcName = null;
             table = null;
-            string str2 = null;
+            string secondPart = null;
             if (cnt > 0)
             {
                 rfcName = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(lst[0], '"');
                 if (cnt > 1)
                 {
-                    str2 = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(lst[1], '"');
+                    secondPart = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(lst[1], '"');
                     if (cnt > 2) table = ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(lst[2], '"');
                 }
             }
             switch (cnt)
             {
                 case 1: return CommentProviderHelperLevelEnum.BAPI;
-                case 2: if (str2 == "parameters") return CommentProviderHelperLevelEnum.Parameters; break;
+                case 2: if (secondPart == "parameters") return CommentProviderHelperLevelEnum.Parameters; break;
                 case 3: return CommentProviderHelperLevelEnum.Table;
             }
             return CommentProviderHelperLevelEnum.Zero;
         }
         public string BuildTablePath(string rfcName, string table)
         {
-            var b0 = ZalviRo.Data.Helper.AddDelimiter(rfcName, '"');
-            var b1 = ZalviRo.Data.Helper.AddDelimiter("<output>", '"');
-            var b2 = ZalviRo.Data.Helper.AddDelimiter(table, '"');
-            return ZalviRo.Data.Helper.BuildPath(ZalviRo.Data.Helper.BuildPath(b0, b1, '.'), b2, '.');
+            var quotedRfcName = ZalviRo.Data.Helper.AddDelimiter(rfcName, '"');
+            var quotedOutput = ZalviRo.Data.Helper.AddDelimiter("<output>", '"');
+            var quotedTable = ZalviRo.Data.Helper.AddDelimiter(table, '"');
+            return ZalviRo.Data.Helper.BuildPath(ZalviRo.Data.Helper.BuildPath(quotedRfcName, quotedOutput, '.'), quotedTable, '.');
         }
 
         public IRfcFunc[] GetFunctions(string mask, string group, string language)
