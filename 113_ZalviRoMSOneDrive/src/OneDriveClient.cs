@@ -153,8 +153,7 @@ namespace ZalviRo.MS.OneDrive
                 GraphServiceClient client = GetAuthenticatedClient();
                 // WaitWithEvents blocks this synchronous COM call but keeps pumping Windows
                 // messages, so the host UI keeps painting.
-                var res = client.Me.Request().GetAsync().WaitWithEvents().UserPrincipalName;
-                return res;
+                return client.Me.Request().GetAsync().WaitWithEvents().UserPrincipalName;
             }
             catch (Exception ex)
             {
@@ -194,8 +193,7 @@ namespace ZalviRo.MS.OneDrive
                 var driveItems = client.Me.Drive.Items[folderId].Children.Request().GetAsync().WaitWithEvents();
                 res.Add(driveItems);
 
-                var ret = res.ToArray();
-                return ret;
+                return res.ToArray();
             }
             catch (Exception ex)
             {
@@ -262,8 +260,8 @@ namespace ZalviRo.MS.OneDrive
                         var result = provider.GetChunkRequestResponseAsync(request, readBuffer, trackedExceptions).WaitWithEvents();
 
                         size += request.RangeLength;
-                        var pctSize = (100L * size / (long)request.TotalSessionLength);
-                        var pctSizeTimes10 = (1000L * size / (long)request.TotalSessionLength);
+                        var pctSize = (100L * size / request.TotalSessionLength);
+                        var pctSizeTimes10 = (1000L * size / request.TotalSessionLength);
 
                         // itemResult is set only by a chunk that reports UploadSucceeded. If none
                         // does, it stays null.
@@ -279,8 +277,7 @@ namespace ZalviRo.MS.OneDrive
                     }
                     else
                     {
-                        var ret = new OneDriveItem(itemResult);
-                        return ret;
+                        return new OneDriveItem(itemResult);
                     }
                 }
             }
@@ -319,9 +316,7 @@ namespace ZalviRo.MS.OneDrive
             }
             else
             {
-                var exx = new Exception(ex.GetMessage(true));
-
-                return exx;
+                return new Exception(ex.GetMessage(true));
             }
         }
 

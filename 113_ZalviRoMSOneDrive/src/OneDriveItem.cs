@@ -75,8 +75,7 @@ namespace ZalviRo.MS.OneDrive
         public override string ToString()
         {
 			// ReSharper disable once UseStringInterpolation
-			var ret = Name + ", " + Id + ", " + global::Microsoft.VisualBasic.Strings.FormatNumber(Size, 0) + ", " + LastModifiedDateTime;
-            return ret;
+            return Name + ", " + Id + ", " + global::Microsoft.VisualBasic.Strings.FormatNumber(Size, 0) + ", " + LastModifiedDateTime;
         }
     }
 }
