@@ -14,7 +14,7 @@ namespace ZalviRo.MS.OneDrive
         {
             var ret = string.Empty;
 
-            var ex2 = ex;
+            var current = ex;
             // A do-while always runs the body once, so a maxLevelsToGet of zero or less still
             // yields one level.
             do 
@@ -28,11 +28,11 @@ namespace ZalviRo.MS.OneDrive
                 // fallback when Error is absent.
                 if (ex is global::Microsoft.Graph.ServiceException)
                 {
-                    var ex3 = ex as global::Microsoft.Graph.ServiceException;
+                    var serviceException = ex as global::Microsoft.Graph.ServiceException;
 
-                    if (ex3.Error != null)
+                    if (serviceException.Error != null)
                     {
-                        ret += ex3.Error.Message;
+                        ret += serviceException.Error.Message;
                     }
                     else
                     {
@@ -41,43 +41,43 @@ namespace ZalviRo.MS.OneDrive
                 }
                 else if (ex is AggregateException)
                 {
-                    var ex4 = ex as AggregateException;
+                    var aggregateException = ex as AggregateException;
 
                     ret += ex.Message;
                     // Each inner exception of an aggregate is appended after "; ", e.g. "outer;
                     // first; second".
-                    foreach (var ex2agg in ex4.InnerExceptions)
+                    foreach (var innerException in aggregateException.InnerExceptions)
                     {
                         ret += "; ";
-                        if (ex2agg is global::Microsoft.Graph.ServiceException)
+                        if (innerException is global::Microsoft.Graph.ServiceException)
                         {
-                            var ex3 = ex2agg as global::Microsoft.Graph.ServiceException;
+                            var serviceException = innerException as global::Microsoft.Graph.ServiceException;
 
-                            if (ex3.Error != null)
+                            if (serviceException.Error != null)
                             {
-                                ret += ex3.Error.Message;
+                                ret += serviceException.Error.Message;
                             }
                             else
                             {
-                                ret += ex2agg.Message;
+                                ret += innerException.Message;
                             }
                         }
                         else
                         {
-                            ret += ex2agg.Message;
+                            ret += innerException.Message;
                         }
                     }
                 }
                 else
                 { 
-                    ret += ex2.Message;
+                    ret += current.Message;
                 }
 
                 // Stops when no inner exception remains or the level budget (default 3) is used
                 // up.
-                ex2 = ex2.InnerException;
+                current = current.InnerException;
                 maxLevelsToGet--;
-            } while (ex2 != null && maxLevelsToGet > 0);
+            } while (current != null && maxLevelsToGet > 0);
 
             return ret;
         }

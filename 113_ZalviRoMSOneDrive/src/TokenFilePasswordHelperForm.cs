@@ -62,23 +62,23 @@ namespace ZalviRo.MS.OneDrive
         /// </summary>
         private bool PasswordsMatch()
         {
-            var p1 = (string)null;
-            var p2 = (string)null;
+            var password = (string)null;
+            var confirmation = (string)null;
             try
             {
-                p1 = secureStringTextBox1.SecureString.ToNonSecureString();
-                p2 = secureStringTextBox2.SecureString.ToNonSecureString();
-                return (p1 == p2);
+                password = secureStringTextBox1.SecureString.ToNonSecureString();
+                confirmation = secureStringTextBox2.SecureString.ToNonSecureString();
+                return (password == confirmation);
             }
             finally
             { 
-                if (p1 != null)
+                if (password != null)
                 {
-                    p1.Wipe();
+                    password.Wipe();
                 }
-                if (p2 != null)
+                if (confirmation != null)
                 { 
-                    p2.Wipe();
+                    confirmation.Wipe();
                 }
             }
         }
