@@ -13,11 +13,11 @@ namespace ZalviRo.TabularData.Ddi.IDdi
         /// <summary>
         /// Zero means no exception category is logged.
         /// </summary>
-        Zero = (UInt64)0,
-        FirstData = (UInt64)1,
-        NextData = (UInt64)2,
-        GetData = (UInt64)4,
-        Connect = (UInt64)8
+        Zero = 0,
+        FirstData = 1,
+        NextData = 2,
+        GetData = 4,
+        Connect = 8
     }
 
 

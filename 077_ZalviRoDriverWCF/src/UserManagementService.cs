@@ -460,7 +460,7 @@ namespace ZalviRo.Driver.WCF
         {
             try
             {
-                ((ICnDBAIOAuth2Bll)new CnDOAuth2Bll()).VerifyCnDBAIOAuth2JavascriptOrigin(clientID, origin, true);
+                new CnDOAuth2Bll().VerifyCnDBAIOAuth2JavascriptOrigin(clientID, origin, true);
             }
             catch (Exception ex)
             {
@@ -475,7 +475,7 @@ namespace ZalviRo.Driver.WCF
             {
                 var returnList = new List<OAuth2ClientCredentials>();
 
-                foreach (OAuth2_ClientDto clientDto in ((ICnDBAIOAuth2Bll)new CnDOAuth2Bll()).GetAllClientIDs())
+                foreach (OAuth2_ClientDto clientDto in new CnDOAuth2Bll().GetAllClientIDs())
                 {
                     OAuth2ClientCredentials stOAuth2ClientCredentials = new OAuth2ClientCredentials
                     {
@@ -502,7 +502,7 @@ namespace ZalviRo.Driver.WCF
         {
             try
             {
-                ((ICnDBAIOAuth2Bll)new CnDOAuth2Bll()).DeleteClientID(clientID);
+                new CnDOAuth2Bll().DeleteClientID(clientID);
             }
             catch (Exception ex)
             {
@@ -543,7 +543,7 @@ namespace ZalviRo.Driver.WCF
         {
             try
             {
-                ((ICnDBAIOAuth2Bll)new CnDOAuth2Bll()).UpdateClientID(clientID, clientCredentials.Name, clientCredentials.AuthorizedRedirectURIs,clientCredentials.AuthorizedJSOrigins);
+                new CnDOAuth2Bll().UpdateClientID(clientID, clientCredentials.Name, clientCredentials.AuthorizedRedirectURIs,clientCredentials.AuthorizedJSOrigins);
             }
             catch (Exception ex)
             {
@@ -556,7 +556,7 @@ namespace ZalviRo.Driver.WCF
         {
             try
             {
-                return ((ICnDBAIOAuth2Bll)new CnDOAuth2Bll()).GetNewOAuth2RENRINOClientID();
+                return new CnDOAuth2Bll().GetNewOAuth2RENRINOClientID();
             }
             catch (Exception ex)
             {

@@ -253,10 +253,10 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 							StringBuilder keysBuilding = new StringBuilder();
 							foreach(OneParameterContainer param in lastParametersUsed) {
 								try {
-									keysBuilding.Append(Helper.GetValueAsJson(((PropertyNode)param.ParameterRootNode).Value));
+									keysBuilding.Append(Helper.GetValueAsJson(param.ParameterRootNode.Value));
 								}
 								catch(System.Runtime.Serialization.InvalidDataContractException) {
-									keysBuilding.Append(Helper.GetValueAsMD5(((PropertyNode)param.ParameterRootNode).Value));
+									keysBuilding.Append(Helper.GetValueAsMD5(param.ParameterRootNode.Value));
 								}
 								keysBuilding.Append("\r\n");
 							}
@@ -1189,8 +1189,8 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			// constraints are removed so the tables can be moved into one DataSet.
 			foreach(var param in parameters) {
 				paraNames.Add(param.ParamName);
-				paramV.Add(((PropertyNode)param.ParameterRootNode).Value);
-				paraTypes.Add(((PropertyNode)param.ParameterRootNode).ValueType);
+				paramV.Add(param.ParameterRootNode.Value);
+				paraTypes.Add(param.ParameterRootNode.ValueType);
 			}
 			List<ObjectToDatasetGeneratedInfos> paramGenInfos = new List<ObjectToDatasetGeneratedInfos>();
 			for(int i = 0;i<paraTypes.Count();i++) {
@@ -1341,7 +1341,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 		private void SearchAndManageBAPIRET(object ret, OneParameterContainer[] parametersToUse) {
 			CheckIfBAPIRET(ret);
 			for(int i = 0;i<parametersToUse.Count();i++)
-				CheckIfBAPIRET(((PropertyNode)parametersToUse[i].ParameterRootNode).Value);
+				CheckIfBAPIRET(parametersToUse[i].ParameterRootNode.Value);
 		}
 		#endregion
 

@@ -312,7 +312,7 @@ namespace ZalviRo.Core.Forms.FormFont
 
     private void IncreaseFont(Form f, Control ctrl)
     {
-      var C = (ctrl == null) ? (Control)f : ctrl;
+      var C = (ctrl == null) ? f : ctrl;
       var prevFont = C.Font;
       // The new size is always in points, whatever unit the previous font used.
       C.Font = new Font(
@@ -335,7 +335,7 @@ namespace ZalviRo.Core.Forms.FormFont
 
     private void DecreaseFont(Form f, Control ctrl)
     {
-      var C = (ctrl == null) ? (Control)f : ctrl;
+      var C = (ctrl == null) ? f : ctrl;
       var prevFont = C.Font;
       // Sizes at or below 5 points are not reduced further; with the 0.5 default delta the
       // smallest reachable size is 5 (e.g. 5.5 - 0.5).
@@ -362,7 +362,7 @@ namespace ZalviRo.Core.Forms.FormFont
 
     private void RestoreDefaultFont(Form f, Control ctrl)
     {
-      var C = (ctrl == null) ? (Control)f : ctrl;
+      var C = (ctrl == null) ? f : ctrl;
       var prevFont = C.Font;
       Font font;
       if (ctrl == null)
@@ -391,7 +391,7 @@ namespace ZalviRo.Core.Forms.FormFont
 
     private void RestoreOriginalFont(Form f, Control ctrl)
     {
-      var C = (ctrl == null) ? (Control)f : ctrl;
+      var C = (ctrl == null) ? f : ctrl;
       var prevFont = C.Font;
       Font font;
       // Nothing is restored if the form was never painted while active, since the
@@ -493,7 +493,7 @@ namespace ZalviRo.Core.Forms.FormFont
     {
       try
       {
-        var C = (ctrl == null) ? (Control)f : ctrl;
+        var C = (ctrl == null) ? f : ctrl;
         if (ShouldSaveToRegistry(f, ctrl))
         {
           var partial = GetRegistryKeyPartialPath(f, ctrl);
@@ -516,7 +516,7 @@ namespace ZalviRo.Core.Forms.FormFont
     {
       try
       {
-        var C = (ctrl == null) ? (Control)f : ctrl;
+        var C = (ctrl == null) ? f : ctrl;
         var prevFont = C.Font;
         // Uses the save rule for loading too, so a form that never saves also never restores.
         if (ShouldSaveToRegistry(f, ctrl))

@@ -60,7 +60,7 @@ namespace ZalviRo.Configuration.Repositories
                     password.Wipe();
                 if (cipherTextBytes != null)
                     for (int i = 0; i < cipherTextBytes.Length; i++)
-                        cipherTextBytes[i] = (byte)0;
+                        cipherTextBytes[i] = 0;
             }
             return encryptedPassword;
         }
@@ -101,7 +101,7 @@ namespace ZalviRo.Configuration.Repositories
                 s.Wipe();
                 if (cipherTextBytes != null)
                     for (int i = 0; i < cipherTextBytes.Length; i++)
-                        cipherTextBytes[i] = (byte)0;
+                        cipherTextBytes[i] = 0;
             }
 
 
