@@ -745,7 +745,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 					string externallyAuthenticatedUserString = (string)data;
 					if (string.IsNullOrEmpty(externallyAuthenticatedUserString))
 					{
-						this.AuthenticationProtocol = (protocol)0;
+						this.AuthenticationProtocol = protocol.unknown;
 						this.ExternallyIdentifiedUser = string.Empty;
 						if (OnExternallyAuthenticatedUserStringChanged != null)
 							OnExternallyAuthenticatedUserStringChanged(this, new ExternallyAuthenticatedUserStringChangedEventArgs() { ExternallyIdentifiedUserString = string.Empty });
@@ -759,7 +759,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 							// A protocol value of 0 is the same value used above to mean "no
 							// external authentication", so it cannot be accepted as a parsed
 							// protocol.
-							if (protocol == (protocol)0)
+							if (protocol == protocol.unknown)
 								throw new Exception("Unknown protocol during setInfo(20600).");
 
 							this.AuthenticationProtocol = protocol;

@@ -312,7 +312,7 @@ namespace ZalviRo.Data.Ddi.IDdi
             {
                 // Zero reports an unknown type to the host when neither ProviderType nor the
                 // fallback gave a value.
-                Type = (int)0; // invalid type
+                Type = (int)DDI_DataTypes.TYP_UNKNOWN; // invalid type
             }
             else
             {
@@ -807,7 +807,7 @@ namespace ZalviRo.Data.Ddi.IDdi
         {
             // Row selection comes from the internal cursor, column selection from the 1-based
             // interface index. Example: index 1 reads column 0 of the current row.
-            return this.currentColumnsOrTablesDT.Rows[(int)indexCurrentColumnsOrTables][index - 1].ToString(); // index in interface is 1 to N, not 0 to N-1
+            return this.currentColumnsOrTablesDT.Rows[indexCurrentColumnsOrTables][index - 1].ToString(); // index in interface is 1 to N, not 0 to N-1
         }
 
         protected virtual DataTable getCurrentColumns()
