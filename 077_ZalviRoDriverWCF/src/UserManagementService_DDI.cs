@@ -641,8 +641,8 @@ namespace ZalviRo.Driver.WCF
                         DDIEntry.bSecured = ddi.SecuredConfiguration.Value;
 
                         // Parse primary DDI.
-                        Int32 dela = (Int32)ddi.ddiid.Value;
-                        DDIEntry.DDIID = dela & 0xFF;
+                        Int32 ddiidValue = ddi.ddiid.Value;
+                        DDIEntry.DDIID = ddiidValue & 0xFF;
                         if (DDIEntry.DDIID == 18)
                         {
                             DDIEntry.Provider = this.GetDDIProvider(DDIEntry.DDIAlias);
