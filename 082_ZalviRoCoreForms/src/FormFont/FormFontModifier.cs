@@ -183,7 +183,7 @@ namespace ZalviRo.Core.Forms.FormFont
                         Font defaultOrOriginal = null;
                         // The first shortcut on a form snapshots its current fonts as the
                         // "default" that Multiply later restores to.
-                        if (!mapFormsToDefaultFont.TryGetValue(formActive, out var front))
+                        if (!mapFormsToDefaultFont.TryGetValue(formActive, out var savedFonts))
                         {
                           // The CTRL+[] shortcuts have never been added to this form, we have
                           // to bind them.
@@ -192,7 +192,7 @@ namespace ZalviRo.Core.Forms.FormFont
                         }
                         else
                         {
-                          defaultOrOriginal = front.DefaultOrOriginalFont;
+                          defaultOrOriginal = savedFonts.DefaultOrOriginalFont;
                         }
                         // Minimized forms are skipped and the key press is not consumed.
                         if(  defaultOrOriginal != null
@@ -226,9 +226,9 @@ namespace ZalviRo.Core.Forms.FormFont
                                 foreach (var ctrl in mapFormsToDefaultFont[formActive].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
                                 {
                                   bool manageFont = true;
-                                  if (formActive is IFormFontModifierBehavior rhs)
+                                  if (formActive is IFormFontModifierBehavior formBehavior)
                                   {
-                                    manageFont = rhs.ShouldManageControlFont(ctrl);
+                                    manageFont = formBehavior.ShouldManageControlFont(ctrl);
                                   }
                                   if (manageFont)
                                   {
@@ -241,9 +241,9 @@ namespace ZalviRo.Core.Forms.FormFont
                                 foreach (var ctrl in mapFormsToDefaultFont[formActive].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
                                 {
                                   bool manageFont = true;
-                                  if (formActive is IFormFontModifierBehavior rhs)
+                                  if (formActive is IFormFontModifierBehavior formBehavior)
                                   {
-                                    manageFont = rhs.ShouldManageControlFont(ctrl);
+                                    manageFont = formBehavior.ShouldManageControlFont(ctrl);
                                   }
                                   if (manageFont)
                                   {
@@ -258,9 +258,9 @@ namespace ZalviRo.Core.Forms.FormFont
                                 foreach (var ctrl in mapFormsToDefaultFont[formActive].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
                                 {
                                   bool manageFont = true;
-                                  if (formActive is IFormFontModifierBehavior rhs)
+                                  if (formActive is IFormFontModifierBehavior formBehavior)
                                   {
-                                    manageFont = rhs.ShouldManageControlFont(ctrl);
+                                    manageFont = formBehavior.ShouldManageControlFont(ctrl);
                                   }
                                   if (manageFont)
                                   {
@@ -277,9 +277,9 @@ namespace ZalviRo.Core.Forms.FormFont
                                 foreach (var ctrl in originalFonts.MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
                                 {
                                   bool manageFont = true;
-                                  if (formActive is IFormFontModifierBehavior rhs)
+                                  if (formActive is IFormFontModifierBehavior formBehavior)
                                   {
-                                    manageFont = rhs.ShouldManageControlFont(ctrl);
+                                    manageFont = formBehavior.ShouldManageControlFont(ctrl);
                                   }
                                   if (manageFont)
                                   {
@@ -432,9 +432,9 @@ namespace ZalviRo.Core.Forms.FormFont
       {
         ignored = (FormFontSizeBehavior.Ignore & behavior) == FormFontSizeBehavior.Ignore;
       }
-      if (!ignored && f is IFormFontModifierBehavior rhs)
+      if (!ignored && f is IFormFontModifierBehavior formBehavior)
       {
-        ignored = !rhs.ShouldManageFont();
+        ignored = !formBehavior.ShouldManageFont();
       }
       return ignored;
     }
@@ -449,9 +449,9 @@ namespace ZalviRo.Core.Forms.FormFont
       {
         shouldSave = false;
       }
-      else if (f is IFormFontModifierBehavior rhs)
+      else if (f is IFormFontModifierBehavior formBehavior)
       {
-        shouldSave = rhs.ShouldSaveToRegistry();
+        shouldSave = formBehavior.ShouldSaveToRegistry();
       }
       else
       {
@@ -469,7 +469,7 @@ namespace ZalviRo.Core.Forms.FormFont
 
     private string GetRegistryKeyPartialPath(Form f, Control ctrl)
     {
-      var fullTypeName = (f is IFormFontModifierBehavior rhs) ? rhs.GetRegistryKeyPartialPath() : null;
+      var fullTypeName = (f is IFormFontModifierBehavior formBehavior) ? formBehavior.GetRegistryKeyPartialPath() : null;
       if(fullTypeName == null)
       {
         fullTypeName = f.GetType().FullName;
@@ -583,8 +583,8 @@ namespace ZalviRo.Core.Forms.FormFont
     /// </summary>
     public void INCREASE(Form f)
     {
-      FormAndControlsWithDifferentFontFromParent controlDarksBook;
-      if (!mapFormsToDefaultFont.TryGetValue(f, out controlDarksBook))
+      FormAndControlsWithDifferentFontFromParent savedFonts;
+      if (!mapFormsToDefaultFont.TryGetValue(f, out savedFonts))
       {
         mapFormsToDefaultFont[f] = FormAndControlsWithDifferentFontFromParent.FromForm(f);
       }
@@ -592,9 +592,9 @@ namespace ZalviRo.Core.Forms.FormFont
       foreach (var ctrl in mapFormsToDefaultFont[f].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
       {
         bool manageFont = true;
-        if (f is IFormFontModifierBehavior rhs)
+        if (f is IFormFontModifierBehavior formBehavior)
         {
-          manageFont = rhs.ShouldManageControlFont(ctrl);
+          manageFont = formBehavior.ShouldManageControlFont(ctrl);
         }
         if (manageFont)
         {
@@ -605,8 +605,8 @@ namespace ZalviRo.Core.Forms.FormFont
 
     public void DECREASE(Form f)
     {
-      FormAndControlsWithDifferentFontFromParent controlDarksBook;
-      if (!mapFormsToDefaultFont.TryGetValue(f, out controlDarksBook))
+      FormAndControlsWithDifferentFontFromParent savedFonts;
+      if (!mapFormsToDefaultFont.TryGetValue(f, out savedFonts))
       {
         mapFormsToDefaultFont[f] = FormAndControlsWithDifferentFontFromParent.FromForm(f);
       }
@@ -614,9 +614,9 @@ namespace ZalviRo.Core.Forms.FormFont
       foreach (var ctrl in mapFormsToDefaultFont[f].MapControlsWithDifferentFontFromParentToDefaultFont.Keys)
       {
         bool manageFont = true;
-        if (f is IFormFontModifierBehavior rhs)
+        if (f is IFormFontModifierBehavior formBehavior)
         {
-          manageFont = rhs.ShouldManageControlFont(ctrl);
+          manageFont = formBehavior.ShouldManageControlFont(ctrl);
         }
         if (manageFont)
         {
