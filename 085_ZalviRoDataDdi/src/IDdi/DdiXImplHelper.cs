@@ -978,7 +978,7 @@ namespace ZalviRo.Data.Ddi.IDdi
         {
             string getDataResult = null;
             bool format_already_done = false;
-            DDI_DataTypes datetimetype = 0;
+            DDI_DataTypes datetimetype = DDI_DataTypes.TYP_UNKNOWN;
             // Only fields recorded by internalFirstData are reformatted. Everything else,
             // including data read after IDdiEx.FirstData, goes straight to getData.
             if ((mapDateTimeFieldsToFormat != null) && (mapDateTimeFieldsToFormat.ContainsKey(index)))
