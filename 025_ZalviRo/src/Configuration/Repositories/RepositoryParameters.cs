@@ -179,9 +179,9 @@ namespace ZalviRo.Configuration.Repositories
 
             try
             {
-                var ms1 = new System.IO.StringReader(s);
+                var stringReader = new System.IO.StringReader(s);
                 var ser = new System.Xml.Serialization.XmlSerializer(typeof(RepositoryParameters));
-                var xmlReader = XmlReader.Create(ms1, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
+                var xmlReader = XmlReader.Create(stringReader, new XmlReaderSettings { DtdProcessing = DtdProcessing.Prohibit, XmlResolver = null });
                 return (RepositoryParameters)ser.Deserialize(xmlReader);
 
             }

@@ -171,9 +171,9 @@ namespace ZalviRo.SechlpSX.OData
         {
             using (CnDODataEntities context = Common.GetContext())
             {
-                var machine1 = MachineDto.GetCurrentMachine(context);
-                var machines1 = MachineDto.GetAll(context);
-                var machine2 = NameSpaceDto.GetCurrentMachine(context);
+                var currentMachine = MachineDto.GetCurrentMachine(context);
+                var allMachines = MachineDto.GetAll(context);
+                var nameSpaceCurrentMachine = NameSpaceDto.GetCurrentMachine(context);
             }
         }
 
@@ -194,7 +194,7 @@ namespace ZalviRo.SechlpSX.OData
         {
             _queriesInProject = new List<string>();
             IZalviRoQueryItems queries = Project.Queries;
-            int count1 = queries.Count;
+            int queryCount = queries.Count;
             foreach (object item in queries)
             {
                 // A query item that does not implement this interface makes query null, and the
