@@ -312,25 +312,25 @@ namespace ZalviRo.Driver.WCF
                         var desc_rights = rights.Select(x => x.RightName);
 
                         // Difference: rights to be deleted
-                        var except_1 = desc_lstRights.Except(desc_rights);
+                        var deletedRightNames = desc_lstRights.Except(desc_rights);
 
                         // Difference: rights to be added
-                        var except_2 = desc_rights.Except(desc_lstRights);
+                        var addedRightNames = desc_rights.Except(desc_lstRights);
 
                         // Group rights description (as it will be after commit)
                         var aft_dbg_desc = rights.Select(x => x.RightName + "/" + string.Join(",", x.Resources));
 
                         // Intersections: rights to be updated
-                        var updtRightsNames = desc_lstRights.Except(except_1).Except(except_2);
+                        var updtRightsNames = desc_lstRights.Except(deletedRightNames).Except(addedRightNames);
 
-                        var hop2 = lstRights.Where(x => updtRightsNames.Contains(x.Rights.RightName) && (!aft_dbg_desc.Contains(x.Rights.RightName + "/" + x.Resources)));
+                        var changedRights = lstRights.Where(x => updtRightsNames.Contains(x.Rights.RightName) && (!aft_dbg_desc.Contains(x.Rights.RightName + "/" + x.Resources)));
 
-                        var hop3 = hop2.Select(x => x.Rights.RightName);
+                        var changedRightNames = changedRights.Select(x => x.Rights.RightName);
 
-                        var deleteEvents = except_1.Select(x => "Right/Delete/" + x).Union(except_2.Select(x => "Right/Add/" + x)).Union(hop3.Select(x => "Right/Change/" + x));
+                        var rightEvents = deletedRightNames.Select(x => "Right/Delete/" + x).Union(addedRightNames.Select(x => "Right/Add/" + x)).Union(changedRightNames.Select(x => "Right/Change/" + x));
 
-                        if (deleteEvents.ToArray().Length > 0)
-                            SendLeoSecureEvent(DateTime.UtcNow, Secure.SecureLeoXmlEvent.SecureAction.Update, Secure.SecureLeoXmlEvent.SecureItemType.Group, groupName, String.Join(";", deleteEvents.ToArray()));
+                        if (rightEvents.ToArray().Length > 0)
+                            SendLeoSecureEvent(DateTime.UtcNow, Secure.SecureLeoXmlEvent.SecureAction.Update, Secure.SecureLeoXmlEvent.SecureItemType.Group, groupName, String.Join(";", rightEvents.ToArray()));
                     }
                     #endregion
 
