@@ -5,7 +5,7 @@ using ZalviRo.Core;
 using ZalviRo.Core.Security.Principal;
 using ZalviRo.Core.Strings;
 
-using iiu = ZalviRo.Core.Security.Principal.ImpersonateUser;
+using CoreImpersonateUser = ZalviRo.Core.Security.Principal.ImpersonateUser;
 
 namespace ZalviRo.Interop.Security.Principal
 {
@@ -20,7 +20,7 @@ namespace ZalviRo.Interop.Security.Principal
         /// <summary>
         /// One Core helper per COM instance, reused by every call on that instance.
         /// </summary>
-        iiu _hlp = new iiu();
+        CoreImpersonateUser _hlp = new CoreImpersonateUser();
 
         /// <summary>
         /// Impersonates a user with the specified parameters
@@ -85,10 +85,9 @@ namespace ZalviRo.Interop.Security.Principal
 
             try
             {
-                // The local name iiu hides the iiu type alias only inside this block.
-                IImpersonatedUser iiu = new ImpersonatedUser(_hlp.ImpersonateEx(parms));
+                IImpersonatedUser impersonatedUser = new ImpersonatedUser(_hlp.ImpersonateEx(parms));
                 retCode = 0;
-                return iiu;
+                return impersonatedUser;
             }
             finally
             {
