@@ -155,45 +155,45 @@ namespace DVWEBSiteConfig
 
                             // Anonymous authentication is enabled in every mode. Windows
                             // authentication is on only for w and off otherwise.
-                            ConfigurationSection statusSec = iisConfig.GetSection("system.webServer/security/authentication/anonymousAuthentication", appPath);
-                            if (statusSec != null)
+                            ConfigurationSection section = iisConfig.GetSection("system.webServer/security/authentication/anonymousAuthentication", appPath);
+                            if (section != null)
                             {
                                 if (verbose)
                                 {
-                                    System.Console.WriteLine("section " + statusSec.SectionPath);
+                                    System.Console.WriteLine("section " + section.SectionPath);
                                 }
-                                statusSec.SetAttributeValue("enabled", "true");
+                                section.SetAttributeValue("enabled", "true");
                             }
 
-                            statusSec = iisConfig.GetSection("system.webServer/security/authentication/windowsAuthentication", appPath);
-                            if (statusSec != null)
+                            section = iisConfig.GetSection("system.webServer/security/authentication/windowsAuthentication", appPath);
+                            if (section != null)
                             {
                                 if (verbose)
                                 {
-                                    System.Console.WriteLine("section " + statusSec.SectionPath);
+                                    System.Console.WriteLine("section " + section.SectionPath);
                                 }
                                 if (mode == "w")
                                 {
-                                    statusSec.SetAttributeValue("enabled", "true");
+                                    section.SetAttributeValue("enabled", "true");
                                 }
                                 else
                                 {
-                                    statusSec.SetAttributeValue("enabled", "false");
+                                    section.SetAttributeValue("enabled", "false");
                                 }
                             }
 
                             // The default document list is replaced, not merged, leaving
                             // Default.aspx as the only entry.
-                            statusSec = iisConfig.GetSection("system.webServer/defaultDocument", appPath);
-                            if (statusSec != null)
+                            section = iisConfig.GetSection("system.webServer/defaultDocument", appPath);
+                            if (section != null)
                             {
                                 if (verbose)
                                 {
-                                    System.Console.WriteLine("section " + statusSec.SectionPath);
+                                    System.Console.WriteLine("section " + section.SectionPath);
                                 }
-                                statusSec.SetAttributeValue("enabled", "true");
+                                section.SetAttributeValue("enabled", "true");
 
-                                ConfigurationElement filesElem = statusSec.ChildElements["files"];
+                                ConfigurationElement filesElem = section.ChildElements["files"];
                                 filesElem.GetCollection().Clear();
 
                                 ConfigurationElement addElem = filesElem.GetCollection().CreateElement("add");
@@ -206,15 +206,15 @@ namespace DVWEBSiteConfig
                                 System.Console.WriteLine("UpdateWebConfig...");
                             }
                             // Update Web Server Configuration
-                            Application debugApp = site.Applications["/dvweb"];
+                            Application dvwebApp = site.Applications["/dvweb"];
                             // The break stops after the first site with a /dvweb application, so
                             // later sites are neither configured nor have their web.config
                             // changed.
-                            if (debugApp != null)
+                            if (dvwebApp != null)
                             {
                                 // The first virtual directory's physical path is taken as the
                                 // folder holding web.config.
-                                UpdateWebConfig(verbose, debugApp.VirtualDirectories[0].PhysicalPath, mode, sqlInstance);
+                                UpdateWebConfig(verbose, dvwebApp.VirtualDirectories[0].PhysicalPath, mode, sqlInstance);
                                 break;
                             }
                         }
@@ -704,25 +704,25 @@ namespace DVWEBSiteConfig
             // Both strings use integrated security and are rebuilt from the argument. For example,
             // SQL01 gives "Server=SQL01; Database=DataSetReport; Trusted_Connection=Yes;". Only
             // existing entries are rewritten, and missing ones are not added.
-            string dsn_server0 = string.Format(@"Server={0}; Database=DataSetReport; Trusted_Connection=Yes;", SQLInstance);
-            string membership_dsn0 = string.Format("Data Source={0}; Integrated Security=SSPI; Initial Catalog=aspnetdb", SQLInstance);
+            string dataSetReportDsn = string.Format(@"Server={0}; Database=DataSetReport; Trusted_Connection=Yes;", SQLInstance);
+            string membershipDsn = string.Format("Data Source={0}; Integrated Security=SSPI; Initial Catalog=aspnetdb", SQLInstance);
 
             XmlNode dataSetReportNode = configNode.SelectSingleNode("connectionStrings/add[@name='DataSetReport']");
 
             if (dataSetReportNode != null)
             {
-                if (dataSetReportNode.Attributes["connectionString"].Value != dsn_server0)
+                if (dataSetReportNode.Attributes["connectionString"].Value != dataSetReportDsn)
                 {
-                    dataSetReportNode.Attributes["connectionString"].Value = dsn_server0;
+                    dataSetReportNode.Attributes["connectionString"].Value = dataSetReportDsn;
                 }
             }
 
             XmlNode localSQLServerNode = configNode.SelectSingleNode("connectionStrings/add[@name='LocalSqlServer']");
             if (localSQLServerNode != null)
             {
-                if (localSQLServerNode.Attributes["connectionString"].Value != membership_dsn0)
+                if (localSQLServerNode.Attributes["connectionString"].Value != membershipDsn)
                 {
-                    localSQLServerNode.Attributes["connectionString"].Value = membership_dsn0;
+                    localSQLServerNode.Attributes["connectionString"].Value = membershipDsn;
                 }
             }
 
