@@ -133,8 +133,7 @@ namespace ZalviRo.Configuration.Repositories
                 var type = Type.GetType(reader["type"].ToString(), true);
                 if (!typeof(IPasswordsMgr).IsAssignableFrom(type) || !typeof(IXmlSerializable).IsAssignableFrom(type))
                     throw new XmlException("Unsupported password manager type (" + type.FullName + ")");
-                var o = Activator.CreateInstance(type);
-                PasswordsMgr = o as IXmlSerializable;
+                PasswordsMgr = Activator.CreateInstance(type) as IXmlSerializable;
                 reader.Read();
                 reader.ReadStartElement("data");
                 PasswordsMgr.ReadXml(reader);
