@@ -54,7 +54,7 @@ namespace ZalviRo.Driver.WCF
 
         public static bool CrackParameter( string Parameter, out protocol Protocol, out string User )
         {
-            bool b = false;
+            bool cracked = false;
             Protocol = MyAuthHelper.protocol.unknown;
             User = string.Empty;
             string[] p = Parameter.Split( new char[] { '\x0001' } );
@@ -67,10 +67,10 @@ namespace ZalviRo.Driver.WCF
                 {
                     Protocol = MyAuthHelper.String2protocol( srcProtocol );
                     User = srcUser;
-                    b = true;
+                    cracked = true;
                 }
             }
-            return b;
+            return cracked;
         }
 
         public enum protocol

@@ -295,13 +295,13 @@ public partial class UserManagementService : IZalviRoLogManager, ILastExports, I
                 // result is sorted by Description within each group but not across groups.
                 foreach (string grp in groups)
                 {
-                    var temp = from data in context.Menus
+                    var groupMenus = from data in context.Menus
                                join data2 in context.Menu_Links on data.MenuID equals data2.MenuID
                                where data.CompanyID == companyID && data2.User_Domain.Equals(grp, StringComparison.CurrentCultureIgnoreCase)
                                orderby data.Description
                                select data;
 
-                    foreach (Menus menu in temp)
+                    foreach (Menus menu in groupMenus)
                     {
                         // A menu linked to several groups is listed once, at the place of the
                         // first group that returned it. Example: with groups ["A","B"], where A
