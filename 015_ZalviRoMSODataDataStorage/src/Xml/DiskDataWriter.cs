@@ -75,9 +75,7 @@ namespace ZalviRo.MS.OData.Data.Storage.Xml
         {
             string nsPath = Helpers.BuildNameSpacePath(_basePath, nameSpace);
 
-            string targetFilePath = Helpers.BuildTargetFilePath(nsPath, relativePathAndFileName.RelativePath, relativePathAndFileName.FileName);
-
-            return targetFilePath;
+            return Helpers.BuildTargetFilePath(nsPath, relativePathAndFileName.RelativePath, relativePathAndFileName.FileName);
         }
 
         /// <returns>The relative path like "Course/CB7B8EE7402476410E6A086F2D0EB58B72239CD9" </returns>

@@ -18,8 +18,7 @@ namespace ZalviRo.MS.OData.Data.Storage.Xml
             string gzipExt = ".gz";
             // A GUID plus ".gz", e.g. "3f2a…c9.gz", so concurrent stores of one query get
             // different files.
-            string fileName = Guid.NewGuid().ToString() + gzipExt;
-            return fileName;
+            return Guid.NewGuid().ToString() + gzipExt;
         }
 
         /// <summary>

@@ -111,8 +111,7 @@ namespace ZalviRo.Configuration.Repositories
         {
             string parametersString = readConnectParametersString(repositoryName);
             IRepositoryParameters parameters = RepositoryParameters.FromString(parametersString);
-            SecureString connectionString = parameters.GetConnectionStringEx(target, options, extra);
-            return connectionString;
+            return parameters.GetConnectionStringEx(target, options, extra);
         }
         public SecureString GetConnectionSecureStringEx(TargetDataProvider target, RepositorySelector repository, GetConnectionStringExOptions options, object extra)
         {
@@ -126,32 +125,27 @@ namespace ZalviRo.Configuration.Repositories
         public SecureString GetConnectionSecureString(TargetDataProvider target, RepositorySelector repository)
         {
             string repositoryName = GetRepositoryName(repository);
-            SecureString connectionString = GetConnectionSecureString(target, repositoryName);
-            return connectionString;
+            return GetConnectionSecureString(target, repositoryName);
         }
         public SecureString GetCnDBAIConnectionSecureString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDBAISecureDB;
-            SecureString connectionString = GetConnectionSecureString(target, repository);
-            return connectionString;
+            return GetConnectionSecureString(target, repository);
         }
         public SecureString GetCnDBAIDemoConnectionSecureString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDBAIDemo;
-            SecureString connectionString = GetConnectionSecureString(target, repository);
-            return connectionString;
+            return GetConnectionSecureString(target, repository);
         }
         public SecureString GetCnDNSIConnectionSecureString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDNSI;
-            SecureString connectionString = GetConnectionSecureString(target, repository);
-            return connectionString;
+            return GetConnectionSecureString(target, repository);
         }
         public SecureString GetCnDBAIOperationalConnectionSecureString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDBAIOperationalDB;
-            SecureString connectionString = GetConnectionSecureString(target, repository);
-            return connectionString;
+            return GetConnectionSecureString(target, repository);
         }
 
 
@@ -175,32 +169,27 @@ namespace ZalviRo.Configuration.Repositories
         public string GetConnectionString(TargetDataProvider target, RepositorySelector repository)
         {
             string repositoryName = GetRepositoryName(repository);
-            string connectionString = GetConnectionString(target, repositoryName);
-            return connectionString;
+            return GetConnectionString(target, repositoryName);
         }
         public string GetCnDBAIConnectionString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDBAISecureDB;
-            string connectionString = GetConnectionString(target, repository);
-            return connectionString;
+            return GetConnectionString(target, repository);
         }
         public string GetCnDBAIDemoConnectionString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDBAIDemo;
-            string connectionString = GetConnectionString(target, repository);
-            return connectionString;
+            return GetConnectionString(target, repository);
         }
         public string GetCnDNSIConnectionString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDNSI;
-            string connectionString = GetConnectionString(target, repository);
-            return connectionString;
+            return GetConnectionString(target, repository);
         }
         public string GetCnDBAIOperationalConnectionString(TargetDataProvider target)
         {
             const RepositorySelector repository = RepositorySelector.CnDBAIOperationalDB;
-            string connectionString = GetConnectionString(target, repository);
-            return connectionString;
+            return GetConnectionString(target, repository);
         }
 
 
@@ -208,38 +197,32 @@ namespace ZalviRo.Configuration.Repositories
         public IRepositoryParameters GetConnectParameters(string repositoryName)
         {
             string parametersString = readConnectParametersString(repositoryName);
-            IRepositoryParameters parameters = RepositoryParameters.FromString(parametersString);
-            return parameters;
+            return RepositoryParameters.FromString(parametersString);
         }
         public IRepositoryParameters GetConnectParameters(RepositorySelector repository)
         {
             string repositoryName = GetRepositoryName(repository);
-            IRepositoryParameters parameters = GetConnectParameters(repositoryName);
-            return parameters;
+            return GetConnectParameters(repositoryName);
         }
         public IRepositoryParameters GetCnDBAIConnectParameters()
         {
             const RepositorySelector repository = RepositorySelector.CnDBAISecureDB;
-            IRepositoryParameters parameters = GetConnectParameters(repository);
-            return parameters;
+            return GetConnectParameters(repository);
         }
         public IRepositoryParameters GetCnDBAIDemoConnectParameters()
         {
             const RepositorySelector repository = RepositorySelector.CnDBAIDemo;
-            IRepositoryParameters parameters = GetConnectParameters(repository);
-            return parameters;
+            return GetConnectParameters(repository);
         }
         public IRepositoryParameters GetCnDNSIConnectParameters()
         {
             const RepositorySelector repository = RepositorySelector.CnDNSI;
-            IRepositoryParameters parameters = GetConnectParameters(repository);
-            return parameters;
+            return GetConnectParameters(repository);
         }
         public IRepositoryParameters GetCnDBAIOperationalConnectParameters()
         {
             const RepositorySelector repository = RepositorySelector.CnDBAIOperationalDB;
-            IRepositoryParameters parameters = GetConnectParameters(repository);
-            return parameters;
+            return GetConnectParameters(repository);
         }
 
 
@@ -280,8 +263,7 @@ namespace ZalviRo.Configuration.Repositories
 
         private string buildReposityEntry(string name)
         {
-            string entry = "data_" + name;
-            return entry;
+            return "data_" + name;
         }
         private void writeConnectParametersString(string repositoryName, string s)
         {

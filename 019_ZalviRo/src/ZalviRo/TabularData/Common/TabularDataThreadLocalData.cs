@@ -35,8 +35,7 @@ namespace ZalviRo.TabularData.Common
 
         static CurrentThreadGuidCacheValue GetCurrentThreadGuidCacheValue()
         {
-            var cache = MapGuidToCancelFlag.GetOrCreateCurrentThreadGuid();
-            return cache;
+            return MapGuidToCancelFlag.GetOrCreateCurrentThreadGuid();
         }
 
         static CurrentThreadGuidCacheValue GetCurrentThreadGuidFromCache(Guid? guid = null)
