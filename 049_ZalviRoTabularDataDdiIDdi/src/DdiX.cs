@@ -187,9 +187,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 			if (File.Exists(configFilename))
 				CustomConfigSection<OrmCacheConfig>.SetType(configFilename, null);
 
-			OrmCacheConfig ormCacheConfig = CustomConfigSection<OrmCacheConfig>.Open2(configFilename);
-
-			return ormCacheConfig;
+			return CustomConfigSection<OrmCacheConfig>.Open2(configFilename);
 		}
 
 		public DdiX()
@@ -655,8 +653,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 					// The cancel token is this instance's map id and the calling thread's guid,
 					// tab-separated; setInfo(SQLPARAM_ID_CANCELSQL) splits it back into these two
 					// parts, so both sides must keep the same format.
-					string cancelSqlInfo = string.Format(@"{0}", _myID.ToString() + "\t" + TabularDataThreadLocalData.GetCurrentThreadGuid().ToString());
-					return cancelSqlInfo;
+					return string.Format(@"{0}", _myID.ToString() + "\t" + TabularDataThreadLocalData.GetCurrentThreadGuid().ToString());
 
 				case DDIXLib.Constants.SQLPARAM_ID_GETSESSIONINFO:
 
@@ -674,8 +671,7 @@ namespace ZalviRo.TabularData.Ddi.IDdi
 					return sessionInfo;
 
 				case DDIXLib.Constants.SQLPARAM_ID_EXPORTEDTABLES:
-					ITDCExportedTable[] exportedTables = _exportedTables != null ? _exportedTables.ToArray() : null;
-					return exportedTables;
+					return _exportedTables != null ? _exportedTables.ToArray() : null;
 			}
 			return base.getInfo(Info, dwReserved);
 		}

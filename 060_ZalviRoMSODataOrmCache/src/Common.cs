@@ -115,8 +115,7 @@ namespace ZalviRo.MS.OData.OrmCache
                 // The constructor impersonates right away. That is why the parameters, and the
                 // password they hold, can be disposed in the finally block once the context
                 // exists.
-                var context = new CnDODataEntitiesCodeFirst(_connectionString, impersonateUserParameters);
-                return context;
+                return new CnDODataEntitiesCodeFirst(_connectionString, impersonateUserParameters);
             }
             finally
             {

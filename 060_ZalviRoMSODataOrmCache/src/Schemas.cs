@@ -298,8 +298,7 @@ namespace ZalviRo.MS.OData.OrmCache
 
         private static IList<Relation> GetRelations(CnDODataEntities context, int associationId)
         {
-            var relations = context.Relations.Where(data => data.Association_ID == associationId).ToList();
-            return relations;
+            return context.Relations.Where(data => data.Association_ID == associationId).ToList();
         }
 
         /// <summary>

@@ -993,8 +993,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 		private OneMethodInfoXO getMethod(string methodName) {
 			IOneMethodInfo pto = m.mapMethods[methodName];
 			pto.LoadMethodInfo();
-			OneMethodInfoXO omi = pto.GetOneMethodInfoXO();
-			return omi;
+			return pto.GetOneMethodInfoXO();
 		}
 
 		private DbConnection getCnxForExportAndCleanup() {
@@ -1037,8 +1036,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 			cellSelect = parser.GetFirstSelect(sql);
 			ParametersExtractor pe = new ParametersExtractor();
 			cellSelect = pe.Browse(cellSelect);
-			Dictionary<string, TableFieldsAndCriterias> mapLevel2FieldsAndCriterias = pe.MapLevel2FieldsAndCriterias;
-			return mapLevel2FieldsAndCriterias;
+			return pe.MapLevel2FieldsAndCriterias;
 		}
 
 		private Dictionary<NeededTablesAndCritsByMethodKey, NeededTablesAndCriterias> GetNeededTablesAndBuildOneEqualCriteriaListByMethodToInvoke(TableFieldsAndCriterias tableFieldsAndCriterias) {

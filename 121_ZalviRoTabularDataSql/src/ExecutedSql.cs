@@ -45,9 +45,7 @@ namespace ZalviRo.TabularData.Sql
 
 			CellHolder cellSelect3 = new PathReplacer(new IArgumentsHelperImpl(), _mapLevelTree2PathMaps, executorHelper.GetPathPrefixForExportedTable()).Browse(cellSelect2);
 
-			string finalSql = TranslateSQL(dbConnectionProvider, cellSelect3);
-
-			return finalSql;
+			return TranslateSQL(dbConnectionProvider, cellSelect3);
 		}
 
 		string TranslateSQL(IDbConnectionProvider dbConnectionProvider, CellHolder cellSelect)
@@ -57,9 +55,7 @@ namespace ZalviRo.TabularData.Sql
 			Translator translator = new Translator();
 			// The parser and translator both work on statements terminated by a semicolon, so one
 			// is appended here.
-			string sqlFinal = translator.Translate(cellSelect.ToString() + ";", ddi);
-
-			return sqlFinal;
+			return translator.Translate(cellSelect.ToString() + ";", ddi);
 		}
 
 		/// <summary>

@@ -88,8 +88,7 @@ namespace ZalviRo.TabularData.Sql
 				ZalviRo.D7Sql.Arguments.Execute.IMapLevelInSqlToTablesFieldsAndCriterias mapLevel2TablesFieldsAndCriterias2 =
 					executor.Go(executeArguments, null, _currentDataExtractor, _mapLevel2TablesFieldsAndCriterias);
 
-				var executedSql = new ExecutedSql(_cellSelect, executor, mapLevel2TablesFieldsAndCriterias2);
-				return executedSql;
+				return new ExecutedSql(_cellSelect, executor, mapLevel2TablesFieldsAndCriterias2);
 			}
 			catch (Exception)
 			{

@@ -228,8 +228,7 @@ namespace ZalviRo.SechlpSX.OData
                 ProjectInfoException.ThrowUserOrGroupSharedFolder(MenuAlias, MenuItemId);
             }
 
-            string path = Path.Combine(path0, RelativePath);
-            return path;
+            return Path.Combine(path0, RelativePath);
         }
 
         void OpenProject()
@@ -338,8 +337,7 @@ namespace ZalviRo.SechlpSX.OData
         {
             // Path separators become dots, so "Sales\Q1" under menu "M", item 5 supplies the parts
             // "M", "5" and "Sales.Q1".
-            string constructed = Provider.BuildNameSpace(new string[] { MenuAlias, MenuItemId.ToString(), RelativePath.Replace('\\', '.').Replace('/', '.') }, 0, 3);
-            return constructed;
+            return Provider.BuildNameSpace(new string[] { MenuAlias, MenuItemId.ToString(), RelativePath.Replace('\\', '.').Replace('/', '.') }, 0, 3);
         }
 
         public Uri BuildODataURI(string itemName, bool metadata = false,
