@@ -417,8 +417,7 @@ namespace ZalviRo.Web.Services.Client.Data.Ddi.IDdi {
 					System.Windows.Forms.MessageBox.Show("translated:\r\n"+correctSQL);
 				// If the final driver rejects the query, everything is cleaned up and
 				// firstDataRunning stays false.
-				bool res = iddi.FirstData(correctSQL);
-				if(!res) {
+				if(!iddi.FirstData(correctSQL)) {
 					abortIntegration();
 					return false;
 				}
