@@ -53,7 +53,7 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.SSD
                 // The id must parse as a long; a non-numeric or null string throws before any
                 // request is made.
                 var response = client.GetOne(long.Parse(subscriptionId));
-                return new JsonHlp(((ResponseBase)response).ToJson());
+                return new JsonHlp(response.ToJson());
             }
             catch (Exception exc)
             {
@@ -71,7 +71,7 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.SSD
                 var meRespOrig = _oauthClient.Me();
                 // A null JSON string from the response parses as an empty object rather than
                 // failing.
-                var json = JObject.Parse(((ResponseBase)meRespOrig).ToJson() ?? "{}");
+                var json = JObject.Parse(meRespOrig.ToJson() ?? "{}");
                 // For example {"result":{"display_name":"A"}} becomes {"body":{"name":"A"}}.
                 var renamed = Rename(json, name => name == "result" ? "body" : name);
                 renamed = Rename(renamed, name => name == "display_name" ? "name" : name);
@@ -94,7 +94,7 @@ namespace ZalviRo.Wordpress.Client.OAuth2Client.SSD
             {
                 var userInfoClient = new UserInfoClient(_oauthClient);
                 var response = userInfoClient.Me();
-                return new JsonHlp(((ResponseBase)response).ToJson());
+                return new JsonHlp(response.ToJson());
             }
             catch (Exception exc)
             {

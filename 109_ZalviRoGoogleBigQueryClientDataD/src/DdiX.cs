@@ -452,7 +452,7 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
       ci.Separators = new Char[ci.MaxLevel];
       // Configure level intial space skipping
       DdiSmallParserRules.OneForm beginningForm = new DdiSmallParserRules.OneForm();
-      beginningForm.Add((DdiSmallParserRules.SParserConst)DdiSmallParserRules.SParserConst.SkipSpace);
+      beginningForm.Add(DdiSmallParserRules.SParserConst.SkipSpace);
 
       for(int i = 0; i < ci.MaxLevel; i++) {
         ci.Separators[i] = '.';
@@ -468,9 +468,9 @@ namespace ZalviRo.Google.BigQuery.Client.Data.Ddi.IDdi {
         DdiSmallParserRules.OneForm form = new DdiSmallParserRules.OneForm(beginningForm);
         form.RemoveAt(form.Count - 1);
         if(i != 0)
-          form.Add((DdiSmallParserRules.SParserConst)DdiSmallParserRules.SParserConst.SkipDot);
-        form.Add((DdiSmallParserRules.SParserConst)DdiSmallParserRules.SParserConst.Identifier);
-        form.Add((DdiSmallParserRules.SParserConst)DdiSmallParserRules.SParserConst.SkipSpace);
+          form.Add(DdiSmallParserRules.SParserConst.SkipDot);
+        form.Add(DdiSmallParserRules.SParserConst.Identifier);
+        form.Add(DdiSmallParserRules.SParserConst.SkipSpace);
 
         ci.ParserRules.Forms.Add(form);
         beginningForm = form;

@@ -243,7 +243,7 @@ namespace ZalviRo.Ookii.Dialogs
                     owner = new Win32Window(_handle);
                 }
 
-                var dr = (DialogResult)dialog.ShowDialog(owner);
+                var dr = dialog.ShowDialog(owner);
 
                 // Every result other than OK becomes OperationCanceledException. The COM-facing
                 // GetCredential overloads turn it into a result with CanceledByUser set, unless
@@ -293,7 +293,7 @@ namespace ZalviRo.Ookii.Dialogs
 
                 dialog.Content = "(target = " + dialog.Target + ")";
 
-                var dr = (DialogResult)dialog.ShowDialog(owner);
+                var dr = dialog.ShowDialog(owner);
 
                 if (dr != DialogResult.OK)
                     throw new OperationCanceledException();

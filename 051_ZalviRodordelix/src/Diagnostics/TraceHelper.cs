@@ -107,11 +107,11 @@ namespace ZalviRo.dordelix.Diagnostics
                 // When enabled, the callback runs under this object's lock, which serialises
                 // output but blocks level changes until the callback returns.
                 if (!EnableSyncAtNotify)
-                    OnWriteLine((TraceHelper)this, (ulong)mainLevel, (ulong)subLevel, data);
+                    OnWriteLine(this, (ulong)mainLevel, (ulong)subLevel, data);
                 else
                     lock (this)
                     {
-                        OnWriteLine((TraceHelper)this, (ulong)mainLevel, (ulong)subLevel, data);
+                        OnWriteLine(this, (ulong)mainLevel, (ulong)subLevel, data);
                     }
             }
         }
@@ -134,11 +134,11 @@ namespace ZalviRo.dordelix.Diagnostics
                     msg = "Getting message for id " + id.ToString() + " threw an exception: " + e.Message;
                 }
                 if (!EnableSyncAtNotify)
-                    OnWriteLine((TraceHelper)this, (ulong)mainLevel, (ulong)subLevel, msg);
+                    OnWriteLine(this, (ulong)mainLevel, (ulong)subLevel, msg);
                 else
                     lock (this)
                     {
-                        OnWriteLine((TraceHelper)this, (ulong)mainLevel, (ulong)subLevel, msg);
+                        OnWriteLine(this, (ulong)mainLevel, (ulong)subLevel, msg);
                     }
             }
         }

@@ -301,7 +301,7 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.UI.Config
         //--------------------------------------------
         public void SaveConfig()
         {
-            ((ZalviRo.Data.Ddi.IDdi.Config<ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni>)this.config).WriteConfig(this.configurationName);
+            this.config.WriteConfig(this.configurationName);
             if (ModelEventsHandler != null)
             {
                 ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.ConfigSaved));

@@ -371,7 +371,7 @@ namespace ZalviRo.MS.OData.Data.Serialization
                 .SelectMany(x => (x as IEdmEntityContainer).EntitySets()).ToList()
                 .First();
 
-            using (var messageWriter = new ODataMessageWriter((IODataResponseMessage)message, settings, edmModel))
+            using (var messageWriter = new ODataMessageWriter(message, settings, edmModel))
             {
                 var feedWriter = messageWriter.CreateODataFeedWriter(edmEntitySet, edmEntityType);
                 var feed = new ODataFeed();

@@ -19,7 +19,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 			// If two levels share a name, the later entry overwrites the earlier one in the map.
 			for (int i = 0; i < levelsDefinition.Count; i++)
 			{
-				mapLevelName2LevelDefinition[((TLevelDefinition)levelsDefinition[i]).Name] = levelsDefinition[i];
+				mapLevelName2LevelDefinition[levelsDefinition[i].Name] = levelsDefinition[i];
 			}
 		}
 		#endregion Constructors
@@ -61,7 +61,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 			// returned.
 			if (numComponents > 1)
 			{
-				IColumnsBrowser columnsBrowser = ((TLevelDefinition)mapLevelName2LevelDefinition[ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(pathComponents[0], '"')]).SubLevelColumnsBrowserFactory.GetColumnsBrowser();
+				IColumnsBrowser columnsBrowser = mapLevelName2LevelDefinition[ZalviRo.Data.Helper.RemoveDelimiterIfNeeded(pathComponents[0], '"')].SubLevelColumnsBrowserFactory.GetColumnsBrowser();
 
 				string lastPath = ZalviRo.Data.Helper.BuildPath(pathComponents, 1, pathComponents.Length, '.');
 				lastPath = ZalviRo.Data.Helper.AddDelimitersOnPath(lastPath, '.', '"');

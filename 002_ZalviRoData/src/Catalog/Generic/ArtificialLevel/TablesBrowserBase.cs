@@ -69,7 +69,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 				// Hidden flag.
 				for (int i = 0; i < levelsDefinition.Count; i++)
 				{
-					ILevelDefinition levelDefinition = (ILevelDefinition)levelsDefinition[i];
+					ILevelDefinition levelDefinition = levelsDefinition[i];
 
 					if (ZalviRo.dordelix.Strings.Helper.Like(levelDefinition.Name, leveName))
 					{
@@ -87,7 +87,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 				string levelName0 = pathComponents[0];
 				// Throws KeyNotFoundException if the first component is not a known level. The
 				// lookup uses the component as split, with any delimiters still attached.
-				var levelDefinition0 = (TLevelDefinition)mapLevelName2LevelDefinition[levelName0];
+				var levelDefinition0 = mapLevelName2LevelDefinition[levelName0];
 				ITablesBrowser subTablesBrowser = levelDefinition0.SubLevelTablesBrowserFactory.GetTablesBrowser();
 
 				// The remaining components are passed down without their delimiters.
@@ -127,7 +127,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 			tableDefinition.Type = type;
 			tableDefinition.Path = path;
 			tableDefinition.Comment = comment;
-			return (IOneTableDefinition)tableDefinition;
+			return tableDefinition;
 		}
 		IOneTableDefinition createNewOneTableDefinition(string path, string comment)
 		{
@@ -146,7 +146,7 @@ namespace ZalviRo.Data.Catalog.Generic.ArtificialLevel
 			{
 				// If two levels share a name, the later entry overwrites the earlier one in the
 				// map.
-				mapLevelName2LevelDefinition[((TLevelDefinition)levelsDefinition[i]).Name] = levelsDefinition[i];
+				mapLevelName2LevelDefinition[levelsDefinition[i].Name] = levelsDefinition[i];
 			}
 		}
 		#endregion init

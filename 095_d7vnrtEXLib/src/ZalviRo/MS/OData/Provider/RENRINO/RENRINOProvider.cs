@@ -468,7 +468,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO
                         Name = column.Heading,
                         DdiType = (DDIXLib.DDI_DataTypes)column.Type,
                         Length = column.Length,
-                        Scale = (int)column.Decimal,
+                        Scale = column.Decimal,
                         Nullable = true,
                     };
                 }
@@ -478,7 +478,7 @@ namespace ZalviRo.MS.OData.Provider.RENRINO
                         Name = column.Heading,
                         DdiType = (DDIXLib.DDI_DataTypes)column.Type,
                         Length = column.Length,
-                        Scale = (int)column.Decimal,
+                        Scale = column.Decimal,
                         Nullable = true,
                     };
 

@@ -271,7 +271,7 @@ namespace ZalviRo.Sap.Client.Data.Ddi.IDdi.UI.Config {
 		/// exception.
 		/// </summary>
 		public void SaveConfig() {
-			((ZalviRo.Data.Ddi.IDdi.Config<ReadWriteConfigWithIni>) config).WriteConfig(configurationName);
+			config.WriteConfig(configurationName);
 
 			if(ModelEventsHandler != null) {
 				ModelEventsHandler(this, new ModelEventArgs(ModelEventArgs.EventTypeEnum.ConfigSaved));
