@@ -143,14 +143,15 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
 
         /// <summary>
         /// Renames the unpacked file in place and changes the target path to match, so the repacked
-        /// part name agrees with the rewritten content types and relationships.
+        /// part name agrees with the rewritten content types and relationships. The unpacked file
+        /// takes the new name with a "~" in front, as a sheet not yet renamed may still hold that name.
         /// </summary>
         void RenameSheet(ExcelXLSXNormalizerEventsArgs e, string sourceFileName, string sourceDirectory)
         {
             string targetFileName;
             if (_excelNormalizerData.MapForRenaming.TryGetValue(sourceFileName, out targetFileName))
             {
-                string newFilePath = Path.Combine(sourceDirectory, targetFileName);
+                string newFilePath = Path.Combine(sourceDirectory, "~" + targetFileName);
                 File.Move(e.SourceFilePath, newFilePath);
 
                 e.SourceFilePath = newFilePath;
@@ -160,7 +161,7 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
 
         /// <summary>
         /// Renames a worksheet relationship part so it follows its renamed worksheet, e.g.
-        /// "sheet7.xml.rels" -&gt; "sheet2.xml.rels".
+        /// "sheet7.xml.rels" -&gt; "sheet2.xml.rels"; the unpacked file takes "~" in front, as RenameSheet.
         /// </summary>
         void RenameSheetRelationships(ExcelXLSXNormalizerEventsArgs e, string sourceFileName, string sourceDirectory)
         {
@@ -169,7 +170,7 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
             if (_excelNormalizerData.MapForRenaming.TryGetValue(sheetFileName, out targetFileName))
             {
                 string newFileName = targetFileName + ".rels";
-                string newFilePath = Path.Combine(sourceDirectory, newFileName);
+                string newFilePath = Path.Combine(sourceDirectory, "~" + newFileName);
                 File.Move(e.SourceFilePath, newFilePath);
 
                 e.SourceFilePath = newFilePath;
