@@ -23,7 +23,7 @@ namespace ZalviRo.Data.Ddi.Unsafe
 
         /// <summary>
         /// Throws unless the file at A.Location carries a signing certificate whose public key
-        /// equals m_st_key byte for byte.
+        /// equals m_st_key byte for byte, and a signature that holds for the file's content.
         /// </summary>
         internal static void VerifySignature(System.Reflection.Assembly A)
         {
@@ -44,10 +44,11 @@ namespace ZalviRo.Data.Ddi.Unsafe
                     // Throws if the file is unsigned or cannot be read; the catch below keeps that
                     // message for the thrown exception.
                     Cs = System.Security.Cryptography.X509Certificates.X509Certificate.CreateFromSignedFile(A.Location);
-                    if (!ZalviRo.ggotools.Arrays.Helper.ArraysEqual(Cs.GetPublicKey(), m_st_key))
+                    if (!ZalviRo.ggotools.Arrays.Helper.ArraysEqual(Cs.GetPublicKey(), m_st_key)
+                        || ZalviRo.Security.Cryptography.Pkcs.Signature.CheckSignature(A.Location, true) != 0)
                     {
-                        // A key mismatch is signalled only by clearing Cs, so the null check below
-                        // throws.
+                        // A key mismatch, or a file changed since signing, is signalled only by
+                        // clearing Cs, so the null check below throws.
                         Cs = null;
                     }
                 }
