@@ -1,9 +1,12 @@
 using System;
+using System.Data;
 using System.IO;
 using System.Linq;
+using System.Text;
 using Newtonsoft.Json.Linq;
 using Xunit;
 using ZalviRo.DVWeb.Google.Visualization.DataSource.Query;
+using ZalviRo.Newtonsoft.Json;
 
 namespace Backend.Tests
 {
@@ -49,6 +52,25 @@ namespace Backend.Tests
             IHelper helper = ZalviRo.DVWeb.Java.Helper.GetTqHelper(true, _dir);
             helper.Parse(Query);
             AssertSelectedRows(helper.Execute(_file));
+        }
+
+        static string Format(GoogleDataTableFormatter formatter)
+        {
+            var table = new DataTable();
+            table.Columns.Add("name", typeof(string));
+            table.Rows.Add("a");
+            using (var stream = new MemoryStream())
+            {
+                formatter.WriteToStreamAsync(table, stream).Wait();
+                return Encoding.UTF8.GetString(stream.ToArray());
+            }
+        }
+
+        [Fact]
+        public void JsonpReplyIsWrappedOnlyInAFunctionName()
+        {
+            Assert.StartsWith("/*ZalviRo*/\nhandleData({", Format(new GoogleDataTableFormatter { Tqx = "reqId:1;responseHandler:handleData" }));
+            Assert.Equal("ok", (string)JObject.Parse(Format(new GoogleDataTableFormatter { Tqx = "reqId:1;responseHandler:handle data" }))["status"]);
         }
     }
 }

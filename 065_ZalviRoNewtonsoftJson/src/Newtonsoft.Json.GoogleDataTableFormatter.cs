@@ -6,6 +6,7 @@ using System.Data.SqlClient;
 using System.IO;
 using System.Runtime.CompilerServices;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using ZalviRo.Core.Win32;
 using Newtonsoft.Json;
@@ -128,7 +129,8 @@ namespace ZalviRo.Newtonsoft.Json
                     tqxSplitsDict[tqxSplits[i]] = tqxSplits[i + 1];
                 }
 
-                if (tqxSplitsDict.ContainsKey("responseHandler") && !string.IsNullOrEmpty(tqxSplitsDict["responseHandler"]))
+                if (tqxSplitsDict.ContainsKey("responseHandler") && !string.IsNullOrEmpty(tqxSplitsDict["responseHandler"])
+                    && Regex.IsMatch(tqxSplitsDict["responseHandler"], @"^[A-Za-z_$][\w$]*(\.[A-Za-z_$][\w$]*)*$"))
                 {
                     ResponseHandler = tqxSplitsDict["responseHandler"];
                 }
