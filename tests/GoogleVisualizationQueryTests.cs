@@ -72,5 +72,13 @@ namespace Backend.Tests
             Assert.StartsWith("/*ZalviRo*/\nhandleData({", Format(new GoogleDataTableFormatter { Tqx = "reqId:1;responseHandler:handleData" }));
             Assert.Equal("ok", (string)JObject.Parse(Format(new GoogleDataTableFormatter { Tqx = "reqId:1;responseHandler:handle data" }))["status"]);
         }
+
+        [Fact]
+        public void ErrorWithoutDetailsSendsItsMessageOnly()
+        {
+            var error = JObject.Parse(Format(new GoogleDataTableFormatter(new InvalidOperationException("No such table.")) { IncludeDetailedExceptionMessage = false }))["errors"][0];
+            Assert.Equal("No such table.", (string)error["message"]);
+            Assert.Null(error["detailed_message"]);
+        }
     }
 }

@@ -493,8 +493,11 @@ namespace ZalviRo.Newtonsoft.Json
 
         protected virtual void WriteAdditionalErrorInfo(GoogleDataTableException ex)
         {
-            _writer.WritePropertyName("detailed_message");
-            _writer.WriteValue(ex.ToString());
+            if (this.IncludeDetailedExceptionMessage)
+            {
+                _writer.WritePropertyName("detailed_message");
+                _writer.WriteValue(ex.ToString());
+            }
         }
 
         private void WriteError(GoogleDataTableException ex)
