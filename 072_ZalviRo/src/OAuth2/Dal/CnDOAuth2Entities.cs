@@ -91,7 +91,7 @@ namespace ZalviRo.OAuth2.Dal
             };
             if (password != null)
             {
-                newAccessToken.Password = password.ToNonSecureString();
+                newAccessToken.Password = new EncryptDecryptPassword().Encrypt(password);
             }
             var addedAccessToken = AccessTokens.Add(newAccessToken);
             SaveChanges();
@@ -439,7 +439,7 @@ namespace ZalviRo.OAuth2.Dal
             };
             if (password != null)
             {
-                newRefreshToken.Password = password.ToNonSecureString();
+                newRefreshToken.Password = new EncryptDecryptPassword().Encrypt(password);
             }
             var addedRefreshToken = RefreshTokens.Add(newRefreshToken);
             SaveChanges();
