@@ -200,9 +200,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 // on every exit, including when an exception is thrown.
                 using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    // A connection is built only when the flag is false. A failed service call
-                    // leaves both the flag and the proxy as they are, so later calls reuse the
-                    // same channel until one of the connect methods runs again.
+                    // A connection is built only when the flag is false. A call that faults the
+                    // channel clears the flag (Faulted event), so the next call makes it again as
+                    // the same user; any other failed call leaves the flag and the proxy as they are.
                     if (!m_bConnected)
                         CheckConnection();
 
