@@ -316,7 +316,7 @@ namespace ZalviRo.Configuration.SvcProfileWizard
       ActionResult result = new ActionResult();
 
       if (!context.CancelToken.IsCancellationRequested)
-        if (!profile.CanLogonAsService() || !profile.CanLogonAsService()) {
+        if (!profile.CanLogonAsService() || !profile.CanLogonAsBatch()) {
           // The header is written once, before the first step that actually runs, so the section
           // prints nothing if no step applies.
           if (!logged) {
