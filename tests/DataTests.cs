@@ -41,6 +41,37 @@ namespace Backend.Tests
             Assert.All(lines.Rows.Cast<DataRow>(), r => Assert.Same(orders.Rows[0], r.GetParentRow(relation)));
         }
 
+        public class Part
+        {
+            public string Name { get; set; }
+        }
+
+        public class Holder
+        {
+            public string Label { get; set; }
+            public Part Part { get; set; }
+        }
+
+        public class Pair
+        {
+            public Holder First { get; set; }
+            public Holder Second { get; set; }
+        }
+
+        [Fact]
+        public void SharedChildIsCopiedUnderItsSecondOwner()
+        {
+            var bolt = new Part { Name = "bolt" };
+            var pair = new Pair { First = new Holder { Label = "a", Part = bolt }, Second = new Holder { Label = "b", Part = bolt } };
+            DataSet ds = new ObjectToDataSet(typeof(Pair)).GenerateDataSet(pair);
+
+            DataTable second = ds.Tables.Cast<DataTable>().Single(t => t.TableName.EndsWith("Second"));
+            DataTable secondPart = ds.Tables.Cast<DataTable>().Single(t => t.TableName.EndsWith("Second.Part"));
+            Assert.Equal(new[] { "bolt" }, secondPart.Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
+            DataRelation relation = ds.Relations.Cast<DataRelation>().Single(r => r.ChildTable == secondPart);
+            Assert.Same(second.Rows[0], secondPart.Rows[0].GetParentRow(relation));
+        }
+
         [Fact]
         public void DataTableIsExportedIntoSQLiteAndReadBack()
         {

@@ -260,10 +260,10 @@ namespace ZalviRo.Data
 							string newName = BuildName (parentName, propName);
 							IdManager idManager = idManagersHolder.GetIdManager (newName);
 
-							// The copy is keyed by obj, the owner of the property, and not by
-							// propValue. It only happens when that owner already has a table in
-							// mapObj2DataTable.
-							createCopyOfExistingTable (ds, propInfoType, obj, newName, idParent, idManager, parentDT);
+							// The copy is keyed by propValue, the child already parsed, and not by
+							// obj, the owner of the property. It only happens when that child
+							// already has a table in mapObj2DataTable.
+							createCopyOfExistingTable (ds, propInfoType, propValue, newName, idParent, idManager, parentDT);
 						}
 					}
 				}
