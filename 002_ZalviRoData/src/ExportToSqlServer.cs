@@ -104,12 +104,19 @@ namespace ZalviRo.Data {
 					}
 					catch (OperationAbortedException) {
 						if (tr != null) {
-							tr.Rollback();
+							// A reached row limit keeps the table setup and the rows copied so far,
+							// as an export without LockTable does; a cancel or other abort rolls back.
+							if (MaxExportedRows > 0 && !Cancel) {
+								tr.Commit();
+							}
+							else {
+								tr.Rollback();
+							}
 							tr = null;
 						}
-						// When a row limit is set, an abort is taken as reaching the limit and
-						// ends quietly; otherwise it becomes a cancel exception, or is rethrown.
-						if (MaxExportedRows <= 0) {
+						// When a row limit is set, an abort without Cancel is taken as reaching the
+						// limit and ends quietly; otherwise it becomes a cancel exception, or is rethrown.
+						if (MaxExportedRows <= 0 || Cancel) {
 							if (Cancel) {
 								throw new ZalviRoDataException("Export of [" + sqlTableName + "] cancelled", ZalviRoDataExceptionEnum.ExportToSqlCancelled);
 							}
