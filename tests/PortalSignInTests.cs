@@ -34,6 +34,31 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ASignedInUsersPasswordStaysOnTheServerAndOutOfTheCookiesSentToHim()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var users = new ZalviroUsersManagement())   // in the company the portal signs in to (DataSourceForWebLogin "")
+                {
+                    users.InitConnection("admin", "t-cookie");
+                    users.AddNewUser("", "cookieuser", "cookieuser", "s3cret", true, false, false);
+                }
+                string answer = PortalSite.Request("Default.aspx", "", null, PortalSite.Calling(typeof(PortalSignInTests), nameof(SignInFromTheSavedLogin)));
+                Assert.Equal("cookieuser|UID", answer);
+            });
+        }
+
+        /// <summary>The sign-in's user and password saved as the sign-in page saves them, then a page signs the user in from them
+        /// (DWState.GetDVUser, a session without the user): the user and the names of the cookies of the answer.</summary>
+        static void SignInFromTheSavedLogin(HttpContext context)
+        {
+            DVWEB.DWCookie.UID = "cookieuser";
+            DVWEB.DWCookie.PWD = "s3cret";
+            DVUser user = DVWEB.DWState.GetDVUser(false);
+            context.Response.Write(user.User + "|" + string.Join(",", context.Response.Cookies.AllKeys.Distinct()));
+        }
+
+        [Fact]
         public void TheErrorPageShowsTheErrorOfThePageThatSentTheUserThere()
         {
             string[] shown = PortalOAuth2Tests.Site(new Dictionary<string, string>(), (ErrorSite site) => site.FailAndShowTheError());

@@ -228,7 +228,7 @@ namespace Backend.Tests
             Call(page, "SaveTask", null, EventArgs.Empty);
         }
 
-        /// <summary>The sign-in cookie's password (encrypted with the key PortalSite puts in the application, as the site's start does).</summary>
+        /// <summary>The signed-in user's password, as the sign-in keeps it (in his session).</summary>
         static void SignInCookie(HttpContext context)
         {
             DWCookie.PWD = "pw";

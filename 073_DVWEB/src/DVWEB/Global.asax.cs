@@ -241,7 +241,7 @@ namespace DVWEB
 
             DVWEBGlobalPropertiesForDVBLL.Global_ReverseProxyHelper = EnableReverseProxySupport ? new ReverseProxyHelper() : new FakeReverseProxyHelper();
 
-            // key of the cookies DWCookie encrypts (UID/PWD), new at each start
+            // key of the cookies DWCookie encrypts (UID), new at each start
             using (var aes = Aes.Create())
             {
                 Application["RMKey"] = aes.Key;
