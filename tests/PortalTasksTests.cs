@@ -384,6 +384,23 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void AUserSigningOutLeavesTheTaskManagersOfTheOtherUsers()
+        {
+            InSite("Logout.aspx", "", nameof(SignOutBesideAnotherUser));
+        }
+
+        static void SignOutBesideAnotherUser(HttpContext context)
+        {
+            DVTaskManager others = DVTaskManager.ReloadTaskManager(DWState.DVUser);
+            context.Cache["dvTaskManager"] = new Dictionary<string, DVTaskManager> { { "another" + DWState.DVUser.User, others }, { DWState.DVUser.User, DVTaskManager.ReloadTaskManager(DWState.DVUser) } };
+            string user = DWState.DVUser.User;
+            DWState.Logout(null);
+            var left = (Dictionary<string, DVTaskManager>)context.Cache["dvTaskManager"];
+            Assert.Equal(new[] { "another" + user }, left.Keys);
+            Assert.Same(others, left["another" + user]);
+        }
+
+        [Fact]
         public void ImportOfTasksFromAFileBringsThemBack()
         {
             DVTaskManager tm = DVTaskManager.ReloadTaskManager(_user);

@@ -1,4 +1,5 @@
 using System.Collections.Specialized;
+using System.Linq;
 using System.Text;
 using System.Web;
 using System.Web.SessionState;
@@ -49,7 +50,9 @@ namespace DVWEB
                     DWCookie.UID = string.Empty;
                     DWCookie.PWD = string.Empty;
 
-                    HttpContext.Current.Cache["dvTaskManager"] = new System.Collections.Generic.Dictionary<string, DVBLL.DVTaskManager>();
+                    // the task managers of every user are cached together: only this user's go
+                    var dvTaskManagers = HttpContext.Current.Cache["dvTaskManager"] as System.Collections.Generic.Dictionary<string, DVBLL.DVTaskManager>;
+                    HttpContext.Current.Cache["dvTaskManager"] = dvTaskManagers == null ? new System.Collections.Generic.Dictionary<string, DVBLL.DVTaskManager>() : dvTaskManagers.Where(m => m.Key != user).ToDictionary(m => m.Key, m => m.Value);
                 }
             }
         }
