@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Collections.Specialized;
+using System.Linq;
 using System.Web;
 using System.Web.SessionState;
 using System.Web.UI;
@@ -75,8 +76,9 @@ namespace DVWEB
                     // kill IDENT info = user is not loged even if executes the Login page...
                     DWCookie.UID = string.Empty;
                     DWCookie.PWD = string.Empty;
-                    // clean the DVTaskManager
-                    HttpContext.Current.Cache["dvTaskManager"] = new Dictionary<string, DVTaskManager>();
+                    // clean the DVTaskManager of this user alone: the cache holds every user's
+                    var dvTaskManagers = HttpContext.Current.Cache["dvTaskManager"] as Dictionary<string, DVTaskManager>;
+                    HttpContext.Current.Cache["dvTaskManager"] = dvTaskManagers == null ? new Dictionary<string, DVTaskManager>() : dvTaskManagers.Where(m => m.Key != userName).ToDictionary(m => m.Key, m => m.Value);
 
                 }
 
