@@ -260,15 +260,16 @@ namespace DVWEB
                 Set("UID", value, DateTime.Now.AddDays(Global.CookieTimeoutNav), CryptoMode.Application);
             }
         }
+        // the password stays on the server, in the session: it is never sent to the client
         public static string PWD
         {
             get
             {
-                return Get("PWD", DateTime.Now.AddDays(Global.CookieTimeoutNav), CryptoMode.Application);
+                return (string)HttpContext.Current.Session[DWState._PWD] ?? string.Empty;
             }
             set
             {
-                Set("PWD", value, DateTime.Now.AddDays(Global.CookieTimeoutNav), CryptoMode.Application);
+                HttpContext.Current.Session[DWState._PWD] = value;
             }
         }
         public static string PurgeDBKeepLast
