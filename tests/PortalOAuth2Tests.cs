@@ -177,6 +177,41 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void SignInThroughTheImplicitFlowTakesTheTokensOnlyWithTheStateAndNonceItSent()
+        {
+            using (var provider = new Stubs.OIDCProvider.OIDCProvider())
+            {
+                provider.AddUser("ann", "pw");
+                provider.AddClient("portal");
+                string company = "OIDC" + Guid.NewGuid().ToString("N").Substring(0, 8);
+                var settings = new Dictionary<string, string>
+                {
+                    ["oauth2_enabled"] = "true",
+                    ["oauth2_PKCE"] = "false",
+                    ["oauth2_apiuri"] = provider.BaseUrl,
+                    ["oauth2_authuri"] = provider.BaseUrl + "/auth",
+                    ["oauth2_jwtCertificateFilePath"] = provider.BaseUrl + "/certs",
+                    ["oauth2_client_id"] = "portal",
+                    ["DataSourceForWebLogin"] = company,
+                };
+
+                var signedIn = Site(settings, host => host.OIDCImplicitSignIn(company, null));
+                Assert.Null(Get(signedIn, "error"));
+                Assert.Equal("ann", Get(signedIn, "user"));
+                var again = Site(settings, host => host.OIDCImplicitSignIn(company, null));
+                Assert.NotEqual(Get(signedIn, "nonce"), Get(again, "nonce"));
+
+                // the answer to another sign-in of the browser (its state, then its nonce, not the session's)
+                foreach (string key in new[] { "oauth2:state", "oauth2:nonce" })
+                {
+                    var refused = Site(settings, host => host.OIDCImplicitSignIn(company, key));
+                    Assert.EndsWith("/dvweb/Error.aspx", Get(refused, "location"));
+                    Assert.Null(Get(refused, "user"));
+                }
+            }
+        }
+
+        [Fact]
         public void OIDCWebServiceGivesTheSignInAddressAndTradesACodeForTokensAndAWrongVerifierIsRefused()
         {
             using (var provider = new Stubs.OIDCProvider.OIDCProvider())
@@ -352,6 +387,55 @@ namespace Backend.Tests
             var page = (DVWEB.oauth2.OAuth2AuthorizedByCodePKCE)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DVWEB.oauth2.OAuth2AuthorizedByCodePKCE));
             typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
             Invoke(page, "Page_Load", null, EventArgs.Empty);
+            result.Add("location", context.Response.RedirectLocation);
+            result.Add("user", (context.Session["DVUser"] as DVBLL.DVUser)?.User);
+            result.Add("error", (context.Session["lastError"] as Exception)?.Message);
+            HttpContext.Current = null;
+            return result;
+        }
+
+        /// <summary>
+        /// A browser asks /Default.aspx, signs in at the provider through the implicit flow, and comes back with the
+        /// tokens, which OAuth2Authenticated.aspx hands to OAuth2AuthenticatedStep2.ashx; with <paramref name="otherSignIn"/>
+        /// that value of the session is another sign-in's when the answer comes.
+        /// </summary>
+        public Dictionary<string, string> OIDCImplicitSignIn(string company, string otherSignIn)
+        {
+            var result = new Dictionary<string, string>();
+            using (var companies = new ZalviroCompaniesManagement())
+            using (var users = new ZalviroUsersManagement())
+            {
+                companies.InitConnection("admin", "o3");
+                users.InitConnection("admin", "o3");
+                if (!companies.GetCompanies().Any(c => c.CompanyName == company))
+                {
+                    companies.AddNewCompany(company, true);
+                    users.AddNewUser(company, "ann", "Ann", "secret", true, false, false);
+                }
+            }
+            var session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
+            var context = Context("Default.aspx", string.Empty, null, session);
+            context.Session["LeoCnxID"] = "oidc";   // as the site's Session_Start
+            var module = new DVWEB.Code.OAuth2OIDC.OIDCHttpModule();
+            module.OnPostAcquireRequestState(null, EventArgs.Empty);
+            Invoke(module, "OnPreRequestHandlerExecute", null, EventArgs.Empty);
+            var authorize = new Uri(context.Response.RedirectLocation);
+
+            var form = HttpUtility.ParseQueryString(authorize.Query);
+            result.Add("nonce", form["nonce"]);
+            form["username"] = "ann";
+            form["password"] = "pw";
+            Uri back;
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(20) })
+            {
+                var answer = http.PostAsync(authorize.GetLeftPart(UriPartial.Path), new FormUrlEncodedContent(form.AllKeys.ToDictionary(k => k, k => form[k]))).Result;
+                back = answer.Headers.Location;
+            }
+            if (otherSignIn != null)
+                context.Session[otherSignIn] = Guid.NewGuid().ToString();
+
+            context = Context("oauth2/OAuth2AuthenticatedStep2.ashx", back.Fragment.TrimStart('#'), null, session);
+            Invoke(new DVWEB.oauth2.OAuth2AuthenticatedStep2(), "ProcessRequest", context);
             result.Add("location", context.Response.RedirectLocation);
             result.Add("user", (context.Session["DVUser"] as DVBLL.DVUser)?.User);
             result.Add("error", (context.Session["lastError"] as Exception)?.Message);

@@ -1,7 +1,9 @@
 // Stand-in for the external OpenID Connect identity provider the portal signs users in with (a
 // Keycloak realm's openid-connect endpoints), which can't be had here: an HttpListener on 127.0.0.1.
 // Plain: it knows the users and the client it is given. /auth (GET: a sign-in form; POST: user name
-// and password) sends the browser back to the redirect URI with a code (response_type=code);
+// and password) sends the browser back to the redirect URI with a code (response_type=code), or
+// with an access token and an ID token carrying the request's nonce in the fragment (response_type
+// "id_token token", the implicit flow);
 // /token exchanges the code once for an access token and an RS256-signed ID token (scope openid),
 // checking client id, redirect URI and the PKCE verifier (S256 or plain, RFC 7636), else 400
 // invalid_grant; /userinfo names the user of a bearer token (401 otherwise); /certs is the JWKS of
@@ -124,10 +126,26 @@ namespace Stubs.OIDCProvider
             }
             string back = redirectUri + (redirectUri.Contains("?") ? "&" : "?");
             string state = "&state=" + Uri.EscapeDataString(form["state"] ?? string.Empty);
-            if (form["response_type"] != "code")
+            if (form["response_type"] != "code" && form["response_type"] != "id_token token")
                 back += "error=unsupported_response_type" + state;
             else if (form["username"] == null || !_passwords.TryGetValue(form["username"], out known) || known != form["password"])
                 back += "error=access_denied" + state;
+            else if (form["response_type"] == "id_token token")
+            {
+                var access = Guid.NewGuid().ToString("N");
+                _accessTokens[access] = form["username"];
+                var claims = Claims(form["username"]);
+                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+                claims["iss"] = "http://127.0.0.1:" + Port + "/realms/portal";
+                claims["aud"] = form["client_id"];
+                claims["iat"] = now;
+                claims["exp"] = now + 300;
+                if (form["nonce"] != null)
+                    claims["nonce"] = form["nonce"];
+                string idToken = JWT.Encode(claims.ToString(Newtonsoft.Json.Formatting.None), _key, JwsAlgorithm.RS256,
+                    new System.Collections.Generic.Dictionary<string, object> { { "kid", _kid } });
+                back = redirectUri + "#access_token=" + access + "&token_type=Bearer&expires_in=300&id_token=" + idToken + state;
+            }
             else
             {
                 var code = Guid.NewGuid().ToString("N");

@@ -23,6 +23,13 @@ namespace DVWEB.oauth2
 
             try
             {
+                // the tokens are taken only as the answer to the sign-in this session started (OIDCHttpModule's state)
+                var state = request.QueryString["state"];
+                if (state == null || state != session["oauth2:state"] as string)
+                {
+                    throw new SecurityException("invalid OAuth2 state");
+                }
+
                 var access_tokenSS = request.QueryString["access_token"].ToSecureString(true);
                 var id_token = request.QueryString["id_token"];
                 var id_tokenSS = id_token == null ? null : id_token.ToSecureString(true);
@@ -38,6 +45,11 @@ namespace DVWEB.oauth2
                     JwsAlgorithm algorithm = id_token_ns.GetAlgorithm();
                     string jsonSerializedPayload =
                         id_token_ns.ValidateAndGetPayload(algorithm, certificates);
+                    // the ID token answers this sign-in only with the nonce OIDCHttpModule sent for it
+                    if ((string)Newtonsoft.Json.Linq.JObject.Parse(jsonSerializedPayload)["nonce"] != session["oauth2:nonce"] as string)
+                    {
+                        throw new SecurityException("invalid OIDC nonce");
+                    }
                     CommonOIDC.SetDVUserFromOpenIdToken(context, jsonSerializedPayload,
                         DVWEB.oauth2.WebServices.StaticSechlpSXZalviRoUserPasswordCallbackWS.GetInstance());
                 }
@@ -47,7 +59,6 @@ namespace DVWEB.oauth2
                         DVWEB.oauth2.WebServices.StaticSechlpSXZalviRoUserPasswordCallbackWS.GetInstance());
                 }
 
-                var state = request.QueryString["state"];
                 var target_page_after_authenticated = context.Session["oauth2:target_page_after_authenticated"];
 
                 string url;

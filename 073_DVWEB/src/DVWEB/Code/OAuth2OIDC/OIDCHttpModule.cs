@@ -100,13 +100,16 @@ namespace DVWEB.Code.OAuth2OIDC
                 {
                     uriBuilder.Path = uriBuilder.Path.TrimEnd('/') + "/oauth2/OAuth2Authenticated.aspx";
                     redirectUri = uriBuilder.Uri.ToString();
+                    // a new nonce for each sign-in, which OAuth2AuthenticatedStep2 finds again in the ID token
+                    var nonce = Guid.NewGuid().ToString();
+                    session["oauth2:nonce"] = nonce;
                     authUri = Global.OAuth2GlobalProperties.AuthUri + "?state=" + System.Web.HttpUtility.UrlEncode(_state)
                         + (string.IsNullOrWhiteSpace(Global.OAuth2GlobalProperties.Scope) ? string.Empty : ("&scope=" + Global.OAuth2GlobalProperties.Scope))
                         + "&redirect_uri=" + redirectUri
                         + "&response_type=id_token token"
                         + "&client_id=" + System.Web.HttpUtility.UrlEncode(Global.OAuth2GlobalProperties.Client_ID)
-                        //ajout nonce pour éviter replay attacks (in fact, this may not be useful as our code takes care by cleaning invalid tokens every hour)
-                        + "&nonce=123456#";
+                        //ajout nonce pour éviter replay attacks
+                        + "&nonce=" + System.Web.HttpUtility.UrlEncode(nonce) + "#";
                 }
                 ZalviRo.Core.Win32.Kernel.OutputDebugString("OIDC HttpModule, redirecting to " + authUri + "\n");
                 response.Redirect(authUri);
