@@ -96,6 +96,29 @@ namespace Backend.Tests
             Assert.Contains("<link>http://127.0.0.1/q4</link>", rss);
         }
 
+        [Fact]
+        public void AnRssFeedOpensItsLinkThroughTheOpenRssHandlerAndAnotherAddressIsNotOpened()
+        {
+            DVUser reader = SignIn("__defaultZalviRoCompany", "rssreader", "r55-pwd");
+            string opened = Request("openRss.ashx", reader, PortalSite.Calling(typeof(PortalAdminTests), nameof(OpenFeed)));
+            Assert.Equal("http://127.0.0.1/q5 -", opened);
+        }
+
+        /// <summary>A feed added, then its link asked of /openRss.ashx as RSSFeedsControl links it, and another address with its id.</summary>
+        static void OpenFeed(HttpContext context)
+        {
+            int id = DWRSSItems.InsertRSS(new JSRSSItem { pubdate = DateTime.Now.AddYears(50).ToString("yyyy-MM-dd HH:mm:ss"), title = "Q5 closing", description = "the closing dates", link = "http://127.0.0.1/q5", imageurl = "", category = "finance", groups = "" });
+            var opened = new System.Collections.Generic.List<string>();
+            foreach (string url in new[] { "http://127.0.0.1/q5", "http://127.0.0.1/elsewhere" })
+            {
+                var response = new HttpResponse(new StringWriter());
+                try { new openRss().ProcessRequest(new HttpContext(new HttpRequest("", "http://127.0.0.1/openRss.ashx", "url=" + HttpUtility.UrlEncode(url) + "&rssId=" + id), response)); }
+                catch (System.Threading.ThreadAbortException) { System.Threading.Thread.ResetAbort(); }
+                opened.Add(response.RedirectLocation ?? "-");
+            }
+            context.Response.Write(string.Join(" ", opened));
+        }
+
         /// <summary>The password control's own OK: the old password, the new one typed twice.</summary>
         private static void ChangePassword(string oldPwd, string newPwd)
         {

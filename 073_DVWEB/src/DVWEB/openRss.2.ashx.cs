@@ -3,6 +3,7 @@ namespace DVWEB
     using DVBLL;
     using System;
     using System.Collections.Specialized;
+    using System.Linq;
     using System.Web;
     using System.Web.Security;
     using System.Web.UI;
@@ -21,7 +22,9 @@ namespace DVWEB
             String url = reqParams.Get("url");
             String rssId = reqParams.Get("rssId");
 
-            if (url != null && rssId != null)
+            // only to the link of one of the user's feeds, as RSSFeedsControl lists them
+            if (url != null && rssId != null
+                && DWRSSItems.GetRSSFeeds().Rows.Cast<System.Data.DataRow>().Any(row => row["RssID"].ToString() == rssId && row["Link"].ToString() == url))
             {
                 DWRSSItems.BrowseRSSFeed(Convert.ToInt32(rssId), DWState.DVUser.User);
                 context.Response.Redirect(url);

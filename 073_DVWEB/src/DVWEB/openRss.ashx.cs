@@ -1,6 +1,7 @@
 using System;
 using System.Web;
 using System.Collections.Specialized;
+using System.Linq;
 
 namespace DVWEB
 {
@@ -17,7 +18,9 @@ namespace DVWEB
             string rssId        = qs.Get("rssId");
                    
 
-            if (urlPost != null && rssId != null)
+            // only to the link of one of the user's feeds, as RSSFeedsControl lists them
+            if (urlPost != null && rssId != null
+                && DWRSSItems.GetRSSFeeds().Rows.Cast<System.Data.DataRow>().Any(row => row["RssID"].ToString() == rssId && row["Link"].ToString() == urlPost))
             {
                 DWRSSItems.BrowseRSSFeed(Convert.ToInt32(rssId), DWState.DVUser.User);
                 context.Response.Redirect(urlPost);
