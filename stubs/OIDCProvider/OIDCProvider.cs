@@ -134,17 +134,8 @@ namespace Stubs.OIDCProvider
             {
                 var access = Guid.NewGuid().ToString("N");
                 _accessTokens[access] = form["username"];
-                var claims = Claims(form["username"]);
-                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                claims["iss"] = "http://127.0.0.1:" + Port + "/realms/portal";
-                claims["aud"] = form["client_id"];
-                claims["iat"] = now;
-                claims["exp"] = now + 300;
-                if (form["nonce"] != null)
-                    claims["nonce"] = form["nonce"];
-                string idToken = JWT.Encode(claims.ToString(Newtonsoft.Json.Formatting.None), _key, JwsAlgorithm.RS256,
-                    new System.Collections.Generic.Dictionary<string, object> { { "kid", _kid } });
-                back = redirectUri + "#access_token=" + access + "&token_type=Bearer&expires_in=300&id_token=" + idToken + state;
+                back = redirectUri + "#access_token=" + access + "&token_type=Bearer&expires_in=300&id_token="
+                    + IdToken(form["username"], form["client_id"], form["nonce"]) + state;
             }
             else
             {
@@ -171,18 +162,24 @@ namespace Stubs.OIDCProvider
             _accessTokens[access] = user;
             var answer = new JObject { ["token_type"] = "Bearer", ["expires_in"] = 300, ["access_token"] = access, ["scope"] = scope };
             if ((" " + scope + " ").Contains(" openid "))
-            {
-                var claims = Claims(user);
-                long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-                claims["iss"] = "http://127.0.0.1:" + Port + "/realms/portal";
-                claims["aud"] = held[1];
-                claims["iat"] = now;
-                claims["exp"] = now + 300;
-                answer["id_token"] = JWT.Encode(claims.ToString(Newtonsoft.Json.Formatting.None), _key, JwsAlgorithm.RS256,
-                    new System.Collections.Generic.Dictionary<string, object> { { "kid", _kid } });
-            }
+                answer["id_token"] = IdToken(user, held[1], null);
             json = answer.ToString();
             return 200;
+        }
+
+        /// <summary>The RS256-signed ID token of the user for the client, with the request's nonce when it sent one.</summary>
+        private string IdToken(string user, string clientId, string nonce)
+        {
+            var claims = Claims(user);
+            long now = DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+            claims["iss"] = "http://127.0.0.1:" + Port + "/realms/portal";
+            claims["aud"] = clientId;
+            claims["iat"] = now;
+            claims["exp"] = now + 300;
+            if (nonce != null)
+                claims["nonce"] = nonce;
+            return JWT.Encode(claims.ToString(Newtonsoft.Json.Formatting.None), _key, JwsAlgorithm.RS256,
+                new System.Collections.Generic.Dictionary<string, object> { { "kid", _kid } });
         }
 
         private static bool VerifierMatches(string challenge, string method, string verifier)
