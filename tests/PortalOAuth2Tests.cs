@@ -350,6 +350,28 @@ namespace Backend.Tests
                 refused.ToString(), second.NotAcceptedEvent.WaitOne(0).ToString(), second.AcceptedEvent.WaitOne(0).ToString() }).ToArray();
         }
 
+        /// <summary>A browser asks /Default.aspx and signs in at the provider as ann: where the provider sends it back,
+        /// and the nonce the portal asked for.</summary>
+        Uri SignInAtTheProvider(HttpSessionStateContainer session, out string nonce)
+        {
+            var context = Context("Default.aspx", string.Empty, null, session);
+            context.Session["LeoCnxID"] = "oidc";   // as the site's Session_Start
+            var module = new DVWEB.Code.OAuth2OIDC.OIDCHttpModule();
+            module.OnPostAcquireRequestState(null, EventArgs.Empty);
+            Invoke(module, "OnPreRequestHandlerExecute", null, EventArgs.Empty);
+            var authorize = new Uri(context.Response.RedirectLocation);
+
+            var form = HttpUtility.ParseQueryString(authorize.Query);
+            nonce = form["nonce"];
+            form["username"] = "ann";
+            form["password"] = "pw";
+            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(20) })
+            {
+                var answer = http.PostAsync(authorize.GetLeftPart(UriPartial.Path), new FormUrlEncodedContent(form.AllKeys.ToDictionary(k => k, k => form[k]))).Result;
+                return answer.Headers.Location;
+            }
+        }
+
         /// <summary>A browser asks /Default.aspx, signs in at the provider, and comes back with the code.</summary>
         public Dictionary<string, string> OIDCSignIn(string company, bool wrongVerifier)
         {
@@ -364,26 +386,10 @@ namespace Backend.Tests
                 users.AddNewUser(company, "ann", "Ann", "secret", true, false, false);
             }
             var session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            var context = Context("Default.aspx", string.Empty, null, session);
-            context.Session["LeoCnxID"] = "oidc";   // as the site's Session_Start
-            var module = new DVWEB.Code.OAuth2OIDC.OIDCHttpModule();
-            module.OnPostAcquireRequestState(null, EventArgs.Empty);
-            Invoke(module, "OnPreRequestHandlerExecute", null, EventArgs.Empty);
-            var authorize = new Uri(context.Response.RedirectLocation);
-
-            var form = HttpUtility.ParseQueryString(authorize.Query);
-            form["username"] = "ann";
-            form["password"] = "pw";
-            Uri back;
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(20) })
-            {
-                var answer = http.PostAsync(authorize.GetLeftPart(UriPartial.Path), new FormUrlEncodedContent(form.AllKeys.ToDictionary(k => k, k => form[k]))).Result;
-                back = answer.Headers.Location;
-            }
+            Uri back = SignInAtTheProvider(session, out _);
+            var context = Context("oauth2/OAuth2AuthorizedByCodePKCE.aspx", back.Query.TrimStart('?'), null, session);
             if (wrongVerifier)
                 context.Session["oauth2:code_verifier"] = "x" + context.Session["oauth2:code_verifier"];
-
-            context = Context("oauth2/OAuth2AuthorizedByCodePKCE.aspx", back.Query.TrimStart('?'), null, session);
             var page = (DVWEB.oauth2.OAuth2AuthorizedByCodePKCE)System.Runtime.Serialization.FormatterServices.GetUninitializedObject(typeof(DVWEB.oauth2.OAuth2AuthorizedByCodePKCE));
             typeof(System.Web.UI.Page).GetMethod("SetContext", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(page, new object[] { context });
             Invoke(page, "Page_Load", null, EventArgs.Empty);
@@ -414,27 +420,11 @@ namespace Backend.Tests
                 }
             }
             var session = new HttpSessionStateContainer("s" + Guid.NewGuid().ToString("N"), new SessionStateItemCollection(), new HttpStaticObjectsCollection(), 20, true, HttpCookieMode.UseCookies, SessionStateMode.InProc, false);
-            var context = Context("Default.aspx", string.Empty, null, session);
-            context.Session["LeoCnxID"] = "oidc";   // as the site's Session_Start
-            var module = new DVWEB.Code.OAuth2OIDC.OIDCHttpModule();
-            module.OnPostAcquireRequestState(null, EventArgs.Empty);
-            Invoke(module, "OnPreRequestHandlerExecute", null, EventArgs.Empty);
-            var authorize = new Uri(context.Response.RedirectLocation);
-
-            var form = HttpUtility.ParseQueryString(authorize.Query);
-            result.Add("nonce", form["nonce"]);
-            form["username"] = "ann";
-            form["password"] = "pw";
-            Uri back;
-            using (var http = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(20) })
-            {
-                var answer = http.PostAsync(authorize.GetLeftPart(UriPartial.Path), new FormUrlEncodedContent(form.AllKeys.ToDictionary(k => k, k => form[k]))).Result;
-                back = answer.Headers.Location;
-            }
+            Uri back = SignInAtTheProvider(session, out string nonce);
+            result.Add("nonce", nonce);
+            var context = Context("oauth2/OAuth2AuthenticatedStep2.ashx", back.Fragment.TrimStart('#'), null, session);
             if (otherSignIn != null)
                 context.Session[otherSignIn] = Guid.NewGuid().ToString();
-
-            context = Context("oauth2/OAuth2AuthenticatedStep2.ashx", back.Fragment.TrimStart('#'), null, session);
             Invoke(new DVWEB.oauth2.OAuth2AuthenticatedStep2(), "ProcessRequest", context);
             result.Add("location", context.Response.RedirectLocation);
             result.Add("user", (context.Session["DVUser"] as DVBLL.DVUser)?.User);
