@@ -73,6 +73,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void TabularTextWithWindowsLineEndingsGivesOneRowALine()
+        {
+            DataTable table = new TabularDataStringToDataSet().GenerateDataSet("a\tb\r\nc\td").Tables[0];
+            Assert.Equal(new[] { "a|b", "c|d" }, table.Rows.Cast<DataRow>().Select(r => string.Join("|", r.ItemArray)));
+        }
+
+        [Fact]
         public void DataTableIsExportedIntoSQLiteAndReadBack()
         {
             var dt = new DataTable("src");

@@ -22,8 +22,7 @@ namespace ZalviRo.Data
 			// Tab-separated fields: each run of tabs ends one DATA capture and the last field is
 			// captured after the loop, so "a\tb" gives two captures.
 			LineRegExp = @"(((?<DATA>[^\t]*)([\t]+))*)(?<DATA>[^\t]*)";
-			// Splitting on both characters makes "\r\n" yield an empty line between them, which
-			// becomes an empty row.
+			// Either character ends a line; a "\r\n" pair ends one line (see GenerateDataSet).
 			LineSeparator = new char[] { '\r', '\n' };
 		}
 
@@ -46,7 +45,11 @@ namespace ZalviRo.Data
 		public DataSet GenerateDataSet(object obj)
 		{
 			Regex reg = new Regex(LineRegExp);
-			string[] lines = obj.ToString().Split(LineSeparator);
+			string text = obj.ToString();
+			// When both characters separate lines, a "\r\n" pair is one line break, not two.
+			if (Array.IndexOf(LineSeparator, '\r') >= 0 && Array.IndexOf(LineSeparator, '\n') >= 0)
+				text = text.Replace("\r\n", "\n");
+			string[] lines = text.Split(LineSeparator);
 			DataSet dataSet = new DataSet();
 			DataTable dataTable = dataSet.Tables.Add("table");
 
