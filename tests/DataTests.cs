@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Collections.ObjectModel;
 using System.Data;
 using System.Data.SQLite;
 using System.Linq;
@@ -70,6 +71,32 @@ namespace Backend.Tests
             Assert.Equal(new[] { "bolt" }, secondPart.Rows.Cast<DataRow>().Select(r => (string)r["Name"]));
             DataRelation relation = ds.Relations.Cast<DataRelation>().Single(r => r.ChildTable == secondPart);
             Assert.Same(second.Rows[0], secondPart.Rows[0].GetParentRow(relation));
+        }
+
+        public interface IShape
+        {
+            string Name { get; }
+        }
+
+        public class Circle : IShape
+        {
+            public string Name { get; set; }
+        }
+
+        public class Drawing
+        {
+            public IList<Part> Parts { get; set; }
+            public Collection<IShape> Shapes { get; set; }
+        }
+
+        [Fact]
+        public void CollectionsOtherThanListsBecomeTablesOfTheirElements()
+        {
+            var drawing = new Drawing { Parts = new List<Part> { new Part { Name = "bolt" }, null }, Shapes = new Collection<IShape> { new Circle { Name = "ring" } } };
+            DataSet ds = new ObjectToDataSet(typeof(Drawing)).GenerateDataSet(drawing);
+
+            Assert.Contains("bolt", ds.Tables.Cast<DataTable>().Single(t => t.TableName.EndsWith("Parts")).Rows.Cast<DataRow>().Select(r => r["Name"]));
+            Assert.Equal(new object[] { "ring" }, ds.Tables.Cast<DataTable>().Single(t => t.TableName.EndsWith("Shapes")).Rows.Cast<DataRow>().Select(r => r["Name"]));
         }
 
         [Fact]

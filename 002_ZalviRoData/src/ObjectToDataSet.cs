@@ -706,14 +706,13 @@ namespace ZalviRo.Data
 									elementType = tmp.GetType();
 									objTypeToUse = elementType.MakeArrayType();
 								}
-							} else {
-								// An element that is not null is checked against the element type.
-								// A null element after the type is known makes GetType throw a
-								// NullReferenceException.
+							} else if (null != tmp) {
+								// An element that is not null is checked against the element type;
+								// a null element is kept as it is.
 								Type tmpType = tmp.GetType();
-								// A subclass of the element type is allowed; any other type, an
-								// interface implementation included, throws.
-								if (tmpType.IsSubclassOf(elementType) == false && elementType != tmpType) {
+								// A subclass of the element type, or an implementation of it when it
+								// is an interface, is allowed; any other type throws.
+								if (elementType.IsAssignableFrom(tmpType) == false) {
 									throw new Exception("inconsistent types in collection");
 								}
 
