@@ -54,11 +54,14 @@ namespace Backend.Tests
             AssertSelectedRows(helper.Execute(_file));
         }
 
-        static string Format(GoogleDataTableFormatter formatter)
+        static string Format(GoogleDataTableFormatter formatter, DataTable table = null)
         {
-            var table = new DataTable();
-            table.Columns.Add("name", typeof(string));
-            table.Rows.Add("a");
+            if (table == null)
+            {
+                table = new DataTable();
+                table.Columns.Add("name", typeof(string));
+                table.Rows.Add("a");
+            }
             using (var stream = new MemoryStream())
             {
                 formatter.WriteToStreamAsync(table, stream).Wait();
@@ -71,6 +74,20 @@ namespace Backend.Tests
         {
             Assert.StartsWith("/*ZalviRo*/\nhandleData({", Format(new GoogleDataTableFormatter { Tqx = "reqId:1;responseHandler:handleData" }));
             Assert.Equal("ok", (string)JObject.Parse(Format(new GoogleDataTableFormatter { Tqx = "reqId:1;responseHandler:handle data" }))["status"]);
+        }
+
+        [Fact]
+        public void ColumnsAreDeclaredWithGoogleTypesThatFitTheirValues()
+        {
+            var table = new DataTable();
+            table.Columns.Add("name", typeof(string));
+            table.Columns.Add("level", typeof(byte));
+            table.Columns.Add("active", typeof(bool));
+            table.Columns.Add("at", typeof(TimeSpan));
+            table.Rows.Add("a", (byte)7, true, new TimeSpan(8, 30, 15));
+            var reply = JObject.Parse(Format(new GoogleDataTableFormatter(), table))["table"];
+            Assert.Equal(new[] { "string", "string", "boolean", "timeofday" }, reply["cols"].Select(c => (string)c["type"]));
+            Assert.Equal("[\"a\",\"7\",true,[8,30,15]]", new JArray(reply["rows"][0]["c"].Select(c => c["v"])).ToString(Newtonsoft.Json.Formatting.None));
         }
 
         [Fact]

@@ -57,7 +57,15 @@ namespace ZalviRo.Newtonsoft.Json
                 string str = string.Format("Date({0},{1},{2},{3},{4},{5})", date.Year, date.Month - 1, date.Day, date.Hour, date.Minute, date.Second);
                 writer.WriteValue(str);
             } },
-            {typeof(TimeSpan), (writer, value) => { writer.WriteValue(value.ToString()); }},
+            {typeof(Boolean), (writer, value) => { writer.WriteValue(value); }},
+            {typeof(TimeSpan), (writer, value) => {
+                TimeSpan time = (TimeSpan)value;
+                writer.WriteStartArray();
+                writer.WriteValue(time.Hours);
+                writer.WriteValue(time.Minutes);
+                writer.WriteValue(time.Seconds);
+                writer.WriteEndArray();
+            } },
         };
 
         private static readonly Dictionary<Type, string> _columnTypes = new Dictionary<Type, string>()
@@ -75,7 +83,7 @@ namespace ZalviRo.Newtonsoft.Json
             {typeof(Boolean), "boolean"},
             {typeof(DateTime), "datetime"},
             {typeof(DateTimeOffset), "datetime"},
-            {typeof(TimeSpan), "datetime"},
+            {typeof(TimeSpan), "timeofday"},
         };
 
         private static readonly Dictionary<ResponseStatus, string> _statusValues = new Dictionary<ResponseStatus, string>()
@@ -245,7 +253,7 @@ namespace ZalviRo.Newtonsoft.Json
             {
                 return googleType;
             }
-            return "varchar";
+            return "string";
         }
 
         private void WriteStartResponse(ResponseStatus responseStatus)
