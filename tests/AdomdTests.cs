@@ -74,6 +74,14 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void ClientSecretThatCannotBeDecryptedReadsAsNone()
+        {
+            new ReadWriteConfigWithIni("ddiAdoMD.ini").WriteProfileString(_name, "ClientSecret", "00-11-22");
+
+            Assert.Equal(string.Empty, new ZalviRo.Data.Ddi.IDdi.AdoMD.Config(_name).ClientSecret);
+        }
+
+        [Fact]
         public void ConnectToAnUnreachableServerFails()
         {
             var ini = new ReadWriteConfigWithIni("ddiAdoMD.ini");

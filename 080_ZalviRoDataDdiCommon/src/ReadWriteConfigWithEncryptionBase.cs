@@ -51,7 +51,7 @@ namespace ZalviRo.Data.Ddi.Common
             {
                 return crypted;
             }
-            return Uncrypt(crypted, scope, additionalEntropy);
+            return Uncrypt(crypted, scope, additionalEntropy) ?? def;
         }
 
         public void WriteCryptedProfileString(string section, string entry, string val, DataProtectionScope scope, byte[] additionalEntropy = null)
@@ -68,8 +68,7 @@ namespace ZalviRo.Data.Ddi.Common
         #endregion
 
         /// <summary>
-        /// Never throws. On a failure it returns the exception type and message as the value, so
-        /// callers cannot tell an error text from a real setting.
+        /// Never throws. On a failure it returns null, so the caller falls back to its default.
         /// </summary>
         private string Uncrypt(string s, System.Security.Cryptography.DataProtectionScope scope = System.Security.Cryptography.DataProtectionScope.LocalMachine, byte[] additionalEntropy = null)
         {
@@ -91,8 +90,8 @@ namespace ZalviRo.Data.Ddi.Common
                 if ((s.Length >= 3) && (s[2] == '-') && (Uri.IsHexDigit(s[0])) && (Uri.IsHexDigit(s[1])))
                 {
                     // Unprotects with LocalMachine regardless of the scope argument. A value
-                    // written with CurrentUser scope may therefore fail here and return the error
-                    // text instead.
+                    // written with CurrentUser scope may therefore fail here and return null
+                    // instead.
                     return ZalviRo.dordelix.Cryptography.Helper.Unprotect(s, DataProtectionScope.LocalMachine, additionalEntropy);
                 }
                 else
@@ -102,7 +101,7 @@ namespace ZalviRo.Data.Ddi.Common
             }
             catch (Exception e)
             {
-                return e.GetType() + ": " + e.Message;
+                return null;
             }
         }
 
