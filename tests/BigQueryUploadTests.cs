@@ -74,6 +74,29 @@ namespace Backend.Tests
             Assert.Contains("2\tBob\r\n", text);
         }
 
+        [Fact]
+        public void CommaSeparatedFieldsWithATabOrALineBreakLoadAsTheyAre()
+        {
+            string root = Path.Combine(Path.GetTempPath(), "nsi-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(root);
+            Google.Apis.Bigquery.v2.BigqueryService.StandInFolder = Path.Combine(root, "standin");
+            string csv = Path.Combine(root, "notes.csv");
+            File.WriteAllText(csv, "1,\"a\tb\"\r\n2,\"two\r\nlines\"\r\n3,\"say \"\"hi\"\"\"\r\n");
+            var rows = new List<string>();
+            using (var bq = ZalviRo.Google.BigQuery.BQServiceProvider.GetBQService("proj", MakeServiceAccountP12(root, "notasecret"), "uploader@proj.iam.gserviceaccount.com", "notasecret"))
+            using (var upload = ZalviRo.Google.BigQuery.Client.Upload.UploadServiceProvider.GetUploadService(bq, "", 0, (IUploadsShouldBePerformed)null))
+            {
+                bq.CreateDataSet("sales", "proj");
+                upload.AddNSICSVFiles(ZalviRo.Google.BigQuery.Client.Upload.NameAndSqlDbTypeList.FromFieldNamesAndDescription(new[] { "id", "note" }, new[] { SqlDbType.BigInt, SqlDbType.NVarChar }), new[] { csv }, "sales", "notes", "proj");
+                upload.UploadNow("sales", "notes", "proj");
+                using (var reader = bq.ReadTable("sales", "notes", "proj"))
+                    while (reader.Read())
+                        rows.Add(reader.GetValue(0) + "|" + reader.GetValue(1));
+            }
+            Directory.Delete(root, true);
+            Assert.Equal(new[] { "1|a\tb", "2|two\r\nlines", "3|say \"hi\"" }, rows);
+        }
+
         class NoEvents : IUploadEvents
         {
             public void OnServerEvent(UploadEventsArgs args) { }

@@ -400,8 +400,9 @@ namespace ZalviRo.Google.BigQuery
             jcfg.FieldDelimiter = settings.FieldDelimiter;
             jcfg.AllowQuotedNewlines = settings.AllowQuotedNewlines;
             jcfg.SkipLeadingRows = settings.SkipLeadingRows;
-            // An empty quote setting makes quote characters load as ordinary data.
-            jcfg.Quote = string.Empty;
+            // An empty quote setting makes quote characters load as ordinary data; a load that
+            // allows quoted newlines reads '"' as the quote.
+            jcfg.Quote = settings.AllowQuotedNewlines ? "\"" : string.Empty;
 
             // Without fields the job carries no schema, which the target table or the load must
             // then supply.

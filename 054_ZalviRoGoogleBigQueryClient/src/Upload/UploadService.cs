@@ -408,6 +408,9 @@ namespace ZalviRo.Google.BigQuery.Client.Upload
                uploadMediaSettings.Extra = uploadSettingsList;
                // The first row of each file is treated as a header and skipped.
                uploadMediaSettings.SkipLeadingRows = 1;
+               // Comma-separated files go out with their fields that hold a tab, a line break or a
+               // quote quoted, so a batch of them alone is loaded reading quotes.
+               uploadMediaSettings.AllowQuotedNewlines = uploadSettingsList.All(data => data is UploadNSICSVFileSettings);
                // Aqui inicialmente se pone NoIfEmpty, dado que si no no se puede crear un 
                // archivo vacío, en el caso de las nomenclaturas.
                uploadMediaSettings.WriteFlags = WriteFlags.NoIfEmpty;

@@ -224,6 +224,15 @@ namespace ZalviRo.Google.BigQuery.Client.Upload.QUAVEVIO
                 if (_parts!=null)
                 {
                     _rowCount++;
+                    // A field holding a tab, a line break or a quote goes out quoted, its quotes
+                    // doubled, so the load job (which reads quotes for these files) keeps it whole.
+                    for (int i = 0; i < _parts.Length; i++)
+                    {
+                        if (_parts[i].IndexOfAny(new char[] { '\t', '\r', '\n', '"' }) >= 0)
+                        {
+                            _parts[i] = "\"" + _parts[i].Replace("\"", "\"\"") + "\"";
+                        }
+                    }
                     // The line end is appended to the last field, so no tab ever follows it.
                     _parts[_parts.Length - 1] += _crlfStr;
                 }
