@@ -78,6 +78,7 @@ namespace ZalviRo.D7Sql.Arguments.Parameters.Where.Extract
 					cell.IsKindOf("clSQLConstString") ||
 					cell.IsKindOf("clSQLCellAsIs") ||
 					cell.IsKindOf("clSQLPredicatBinaryOperator") ||
+					cell.IsKindOf("clSQLSelectOptions") ||
 					cell.IsKindOf("clSQLCellInParenthesis")
 					))
 				{
