@@ -83,20 +83,20 @@ namespace ZalviRo.MS.OData.Provider.RENRINO.Metadata
 
             this.CheckAssociationsAreValid(project, itemType, entities, oDataStartNameSpace);
 
-            try
+            foreach (Extensions.EntityTypeInfoWithItemType entity in entities)
             {
-                foreach (Extensions.EntityTypeInfoWithItemType entity in entities)
+                try
                 {
                     schemas.StoreAssociations(nameSpace, entity);
                 }
-            }
-            catch (ZalviRo.MS.OData.Metadata.MetadataException e)
-            {
-                // Only duplicate association fields are tolerated; the remaining entities in the
-                // loop are then not stored, and every other metadata error propagates.
-                if (e.Type != MetadataExceptionEnum.DuplicateAssociationField)
+                catch (ZalviRo.MS.OData.Metadata.MetadataException e)
                 {
-                    throw;
+                    // Only duplicate association fields are tolerated; they skip this entity
+                    // alone, and every other metadata error propagates.
+                    if (e.Type != MetadataExceptionEnum.DuplicateAssociationField)
+                    {
+                        throw;
+                    }
                 }
             }
         }

@@ -74,19 +74,20 @@ namespace ZalviRo.MS.OData.Provider.RENRINO.Metadata
 
             CheckAssociationsAreValid(project, itemType, eis, oDataStartNameSpace);
 
-            try
+            foreach (Extensions.EntityTypeInfoWithItemType ei in eis)
             {
-                foreach (Extensions.EntityTypeInfoWithItemType ei in eis)
+                try
                 {
                     schemas.StoreAssociations(nameSpace, ei);
                 }
-            }
-            catch (MetadataException ex)
-            {
-                // Only a duplicate association is tolerated. It ends the loop, so entities after
-                // it get no associations stored. Any other metadata error propagates.
-                if (ex.Type != MetadataExceptionEnum.DuplicateAssociation)
-                    throw;
+                catch (MetadataException ex)
+                {
+                    // Only a duplicate association is tolerated. It skips this entity alone, so
+                    // entities after it still get their associations stored. Any other metadata
+                    // error propagates.
+                    if (ex.Type != MetadataExceptionEnum.DuplicateAssociation)
+                        throw;
+                }
             }
         }
 
