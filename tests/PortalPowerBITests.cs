@@ -137,11 +137,14 @@ namespace Backend.Tests
             try
             {
                 GiveMenus("p2", menuPath);
+                Dictionary<string, string> missing = null;
                 var result = PortalOAuth2Tests.Site<SiteHost, Dictionary<string, string>>(Settings(), host =>
                 {
                     Assert.Equal("success", DeviceSignIn(host));
+                    missing = host.ShowPBIReport("Reports0" + _user, "Missing.pbix");
                     return host.ShowPBIReport("Reports0" + _user, "Sales.pbix");
                 }, Database());
+                Assert.StartsWith("System.Exception: The file is not valid!", missing["error"]);
                 Assert.Null(result["error"]);
                 Assert.Equal("True", result["ReportWasUploaded"]);
                 Assert.Equal(_service.AuthorityUrl + "reportEmbed?reportId=" + result["ReportId"], result["EmbedUrl"]);

@@ -80,6 +80,10 @@ using ControlDV = Zalviro.Web.UI.Controls.ImpStyleSheet;
                             };
             DVLeo.SendLeoMenuItemAccess(info);
         }
+        else
+        {
+            throw new Exception("The file is not valid!");
+        }
 
         string localPbixPath = sharedFolderItem.GetFullFilePath(fileItem.RelPath, true);
         try

@@ -89,6 +89,10 @@ namespace DVWEB.Menus
                     Url = Context.Request.Url.OriginalString,
                 }); 
             }
+            else
+            {
+                throw new Exception("The file is not valid!");
+            }
 
 
             string pathToPbixFile = sf.GetFullFilePath(fileItem.RelPath, true);
