@@ -19,16 +19,21 @@ namespace ZalviRo.MS.OneDrive
             // yields one level.
             do 
             {
+                if (current != ex)
+                {
+                    ret += "; ";
+                }
+
                 if (includeExceptionName)
                 {
-                    ret = ex.GetType() + ": ";
+                    ret += current.GetType() + ": ";
                 }
 
                 // Graph service errors carry the server's own text in Error; Message is the
                 // fallback when Error is absent.
-                if (ex is global::Microsoft.Graph.ServiceException)
+                if (current is global::Microsoft.Graph.ServiceException)
                 {
-                    var serviceException = ex as global::Microsoft.Graph.ServiceException;
+                    var serviceException = current as global::Microsoft.Graph.ServiceException;
 
                     if (serviceException.Error != null)
                     {
@@ -36,14 +41,14 @@ namespace ZalviRo.MS.OneDrive
                     }
                     else
                     {
-                        ret += ex.Message;
+                        ret += current.Message;
                     }
                 }
-                else if (ex is AggregateException)
+                else if (current is AggregateException)
                 {
-                    var aggregateException = ex as AggregateException;
+                    var aggregateException = current as AggregateException;
 
-                    ret += ex.Message;
+                    ret += current.Message;
                     // Each inner exception of an aggregate is appended after "; ", e.g. "outer;
                     // first; second".
                     foreach (var innerException in aggregateException.InnerExceptions)
