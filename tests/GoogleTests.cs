@@ -31,6 +31,17 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void AServiceProviderWithoutAnAuthorizationProviderSignsInWithTheUsersCode()
+        {
+            var provider = new ZalviRo.Google.GoogleServiceProviderWithIAuthorizationState<DriveService>("client-id", "secret".ToSecureString(),
+                new ZalviRo.Google.InfraStructure.ProvideAuthorizationCodeWithPredefinedCode("code-from-the-browser".ToSecureString()));
+            // what each request of the service does first
+            ((Google.Apis.Authentication.OAuth2.IAuthenticator)provider.GetService().HttpClientInitializer).LoadAccessToken();
+
+            Assert.StartsWith("standin-refresh-", provider.RefreshToken.ToNonSecureString());
+        }
+
+        [Fact]
         public void Drive_lists_uploads_and_deletes()
         {
             using (var storage = new CloudStorageService(Path.Combine(Path.GetTempPath(), "drive-" + Guid.NewGuid().ToString("N"))))

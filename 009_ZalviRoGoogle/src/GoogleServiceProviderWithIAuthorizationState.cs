@@ -47,7 +47,7 @@ namespace ZalviRo.Google
             _clientId = clientId;
             _clientSecret = clientSecret;
             _iAskAuthorizationCodeToUser = iAskAuthorizationCodeToUser;
-            _iAuthorizationProvider = iAuthorizationProvider;
+            _iAuthorizationProvider = iAuthorizationProvider ?? new AuthorizationHelper();
             ApplicationName = "ZalviRo Google Client";
         }
 
