@@ -23,12 +23,19 @@ namespace Backend.Tests
         {
             string folder = AppDomain.CurrentDomain.BaseDirectory;
             File.Delete(Path.Combine(folder, "CnDBAI.db"));
-            File.Delete(_lockFile);
             new Repositories().SetCnDBAIConnectParameters(new RepositoryParameters { Server = "127.0.0.1", Database = "CnDBAI" });
-            UserManagementService.WriteZalviRoLogPort(null);
             // 070's clients take their send (call) timeout from this setting: a call that gets no answer fails its test in seconds.
             using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(UserManagementService.ZalviRoDriverDataAccessDriverKey))
                 key.SetValue("NetworkTimeoutInSeconds", "10");
+            Start();
+        }
+
+        /// <summary>Starts the service and waits until it has published its port.</summary>
+        internal void Start()
+        {
+            string folder = AppDomain.CurrentDomain.BaseDirectory;
+            File.Delete(_lockFile);   // (mono-service starts no second time over the lock file of one it did not stop)
+            UserManagementService.WriteZalviRoLogPort(null);
             var start = new ProcessStartInfo("mono-service", "-l:" + _lockFile + " ZalviRoDriverService.exe") { WorkingDirectory = folder, UseShellExecute = false };
             start.EnvironmentVariables["MONO_IOMAP"] = "all";
             Process.Start(start).WaitForExit();
@@ -38,9 +45,17 @@ namespace Backend.Tests
             }
         }
 
+        /// <summary>Stops the service at once, as a crash or a restart does.</summary>
+        internal void Kill()
+        {
+            var service = Process.GetProcessById(int.Parse(File.ReadAllText(_lockFile).Trim()));
+            service.Kill();
+            service.WaitForExit();
+        }
+
         public void Dispose()
         {
-            Process.GetProcessById(int.Parse(File.ReadAllText(_lockFile).Trim())).Kill();
+            Kill();
             using (var key = Microsoft.Win32.Registry.LocalMachine.CreateSubKey(UserManagementService.ZalviRoDriverDataAccessDriverKey))
                 key.DeleteValue("NetworkTimeoutInSeconds", false);
         }
@@ -81,6 +96,43 @@ namespace Backend.Tests
     public class DriverServiceTests
     {
         private const string User = "admin";
+        private readonly DriverServiceFixture _service;
+
+        public DriverServiceTests(DriverServiceFixture service)
+        {
+            _service = service;
+        }
+
+        /// <summary>
+        /// A client whose service restarted connects again: the call made over the lost connection may fail,
+        /// the next one is answered.
+        /// </summary>
+        [Fact]
+        public void ClientsConnectAgainAfterTheServiceRestarts()
+        {
+            DriverServiceCollection.WithinSeconds(90, () =>
+            {
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var users = new ZalviroUsersManagement())
+                using (var rights = new ZalviroRightsManagement())
+                {
+                    companies.InitConnection(User, "t10");
+                    users.InitConnection(User, "t10");
+                    rights.InitConnection(User, "t10");
+                    companies.AddNewCompany("Restart", true);
+                    users.AddNewUser("Restart", "rita", "Rita", "secret", true, false, false);
+                    rights.AddNewRight("Restart", "Print", "print", "[*]");
+
+                    _service.Kill();
+                    _service.Start();
+                    try { users.GetUsers("Restart"); } catch (Exception) { }   // (over the lost connection)
+                    try { rights.GetAllRights("Restart"); } catch (Exception) { }
+
+                    Assert.Equal(new[] { "rita" }, users.GetUsers("Restart").Select(data => data.UserID));
+                    Assert.Contains("Print", rights.GetAllRights("Restart").Select(data => data.RightName));
+                }
+            });
+        }
 
         [Fact]
         public void CompanyUserGroupAndRightAreKeptAndReadBack()

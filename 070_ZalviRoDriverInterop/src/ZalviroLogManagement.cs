@@ -10,7 +10,7 @@ namespace ZalviRo.Driver.Interop
 {
     /// <summary>
     /// COM clients reach the local log endpoint through this class. The channel opens on the first
-    /// logging call and is reused afterwards.
+    /// logging call and is reused afterwards, until a call fails.
     /// </summary>
     [ComVisible(true)]
     [Guid("24D08529-C469-45E7-92E5-7A62B051317C")]
@@ -75,6 +75,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 // Rethrown with the callee prefix, e.g. "ZalviroLogManagement.LogSchedulerInfo(),
                 // " followed by the original message. A connection failure arrives here already
@@ -101,6 +102,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }

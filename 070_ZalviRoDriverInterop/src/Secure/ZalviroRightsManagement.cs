@@ -32,10 +32,10 @@ namespace ZalviRo.Driver.Interop.Secure
 
         /// <summary>
         /// This stays false until a connection method completes, and turns false when the channel
-        /// faults. Every operation checks it and connects lazily when it is false.
+        /// faults or a call fails. Every operation checks it and connects lazily when it is false.
         /// </summary>
         protected Boolean m_bConnected = false;
-        // the user InitConnection connected as, kept when a faulted channel is made again
+        // the user InitConnection connected as, kept when a faulted or failed channel is made again
         ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
 
         /// <summary>
@@ -215,6 +215,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 // Every failure is rethrown as a plain Exception whose message starts with this
                 // method and type name. That includes a ZalviRoDriverException from the
                 // connection setup. The original exception stays as InnerException.
@@ -239,6 +240,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -259,6 +261,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -279,6 +282,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -301,6 +305,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -323,6 +328,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -358,6 +364,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -388,6 +395,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -407,6 +415,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -426,6 +435,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -445,6 +455,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -462,6 +473,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -479,6 +491,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -519,6 +532,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -537,6 +551,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -555,6 +570,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -573,6 +589,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -604,6 +621,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -634,6 +652,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -653,6 +672,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -672,6 +692,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -691,6 +712,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -708,6 +730,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -725,6 +748,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -764,6 +788,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -782,6 +807,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -799,6 +825,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }
@@ -817,6 +844,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(true, 5, true, true, 0), ex);
             }
         }

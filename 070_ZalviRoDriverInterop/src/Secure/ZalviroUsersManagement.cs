@@ -36,10 +36,11 @@ namespace ZalviRo.Driver.Interop.Secure
 
         #region Protected field
         /// <summary>
-        /// Set true only after a channel exists. Each operation checks it and connects on demand.
+        /// Set true only after a channel exists, cleared when a call fails. Each operation checks
+        /// it and connects on demand.
         /// </summary>
         protected bool m_bConnected = false;
-        // the user InitConnection connected as, kept when a faulted channel is made again
+        // the user InitConnection connected as, kept when a faulted or failed channel is made again
         ZalviRo.Driver.Service.ZalviRoAuthentBehavior m_authBehavior;
         #endregion
 
@@ -169,8 +170,8 @@ namespace ZalviRo.Driver.Interop.Secure
                 // is created or disposed.
                 using (Common.TraceCallMode == TraceCallMode.None ? null : new TraceCurrentMethod(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name)))
                 {
-                    // Connects lazily. The flag is not touched when a service call fails, so the
-                    // same proxy is used again on the next call.
+                    // Connects lazily. A failed call clears the flag, so the next call connects
+                    // again (a lost connection is not reused).
                     if (!m_bConnected)
                         CheckConnection();
                     List<ZalviRoUser> luser = new List<ZalviRoUser>();
@@ -183,6 +184,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 // Wraps every failure, connection errors included, in a plain Exception prefixed
                 // with the callee name. The original is kept as InnerException.
@@ -206,6 +208,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -224,6 +227,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -242,6 +246,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -260,6 +265,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -278,6 +284,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -310,6 +317,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -341,6 +349,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -360,6 +369,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -378,6 +388,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -396,6 +407,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -422,6 +434,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -448,6 +461,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -466,6 +480,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -486,6 +501,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -504,6 +520,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -539,6 +556,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -557,6 +575,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -575,6 +594,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -593,6 +613,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -611,6 +632,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -629,6 +651,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
@@ -647,6 +670,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string m = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + @", " + ex.GetMessage(true, 5, true, true), ex);
             }
