@@ -169,6 +169,31 @@ namespace Backend.Tests
             }
         }
 
+        /// <summary>
+        /// The security database's table of groups (user domains) is exported with each column under its own name.
+        /// </summary>
+        [Fact]
+        public void UserDomainsTableIsExportedUnderItsColumnNames()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var companies = new ZalviroCompaniesManagement())
+                using (var groups = new ZalviroGroupsManagement())
+                using (var secure = new ZalviroSecureManagement())
+                {
+                    companies.InitConnection(User, "t11");
+                    groups.InitConnection(User, "t11");
+                    secure.InitConnection(User, "t11");
+                    companies.AddNewCompany("Export", true);
+                    groups.AddNewGroup("Export", "Buyers", true, false, "buying people");
+
+                    string[] lines = secure.GetCSVTableContent(DBSecureTable.UserDomains).Split(new[] { '\r', '\n' }, StringSplitOptions.RemoveEmptyEntries);
+                    Assert.StartsWith("CompanyID,User_Domain,Description,Supervisor,Actived,", lines[0]);
+                    Assert.Contains(lines, line => line.Contains(",Buyers,buying people,"));
+                }
+            });
+        }
+
         [Fact]
         public void HomePagesAndMenusAreKeptPerCompany()
         {

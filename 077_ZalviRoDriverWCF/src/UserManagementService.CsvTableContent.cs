@@ -103,7 +103,7 @@ using System.Linq.Expressions;
 							{
 								CompanyID = data.CompanyID,
 								User_Domain = data.User_Domain,
-								User_ID = data.Description,
+								Description = data.Description,
 								Supervisor = data.Supervisor,
 								Actived = data.Actived,
 								dwReserved1 = data.dwReserved1,
