@@ -153,8 +153,8 @@ namespace ZalviRo.MS.OData.OrmCache
 
         /// <summary>
         /// Find or create. If an insert loses a race to another writer, the row that writer stored
-        /// is read again. Other update failures are thrown; duplicates when reReadOnInsertDuplicate
-        /// is false return the unsaved instance. throwIfNotFound is never read.
+        /// is read again. Other update failures, and duplicates when reReadOnInsertDuplicate is
+        /// false, are thrown. throwIfNotFound is never read.
         /// </summary>
         internal static Machine GetMachine(CnDODataEntities context, string machineName, bool autoCreate = true, bool reReadOnInsertDuplicate = true, bool throwIfNotFound = false)
         { 
@@ -186,6 +186,7 @@ namespace ZalviRo.MS.OData.OrmCache
                                 return machine1;
                             }
                         }
+                        throw;
                     }
                 }
             }
@@ -226,6 +227,7 @@ namespace ZalviRo.MS.OData.OrmCache
                                 return data1;
                             }
                         }
+                        throw;
                     }
                 }
             }
@@ -266,6 +268,7 @@ namespace ZalviRo.MS.OData.OrmCache
                                 return data1;
                             }
                         }
+                        throw;
                     }
                 }
             }
