@@ -24,9 +24,10 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool
 	{
 		static bool _poolDisposed = false;
 		static SubscribersPool _pool = null;
+		static readonly object _poolSync = new object();
 		/// <summary>
-		/// The pool is created on first use and never again after DisposePool; the lazy creation
-		/// has no lock, so first use from two threads at once could build two pools.
+		/// The pool is created on first use and never again after DisposePool; it is created under
+		/// a lock, so threads arriving at once share one pool.
 		/// </summary>
 		static internal SubscribersPool Pool
 		{
@@ -38,9 +39,12 @@ namespace ZalviRo.D7Vem.D7VemSubscribersPool
 				{
 					d7vemSPException.ThrowPoolDisposed();
 				}
-				if(_pool == null)
+				lock(_poolSync)
 				{
-					_pool = new SubscribersPool();
+					if(_pool == null)
+					{
+						_pool = new SubscribersPool();
+					}
 				}
 				return _pool;
 			}
