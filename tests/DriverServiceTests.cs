@@ -127,9 +127,11 @@ namespace Backend.Tests
                     _service.Start();
                     try { users.GetUsers("Restart"); } catch (Exception) { }   // (over the lost connection)
                     try { rights.GetAllRights("Restart"); } catch (Exception) { }
+                    try { companies.GetCompanies(); } catch (Exception) { }
 
                     Assert.Equal(new[] { "rita" }, users.GetUsers("Restart").Select(data => data.UserID));
                     Assert.Contains("Print", rights.GetAllRights("Restart").Select(data => data.RightName));
+                    Assert.Contains("Restart", companies.GetCompanies().Select(data => data.CompanyName));
                 }
             });
         }

@@ -107,7 +107,7 @@ namespace ZalviRo.Driver.Interop
                     #endregion
 
                     // Connects only when no successful connection has been made yet, or the
-                    // channel has faulted. Later calls reuse the same proxy.
+                    // channel has faulted or a call failed. Later calls reuse the same proxy.
                     if (!m_bConnected)
                         CheckConnection();
 
@@ -122,6 +122,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 // Callers always receive a plain Exception whose message starts with the callee
                 // string. The service's own exception stays available as InnerException.
@@ -154,6 +155,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -188,6 +190,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -218,6 +221,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -252,6 +256,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -282,6 +287,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -316,6 +322,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -350,6 +357,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -380,6 +388,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -410,6 +419,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -440,6 +450,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -473,6 +484,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }
@@ -503,6 +515,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
             }

@@ -81,6 +81,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 // E.g. "ZalviroMenuBuilderManagement.InitMigrationSettings(), " followed by the
                 // original message.
@@ -109,6 +110,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
@@ -134,6 +136,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
@@ -159,6 +162,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
@@ -184,6 +188,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
@@ -208,6 +213,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
@@ -231,6 +237,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
@@ -255,6 +262,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }

@@ -77,6 +77,7 @@ namespace ZalviRo.Driver.Interop
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string err = e.Message;
                 // The message gains the prefix "ZalviroOAuth2Helper.CreateOAuth2ClientIDForSSD(),
                 // ".

@@ -285,6 +285,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 // The original exception is kept as InnerException. COM clients see only the
                 // message, so the method and class prefix is what tells them where the failure
@@ -325,6 +326,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -352,6 +354,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -382,6 +385,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -412,6 +416,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -442,6 +447,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -469,6 +475,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -497,6 +504,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -524,6 +532,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -551,6 +560,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);
@@ -580,6 +590,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string sMsg = ex.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) +
                 ", " + ex.GetMessage(true, 5, true, true, 0), ex);

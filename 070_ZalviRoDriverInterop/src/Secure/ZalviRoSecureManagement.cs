@@ -35,7 +35,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
         /// <summary>
         /// Set only after a channel was created. Every operation checks it and connects through
-        /// CheckConnection() when it is false. Dispose and a faulted channel reset it.
+        /// CheckConnection() when it is false. Dispose, a faulted channel and a failed call reset it.
         /// </summary>
         protected bool m_bConnected = false;
         // the user InitConnection connected as, kept when a faulted channel is made again
@@ -188,6 +188,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string sTrace = e.Message;
                 // The prefix names the method and class so a COM caller can tell which call
                 // failed. The original exception is kept as the inner exception.
@@ -207,6 +208,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string sTrace = e.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e));
             }
@@ -224,6 +226,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string sTrace = e.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e));
             }
@@ -241,6 +244,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string sTrace = e.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage()));
             }
@@ -258,6 +262,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string sTrace = e.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage()));
             }
@@ -278,6 +283,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -295,6 +301,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -312,6 +319,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -329,6 +337,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -346,6 +355,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -371,6 +381,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -388,6 +399,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -405,6 +417,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -422,6 +435,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -439,6 +453,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -456,6 +471,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -473,6 +489,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -490,6 +507,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -507,6 +525,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }
@@ -524,6 +543,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exception)
             {
+                m_bConnected = false;
                 string strMessage = exception.Message;
                 throw (new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exception.GetMessage(), exception));
             }

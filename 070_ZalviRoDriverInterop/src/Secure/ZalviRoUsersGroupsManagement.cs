@@ -171,6 +171,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 // Every operation rethrows as a plain Exception whose message starts with the
@@ -192,6 +193,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
@@ -223,6 +225,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
@@ -256,6 +259,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
@@ -275,6 +279,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
@@ -295,6 +300,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
@@ -315,6 +321,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
@@ -334,6 +341,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 string message = e.Message;
 
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);

@@ -177,6 +177,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception ex)
 			{
+				m_bConnected = false;
 				string sMsg = ex.Message;
 				throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
 			}
@@ -208,6 +209,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception ex)
 			{
+				m_bConnected = false;
 				string sMsg = ex.Message;
 				throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
 			}
@@ -240,6 +242,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception ex)
 			{
+				m_bConnected = false;
 				string sMsg = ex.Message;
 				throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
 			}
@@ -271,6 +274,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception ex)
 			{
+				m_bConnected = false;
 				string sMsg = ex.Message;
 				throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
 			}
@@ -302,6 +306,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception ex)
 			{
+				m_bConnected = false;
 				string sMsg = ex.Message;
 				throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + ex.GetMessage(), ex);
 			}

@@ -95,7 +95,7 @@ namespace ZalviRo.Driver.Interop.Secure
 
         /// <summary>
         /// Connects with the user and connection id carried by an endpoint behavior; once this
-        /// succeeds, later operations reuse this channel unless it faults.
+        /// succeeds, later operations reuse this channel unless it faults or a call fails.
         /// </summary>
         public void InitConnection(string dvUser, string cnxId)
         {
@@ -154,6 +154,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception exp)
 			{
+				m_bConnected = false;
 				string msg = exp.Message;
 				// Every failure, connection errors included, is rethrown as a plain Exception
 				// whose message starts with the callee string, keeping the original as the inner
@@ -186,6 +187,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exp)
             {
+                m_bConnected = false;
                 string msg = exp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
             }
@@ -204,6 +206,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception exp)
 			{
+				m_bConnected = false;
 				string msg = exp.Message;
 				throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
 			}
@@ -225,6 +228,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exp)
             {
+                m_bConnected = false;
                 string msg = exp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
             }
@@ -243,6 +247,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception exp)
 			{
+				m_bConnected = false;
 				string msg = exp.Message;
 				throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
 			}
@@ -280,6 +285,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception exp)
 			{
+				m_bConnected = false;
 				string msg = exp.Message;
 				throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
 			}
@@ -298,6 +304,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception exp)
 			{
+				m_bConnected = false;
 				string msg = exp.Message;
 				throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
 			}
@@ -319,6 +326,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception exp)
             {
+                m_bConnected = false;
                 string msg = exp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
             }
@@ -337,6 +345,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception exp)
 			{
+				m_bConnected = false;
 				string msg = exp.Message;
 				throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
 			}
@@ -363,6 +372,7 @@ namespace ZalviRo.Driver.Interop.Secure
 			}
 			catch (Exception exp)
 			{
+				m_bConnected = false;
 				string msg = exp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodInfo.GetCurrentMethod().Name, MethodInfo.GetCurrentMethod().DeclaringType.Name) + ", " + exp.GetMessage(), exp);
 			}

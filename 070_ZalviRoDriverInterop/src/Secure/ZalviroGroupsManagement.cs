@@ -42,7 +42,7 @@ namespace ZalviRo.Driver.Interop.Secure
 		private System.ServiceModel.ChannelFactory<WCF.Secure.IGroups> m_channelFactory = null;
         private WCF.Secure.IGroups m_proxy = null;
 	    /// <summary>
-	    /// True only after a channel was created without error. A faulted channel resets it.
+	    /// True only after a channel was created without error. A faulted channel or a failed call resets it.
 	    /// </summary>
 	    protected bool m_bConnected = false;
 	    // the user InitConnection connected as, kept when a faulted channel is made again
@@ -148,7 +148,7 @@ namespace ZalviRo.Driver.Interop.Secure
         /// <summary>
         /// Builds the same channel as CheckConnection but attaches ZalviRoAuthentBehavior carrying
         /// dvUser and cnxId. Later operations reuse this channel because m_bConnected stays true
-        /// after it.
+        /// after it, until a call fails.
         /// </summary>
         public void InitConnection(string dvUser, string cnxId)
 		{
@@ -219,6 +219,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 // Rethrows with the method and type name in front and the original as the inner
                 // exception.
@@ -242,6 +243,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -270,6 +272,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -293,6 +296,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -316,6 +320,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -350,6 +355,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -382,6 +388,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -403,6 +410,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -431,6 +439,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -458,6 +467,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -479,6 +489,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -500,6 +511,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -539,6 +551,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -564,6 +577,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -586,6 +600,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -612,6 +627,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -633,6 +649,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -654,6 +671,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -675,6 +693,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -695,6 +714,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -717,6 +737,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -738,6 +759,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -759,6 +781,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -780,6 +803,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }
@@ -801,6 +825,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception excp)
             {
+                m_bConnected = false;
                 String message = excp.Message;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + excp.GetMessage(), excp);
             }

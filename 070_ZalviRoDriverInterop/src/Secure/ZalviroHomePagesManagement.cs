@@ -205,6 +205,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string strStartObsoleteNotSimplified = ex.Message;
                 // Every failure, including connection errors, is rethrown as a plain Exception.
                 // Its message is prefixed with the method and type name, and the original is kept
@@ -230,6 +231,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string strStartObsoleteNotSimplified = ex.Message;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + Core.Exceptions.Extensions.GetMessage(ex, true, 5, true, true, 0), ex);
             }
@@ -269,6 +271,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string strStartObsoleteNotSimplified = ex.Message;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + Core.Exceptions.Extensions.GetMessage(ex, true, 5, true, true, 0), ex);
             }
@@ -292,6 +295,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string strStartObsoleteNotSimplified = ex.Message;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + Core.Exceptions.Extensions.GetMessage(ex, true, 5, true, true, 0), ex);
             }
@@ -314,6 +318,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string strStartObsoleteNotSimplified = ex.Message;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + Core.Exceptions.Extensions.GetMessage(ex, true, 5, true, true, 0), ex);
             }
@@ -352,6 +357,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception ex)
             {
+                m_bConnected = false;
                 string strStartObsoleteNotSimplified = ex.Message;
                 throw new Exception(Common.BuildCalleeString(System.Reflection.MethodBase.GetCurrentMethod().Name, System.Reflection.MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + Core.Exceptions.Extensions.GetMessage(ex, true, 5, true, true, 0), ex);
             }

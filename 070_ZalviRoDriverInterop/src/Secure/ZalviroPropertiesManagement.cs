@@ -149,8 +149,8 @@ namespace ZalviRo.Driver.Interop.Secure
             //If we are already connected, close the connection
             m_bConnected = false;
             // InitConnection is the only path that attaches an authentication behaviour. Once it
-            // succeeds the flag is true, so the property methods reuse this channel instead of
-            // building a new one through CheckConnection, which has no such behaviour.
+            // succeeds the flag is true, so the property methods reuse this channel until a call
+            // fails; CheckConnection then builds a new one with the behaviour kept here.
             if (m_proxy != null)
                 Dispose();
 
@@ -200,9 +200,9 @@ namespace ZalviRo.Driver.Interop.Secure
                 // on every exit, including when an exception is thrown.
                 using (Common.TraceCallMode != TraceCallMode.None ? new TraceCurrentMethod(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name)) : null)
                 {
-                    // A connection is built only when the flag is false. A call that faults the
-                    // channel clears the flag (Faulted event), so the next call makes it again as
-                    // the same user; any other failed call leaves the flag and the proxy as they are.
+                    // A connection is built only when the flag is false. A call that fails or
+                    // faults the channel clears the flag, so the next call makes it again as the
+                    // same user.
                     if (!m_bConnected)
                         CheckConnection();
 
@@ -234,6 +234,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 // Every failure, including the ZalviRoDriverException from a failed connection,
                 // is rethrown as a plain Exception. Its message starts with the method and class
                 // names from BuildCalleeString, then a comma, then the original message. The
@@ -279,6 +280,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -305,6 +307,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -331,6 +334,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -365,6 +369,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -391,6 +396,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -432,6 +438,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -458,6 +465,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -485,6 +493,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -512,6 +521,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -538,6 +548,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -565,6 +576,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -591,6 +603,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -639,6 +652,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -675,6 +689,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -716,6 +731,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -762,6 +778,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -788,6 +805,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -814,6 +832,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -841,6 +860,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -867,6 +887,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -893,6 +914,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -919,6 +941,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -953,6 +976,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -979,6 +1003,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1005,6 +1030,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1030,6 +1056,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1100,6 +1127,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1166,6 +1194,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1235,6 +1264,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1263,6 +1293,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1288,6 +1319,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1311,6 +1343,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1335,6 +1368,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1362,6 +1396,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1384,6 +1419,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1406,6 +1442,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1431,6 +1468,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
 
@@ -1455,6 +1493,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1480,6 +1519,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -1505,6 +1545,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }

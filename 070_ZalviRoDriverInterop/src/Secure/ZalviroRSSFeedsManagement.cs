@@ -191,6 +191,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 // The original exception type is replaced by Exception. Its message starts with
                 // the callee string, and the original is kept as the inner exception.
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
@@ -215,6 +216,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -286,6 +288,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -305,6 +308,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -323,6 +327,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -341,6 +346,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -363,6 +369,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -380,6 +387,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -401,6 +409,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -419,6 +428,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -437,6 +447,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -455,6 +466,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -476,6 +488,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -494,6 +507,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -512,6 +526,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
@@ -533,6 +548,7 @@ namespace ZalviRo.Driver.Interop.Secure
             }
             catch (Exception e)
             {
+                m_bConnected = false;
                 throw new Exception(Common.BuildCalleeString(MethodBase.GetCurrentMethod().Name, MethodBase.GetCurrentMethod().DeclaringType.Name) + ", " + e.GetMessage(), e);
             }
         }
