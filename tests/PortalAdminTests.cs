@@ -449,6 +449,24 @@ namespace Backend.Tests
             Assert.Equal("Home - Publish|403", PortalSite.Request("Publish/Flows.aspx", "", admin, PortalSite.Calling(typeof(PortalAdminTests), nameof(FlowsOpened), plain)));
         }
 
+        [Fact]
+        public void TheUserEditorKeepsAUsersRightsLoginsAndPropertiesInItsViewState()
+        {
+            Func<string, MethodInfo> method = name => typeof(System.Web.UI.Control).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance);
+            var editor = new SecureUserEditor();
+            method("TrackViewState").Invoke(editor, null);
+            editor.UserRights = new System.Collections.Generic.List<SecureRight> { new SecureRight("Export") };
+            editor.UserLogins = new System.Collections.Generic.List<SecureDSLogin> { new SecureDSLogin { DataSource = "Sales DB" } };
+            editor.UserProperties = new System.Collections.Generic.List<SecureProperty> { new SecureProperty() };
+            string saved = new ObjectStateFormatter().Serialize(method("SaveViewState").Invoke(editor, null));   // as the page saves it
+
+            var back = new SecureUserEditor();
+            method("LoadViewState").Invoke(back, new[] { new ObjectStateFormatter().Deserialize(saved) });
+            Assert.Equal("Export", back.UserRights.Single().RightName);
+            Assert.Equal("Sales DB", back.UserLogins.Single().DataSource);
+            Assert.Single(back.UserProperties);
+        }
+
         public class SupportHost : MarshalByRefObject
         {
             /// <summary>The controls of a page or user control (and of its user controls), as its markup makes them.</summary>

@@ -12,6 +12,7 @@ namespace DVWEB
     /// <summary>
     /// Class for secure property.
     /// </summary>
+    [Serializable]
     public class SecureProperty
     {
         #region Members

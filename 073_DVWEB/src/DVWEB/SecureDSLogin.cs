@@ -6,6 +6,7 @@ namespace DVWEB
     /// Login for one data source, copied field by field from a CnDDSLogin. Fields start empty, not
     /// null.
     /// </summary>
+    [System.Serializable]
     public class SecureDSLogin
     {
         public string DataSource = string.Empty;

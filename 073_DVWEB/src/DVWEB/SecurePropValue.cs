@@ -3,6 +3,7 @@ namespace DVWEB
     /// <summary>
     /// Pairs an item ID with its value. The parameterless constructor leaves both fields null.
     /// </summary>
+    [System.Serializable]
     public class SecurePropValue
     {
         public string ItemID;

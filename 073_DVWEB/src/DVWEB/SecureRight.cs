@@ -5,6 +5,7 @@ using System.Linq;
 
 namespace DVWEB
 {
+    [Serializable]
     public class SecureRight
     {
         private string _RightName = string.Empty;
