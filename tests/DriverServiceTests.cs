@@ -171,6 +171,26 @@ namespace Backend.Tests
             }
         }
 
+        [Fact]
+        public void OnlyTheFirstCompanyAddedIsTheDefaultOne()
+        {
+            DriverServiceCollection.WithinSeconds(60, () =>
+            {
+                using (var companies = new ZalviroCompaniesManagement())
+                {
+                    companies.InitConnection(User, "t12");
+                    companies.AddNewCompany("First12", true);
+                    companies.AddNewCompany("Second12", true);
+                }
+            });
+            using (var cnx = new System.Data.SQLite.SQLiteConnection("Data Source=" + Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "CnDBAI.db")))
+            using (var cmd = new System.Data.SQLite.SQLiteCommand("SELECT COUNT(*) FROM Companies WHERE IsDefault = 1", cnx))
+            {
+                cnx.Open();
+                Assert.Equal(1L, (long)cmd.ExecuteScalar());
+            }
+        }
+
         /// <summary>
         /// The security database's table of groups (user domains) is exported with each column under its own name.
         /// </summary>

@@ -778,8 +778,8 @@ namespace ZalviRo.Driver.WCF
 
                     if (ret == null)
                     {
-                        // Every new company is stored with IsDefault set to true.
-                        ret = new ZalviRo.Driver.WCF.Companies { CompanyName = company, Actived = bActive, IsDefault = true, Description = string.Empty, dwReserved = 0 };
+                        // Only the first company is stored with IsDefault set to true.
+                        ret = new ZalviRo.Driver.WCF.Companies { CompanyName = company, Actived = bActive, IsDefault = !context.Companies.Any(data => data.IsDefault), Description = string.Empty, dwReserved = 0 };
                         context.Companies.Add(ret);
                         context.SaveChanges();
                     }
