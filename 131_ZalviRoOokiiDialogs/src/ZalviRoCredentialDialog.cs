@@ -51,9 +51,9 @@ namespace ZalviRo.Ookii.Dialogs
 
         public IZalviRoCredentialDialogResult GetCredential(string entry, IntPtr owner, string baseTarget = "ZalviRo/RENRINO/Login/", string forcedUserName = null)
         {
-            // NativeWindow.FromHandle returns null for a handle that has no NativeWindow in this
-            // process, and the dialog then has no owner.
-            var _owner = NativeWindow.FromHandle(owner);
+            // The handle is wrapped as it is, so a window of another process or of native code
+            // also owns the dialog.
+            var _owner = new Win32Window(owner);
             var result = this.GetCredential(entry, _owner, baseTarget, forcedUserName);
 
             return result;
@@ -161,13 +161,13 @@ namespace ZalviRo.Ookii.Dialogs
     {
         public static PasswordsHelperResult GetPassword(string entry, IntPtr owner, string baseTarget = "ZalviRo/RENRINO/Login/")
         {
-            var _owner = NativeWindow.FromHandle(owner);
+            var _owner = new Win32Window(owner);
             return GetPassword(entry, baseTarget, _owner);
         }
 
         public static PasswordsHelperResult GetPassword(string entry, string forcedUserName, IntPtr owner, string baseTarget = "ZalviRo/RENRINO/Login/")
         {
-            var _owner = NativeWindow.FromHandle(owner);
+            var _owner = new Win32Window(owner);
             return GetPassword(entry, baseTarget, forcedUserName, _owner);
         }
 
@@ -228,12 +228,12 @@ namespace ZalviRo.Ookii.Dialogs
                 if (config.Owner is IWin32Window)
                     owner = (IWin32Window)config.Owner;
                 else if (config.Owner is string)
-                    owner = NativeWindow.FromHandle(new IntPtr(long.Parse(config.Owner.ToString())));
+                    owner = new Win32Window(new IntPtr(long.Parse(config.Owner.ToString())));
                 else if (config.Owner is IntPtr)
-                    owner = NativeWindow.FromHandle((IntPtr)config.Owner);
+                    owner = new Win32Window((IntPtr)config.Owner);
                 else if (config.Owner is int) {
-                    // int and long handles are wrapped directly in Win32Window and are not looked
-                    // up through NativeWindow.FromHandle.
+                    // int and long handles are wrapped directly in Win32Window, as the string and
+                    // IntPtr handles above.
                     var _handle = new IntPtr((int)config.Owner);
                     owner = new Win32Window(_handle);
                 }
