@@ -38,5 +38,32 @@ namespace Backend.Tests
                 Assert.Equal("jdoe", result.UserName);
             }
         }
+
+        [Fact]
+        public void ASavedCredentialIsGivenWithoutTheDialogWhenTheConfigSaysSo()
+        {
+            var entry = "/saved-" + Guid.NewGuid().ToString("N");
+            int shown = 0;
+            using (var timer = new System.Windows.Forms.Timer { Interval = 100 })
+            {
+                timer.Tick += (sender, e) =>
+                {
+                    foreach (var form in System.Windows.Forms.Application.OpenForms.Cast<System.Windows.Forms.Form>().ToArray())
+                    {
+                        shown++;
+                        foreach (var box in form.Controls.OfType<System.Windows.Forms.TextBox>()) box.Text = "jdoe";
+                        form.Controls.OfType<System.Windows.Forms.CheckBox>().Single().Checked = true;
+                        ((System.Windows.Forms.Button)form.AcceptButton).PerformClick();
+                    }
+                };
+                timer.Start();
+                var dialog = new ZalviRoCredentialDialog();
+                dialog.GetCredential(new ZalviRoCredentialDialogConfig { Entry = entry, BaseTarget = "ZalviRo/RENRINO/Login/" });   // saved
+                var result = dialog.GetCredential(new ZalviRoCredentialDialogConfig { Entry = entry, BaseTarget = "ZalviRo/RENRINO/Login/", ShowUIForSavedCredentials = false });
+
+                Assert.Equal(1, shown);
+                Assert.Equal("jdoe", result.UserName);
+            }
+        }
     }
 }

@@ -214,7 +214,7 @@ namespace ZalviRo.Ookii.Dialogs
                 // "ZalviRo/RENRINO/Login/(default)".
                 dialog.Target = config.BaseTarget + (entry ?? "(default)");
                 dialog.ShowSaveCheckBox = config.ShowSaveCheckBox;
-                dialog.ShowUIForSavedCredentials = config.ShowSaveCheckBox;
+                dialog.ShowUIForSavedCredentials = config.ShowUIForSavedCredentials;
 
                 dialog.MainInstruction = config.MainInstruction;
 
