@@ -98,6 +98,40 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void DriverPushesDecimalsUnderACommaCulture()
+        {
+            var groupId = _service.AddGroup("Sales");
+            string name = "Test" + Guid.NewGuid().ToString("N");
+            string ini = Path.Combine(new ZalviRo.Configuration.Common.SettingsFolders().GetRENRINOProgramDataFolder(), ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
+            var storage = new ZalviRo.Data.Ddi.Common.ReadWriteConfigWithIni(ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.Config.INI);
+            var culture = System.Threading.Thread.CurrentThread.CurrentCulture;
+            using (new KeptFile(ini))
+            {
+                storage.WriteProfileString(name, "TenantId", "tenant1");
+                storage.WriteProfileString(name, "ClientId", "app");
+                DDIXLib.IDdi ddi = D7DCCXLib.D7ConnectionFromCacheServerXClass.CreateDriver(typeof(ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi.DdiX).FullName);
+                try
+                {
+                    ddi.SetQuietMode(true);
+                    ddi.Connect(name, "ann", "secret");
+                    var fcf = (DDIXLib.IFcf)ddi;
+                    fcf.OpenDestinationTable(2, "Sales.Prices.Lines", "", new object[] { new Field { Name = "Price", Type = (short)ZalviRo.Data.Ddi.Common.DdiColumnType.ddiFloat64 } }, null);
+                    System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+                    fcf.WriteDestinationTable(new[] { "1.5" });
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                    fcf.CloseDestinationTable(false);
+                    var datasetId = Client("secret").GetDatasets(groupId).GetDataset("Prices", true).id;
+                    Assert.Equal(1.5, (double)_service.Rows(datasetId, "Lines", groupId)[0]["Price"]);
+                }
+                finally
+                {
+                    System.Threading.Thread.CurrentThread.CurrentCulture = culture;
+                    ddi.Disconnect();
+                }
+            }
+        }
+
+        [Fact]
         public void DriverDialogSavesWhatIsTyped()
         {
             string name = "Test" + Guid.NewGuid().ToString("N");

@@ -968,7 +968,7 @@ namespace ZalviRo.MS.PowerBI.RestAPI.Data.Ddi.IDdi
 		{
 			if (s == null || ZalviRo.Data.Ddi.Common.Helper.IsDdiNullString(s))
 				return DBNull.Value;
-			return Double.Parse(s);
+			return Double.Parse(s, CultureInfo.InvariantCulture);
 		}
 
 		Object StringToString(String s)
