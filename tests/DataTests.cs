@@ -99,6 +99,20 @@ namespace Backend.Tests
             Assert.Equal(new object[] { "ring" }, ds.Tables.Cast<DataTable>().Single(t => t.TableName.EndsWith("Shapes")).Rows.Cast<DataRow>().Select(r => r["Name"]));
         }
 
+        public class Catalog
+        {
+            public IEnumerable<Part> Parts { get; set; }
+        }
+
+        [Fact]
+        public void QueryCollectionBecomesTableOfItsElements()
+        {
+            var catalog = new Catalog { Parts = new[] { "bolt", "nut" }.Select(n => new Part { Name = n }) };
+            DataSet ds = new ObjectToDataSet(typeof(Catalog)).GenerateDataSet(catalog);
+
+            Assert.Equal(new object[] { "bolt", "nut" }, ds.Tables.Cast<DataTable>().Single(t => t.TableName.EndsWith("Parts")).Rows.Cast<DataRow>().Select(r => r["Name"]));
+        }
+
         [Fact]
         public void TabularTextWithWindowsLineEndingsGivesOneRowALine()
         {

@@ -695,9 +695,6 @@ namespace ZalviRo.Data
 						IEnumerable objAsEnumerable = (IEnumerable)obj;
 						List<object> lst = new List<object>();
 						System.Collections.IEnumerator ie = objAsEnumerable.GetEnumerator();
-						// A collection whose Reset throws NotSupportedException cannot be passed
-						// here.
-						ie.Reset();
 						while (ie.MoveNext()) {
 							object tmp = ie.Current;
 
