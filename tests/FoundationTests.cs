@@ -89,6 +89,22 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void MultipleFilesStreamNamesTheFileBeingRead()
+        {
+            string a = Path.Combine(dir, "a.txt"), b = Path.Combine(dir, "b.txt");
+            File.WriteAllText(a, "ab");
+            File.WriteAllText(b, "cd");
+            using (var stream = new ZalviRo.dordelix.IO.Streams.MultipleFilesReaderStream(new[] { a, b }))
+            {
+                var buffer = new byte[2];
+                stream.Read(buffer, 0, 2);
+                Assert.Equal(a, stream.Currentfile);
+                stream.Read(buffer, 0, 2);
+                Assert.Equal(b, stream.Currentfile);
+            }
+        }
+
+        [Fact]
         public void ResolverFindsAnAssemblyByPrefixInAFolder()
         {
             // mcs names the assembly after the file it compiles to; the folder then holds it under another name.

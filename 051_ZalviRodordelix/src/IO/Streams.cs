@@ -614,7 +614,7 @@ namespace ZalviRo.dordelix.IO
         public class MultipleFilesReaderStream : MutipleStreamsReaderStreamBase //08.12.10
         {
             public int CurrentIndex { get; set; }
-            public String Currentfile { get { return files[CurrentIndex]; } }
+            public String Currentfile { get { return files[Inner == null ? CurrentIndex : CurrentIndex - 1]; } }
 
             private string[] files;
             public MultipleFilesReaderStream(string[] files)
@@ -634,7 +634,7 @@ namespace ZalviRo.dordelix.IO
 
                 Stream s = new System.IO.FileStream(files[this.CurrentIndex], System.IO.FileMode.Open, System.IO.FileAccess.Read, System.IO.FileShare.Read);
                 // CurrentIndex is advanced after opening. While a file is being read it holds the
-                // index of the one after it, and Currentfile names that next file. Setting
+                // index of the one after it, so Currentfile steps back one to name it. Setting
                 // CurrentIndex before the first Read skips the earlier files.
                 this.CurrentIndex += 1;
                 return s;
@@ -645,7 +645,7 @@ namespace ZalviRo.dordelix.IO
         public class MultipleStreamsReaderStream : MutipleStreamsReaderStreamBase, IDisposable
         {
             public int CurrentIndex { get; set; }
-            public IStreamProvider CurrentStreamPRovider { get { return streamsProvider[this.CurrentIndex]; } }
+            public IStreamProvider CurrentStreamPRovider { get { return streamsProvider[Inner == null ? this.CurrentIndex : this.CurrentIndex - 1]; } }
 
 
             private IStreamProvider[] streamsProvider;
