@@ -42,6 +42,17 @@ namespace Backend.Tests
             Assert.All(lines.Rows.Cast<DataRow>(), r => Assert.Same(orders.Rows[0], r.GetParentRow(relation)));
         }
 
+        [Fact]
+        public void TablesOfAQuotedPathAreThoseOfThePlainPath()
+        {
+            var toDataSet = new ObjectToDataSet(typeof(Order));
+            toDataSet.GenerateDataSet(null);
+            var infos = toDataSet.GetGeneratedInfos();
+
+            Assert.Equal(new[] { "Order.Lines" }, infos.GetTables("\"Order\"").Select(t => t.Name));
+            Assert.Equal(new[] { "Product", "Quantity" }, new ZalviRo.Data.Objects.ViewObjectToDatasetGeneratedInfosAsTables(infos).GetColumns("\"Order\".\"Lines\"").Skip(2).Select(c => c.ColumnName));
+        }
+
         public class Part
         {
             public string Name { get; set; }

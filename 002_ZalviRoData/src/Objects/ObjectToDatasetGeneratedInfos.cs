@@ -18,7 +18,7 @@ namespace ZalviRo.Data.Objects {
 		/// tables; otherwise the children of the path's type are listed.
 		/// </summary>
 		public List<OneTableAndOneComment> GetTables(string path) {
-			path = path.Trim();
+			path = Helper.RemoveDelimitersFromPath(path, '.', '"').Trim();
 			List<OneTableAndOneComment> toRet = new List<OneTableAndOneComment>();
 			if("" == path) {
 				toRet.Add(new OneTableAndOneComment() { Name = this.RootName, Comments = "Root" });

@@ -35,6 +35,7 @@ namespace ZalviRo.Data.Objects {
 				dt = this.objectGeneratedInfos.MapTableName2ReferenceDataTable[path2];
 			}
 			else {
+				path = Helper.RemoveDelimitersFromPath(path, '.', '"');
 				this.objectGeneratedInfos.MapTableName2Type.ParsePathAndUpdateMap(path, this.objectGeneratedInfos.TypesInfosHolder);
 
 				Type type = null;
