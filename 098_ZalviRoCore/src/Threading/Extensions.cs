@@ -55,10 +55,10 @@ namespace ZalviRo.Core.Threading
 		/// </summary>
 		/// <param name="location"></param>
 		/// <returns></returns>
-		public static long InterlockedRead(this long location)
+		public static long InterlockedRead(ref this long location)
 		{
-			// Same as the int version: the long arrives as a copy, so the read of the caller's
-			// field has already happened.
+			// Unlike the int version, the long is passed by reference, so the exchange reads the
+			// caller's field atomically, even in a 32-bit process.
 			return Interlocked.CompareExchange(ref location, 0, 0);
 		}
 	}
