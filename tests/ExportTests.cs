@@ -10,6 +10,7 @@ using PROJECTLib;
 using Xunit;
 using ZalviRo.Configuration.Common;
 using ZalviRo.D7Vem.D7VemSubscribersPool;
+using ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization;
 using ZalviRo.RENRINO.Output.Xml.XmlData;
 using ZalviRo.RENRINO.Vem.Client;
 
@@ -89,6 +90,13 @@ namespace Backend.Tests
             Export("XLSX", p => ExportExample.Program.ReadSheet(p).ToArray(), out string[][] rows);
             Assert.Equal(new[] { "id", "name", "born", "amount" }, rows[0]);
             Assert.Equal(new[] { "1", "Ada", new DateTime(1990, 4, 1).ToOADate().ToString(), "12.5" }, rows[1]);
+            Assert.Equal(new[] { "3", "Cyd", new DateTime(2001, 7, 14).ToOADate().ToString() }, rows[2]);
+        }
+
+        [Fact]
+        public void XlsxExportNormalizedWithNoNormalizerKeepsItsRows()
+        {
+            Export("XLSX", p => { ExcelXLSXNormalizerBase.StaticNormalizeXLSX(p, null, null); return ExportExample.Program.ReadSheet(p).ToArray(); }, out string[][] rows);
             Assert.Equal(new[] { "3", "Cyd", new DateTime(2001, 7, 14).ToOADate().ToString() }, rows[2]);
         }
 

@@ -45,8 +45,8 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
 
 
         /// <summary>
-        /// me is dereferenced without a check, so a null me throws NullReferenceException. A null
-        /// target means the source workbook is overwritten in place.
+        /// A null me runs the plain rewrite with no event handlers. A null target means the source
+        /// workbook is overwritten in place.
         /// </summary>
         public static void StaticNormalizeXLSX(string xlsxFilePath, string targetXlsxFilePath = null, ExcelXLSXNormalizerBase me = null, TempDirectory inputDir = null, TempDirectory outputDir = null)
         {
@@ -56,6 +56,8 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
             if (inputDir != null) inputDir.DontDeleteAtDispose = true;
             if (outputDir != null) outputDir.DontDeleteAtDispose = true;
 
+            if (me == null)
+                me = new ExcelXLSXNormalizerBase();
             if (targetXlsxFilePath == null)
                 targetXlsxFilePath = xlsxFilePath;
 
