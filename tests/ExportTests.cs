@@ -101,6 +101,13 @@ namespace Backend.Tests
         }
 
         [Fact]
+        public void XlsxExportNormalizedInPlaceKeepsItsRows()
+        {
+            Export("XLSX", p => { new ExcelXLSXNormalizer().NormalizeXLSX(p); return ExportExample.Program.ReadSheet(p).ToArray(); }, out string[][] rows);
+            Assert.Equal(new[] { "3", "Cyd", new DateTime(2001, 7, 14).ToOADate().ToString() }, rows[2]);
+        }
+
+        [Fact]
         public void PoolOfTwoMakesTheThirdExportWaitThenAllThreeFinish()
         {
             string aliases = new Settings().GetProperty("zalviro.data.ddi.aliases.filepath");

@@ -62,9 +62,9 @@ namespace ZalviRo.Microsoft.DocumentFormat.OpenXml.ExcelXLSXNormalization
                 targetXlsxFilePath = xlsxFilePath;
 
             if (inputDir == null)
-                inputDir = new TempDirectory(@"C:\TEMP\__builder output\New folder\_");
+                inputDir = new TempDirectory();
             if (outputDir == null)
-                outputDir = new TempDirectory(@"C:\TEMP\__builder output\New folder\__");
+                outputDir = new TempDirectory();
 
 
             if (me.OnNormalizeStart != null)
