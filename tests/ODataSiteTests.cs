@@ -168,6 +168,24 @@ namespace Backend.Tests
             }
 
             /// <summary>
+            /// The Windows identity that a data request of a Windows-signed-in user (the current Windows account) takes to
+            /// run the export as that user ("none": the site's own account), with the site's
+            /// EnableWindowsImpersonationForDatabaseConnections at its default; an error as "error: " and its message.
+            /// </summary>
+            public string PrepareForImpersonationOfAWindowsUser()
+            {
+                try
+                {
+                    WindowsIdentity wi = DVBLL.Security.SecurityHelper.PrepareForImpersonation(WindowsIdentity.GetCurrent());
+                    return wi == null ? "none" : wi.Name;
+                }
+                catch (Exception e)
+                {
+                    return "error: " + e.Message;
+                }
+            }
+
+            /// <summary>
             /// The answer to a GET of the path by ada, signed in: what MyHandler.ProcessRequest runs once its licence check
             /// (ManageLicenseStuff) has passed; an error as "error: " and its message (which MyHandler writes as an OData error).
             /// </summary>
@@ -192,6 +210,12 @@ namespace Backend.Tests
                     HttpContext.Current = null;
                 }
             }
+        }
+
+        [Fact]
+        public void AWindowsSignedInUsersDataRunsUnderTheSitesAccountWhileWindowsImpersonationIsOff()
+        {
+            Assert.Equal("none", site.PrepareForImpersonationOfAWindowsUser());
         }
 
         [Fact]

@@ -20,8 +20,7 @@ namespace DVBLL.Security
 
         private static void StaticCtor()
         {
-            _zalviroCoreCpp = Assembly.LoadFrom(
-                Path.Combine(new SettingsFolders().GetRENRINOInstallFolder(), "ZalviRo", "ZalviRo.Core.Cpp.dll"));
+            _zalviroCoreCpp = typeof(ZalviRo.Core.Cpp.Security.SecurityHelper).Assembly; // 117 is built into the library
 
             var type = _zalviroCoreCpp.GetType("ZalviRo.Core.Cpp.Security.SecurityHelper");
 
